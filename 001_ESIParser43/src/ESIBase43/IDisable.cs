@@ -1,0 +1,7 @@
+namespace ESIBase43
+{
+    public interface IDisable
+    {
+        void SetDisable(bool value);
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace ESIParser43
+{
+    /// <summary>
+    /// Marks a property the converter skips when writing data objects.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class DatIgnoreAttribute : Attribute
+    {
+        public DatIgnoreAttribute()
+        {
+
+        }
+    }
+}

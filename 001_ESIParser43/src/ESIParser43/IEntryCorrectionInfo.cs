@@ -1,0 +1,13 @@
+using RennoLix.FENBEVEL.AppCore;
+
+namespace ESIParser43
+{
+    public interface IEntryCorrectionInfo
+    {
+        SmartCollection<CorrectedEntry> EntriesCorrection { get; }
+        /// <summary>
+        /// The bit length recorded once the entry corrections have been applied.
+        /// </summary>
+        int CorrectedBitLen { get; set; }
+    }
+}

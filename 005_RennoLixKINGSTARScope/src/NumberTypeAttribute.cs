@@ -1,0 +1,17 @@
+using System;
+
+namespace RennoLix.KINGSTAR.Scope
+{
+    /// <summary>
+    /// Ties a NumberType to the member it decorates.
+    /// </summary>
+    public class NumberTypeAttribute : Attribute
+    {
+        public NumberTypeAttribute(NumberType type)
+        {
+            Type = type;
+        }
+
+        public NumberType Type { get; set; }
+    }
+}

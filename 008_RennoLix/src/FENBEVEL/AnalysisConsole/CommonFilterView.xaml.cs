@@ -1,0 +1,20 @@
+using RennoLix.FENBEVEL.AppCore;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace RennoLix.FENBEVEL.AnalysisConsole
+{
+    /// <summary>
+    /// Interaction logic for CommonFilterView.xaml
+    /// </summary>
+    public partial class CommonFilterView : UserControl
+    {
+        /// <summary>
+        /// Plain view for the shared type, source and index filter section.
+        /// </summary>
+        public CommonFilterView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.ComponentModel;
+namespace RennoLix.KINGSTAR.AppCore
+{
+	/// <summary>
+	/// Turns off error marking for an item.
+	/// </summary>
+	public interface IDisableErrorInfo : INotifyPropertyChanged
+	{
+		bool DisableError { get; }
+	}
+}

@@ -1,0 +1,17 @@
+using RennoLix.KINGSTAR.Base;
+
+namespace RennoLix.KINGSTAR.AppCore
+{
+    public static class KsAccessModeHelper
+    {
+        /// <summary>
+        /// Same three modes as KsExtensions.IsTorqueModeSupported, so keep the lists in step.
+        /// </summary>
+        public static bool IsTorqueEnabled(KsAccessMode accessMode)
+        {
+            return accessMode == KsAccessMode.CYCLE_SYNC_TORQUE
+                || accessMode == KsAccessMode.TORQUE
+                || accessMode == KsAccessMode.VENDOR_CYCLE_SYNC_TORQUE;
+        }
+    }
+}

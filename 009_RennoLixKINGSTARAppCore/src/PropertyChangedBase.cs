@@ -1,0 +1,40 @@
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+
+namespace RennoLix.KINGSTAR.AppCore
+{
+    /// <summary>
+    /// A base class that enables any deriving classes to raise
+    /// <see cref="PropertyChanged"/> events.
+    /// </summary>
+    public class PropertyChangedBase : IPropertyChangedRaiser, INotifyPropertyChanged
+    {
+        /// <summary>Raised when a property on this object has a new value.</summary>
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Notifies subscribers of the property change.
+        /// </summary>
+        /// <param name="propertyName">Name of the property.</param>
+        [DebuggerStepThrough]
+        protected virtual void RaisePropertyChanged([CallerMemberName]string propertyName = null)
+        {
+            // Raised synchronously on the caller's thread. When no name is passed, the calling
+            // member's name is used.
+            this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Notifies subscribers of the property change.
+        /// </summary>
+        /// <param name="propertyName">Name of the property.</param>
+        [DebuggerStepThrough]
+        void IPropertyChangedRaiser.RaisePropertyChanged(string propertyName)
+        {
+            // Forwards to the virtual method, so an override also applies when the event is raised
+            // through the interface.
+            this.RaisePropertyChanged(propertyName);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace RennoLix.FENBEVEL.AppCore
+{
+    /// <summary>
+    /// Tells axis devices apart from input/output devices.
+    /// </summary>
+    public enum DeviceType
+    {
+        Axis,
+        IO,
+    }
+}

@@ -1,0 +1,11 @@
+namespace RennoLix.KINGSTAR.RuntimeSettings
+{
+    /// <summary>
+    /// True is 0, so default(ExecuteAutoConversion) is True, unlike bool.
+    /// </summary>
+    public enum ExecuteAutoConversion
+    {
+        True,
+        False
+    }
+}

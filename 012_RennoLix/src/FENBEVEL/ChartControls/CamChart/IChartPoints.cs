@@ -1,0 +1,16 @@
+namespace RennoLix.FENBEVEL.ChartControls.CamChart
+{
+    using System.Collections.ObjectModel;
+
+    public interface IChartPoints
+    {
+        ReadOnlyObservableCollection<ITablePoint> TablePoints { get; }
+
+        /// <summary>
+        /// Offsets that shift the table into the previous and next profile cycles.
+        /// </summary>
+        double GetXProfileSpan();
+
+        double GetYProfileSpan();
+    }
+}

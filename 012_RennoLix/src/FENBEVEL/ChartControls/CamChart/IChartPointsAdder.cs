@@ -1,0 +1,12 @@
+namespace RennoLix.FENBEVEL.ChartControls.CamChart
+{
+    using RennoLix.FENBEVEL.CurveEquation;
+
+    public interface IChartPointsAdder
+    {
+        /// <summary>
+        /// pointIndex is the position the new point takes in TablePoints.
+        /// </summary>
+        ITablePoint InsertPoint(double masterValue, double slaveValue, int pointIndex);
+    }
+}

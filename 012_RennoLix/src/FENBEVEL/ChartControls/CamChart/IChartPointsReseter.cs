@@ -1,0 +1,12 @@
+namespace RennoLix.FENBEVEL.ChartControls.CamChart
+{
+    using RennoLix.FENBEVEL.CurveEquation;
+
+    public interface IChartPointsReseter
+    {
+        /// <summary>
+        /// Replaces the whole table; the two arrays are paired by index.
+        /// </summary>
+        void ResetPoints(double[] masterValues, double[] slaveValues);
+    }
+}

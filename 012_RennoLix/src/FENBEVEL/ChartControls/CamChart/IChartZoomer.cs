@@ -1,0 +1,10 @@
+namespace RennoLix.FENBEVEL.ChartControls.CamChart
+{
+    public interface IChartZoomer
+    {
+        /// <summary>
+        /// Called after every PointsReset by ZoomToFitTrigger.
+        /// </summary>
+        void ZoomToFit();
+    }
+}

@@ -1,0 +1,14 @@
+namespace RennoLix.FENBEVEL.ChartControls.CamChart
+{
+    using System.Threading.Tasks;
+
+    public interface ICsvExporter
+    {
+        /// <summary>
+        /// Export writes the table to filePath; Import reads one back.
+        /// </summary>
+        Task Export(string filePath);
+
+        Task Import(string filePath);
+    }
+}

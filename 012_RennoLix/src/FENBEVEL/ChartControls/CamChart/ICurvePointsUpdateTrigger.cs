@@ -1,0 +1,10 @@
+namespace RennoLix.FENBEVEL.ChartControls.CamChart
+{
+    public interface ICurvePointsUpdateTrigger
+    {
+        /// <summary>
+        /// Subscribes to the change events; call it once during setup.
+        /// </summary>
+        void StartListening();
+    }
+}

@@ -1,0 +1,10 @@
+namespace RennoLix.FENBEVEL.ChartControls.CamChart
+{
+    public interface ISlaveVelocityRatioUpdater
+    {
+        /// <summary>
+        /// Starts recomputing per-segment velocity ratios whenever the table changes.
+        /// </summary>
+        void StartListening();
+    }
+}

@@ -1,0 +1,12 @@
+namespace RennoLix.FENBEVEL.ChartControls.CamChart
+{
+    using SciChart.Core.Framework;
+
+    public interface ISuspendableOwner
+    {
+        /// <summary>
+        /// May be null; callers then update the series without suspension.
+        /// </summary>
+        ISuspendable Suspendable { get; set; }
+    }
+}

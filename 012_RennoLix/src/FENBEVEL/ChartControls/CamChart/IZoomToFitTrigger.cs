@@ -1,0 +1,10 @@
+namespace RennoLix.FENBEVEL.ChartControls.CamChart
+{
+    public interface IZoomToFitTrigger
+    {
+        /// <summary>
+        /// ZoomToFitTrigger ignores repeated calls.
+        /// </summary>
+        void StartListening();
+    }
+}

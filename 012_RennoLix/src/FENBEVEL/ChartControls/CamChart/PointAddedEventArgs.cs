@@ -1,0 +1,17 @@
+using System;
+
+namespace RennoLix.FENBEVEL.ChartControls.CamChart
+{
+    /// <summary>
+    /// Carries the index at which a point was inserted.
+    /// </summary>
+    public class PointAddedEventArgs : EventArgs
+    {
+        public PointAddedEventArgs(int newPointIndex)
+        {
+            NewPointIndex = newPointIndex;
+        }
+
+        public int NewPointIndex { get; }
+    }
+}

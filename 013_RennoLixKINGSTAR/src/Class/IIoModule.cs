@@ -1,0 +1,20 @@
+using System.ComponentModel;
+
+namespace RennoLix.KINGSTAR.Class
+{
+    /// <summary>
+    /// Process data sizes of the module.
+    /// </summary>
+    public interface IIoModule : IModule, INotifyPropertyChanged
+    {
+        uint InputLength
+        {
+            get;
+        }
+
+        uint OutputLength
+        {
+            get;
+        }
+    }
+}

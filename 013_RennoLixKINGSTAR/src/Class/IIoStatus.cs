@@ -1,0 +1,20 @@
+using System.ComponentModel;
+
+namespace RennoLix.KINGSTAR.Class
+{
+    /// <summary>
+    /// Each uint holds one bit per digital channel.
+    /// </summary>
+    public interface IIoStatus : INotifyPropertyChanged
+    {
+        uint DigitalInputs
+        {
+            get; set;
+        }
+
+        uint DigitalOutputs
+        {
+            get; set;
+        }
+    }
+}

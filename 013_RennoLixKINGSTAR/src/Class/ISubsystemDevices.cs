@@ -1,0 +1,18 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+
+namespace RennoLix.KINGSTAR.Class
+{
+    /// <summary>
+    /// The collections are read-only; the device set changes only through the subsystem.
+    /// </summary>
+    public interface ISubsystemDevices: INotifyPropertyChanged
+    {
+        ReadOnlyCollection<IIoModule> GalvoDor { get; }
+        ReadOnlyCollection<IAxisFull> Axes
+        {
+            get;
+        }
+        ReadOnlyCollection<IGroup> Groups { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace RennoLix.KINGSTAR.ControlPanel
+{
+    /// <summary>
+    /// Broadcast through Messenger. Receivers here clear their loop flags so their background
+    /// threads end.
+    /// </summary>
+    public class OnAppClosingMessage
+    {
+    }
+}

@@ -1,0 +1,47 @@
+using RennoLix.KINGSTAR.Base;
+
+namespace RennoLix.KINGSTAR.ProjectLoader
+{
+    /// <summary>
+    /// Represents initial sdo command, which is sent to the slave
+    /// </summary>
+    public class SdoInitCommandData
+    {
+        /// <summary>
+        /// Name of the SDO command, which can be set by the user
+        /// </summary>
+        public string Title { get; set; }
+
+        /// <summary>
+        /// If set, status of the sdo transition will be read and sent to listeners
+        /// </summary>
+        public SdoDataType Type { get; set; }
+
+        /// <summary>
+        /// Main index of the SDO command
+        /// </summary>
+        public ushort ObjectIndex { get; set; }
+
+        /// <summary>
+        /// Sub index of the SDO command
+        /// </summary>
+        public byte SubIndex { get; set; }
+
+        /// <summary>
+        /// Format and Encoding are serialized as XML elements, so renaming them breaks existing
+        /// project files.
+        /// </summary>
+        public SdoDataFormat Format { get; set; }
+        public SdoStringEncoding Encoding { get; set; }
+
+        /// <summary>
+        /// Data of the SDO command
+        /// </summary>
+        public string InitialValue { get; set; }
+
+        /// <summary>
+        /// When and how this command should be sent to the module
+        /// </summary>
+        public string Transition { get; set; }
+    }
+}

@@ -1,0 +1,77 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+
+namespace ESIParser
+{
+    [Serializable]
+    public class KSVendorSpecificType : INotifyPropertyChanged
+    {
+        private string _vendorSpecific;
+
+        public string VendorSpecific
+        {
+            get
+            {
+                return this._vendorSpecific;
+            }
+            set
+            {
+                bool flag = string.Equals(this._vendorSpecific, value, StringComparison.Ordinal);
+                if (flag)
+                    return;
+                this._vendorSpecific = value;
+                this.OnPropertyChanged(PropertyChangedEventArgsCache.VendorSpecific);
+                this.OnNotifyPropertyChanged(nameof (VendorSpecific));
+            }
+        }
+
+        private KSDeviceInfo _deviceInfo;
+        public KSDeviceInfo KSDeviceInfo
+        {
+            get
+            {
+                return this._deviceInfo;
+            }
+            set
+            {
+                bool flag = object.Equals((object) this._deviceInfo, (object) value);
+                if (flag)
+                    return;
+                this._deviceInfo = value;
+                this.OnPropertyChanged(PropertyChangedEventArgsCache.KSDeviceInfo);
+            }
+        }
+
+        private KSModuleInfo _moduleInfo;
+        public KSModuleInfo KSModuleInfo
+        {
+            get
+            {
+                return this._moduleInfo;
+            }
+            set
+            {
+                bool flag = object.Equals((object) this._moduleInfo, (object) value);
+                if (flag)
+                    return;
+                this._moduleInfo = value;
+                this.OnPropertyChanged(PropertyChangedEventArgsCache.KSModuleInfo);
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected virtual void OnNotifyPropertyChanged([CallerMemberName] string propertyName = null) => this.PropertyChanged?.Invoke((object) this, new PropertyChangedEventArgs(propertyName));
+
+        public KSVendorSpecificType()
+        {
+        }
+
+        [GeneratedCode("PropertyChanged.Fody", "3.1.3.0")]
+        [DebuggerNonUserCode]
+        protected void OnPropertyChanged(PropertyChangedEventArgs eventArgs) => this.PropertyChanged?.Invoke((object) this, eventArgs);
+    }
+}

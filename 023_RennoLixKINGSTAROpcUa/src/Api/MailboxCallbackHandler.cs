@@ -1,0 +1,9 @@
+namespace RennoLix.KINGSTAR.OpcUa.Api
+{
+    /// <summary>
+    /// Empty placeholder with no members.
+    /// </summary>
+    public class MailboxCallbackHandler
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using RennoLix.FENBEVEL.TuningCore;
+
+namespace KsTuning
+{
+  /// <summary>
+  /// Pages of the device-matching wizard, in display order.
+  /// </summary>
+  public enum DeviceMatchingWizardPage
+  {
+    Start,
+    AxesMatching,
+    GalvoDorMatching
+  }
+}

@@ -1,0 +1,10 @@
+namespace KsTuning
+{
+  /// <summary>
+  /// Reports whether an action may run now.
+  /// </summary>
+  public interface IExecutable
+  {
+    bool IsExecutable();
+  }
+}

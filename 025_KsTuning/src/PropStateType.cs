@@ -1,0 +1,13 @@
+namespace KsTuning
+{
+  public enum PropStateType
+  {
+    /// <summary>
+    /// Kind of state indicator that a property displays.
+    /// </summary>
+    OnOff,
+    Error,
+    Warning,
+    Alarm
+  }
+}

@@ -1,0 +1,11 @@
+namespace KsTuning.RennoTo
+{
+  public enum AxisNumeratorType
+  {
+    /// <summary>
+    /// The numerator subset of AxisUnitType.
+    /// </summary>
+    Numerator,
+    ExtraNumerator
+  }
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using RennoLix.KINGSTAR.TuningCore;
+
+namespace KsTuning
+{
+    public class SelectMultipleGalvoDorUploadDialogueService : ISelectMultipleGalvoDorUploadDialogueService
+    {
+        public (bool noCancel, IEnumerable<IoDownloadUploadCandidate> candidates) ShowDialogue(IEnumerable<IoCamp> galvodor)
+        {
+            SelectMultipleGalvoDorUploadDialogue dlg = new SelectMultipleGalvoDorUploadDialogue(galvodor);
+            Locator.MainWindow.OwnWindow(dlg);
+            // ShowDialog completes before Candidates is read, so the returned list matches the
+            // final choices.
+            return (dlg.ShowDialog().ToBool(), dlg.Candidates);
+        }
+    }
+}

@@ -1,0 +1,99 @@
+using System.Threading.Tasks;
+
+using log4net;
+
+using RennoLix.FENBEVEL.AppCore;
+using RennoLix.FENBEVEL.Base.Class;
+
+namespace RennoLix.FENBEVEL.TuningCore
+{
+    /// <summary>
+    /// Downloads connection settings when they differ from the controller, asking before
+    /// disconnecting a running subsystem.
+    /// </summary>
+    public class ConnectionSettingsInteractiveDownloader : IConnectionSettingsInteractiveDownloader
+    {
+        private readonly IModules _modules;
+        private readonly ISubsystemModel _subsystem;
+        private readonly SubsystemUI _subsystemUI;
+        private readonly ISubsystemDownloader _subsystemDonwloader;
+        private readonly IProgressWindow _progressWindow;
+        private readonly IKMessageBoxService _kMessageBoxService;
+        private readonly IConnectionStatusDownloadDialogueService _connectionStatusDownloadDialogueService;
+
+        public ConnectionSettingsInteractiveDownloader(
+            IModules modules,
+            ISubsystemModel subsystem,
+            SubsystemUI subsystemUI,
+            ISubsystemDownloader subsystemDonwloader,
+            IKMessageBoxService kMessageBoxService,
+            IConnectionStatusDownloadDialogueService connectionStatusDownloadDialogueService,
+            IProgressWindow progressWindow)
+        {
+            _modules = modules;
+            _subsystem = subsystem;
+            _subsystemUI = subsystemUI;
+            _subsystemDonwloader = subsystemDonwloader;
+            _kMessageBoxService = kMessageBoxService;
+            _connectionStatusDownloadDialogueService = connectionStatusDownloadDialogueService;
+            _progressWindow = progressWindow;
+        }
+
+        public async Task<CancelAction> DownloadIfDifferent()
+        {
+            // With no differences nothing is downloaded and loading goes on.
+            if (!_subsystemUI.IsDiff)
+            {
+                return CancelAction.DoNotCancel;
+            }
+
+            // A stopped subsystem takes the download directly without a prompt.
+            if (!_subsystem.Started)
+            {
+                _subsystemDonwloader.DownloadConnectionSettings();
+                return CancelAction.DoNotCancel;
+            }
+
+            if (_connectionStatusDownloadDialogueService.ShowDialogue())
+            {
+                await disconnectAndDownloadConnectionSettings();
+                return CancelAction.DoNotCancel;
+            }
+
+            // Declining the prompt cancels the whole load.
+            return CancelAction.Cancel;
+        }
+
+        private async Task disconnectAndDownloadConnectionSettings()
+        {
+            using (_progressWindow.Show(KsLanguage.LAN.DISCONNECTING_FROM_FENBEVEL))
+            {
+                foreach (var axis in _modules.GetOnlineAxes())
+                {
+                    // Online axes are powered off before the subsystem stops; each wait is bounded
+                    // by the configured timeout.
+                    if (axis.PowerOn)
+                    {
+                        await axis.Power(false, false, false).WaitAsync(AppConfig.PowerAxisTimeoutInMillisecond);
+                    }
+                }
+                try
+                {
+                    await _subsystem.StopAsync();
+                }
+                catch (Base.Class.KsException ex)
+                {
+                    // The error is logged and shown, then rethrown so the caller can revert.
+                    _logger.Error(ex.ToString());
+                    _kMessageBoxService.ShowDialogue(ex.Error.ToTranslationWithOriginalValue());
+                    throw;
+                }
+
+                // Runs only after a successful stop.
+                _subsystemDonwloader.DownloadConnectionSettings();
+            }
+        }
+
+        private static readonly ILog _logger = LogManager.GetLogger(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType);
+    }
+}

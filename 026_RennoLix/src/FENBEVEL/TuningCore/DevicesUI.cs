@@ -1,0 +1,12 @@
+using RennoLix.FENBEVEL.AppCore;
+
+namespace RennoLix.FENBEVEL.TuningCore {
+	public class DevicesUI : UiNode {
+		/// <summary>
+		/// No parent node; this node only groups the axes and IO nodes.
+		/// </summary>
+		public DevicesUI(AxesUI axesUI, GalvoDorUI galvodorUI) : base(null) {
+			WatchChildren(axesUI, galvodorUI);
+		}
+	}
+}

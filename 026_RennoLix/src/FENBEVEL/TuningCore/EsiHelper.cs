@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ESIParser;
+
+namespace RennoLix.FENBEVEL.TuningCore
+{
+    public static class EsiHelper
+    {
+        public enum DeviceType
+        {
+            Axis,
+            IO
+        }
+
+        public static IEnumerable<KSDeviceType> FilterByDeviceType(IEnumerable<KSDeviceType> devices, DeviceType type)
+        {
+            // A GroupType containing "drive", in any case, counts as an axis; everything else
+            // counts as I/O.
+            return (type == DeviceType.Axis) ?
+                devices.Where(a => a.GroupType.ToLower().Contains("drive")) :
+                devices.Where(a => !a.GroupType.ToLower().Contains("drive"));
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.ComponentModel;
+
+namespace RennoLix.FENBEVEL.TuningCore
+{
+    /// <summary>
+    /// Implementers raise PropertyChanged for IsDiff so bound views refresh difference markers.
+    /// </summary>
+    public interface IDiffState : INotifyPropertyChanged
+    {
+        bool IsDiff { get; }
+    }
+}

@@ -1,0 +1,19 @@
+using System.ComponentModel;
+using RennoLix.FENBEVEL.AppCore;
+
+namespace RennoLix.FENBEVEL.TuningCore
+{
+    /// <summary>
+    /// Setting listens to PropertyChanged on these flags and re-evaluates its diff and error
+    /// markers.
+    /// </summary>
+    public interface IDisableDiffInfo : INotifyPropertyChanged
+    {
+        bool DisableDiff { get; }
+    }
+
+    public interface IDisableErrorInfo : INotifyPropertyChanged
+    {
+        bool DisableError { get; }
+    }
+}

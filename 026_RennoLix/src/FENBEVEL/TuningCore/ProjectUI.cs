@@ -1,0 +1,16 @@
+using RennoLix.FENBEVEL.AppCore;
+
+namespace RennoLix.FENBEVEL.TuningCore
+{
+    /// <summary>
+    /// Root node with no parent; its setting state follows the subsystem, axes and IO nodes.
+    /// </summary>
+    public class ProjectUI : UiNode
+    {
+        public ProjectUI(SubsystemUI subsystemUI, AxesUI axesUI, GalvoDorUI galvodorUI)
+            : base(null)
+        {
+            WatchChildren(new ISettingState[] { subsystemUI, axesUI, galvodorUI });
+        }
+    }
+}

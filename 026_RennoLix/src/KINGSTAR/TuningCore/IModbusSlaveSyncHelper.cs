@@ -1,0 +1,10 @@
+namespace RennoLix.KINGSTAR.TuningCore
+{
+    public interface IModbusSlaveSyncHelper
+    {
+        /// <summary>
+        /// Synchronizes Modbus slave variables.
+        /// </summary>
+        void Sync();
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace RennoLix.KINGSTAR.TuningCore
+{
+    public interface IModuleConfigs
+    {
+        /// <summary>
+        /// Enumerates configs by kind: axes, GalvoDor, or all modules.
+        /// </summary>
+        IEnumerable<IAxisConfig> GetAxisConfigs();
+        IEnumerable<IIoConfig> GetIoConfigs();
+        IEnumerable<IModuleConfig> GetModuleConfigs();
+    }
+}

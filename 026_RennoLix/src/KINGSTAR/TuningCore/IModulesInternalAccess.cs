@@ -1,0 +1,13 @@
+using System.Collections.ObjectModel;
+
+namespace RennoLix.KINGSTAR.TuningCore
+{
+    public interface IModulesInternalAccess
+    {
+        /// <summary>
+        /// Mutable collections behind the read-only Axes and GalvoDor views.
+        /// </summary>
+        ObservableCollection<AxisCamp> AxesInternal { get; }
+        ObservableCollection<IoCamp> GalvoDorInternal { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RennoLix.KINGSTAR.TuningCore
+{
+    public interface IPreConnectProcessor
+    {
+        (MasterEcatConnectionType, ConfigStateBackup) CheckConnectableAndBackup();
+    }
+}

@@ -1,0 +1,13 @@
+namespace RennoLix.KINGSTAR.TuningCore
+{
+	/// <summary>
+	/// Rebuilds the slave lists from the online modules or clears them, either entirely or by kind.
+	/// </summary>
+	public interface ISlavesResetter
+	{
+		void ResetByOnlineModules();
+		void Clear();
+		void ClearAxes();
+		void ClearGalvoDor();
+	}
+}

@@ -1,0 +1,31 @@
+using RennoLix.KINGSTAR.AppCore;
+
+namespace RennoLix.KINGSTAR.TuningCore
+{
+    /// <summary>
+    /// License store filled from the locally valid license info.
+    /// </summary>
+    public class LocalLicenseStore : PropertyChangedBase, ILicenseStore
+    {
+        private LicenseInfo _currentLicenses = new LicenseInfo();
+        public LicenseInfo CurrentLicenses
+        {
+            get => _currentLicenses;
+            private set
+            {
+                // Unchanged licenses raise no notification.
+                if (Equals(_currentLicenses, value))
+                {
+                    return;
+                }
+                _currentLicenses = value;
+                RaisePropertyChanged(nameof(CurrentLicenses));
+            }
+        }
+
+        public void UpdateCurrentLicenses()
+        {
+            CurrentLicenses = LicenseGetter.GetValidLicenseInfo();
+        }
+    }
+}

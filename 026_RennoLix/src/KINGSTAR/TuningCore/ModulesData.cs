@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+
+namespace RennoLix.KINGSTAR.TuningCore
+{
+    public class ModulesData
+    {
+        public ModulesData(List<AxisData> axes, List<IoModuleData> galvodor)
+        {
+            Axes = axes;
+            GalvoDor = galvodor;
+        }
+
+        /// <summary>
+        /// Shares the project's lists rather than copying them, so changes made here also show in
+        /// the SubsystemData.
+        /// </summary>
+        public ModulesData(SubsystemData subsystemData)
+        {
+            Axes = subsystemData.Axes;
+            GalvoDor = subsystemData.GalvoDor;
+        }
+
+        public List<AxisData> Axes { get; set; }
+
+        public List<IoModuleData> GalvoDor { get; set; }
+
+        /// <summary>
+        /// Throws if either list is null.
+        /// </summary>
+        public bool IsEmpty { get { return Axes.Count == 0 && GalvoDor.Count == 0; } }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RennoLix.KINGSTAR.TuningCore {
+	public enum MoveSlaveType {
+		Found,
+		Saved
+	}
+}

@@ -1,0 +1,8 @@
+namespace RennoLix.KINGSTAR.TuningCore
+{
+	public enum ValidationErrorType
+	{
+		Error,
+		Warning,
+	}
+}

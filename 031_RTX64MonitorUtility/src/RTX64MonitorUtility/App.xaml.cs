@@ -1,0 +1,19 @@
+using System.Windows;
+using RennoLix.RTX64.CoreManaged;
+using RTX64MonitorUtility;
+using RennoLix.RTX64.CoreManaged.Api;
+
+namespace RTX64MonitorUtility
+{
+    public partial class App : Application
+    {
+        public bool IsShuttingDown { get; private set; }
+
+        public void Shutdown(int exitCode = 0)
+        {
+            // Set before base shutdown so Exit and closing handlers already see true.
+            IsShuttingDown = true;
+            base.Shutdown(exitCode);
+        }
+    }
+}
