@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Runtime.CompilerServices;
+
 namespace KsLanguage
 {
     /// <summary>
@@ -618,6 +621,8 @@ namespace KsLanguage
         public static string ADD_IO;
         public static string VENDOR_PRODUCT_ALIAS_EXPLICIT_ID_IDENTICAL;
         public static string ALIAS_OR_EXPLICIT_ID_DIFFERENT;
+        public static string VENDOR_PRODUCT_ALIAS_ADDR_IDENTICAL;
+        public static string ALIAS_ADDR_DIFFERENT;
         public static string ETHERCAT_ALIAS;
         public static string ETHERCAT_EXPLICIT_ID;
         public static string ETHERCAT_PHYS_ADDRESS;
@@ -1686,6 +1691,9 @@ namespace KsLanguage
         public static string CONTAIN_COUNT;
         public static string CONTAIN_AND_MAX_COUNT;
         public static string CONTAIN_AND_MAX_ERROR;
+        public static string SELECTED_COUNT;
+        public static string SELECTED_AND_MAX_COUNT;
+        public static string SELECTED_AND_MAX_ERROR;
         public static string EXCLUDE_MANDATORY;
         public static string INPUT_ITEMS;
         public static string OUTPUT_ITEMS;
@@ -2239,7 +2247,9 @@ namespace KsLanguage
             // skipped. Reading the metadata for typeof(DependencyObject) works without an
             // instance, which a static constructor does not have. DefaultValue is typed as object,
             // so the cast to bool is needed, and it would throw if the value were ever null.
-            if ((bool)System.ComponentModel.DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(System.Windows.DependencyObject)).DefaultValue)
+            // A runtime without WPF (Mono) cannot compile that check and runs no designer, so it is
+            // asked only where PresentationFramework is loaded, from a method of its own.
+            if (System.AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "PresentationFramework") && IsInDesignMode())
             {
                 // Loads US English so design-time previews show readable texts instead of nulls.
                 // This runs while LAN is still being initialized. If Initialize assigns fields of
@@ -2248,5 +2258,8 @@ namespace KsLanguage
                 LanManager.Initialize(LanManager.SupportedLanguages.en_us);
             }
         }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool IsInDesignMode() => (bool)System.ComponentModel.DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(System.Windows.DependencyObject)).DefaultValue;
     }
 }

@@ -167,9 +167,9 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             switch (value)
             {
-                case LanManager.SupportedLanguages.EN_US: return LAN.EN_US;
-                case LanManager.SupportedLanguages.ZH_TW: return LAN.ZH_TW;
-                case LanManager.SupportedLanguages.ZH_CN: return LAN.ZH_CN;
+                case LanManager.SupportedLanguages.en_us: return LAN.EN_US;
+                case LanManager.SupportedLanguages.zh_tw: return LAN.ZH_TW;
+                case LanManager.SupportedLanguages.zh_cn: return LAN.ZH_CN;
                 default:
                     KDebugger.ThrowExceptionIfDebugOrUnitTest();
                     return value.ToString();

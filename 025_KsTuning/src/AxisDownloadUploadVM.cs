@@ -86,7 +86,7 @@ namespace KsTuning
                     {
                         // Reading from the axis replaces the current setting values, so only a Yes
                         // answer proceeds.
-                        if (KMessageBox.Show(Locator.MainWindow, LAN.READ_PARAM_FROM_AXIS_QUESTION, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                        if (KMessageBox.Show(Locator.MainWindow, LAN.READ_PARAM_FROM_KS_TO_AXIS_QUESTION, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                              _axisConfig.UpdateSettingValuesByAxis(false);
                         }

@@ -62,7 +62,7 @@ namespace KsTuning
                                // module, since this overwrites the values in the config.
                                var messageBoxResult = KMessageBox.Show(
                                    Locator.MainWindow,
-                                   LAN.READ_PARAM_FROM_IO_QUESTION,
+                                   LAN.READ_PARAM_FROM_KS_TO_IO_QUESTION,
                                    MessageBoxButton.YesNo);
 
                                // Any answer other than Yes, including closing the box, leaves the

@@ -11,7 +11,7 @@ namespace KsTuning
     {
         private static ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private const string MutextName = "KINGSTAR_TUNING_CONSOLE_MUTEX";
-        private static String Title = LAN.KINGSTAR_TUNING_CONSOLE;
+        private static String Title = LAN.KINGSTAR_CONFIGURATION_TOOL;
 
         /// <summary>
         /// Held in a static field so the mutex stays referenced, and so owned, for the life of the

@@ -69,7 +69,7 @@ namespace KsTuning
         public void SaveAs_WithDialog()
         {
             var dlg = createSaveFileDialogue(
-                _guiCore.CurrentFilePath == null ? LAN.TUNING_CONFIGURATION_DEFAULT_FILENAME : Path.GetFileNameWithoutExtension(_guiCore.CurrentFilePath));
+                _guiCore.CurrentFilePath == null ? LAN.TUNING_CONFIGURATION_DEFAULT_PROJECT_NAME : Path.GetFileNameWithoutExtension(_guiCore.CurrentFilePath));
 
             var ret = dlg.ShowDialog();
             if (ret == true)

@@ -583,7 +583,7 @@ namespace KINGSTAR
 
 		public static ExitCode Execute(IKingStarInvoker kingStarInvoker, params string[] args)
 		{
-			LanManager.Initialize(LanManager.SupportedLanguages.ENGLISH);
+			LanManager.Initialize(LanManager.SupportedLanguages.en_us);
 			// Running with no arguments prints help and succeeds instead of failing.
 			if (args.Count() == 0)
 			{

@@ -196,15 +196,15 @@ namespace KsTuning.RennoTo
             // English.
             if (kstuningLanguage == "zh-Hans")
             {
-                LanManager.Initialize(LanManager.SupportedLanguages.SimplifiedChinese);
+                LanManager.Initialize(LanManager.SupportedLanguages.zh_cn);
             }
             else if (kstuningLanguage == "zh-TW")
             {
-                LanManager.Initialize(LanManager.SupportedLanguages.TraditionalChinese);
+                LanManager.Initialize(LanManager.SupportedLanguages.zh_tw);
             }
             else
             {
-                LanManager.Initialize(LanManager.SupportedLanguages.English);
+                LanManager.Initialize(LanManager.SupportedLanguages.en_us);
             }
 
             _translationInitialized = true;

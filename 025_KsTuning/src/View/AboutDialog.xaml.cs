@@ -14,9 +14,9 @@ namespace KsTuning.View
         /// </summary>
         public AboutVM()
         {
-            WindowTitle = LAN.KINGSTAR_TUNING_CONSOLE;
+            WindowTitle = LAN.KINGSTAR_CONFIGURATION_TOOL;
             ImgSource = "pack://application:,,,/KsTuning;component/Images/tuningconsole_icon.png";
-            ApplicationName = LAN.TUNING_CONSOLE;
+            ApplicationName = LAN.CONFIGURATION_TOOL;
         }
 
         public string WindowTitle { get; set; }

@@ -284,11 +284,11 @@ namespace KsTuning.ViewModel {
 				// A set file shows its name without extension, a new unsaved project shows the
 				// default name, otherwise the name is empty. For example, C:\cfg\line1.xml shows
 				// "line1" followed by "(C:\cfg\line1.xml)".
-				var currentTuningFileName = _guiCore.IsCurrentFileSet == true ? Path.GetFileNameWithoutExtension(_guiCore.CurrentFilePath) : _guiCore.IsProjectCreated == true ? KsLanguage.LAN.TUNING_CONFIGURATION_DEFAULT_FILENAME : "";
+				var currentTuningFileName = _guiCore.IsCurrentFileSet == true ? Path.GetFileNameWithoutExtension(_guiCore.CurrentFilePath) : _guiCore.IsProjectCreated == true ? KsLanguage.LAN.TUNING_CONFIGURATION_DEFAULT_PROJECT_NAME : "";
 				var currentTuningFilePath = _guiCore.IsCurrentFileSet == true ? $"({_guiCore.CurrentFilePath})" : "";
 
 				// The spacing between title parts is fixed padding inside the string.
-				return $"{KsLanguage.LAN.KINGSTAR_TUNING_CONSOLE}     {currentTuningFileName}          {currentTuningFilePath}";
+				return $"{KsLanguage.LAN.KINGSTAR_CONFIGURATION_TOOL}     {currentTuningFileName}          {currentTuningFilePath}";
 			}
 		}
 	}

@@ -97,7 +97,7 @@ namespace KsTuning.ViewModel
                          _subsystemConfig.SetToDefaultValues();
                          // The view moves to general configuration once the defaults are in place.
                          _functionsVM.IsGeneralConfigSelected = true;
-                         Locator.MainWindow.ShowToastMessage(string.Format(LAN.TUNING_CREATED_SUCCESS, LAN.TUNING_CONFIGURATION_DEFAULT_FILENAME));
+                         Locator.MainWindow.ShowToastMessage(string.Format(LAN.TUNING_CREATED_SUCCESS, LAN.TUNING_CONFIGURATION_DEFAULT_PROJECT_NAME));
                      }));
             }
         }

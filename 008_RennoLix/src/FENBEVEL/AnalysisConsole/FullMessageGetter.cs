@@ -89,7 +89,7 @@ namespace RennoLix.FENBEVEL.AnalysisConsole
             if (entry.MessageType == DbgMsgType.dbgBufferFull)
             {
                 sb.Append(' ', AppConfig.CategoryAndSourceCharSpace + 1);
-                sb.Append(string.Format(KsLanguage.LAN.BUFFER_FULL_LOST_MESSAGES, entry.Source == KsLogSource.logUser ? KsLanguage.LAN.USER_MESSAGES : KsLanguage.LAN.FENBEVEL_MESSAGES));
+                sb.Append(string.Format(KsLanguage.LAN.BUFFER_FULL_LOST_MESSAGES, entry.Source == KsLogSource.logUser ? KsLanguage.LAN.USER_MESSAGES : KsLanguage.LAN.KINGSTAR_MESSAGES));
                 return sb.ToString();
             }
 

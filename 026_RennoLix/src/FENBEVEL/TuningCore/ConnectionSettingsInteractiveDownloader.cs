@@ -66,7 +66,7 @@ namespace RennoLix.FENBEVEL.TuningCore
 
         private async Task disconnectAndDownloadConnectionSettings()
         {
-            using (_progressWindow.Show(KsLanguage.LAN.DISCONNECTING_FROM_FENBEVEL))
+            using (_progressWindow.Show(KsLanguage.LAN.DISCONNECTING_FROM_KINGSTAR))
             {
                 foreach (var axis in _modules.GetOnlineAxes())
                 {

@@ -22,7 +22,7 @@ namespace RennoLix.FENBEVEL.AppCore
         public static void AssemblyInitialize()
         {
             KDebugger.IsUnitTesting = true;
-            LanManager.Initialize(LanManager.SupportedLanguages.English);
+            LanManager.Initialize(LanManager.SupportedLanguages.en_us);
         }
         public static void AssemblyCleanup()
         {
