@@ -1,5 +1,4 @@
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.KINGSTAR.Base.Extension;
 using System;
 using System.ComponentModel;
 using System.Linq;
