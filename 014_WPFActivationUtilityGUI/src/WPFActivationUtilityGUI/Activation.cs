@@ -224,6 +224,14 @@ namespace WPFActivationUtilityGUI
                 return fi.Exists ? fi.FullName : "";
             }
         }
+        /// <summary>
+        /// Exit codes of the activation tool whose message is shown as it is.
+        /// </summary>
+        public enum ExceptionExitCodes
+        {
+            eExceptionAccessDenied = 5
+        }
+
         public static bool GenuineWindows { get; set; }
         public static bool GenuineWindowsWarned { get; set; } = false;
         private static string GetActivationUtilityPath()

@@ -21,6 +21,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using RennoLix.RTX64.Utility;
 using Microsoft.Win32;
+using Rtx64ControlPanel;
 using Control = System.Windows.Controls.Control;
 using Image = System.Windows.Controls.Image;
 using MessageBox = System.Windows.MessageBox;
@@ -119,7 +120,7 @@ namespace WPFActivationUtilityGUI
                 // SDK edition is Evaluation.
                 var edition = Utility.CheckEdition("RTX64", 4);
                 var name = "RTX64";
-                if (Utility.RTX64_Edition.Evaluation == edition || Utility.RTX64_Edition.Evaluation == Utility.CheckEdition("SDK64", 4))
+                if (Utility.RTX64_Edition.EVAL == edition || Utility.RTX64_Edition.EVAL == Utility.CheckEdition("SDK64", 4))
                 {
                     name += " Evaluation";
                 }
@@ -1127,7 +1128,7 @@ namespace WPFActivationUtilityGUI
             // Empty also covers a registry value set to an empty string.
             if (string.IsNullOrEmpty(networkPath))
             {
-                networkPath = "http://activation.example";
+                networkPath = Properties.Settings.Default.LicenseServer;
             }
             var http = (HttpWebRequest)WebRequest.CreateDefault(new Uri(networkPath));
 

@@ -1,0 +1,105 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using WPFActivationUtilityGUI;
+using WPFActivationUtilityGUI.Properties;
+using Xunit;
+
+namespace RTX64ActivationGUI.Tests
+{
+    public class ActivationTests
+    {
+        private const string KeyRefused = "The Activation and Configuration utility was unable to validate the activation key provided.";
+
+        [Fact]
+        public void ParserJoinsGoodKeysForTheTool()
+        {
+            const string joined = "A_1-123-4567-8901-2345-6789-B2-001-0000-1111-2222-3333";
+            Assert.Equal(joined, new ActivationStringParser("  A_1-123-4567-8901-2345-6789 \t B2-001-0000-1111-2222-3333 ").ToString());
+            // The joined form is read back as the same two keys.
+            Assert.Equal(new[] { "A_1-123-4567-8901-2345-6789", "B2-001-0000-1111-2222-3333" }, new ActivationStringParser(joined).GetKeys());
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("ABC")]
+        [InlineData("ABC-")]
+        [InlineData("AB!-123-4567-8901-2345-6789")]
+        [InlineData("ABC-12-4567-8901-2345-6789")]
+        [InlineData("ABC-123-456-8901-2345-6789")]
+        [InlineData("ABC-123-4567-8901-2345-678")]
+        [InlineData("ABC-123-45a7-8901-2345-6789")]
+        [InlineData("ABC-123-4567-8901-2345")]
+        [InlineData("ABC-123-4567-8901-2345-6789-")]
+        public void ParserRejectsMalformedKeys(string key)
+        {
+            var ex = Assert.Throws<Exception>(() => new ActivationStringParser(key).ToString());
+            Assert.Equal(ActivationStringParser.ErrorString, ex.Message);
+        }
+
+        /// <summary>
+        /// CommandLine.ExecuteCommandLineUtilityInternal cannot run under Mono (it names WPF's
+        /// MessageBox types), so its few launch lines are repeated here: the tool the setting
+        /// names, found beside the tests, gets the arguments the window builds.
+        /// </summary>
+        [Fact]
+        public void ActivationThroughTheToolIsRefused()
+        {
+            var args = string.Format("{0} -a {1}", "-nodongle", new ActivationStringParser("ABC-123-4567-8901-2345-6789"));
+            var startInfo = new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Settings.Default.ActivationCommandLineUtilityName), args)
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+                CreateNoWindow = true
+            };
+            using (var process = Process.Start(startInfo))
+            {
+                var message = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+
+                Assert.NotEqual(0, process.ExitCode);
+                Assert.NotEqual((int)CommandLine.ExceptionExitCodes.eExceptionAccessDenied, process.ExitCode);
+                Assert.StartsWith(KeyRefused, Error.TranslateRlmError(message));
+            }
+        }
+
+        /// <summary>
+        /// The dates of a -extendedvalidate line: a licence whose expiration is not "none" is
+        /// shown as "(Eval)", or "(Expired)" when the tool says expired:true.
+        /// </summary>
+        [Theory]
+        [InlineData("17-jun-2030", "17-Jun-2030")]
+        [InlineData("17--jun-2030-x", "17-Jun-2030")]
+        [InlineData("none", "None")]
+        [InlineData("17-jun", "none")]
+        [InlineData("", "none")]
+        public void LicenceDatesAreSanitized(string date, string expected)
+        {
+            Assert.Equal(expected, date.SanitizedDate());
+        }
+
+        [Fact]
+        public void MonthNamesGiveMonthNumbers()
+        {
+            Assert.Equal(6, "Jun".ToMonthNumber());
+            Assert.Equal(12, " dec ".ToMonthNumber());
+            Assert.Equal(-1, "June".ToMonthNumber());
+        }
+
+        [Theory]
+        [InlineData("activation key not found", KeyRefused)]
+        [InlineData("ERROR: No license for product", KeyRefused)]
+        [InlineData("Requested version not supported", KeyRefused)]
+        [InlineData("first line\r\nactivation key not found", KeyRefused)]
+        [InlineData("Bad HTTP transaction with activation server", "The Activation and Configuration utility was unable to connect")]
+        [InlineData("Error parsing import license file", "The Activation and Configuration utility was unable to read the import license file.")]
+        [InlineData("Dongle driver failure", "The Activation and Configuration utility was unable to activate with the connected dongle.")]
+        [InlineData("Error merging license information to dongle", "License information cannot be saved to a dongle from a remote connection.")]
+        [InlineData("Warning: low count", "\r\n low count")]
+        [InlineData("Host unreachable", "Host unreachable")]
+        public void TranslateRlmErrorGivesUsersMessage(string rlmError, string expectedStart)
+        {
+            Assert.StartsWith(expectedStart, Error.TranslateRlmError(rlmError));
+        }
+    }
+}
