@@ -1,4 +1,3 @@
-using RennoLix.RTX64.Api;
 using RennoLix.RTX64.RTAPI;
 
 namespace RennoLix.RTX64.Config

@@ -1,5 +1,3 @@
-using RennoLix.RTX64.Helpers;
-
 namespace RennoLix.RTX64.Config
 {
     /// <summary>

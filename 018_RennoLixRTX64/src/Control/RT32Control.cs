@@ -1,6 +1,5 @@
 using System.Management.Instrumentation;
 using System.Runtime.InteropServices;
-using RennoLix.RTX64.Api;
 using RennoLix.RTX64.RTAPI;
 
 namespace RennoLix.RTX64.Control

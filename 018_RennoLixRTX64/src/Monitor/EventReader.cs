@@ -1394,7 +1394,7 @@ namespace RennoLix.RTX64.Monitor
                         // are skipped through ValidBytes.
                         if (this.SessionVersion < MinimumSupportedEventFormatVersion)
                         {
-                            throw new RTX64Exception(String.Format("Monitoring session data format version ({0}) is unsupported!", meMarker.Version));
+                            throw new RTX64Exception(String.Format("Monitoring session data format version ({0}) is unsupported!", this.SessionVersion));
                         }
 
                         if (this.SessionVersion > MaximumSupportedEventFormatVersion)
@@ -2523,7 +2523,7 @@ namespace RennoLix.RTX64.Monitor
                 bytes.BaseStream.Seek(pos, SeekOrigin.Begin);
                 return baseEvent;
             }
-            catch (Exception)
+            catch (Exception e) when (!(e is RTX64Exception))
             {
                 return baseEvent;
             }

@@ -1,8 +1,5 @@
 using System;
-using RennoLix.RTX64.Api;
 using System.Runtime.InteropServices;
-using RennoLix.RTX.RTSS;
-using RennoLix.RTX.Monitor.MessageBus;
 using RennoLix.RTX64.RTAPI;
 
 namespace RennoLix.RTX64.Monitor

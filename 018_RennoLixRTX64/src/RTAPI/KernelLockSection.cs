@@ -2,7 +2,6 @@ using System;
 using System.Management;
 using System.Security.Cryptography;
 using System.Timers;
-using RTX64;
 
 namespace RennoLix.RTX64.RTAPI
 {

@@ -111,7 +111,7 @@ namespace RtssKill
             var subsystem = new RennoLix.RTX64.Control.Subsystem();
 
             // Display a message if subsystem is not started
-            if (subsystem.State != SubsystemState.Started)
+            if (subsystem.State != SubsystemState.STARTED)
             {
                 // Listing and killing both need a started subsystem.
                 Console.WriteLine("The RTX64 Subsystem is not started.");
