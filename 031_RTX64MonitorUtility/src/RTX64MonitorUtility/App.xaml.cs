@@ -1,7 +1,5 @@
 using System.Windows;
-using RennoLix.RTX64.CoreManaged;
 using RTX64MonitorUtility;
-using RennoLix.RTX64.CoreManaged.Api;
 
 namespace RTX64MonitorUtility
 {

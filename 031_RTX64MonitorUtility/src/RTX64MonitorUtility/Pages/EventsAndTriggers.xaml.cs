@@ -2,7 +2,7 @@ using RTX64MonitorUtility.Dialogs;
 using RTX64MonitorUtility.ListView;
 using RTX64MonitorUtility.TreeView;
 using RennoLix.RTX64.Monitor;
-using RennoLix.RTX64.Monitor.Subsystem;
+using static RennoLix.RTX64.Monitor.Subsystem;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -51,7 +51,7 @@ namespace RTX64MonitorUtility.Pages
 
 			// The page is disabled when the control subsystem is not started or the monitor is
 			// disabled. Page_Loaded repeats this test on every load.
-			if ((MainWindow.ControlSubsystem.State != RennoLix.RTX64.Control.SubsystemState.Started) || (MainWindow.MonitorSubsystem.State == MonitorState.Disabled))
+			if ((MainWindow.ControlSubsystem.State != RennoLix.RTX64.Control.SubsystemState.STARTED) || (MainWindow.MonitorSubsystem.State == MonitorState.Disabled))
 			{
 				IsEnabled = false;
 			}
@@ -136,10 +136,10 @@ namespace RTX64MonitorUtility.Pages
 					Name="Critical Sections",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_CRITICAL_SECTION_DELETE){Name="Critical Section Delete"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_CRITICAL_SECTION_ENTER){Name="Critical Section Enter"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_CRITICAL_SECTION_INIT){Name="Critical Section Init"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_CRITICAL_SECTION_LEAVE){Name="Critical Section Leave"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_CRITICAL_SECTION_DELETE){Name="Critical Section Delete"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_CRITICAL_SECTION_ENTER){Name="Critical Section Enter"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_CRITICAL_SECTION_INIT){Name="Critical Section Init"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_CRITICAL_SECTION_LEAVE){Name="Critical Section Leave"}
 					}
 				},
 				new CustomEventTreeGroup
@@ -155,8 +155,8 @@ namespace RTX64MonitorUtility.Pages
 					Name="Dynamic Linked Libraries",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_DLL_LOAD){Name="Module Load"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_DLL_UNLOAD){Name="Module Unload"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_MODULE_LOAD){Name="Module Load"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_MODULE_UNLOAD){Name="Module Unload"}
 					}
 				},
 				new TreeGroup
@@ -164,12 +164,12 @@ namespace RTX64MonitorUtility.Pages
 					Name="Events",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_EVENT_CREATE){Name="Event Create"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_EVENT_DESTROY){Name="Event Destroy"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_EVENT_OPEN){Name="Event Open"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_EVENT_PULSE){Name="Event Pulse"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_EVENT_RESET){Name="Event Reset"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_EVENT_SET){Name="Event Set"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_EVENT_CREATE){Name="Event Create"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_EVENT_DESTROY){Name="Event Destroy"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_EVENT_OPEN){Name="Event Open"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_EVENT_PULSE){Name="Event Pulse"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_EVENT_RESET){Name="Event Reset"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_EVENT_SET){Name="Event Set"}
 					}
 				},
 				new TreeGroup
@@ -177,9 +177,9 @@ namespace RTX64MonitorUtility.Pages
 					Name="Exceptions",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_EXCEPTION_INTERRUPT){Name="Exception Interrupt"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_EXCEPTION_FILTER_CALL){Name="Exception Filter Call"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_EXCEPTION_FILTER_SET){Name="Exception Filter Set"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_EXCEPTION_INTERRUPT){Name="Exception Interrupt"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_UNHANDLED_EXCEPTION_FILTER_CALL){Name="Exception Filter Call"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_UNHANDLED_EXCEPTION_FILTER_SET){Name="Exception Filter Set"}
 					}
 				},
 				new TreeGroup
@@ -187,10 +187,10 @@ namespace RTX64MonitorUtility.Pages
 					Name="Fast Semaphores",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_FAST_SEMAPHORE_ACQUIRE){Name="Fast Semaphore Acquire"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_FAST_SEMAPHORE_INIT){Name="Fast Semaphore Init"},
-						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_FAST_SEMAPHORE_RELEASE){Name="Fast Semaphore Release"},
-						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_FAST_SEMAPHORE_RELEASE_ALL){Name="Fast Semaphore Release All"}
+						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_KIND_FAST_SEMAPHORE_ACQUIRE){Name="Fast Semaphore Acquire"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_FAST_SEMAPHORE_INIT){Name="Fast Semaphore Init"},
+						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_KIND_FAST_SEMAPHORE_RELEASE){Name="Fast Semaphore Release"},
+						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_KIND_FAST_SEMAPHORE_RELEASE_ALL){Name="Fast Semaphore Release All"}
 					}
 				},
 				new TreeGroup
@@ -198,13 +198,13 @@ namespace RTX64MonitorUtility.Pages
 					Name="General Object Events",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_FILE_CREATE){Name="File Create"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_FILE_DESTROY){Name="File Destroy"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_HANDLE_CLOSE){Name="Handle Close"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_MULTIPLE_OBJECT_WAIT_RETURN){Name="WaitForMultipleObjectsEx Return"},
-						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_MULTIPLE_OBJECT_WAIT){Name="WaitForMultipleObjectsEx Wait"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_SINGLE_OBJECT_WAIT_RETURN){Name="WaitForSingleObjectsEx Return"},
-						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_SINGLE_OBJECT_WAIT){Name="WaitForSingleObjectsEx Wait"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_FILE_CREATE){Name="File Create"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_FILE_DESTROY){Name="File Destroy"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_HANDLE_CLOSE){Name="Handle Close"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_WFMOEX_RETURN){Name="WaitForMultipleObjectsEx Return"},
+						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_KIND_WFMOEX_WAIT){Name="WaitForMultipleObjectsEx Wait"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_WFSOEX_RETURN){Name="WaitForSingleObjectsEx Return"},
+						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_KIND_WFSOEX_WAIT){Name="WaitForSingleObjectsEx Wait"}
 					}
 				},
 				new TreeGroup
@@ -212,11 +212,11 @@ namespace RTX64MonitorUtility.Pages
 					Name="General System Events",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_SUBSYSTEM_STOP){Name="Subsystem Stop"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_TIME_QUANTUM_EXPIRE){Name="Time Quantum Expire"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_WATCHDOG_RESET){Name="Watchdog Reset"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_SRI_TO_WINDOWS){Name="SRI to Windows"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_RETURN_FROM_SRI){Name="Return from SRI to Windows"},
+						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_KIND_SUBSYSTEM_STOP){Name="Subsystem Stop"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_TIME_QUANTUM_EXPIRE){Name="Time Quantum Expire"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_WATCHDOG_RESET){Name="Watchdog Reset"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_SRI_TO_WINDOWS){Name="SRI to Windows"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_SRI_TO_WINDOWS_RETURN){Name="Return from SRI to Windows"},
 					}
 				},
 				new TreeGroup
@@ -224,8 +224,8 @@ namespace RTX64MonitorUtility.Pages
 					Name="Heaps",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_HEAP_CREATE){Name="Heap Create"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_HEAP_DESTROY){Name="Heap Destroy"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_HEAP_CREATE){Name="Heap Create"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_HEAP_DESTROY){Name="Heap Destroy"}
 					}
 				},
 				new TreeGroup
@@ -233,11 +233,11 @@ namespace RTX64MonitorUtility.Pages
 					Name="Interrupts",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_INTERRUPT_IST_HANDLER){Name="IST Handler"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_LINE_INTERRUPT_ATTACH){Name="Line-based Interrupt Attach"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_LINE_INTERRUPT_RELEASE){Name="Line-based Interrupt Release"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_MSI_INTERRUPT_ATTACH){Name="Message-based Interrupt Attach"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_MSI_INTERRUPT_RELEASE){Name="Message-based Interrupt Release"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_IST_HANDLER){Name="IST Handler"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_INTERRUPT_LINEBASED_ATTACH){Name="Line-based Interrupt Attach"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_INTERRUPT_LINEBASED_RELEASE){Name="Line-based Interrupt Release"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_INTERRUPT_MESSAGEBASED_ATTACH){Name="Message-based Interrupt Attach"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_INTERRUPT_MESSAGEBASED_RELEASE){Name="Message-based Interrupt Release"}
 					}
 				},
 				new TreeGroup
@@ -245,20 +245,20 @@ namespace RTX64MonitorUtility.Pages
 					Name="Memory",
 					Members= new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_HEAP_ALLOC){Name="Heap Alloc"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_HEAP_ALLOC_FAIL){Name="Heap Alloc Fail"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_HEAP_FREE){Name="Heap Free"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_HEAP_FREE_FAIL){Name="Heap Free Fail"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_HEAP_REALLOC){Name="Heap Realloc"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_LOCAL_MEMORY_ALLOC){Name="Local Memory Alloc"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_LOCAL_MEMORY_ALLOC_FAIL){Name="Local Memory Alloc Fail"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_LOCAL_MEMORY_FREE){Name="Local Memory Free"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_LOCAL_MEMORY_FREE_FAIL){Name="Local Memory Free Fail"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_MEMORY_MAP){Name="Memory Map"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_MEMORY_UNMAP){Name="Memory Unmap"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_TLS_ALLOC){Name="Tls Alloc"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_TLS_FREE){Name="Tls Free"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_TLS_FREE_FAIL){Name="Tls Free Fail"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_HEAP_ALLOC){Name="Heap Alloc"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_HEAP_ALLOC_FAIL){Name="Heap Alloc Fail"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_HEAP_FREE){Name="Heap Free"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_HEAP_FREE_FAIL){Name="Heap Free Fail"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_HEAP_REALLOC){Name="Heap Realloc"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_LOCAL_MEMORY_ALLOC){Name="Local Memory Alloc"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_LOCAL_MEMORY_ALLOC_FAIL){Name="Local Memory Alloc Fail"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_LOCAL_MEMORY_FREE){Name="Local Memory Free"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_LOCAL_MEMORY_FREE_FAIL){Name="Local Memory Free Fail"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_MAP){Name="Memory Map"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_UNMAP){Name="Memory Unmap"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_TLS_ALLOC){Name="Tls Alloc"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_TLS_FREE){Name="Tls Free"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_TLS_FREE_FAIL){Name="Tls Free Fail"}
 					}
 				},
 				new TreeGroup
@@ -266,10 +266,10 @@ namespace RTX64MonitorUtility.Pages
 					Name="Mutexes",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_MUTEX_CREATE){Name="Mutex Create"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_MUTEX_DESTROY){Name="Mutex Destroy"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_MUTEX_OPEN){Name="Mutex Open"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_MUTEX_RELEASE){Name="Mutex Release"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_CREATE){Name="Mutex Create"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_DESTROY){Name="Mutex Destroy"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_OPEN){Name="Mutex Open"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_RELEASE){Name="Mutex Release"}
 					}
 				},
 				new TreeGroup
@@ -277,10 +277,10 @@ namespace RTX64MonitorUtility.Pages
 					Name="Real-time Processes",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_PROCESS_AFFINITY_SET){Name="Process Affinity Mask Set"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_PROCESS_CREATE){Name="Process Create"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_PROCESS_DESTROY){Name="Process Destroy"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_PROCESS_OPEN){Name="Process Open"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_AFFINITY_MASK_SET){Name="Process Affinity Mask Set"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_CREATE){Name="Process Create"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_DESTROY){Name="Process Destroy"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_OPEN){Name="Process Open"}
 					}
 				},
 				new TreeGroup
@@ -288,21 +288,21 @@ namespace RTX64MonitorUtility.Pages
 					Name="Real-time Threads",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_THREAD_SET_CLASS_OF_SERVICE){Name="Class of Service Set"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_CONTEXT_SWITCH){Name="Context Switch"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_THREAD_SET_IDEAL_PROCESSOR){Name="Ideal Processor Set"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_PRIORITY_DEMOTION){Name="Priority Demotion"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_PRIORITY_PROMOTION){Name="Priority Promotion"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_RESUME_THREAD){Name="Resume Thread"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_RTSS_SUSPEND){Name="Suspend Thread"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_THREAD_AFFINITY_SET){Name="Thread Affinity Mask Set"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_THREAD_CREATE){Name="Thread Create"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_THREAD_DESTROY){Name="Thread Destroy"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_THREAD_OPEN){Name="Thread Open"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_THREAD_PRIORITY){Name="Thread Priority"},	
-						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_THREAD_SLEEP){Name="Thread Sleep"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_THREAD_TIMEQUANTUM){Name="Thread Time Quantum Set"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_THREAD_TERMINATE){Name="Thread Terminate"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_CLOS_SET){Name="Class of Service Set"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_CONTEXTSWITCH){Name="Context Switch"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_IDEAL_PROCESSOR_SET){Name="Ideal Processor Set"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_PRIORITY_DEMOTION){Name="Priority Demotion"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_PRIORITY_PROMOTION){Name="Priority Promotion"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_THREAD_RESUME){Name="Resume Thread"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_THREAD_SUSPEND){Name="Suspend Thread"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_THREAD_AFFINITY_MASK_SET){Name="Thread Affinity Mask Set"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_THREAD_CREATE){Name="Thread Create"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_THREAD_DESTROY){Name="Thread Destroy"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_THREAD_OPEN){Name="Thread Open"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_THREAD_PRIORITY_SET){Name="Thread Priority"},	
+						new TreeNonTriggerEvent(MF_EVENT_KIND.MF_EVENT_KIND_THREAD_SLEEP){Name="Thread Sleep"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_THREAD_QUANTUM_SET){Name="Thread Time Quantum Set"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_THREAD_TERMINATE){Name="Thread Terminate"}
 					}
 				},
 				new TreeGroup
@@ -310,10 +310,10 @@ namespace RTX64MonitorUtility.Pages
 					Name="Semaphores",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_SEMAPHORE_CREATE){Name="Semaphore Create"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_SEMAPHORE_DESTROY){Name="Semaphore Destroy"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_SEMAPHORE_OPEN){Name="Semaphore Open"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_SEMAPHORE_RELEASE){Name="Semaphore Release"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_CREATE){Name="Semaphore Create"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_DESTROY){Name="Semaphore Destroy"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_OPEN){Name="Semaphore Open"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_RELEASE){Name="Semaphore Release"},
 					}
 				},
 				new TreeGroup
@@ -321,9 +321,9 @@ namespace RTX64MonitorUtility.Pages
 					Name="Shared Memory",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_SHARED_MEMORY_CREATE){Name="Shared Memory Create"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_SHARED_MEMORY_DESTROY){Name="Shared Memory Destroy"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_SHARED_MEMORY_OPEN){Name="Shared Memory Open"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_SHARED_MEMORY_CREATE){Name="Shared Memory Create"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_SHARED_MEMORY_DESTROY){Name="Shared Memory Destroy"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_SHARED_MEMORY_OPEN){Name="Shared Memory Open"},
 					}
 				},
 				new TreeGroup
@@ -331,8 +331,8 @@ namespace RTX64MonitorUtility.Pages
 					Name="Shutdown Handlers",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_SHUTDOWN_HANDLER_CREATE){Name="Shutdown Handlers Create"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_SHUTDOWN_HANDLER_DESTROY){Name="Shutdown Handlers Destroy"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_SHUTDOWN_HANDLER_CREATE){Name="Shutdown Handlers Create"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_SHUTDOWN_HANDLER_DESTROY){Name="Shutdown Handlers Destroy"}
 					}
 				},
 				new TreeGroup
@@ -340,11 +340,11 @@ namespace RTX64MonitorUtility.Pages
 					Name="Timers",
 					Members=new List<TreeMonitoringEvent>
 					{
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_TIMER_CANCEL){Name="Timer Cancel"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_TIMER_CREATE){Name="Timer Create"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_TIMER_DESTROY){Name="Timer Destroy"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_TIMER_EXPIRATION){Name="Timer Expiration"},
-						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_TIMER_SET){Name="Timer Set"}
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_TIMER_CANCEL){Name="Timer Cancel"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_TIMER_CREATE){Name="Timer Create"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_TIMER_DESTROY){Name="Timer Destroy"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_TIMER_EXPIRATION){Name="Timer Expiration"},
+						new TreeMonitoringEvent(MF_EVENT_KIND.MF_EVENT_KIND_TIMER_SET){Name="Timer Set"}
 					}
 				}
 			};
@@ -367,7 +367,7 @@ namespace RTX64MonitorUtility.Pages
 
 		private void Page_Loaded(object sender, RoutedEventArgs e)
 		{
-			if ((MainWindow.ControlSubsystem.State != RennoLix.RTX64.Control.SubsystemState.Started) || (MainWindow.MonitorSubsystem.State == MonitorState.Disabled))
+			if ((MainWindow.ControlSubsystem.State != RennoLix.RTX64.Control.SubsystemState.STARTED) || (MainWindow.MonitorSubsystem.State == MonitorState.Disabled))
 			{
 				IsEnabled = false;
 			}
@@ -505,10 +505,10 @@ namespace RTX64MonitorUtility.Pages
 
 				// When the whole custom event kind is already listed as a non-custom item, per-ID
 				// custom triggers are not added beside it for that kind.
-				TriggerItem customEventStartTrigger = StartMonitorEventTriggers.FirstOrDefault(x => x.Trigger == MF_EVENT_KIND.MF_EVENT_CUSTOM);
+				TriggerItem customEventStartTrigger = StartMonitorEventTriggers.FirstOrDefault(x => x.Trigger == MF_EVENT_KIND.MF_EVENT_KIND_CUSTOM);
 				Boolean CustomEventMonitorTriggerAddedToStartColl = customEventStartTrigger != null && !(customEventStartTrigger is CustomTriggerItem);
 
-				TriggerItem customEventStopTrigger = StopMonitorEventTriggers.FirstOrDefault(x => x.Trigger == MF_EVENT_KIND.MF_EVENT_CUSTOM);
+				TriggerItem customEventStopTrigger = StopMonitorEventTriggers.FirstOrDefault(x => x.Trigger == MF_EVENT_KIND.MF_EVENT_KIND_CUSTOM);
 				Boolean CustomEventMonitorTriggerAddedToStopColl = customEventStopTrigger != null && !(customEventStopTrigger is CustomTriggerItem);
 
 				// Each index of the custom table is a custom event ID, passed directly as the
@@ -534,16 +534,14 @@ namespace RTX64MonitorUtility.Pages
 		{
 			// Kinds on this list return without adding anything. Several of them are the same
 			// kinds that the tree builds as TreeNonTriggerEvent.
-			if ((EventKind == MF_EVENT_KIND.MF_EVENT_SNAPSHOT) || // these events should never appear as triggers. If they do, nothing that is done her matters because the RTX64 subsystem is broken.
-				(EventKind == MF_EVENT_KIND.MF_EVENT_PATH_BEGIN) ||
-				(EventKind == MF_EVENT_KIND.MF_EVENT_OVERRUN) ||
-				(EventKind == MF_EVENT_KIND.MF_EVENT_SUBSYSTEM_STOP) ||
-				(EventKind == MF_EVENT_KIND.MF_EVENT_FAST_SEMAPHORE_ACQUIRE) ||
-				(EventKind == MF_EVENT_KIND.MF_EVENT_FAST_SEMAPHORE_RELEASE) ||
-				(EventKind == MF_EVENT_KIND.MF_EVENT_FAST_SEMAPHORE_RELEASE_ALL) ||
-				(EventKind == MF_EVENT_KIND.MF_EVENT_SINGLE_OBJECT_WAIT) ||
-				(EventKind == MF_EVENT_KIND.MF_EVENT_MULTIPLE_OBJECT_WAIT) ||
-				(EventKind == MF_EVENT_KIND.MF_EVENT_THREAD_SLEEP)
+			if ((EventKind == MF_EVENT_KIND.MF_EVENT_KIND_DATALOST) || // these events should never appear as triggers. If they do, nothing that is done her matters because the RTX64 subsystem is broken.
+				(EventKind == MF_EVENT_KIND.MF_EVENT_KIND_SUBSYSTEM_STOP) ||
+				(EventKind == MF_EVENT_KIND.MF_EVENT_KIND_FAST_SEMAPHORE_ACQUIRE) ||
+				(EventKind == MF_EVENT_KIND.MF_EVENT_KIND_FAST_SEMAPHORE_RELEASE) ||
+				(EventKind == MF_EVENT_KIND.MF_EVENT_KIND_FAST_SEMAPHORE_RELEASE_ALL) ||
+				(EventKind == MF_EVENT_KIND.MF_EVENT_KIND_WFSOEX_WAIT) ||
+				(EventKind == MF_EVENT_KIND.MF_EVENT_KIND_WFMOEX_WAIT) ||
+				(EventKind == MF_EVENT_KIND.MF_EVENT_KIND_THREAD_SLEEP)
 			   )
 			{
 				return;
@@ -557,7 +555,7 @@ namespace RTX64MonitorUtility.Pages
 					{
 						// The custom kind is labelled "All" under the group name, and its warning
 						// depends on the group's own check state rather than a member's.
-						if (EventKind == MF_EVENT_KIND.MF_EVENT_CUSTOM)
+						if (EventKind == MF_EVENT_KIND.MF_EVENT_KIND_CUSTOM)
 						{
 							CustomEventTreeGroup CustomEventTreeGroup = EventCategory as CustomEventTreeGroup;
 							if (CustomEventTreeGroup != null)
@@ -605,7 +603,7 @@ namespace RTX64MonitorUtility.Pages
 			// This probe uses empty names and matches an existing "Custom Events: All" item of
 			// this kind if TriggerItem equality ignores the names. In that case the user is told
 			// the trigger already exists and nothing is added.
-			if (TriggersCollection.Contains(new TriggerItem("", "", MF_EVENT_KIND.MF_EVENT_CUSTOM, triggerKind, TriggersCollection)))
+			if (TriggersCollection.Contains(new TriggerItem("", "", MF_EVENT_KIND.MF_EVENT_KIND_CUSTOM, triggerKind, TriggersCollection)))
 			{
 				var RedundantTriggerDialog = new TriggerExistsDialog(triggerKind, "Custom Events: All")
 				{
@@ -940,7 +938,7 @@ namespace RTX64MonitorUtility.Pages
 		private bool CanExecuteSetTriggers(TriggerKinds triggerkind, ObservableCollection<TriggerItem> triggerCollection)
 		{
 			// can execute trigger actions only when the subsystem is started or the monitor is enabled
-			if ((MainWindow.ControlSubsystem.State != RennoLix.RTX64.Control.SubsystemState.Started) &&
+			if ((MainWindow.ControlSubsystem.State != RennoLix.RTX64.Control.SubsystemState.STARTED) &&
 				(MainWindow.MonitorSubsystem.State != RennoLix.RTX64.Monitor.Subsystem.MonitorState.Enabled))
 			{
 				return false;
@@ -1035,7 +1033,7 @@ namespace RTX64MonitorUtility.Pages
 
 							// A trigger on the custom event kind itself stands for every custom
 							// ID. It sets this kind's bit on every entry of the custom table.
-							if (trigger.Trigger == MF_EVENT_KIND.MF_EVENT_CUSTOM)
+							if (trigger.Trigger == MF_EVENT_KIND.MF_EVENT_KIND_CUSTOM)
 							{
 								for (int i = 0; i < UpdatedCustomEventTriggers.Length; i++)
 								{
@@ -1192,7 +1190,7 @@ namespace RTX64MonitorUtility.Pages
 			if (TriggerCollection == null) { return false; }
 			int ExistingTriggerCount = 0;
 			var Triggers = TriggerCollection.Where(x => (x is CustomTriggerItem));
-			var GlobalCustomEventTrigger = TriggerCollection.FirstOrDefault(x => x.Trigger == MF_EVENT_KIND.MF_EVENT_CUSTOM);
+			var GlobalCustomEventTrigger = TriggerCollection.FirstOrDefault(x => x.Trigger == MF_EVENT_KIND.MF_EVENT_KIND_CUSTOM);
 
 			// With a global custom item present, the list is in sync only if every custom ID
 			// carries this kind. An empty custom table counts as in sync.
