@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using RennoLix.RTX64.Config;
 using RennoLix.RTX64.Control;
+using Subsystem = RennoLix.RTX64.Config.Subsystem;
 
 namespace RTX64ControlPanelHelper
 {
@@ -87,11 +88,11 @@ namespace RTX64ControlPanelHelper
 						switch (cmdLineArgArray[idx++].ToLower())
 						{
 							case "automatic":
-								startMode = SubsystemStartMode.Automatic;
+								startMode = SubsystemStartMode.BOOT_START;
 								break;
 
 							case "manual":
-								startMode = SubsystemStartMode.Manual;
+								startMode = SubsystemStartMode.DEMAND_START;
 								break;
 
 							case "reset":

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using RennoLix.Internal; // For RTX64Version version
 using RTX64MessageBusManaged;
 
 namespace ValidateRtx64Subsystem
