@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace Rtx64ControlPanel
 {
-    using RennoLix.RTX64.Config.Product;
+    using static RennoLix.RTX64.Config.Product;
 
     // Priority of licenses is defined as:
     // - VALID is more valuable than everything else

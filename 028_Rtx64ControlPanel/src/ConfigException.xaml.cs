@@ -6,9 +6,6 @@ using System.ServiceProcess;
 using System.Windows.Interop;
 using Microsoft.Win32;
 using System.Windows.Forms;
-using Rtx64ControlPanel.Controls;
-using Xceed.Wpf.Toolkit;
-using Rtx64ControlPanel.ViewModels;
 
 namespace Rtx64ControlPanel
 {
@@ -24,7 +21,7 @@ namespace Rtx64ControlPanel
   private void ConfigExceptionPageLoaded(object sender, RoutedEventArgs e)
   {
   this.SetCurrentPage();
-  this.SetHelpTopic(((int)HelpTopics.ConfigureSSExceptionPage).ToString(System.Globalization.CultureInfo.CurrentCulture));
+  this.SetHelpTopic(((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_exception).ToString(System.Globalization.CultureInfo.CurrentCulture));
   this.UpdateGUI();
   this.EnableDisableControls();
 }

@@ -15,11 +15,10 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using RennoLix.RTX64.Config;
-using RennoLix.RTX64.Config.Product;
+using static RennoLix.RTX64.Config.Product;
 using RennoLix.RTX64.Control;
-using RennoLix.RTX64.Monitor.Subsystem;
+using static RennoLix.RTX64.Monitor.Subsystem;
 using RennoLix.RTX64.Utility;
-using RennoLix.RTX64.Utility.LocalServices;
 using System.IO;
 using System.Runtime.CompilerServices;
 
@@ -69,12 +68,12 @@ namespace Rtx64ControlPanel
 		/// </summary>
 		internal static readonly Dictionary<SubsystemState, string> SubSystemStateDict = new Dictionary<SubsystemState, string>
 		{
-			{SubsystemState.Error, "Error"},
-			{SubsystemState.NotConfigured, "Not configured"},
-			{SubsystemState.Started, "Started"},
-			{SubsystemState.Stopped, "Stopped"},
-			{SubsystemState.Transitioning, "Transitioning"},
-			{SubsystemState.Unknown, "Unknown"}
+			{SubsystemState.ERROR, "Error"},
+			{SubsystemState.NOT_CONFIGURED, "Not configured"},
+			{SubsystemState.STARTED, "Started"},
+			{SubsystemState.STOPPED, "Stopped"},
+			{SubsystemState.TRANSITIONING, "Transitioning"},
+			{SubsystemState.UNKNOWN, "Unknown"}
 		};
 
 		/// <summary>
@@ -110,7 +109,7 @@ namespace Rtx64ControlPanel
 			{
 				var retVal = "RTX64";
 
-				if (Utility.RTX64_Edition.Evaluation == Utility.CheckEdition("RTX64", 4))
+				if (Utility.RTX64_Edition.EVAL == Utility.CheckEdition("RTX64", 4))
 					retVal += " Evaluation";
 
 				return retVal;
@@ -121,7 +120,7 @@ namespace Rtx64ControlPanel
 		/// Static cache shared by every page instance.
 		/// </summary>
 		private static List<RT_LICENSE_INFO> _rtLics = new List<RT_LICENSE_INFO>();
-		public SubsystemState LastKnownSubsystemState { get; set; } = SubsystemState.Unknown;
+		public SubsystemState LastKnownSubsystemState { get; set; } = SubsystemState.UNKNOWN;
 		private string _monitoringState = "unknown";
 		private string _monitingAutoEnabled = "unknown";
 		private string _monitingAutoStart = "unknown";
@@ -156,7 +155,7 @@ namespace Rtx64ControlPanel
 
 			foreach (var lic in lics)
 			{
-				if (lic.status == RT_FEATURE_LICENSE_STATUS.EVALLICENSED || lic.status == RT_FEATURE_LICENSE_STATUS.LICENSED)
+				if (lic.status == RT_FEATURE_LICENSE_STATUS.RT_FEATURE_EVAL || lic.status == RT_FEATURE_LICENSE_STATUS.RT_FEATURE_VALID)
 				{
 					var newItem = new LicencedFeatures(lic.featureName.ToUpper(), lic.majorVersion);
 
@@ -474,7 +473,7 @@ namespace Rtx64ControlPanel
 
 																										   	// The warning icon is shown only for Error and
 																										   	// hidden for every other settled state.
-																										   	if (RoutedCommands.ControlSubsystem.State == SubsystemState.Error &&
+																										   	if (RoutedCommands.ControlSubsystem.State == SubsystemState.ERROR &&
 																										   	    SubsystemWarningIcon != null)
 																										   	{
 																										   		RoutedCommands.BoundWindow.Dispatcher.Invoke(delegate { return SubsystemWarningIcon.Visibility = Visibility.Visible;});
@@ -705,7 +704,7 @@ namespace Rtx64ControlPanel
 																										  		// failure leaves 0, which is shown as "Unknown" for
 																										  		// RTSS but as 0 for Windows. Example: "Current: 2
 																										  		// RTSS / 6 Windows".
-																										  		rtssProcessors = RoutedCommands.ControlSubsystem.StateEx == SubsystemState.Started ? RoutedCommands.ConfigSubsystem.RtssProcessorsActual : RoutedCommands.ConfigSubsystem.RtssProcessorsRequested;
+																										  		rtssProcessors = RoutedCommands.ControlSubsystem.StateEx == SubsystemState.STARTED ? RoutedCommands.ConfigSubsystem.RtssProcessorsActual : RoutedCommands.ConfigSubsystem.RtssProcessorsRequested;
 																										  	}
 																										  	catch (Exception)
 																										  	{
@@ -840,13 +839,13 @@ namespace Rtx64ControlPanel
 																																		 return string.Compare(a.majorVersion.ToString(), newComponent.Version, StringComparison.CurrentCultureIgnoreCase) == 0;
 																																	 }))
 																																	 {
-																																		 newComponent.isLicensed = lic.status == RT_FEATURE_LICENSE_STATUS.EVALLICENSED ||
+																																		 newComponent.isLicensed = lic.status == RT_FEATURE_LICENSE_STATUS.RT_FEATURE_EVAL ||
 																																								   lic.status ==
-																																								   RT_FEATURE_LICENSE_STATUS.LICENSED;
+																																								   RT_FEATURE_LICENSE_STATUS.RT_FEATURE_VALID;
 
 																																		 newComponent.isEval =
-																																			 lic.status == RT_FEATURE_LICENSE_STATUS.EVALLICENSED ||
-																																			 lic.status == RT_FEATURE_LICENSE_STATUS.EVALEXPIRED;
+																																			 lic.status == RT_FEATURE_LICENSE_STATUS.RT_FEATURE_EVAL ||
+																																			 lic.status == RT_FEATURE_LICENSE_STATUS.RT_FEATURE_EVAL_EXPIRED;
 
 																																		 var serialNumber = lic.dongleSerialNumber;
 
@@ -1117,7 +1116,7 @@ namespace Rtx64ControlPanel
 			if (sender is HomePage home)
 			{
 				var subsystemState = RoutedCommands.ControlSubsystem.StateEx;
-				if (subsystemState == SubsystemState.Transitioning)
+				if (subsystemState == SubsystemState.TRANSITIONING)
 				{
 					home.Dispatcher.Invoke(() =>
 										   {
@@ -1132,7 +1131,7 @@ namespace Rtx64ControlPanel
 					{
 						Thread.Sleep(sleepDuration);
 						subsystemState = RoutedCommands.ControlSubsystem.StateEx;
-					} while (subsystemState == SubsystemState.Transitioning);
+					} while (subsystemState == SubsystemState.TRANSITIONING);
 
 					// The NAL is awaited only if it starts with the subsystem, and TCP/IP only if
 					// it starts with the NAL.

@@ -15,11 +15,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using RennoLix.RTX64.Control;
 using RennoLix.RTX64.Config;
-using RennoLix.RTX64.Config.Rtss;
-using RennoLix.RTX64.Security;
 using RennoLix.RTX64.Utility;
-using RtUtility;
-using RtUtility.Services;
 
 namespace Rtx64ControlPanel
 {
@@ -299,6 +295,17 @@ namespace Rtx64ControlPanel
                 {
                     Glass.ExtendGlassFrame(this);
                     RoutedCommands.BindCommandsToWindow(this);
+                    RoutedCommands.InitializeRestartSubsystem(this);
+                    RoutedCommands.InitializeNetworkInterfaceIpV4Gateway(this);
+                    RoutedCommands.InitializeNetworkInterfaceSpeedDuplex(this);
+                    RoutedCommands.InitializeNetworkInterfaceInterruptType(this);
+                    RoutedCommands.InitializeNetworkInterfaceInterruptPriority(this);
+                    RoutedCommands.InitializeNetworkInterfaceInteruptIdealProcessor(this);
+                    RoutedCommands.InitializeNetworkInterfaceIpV4(this);
+                    RoutedCommands.InitializeNetworkInterfaceIpV6(this);
+                    RoutedCommands.InitializeNetworkInterfaceIpv6Prefix(this);
+                    RoutedCommands.InitializeNetworkInterfaceLinkStatus(this);
+                    RoutedCommands.InitializeNetworkInterfaceLinkStatusPriority(this);
                     RoutedCommands.AttachUnhandledExceptions();
 
                     // Checking command line
@@ -345,7 +352,7 @@ namespace Rtx64ControlPanel
                 System.Threading.Thread.Sleep(pollingInterval);
 
                 state = RoutedCommands.ControlSubsystem.StateEx;
-                if (state != SubsystemState.eStopping)
+                if (state != SubsystemState.TRANSITIONING)
                 {
                     return;
                 }
@@ -367,7 +374,7 @@ namespace Rtx64ControlPanel
                 };
                 page.Dispatcher.BeginInvoke(action, Array.Empty<object>());
 
-                while (state == SubsystemState.eStopping)
+                while (state == SubsystemState.TRANSITIONING)
                 {
                     System.Threading.Thread.Sleep(pollingInterval);
                     state = RoutedCommands.ControlSubsystem.StateEx;
@@ -749,19 +756,19 @@ namespace Rtx64ControlPanel
 
             switch (RoutedCommands.ConfigSubsystem.RestartNeeded)
             {
-                case RestartKind.NotAvailable:
+                case RestartKind.SUBSYSTEM:
                     ErrorText.Text = "You must restart the RTX64 Subsystem for any changes to take effect.";
                     WarningStackPanel.Visibility = Visibility.Visible;
                     return;
 
                 // None and any unlisted restart kind hide the banner, but the stack and network
                 // checks below can still show it.
-                case RestartKind.None:
+                case RestartKind.NONE:
                     WarningStackPanel.Visibility = Visibility.Hidden;
                     ErrorText.Text = string.Empty;
                     break;
 
-                case RestartKind.System:
+                case RestartKind.COMPUTER:
                     ErrorText.Text = "You must restart your computer for changes to take effect.";
                     WarningStackPanel.Visibility = Visibility.Visible;
                     return;
@@ -917,7 +924,7 @@ namespace Rtx64ControlPanel
                                 RoutedCommands.BoundWindow.Dispatcher.BeginInvoke(
                                     new Action(() => ProcessMessages.ProcessCommand(stringMessage)), Array.Empty<object>());
                                 break;
-                            case RTX64MessageBusManaged.RTMB_MESSAGE_TYPE.RTMB_SUBSYSTEM_MESSAGE:
+                            case RTX64MessageBusManaged.RTMB_MESSAGE_TYPE.RTMB_MESSAGE_SUBSYSTEM_EVENT:
 
                                 var subsystemEvent =
                                     RTX64MessageBusManaged.MessageBusAPIs.ByteArrayToSubsystemEventMessage(data);
@@ -925,8 +932,8 @@ namespace Rtx64ControlPanel
                                     (RTX64MessageBusManaged.RTMB_SUBSYSTEM_EVENT) subsystemEvent.SubsystemEvent;
                                 switch (eventType)
                                 {
-                                    case RTX64MessageBusManaged.RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_RTSS_STARTED:
-                                    case RTX64MessageBusManaged.RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_RTSS_STOPPED:
+                                    case RTX64MessageBusManaged.RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_STARTED:
+                                    case RTX64MessageBusManaged.RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_STOPPED:
                                         Extensions.InvalidateRoutedCommands();
                                         // Invoke blocks this receive loop until the window has
                                         // been invalidated on the UI thread.

@@ -98,7 +98,7 @@ namespace Rtx64ControlPanel
                 MonitoringStatusLabel.IsEnabled = RoutedCommands.MonitorEnableCmd.CanExecute(null, this);
                 // The status row is shown only while the control subsystem is started. Hidden
                 // keeps its layout space, so the controls below do not jump.
-                MonitoringStatusLabel.Visibility = RoutedCommands.ControlSubsystem.State == SubsystemState.Started ?
+                MonitoringStatusLabel.Visibility = RoutedCommands.ControlSubsystem.State == SubsystemState.STARTED ?
                     Visibility.Visible : Visibility.Hidden;
                 EnableTracing.IsEnabled = RoutedCommands.MonitorEnableCmd.CanExecute(null, this);
                 MonitorLogFileStackPanel.IsEnabled = RoutedCommands.MonitorLogFolderCmd.CanExecute(null, this);
@@ -691,8 +691,8 @@ namespace Rtx64ControlPanel
                     // Shutdown and Monitor are added to every preset before comparing. A preset
                     // therefore matches only when the enabled events are exactly its own events
                     // plus these two.
-                    evtList.Add(global::RennoLix.RTX64.Monitor.MF_EVENT_KIND.Shutdown);
-                    evtList.Add(global::RennoLix.RTX64.Monitor.MF_EVENT_KIND.Monitor);
+                    evtList.Add(global::RennoLix.RTX64.Monitor.MF_EVENT_KIND.MF_EVENT_KIND_SUBSYSTEM_STOP);
+                    evtList.Add(global::RennoLix.RTX64.Monitor.MF_EVENT_KIND.MF_EVENT_KIND_MONITOR);
 
                     var currentPresetEvents = evtList.ToArray();
                     // The preset is sorted, so the order of events in the file does not matter.
@@ -953,19 +953,19 @@ namespace Rtx64ControlPanel
                                     // At this point a leaf carries only its MF_EVENT_KIND in Tag.
                                     // The loop below fills Content from GetEventTypeString and
                                     // replaces Tag with a TreeViewData.
-                                    Tag = MF_EVENT_KIND.CriticalSectionEnter
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_CRITICAL_SECTION_ENTER
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.CriticalSectionAcquire
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_CRITICAL_SECTION_ACQUIRE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.CriticalSectionTryAcquire
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_CRITICAL_SECTION_TRY_ACQUIRE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.CriticalSectionRelease
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_CRITICAL_SECTION_LEAVE
                                 }
                             }
                         },
@@ -979,7 +979,7 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.Trace
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_CUSTOM
                                 },
                             }
                         },
@@ -993,11 +993,11 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.RtDllAttach
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MODULE_LOAD
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.RtDllDetach
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MODULE_UNLOAD
                                 },
 
                             }
@@ -1012,27 +1012,27 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.EventCreate
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_EVENT_CREATE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.EventPulse
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_EVENT_PULSE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.EventReset
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_EVENT_RESET
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.EventTrigger
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_EVENT_SET
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.EventUntrigger
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_EVENT_UNTRIGGER
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.EventGlobalPulse
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_EVENT_GLOBAL_PULSE
                                 }
                             }
                         },
@@ -1046,15 +1046,15 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.CrtException
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_CRT_EXCEPTION
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.StructuredException
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_STRUCTURED_EXCEPTION
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.Timeout
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_TIMEOUT
                                 }
                             }
                         },
@@ -1068,19 +1068,19 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.FastSemAcquire
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_FAST_SEMAPHORE_ACQUIRE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.FastSemAttempt
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_FAST_SEMAPHORE_ATTEMPT
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.FastSemInitialize
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_FAST_SEMAPHORE_INIT
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.FastSemRelease
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_FAST_SEMAPHORE_RELEASE
                                 }
                             }
                         },
@@ -1094,31 +1094,31 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ObjectDelete
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_OBJECT_DELETE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ObjectIdentify
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_OBJECT_IDENTIFY
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ObjectOpen
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_OBJECT_OPEN
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ObjectClose
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_HANDLE_CLOSE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ObjectCreate
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_OBJECT_CREATE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ObjectDuplicate
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_OBJECT_DUPLICATE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ObjectReopen
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_OBJECT_REOPEN
                                 }
                             }
                         },
@@ -1132,23 +1132,23 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.RtExit
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_RT_EXIT
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.RtSync
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_RT_SYNC
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.SubsysInitialize
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_SUBSYSTEM_INITIALIZE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ProcessExit
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_EXIT
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.Username
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_USERNAME
                                 }
                             }
                         },
@@ -1162,11 +1162,11 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.HeapCreate
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_HEAP_CREATE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.HeapDestroy
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_HEAP_DESTROY
                                 }
                             }
                         },
@@ -1180,23 +1180,23 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.InterruptAttachISR
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_INTERRUPT_ATTACH_ISR
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.InterruptAttachISRThread
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_INTERRUPT_ATTACH_ISR_THREAD
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.InterruptConnect
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_INTERRUPT_CONNECT
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.InterruptDetach
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_INTERRUPT_DETACH
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.InterruptDisconnect
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_INTERRUPT_DISCONNECT
                                 }
                             }
                         },
@@ -1210,59 +1210,59 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MemAlloc
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_ALLOC
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MemAllocDma
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_ALLOC_DMA
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MemAllocIoPort
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_ALLOC_IO_PORT
                                 },
                                 new SortableCheckBox
                                 {
-                                    Tag = MF_EVENT_KIND.MemAllocPartition
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_ALLOC_PARTITION
                                 },
                                 new SortableCheckBox
                                 {
-                                    Tag = MF_EVENT_KIND.MemAllocMtb
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_ALLOC_MTB
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MemCreate
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_CREATE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MemDelete
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_DELETE
                                 },
                                 new SortableCheckBox
                                 {
-                                    Tag = MF_EVENT_KIND.MemDestroyPartition
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_DESTROY_PARTITION
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MemFree
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_FREE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MemFreeMtb
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_FREE_MTB
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MemFreePartition
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_FREE_PARTITION
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MemReallocPartition
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_REALLOC_PARTITION
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MemShmAlloc
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_SHM_ALLOC
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MemShmFree
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEM_SHM_FREE
                                 }
                             }
                         },
@@ -1276,19 +1276,19 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MutexLock
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_LOCK
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MutexTryLock
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_TRY_LOCK
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MutexUnlock
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_RELEASE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.MutexUnlockAll
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_UNLOCK_ALL
                                 }
                             }
                         },
@@ -1302,19 +1302,19 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ProcessCreate
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_CREATE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ProcessGetId
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_GET_ID
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ProcessKill
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_KILL
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ProcessOpen
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_OPEN
                                 }
                             }
                         },
@@ -1328,63 +1328,63 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadCreate
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_CREATE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadEnter
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_ENTER
                                 },
                                 new SortableCheckBox
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadChangePeriod
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_CHANGE_PERIOD
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadCurrentTime
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_CURRENT_TIME
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadExit
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_EXIT
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadDelayUntil
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_DELAY_UNTIL
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadDelayCyclicallyUntil
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_DELAY_CYCLICALLY_UNTIL
                                 },
                                 new SortableCheckBox
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadMigrateToRemote
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_MIGRATE_TO_REMOTE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadResume
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_RESUME
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadSleep
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_SLEEP
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreaSleepUntil
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_SLEEP_UNTIL
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadSetPeriod
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_SET_PERIOD
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadSuspend
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_SUSPEND
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.Yield
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_YIELD
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ThreadRaiseException
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_RAISE_EXCEPTION
                                 },
                             }
                         },
@@ -1398,19 +1398,19 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox
                                 {
-                                    Tag = MF_EVENT_KIND.SemaphoreAcquire
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_ACQUIRE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.SemaphoreRelease
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_RELEASE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.SemaphoreSetRawProperties
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_SET_RAW_PROPERTIES
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.SemaphoreTryAcquire
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_TRY_ACQUIRE
                                 }
                             }
                         },
@@ -1424,15 +1424,15 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.SharedMemoryOpen
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_SHARED_MEMORY_OPEN
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.SharedMemoryClose
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_SHARED_MEMORY_CLOSE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.SharedMemoryMap
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_SHARED_MEMORY_MAP
                                 },
                             }
 
@@ -1447,11 +1447,11 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ShutdownPop
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_SHUTDOWN_HANDLER_DESTROY
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.ShutdownPush
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_SHUTDOWN_HANDLER_CREATE
                                 }
                             }
                         },
@@ -1465,23 +1465,23 @@ namespace Rtx64ControlPanel
                             {
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.TimerTrigger
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_TIMER_SET
                                 },
                                 new SortableCheckBox
                                 {
-                                    Tag = MF_EVENT_KIND.TimerUntrigger
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_TIMER_CANCEL
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.TimerTick
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_TIMER_EXPIRATION
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.TimerCreate
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_TIMER_CREATE
                                 },
                                 new SortableCheckBox()
                                 {
-                                    Tag = MF_EVENT_KIND.TimerClockGetTime
+                                    Tag = MF_EVENT_KIND.MF_EVENT_KIND_TIMER_CLOCK_GET_TIME
                                 },
                             }
                         }

@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Controls;
 using System.Windows;
 using RennoLix.RTX64;
+using Utility = RennoLix.RTX64.Utility;
 using Rtx64ControlPanel.Properties;
 
 namespace Rtx64ControlPanel

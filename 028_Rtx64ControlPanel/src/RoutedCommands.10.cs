@@ -26,7 +26,7 @@ namespace Rtx64ControlPanel
         //
         #region StackTimer
         private static readonly RoutedUICommand _setStackPriorityCmd = new RoutedUICommand("Set the Stack Timer Priority Configuration", "SetStackTimerPriorityCmd", typeof(RoutedCommands));
-        public static RoutedUICommand SetStackPriorityCmd
+        public static RoutedUICommand SetStackPriorityCmdB
         {
             get { return _setStackPriorityCmd; }
         }
@@ -76,7 +76,7 @@ namespace Rtx64ControlPanel
         //
         #region StackInterval
         private static readonly RoutedUICommand _setStackIntervalCmd = new RoutedUICommand("Set the Stack Timer Interval", "SetStackIntervalCmd", typeof(RoutedCommands));
-        public static RoutedUICommand StackTickIntervalCmd
+        public static RoutedUICommand StackTickIntervalCmdB
         {
 
             get { return _setStackIntervalCmd; }
@@ -129,7 +129,7 @@ namespace Rtx64ControlPanel
         //
         #region StackExecutePriority
         private static readonly RoutedUICommand _setStackExecutePriorityCmd = new RoutedUICommand("Set the Stack Timer Execution Priority", "SetStackTimerExecutePriorityCmdB", typeof(RoutedCommands));
-        public static RoutedUICommand SetStackTimerExecutePriorityCmd
+        public static RoutedUICommand SetStackTimerExecutePriorityCmdB
         {
             get { return _setStackExecutePriorityCmd; }
         }
@@ -179,7 +179,7 @@ namespace Rtx64ControlPanel
         //
         #region Stack Timer Ideal Processor
         private static readonly RoutedUICommand _setStackTimerIdealProcessorCmd = new RoutedUICommand("Set the Stack Timer Ideal Processor", "SetStackTimerIdealProcessorCmdB", typeof(RoutedCommands));
-        public static RoutedUICommand SetStackTimerIdealProcessorCmd
+        public static RoutedUICommand SetStackTimerIdealProcessorCmdB
         {
             get { return _setStackTimerIdealProcessorCmd; }
         }
@@ -229,7 +229,7 @@ namespace Rtx64ControlPanel
 
         #region NetworkConfig  VERBOSE MODE
         private static readonly RoutedUICommand _setStackVerboseModeCmd = new RoutedUICommand("Set the Stack Verbose mode", "SetStackVerboseModeCmdB", typeof(RoutedCommands));
-        public static RoutedUICommand StackVerboseModeCmd
+        public static RoutedUICommand StackVerboseModeCmdB
         {
             get { return _setStackVerboseModeCmd; }
         }
@@ -373,7 +373,7 @@ namespace Rtx64ControlPanel
         #region START STOP Commands 
         #region Start and Stop the NAL
         private static readonly RoutedUICommand _startStopNALCmd = new RoutedUICommand("Start or Stop the Network Abstraction Layer (NAL)", "StartStopNALCmdB", typeof(RoutedCommands));
-        public static RoutedUICommand StartStopNALCmd
+        public static RoutedUICommand StartStopNALCmdB
         {
             get
             {
@@ -405,7 +405,7 @@ namespace Rtx64ControlPanel
             error = false;
 
             #region Check if we need to start the subbsystem first.
-            if (starting && ControlSubsystem.StateEx != SubsystemState.Started)
+            if (starting && ControlSubsystem.StateEx != SubsystemState.STARTED)
             {
                 startingsubsystem = true;
                 // The subsystem start runs on its own worker, so this call returns before the
@@ -479,7 +479,7 @@ namespace Rtx64ControlPanel
                                         while (!ERRORStartingSubSystem)
                                         {
                                             Thread.Sleep(200);
-                                            if (ControlSubsystem.StateEx == SubsystemState.Started)
+                                            if (ControlSubsystem.StateEx == SubsystemState.STARTED)
                                                 break;
                                         }
                                         if (error || ERRORStartingSubSystem)
@@ -639,7 +639,7 @@ namespace Rtx64ControlPanel
             }
 
             var starting = (string.IsNullOrEmpty(e.Parameter?.ToString()));
-            var subsystem = ControlSubsystem.StateEx == SubsystemState.Started;
+            var subsystem = ControlSubsystem.StateEx == SubsystemState.STARTED;
             // Example: for a start, IsNALRunning false gives true no matter what the subsystem
             // state is. For a stop, IsNALRunning true needs the subsystem to be Started.
             var newstate = ((IsNALInstalledAndConfigured) && (IsNALRunning != starting) && ((starting) ? true : subsystem));
@@ -655,7 +655,7 @@ namespace Rtx64ControlPanel
 
         #region Start and Stop the TCPIP Stack
         private static readonly RoutedUICommand _startStopStackCmd = new RoutedUICommand("Start or Stop the TCPIP Stack", "StartStopStackCmdB", typeof(RoutedCommands));
-        public static RoutedUICommand StartStopStackCmd
+        public static RoutedUICommand StartStopStackCmdB
         {
             get
             {
@@ -685,7 +685,7 @@ namespace Rtx64ControlPanel
             error = false;
 
             #region Check if we need to start the subbsystem first.
-            if (starting && ControlSubsystem.StateEx != SubsystemState.Started)
+            if (starting && ControlSubsystem.StateEx != SubsystemState.STARTED)
             {
                 startingsubsystem = true;
                 // This marks the subsystem start as coming from the stack command. The subsystem
@@ -765,7 +765,7 @@ namespace Rtx64ControlPanel
                                         while (!ERRORStartingSubSystem)
                                         {
                                             Thread.Sleep(200);
-                                            if (ControlSubsystem.StateEx == SubsystemState.Started)
+                                            if (ControlSubsystem.StateEx == SubsystemState.STARTED)
                                                 break;
                                         }
                                         if (error || ERRORStartingSubSystem)
@@ -923,7 +923,7 @@ namespace Rtx64ControlPanel
                 return;
             }
             var starting = (string.IsNullOrEmpty(e.Parameter?.ToString()));
-            var subsystem = ControlSubsystem.StateEx == SubsystemState.Started;
+            var subsystem = ControlSubsystem.StateEx == SubsystemState.STARTED;
 
             e.CanExecute = IsStackInstalledAndConfigured && ((IsStackRunning != starting) && ((starting) ? true : subsystem));
         }
@@ -931,7 +931,7 @@ namespace Rtx64ControlPanel
 
         #region Start and Stop the SUBSYSTEM
         private static readonly RoutedUICommand _startSubsystemCmd = new RoutedUICommand("Start or Stop the Subsystem", "StartSubSystemCommand", typeof(RoutedCommands));
-        public static RoutedUICommand StartSubsystemCmd
+        public static RoutedUICommand StartSubsystemCmdB
         {
             get
             {
@@ -988,11 +988,11 @@ namespace Rtx64ControlPanel
                                         // state and set again in finally, including when the
                                         // change fails.
                                         AllowClose.Reset();
-                                        if (starting && ControlSubsystem.StateEx != SubsystemState.Started)
+                                        if (starting && ControlSubsystem.StateEx != SubsystemState.STARTED)
                                         {
                                             ControlSubsystem.Start();
                                         }
-                                        else if (!starting && ControlSubsystem.StateEx != SubsystemState.Stopped)
+                                        else if (!starting && ControlSubsystem.StateEx != SubsystemState.STOPPED)
                                         {
                                             if (stopChoice == ForceStopSubsystemChoice.ForceStop)
                                             {

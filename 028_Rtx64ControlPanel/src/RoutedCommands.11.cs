@@ -10,7 +10,7 @@ using System.Xml.Linq;
 using RennoLix.RTX64;
 using RennoLix.RTX64.Config;
 using RennoLix.RTX64.Control;
-using RennoLix.RTX64.Monitor.Subsystem;
+using static RennoLix.RTX64.Monitor.Subsystem;
 
 namespace Rtx64ControlPanel
 {
@@ -46,17 +46,17 @@ namespace Rtx64ControlPanel
                 }
                 // A start request is refused when the subsystem is already running, and a stop
                 // request when it is already stopped.
-                if (noParameter && state == SubsystemState.Running)
+                if (noParameter && state == SubsystemState.STARTED)
                 {
                     e.CanExecute = false;
                     return;
                 }
-                if (!noParameter && state == SubsystemState.Stopped)
+                if (!noParameter && state == SubsystemState.STOPPED)
                 {
                     e.CanExecute = false;
                     return;
                 }
-                if (state == SubsystemState.Transitioning)
+                if (state == SubsystemState.TRANSITIONING)
                 {
                     e.CanExecute = false;
                     return;
@@ -77,7 +77,7 @@ namespace Rtx64ControlPanel
                     // The transitioning notice goes out only once per change into Transitioning,
                     // and only when this command is not the one running, so a command's own start
                     // or stop does not raise it.
-                    if (state == SubsystemState.Transitioning && e != null)
+                    if (state == SubsystemState.TRANSITIONING && e != null)
                     {
                         ICommand command = e.Command;
                         // A null command gives null here, and null never equals false, so no
@@ -204,7 +204,7 @@ namespace Rtx64ControlPanel
                     return;
                 }
                 // Any mode other than Automatic is shown as index 0, and Automatic as index 1.
-                if (ConfigSubsystem.StartMode != SubsystemStartMode.Automatic)
+                if (ConfigSubsystem.StartMode != SubsystemStartMode.BOOT_START)
                 {
                     page.StartupTypeComboBox.SelectedIndex = 0;
                     return;

@@ -805,7 +805,7 @@ namespace Rtx64ControlPanel
       /// <summary>
       /// Starts as Undefined, so the first real state read always differs from it.
       /// </summary>
-      public static RennoLix.RTX64.Control.SubsystemState LastKnownSubsystemState = RennoLix.RTX64.Control.SubsystemState.Undefined;
+      public static RennoLix.RTX64.Control.SubsystemState LastKnownSubsystemState = RennoLix.RTX64.Control.SubsystemState.UNKNOWN;
 
       /// <summary>
       /// Entries are matched as written: three include the ".rtss" extension and one has none. Code

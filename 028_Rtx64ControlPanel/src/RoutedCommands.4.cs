@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using RennoLix.RTX64;
 using RennoLix.RTX64.Config;
-using Rtx64ControlPanel.HardwareOptions;
 
 namespace Rtx64ControlPanel
 {
@@ -56,7 +55,7 @@ namespace Rtx64ControlPanel
 
                 try
                 {
-                    var interruptType = NetworkInterface.InterruptType.Shared;
+                    var interruptType = NetworkInterface.InterruptType.LINEBASED;
                     // Capability strings that contain any of these markers, matched
                     // case-insensitively, get MSI interrupts. All others keep shared interrupts.
                     if (networkCapability.IndexOf("RtxMini", 0, StringComparison.CurrentCultureIgnoreCase) != -1
@@ -304,7 +303,7 @@ namespace Rtx64ControlPanel
             {
                 // A checked box selects CLOS-based performance mode, and an unchecked box selects
                 // flat performance mode. This command never sets Disabled.
-                RDTFeatureMode operatingMode = checkState ? RDTFeatureMode.Performance_CLOS : RDTFeatureMode.Performance;
+                RDTFeatureMode operatingMode = checkState ? RDTFeatureMode.RDT_FEATURE_MODE_PRIORITY : RDTFeatureMode.RDT_FEATURE_MODE_FLAT;
 
                 if (ConfigSubsystem.CATMode != operatingMode)
                 {
@@ -334,12 +333,12 @@ namespace Rtx64ControlPanel
 
                     RDTFeatureMode operatingMode = ConfigSubsystem.CATMode;
                     // Disabled mode greys out the controls and leaves their check state unchanged.
-                    page.RdtCatFlatPerformance.IsEnabled = !(operatingMode == RDTFeatureMode.Disabled);
+                    page.RdtCatFlatPerformance.IsEnabled = !(operatingMode == RDTFeatureMode.RDT_FEATURE_MODE_NOT_AVAILABLE);
 
                     if (!page.RdtCatFlatPerformance.IsEnabled) return;
 
-                    page.RdtCatFlatPerformance.IsChecked = operatingMode == RDTFeatureMode.Performance;
-                    page.RdtCatClosPerformance.IsChecked = operatingMode == RDTFeatureMode.Performance_CLOS;
+                    page.RdtCatFlatPerformance.IsChecked = operatingMode == RDTFeatureMode.RDT_FEATURE_MODE_FLAT;
+                    page.RdtCatClosPerformance.IsChecked = operatingMode == RDTFeatureMode.RDT_FEATURE_MODE_PRIORITY;
                 });
 
             e.Command.SetIsRunning(false, e.Parameter);
@@ -353,7 +352,7 @@ namespace Rtx64ControlPanel
             // two performance modes has no effect then.
             if (e.Command.IsRunning() ||
                 !Security.CanCommandExecute ||
-                operatingMode == RDTFeatureMode.Disabled)
+                operatingMode == RDTFeatureMode.RDT_FEATURE_MODE_NOT_AVAILABLE)
             {
                 e.SetCanExecute(false);
             }

@@ -318,7 +318,7 @@ namespace Rtx64ControlPanel
             {
                 // True maps to Enabled, which is shown as the CLOS performance option. False maps
                 // to Disabled, shown as flat performance.
-                RDTFeatureMode mbaMode = mbaPriority ? RDTFeatureMode.Enabled : RDTFeatureMode.Disabled;
+                RDTFeatureMode mbaMode = mbaPriority ? RDTFeatureMode.RDT_FEATURE_MODE_PRIORITY : RDTFeatureMode.RDT_FEATURE_MODE_FLAT;
                 // The subsystem is written only when the mode actually changes.
                 if (ConfigSubsystem.MBAMode != mbaMode)
                 {
@@ -345,14 +345,14 @@ namespace Rtx64ControlPanel
                 RDTFeatureMode currentMode = ConfigSubsystem.MBAMode;
                 // A NotSupported mode disables the radio buttons and leaves their checked state as
                 // it was.
-                page.RdtMbaFlatPerformance.IsEnabled = currentMode != RDTFeatureMode.NotSupported;
+                page.RdtMbaFlatPerformance.IsEnabled = currentMode != RDTFeatureMode.RDT_FEATURE_MODE_NOT_AVAILABLE;
                 if (!page.RdtMbaFlatPerformance.IsEnabled)
                 {
                     return;
                 }
 
-                page.RdtMbaFlatPerformance.IsChecked = currentMode == RDTFeatureMode.Disabled;
-                page.RdtMbaClosPerformance.IsChecked = currentMode == RDTFeatureMode.Enabled;
+                page.RdtMbaFlatPerformance.IsChecked = currentMode == RDTFeatureMode.RDT_FEATURE_MODE_FLAT;
+                page.RdtMbaClosPerformance.IsChecked = currentMode == RDTFeatureMode.RDT_FEATURE_MODE_PRIORITY;
             });
 
             e.Command.SetIsRunning(false, e.Parameter, "MbaPriorityCmdBinding");
@@ -362,7 +362,7 @@ namespace Rtx64ControlPanel
         {
             // MBAMode is read on every CanExecute query, so the command stays disabled while the
             // hardware reports NotSupported.
-            if (ConfigSubsystem.MBAMode == RDTFeatureMode.NotSupported || e.Command.IsRunning() || !Security.CanCommandExecute)
+            if (ConfigSubsystem.MBAMode == RDTFeatureMode.RDT_FEATURE_MODE_NOT_AVAILABLE || e.Command.IsRunning() || !Security.CanCommandExecute)
             {
                 e.CanExecute = false;
             }

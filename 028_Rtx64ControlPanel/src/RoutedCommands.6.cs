@@ -1040,7 +1040,7 @@ namespace Rtx64ControlPanel
                         // A parse failure looks up the allowed minimum and maximum from the
                         // product configuration so the range message shows real limits. The casts
                         // assume those bounds come back as uint.
-                        Product.GetConfigValues(Product.ConfigParameter.NetworkInterfaceTransmitCompletePriority, 
+                        RennoLix.RTX64.Config.Product.GetConfigValues(RennoLix.RTX64.Config.Product.ConfigParameter.NetworkInterfaceTransmitCompletePriority, 
                             null, null, out object value, out object minValue, out object maxValue);
                         Error.DisplayRangeError("NetworkInterface TransmitCompleteThreadPriority", 
                             (uint)minValue, (uint)maxValue, "");

@@ -47,8 +47,8 @@ namespace Rtx64ControlPanel
             {
                 RDTState rdtAvailable =
                     result ?
-                        RDTState.Available :
-                        RDTState.Unavailable;
+                        RDTState.RDT_ENABLED :
+                        RDTState.RDT_DISABLED;
 
                 // The subsystem is written only when the requested state differs from the current
                 // one, so a repeated toggle does not call the setter.
@@ -74,9 +74,9 @@ namespace Rtx64ControlPanel
 
                 // Only Available counts as enabled. In the Active state the box is shown unchecked
                 // and the grid is disabled.
-                bool enable = ConfigSubsystem.RDT == RDTState.Available;
+                bool enable = ConfigSubsystem.RDT == RDTState.RDT_ENABLED;
 
-                if (ConfigSubsystem.RDT == RDTState.Active)
+                if (ConfigSubsystem.RDT == RDTState.RDT_NOT_AVAILABLE)
                 {
                     page.RtdGrid.IsEnabled = false;
                 }
@@ -96,7 +96,7 @@ namespace Rtx64ControlPanel
         {
             // While RDT is Active the toggle is refused outright, which matches the disabled grid
             // on the page.
-            if (ConfigSubsystem.RDT == RDTState.Active ||
+            if (ConfigSubsystem.RDT == RDTState.RDT_NOT_AVAILABLE ||
                 e.Command.IsRunning() ||
                 !Security.CanCommandExecute)
             {

@@ -87,7 +87,7 @@ namespace Rtx64ControlPanel
 
                     // The debugger check applies only when the subsystem is running, because only
                     // then does a restart stop anything.
-                    if (ControlSubsystem.StateEx == SubsystemState.Run)
+                    if (ControlSubsystem.StateEx == SubsystemState.STARTED)
                     {
                         if (IsDebuggerRunning())
                         {
@@ -126,7 +126,7 @@ namespace Rtx64ControlPanel
 
                     // if we are stopping the subsystem determine what is running and
                     // fail to stop if we cannot proceed
-                    if (ControlSubsystem.StateEx == SubsystemState.Run)
+                    if (ControlSubsystem.StateEx == SubsystemState.STARTED)
                     {
                         List<RTProcess> runningRtx64Applications;
                         List<Process> runningApplications;
@@ -351,12 +351,12 @@ namespace Rtx64ControlPanel
                                             // running, and stop is skipped if it is already
                                             // stopped, so a half-finished state is completed
                                             // rather than repeated.
-                                            if (subsystemIsStarting && ControlSubsystem.StateEx != SubsystemState.Run)
+                                            if (subsystemIsStarting && ControlSubsystem.StateEx != SubsystemState.STARTED)
                                             {
                                                 ControlSubsystem.Start();
                                             }
                                             else if (!subsystemIsStarting &&
-                                                ControlSubsystem.StateEx != SubsystemState.Stop)
+                                                ControlSubsystem.StateEx != SubsystemState.STOPPED)
                                             {
                                                 // The choice made in the force-stop dialog decides
                                                 // between a forced stop and a normal stop. It stays
@@ -634,7 +634,7 @@ namespace Rtx64ControlPanel
 
                             // A description that matches no enum value falls back to NotUsed
                             // instead of failing.
-                            var newVal = EnumDescriptionConverters.GetValueFromDescription<NetworkInterface.SpeedDuplexType>(newSpeedDuplexValue, NetworkInterface.SpeedDuplexType.NotUsed);
+                            var newVal = EnumDescriptionConverters.GetValueFromDescription<NetworkInterface.SpeedDuplexType>(newSpeedDuplexValue, NetworkInterface.SpeedDuplexType.AUTO_NEGOTIATE);
 
                             nic.SpeedDuplex = newVal;
                         }
@@ -694,7 +694,7 @@ namespace Rtx64ControlPanel
 
                             // A description that matches no enum value falls back to
                             // UseDefaultFromInf.
-                            var newVal = EnumDescriptionConverters.GetValueFromDescription<NetworkInterface.InterruptType>(values[1], NetworkInterface.InterruptType.UseDefaultFromInf);
+                            var newVal = EnumDescriptionConverters.GetValueFromDescription<NetworkInterface.InterruptType>(values[1], NetworkInterface.InterruptType.UNDEFINED);
 
                             nic.Interrupt = newVal;
                         }

@@ -4,20 +4,11 @@ using System.Management;
 using System.Runtime.Versioning;
 using RennoLix.RTX64;
 using RennoLix.RTX64.Config;
-using RennoLix.RTX64.Network;
-using RennoLix.Win32;
 using Microsoft.VisualBasic.FileIO;
 using Microsoft.Win32;
 using RTX64MessageBusManaged;
-using RtUtilityManaged;
-using Rtx64ControlPanel.ControlPanelLogService;
-using Rtx64ControlPanel.DPCBalancer;
-using Rtx64ControlPanel.ObjectManagerService;
-using Rtx64ControlPanel.Simulator;
 using System.Windows;
 using System.Windows.Input;
-using Xceed.Wpf.Toolkit;
-using CommandParameterCount = Rtx64ControlPanel.Command.CommandParameterCount;
 using MessageBox = System.Windows.MessageBox;
 using static Rtx64ControlPanel.RoutedCommands;
 
@@ -30,7 +21,7 @@ namespace Rtx64ControlPanel
     {
         #region Stack
         #region IP Fragment Timeout
-        public static CommandBinding StackIpFragmentTimeoutCmdBinding = new CommandBinding(StackIpFragmentTimeoutCmd,
+        static CommandBinding StackIpFragmentTimeoutCmdBindingHandlers => new CommandBinding(StackIpFragmentTimeoutCmd,
             (sender, e) =>
             {
                 // The running flag is set first so the CanExecute handler disables this command
@@ -80,7 +71,7 @@ namespace Rtx64ControlPanel
         #endregion
 
         #region Max Arp Entries
-        public static CommandBinding StackMaxArpEntriesCmdBinding = new CommandBinding(StackMaxArpEntriesCmd,
+        static CommandBinding StackMaxArpEntriesCmdBindingHandlers => new CommandBinding(StackMaxArpEntriesCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "StackMaxArpEntriesCmdBinding");
@@ -122,7 +113,7 @@ namespace Rtx64ControlPanel
         #endregion
 
         #region Max Concurrency
-        public static CommandBinding StackMaxConcurrencyCmdBinding = new CommandBinding(StackMaxConcurrencyCmd,
+        static CommandBinding StackMaxConcurrencyCmdBindingHandlers => new CommandBinding(StackMaxConcurrencyCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "StackMaxConcurrencyCmdBinding");
@@ -162,7 +153,7 @@ namespace Rtx64ControlPanel
         #endregion
 
         #region Sockets
-        public static CommandBinding StackMaxSocketsCmdBinding = new CommandBinding(StackMaxSocketsCmd,
+        static CommandBinding StackMaxSocketsCmdBindingHandlers => new CommandBinding(StackMaxSocketsCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "StackMaxSocketsCmdBinding");
@@ -207,7 +198,7 @@ namespace Rtx64ControlPanel
         #endregion
 
         #region Reassembly Timeout
-        public static CommandBinding StackIpReassemblyTimeoutCmdBinding = new CommandBinding(StackIpReassemblyTimeoutCmd,
+        static CommandBinding StackIpReassemblyTimeoutCmdBindingHandlers => new CommandBinding(StackIpReassemblyTimeoutCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "StackIpReassemblyTimeoutCmdBinding");
@@ -251,7 +242,7 @@ namespace Rtx64ControlPanel
         #endregion
 
         #region Ideal Processor
-        public static CommandBinding SetStackIdealProcessorCmdBinding = new CommandBinding(SetStackIdealProcessorCmd,
+        static CommandBinding SetStackIdealProcessorCmdBindingHandlers => new CommandBinding(SetStackIdealProcessorCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetStackIdealProcessorCmdBinding");
@@ -298,7 +289,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region Allocation Size 
-        public static CommandBinding StackMemoryAllocationCmdBinding = new CommandBinding(StackMemoryAllocationCmd,
+        static CommandBinding StackMemoryAllocationCmdBindingHandlers => new CommandBinding(StackMemoryAllocationCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "StackMemoryAllocationCmdBinding");
@@ -343,7 +334,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region Max Transmission Unit (MTU)
-        public static CommandBinding StackMTUCmdBinding = new CommandBinding(StackMTUCmd,
+        static CommandBinding StackMTUCmdBindingHandlers => new CommandBinding(StackMTUCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "StackMTUCmdBinding");
@@ -377,7 +368,7 @@ namespace Rtx64ControlPanel
 
         #region Network
         #region Default Receive Queue
-        public static CommandBinding SetNetworkDefaultReceiveQueueCmdBinding = new CommandBinding(SetNetworkDefaultReceiveQueueCmd,
+        static CommandBinding SetNetworkDefaultReceiveQueueCmdBindingHandlers => new CommandBinding(SetNetworkDefaultReceiveQueueCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetNetworkDefaultReceiveQueueCmdBinding");
@@ -454,7 +445,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region Filter Driver
-        public static CommandBinding SetNalFilterDriverCmdBinding = new CommandBinding(SetNalFilterDriverCmd,
+        static CommandBinding SetNalFilterDriverCmdBindingHandlers => new CommandBinding(SetNalFilterDriverCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetNalFilterDriverCmdBinding");
@@ -534,7 +525,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region Supports TCP IP
-        public static CommandBinding SetNalInterfaceSupportTcpIpCmdBinding = new CommandBinding(SetNalInterfaceSupportTcpIpCmd,
+        static CommandBinding SetNalInterfaceSupportTcpIpCmdBindingHandlers => new CommandBinding(SetNalInterfaceSupportTcpIpCmd,
             (sender, e) =>
             {
                 // The interface is declared outside the try so the catch block below can still see
@@ -604,7 +595,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region Mask
-        public static CommandBinding SetNetworkInterfaceNetMaskCmdBinding = new CommandBinding(SetNetworkInterfaceNetMaskCmd,
+        static CommandBinding SetNetworkInterfaceNetMaskCmdBindingHandlers => new CommandBinding(SetNetworkInterfaceNetMaskCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetNetworkInterfaceNetMaskCmdBinding");
@@ -657,7 +648,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region MTU
-        public static CommandBinding SetNetworkInterfaceMtuCmdBinding = new CommandBinding(SetNetworkInterfaceMtuCmd,
+        static CommandBinding SetNetworkInterfaceMtuCmdBindingHandlers => new CommandBinding(SetNetworkInterfaceMtuCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetNetworkInterfaceMtuCmdBinding");
@@ -712,7 +703,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region PCI Bus Location
-        public static CommandBinding SetNetworkInterfacePciBusLocationCmdBinding = new CommandBinding(SetNetworkInterfacePciBusLocationCmd,
+        static CommandBinding SetNetworkInterfacePciBusLocationCmdBindingHandlers => new CommandBinding(SetNetworkInterfacePciBusLocationCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetNetworkInterfacePciBusLocationCmdBinding");
@@ -766,7 +757,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region Number Transmit Buffers
-        public static CommandBinding SetNetworkInterfaceNumTransmitBuffersCmdBinding = new CommandBinding(SetNetworkInterfaceNumTransmitBuffersCmd,
+        static CommandBinding SetNetworkInterfaceNumTransmitBuffersCmdBindingHandlers => new CommandBinding(SetNetworkInterfaceNumTransmitBuffersCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetNetworkInterfaceNumTransmitBuffersCmdBinding");
@@ -819,7 +810,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region Number Receive Buffers
-        public static CommandBinding SetNetworkInterfaceNumReceiveBuffersCmdBinding = new CommandBinding(SetNetworkInterfaceNumReceiveBuffersCmd,
+        static CommandBinding SetNetworkInterfaceNumReceiveBuffersCmdBindingHandlers => new CommandBinding(SetNetworkInterfaceNumReceiveBuffersCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetNetworkInterfaceNumReceiveBuffersCmdBinding");
@@ -872,7 +863,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region Number Transmit Queues
-        public static CommandBinding SetNetworkInterfaceNumTransmitQueuesCmdBinding = new CommandBinding(SetNetworkInterfaceNumTransmitQueuesCmd,
+        static CommandBinding SetNetworkInterfaceNumTransmitQueuesCmdBindingHandlers => new CommandBinding(SetNetworkInterfaceNumTransmitQueuesCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetNetworkInterfaceNumTransmitQueuesCmdBinding");
@@ -923,7 +914,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region Number Receive Queues
-        public static CommandBinding SetNetworkInterfaceNumReceiveQueuesCmdBinding = new CommandBinding(SetNetworkInterfaceNumReceiveQueuesCmd,
+        static CommandBinding SetNetworkInterfaceNumReceiveQueuesCmdBindingHandlers => new CommandBinding(SetNetworkInterfaceNumReceiveQueuesCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetNetworkInterfaceNumReceiveQueuesCmdBinding");
@@ -974,7 +965,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region Device Driver
-        public static CommandBinding SetNetworkInterfaceDriverCmdBinding = new CommandBinding(SetNetworkInterfaceDriverCmd,
+        static CommandBinding SetNetworkInterfaceDriverCmdBindingHandlers => new CommandBinding(SetNetworkInterfaceDriverCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetNetworkInterfaceDriverCmdBinding");
@@ -1032,7 +1023,7 @@ namespace Rtx64ControlPanel
             });
         #endregion
         #region Maximum Packet Size
-        public static CommandBinding SetNalMaximumPacketSizeCmdBinding = new CommandBinding(SetNalMaximumPacketSizeCmd,
+        static CommandBinding SetNalMaximumPacketSizeCmdBindingHandlers => new CommandBinding(SetNalMaximumPacketSizeCmd,
             (sender, e) =>
             {
                 Extensions.SetIsRunning(e.Command, true, e.Parameter, "SetNalMaximumPacketSizeCmdBinding");

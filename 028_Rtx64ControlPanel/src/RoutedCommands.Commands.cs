@@ -9,7 +9,6 @@ using Microsoft.Win32;
 using System.Windows.Input;
 using RennoLix.RTX64.Config;
 using RennoLix.RTX64.Control;
-using RennoLix.RTX64.Utilities;
 using System.ComponentModel;
 using System.Management;
 using System.ServiceProcess;
@@ -29,8 +28,8 @@ namespace Rtx64ControlPanel
         /// These flags are shared between the restart worker and its helper threads. Each is
         /// cleared just before the matching thread starts.
         /// </summary>
-        private static bool _errorStoppingStack = false;
-        private static bool _errorStartingStack = false;
+        private static bool _errorStoppingStackB = false;
+        private static bool _errorStartingStackB = false;
 
         /// <summary>
         /// Reset Page Defaults, this method will be deleted when all pages have Reset methods
@@ -100,7 +99,7 @@ namespace Rtx64ControlPanel
                         Systembehavior page = CurrentPage as Systembehavior;
                         if (page != null)
                         {
-                            if (RoutedCommands.ConfigSubsystem.StartMode == SubsystemStartMode.OnDemand)
+                            if (RoutedCommands.ConfigSubsystem.StartMode == SubsystemStartMode.DEMAND_START)
                             {
                                 // StartMode is already reset, but the On Demand startup command is
                                 // run with this command's flag cleared. The finally block restores
@@ -255,7 +254,7 @@ namespace Rtx64ControlPanel
                         Object defaultValue, discardableMax, discardableIncrement;
                         // Only the default tick timer priority is used here. The maximum and
                         // increment outputs are discarded.
-                        Product.GetConfigValues(Product.ConfigParameter.DefaultTickTimerPriority,
+                        Product.GetConfigValues(Product.ConfigParameter.TCPIP_TIMERPRIORITY,
                                                "", "", out defaultValue, out discardableMax, out discardableIncrement);
 
                         // The reset order depends on the current timer priority compared with the
@@ -520,7 +519,7 @@ namespace Rtx64ControlPanel
           // cleared around StartSubsystemCmd. Progress then comes from the service worker instead
           // of the fixed 50 percent.
           bool waitforsubsystem = false;
-          if (RoutedCommands.ControlSubsystem.StateEx != SubsystemState.Run)
+          if (RoutedCommands.ControlSubsystem.StateEx != SubsystemState.STARTED)
           {
               waitforsubsystem = true;
               Extensions.SetIsRunning(e.Command, false, null);
@@ -546,7 +545,7 @@ namespace Rtx64ControlPanel
                    {
                       System.Threading.Thread.Sleep(200);
                    }
-                   while (RoutedCommands.ControlSubsystem.StateEx != SubsystemState.Run);
+                   while (RoutedCommands.ControlSubsystem.StateEx != SubsystemState.STARTED);
 
                    if (subsystemProgressWorker.IsBusy)
                    {
@@ -724,7 +723,7 @@ namespace Rtx64ControlPanel
 
           // When the subsystem is already running, no service progress is reported, so the bar is
           // shown at a fixed 50 percent for the restart.
-          if (RoutedCommands.ControlSubsystem.StateEx == SubsystemState.Run)
+          if (RoutedCommands.ControlSubsystem.StateEx == SubsystemState.STARTED)
           {
               IzProgressBar bar = RoutedCommands.BoundWindow.RestartProgressBar;
               if (bar.Visibility != Visibility.Visible)

@@ -376,7 +376,7 @@ namespace Rtx64ControlPanel
         {
             // With no network interface available, the help site is never contacted and the flag
             // goes false right away.
-            if (!NetworkInterface.GetIsNetworkAvailable())
+            if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
             {
                 HaveNetworkConnection = false;
                 return;
@@ -950,7 +950,7 @@ namespace Rtx64ControlPanel
             stopChoice = ForceStopSubsystemChoice.Cancel;
 
             // Anything other than Running counts as already stoppable, so no checks are made.
-            if (ControlSubsystem.StateEx != SubsystemState.Running)
+            if (ControlSubsystem.StateEx != SubsystemState.STARTED)
             {
                 return true;
             }

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using RennoLix.RTX64.NetTools;
 using RennoLix.RTX64.Control;
 using RennoLix.RTX64.Config;
 using IO = System.IO;
@@ -618,7 +617,7 @@ namespace Rtx64ControlPanel
             };
 
             bool waitforsubsystem = false;
-            if (ControlSubsystem.StateEx != SubsystemState.Started)
+            if (ControlSubsystem.StateEx != SubsystemState.STARTED)
             {
                 waitforsubsystem = true;
                 // The running flag is cleared before StartSubsystemCmd.Execute is called. That
@@ -645,7 +644,7 @@ namespace Rtx64ControlPanel
                         {
                             System.Threading.Thread.Sleep(200);
                         }
-                        while (ControlSubsystem.StateEx != SubsystemState.Started);
+                        while (ControlSubsystem.StateEx != SubsystemState.STARTED);
                         if (subsystemProgressWorker.IsBusy)
                             subsystemProgressWorker.CancelAsync();
                     }
@@ -801,7 +800,7 @@ namespace Rtx64ControlPanel
 
             // When no subsystem start is needed, there is no service progress to report, so the
             // bar is shown at a fixed 50 percent while the network layer restarts.
-            if (ControlSubsystem.StateEx == SubsystemState.Started)
+            if (ControlSubsystem.StateEx == SubsystemState.STARTED)
             {
                 var pbar = BoundWindow.RestartProgressBar;
                 if (pbar.Visibility != Visibility.Visible)

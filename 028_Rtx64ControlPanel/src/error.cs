@@ -31,7 +31,7 @@ namespace Rtx64ControlPanel
                 return str.ToString();
             }
 
-            str.AppendLine(RTX64Exception.GetExtendedExceptionMessage(exception));
+            str.AppendLine(RennoLix.RTX64.RTX64Exception.GetExtendedExceptionMessage(exception));
             return str.ToString();
         }
         public static void DisplayException(string message, Exception exception)

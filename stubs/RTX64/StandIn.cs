@@ -107,6 +107,8 @@ namespace RennoLix.RTX64
 
         internal static uint Get(string key, uint defaultValue) => uint.TryParse(Get(key, null), out uint value) ? value : defaultValue;
 
+        internal static ulong Get(string key, ulong defaultValue) => ulong.TryParse(Get(key, null), out ulong value) ? value : defaultValue;
+
         internal static bool Get(string key, bool defaultValue) => bool.TryParse(Get(key, null), out bool value) ? value : defaultValue;
 
         internal static T Get<T>(string key, T defaultValue) where T : struct =>
@@ -116,6 +118,10 @@ namespace RennoLix.RTX64
             WriteLines("subsystem.txt", ReadLines("subsystem.txt")
                 .Where(l => !l.StartsWith(key + "=", StringComparison.OrdinalIgnoreCase))
                 .Concat(new[] { key + "=" + value })));
+
+        /// <summary>Removes a key, so that it reads as its default again.</summary>
+        internal static void Unset(string key) => Locked(() =>
+            WriteLines("subsystem.txt", ReadLines("subsystem.txt").Where(l => !l.StartsWith(key + "=", StringComparison.OrdinalIgnoreCase))));
 
         internal static SubsystemState State
         {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RennoLix.RTX64.Control;
+using RennoLix.RTX64.RTFW;
 
 namespace RennoLix.RTX64.Config
 {
@@ -60,15 +61,150 @@ namespace RennoLix.RTX64.Config
         /// <summary>The RTSS processors the subsystem took at its last start.</summary>
         public uint RtssProcessorsActual => StandIn.Get("RtssProcessorsActual", RtssProcessorsRequested);
 
-        public bool EnableLocalMemory => StandIn.Get("EnableLocalMemory", false);
+        /// <summary>
+        /// Stores a setting (null: back to its default); a change made while the subsystem runs takes effect at
+        /// its next start.
+        /// </summary>
+        private void Change(string name, object value)
+        {
+            ThrowIfSubsystemStartingStopping();
+            if (value == null)
+                StandIn.Unset(name);
+            else
+                StandIn.Set(name, value);
+            if (StandIn.State == SubsystemState.STARTED && StandIn.Get("RestartRequired", RTFW_RESTART_TYPE.RTRT_NONE) < RTFW_RESTART_TYPE.RTRT_SUBSYSTEM)
+                StandIn.Set("RestartRequired", RTFW_RESTART_TYPE.RTRT_SUBSYSTEM);
+            OnNotifyPropertyChanged(name);
+        }
 
-        public bool ProcessMSpacesPoolExpandable => StandIn.Get("ProcessMSpacesPoolExpandable", true);
+        /// <summary>The subsystem's or machine's restart that a setting change waits for.</summary>
+        public RestartKind RestartNeeded
+        {
+            get
+            {
+                var pending = (RestartKind)StandIn.Get("RestartRequired", RTFW_RESTART_TYPE.RTRT_NONE);
+                return pending == RestartKind.SUBSYSTEM || pending == RestartKind.COMPUTER ? pending : RestartKind.NONE;
+            }
+        }
 
-        public uint ProcessMSpacesPoolExpandSize =>
-            StandIn.Get("ProcessMSpacesPoolExpandSize", (uint)Product.Default(Product.ConfigParameter.SS_PROCESSMSPACESPOOLEXPANDSIZE));
+        public bool EnableLocalMemory { get => StandIn.Get(nameof(EnableLocalMemory), false); set => Change(nameof(EnableLocalMemory), value); }
+        public void ResetEnableLocalMemory() => Change(nameof(EnableLocalMemory), null);
 
-        public uint ProcessExtMSpacePoolMinimumSize =>
-            StandIn.Get("ProcessExtMSpacePoolMinimumSize", (uint)Product.Default(Product.ConfigParameter.SS_PROCESSEXTMSPACEPOOLMINIMUMSIZE));
+        public bool ProcessMSpacesPoolExpandable { get => StandIn.Get(nameof(ProcessMSpacesPoolExpandable), true); set => Change(nameof(ProcessMSpacesPoolExpandable), value); }
+        public void ResetProcessMSpacesPoolExpandable() => Change(nameof(ProcessMSpacesPoolExpandable), null);
+
+        public uint ProcessMSpacesPoolExpandSize
+        {
+            get => StandIn.Get(nameof(ProcessMSpacesPoolExpandSize), (uint)Product.Default(Product.ConfigParameter.SS_PROCESSMSPACESPOOLEXPANDSIZE));
+            set => Change(nameof(ProcessMSpacesPoolExpandSize), value);
+        }
+        public void ResetProcessMSpacesPoolExpandSize() => Change(nameof(ProcessMSpacesPoolExpandSize), null);
+
+        public uint ProcessExtMSpacePoolMinimumSize
+        {
+            get => StandIn.Get(nameof(ProcessExtMSpacePoolMinimumSize), (uint)Product.Default(Product.ConfigParameter.SS_PROCESSEXTMSPACEPOOLMINIMUMSIZE));
+            set => Change(nameof(ProcessExtMSpacePoolMinimumSize), value);
+        }
+        public void ResetProcessExtMSpacePoolMinimumSize() => Change(nameof(ProcessExtMSpacePoolMinimumSize), null);
+
+        public uint ProcessIntMSpacePoolMinimumSize { get => StandIn.Get(nameof(ProcessIntMSpacePoolMinimumSize), 1024u); set => Change(nameof(ProcessIntMSpacePoolMinimumSize), value); }
+        public void ResetProcessIntMSpacePoolMinimumSize() => Change(nameof(ProcessIntMSpacePoolMinimumSize), null);
+
+        public bool ProcessMSpacesPoolShrinkable { get => StandIn.Get(nameof(ProcessMSpacesPoolShrinkable), false); set => Change(nameof(ProcessMSpacesPoolShrinkable), value); }
+        public void ResetProcessMSpacesPoolShrinkable() => Change(nameof(ProcessMSpacesPoolShrinkable), null);
+
+        public uint SystemExtMSpacePoolMinimumSize { get => StandIn.Get(nameof(SystemExtMSpacePoolMinimumSize), 4096u); set => Change(nameof(SystemExtMSpacePoolMinimumSize), value); }
+        public void ResetSystemExtMSpacePoolMinimumSize() => Change(nameof(SystemExtMSpacePoolMinimumSize), null);
+
+        public uint SystemIntMSpacePoolMinimumSize { get => StandIn.Get(nameof(SystemIntMSpacePoolMinimumSize), 1024u); set => Change(nameof(SystemIntMSpacePoolMinimumSize), value); }
+        public void ResetSystemIntMSpacePoolMinimumSize() => Change(nameof(SystemIntMSpacePoolMinimumSize), null);
+
+        public bool SystemExtMSpacePoolCommit { get => StandIn.Get(nameof(SystemExtMSpacePoolCommit), false); set => Change(nameof(SystemExtMSpacePoolCommit), value); }
+        public void ResetSystemExtMSpacePoolCommit() => Change(nameof(SystemExtMSpacePoolCommit), null);
+
+        public bool SystemMSpacesPoolExpandable { get => StandIn.Get(nameof(SystemMSpacesPoolExpandable), true); set => Change(nameof(SystemMSpacesPoolExpandable), value); }
+        public void ResetSystemMSpacesPoolExpandable() => Change(nameof(SystemMSpacesPoolExpandable), null);
+
+        public uint SystemMSpacesPoolExpandSize { get => StandIn.Get(nameof(SystemMSpacesPoolExpandSize), 1024u); set => Change(nameof(SystemMSpacesPoolExpandSize), value); }
+        public void ResetSystemMSpacesPoolExpandSize() => Change(nameof(SystemMSpacesPoolExpandSize), null);
+
+        public bool SystemMSpacesPoolShrinkable { get => StandIn.Get(nameof(SystemMSpacesPoolShrinkable), false); set => Change(nameof(SystemMSpacesPoolShrinkable), value); }
+        public void ResetSystemMSpacesPoolShrinkable() => Change(nameof(SystemMSpacesPoolShrinkable), null);
+
+        public bool ZeroMemoryAtAllocation { get => StandIn.Get(nameof(ZeroMemoryAtAllocation), false); set => Change(nameof(ZeroMemoryAtAllocation), value); }
+        public void ResetZeroMemoryAtAllocation() => Change(nameof(ZeroMemoryAtAllocation), null);
+
+        public uint NALExtMSpacePoolMinimumSize { get => StandIn.Get(nameof(NALExtMSpacePoolMinimumSize), 1024u); set => Change(nameof(NALExtMSpacePoolMinimumSize), value); }
+        public void ResetNALExtMSpacePoolMinimumSize() => Change(nameof(NALExtMSpacePoolMinimumSize), null);
+
+        public uint NALMSpacesPoolExpandSize { get => StandIn.Get(nameof(NALMSpacesPoolExpandSize), 1024u); set => Change(nameof(NALMSpacesPoolExpandSize), value); }
+        public void ResetNALMSpacesPoolExpandSize() => Change(nameof(NALMSpacesPoolExpandSize), null);
+
+        public bool NALMSpacesPoolExpandable { get => StandIn.Get(nameof(NALMSpacesPoolExpandable), true); set => Change(nameof(NALMSpacesPoolExpandable), value); }
+        public void ResetNALMSpacesPoolExpandable() => Change(nameof(NALMSpacesPoolExpandable), null);
+
+        public uint TCPIPExtMSpacePoolMinimumSize { get => StandIn.Get(nameof(TCPIPExtMSpacePoolMinimumSize), 1024u); set => Change(nameof(TCPIPExtMSpacePoolMinimumSize), value); }
+        public void ResetTCPIPExtMSpacePoolMinimumSize() => Change(nameof(TCPIPExtMSpacePoolMinimumSize), null);
+
+        public uint TCPIPMSpacesPoolExpandSize { get => StandIn.Get(nameof(TCPIPMSpacesPoolExpandSize), 1024u); set => Change(nameof(TCPIPMSpacesPoolExpandSize), value); }
+        public void ResetTCPIPMSpacesPoolExpandSize() => Change(nameof(TCPIPMSpacesPoolExpandSize), null);
+
+        public bool TCPIPMSpacesPoolExpandable { get => StandIn.Get(nameof(TCPIPMSpacesPoolExpandable), true); set => Change(nameof(TCPIPMSpacesPoolExpandable), value); }
+        public void ResetTCPIPMSpacesPoolExpandable() => Change(nameof(TCPIPMSpacesPoolExpandable), null);
+
+        /// <summary>Time quantum of threads, in milliseconds (0: a thread runs until it yields).</summary>
+        public ulong DefaultTimeQuantum { get => StandIn.Get(nameof(DefaultTimeQuantum), 0UL); set => Change(nameof(DefaultTimeQuantum), value); }
+        public void ResetDefaultTimeQuantum() => Change(nameof(DefaultTimeQuantum), null);
+
+        /// <summary>The HAL timer period, in microseconds.</summary>
+        public uint HALTimerPeriod { get => StandIn.Get(nameof(HALTimerPeriod), 1000u); set => Change(nameof(HALTimerPeriod), value); }
+        public void ResetHALTimerPeriod() => Change(nameof(HALTimerPeriod), null);
+
+        public bool FreeStackOnTerminateThread { get => StandIn.Get(nameof(FreeStackOnTerminateThread), false); set => Change(nameof(FreeStackOnTerminateThread), value); }
+        public void ResetFreeStackOnTerminateThread() => Change(nameof(FreeStackOnTerminateThread), null);
+
+        public bool FreezeFaultingProcessOnException { get => StandIn.Get(nameof(FreezeFaultingProcessOnException), false); set => Change(nameof(FreezeFaultingProcessOnException), value); }
+        public void ResetFreezeFaultingProcessOnException() => Change(nameof(FreezeFaultingProcessOnException), null);
+
+        public bool ExceptionBehavior { get => StandIn.Get(nameof(ExceptionBehavior), false); set => Change(nameof(ExceptionBehavior), value); }
+        public void ResetExceptionBehavior() => Change(nameof(ExceptionBehavior), null);
+
+        public bool UseStructuredExceptionHandling { get => StandIn.Get(nameof(UseStructuredExceptionHandling), true); set => Change(nameof(UseStructuredExceptionHandling), value); }
+        public void ResetUseStructuredExceptionHandling() => Change(nameof(UseStructuredExceptionHandling), null);
+
+        public bool PriorityInversionEnabled { get => StandIn.Get(nameof(PriorityInversionEnabled), true); set => Change(nameof(PriorityInversionEnabled), value); }
+        public void ResetPriorityInversionEnabled() => Change(nameof(PriorityInversionEnabled), null);
+
+        public bool DisableSpeedStep { get => StandIn.Get(nameof(DisableSpeedStep), false); set => Change(nameof(DisableSpeedStep), value); }
+        public void ResetDisableSpeedStep() => Change(nameof(DisableSpeedStep), null);
+
+        /// <summary>The energy-performance bias the Windows processors get (0: performance ... 15: power saving).</summary>
+        public uint WindowsEnergyPerformanceBias { get => StandIn.Get(nameof(WindowsEnergyPerformanceBias), 6u); set => Change(nameof(WindowsEnergyPerformanceBias), value); }
+        public void ResetWindowsEnergyPerformanceBias() => Change(nameof(WindowsEnergyPerformanceBias), null);
+
+        public bool WatchdogEnabled { get => StandIn.Get(nameof(WatchdogEnabled), false); set => Change(nameof(WatchdogEnabled), value); }
+        public void ResetWatchdogEnabled() => Change(nameof(WatchdogEnabled), null);
+
+        /// <summary>The watchdog's timeout, in milliseconds.</summary>
+        public uint WatchdogTimeout { get => StandIn.Get(nameof(WatchdogTimeout), 1000u); set => Change(nameof(WatchdogTimeout), value); }
+        public void ResetWatchdogTimeout() => Change(nameof(WatchdogTimeout), null);
+
+        public RDTState RDT { get => StandIn.Get(nameof(RDT), RDTState.RDT_DISABLED); set => Change(nameof(RDT), value); }
+        public void ResetRDTDisableFlag() => Change(nameof(RDT), null);
+
+        public RDTFeatureMode CATMode { get => StandIn.Get(nameof(CATMode), RDTFeatureMode.RDT_FEATURE_MODE_FLAT); set => Change(nameof(CATMode), value); }
+        public void ResetCATMode() => Change(nameof(CATMode), null);
+
+        public RDTFeatureMode MBAMode { get => StandIn.Get(nameof(MBAMode), RDTFeatureMode.RDT_FEATURE_MODE_FLAT); set => Change(nameof(MBAMode), value); }
+        public void ResetMBAMode() => Change(nameof(MBAMode), null);
+
+        /// <summary>The folders searched for RTSS images, in order.</summary>
+        public string[] SearchPath
+        {
+            get => StandIn.Get(nameof(SearchPath), "").Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            set => Change(nameof(SearchPath), string.Join("|", value));
+        }
+        public void ResetSearchPath() => Change(nameof(SearchPath), null);
 
         #endregion
 

@@ -133,6 +133,8 @@ namespace RennoLix.RTX64.Monitor
 
         private MF_EVENT_KIND[] ChangeMonitorEvents(IEnumerable<MF_EVENT_KIND> kinds, bool enable, bool isPersistent)
         {
+            if (kinds.Any(k => k < 0 || k >= MF_EVENT_KIND.MF_EVENT_KIND_MAX))
+                throw Control.Subsystem.Error(Config.RTX64ErrorCode.RT_ERROR_UNKNOWN_MONITORING_EVENT);
             return StandIn.Locked(() =>
             {
                 var events = new SortedSet<MF_EVENT_KIND>(GetMonitorEvents(isPersistent));

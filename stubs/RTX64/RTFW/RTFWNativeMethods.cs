@@ -122,6 +122,11 @@ namespace RennoLix.RTX64.RTFW
 
         internal static bool RtfwModifyNetworkInterfaceW(string friendlyName, IntPtr networkInterface, uint flags)
         {
+            var changed = Marshal.PtrToStructure<RTFW_NETWORK_INTERFACE>(networkInterface);
+            var addresses = changed.Ipv4Configurations.Take((int)changed.CountIPv4Configurations).Select(c => c.IPv4Address).ToList();
+            if (StoredInterfaces().Any(n => !string.Equals(n.FriendlyName, friendlyName, StringComparison.OrdinalIgnoreCase)
+                    && n.Ipv4Configurations.Take((int)n.CountIPv4Configurations).Any(c => addresses.Contains(c.IPv4Address))))
+                return StandIn.Fail((int)NDIS_STATUS_CODES.RTX64_E_RTIP_INSTANCE_EXISTS);
             if (!RtfwDeleteNetworkInterfaceW(friendlyName, flags))
                 return false;
             string newName = Marshal.PtrToStructure<RTFW_NETWORK_INTERFACE>(networkInterface).FriendlyName;

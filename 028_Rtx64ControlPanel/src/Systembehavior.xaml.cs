@@ -1,0 +1,41 @@
+using System.Windows;
+using System.Windows.Controls;
+using RennoLix.RTX64.Config;
+
+namespace Rtx64ControlPanel
+{
+    /// <summary>
+    /// The System Behavior page: startup type, HAL timer, time quantum, priority inversion, stack
+    /// freeing and Resource Director Technology, refreshed after each command.
+    /// </summary>
+    public partial class Systembehavior : Page
+    {
+        public Systembehavior()
+        {
+            InitializeComponent();
+        }
+
+        public void RefreshHalTimerGui()
+        {
+            HalTimerPeriodTextBlock.Text = RoutedCommands.ConfigSubsystem.HALTimerPeriod.ToString();
+        }
+
+        void PageLoaded(object sender, RoutedEventArgs e)
+        {
+            this.SetCurrentPage();
+            this.SetHelpTopic(4001003.ToString());
+            var subsystem = RoutedCommands.ConfigSubsystem;
+            StartupTypeComboBox.SelectedIndex = subsystem.StartMode == SubsystemStartMode.BOOT_START ? 0 : 1;
+            RefreshHalTimerGui();
+            TimequantumTextBlock.Text = subsystem.DefaultTimeQuantum.ToString();
+            UsePriorityInversionCheckBox.IsChecked = subsystem.PriorityInversionEnabled;
+            FreeStackOnTerminateThreadCheckBox.IsChecked = subsystem.FreeStackOnTerminateThread;
+            UseRtdCheckBox.IsChecked = subsystem.RDT == RDTState.RDT_ENABLED;
+            RtdGrid.IsEnabled = UseRtdCheckBox.IsChecked == true;
+            RdtCatFlatPerformance.IsChecked = subsystem.CATMode != RDTFeatureMode.RDT_FEATURE_MODE_PRIORITY;
+            RdtCatClosPerformance.IsChecked = subsystem.CATMode == RDTFeatureMode.RDT_FEATURE_MODE_PRIORITY;
+            RdtMbaFlatPerformance.IsChecked = subsystem.MBAMode != RDTFeatureMode.RDT_FEATURE_MODE_PRIORITY;
+            RdtMbaClosPerformance.IsChecked = subsystem.MBAMode == RDTFeatureMode.RDT_FEATURE_MODE_PRIORITY;
+        }
+    }
+}

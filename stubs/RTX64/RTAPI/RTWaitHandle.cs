@@ -1,0 +1,183 @@
+// Stands in for the real-time subsystem's named RT objects: its mutexes and events (RtCreateMutex/RtOpenMutex,
+// RtCreateEvent/RtOpenEvent and the waits on them), shared between processes. Mono has no named kernel objects
+// across processes, so each object is a small file in the stand-in's state folder (rtobjects/<name>.mutex or
+// .event): a mutex is owned by the process that holds a record lock on the file's first byte (the system frees
+// it when that process ends, as an abandoned mutex), an event's state is the file's first byte, mapped into every
+// process that opens it. Waits poll.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.IO.MemoryMappedFiles;
+using System.Linq;
+using System.Threading;
+
+namespace RennoLix.RTX64.RTAPI.Threading
+{
+    /// <summary>One named object's file, opened once per process and kept open while the process lives.</summary>
+    internal sealed class RTObjectFile
+    {
+        private static readonly Dictionary<string, RTObjectFile> Opened = new Dictionary<string, RTObjectFile>();
+
+        internal readonly FileStream File;
+        internal readonly MemoryMappedViewAccessor State;
+        internal readonly bool Created;
+        internal int OwnerThread;
+        internal int Count;
+
+        private RTObjectFile(string path)
+        {
+            try
+            {
+                File = new FileStream(path, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete);
+                Created = true;
+            }
+            catch (IOException)
+            {
+                File = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete);
+            }
+            if (File.Length < 8)
+                File.SetLength(8);
+            State = MemoryMappedFile.CreateFromFile(File, null, 8, MemoryMappedFileAccess.ReadWrite, null, HandleInheritability.None, true).CreateViewAccessor(0, 8);
+        }
+
+        /// <summary>The file of an object: the name with the characters a file name cannot hold replaced.</summary>
+        internal static string PathOf(string name, string kind)
+        {
+            string dir = Path.Combine(StandIn.Folder, "rtobjects");
+            Directory.CreateDirectory(dir);
+            char[] bad = Path.GetInvalidFileNameChars().Concat(@"\/:*?""<>|").ToArray();
+            return Path.Combine(dir, new string(name.Select(c => bad.Contains(c) ? '_' : c).ToArray()) + "." + kind);
+        }
+
+        internal static RTObjectFile Open(string name, string kind)
+        {
+            string path = PathOf(name, kind);
+            lock (Opened)
+            {
+                if (!Opened.TryGetValue(path, out RTObjectFile file))
+                    Opened[path] = file = new RTObjectFile(path);
+                return file;
+            }
+        }
+
+        /// <summary>Tries to take a record lock on one byte of the file; false while another process holds it.</summary>
+        internal bool TryLock(int position)
+        {
+            try
+            {
+                File.Lock(position, 1);
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>Runs a read-modify-write of the state while no other thread or process does.</summary>
+        internal T Locked<T>(Func<T> action)
+        {
+            lock (this)
+            {
+                while (!TryLock(1))
+                    Thread.Sleep(0);
+                try { return action(); }
+                finally { File.Unlock(1, 1); }
+            }
+        }
+    }
+
+    public abstract class RTWaitHandle : IDisposable
+    {
+        /// <summary>One attempt to take the object, without waiting.</summary>
+        internal abstract bool TryTake();
+
+        public bool WaitOne(int millisecondsTimeout)
+        {
+            Stopwatch waited = Stopwatch.StartNew();
+            while (!TryTake())
+            {
+                if (millisecondsTimeout != Timeout.Infinite && waited.ElapsedMilliseconds >= millisecondsTimeout)
+                    return false;
+                Thread.Sleep(1);
+            }
+            return true;
+        }
+
+        public bool WaitOne() => WaitOne(Timeout.Infinite);
+
+        public virtual void Close()
+        {
+        }
+
+        public void Dispose() => Close();
+    }
+
+    public class RTMutex : RTWaitHandle
+    {
+        private readonly RTObjectFile _object;
+
+        public RTMutex(bool initiallyOwned, string name)
+        {
+            _object = RTObjectFile.Open(name, "mutex");
+            if (initiallyOwned)
+                TryTake();
+        }
+
+        /// <summary>Owned by one thread, recursively; across processes by the record lock on byte 0.</summary>
+        internal override bool TryTake()
+        {
+            lock (_object)
+            {
+                int me = Thread.CurrentThread.ManagedThreadId;
+                if (_object.Count > 0 && _object.OwnerThread != me)
+                    return false;
+                if (_object.Count == 0 && !_object.TryLock(0))
+                    return false;
+                _object.OwnerThread = me;
+                _object.Count++;
+                return true;
+            }
+        }
+
+        public void ReleaseMutex()
+        {
+            lock (_object)
+            {
+                if (_object.Count == 0 || _object.OwnerThread != Thread.CurrentThread.ManagedThreadId)
+                    throw new ApplicationException("Object synchronization method was called from an unsynchronized block of code.");
+                if (--_object.Count == 0)
+                    _object.File.Unlock(0, 1);
+            }
+        }
+    }
+
+    public class RTEventWaitHandle : RTWaitHandle
+    {
+        private readonly RTObjectFile _object;
+        private readonly EventResetMode _mode;
+
+        public RTEventWaitHandle(bool initialState, EventResetMode mode, string name)
+        {
+            _object = RTObjectFile.Open(name, "event");
+            _mode = mode;
+            if (_object.Created && initialState)
+                Set();
+        }
+
+        public bool Set() => _object.Locked(() => { _object.State.Write(0, (byte)1); return true; });
+
+        public bool Reset() => _object.Locked(() => { _object.State.Write(0, (byte)0); return true; });
+
+        /// <summary>Signalled: an auto-reset event lets one waiter through and turns unsignalled.</summary>
+        internal override bool TryTake() => _object.Locked(() =>
+        {
+            if (_object.State.ReadByte(0) == 0)
+                return false;
+            if (_mode == EventResetMode.AutoReset)
+                _object.State.Write(0, (byte)0);
+            return true;
+        });
+    }
+}
