@@ -12,7 +12,6 @@ using System.Windows;
 
 using RennoLix.RTX64;
 using RennoLix.RTX64.RTAPI.Diagnostics;
-using RennoLix.RTX64.Interop;
 using RennoLix.RTX64.RTAPI;
 using RennoLix.RTX64.Config;
 
@@ -228,14 +227,13 @@ namespace RTX64TaskManager
                     RTProcess.Start(
                         new Dictionary<RTProcess.StartParameters, object>
                         {
-                            {RTProcess.StartParameters.ImagePath, fileName},
-                            {RTProcess.StartParameters.ImageParams, parameters},
+                            {RTProcess.StartParameters.FileName, fileName},
+                            {RTProcess.StartParameters.Arguments, parameters},
                             {RTProcess.StartParameters.IdealProcessor, (uint)idealprocessor},
-                            {RTProcess.StartParameters.AffinityMask, affinity},
-                            {RTProcess.StartParameters.CommitSize, memCommitSize},
-                            {RTProcess.StartParameters.ExpandSize, memExpandSize},
-                            {RTProcess.StartParameters.AllocStartupType, bAllocStartupType},
-                            {RTProcess.StartParameters.AutoStart, true},
+                            {RTProcess.StartParameters.ProcessAffinityMask, affinity},
+                            {RTProcess.StartParameters.ExternalMSpaceInitialSize, memCommitSize},
+                            {RTProcess.StartParameters.ExternalMSpaceExpandSize, memExpandSize},
+                            {RTProcess.StartParameters.AllocateExtMSpaceAtStartup, bAllocStartupType},
                         });
                 }
                 catch (Exception e)

@@ -21,6 +21,7 @@ using Logging;
 using Microsoft.Win32;
 using RTX64TaskManager.Properties;
 using Trace = Logging.Trace;
+using Subsystem = RennoLix.RTX64.Config.Subsystem;
 
 namespace RTX64TaskManager
 {
@@ -2841,7 +2842,7 @@ namespace RTX64TaskManager
                 {
                     Dispatcher.BeginInvoke((Action)(() =>
                     {
-                        SubsystemIsStarted = TaskListManager.ControlSubsystem.State == SubsystemState.Started;
+                        SubsystemIsStarted = TaskListManager.ControlSubsystem.State == SubsystemState.STARTED;
 
                         TaskManagerDataGrid.Items.SortDescriptions.Clear();
                         // ColumnSortOrder holds flat pairs, a member path then a direction, e.g.

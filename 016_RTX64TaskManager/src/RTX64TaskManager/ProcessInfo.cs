@@ -9,6 +9,7 @@ using System.IO;
 using System.Text;
 using System.Windows;
 using RennoLix.RTX64;
+using Config = RennoLix.RTX64.Config;
 
 namespace RTX64TaskManager
 {

@@ -13,10 +13,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using Microsoft.Win32;
-using RTX64TaskManager.Logging;
+using Logging;
 using RennoLix.RTX64;
 using RennoLix.RTX64.Config;
-using RennoLix.RTX64.Config.Product;
+using static RennoLix.RTX64.Config.Product;
 using RennoLix.RTX64.Control;
 using RennoLix.RTX64.RTAPI.Diagnostics;
 using RennoLix.RTX64.Utility;
@@ -311,13 +311,12 @@ namespace RTX64TaskManager
                                         var processAttributes = new Dictionary<RTProcess.StartParameters, object>
                                         {
                                             { RTProcess.StartParameters.FileName, fileName },
-                                            { RTProcess.StartParameters.Parameters, launchParameters },
+                                            { RTProcess.StartParameters.Arguments, launchParameters },
                                             { RTProcess.StartParameters.IdealProcessor, (uint) idealProcessor },
-                                            { RTProcess.StartParameters.AffinityMask, affinity },
-                                            { RTProcess.StartParameters.ExternalMemoryCommitSize, externalCommitSize },
-                                            { RTProcess.StartParameters.ExternalMemoryExpandSize, externalExpandSize },
-                                            { RTProcess.StartParameters.StackAllocationTiming, startupAllocation },
-                                            { RTProcess.StartParameters.IsScheduled, true }
+                                            { RTProcess.StartParameters.ProcessAffinityMask, affinity },
+                                            { RTProcess.StartParameters.ExternalMSpaceInitialSize, externalCommitSize },
+                                            { RTProcess.StartParameters.ExternalMSpaceExpandSize, externalExpandSize },
+                                            { RTProcess.StartParameters.AllocateExtMSpaceAtStartup, startupAllocation },
                                         };
 
                                         TaskListManager.ConfigSubsystem.AddScheduledProcess(processAttributes);
@@ -501,7 +500,7 @@ namespace RTX64TaskManager
             // This replaces the MSpaceMin and MSpaceMax field defaults with the configured limits
             // for the expand size. The commit-size setter also checks against these same limits.
             // The default value and the return value are not used.
-            GetConfigValuesNumeric(ConfigParameter.kProcessMSpacesPoolExpandSize, null, null, out ulong defaultValue, out MSpaceMin, out MSpaceMax);
+            GetConfigValuesNumeric(ConfigParameter.SS_PROCESSMSPACESPOOLEXPANDSIZE, null, null, out ulong defaultValue, out MSpaceMin, out MSpaceMax);
         }
 
         private void BrowseClick(object sender, RoutedEventArgs e)
@@ -805,7 +804,7 @@ namespace RTX64TaskManager
                 // ReSharper disable once UseObjectOrCollectionInitializer
                 using (var controlSubsystem = new ControlSubsystem())
                 {
-                    isRTSSRuning = controlSubsystem.State == SubsystemState.Started;
+                    isRTSSRuning = controlSubsystem.State == SubsystemState.STARTED;
                 }
 
                 using (var configurationSubsystem = new ConfigSubsystem())

@@ -727,7 +727,7 @@ namespace RTX64TaskManager
                     // Encoding.ASCII turns any non-ASCII character in the command into '?'.
                     byte[] message = Encoding.ASCII.GetBytes(data);
                     MessageBusAPIs.RtmbSend((int)MessageRegistry.RTX64_CONTROL_PANEL_QUEUE_ID,
-                        RTMB_MESSAGE_TYPE.RTMB_MESSAGE_QUEUE, message, false);
+                        RTMB_MESSAGE_TYPE.RTMB_MESSAGE_STRING, message, false);
                 }
                 // FindWindow matches the whole title exactly. Any other caption makes BringToFront
                 // do nothing.
@@ -798,7 +798,7 @@ namespace RTX64TaskManager
             using (new Logging.Trace())
             {
                 // If the subsystem is already started create the tm agent (if needed) and start gathering processes.
-                if (ControlSubsystem.State == SubsystemState.Started)
+                if (ControlSubsystem.State == SubsystemState.STARTED)
                 {
                     TmProcessThread();
                 }

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using RTX64TaskManager.Annotations;
+using JetBrains.Annotations;
 // ReSharper disable ExplicitCallerInfoArgument
 
 namespace RTX64TaskManager

@@ -277,6 +277,13 @@ namespace RennoLix.RTX64.Config
             });
         }
 
+        /// <summary>Adds a task at the end from the start parameters 016's start-task dialog gathers.</summary>
+        public void AddScheduledProcess(Dictionary<RTAPI.Diagnostics.RTProcess.StartParameters, object> p)
+            => AddScheduledProcess((string)p[RTAPI.Diagnostics.RTProcess.StartParameters.FileName], (string)p[RTAPI.Diagnostics.RTProcess.StartParameters.Arguments],
+                Convert.ToUInt32(p[RTAPI.Diagnostics.RTProcess.StartParameters.IdealProcessor]), Convert.ToUInt64(p[RTAPI.Diagnostics.RTProcess.StartParameters.ProcessAffinityMask]),
+                Convert.ToUInt32(p[RTAPI.Diagnostics.RTProcess.StartParameters.ExternalMSpaceInitialSize]), Convert.ToUInt32(p[RTAPI.Diagnostics.RTProcess.StartParameters.ExternalMSpaceExpandSize]),
+                Convert.ToBoolean(p[RTAPI.Diagnostics.RTProcess.StartParameters.AllocateExtMSpaceAtStartup]));
+
         /// <summary>Removes the task at the given position (-1: the last one).</summary>
         public void RemoveScheduledProcess(int order = -1) => Remove(order);
 
