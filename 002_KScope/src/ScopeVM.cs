@@ -172,7 +172,7 @@ namespace KScope
 			IsProgressVisible = true;
 			if (!_subsystemInfo.IsTorqueModeSupported() && !logTriggerByOther)
 			{
-				channels = channels.Where((KsLogChannel e) => e.Variable != KsLogVariable.ActualCurrent && e.Variable != KsLogVariable.TargetCurrent).ToList();
+				channels = channels.Where((KsLogChannel e) => e.Variable != KsLogVariable.logActualCurrent && e.Variable != KsLogVariable.TargetCurrent).ToList();
 				// Clears the bit with value 2 (mask -3 is all bits except 0x2), so a statistic
 				// that needs torque data is not computed when the current channels have just been
 				// filtered out.
@@ -406,17 +406,17 @@ namespace KScope
 			switch (delayToShow)
 			{
 			case DelayType.Position:
-				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.ActualPosition);
+				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualPosition);
 				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.TargetPosition);
 				DelayTooltip = LAN.DELAY_CMD_POS_ACT_POS;
 				break;
 			case DelayType.Velocity:
-				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.ActualVelocity);
+				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualVelocity);
 				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.TargetVelocity);
 				DelayTooltip = LAN.DELAY_CMD_VEL_ACT_VEL;
 				break;
 			case DelayType.Torque:
-				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.ActualCurrent);
+				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualCurrent);
 				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.TargetCurrent);
 				DelayTooltip = LAN.DELAY_CMD_TOR_ACT_TOR;
 				break;
@@ -495,7 +495,7 @@ namespace KScope
 		/// </summary>
 		private void refreshMaxFollowingError(List<ChannelResult> channelResults)
 		{
-			ChannelResult channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.FollowingError);
+			ChannelResult channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logFollowingError);
 			double num = 0.0;
 			double num2 = 0.0;
 			bool flag = true;
@@ -519,7 +519,7 @@ namespace KScope
 		/// </summary>
 		private void refreshRmsTorque(List<ChannelResult> channelResults)
 		{
-			ChannelResult channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.ActualCurrent);
+			ChannelResult channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualCurrent);
 			double num = 0.0;
 			foreach (double num2 in channelResult.Points)
 			{
@@ -885,16 +885,16 @@ namespace KScope
 		{
 			switch (variable)
 			{
-			case KsLogVariable.FollowingError:
+			case KsLogVariable.logFollowingError:
 				return "FollowingErrorAxis";
-			case KsLogVariable.ActualPosition:
+			case KsLogVariable.logActualPosition:
 			case KsLogVariable.InternalPosition:
 			case KsLogVariable.TargetPosition:
 				return "PositionAxis";
-			case KsLogVariable.ActualVelocity:
+			case KsLogVariable.logActualVelocity:
 			case KsLogVariable.TargetVelocity:
 				return "VelocityAxis";
-			case KsLogVariable.ActualCurrent:
+			case KsLogVariable.logActualCurrent:
 			case KsLogVariable.TargetCurrent:
 				return "TorqueAxis";
 			default:
@@ -908,19 +908,19 @@ namespace KScope
 		{
 			switch (variable)
 			{
-			case KsLogVariable.ActualPosition:
+			case KsLogVariable.logActualPosition:
 				return LAN.ACTUAL_POSITION;
 			case KsLogVariable.TargetPosition:
 				return LAN.COMMAND_POSITION;
 			case KsLogVariable.InternalPosition:
 				return LAN.INTERNAL_POSITION;
-			case KsLogVariable.FollowingError:
+			case KsLogVariable.logFollowingError:
 				return LAN.FOLLOWING_ERROR;
-			case KsLogVariable.ActualVelocity:
+			case KsLogVariable.logActualVelocity:
 				return LAN.ACTUAL_VELOCITY;
 			case KsLogVariable.TargetVelocity:
 				return LAN.COMMAND_VELOCITY;
-			case KsLogVariable.ActualCurrent:
+			case KsLogVariable.logActualCurrent:
 				return LAN.ACTUAL_TORQUE;
 			case KsLogVariable.TargetCurrent:
 				return LAN.COMMAND_TORQUE;

@@ -1,13 +1,9 @@
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.KINGSTAR.Local.IO;
 
-using RennoLix.RTX64.RTAPI.Process;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.IO;
 using System.IO;
-using RennoLix.KINGSTAR.Local.Api.Axes;
-using RennoLix.KINGSTAR.Local.Api.Param;
 using System;
 
 namespace RennoLix.KINGSTAR.Local.Api
@@ -29,19 +25,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         /// <param name="Status">Buffer that receives the status of the subsystem</param>
         /// <param name="Diagnostics">Buffer that receives the diagnostics of the subsystem</param>
-        /// <returns><para>On success returns <see cref="KsError.KSUCCESS">KSUCCESS</see>, otherwise return a code that indicate an error.</para></returns>
+        /// <returns><para>On success returns <see cref="KsError.errNoError">KSUCCESS</see>, otherwise return a code that indicate an error.</para></returns>
         public KsError GetStatus(SubsystemStatus Status, SubsystemDiagnostics Diagnostics)
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return KsError.KSERROR_NOSUBSYSTEM;
+                return KsError.errSubsystemNotRunning;
             }
 
             // At least one of the two buffers is required. Either one can be null, and that part
             // of the reply is then skipped.
             if (Status == null && Diagnostics == null)
             {
-                return KsError.KSERROR_API_PARAM;
+                return KsError.errNullParameter;
             }
 
             lock (CmdMemory)
@@ -55,7 +51,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // until every read of the reply is done, and each exit path below releases it.
                     if (CmdMutex.WaitOne(1000) == false)
                     {
-                        return KsError.KSERROR_API_BUSY;
+                        return KsError.errLinkBusy;
                     }
                 }
                 catch (System.Exception)
@@ -63,11 +59,11 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // An exception from the wait means the mutex cannot be used, so this is
                     // reported as no subsystem rather than as busy.
-                    return KsError.KSERROR_NOSUBSYSTEM;
+                    return KsError.errSubsystemNotRunning;
                 }
                 try
                 {
-                    byte[] Data = BitConverter.GetBytes((int)KsFunctions.KSFUNCTION_LOCAL_GET_STATUS);
+                    byte[] Data = BitConverter.GetBytes((int)KsFunctions.fctGetStatus);
                     byte[] Zero = new byte[APISMemSize];
 
                     // clear memory
@@ -92,7 +88,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.KSERROR_API_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     // Reply layout in 4-byte words: 2 state, 3 requested state, 4 slave count, 5
                     // I/O count, 6 axis count, then one word per slave state from word 7.
@@ -289,7 +285,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Any exception while reading the reply still releases the mutex, so later
                     // callers are not blocked.
                     CmdMutex.ReleaseMutex();
-                    return KsError.KSERROR_API_ERROR;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -305,7 +301,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Restart sends no parameters, so the setup step is empty. The result is built from
             // the return-code parameter of the reply.
             return LockExecute<KsCommandStatus>(
-                    KsFunctions.KSFUNCTION_LOCAL_RESTART,
+                    KsFunctions.fctRestart,
                     () =>
                     {
                     },
@@ -325,7 +321,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             MemoryOffset Offset = new MemoryOffset();
 
             return LockExecute<KsCommandStatus>(
-                    KsFunctions.KSFUNCTION_LOCAL_REQUEST_STATE,
+                    KsFunctions.fctRequestState,
                     () =>
                     {
                         // The requested state is written as a 4-byte int at the first parameter

@@ -1,6 +1,5 @@
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.KINGSTAR.Base.Utils;
 using RennoLix.RTX64.RTAPI;
 using RennoLix.RTX64.RTAPI.Threading;
 using System;
@@ -22,11 +21,11 @@ namespace RennoLix.KINGSTAR.Local.Api
             // the other side would answer the request event.
             if (!SubsystemIsRunningInt(false).Value == true)
             {
-                return new KsCommandStatus(KsError.KSF_ERR_INVALID_F_CALL_UNDER_THIS_CIRC_CLC);    //-------OUT
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);    //-------OUT
             }
             if (Value == null)
             {
-                return new KsCommandStatus(KsError.KSF_ERR_WRONG_PARM_VALUE);                     //-------OUT
+                return new KsCommandStatus(KsError.errNullParameter);                     //-------OUT
             }
             // The lock orders callers inside this process; CmdMutex orders this process against
             // the real-time service, which reads the same memory.
@@ -36,7 +35,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // command still holds it, and nothing has been written.
                 if (CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsCommandStatus(KsError.KSF_ERR_CMD_BUSY);                         //-------OUT
+                    return new KsCommandStatus(KsError.errLinkBusy);                         //-------OUT
                 }
                 try
                 {
@@ -92,7 +91,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSF_ERR_NO_FUNCTION_RETURN);     //-------OUT
+                        return new KsCommandStatus(KsError.errTimeout);     //-------OUT
                     }
 
                     // The reply status is read from offset 28, just after the length field of this
@@ -107,7 +106,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Any exception while writing or reading the area still releases the mutex so
                     // later commands are not blocked.
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSF_ERR_NO_COMAND_RESULT);           //-------OUT
+                    return new KsCommandStatus(KsError.errFailed);           //-------OUT
                 }
             }
         }
@@ -120,24 +119,24 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value == true)
             {
-                return new KsCommandStatus<byte[]>(KsError.KSF_ERR_CIRCLE_NOT_ACTIVE);    //-------OUT
+                return new KsCommandStatus<byte[]>(KsError.errSubsystemNotRunning);    //-------OUT
             }
             if (WriteValue == null)
             {
-                return new KsCommandStatus<byte[]>(KsError.KSF_ERR_WRONG_PARM_VALUE);                     //-------OUT
+                return new KsCommandStatus<byte[]>(KsError.errNullParameter);                     //-------OUT
             }
             // ReadLength must be positive because it sizes the returned buffer; WriteValue may be
             // empty but not null.
             if (ReadLength <= 0)
             {
-                return new KsCommandStatus<byte[]>(KsError.KSF_ERR_WRONG_PARM_LENGTH);                     //-------OUT
+                return new KsCommandStatus<byte[]>(KsError.errWrongParameter);                     //-------OUT
             }
 
             lock (CmdMemory)    // Force serialization
             {
                 if (CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsCommandStatus<byte[]>(KsError.KSF_ERR_CMD_BUSY);                         //-------OUT
+                    return new KsCommandStatus<byte[]>(KsError.errLinkBusy);                         //-------OUT
                 }
                 try
                 {
@@ -185,7 +184,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus<byte[]>(KsError.KSF_ERR_NO_FUNCTION_RETURN);     //-------OUT
+                        return new KsCommandStatus<byte[]>(KsError.errTimeout);     //-------OUT
                     }
 
                     KsCommandStatus<byte[]> ksCommandStatus = new KsCommandStatus<byte[]>(CmdMemory, 32);
@@ -212,7 +211,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<byte[]>(KsError.KSF_ERR_NO_COMAND_RESULT);           //-------OUT
+                    return new KsCommandStatus<byte[]>(KsError.errFailed);           //-------OUT
                 }
             }
         }

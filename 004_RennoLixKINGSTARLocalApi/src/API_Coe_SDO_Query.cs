@@ -1,6 +1,5 @@
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.KINGSTAR.Base.Utils;
 using RennoLix.RTX64.RTAPI;
 using RennoLix.RTX64.RTAPI.Threading;
 using System;
@@ -18,12 +17,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value == true)
             {
-                return new KsCommandStatus<byte[]>(KsError.KSF_ERR_CIRCLE_NOT_ACTIVE);    //-------OUT
+                return new KsCommandStatus<byte[]>(KsError.errSubsystemNotRunning);    //-------OUT
             }
             // A zero or negative length is refused before the shared area is touched.
             if (Length <= 0)
             {
-                return new KsCommandStatus<byte[]>(KsError.KSF_ERR_WRONG_PARM_LENGTH);                     //-------OUT
+                return new KsCommandStatus<byte[]>(KsError.errWrongParameter);                     //-------OUT
             }
 
             // The lock handles threads in this process; the mutex handles the real-time service,
@@ -32,7 +31,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 if (CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsCommandStatus<byte[]>(KsError.KSF_ERR_CMD_BUSY);                         //-------OUT
+                    return new KsCommandStatus<byte[]>(KsError.errLinkBusy);                         //-------OUT
                 }
                 try
                 {
@@ -78,7 +77,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus<byte[]>(KsError.KSF_ERR_NO_FUNCTION_RETURN);     //-------OUT
+                        return new KsCommandStatus<byte[]>(KsError.errTimeout);     //-------OUT
                     }
 
                     // For SDO object commands the status sits at offset 28, after the length field
@@ -104,7 +103,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<byte[]>(KsError.KSF_ERR_NO_COMAND_RESULT);           //-------OUT
+                    return new KsCommandStatus<byte[]>(KsError.errFailed);           //-------OUT
                 }
             }
         }
@@ -117,19 +116,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value == true)
             {
-                return new KsCommandStatus(KsError.KSF_ERR_CIRCLE_NOT_ACTIVE);    //-------OUT
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);    //-------OUT
             }
             // A null Value is refused; an empty array is sent with length 0.
             if (Value == null)
             {
-                return new KsCommandStatus(KsError.KSF_ERR_WRONG_PARM_VALUE);                     //-------OUT
+                return new KsCommandStatus(KsError.errNullParameter);                     //-------OUT
             }
 
             lock (CmdMemory)    // Force serialization
             {
                 if (CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsCommandStatus(KsError.KSF_ERR_CMD_BUSY);                         //-------OUT
+                    return new KsCommandStatus(KsError.errLinkBusy);                         //-------OUT
                 }
                 try
                 {
@@ -178,7 +177,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSF_ERR_NO_FUNCTION_RETURN);     //-------OUT
+                        return new KsCommandStatus(KsError.errTimeout);     //-------OUT
                     }
 
                     KsCommandStatus ksCommandStatus = new KsCommandStatus(CmdMemory, 28); //Status should be filled
@@ -188,7 +187,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSF_ERR_NO_COMAND_RESULT);           //-------OUT
+                    return new KsCommandStatus(KsError.errFailed);           //-------OUT
                 }
             }
         }
@@ -200,14 +199,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value == true)
             {
-                return new KsCommandStatus<UInt16[]>(KsError.KSF_ERR_CIRCLE_NOT_ACTIVE);    //-------OUT
+                return new KsCommandStatus<UInt16[]>(KsError.errSubsystemNotRunning);    //-------OUT
             }
 
             lock (CmdMemory)    // Force serialization
             {
                 if (CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsCommandStatus<UInt16[]>(KsError.KSF_ERR_CMD_BUSY);                         //-------OUT
+                    return new KsCommandStatus<UInt16[]>(KsError.errLinkBusy);                         //-------OUT
                 }
                 try
                 {
@@ -240,7 +239,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus<UInt16[]>(KsError.KSF_ERR_NO_FUNCTION_RETURN);     //-------OUT
+                        return new KsCommandStatus<UInt16[]>(KsError.errTimeout);     //-------OUT
                     }
 
                     // The status is at 24 here, after the maximum size at 16 and the copied length
@@ -283,7 +282,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<UInt16[]>(KsError.KSF_ERR_NO_COMAND_RESULT);           //-------OUT
+                    return new KsCommandStatus<UInt16[]>(KsError.errFailed);           //-------OUT
                 }
             }
         }
@@ -295,14 +294,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value == true)
             {
-                return new KsCommandStatus<SdoObjectDescription>(KsError.KSF_ERR_CIRCLE_NOT_ACTIVE);    //-------OUT
+                return new KsCommandStatus<SdoObjectDescription>(KsError.errSubsystemNotRunning);    //-------OUT
             }
 
             lock (CmdMemory)    // Force serialization
             {
                 if (CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsCommandStatus<SdoObjectDescription>(KsError.KSF_ERR_CMD_BUSY);                         //-------OUT
+                    return new KsCommandStatus<SdoObjectDescription>(KsError.errLinkBusy);                         //-------OUT
                 }
                 try
                 {
@@ -330,7 +329,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus<SdoObjectDescription>(KsError.KSF_ERR_NO_FUNCTION_RETURN);     //-------OUT
+                        return new KsCommandStatus<SdoObjectDescription>(KsError.errTimeout);     //-------OUT
                     }
 
                     // For description commands the status is read from offset 12, ahead of the
@@ -357,7 +356,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<SdoObjectDescription>(KsError.KSF_ERR_NO_COMAND_RESULT);           //-------OUT
+                    return new KsCommandStatus<SdoObjectDescription>(KsError.errFailed);           //-------OUT
                 }
             }
         }
@@ -370,14 +369,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value == true)
             {
-                return new KsCommandStatus<SdoEntryDescription>(KsError.KSF_ERR_CIRCLE_NOT_ACTIVE);    //-------OUT
+                return new KsCommandStatus<SdoEntryDescription>(KsError.errSubsystemNotRunning);    //-------OUT
             }
 
             lock (CmdMemory)    // Force serialization
             {
                 if (CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsCommandStatus<SdoEntryDescription>(KsError.KSF_ERR_CMD_BUSY);                         //-------OUT
+                    return new KsCommandStatus<SdoEntryDescription>(KsError.errLinkBusy);                         //-------OUT
                 }
                 try
                 {
@@ -409,7 +408,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus<SdoEntryDescription>(KsError.KSF_ERR_NO_FUNCTION_RETURN);     //-------OUT
+                        return new KsCommandStatus<SdoEntryDescription>(KsError.errTimeout);     //-------OUT
                     }
 
                     KsCommandStatus<SdoEntryDescription> ksCommandStatus = new KsCommandStatus<SdoEntryDescription>(CmdMemory, 12);
@@ -433,7 +432,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<SdoEntryDescription>(KsError.KSF_ERR_NO_COMAND_RESULT);           //-------OUT
+                    return new KsCommandStatus<SdoEntryDescription>(KsError.errFailed);           //-------OUT
                 }
             }
         }

@@ -28,7 +28,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Checked before any lock is taken, so a stopped subsystem returns at once and never
             // waits on the lock or the mutex.
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<uint>(KsError.KSERROR_API_UNINITIALIZED_EXCEPTION);
+                return new KsReturn<uint>(KsError.errSubsystemNotRunning);
 
             // The lock only orders threads of this process around the shared stream position. Seek
             // and Write share one cursor, so two threads interleaving here would write into each
@@ -39,7 +39,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // so this path returns without releasing it.
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<uint>(KsError.KSERROR_API_TIMEOUT_EXCEPTION);
+                    return new KsReturn<uint>(KsError.errTimeout);
                 }
                 // Every exit from this block releases the mutex exactly once: on acknowledge
                 // timeout, on success, or in the catch. A new return path must do the same, or
@@ -48,7 +48,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Signal J2I
                     //=========================================
-                    byte[] Buffer = BitConverter.GetBytes((int)KS_LOCAL_API_COMMAND.KS_LOCAL_API_COMMAND_READ_AXIS_OUTPUT_DWORD);
+                    byte[] Buffer = BitConverter.GetBytes((int)KsFunctions.fctReadAxisOutputDWord);
                     // The whole command area is zeroed first, so fields this command does not set
                     // read as zero instead of values left by the previous command.
                     byte[] EmptyBuffer = new byte[APISMemSize];
@@ -78,7 +78,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // The mutex is released before this early return, so an acknowledge
                         // timeout does not hold the channel.
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<uint>(KsError.KSERROR_API_TIMEOUT_EXCEPTION);
+                        return new KsReturn<uint>(KsError.errTimeout);
                     }
 
                     // Read Status
@@ -104,7 +104,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMutex.ReleaseMutex();
                     // Any exception inside the exchange, from the stream or from conversion, is
                     // reported as an invalid argument rather than rethrown.
-                    return new KsReturn<uint>(KsError.KSERROR_API_INVALID_ARGUMENT);
+                    return new KsReturn<uint>(KsError.errWrongParameter);
                 }
             }
         }
@@ -114,19 +114,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError ForceAxisInputBit(int Index, int BitOffset, bool Value)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return KsError.KSERROR_API_UNINITIALIZED_EXCEPTION;
+                return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSERROR_API_TIMEOUT_EXCEPTION;
+                    return KsError.errTimeout;
                 }
                 try
                 {
                     //Signal J2I
                     //=========================================
-                    byte[] Buffer = BitConverter.GetBytes((int)KS_LOCAL_API_COMMAND.KS_LOCAL_API_COMMAND_FORCE_AXIS_INPUT_BIT);
+                    byte[] Buffer = BitConverter.GetBytes((int)KsFunctions.fctForceAxisInputBit);
                     byte[] EmptyBuffer = new byte[APISMemSize];
                     // The flag is sent as a full 4-byte int, 1 for true and 0 for false, not as a
                     // one-byte bool.
@@ -155,7 +155,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.KSERROR_API_TIMEOUT_EXCEPTION;
+                        return KsError.errTimeout;
                     }
 
                     // Read Status
@@ -174,7 +174,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMutex.ReleaseMutex();
                     // Any exception inside the exchange is reported as an invalid argument after
                     // the mutex is released.
-                    return KsError.KSERROR_API_INVALID_ARGUMENT;
+                    return KsError.errWrongParameter;
                 }
             }
         }
@@ -184,19 +184,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError ForceAxisInputByte(int Index, int ByteOffset, byte Value)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return KsError.KSERROR_API_UNINITIALIZED_EXCEPTION;
+                return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSERROR_API_TIMEOUT_EXCEPTION;
+                    return KsError.errTimeout;
                 }
                 try
                 {
                     //Signal J2I
                     //=========================================
-                    byte[] Buffer = BitConverter.GetBytes((int)KS_LOCAL_API_COMMAND.KS_LOCAL_API_COMMAND_FORCE_AXIS_INPUT_BYTE);
+                    byte[] Buffer = BitConverter.GetBytes((int)KsFunctions.fctForceAxisInputByte);
                     byte[] EmptyBuffer = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(EmptyBuffer, 0, APISMemSize);
@@ -222,7 +222,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.KSERROR_API_TIMEOUT_EXCEPTION;
+                        return KsError.errTimeout;
                     }
 
                     // Read Status
@@ -239,7 +239,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.KSERROR_API_INVALID_ARGUMENT;
+                    return KsError.errWrongParameter;
                 }
             }
         }
@@ -249,19 +249,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError ForceAxisInputWord(int Index, int ByteOffset, ushort Value)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return KsError.KSERROR_API_UNINITIALIZED_EXCEPTION;
+                return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSERROR_API_TIMEOUT_EXCEPTION;
+                    return KsError.errTimeout;
                 }
                 try
                 {
                     //Signal J2I
                     //=========================================
-                    byte[] Buffer = BitConverter.GetBytes((int)KS_LOCAL_API_COMMAND.KS_LOCAL_API_COMMAND_FORCE_AXIS_INPUT_WORD);
+                    byte[] Buffer = BitConverter.GetBytes((int)KsFunctions.fctForceAxisInputWord);
                     byte[] EmptyBuffer = new byte[APISMemSize];
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -287,7 +287,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.KSERROR_API_TIMEOUT_EXCEPTION;
+                        return KsError.errTimeout;
                     }
 
                     // Read Status
@@ -304,7 +304,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.KSERROR_API_INVALID_ARGUMENT;
+                    return KsError.errWrongParameter;
                 }
             }
         }
@@ -314,19 +314,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError ForceAxisInputDWord(int Index, int ByteOffset, uint Value)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return KsError.KSERROR_API_UNINITIALIZED_EXCEPTION;
+                return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSERROR_API_TIMEOUT_EXCEPTION;
+                    return KsError.errTimeout;
                 }
                 try
                 {
                     //Signal J2I
                     //=========================================
-                    byte[] Buffer = BitConverter.GetBytes((int)KS_LOCAL_API_COMMAND.KS_LOCAL_API_COMMAND_FORCE_AXIS_INPUT_DWORD);
+                    byte[] Buffer = BitConverter.GetBytes((int)KsFunctions.fctForceAxisInputDWord);
                     byte[] EmptyBuffer = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(EmptyBuffer, 0, APISMemSize);
@@ -350,7 +350,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.KSERROR_API_TIMEOUT_EXCEPTION;
+                        return KsError.errTimeout;
                     }
 
                     // Read Status
@@ -366,7 +366,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.KSERROR_API_INVALID_ARGUMENT;
+                    return KsError.errWrongParameter;
                 }
             }
         }
@@ -378,19 +378,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<bool> ReadAxisInputBit(int Index, int BitOffset)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<bool>(KsError.KSERROR_API_UNINITIALIZED_EXCEPTION);
+                return new KsReturn<bool>(KsError.errSubsystemNotRunning);
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<bool>(KsError.KSERROR_API_TIMEOUT_EXCEPTION);
+                    return new KsReturn<bool>(KsError.errTimeout);
                 }
                 try
                 {
                     //Signal J2I
                     //=========================================
-                    byte[] Buffer = BitConverter.GetBytes((int)KS_LOCAL_API_COMMAND.KS_LOCAL_API_COMMAND_READ_AXIS_INPUT_BIT);
+                    byte[] Buffer = BitConverter.GetBytes((int)KsFunctions.fctReadAxisInputBit);
                     byte[] EmptyBuffer = new byte[APISMemSize];
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -413,7 +413,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<bool>(KsError.KSERROR_API_TIMEOUT_EXCEPTION);
+                        return new KsReturn<bool>(KsError.errTimeout);
                     }
 
                     // Read Status
@@ -433,7 +433,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<bool>(KsError.KSERROR_API_INVALID_ARGUMENT);
+                    return new KsReturn<bool>(KsError.errWrongParameter);
                 }
             }
         }
@@ -443,19 +443,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<byte> ReadAxisInputByte(int Index, int ByteOffset)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<byte>(KsError.KSERROR_API_UNINITIALIZED_EXCEPTION);
+                return new KsReturn<byte>(KsError.errSubsystemNotRunning);
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<byte>(KsError.KSERROR_API_TIMEOUT_EXCEPTION);
+                    return new KsReturn<byte>(KsError.errTimeout);
                 }
                 try
                 {
                     //Signal J2I
                     //=========================================
-                    byte[] Buffer = BitConverter.GetBytes((int)KS_LOCAL_API_COMMAND.KS_LOCAL_API_COMMAND_READ_AXIS_INPUT_BYTE);
+                    byte[] Buffer = BitConverter.GetBytes((int)KsFunctions.fctReadAxisInputByte);
                     byte[] EmptyBuffer = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(EmptyBuffer, 0, APISMemSize);
@@ -475,7 +475,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<byte>(KsError.KSERROR_API_TIMEOUT_EXCEPTION);
+                        return new KsReturn<byte>(KsError.errTimeout);
                     }
 
                     // Read Status
@@ -497,7 +497,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<byte>(KsError.KSERROR_API_INVALID_ARGUMENT);
+                    return new KsReturn<byte>(KsError.errWrongParameter);
                 }
             }
         }
@@ -507,19 +507,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<ushort> ReadAxisInputWord(int Index, int ByteOffset)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<ushort>(KsError.KSERROR_API_UNINITIALIZED_EXCEPTION);
+                return new KsReturn<ushort>(KsError.errSubsystemNotRunning);
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<ushort>(KsError.KSERROR_API_TIMEOUT_EXCEPTION);
+                    return new KsReturn<ushort>(KsError.errTimeout);
                 }
                 try
                 {
                     //Signal J2I
                     //=========================================
-                    byte[] Buffer = BitConverter.GetBytes((int)KS_LOCAL_API_COMMAND.KS_LOCAL_API_COMMAND_READ_AXIS_INPUT_WORD);
+                    byte[] Buffer = BitConverter.GetBytes((int)KsFunctions.fctReadAxisInputWord);
                     byte[] EmptyBuffer = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(EmptyBuffer, 0, APISMemSize);
@@ -539,7 +539,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<ushort>(KsError.KSERROR_API_TIMEOUT_EXCEPTION);
+                        return new KsReturn<ushort>(KsError.errTimeout);
                     }
 
                     // Read Status
@@ -559,7 +559,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<ushort>(KsError.KSERROR_API_INVALID_ARGUMENT);
+                    return new KsReturn<ushort>(KsError.errWrongParameter);
                 }
             }
         }
@@ -569,19 +569,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<uint> ReadAxisInputDWord(int Index, int ByteOffset)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<uint>(KsError.KSERROR_API_UNINITIALIZED_EXCEPTION);
+                return new KsReturn<uint>(KsError.errSubsystemNotRunning);
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<uint>(KsError.KSERROR_API_TIMEOUT_EXCEPTION);
+                    return new KsReturn<uint>(KsError.errTimeout);
                 }
                 try
                 {
                     //Signal J2I
                     //=========================================
-                    byte[] Buffer = BitConverter.GetBytes((int)KS_LOCAL_API_COMMAND.KS_LOCAL_API_COMMAND_READ_AXIS_INPUT_DWORD);
+                    byte[] Buffer = BitConverter.GetBytes((int)KsFunctions.fctReadAxisInputDWord);
                     byte[] EmptyBuffer = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(EmptyBuffer, 0, APISMemSize);
@@ -601,7 +601,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<uint>(KsError.KSERROR_API_TIMEOUT_EXCEPTION);
+                        return new KsReturn<uint>(KsError.errTimeout);
                     }
 
                     // Read Status
@@ -620,7 +620,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<uint>(KsError.KSERROR_API_INVALID_ARGUMENT);
+                    return new KsReturn<uint>(KsError.errWrongParameter);
                 }
             }
         }

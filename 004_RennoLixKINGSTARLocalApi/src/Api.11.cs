@@ -83,9 +83,9 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // The subsystem check comes before the null check, so a missing subsystem is reported
             // even when Status is null.
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus(KsError.errNullParameter);
 
             var Timer = 0;
 
@@ -131,9 +131,9 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsCommandStatus<Byte> WaitForCommand(Double Timeout, Boolean AbortOnTimeout, KsCommandStatus<Byte> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Byte>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Byte>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<Byte>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<Byte>(KsError.errNullParameter);
 
             // Timer advances by 10 per loop, so a budget that is not a multiple of 10 ms rounds
             // up. For example, 0.015 s gives 2 polls.
@@ -151,9 +151,9 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus<UInt16> WaitForCommand(Double Timeout, Boolean AbortOnTimeout,
                     KsCommandStatus<UInt16> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<UInt16>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<UInt16>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<UInt16>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<UInt16>(KsError.errNullParameter);
 
             for (var Timer = 0; Status.Busy && (Timer < Timeout * 1000); Timer = Timer + 10)
             {
@@ -168,9 +168,9 @@ namespace RennoLix.KINGSTAR.Local.Api
 
         public KsCommandStatus<Int16> WaitForCommand(Double Timeout, Boolean AbortOnTimeout, KsCommandStatus<Int16> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Int16>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Int16>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<Int16>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<Int16>(KsError.errNullParameter);
 
             for (var Timer = 0; Status.Busy && (Timer < Timeout * 1000); Timer = Timer + 10)
             {
@@ -186,9 +186,9 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus<UInt32> WaitForCommand(Double Timeout, Boolean AbortOnTimeout,
                     KsCommandStatus<UInt32> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<UInt32>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<UInt32>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<UInt32>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<UInt32>(KsError.errNullParameter);
 
             for (var Timer = 0; Status.Busy && (Timer < Timeout * 1000); Timer = Timer + 10)
             {
@@ -203,9 +203,9 @@ namespace RennoLix.KINGSTAR.Local.Api
 
         public KsCommandStatus<Int32> WaitForCommand(Double Timeout, Boolean AbortOnTimeout, KsCommandStatus<Int32> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Int32>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Int32>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<Int32>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<Int32>(KsError.errNullParameter);
 
             for (var Timer = 0; Status.Busy && (Timer < Timeout * 1000); Timer = Timer + 10)
             {
@@ -221,9 +221,9 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus<UInt64> WaitForCommand(Double Timeout, Boolean AbortOnTimeout,
                     KsCommandStatus<UInt64> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<UInt64>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<UInt64>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<UInt64>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<UInt64>(KsError.errNullParameter);
 
             for (var Timer = 0; Status.Busy && (Timer < Timeout * 1000); Timer = Timer + 10)
             {
@@ -238,9 +238,9 @@ namespace RennoLix.KINGSTAR.Local.Api
 
         public KsCommandStatus<Int64> WaitForCommand(Double Timeout, Boolean AbortOnTimeout, KsCommandStatus<Int64> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Int64>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Int64>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<Int64>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<Int64>(KsError.errNullParameter);
 
             for (var Timer = 0; Status.Busy && (Timer < Timeout * 1000); Timer = Timer + 10)
             {
@@ -256,9 +256,9 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus<Double> WaitForCommand(Double Timeout, Boolean AbortOnTimeout,
                     KsCommandStatus<Double> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Double>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Double>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<Double>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<Double>(KsError.errNullParameter);
 
             for (var Timer = 0; Status.Busy && (Timer < Timeout * 1000); Timer = Timer + 10) 
             {
@@ -273,9 +273,9 @@ namespace RennoLix.KINGSTAR.Local.Api
 
         public KsCommandStatus<Byte[]> WaitForCommand(Double Timeout, Boolean AbortOnTimeout, KsCommandStatus<Byte[]> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Byte[]>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<Byte[]>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<Byte[]>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<Byte[]>(KsError.errNullParameter);
 
             for (var Timer = 0; Status.Busy && (Timer < Timeout * 1000); Timer = Timer + 10)
             {
@@ -291,9 +291,9 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus<UInt16[]> WaitForCommand(Double Timeout, Boolean AbortOnTimeout,
                 KsCommandStatus<UInt16[]> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<UInt16[]>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<UInt16[]>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<UInt16[]>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<UInt16[]>(KsError.errNullParameter);
 
             for (var Timer = 0; Status.Busy && (Timer < Timeout * 1000); Timer = Timer + 10)
             {
@@ -309,9 +309,9 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus<SdoObjectDescription> WaitForCommand(Double Timeout, Boolean AbortOnTimeout,
                 KsCommandStatus<SdoObjectDescription> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<SdoObjectDescription>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<SdoObjectDescription>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<SdoObjectDescription>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<SdoObjectDescription>(KsError.errNullParameter);
 
             for (var Timer = 0; Status.Busy && (Timer < Timeout * 1000); Timer = Timer + 10)
             {
@@ -327,9 +327,9 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus<SdoEntryDescription> WaitForCommand(Double Timeout, Boolean AbortOnTimeout,
                 KsCommandStatus<SdoEntryDescription> Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<SdoEntryDescription>(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<SdoEntryDescription>(KsError.errSubsystemNotRunning);
 
-            if (Status == null) return new KsCommandStatus<SdoEntryDescription>(KsError.KSERROR_INVALIDSTATUS);
+            if (Status == null) return new KsCommandStatus<SdoEntryDescription>(KsError.errNullParameter);
 
             for (var Timer = 0; Status.Busy && (Timer < Timeout * 1000); Timer = Timer + 10)
             {
@@ -422,7 +422,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 CmdMutex.ReleaseMutex();
 
-                Status = new KsCommandStatus(KsError.KSERROR_TIMEOUT);
+                Status = new KsCommandStatus(KsError.errTimeout);
                 return;
             }
 
@@ -484,7 +484,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!Status.Busy) return Status;
 
-            if (!SubsystemIsRunningInt(false).Value) return createStatus(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return createStatus(KsError.errSubsystemNotRunning);
 
             // Read action and wait for reply.
             lock (this.CmdMemory)
@@ -492,14 +492,14 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // If the mutex cannot be had within 1 s, the status is replaced by an error result
                 // and no request is sent.
                 if (!CmdMutex.WaitOne(1000))
-                    return createStatus(KsError.KSERROR_MUTEXNOTOBTAINED);
+                    return createStatus(KsError.errLinkBusy);
 
                 try
                 {
                     if (Status == null)
                     {
                         CmdMutex.ReleaseMutex();
-                        return createStatus(KsError.KSERROR_INVALIDSTATUS);
+                        return createStatus(KsError.errNullParameter);
                     }
 
                     this.GetCommandStatusBase(Status);
@@ -525,7 +525,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         
 
                     }
-                    else if (Status.Done && ((Status.Handle >> 56) != (UInt64)KsCommandType.KSCMDBASE_UNSPECIFIED) && Status.ValueLength > 0)
+                    else if (Status.Done && ((Status.Handle >> 56) != 0) && Status.ValueLength > 0)
                     {
                         // For byte array replies, a non-zero InSyncLatch overrides the reported
                         // length and sets how many bytes are copied out.
@@ -552,7 +552,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMutex.ReleaseMutex();
                     Console.WriteLine(e.Message);
                     Console.WriteLine(e.StackTrace);
-                    return createStatus(KsError.KSERROR_INTERNALFAULT);
+                    return createStatus(KsError.errFailed);
                 }
             }
             return Status;
@@ -563,21 +563,21 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsCommandStatus GetCommandStatus(KsCommandStatus Status)
         {
-            if (!SubsystemIsRunningInt(false).Value) return Status.Failed(KsError.KSERROR_NOKINGSTARSUBSYSTEM);
+            if (!SubsystemIsRunningInt(false).Value) return Status.Failed(KsError.errSubsystemNotRunning);
 
             // Read action and wait for reply.
             lock (CmdMemory)
             {
                 // A failed mutex wait marks the status passed in as failed and does not send a
                 // request.
-                if (!CmdMutex.WaitOne(1000)) return Status.Failed(KsError.KSERROR_MUTEXNOTOBTAINED);
+                if (!CmdMutex.WaitOne(1000)) return Status.Failed(KsError.errLinkBusy);
 
                 try
                 {
                     if (Status == null)
                     {
                         CmdMutex.ReleaseMutex();
-                        return Status.Failed(KsError.KSERROR_INVALIDSTATUS);
+                        return Status.Failed(KsError.errNullParameter);
                     }
 
                     this.GetCommandStatusBase(Status);
@@ -586,7 +586,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return Status.Failed(KsError.KSERROR_INTERNALFAULT);
+                    return Status.Failed(KsError.errFailed);
                 }
             }
 

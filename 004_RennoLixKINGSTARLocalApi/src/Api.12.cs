@@ -3,7 +3,6 @@ using System.ServiceModel;
 using System.IO;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.KINGSTAR.Base.Tools;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.IO;
 using System.Text;
@@ -21,15 +20,15 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus EoeSetSlaveEoeIp(int SlaveId, Byte[] Mac, Byte[] Ip, Byte[] Subnet, Byte[] Gateway, Byte[] Dns, String DnsName)
         { KsCommandStatus Result;
           if ((Mac == null) || (Ip == null) || (Subnet == null) || (Gateway == null) || (Dns == null))
-                return new KsCommandStatus(KsError.API_NULL_POINTER);
+                return new KsCommandStatus(KsError.errNullParameter);
             // The MAC must be exactly 8 bytes and each address exactly 4. Any other length is
             // refused before the mailbox is touched.
             if ((Mac.Length != 8) || (Ip.Length != 4) || (Subnet.Length != 4) || (Gateway.Length != 4) || (Dns.Length != 4)) 
-                return new KsCommandStatus(KsError.API_INVALID_ARGUMENT);
+                return new KsCommandStatus(KsError.errWrongParameter);
             // This returns without taking the lock when the subsystem is not running, so no
             // mailbox write happens then.
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsCommandStatus(KsError.API_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             // The in-process lock and the mutex are both held for the whole exchange, from writing
             // the request to reading the reply. Every exit below must release the mutex, including
             // the timeout and exception paths. Waiting for the mutex is limited to 1 s, and a
@@ -37,10 +36,10 @@ namespace RennoLix.KINGSTAR.Local.Api
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.API_COMMAND_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
-                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsCommand.APISetSlaveEoeIp);
+                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsFunctions.fctEoeSetSlaveEoeIp);
                     // Every command clears the whole shared area before writing, so unused slots,
                     // the upper bytes of narrow fields and the bytes after each string read as
                     // zero. Without this, data left over from the previous command would stay in
@@ -80,7 +79,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // overwrites the mailbox.
                     if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
-                      return new KsCommandStatus(KsError.API_COMMAND_TIMEOUT);
+                      return new KsCommandStatus(KsError.errTimeout);
                     }
                     else
                     { Result = new KsCommandStatus(CmdMemory, 36);
@@ -91,7 +90,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {   
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.API_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -99,7 +98,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// This always reports API_NOT_IMPLEMENTED and never touches the mailbox.
         /// </summary>
         public KsCommandStatus FoeReadFileToBuffer(int SlaveId, Boolean BootState, String Name, UInt32 Password)
-        { return new KsCommandStatus(KsError.API_NOT_IMPLEMENTED);
+        { return new KsCommandStatus(KsError.errFeatureUnavailable);
         }
         /// <summary>
         /// Request layout: command at 0, slave id at 8, boot flag (0/1) at 12, name length at 16,
@@ -109,16 +108,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus FoeReadFileToFile(int SlaveId, Boolean BootState, String Name, UInt32 Password, String File)
         { KsCommandStatus Result;
           if ((File == null) || (Name == null))
-                return new KsCommandStatus(KsError.API_NULL_POINTER);
+                return new KsCommandStatus(KsError.errNullParameter);
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsCommandStatus(KsError.API_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.API_COMMAND_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
-                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsCommand.APIFOEReadFileToFile);
+                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsFunctions.fctFoeReadFileToFile);
                     Byte[] Different = new Byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Different, 0, APISMemSize);
@@ -151,7 +150,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
-                      return new KsCommandStatus(KsError.API_COMMAND_TIMEOUT);
+                      return new KsCommandStatus(KsError.errTimeout);
                     }
                     else
                     { Result = new KsCommandStatus(CmdMemory, 24);
@@ -162,7 +161,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {   
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.API_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -170,7 +169,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// This always reports API_NOT_IMPLEMENTED and never touches the mailbox.
         /// </summary>
         public KsCommandStatus FoeWriteFileFromBuffer(int SlaveId, Boolean BootState, String Name, UInt32 Password, Byte[] Buffer)
-        { return new KsCommandStatus(KsError.API_NOT_IMPLEMENTED);
+        { return new KsCommandStatus(KsError.errFeatureUnavailable);
         }
         /// <summary>
         /// This uses the same layout as FoeReadFileToFile and differs only in the command code, so
@@ -179,16 +178,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus FoeWriteFileFromFile(int SlaveId, Boolean BootState, String Name, UInt32 Password, String File)
         { KsCommandStatus Result;
           if ((File == null) || (Name == null))
-                return new KsCommandStatus(KsError.API_NULL_POINTER);
+                return new KsCommandStatus(KsError.errNullParameter);
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsCommandStatus(KsError.API_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.API_COMMAND_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
-                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsCommand.APIFOEWriteFileFromFile);
+                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsFunctions.fctFoeWriteFileFromFile);
                     Byte[] Different = new Byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Different, 0, APISMemSize);
@@ -216,7 +215,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
-                      return new KsCommandStatus(KsError.API_COMMAND_TIMEOUT);
+                      return new KsCommandStatus(KsError.errTimeout);
                     }
                     else
                     { Result = new KsCommandStatus(CmdMemory, 24);
@@ -227,7 +226,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {   
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.API_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -238,14 +237,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus<Byte[]> SoeReadSsc(int SlaveId, Byte DriveNo, Byte ElementFlags, UInt16 Idn, int Length)
         { KsCommandStatus<Byte[]> Result;
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsCommandStatus<Byte[]>(KsError.API_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus<Byte[]>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus<Byte[]>(KsError.API_COMMAND_BUSY);
+                    return new KsCommandStatus<Byte[]>(KsError.errLinkBusy);
                 try
                 {
-                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsCommand.APISOEReadSsc);
+                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsFunctions.fctSoeReadSsc);
                     Byte[] Different = new Byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Different, 0, APISMemSize);
@@ -273,7 +272,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
-                      return new KsCommandStatus<Byte[]>(KsError.API_COMMAND_TIMEOUT);
+                      return new KsCommandStatus<Byte[]>(KsError.errTimeout);
                     }
                     else
                     { Result = new KsCommandStatus<Byte[]>(CmdMemory, 28);
@@ -296,7 +295,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {   
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<Byte[]>(KsError.API_EXCEPTION);
+                    return new KsCommandStatus<Byte[]>(KsError.errFailed);
                 }
             }
         }
@@ -307,16 +306,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus SoeWriteSsc(int SlaveId, Byte DriveNo, Byte ElementFlags, UInt16 Idn, Byte[] Value)
         { KsCommandStatus Result;
           if (!SubsystemIsRunningInt(false).Value)
-                return new KsCommandStatus(KsError.API_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.API_COMMAND_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
                     // Value is dereferenced for its length inside the try, so an exception there
                     // is reported as API_EXCEPTION.
-                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsCommand.APISOEWriteSsc);
+                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsFunctions.fctSoeWriteSsc);
                     Byte[] Different = new Byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Different, 0, APISMemSize);
@@ -343,7 +342,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
-                      return new KsCommandStatus(KsError.API_COMMAND_TIMEOUT);
+                      return new KsCommandStatus(KsError.errTimeout);
                     }
                     else
                     { Result = new KsCommandStatus(CmdMemory, 28);
@@ -354,7 +353,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {   
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.API_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -365,12 +364,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus VoeWrite(int SlaveId, uint VendorId, UInt16 VendorType, byte[] Data)
         { KsCommandStatus Result;
           if (!SubsystemIsRunningInt(false).Value)
-            return new KsCommandStatus(KsError.API_SUBSYSTEM_NOT_RUNNING);
+            return new KsCommandStatus(KsError.errSubsystemNotRunning);
           lock (CmdMemory)
             { if (!CmdMutex.WaitOne(1000))
-                return new KsCommandStatus(KsError.API_COMMAND_BUSY);
+                return new KsCommandStatus(KsError.errLinkBusy);
               try
-                { Byte[] Buffer = BitConverter.GetBytes((Int32)KsCommand.APIVOEWrite);
+                { Byte[] Buffer = BitConverter.GetBytes((Int32)KsFunctions.fctVoeWrite);
                   Byte[] Different = new Byte[APISMemSize];
                   CmdMemory.Seek(0, SeekOrigin.Begin);
                   CmdMemory.Write(Different, 0, APISMemSize);
@@ -394,7 +393,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                   CmdReqEvt.Set();
                 if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
-                      return new KsCommandStatus(KsError.API_COMMAND_TIMEOUT);
+                      return new KsCommandStatus(KsError.errTimeout);
                     }
                 else
                     { Result = new KsCommandStatus(CmdMemory, 24);
@@ -404,7 +403,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
               catch
                 { CmdMutex.ReleaseMutex();
-                  return new KsCommandStatus(KsError.API_EXCEPTION);
+                  return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -416,18 +415,18 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus<Byte[]> ReadIOSdoObject(Int32 Index, Int32 ObIndex, Int32 ObSubIndex, Boolean CompleteAccess, Int32 Length)
         { KsCommandStatus<Byte[]> Result;
           if (!SubsystemIsRunningInt(false).Value)
-                return new KsCommandStatus<Byte[]>(KsError.API_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus<Byte[]>(KsError.errSubsystemNotRunning);
             // Zero and negative lengths are refused up front, so the allocations below always get
             // a positive size.
             if (Length <= 0)
-                return new KsCommandStatus<Byte[]>(KsError.API_INVALID_ARGUMENT);
+                return new KsCommandStatus<Byte[]>(KsError.errWrongParameter);
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus<Byte[]>(KsError.API_COMMAND_BUSY);
+                    return new KsCommandStatus<Byte[]>(KsError.errLinkBusy);
                 try
                 {
-                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsCommand.APIReadIOSdoObject);
+                    Byte[] Buffer = BitConverter.GetBytes((Int32)KsFunctions.fctReadIOSdoObject);
                     Byte[] Different = new Byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Different, 0, APISMemSize);
@@ -456,7 +455,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
-                      return new KsCommandStatus<Byte[]>(KsError.API_COMMAND_TIMEOUT);
+                      return new KsCommandStatus<Byte[]>(KsError.errTimeout);
                     }
                     else
                     { Result = new KsCommandStatus<Byte[]>(CmdMemory, 28);
@@ -476,7 +475,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {   
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<Byte[]>(KsError.API_EXCEPTION);
+                    return new KsCommandStatus<Byte[]>(KsError.errFailed);
                 }
             }
         } 

@@ -21,21 +21,21 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsCommandStatus WriteIOSdoObject(int Index, int ObIndex, int ObSubIndex, bool CompleteAccess, byte[] Value)
         {
-            if (!(bool)SubsystemIsRunningInt(boUseLock: false).Value)
-                return new KsCommandStatus(KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING);
+            if (!(bool)SubsystemIsRunningInt(skipdestroy: false).Value)
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             if (Value == null)
-                return new KsCommandStatus(KsError.KS_CMD_INTERNAL_ERROR);
+                return new KsCommandStatus(KsError.errFailed);
             // Lock order is always the process-local lock first and then the cross-process mutex.
             // If `WaitOne` fails the mutex is not owned, so nothing is released.
             lock (CmdMemory)
             {
                 //First, take ownership of the shared memory
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.KS_CMD_LOCK_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 //issue the command
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)KsCommandType.KS_CMD_WRITE_IO_SDO_OBJECT);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctWriteIOSdoObject);
                     // Clearing the block means any byte between the fixed fields and the payload
                     // is 0 when the subsystem reads it.
                     byte[] emptyBufer = new byte[APISMemSize];
@@ -86,7 +86,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         //Release the shared memory
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KS_CMD_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The result is taken from the block while the mutex is still held, because
                     // once it is released another command may overwrite the block.
@@ -99,7 +99,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Release the shared memory
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KS_CMD_COMM_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -109,12 +109,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsCommandStatus<byte[]> ReadAxisSdoObject(int Index, int ObIndex, int ObSubIndex, bool CompleteAccess, int Length)
         {
-            if (!(bool)SubsystemIsRunningInt(boUseLock: false).Value)
-                return new KsCommandStatus<byte[]>(KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING);
+            if (!(bool)SubsystemIsRunningInt(skipdestroy: false).Value)
+                return new KsCommandStatus<byte[]>(KsError.errSubsystemNotRunning);
             // Zero or negative lengths are rejected before any shared state is touched, so `new
             // byte[Length]` below always gets a positive size.
             if (Length <= 0)
-                return new KsCommandStatus<byte[]>(KsError.KS_CMD_INVALID_PARAM);
+                return new KsCommandStatus<byte[]>(KsError.errWrongParameter);
             // The `lock` keeps threads of this process from interleaving inside the command block.
             // `CmdMutex` does the same across processes that share the block. Both must be held
             // before anything is written.
@@ -122,11 +122,11 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 //First, take ownership of the shared memory
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus<byte[]>(KsError.KS_CMD_LOCK_TIMEOUT);
+                    return new KsCommandStatus<byte[]>(KsError.errLinkBusy);
                 //issue the command
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)KsCommandType.KS_CMD_READ_AXIS_SDO_OBJECT);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctReadAxisSdoObject);
                     // The whole command block is zeroed first, so a field this command does not
                     // write reads as 0 instead of a leftover from an earlier command.
                     byte[] emptyBufer = new byte[APISMemSize];
@@ -172,7 +172,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         //Release the shared memory
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus<byte[]>(KsError.KS_CMD_TIMEOUT);
+                        return new KsCommandStatus<byte[]>(KsError.errTimeout);
                     }
                     // The status is decoded from the command block starting at offset 28. Only
                     // after `Done` is the data at offset 84 read as the reply.
@@ -195,7 +195,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Release the shared memory
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<byte[]>(KsError.KS_CMD_COMM_ERROR);
+                    return new KsCommandStatus<byte[]>(KsError.errFailed);
                 }
             }
         }
@@ -205,19 +205,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsCommandStatus WriteAxisSdoObject(int Index, int ObIndex, int ObSubIndex, bool CompleteAccess, byte[] Value)
         {
-            if (!(bool)SubsystemIsRunningInt(boUseLock: false).Value)
-                return new KsCommandStatus(KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING);
+            if (!(bool)SubsystemIsRunningInt(skipdestroy: false).Value)
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             if (Value == null)
-                return new KsCommandStatus(KsError.KS_CMD_INTERNAL_ERROR);
+                return new KsCommandStatus(KsError.errFailed);
             lock (CmdMemory)
             {
                 //First, take ownership of the shared memory
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.KS_CMD_LOCK_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 //issue the command
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)KsCommandType.KS_CMD_WRITE_AXIS_SDO_OBJECT);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisSdoObject);
                     byte[] emptyBufer = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(emptyBufer, 0, APISMemSize);
@@ -261,7 +261,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         //Release the shared memory
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KS_CMD_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     KsCommandStatus res = new KsCommandStatus(CmdMemory, 28);
                     //Release the shared memory
@@ -272,7 +272,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Release the shared memory
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KS_CMD_COMM_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -287,7 +287,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
             // The returned stream is the same object the methods below lock on. A caller using it
             // directly bypasses that lock.
-            return new KsReturn<Stream>(KsError.KS_CMD_OK, KsMemory);
+            return new KsReturn<Stream>(KsError.errNoError, KsMemory);
         }
         /// <summary>
         /// Write a bit at a specific memory location
@@ -304,13 +304,13 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 //check that we are still running
                 if (KsMemory == null)
-                    return KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING;
+                    return KsError.errSubsystemNotRunning;
                 byte[] buff = new byte[1];
                 //Get the address where to start reading
                 int ReadFromAddress = Offset + (int)Math.Floor(BitOffset / 8.0);
                 //check target address
                 if ((ReadFromAddress < 0) || (ReadFromAddress >= 1048576))
-                    return KsError.KS_CMD_INVALID_PARAM;
+                    return KsError.errWrongParameter;
                 //Get the byte where the bit is
                 KsMemory.Seek(ReadFromAddress, SeekOrigin.Begin);
                 KsMemory.Read(buff, 0, 1);
@@ -327,7 +327,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // The whole byte is written back, so only the chosen bit changes compared with
                 // what was just read.
                 KsMemory.Write(buff, 0, 1);
-                return KsError.KS_CMD_OK;
+                return KsError.errNoError;
             }
         }
         /// <summary>
@@ -342,16 +342,16 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 //check that we are still running
                 if (KsMemory == null)
-                    return KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING;
+                    return KsError.errSubsystemNotRunning;
                 //check target address
                 if ((Offset < 0) || (Offset >= 1048576))
-                    return KsError.KS_CMD_INVALID_PARAM;
+                    return KsError.errWrongParameter;
                 // `GetBytes` on a `short` yields two little-endian bytes. Writing only the first
                 // one stores exactly `Value`.
                 byte[] buff = BitConverter.GetBytes((short)Value);
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
                 KsMemory.Write(buff, 0, 1);
-                return KsError.KS_CMD_OK;
+                return KsError.errNoError;
             }
         }
         /// <summary>
@@ -366,14 +366,14 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 //check that we are still running
                 if (KsMemory == null)
-                    return KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING;
+                    return KsError.errSubsystemNotRunning;
                 //check target address
                 if ((Offset < 0) || (Offset + 1 >= 1048576))
-                    return KsError.KS_CMD_INVALID_PARAM;
+                    return KsError.errWrongParameter;
                 byte[] buff = BitConverter.GetBytes(Value);
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
                 KsMemory.Write(buff, 0, 2);
-                return KsError.KS_CMD_OK;
+                return KsError.errNoError;
             }
         }
         /// <summary>
@@ -388,14 +388,14 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 //check that we are still running
                 if (KsMemory == null)
-                    return KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING;
+                    return KsError.errSubsystemNotRunning;
                 //check target address
                 if ((Offset < 0) || (Offset + 3 >= 1048576))
-                    return KsError.KS_CMD_INVALID_PARAM;
+                    return KsError.errWrongParameter;
                 byte[] buff = BitConverter.GetBytes(Value);
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
                 KsMemory.Write(buff, 0, 4);
-                return KsError.KS_CMD_OK;
+                return KsError.errNoError;
             }
         }
         /// <summary>
@@ -410,14 +410,14 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 //check that we are still running
                 if (KsMemory == null)
-                    return KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING;
+                    return KsError.errSubsystemNotRunning;
                 //check target address
                 if ((Offset < 0) || (Offset + 7 >= 1048576))
-                    return KsError.KS_CMD_INVALID_PARAM;
+                    return KsError.errWrongParameter;
                 byte[] buff = BitConverter.GetBytes(Value);
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
                 KsMemory.Write(buff, 0, 8);
-                return KsError.KS_CMD_OK;
+                return KsError.errNoError;
             }
         }
         /// <summary>
@@ -425,20 +425,20 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         /// <param name="Offset">address in memory where to read</param>
         /// <param name="BitOffset">bit to read (0-7)</param>
-        /// <returns>returns a KsReturn that will contain a bool value if error = KsError.KS_CMD_OK</returns>
+        /// <returns>returns a KsReturn that will contain a bool value if error = KsError.errNoError</returns>
         public KsReturn<bool> ReadMemoryBit(int Offset, int BitOffset)
         {
             lock (KsMemory)
             {
                 //check that we are still running
                 if (KsMemory == null)
-                    return new KsReturn<bool>(KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING);
+                    return new KsReturn<bool>(KsError.errSubsystemNotRunning);
                 byte[] buff = new byte[1];
                 //Get the address where to start reading
                 int ReadFromAddress = Offset + (int)Math.Floor(BitOffset / 8.0);
                 //check target address
                 if ((ReadFromAddress < 0) || (ReadFromAddress >= 1048576))
-                    return new KsReturn<bool>(KsError.KS_CMD_INVALID_PARAM);
+                    return new KsReturn<bool>(KsError.errWrongParameter);
                 //Get the byte where the bit is
                 KsMemory.Seek(ReadFromAddress, SeekOrigin.Begin);
                 KsMemory.Read(buff, 0, 1);
@@ -447,8 +447,8 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // The byte is shifted right so the bit of interest lands in position 0. For
                 // example, 0x20 >> 5 is 1.
                 if (((buff[0] >> BitNo) & 1) == 1)
-                    return new KsReturn<bool>(KsError.KS_CMD_OK,true);
-                return new KsReturn<bool>(KsError.KS_CMD_OK,false);
+                    return new KsReturn<bool>(KsError.errNoError,true);
+                return new KsReturn<bool>(KsError.errNoError,false);
             }
         }
         /// <summary>
@@ -462,14 +462,14 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 //check that we are still running
                 if (KsMemory == null)
-                    return new KsReturn<byte>(KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING);
+                    return new KsReturn<byte>(KsError.errSubsystemNotRunning);
                 //check target address
                 if ((Offset < 0) || (Offset >= 1048576))
-                    return new KsReturn<byte>(KsError.KS_CMD_INVALID_PARAM);
+                    return new KsReturn<byte>(KsError.errWrongParameter);
                 byte[] buff = new byte[8];
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
                 KsMemory.Read(buff, 0, 1);
-                return new KsReturn<byte>(KsError.KS_CMD_OK,buff[0]);
+                return new KsReturn<byte>(KsError.errNoError,buff[0]);
             }
         }
         /// <summary>
@@ -483,16 +483,16 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 //check that we are still running
                 if (KsMemory == null)
-                    return new KsReturn<ushort>(KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING);
+                    return new KsReturn<ushort>(KsError.errSubsystemNotRunning);
                 //check target address
                 if ((Offset < 0) || (Offset + 1 >= 1048576))
-                    return new KsReturn<ushort>(KsError.KS_CMD_INVALID_PARAM);
+                    return new KsReturn<ushort>(KsError.errWrongParameter);
                 // The buffer is larger than the two bytes read. `ToUInt16` only uses the first
                 // two, in little-endian order.
                 byte[] buff = new byte[8];
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
                 KsMemory.Read(buff, 0, 2);
-                return new KsReturn<ushort>(KsError.KS_CMD_OK,BitConverter.ToUInt16(buff, 0));
+                return new KsReturn<ushort>(KsError.errNoError,BitConverter.ToUInt16(buff, 0));
             }
         }
         /// <summary>
@@ -506,14 +506,14 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 //check that we are still running
                 if (KsMemory == null)
-                    return new KsReturn<uint>(KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING);
+                    return new KsReturn<uint>(KsError.errSubsystemNotRunning);
                 //check target address
                 if ((Offset < 0) || (Offset + 3 >= 1048576))
-                    return new KsReturn<uint>(KsError.KS_CMD_INVALID_PARAM);
+                    return new KsReturn<uint>(KsError.errWrongParameter);
                 byte[] buff = new byte[8];
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
                 KsMemory.Read(buff, 0, 4);
-                return new KsReturn<uint>(KsError.KS_CMD_OK,BitConverter.ToUInt32(buff, 0));
+                return new KsReturn<uint>(KsError.errNoError,BitConverter.ToUInt32(buff, 0));
             }
         }
         /// <summary>
@@ -527,14 +527,14 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 //check that we are still running
                 if (KsMemory == null)
-                    return new KsReturn<ulong>(KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING);
+                    return new KsReturn<ulong>(KsError.errSubsystemNotRunning);
                 //check target address
                 if ((Offset < 0) || (Offset + 7 >= 1048576))
-                    return new KsReturn<ulong>(KsError.KS_CMD_INVALID_PARAM);
+                    return new KsReturn<ulong>(KsError.errWrongParameter);
                 byte[] buff = new byte[8];
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
                 KsMemory.Read(buff, 0, 8);
-                return new KsReturn<ulong>(KsError.KS_CMD_OK,BitConverter.ToUInt64(buff, 0));
+                return new KsReturn<ulong>(KsError.errNoError,BitConverter.ToUInt64(buff, 0));
             }
         }
         #endregion
@@ -546,18 +546,18 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError DebugMessage(int Category, KsLogSeverity Severity, string Message, bool AppendValues, long Value0 = 0, long Value1 = 0, double Value2 = 0, double Value3 = 0)
         {
             if (!(bool)SubsystemIsRunningInt(false).Value)
-                return KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
             if (Message == null)
-                return KsError.KS_CMD_INTERNAL_ERROR;
+                return KsError.errFailed;
             lock (CmdMemory)
             {
                 //First, take ownership of the shared memory
                 if (!CmdMutex.WaitOne(1000))
-                    return KsError.KS_CMD_LOCK_TIMEOUT;
+                    return KsError.errLinkBusy;
                 //issue the command
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)KsCommandType.KS_CMD_DEBUG_MESSAGE);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctDebugMessage);
                     byte[] emptyBufer = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(emptyBufer, 0, APISMemSize);
@@ -605,7 +605,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         //Release the shared memory
                         CmdMutex.ReleaseMutex();
-                        return KsError.KS_CMD_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     // These commands return only an error code, read as an `int` from offset 4 of
                     // the block.
@@ -622,7 +622,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Release the shared memory
                     CmdMutex.ReleaseMutex();
-                    return KsError.KS_CMD_COMM_ERROR;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -633,16 +633,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError SetCategoryName(int Category, string Name)
         {
             if (!(bool)SubsystemIsRunningInt(false).Value)
-                return KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
             lock (CmdMemory)
             {
                 //First, take ownership of the shared memory
                 if (!CmdMutex.WaitOne(1000))
-                    return KsError.KS_CMD_LOCK_TIMEOUT;
+                    return KsError.errLinkBusy;
                 //issue the command
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)KsCommandType.KS_CMD_SET_CATEGORY_NAME);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctSetCategoryName);
                     byte[] emptyBufer = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(emptyBufer, 0, APISMemSize);
@@ -662,7 +662,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         //Release the shared memory
                         CmdMutex.ReleaseMutex();
-                        return KsError.KS_CMD_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     CmdMemory.Seek(4, SeekOrigin.Begin);
                     buffer = new byte[4];
@@ -676,7 +676,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Release the shared memory
                     CmdMutex.ReleaseMutex();
-                    return KsError.KS_CMD_COMM_ERROR;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -687,16 +687,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<string> GetCategoryName(int Category)
         {
             if (!(bool)SubsystemIsRunningInt(false).Value)
-                return new KsReturn<string>(KsError.KS_CMD_SUBSYSTEM_NOT_RUNNING);
+                return new KsReturn<string>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 //First, take ownership of the shared memory
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsReturn<string>(KsError.KS_CMD_LOCK_TIMEOUT);
+                    return new KsReturn<string>(KsError.errLinkBusy);
                 //issue the command
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)KsCommandType.KS_CMD_GET_CATEGORY_NAME);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctGetCategoryName);
                     byte[] emptyBufer = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(emptyBufer, 0, APISMemSize);
@@ -713,7 +713,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         //Release the shared memory
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<string>(KsError.KS_CMD_TIMEOUT);
+                        return new KsReturn<string>(KsError.errTimeout);
                     }
                     CmdMemory.Seek(12, SeekOrigin.Begin);
                     buffer = new byte[64];
@@ -738,7 +738,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Console.WriteLine(e.StackTrace);
                     //Release the shared memory
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<string>(KsError.KS_CMD_COMM_ERROR);
+                    return new KsReturn<string>(KsError.errFailed);
                 }
             }
         }

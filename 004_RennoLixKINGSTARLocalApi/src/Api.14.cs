@@ -24,19 +24,19 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Name is null or too long.
             if (!this.SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<UserVariable>(KsError._4098_KS_SUBSYSTEM_NOT_RUNNING);
+                return new KsReturn<UserVariable>(KsError.errSubsystemNotRunning);
             }
 
             if (Name == null)
             {
-                return new KsReturn<UserVariable>(KsError._8207_KS_INVALID_ARGUMENT);
+                return new KsReturn<UserVariable>(KsError.errNullParameter);
             }
 
             // 64 UTF-16 characters take 128 bytes, which fill offsets 16 to 143 and end just
             // before FolderSize at 144. A longer name would overwrite FolderSize.
             if (Name.Length > 64)
             {
-                return new KsReturn<UserVariable>(KsError._4097_KS_VARIABLE_NAME_TOO_LONG);
+                return new KsReturn<UserVariable>(KsError.errWrongParameter);
             }
 
             // Held across the whole exchange and the mapping lookup, so two callers cannot both
@@ -52,7 +52,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     ParentId = Parent.Id;
                 }
 
-                KsReturn<UserVariable> ksRet = LockExecute<KsReturn<UserVariable>>(KsFunctions.KS_FUNCTION_ADD_VARIABLE,
+                KsReturn<UserVariable> ksRet = LockExecute<KsReturn<UserVariable>>(KsFunctions.fctAddVariable,
                                                  new Action(() =>
                                                  {
                                                      // Command block layout used here: name at 16, folder
@@ -80,7 +80,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                                                      Var.Id = BitConverter.ToUInt64(GetParam(offset, 8), 0);
                                                      offset.Offset = 156;
                                                      Var.Offset = BitConverter.ToInt32(GetParam(offset, 4), 0);
-                                                     return new KsReturn<UserVariable>(KsError._0_KS_ERR_OK, Var);
+                                                     return new KsReturn<UserVariable>(KsError.errNoError, Var);
                                                  }),
 
                                                  new Func<KsError, KsReturn<UserVariable>>((KsError ksErr) =>
@@ -90,7 +90,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 // A mapping is only opened after the real-time side accepts the call, so a failed
                 // add leaves VarMemories unchanged.
-                if ((ksRet.ErrorId == KsError._0_KS_ERR_OK) && (ksRet.Value != null))
+                if ((ksRet.ErrorId == KsError.errNoError) && (ksRet.Value != null))
                 {
                     Stream stream = null;
                     try
@@ -125,7 +125,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         {
                             // The variable already exists on the real-time side at this point, but
                             // the caller gets only the error and no handle to it.
-                            return new KsReturn<UserVariable>(KsError._8197_KS_VARIABLE_MAPPING);
+                            return new KsReturn<UserVariable>(KsError.errVariableUnavailable);
                         }
                     }
                     // All variables under one parent share this one stream. Its lifetime belongs
@@ -145,19 +145,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!this.SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<UserVariable>(KsError._4098_KS_SUBSYSTEM_NOT_RUNNING);
+                return new KsReturn<UserVariable>(KsError.errSubsystemNotRunning);
             }
 
             if (Name == null)
             {
-                return new KsReturn<UserVariable>(KsError._8207_KS_INVALID_ARGUMENT);
+                return new KsReturn<UserVariable>(KsError.errNullParameter);
             }
 
             // Keeps the name within the 128-byte slot at offset 16, the same limit as in
             // AddVariable.
             if (Name.Length > 64)
             {
-                return new KsReturn<UserVariable>(KsError._4097_KS_VARIABLE_NAME_TOO_LONG);
+                return new KsReturn<UserVariable>(KsError.errWrongParameter);
             }
 
             lock (this.VarMemories)
@@ -168,7 +168,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     ParentId = Parent.Id;
                 }
-                KsReturn<UserVariable> ksRet = LockExecute<KsReturn<UserVariable>>(KsFunctions.KS_FUNCTION_GET_VARIABLE,
+                KsReturn<UserVariable> ksRet = LockExecute<KsReturn<UserVariable>>(KsFunctions.fctGetVariable,
                                                  new Action(() =>
                                                  {
                                                      offset.Offset = 16;
@@ -190,7 +190,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                                                      offset.Offset = 152;
                                                      Var.Type = (KsLogDataType)BitConverter.ToInt32(GetParam(offset, 4), 0);
                                                      Var.Offset = BitConverter.ToInt32(GetParam(offset, 4), 0);
-                                                     return new KsReturn<UserVariable>(KsError._0_KS_ERR_OK, Var);
+                                                     return new KsReturn<UserVariable>(KsError.errNoError, Var);
                                                  }),
 
                                                  new Func<KsError, KsReturn<UserVariable>>((KsError ksErr) =>
@@ -198,7 +198,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                                                      return new KsReturn<UserVariable>(ksErr);
                                                  }));
 
-                if ((ksRet.ErrorId == KsError._0_KS_ERR_OK) && (ksRet.Value != null))
+                if ((ksRet.ErrorId == KsError.errNoError) && (ksRet.Value != null))
                 {
                     Stream stream = null;
                     try
@@ -223,7 +223,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         }
                         catch
                         {
-                            return new KsReturn<UserVariable>(KsError._8197_KS_VARIABLE_MAPPING);
+                            return new KsReturn<UserVariable>(KsError.errVariableUnavailable);
                         }
                     }
                     ksRet.Value.Memory = stream;
@@ -243,11 +243,11 @@ namespace RennoLix.KINGSTAR.Local.Api
             // even when the subsystem is stopped.
             if (Variable == null)
             {
-                return KsError._4096_KS_INVALID_HANDLE;
+                return KsError.errNullParameter;
             }
             if (!this.SubsystemIsRunningInt(false).Value)
             {
-                return KsError._4098_KS_SUBSYSTEM_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
             }
 
             // Taken in the order VarMemories, then CmdMemory, the same order as CleanupVariable.
@@ -260,11 +260,11 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // stuck peer from hanging the caller.
                     if (!this.CmdMutex.WaitOne(1000))
                     {
-                        return KsError._4099_KS_NOT_ACCESSIBLE;
+                        return KsError.errLinkBusy;
                     }
 
                     KsError CmdErrorId;
-                    byte[] bs = BitConverter.GetBytes((int)KsFunctions.KS_FUNCTION_DEL_VARIABLE);
+                    byte[] bs = BitConverter.GetBytes((int)KsFunctions.fctRemoveVariable);
                     byte[] bs2 = new byte[this.APISMemSize];
                     try
                     {
@@ -288,7 +288,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         if (!this.CmdAckEvt.WaitOne(10000))
                         {
                             this.CmdMutex.ReleaseMutex();
-                            return KsError._4105_KS_TIMEOUT;
+                            return KsError.errTimeout;
                         }
 
                         this.CmdMemory.Seek(4, SeekOrigin.Begin);
@@ -297,7 +297,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // A failed delete returns at once and skips the recalculation, so mappings
                         // stay as they were.
                         CmdErrorId = (KsError)BitConverter.ToInt32(bs, 0);
-                        if (CmdErrorId != KsError._0_KS_ERR_OK)
+                        if (CmdErrorId != KsError.errNoError)
                         {
                             this.CmdMutex.ReleaseMutex();
                             return CmdErrorId;
@@ -306,15 +306,15 @@ namespace RennoLix.KINGSTAR.Local.Api
                     catch
                     {
                         this.CmdMutex.ReleaseMutex();
-                        return KsError._8207_KS_INVALID_ARGUMENT;
+                        return KsError.errNullParameter;
                     }
                     try
                     {
                         // Only deleting a folder can remove a shared-memory level, so plain
                         // variables skip the second command.
-                        if (Variable.Type == KsLogDataType._11_KS_VAR_FOLDER)
+                        if (Variable.Type == KsLogDataType.logDirectory)
                         {
-                            bs = BitConverter.GetBytes((int)KsFunctions.KS_FUNCTION_RECALC_VARIABLES);
+                            bs = BitConverter.GetBytes((int)KsFunctions.fctGetDirectories);
                             this.CmdMemory.Seek(0, SeekOrigin.Begin);
                             this.CmdMemory.Write(bs2, 0, this.APISMemSize);
                             this.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -325,12 +325,12 @@ namespace RennoLix.KINGSTAR.Local.Api
                             if (!this.CmdAckEvt.WaitOne(10000))
                             {
                                 this.CmdMutex.ReleaseMutex();
-                                return KsError._4105_KS_TIMEOUT;
+                                return KsError.errTimeout;
                             }
 
                             this.CmdMemory.Seek(4, SeekOrigin.Begin);
                             this.CmdMemory.Read(bs, 0, 4);
-                            if (BitConverter.ToInt32(bs, 0) == (int)KsError._0_KS_ERR_OK)
+                            if (BitConverter.ToInt32(bs, 0) == (int)KsError.errNoError)
                             {
                                 this.CmdMemory.Seek(8, SeekOrigin.Begin);
                                 this.CmdMemory.Read(bs, 0, 4);
@@ -417,7 +417,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     try
                     {
-                        byte[] bs = BitConverter.GetBytes((int)KsFunctions.KS_FUNCTION_RECALC_VARIABLES);
+                        byte[] bs = BitConverter.GetBytes((int)KsFunctions.fctGetDirectories);
                         byte[] bs2 = new byte[this.APISMemSize];
                         this.CmdMemory.Seek(0, SeekOrigin.Begin);
                         // As in RemoveVariable, the block is cleared first so old arguments are
@@ -436,7 +436,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                         this.CmdMemory.Seek(4, SeekOrigin.Begin);
                         this.CmdMemory.Read(bs, 0, 4);
-                        if (BitConverter.ToInt32(bs, 0) == (int)KsError._0_KS_ERR_OK)
+                        if (BitConverter.ToInt32(bs, 0) == (int)KsError.errNoError)
                         {
                             this.CmdMemory.Seek(8, SeekOrigin.Begin);
                             this.CmdMemory.Read(bs, 0, 4);
@@ -531,7 +531,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!this.SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<UserVariable[]>(KsError._4098_KS_SUBSYSTEM_NOT_RUNNING);
+                return new KsReturn<UserVariable[]>(KsError.errSubsystemNotRunning);
             }
 
             lock (this.VarMemories)
@@ -542,7 +542,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     ParentId = Parent.Id;
                 }
-                KsReturn<UserVariable[]> ksRet = LockExecute<KsReturn<UserVariable[]>>(KsFunctions.KS_FUNCTION_GET_VARIABLES,
+                KsReturn<UserVariable[]> ksRet = LockExecute<KsReturn<UserVariable[]>>(KsFunctions.fctGetVariables,
                                                  new Action(() =>
                                                  {
                                                      // Written at offset 0 before the offset is moved to
@@ -581,7 +581,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                                                          vars[i].ParentId = ParentId;
                                                      }
 
-                                                     return new KsReturn<UserVariable[]>(KsError._0_KS_ERR_OK, vars);
+                                                     return new KsReturn<UserVariable[]>(KsError.errNoError, vars);
                                                  }),
 
                                                  new Func<KsError, KsReturn<UserVariable[]>>((KsError ksErr) =>
@@ -591,7 +591,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 // An empty list still opens the mapping, so even a level with no variables may
                 // report a mapping error.
-                if ((ksRet.ErrorId == KsError._0_KS_ERR_OK) && (ksRet.Value != null))
+                if ((ksRet.ErrorId == KsError.errNoError) && (ksRet.Value != null))
                 {
                     Stream stream = null;
                     try
@@ -617,7 +617,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         }
                         catch
                         {
-                            return new KsReturn<UserVariable[]>(KsError._8197_KS_VARIABLE_MAPPING);
+                            return new KsReturn<UserVariable[]>(KsError.errVariableUnavailable);
                         }
                     }
                     // Every entry shares the one stream for this parent level.
@@ -639,7 +639,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             MemoryOffset offset = new MemoryOffset();
 
-            return LockExecute<KsError>(KsFunctions.KS_FUNCTION_TRIGGER_SET,
+            return LockExecute<KsError>(KsFunctions.fctSetTrigger,
                                          new Action(() =>
                                          {
                                              // Fields are written one after another with no change
@@ -661,7 +661,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                                          }),
                                          new Func<KsError>(() =>
                                          {
-                                             return KsError._0_KS_ERR_OK;
+                                             return KsError.errNoError;
                                          }),
                                          new Func<KsError, KsError>((KsError ksErr) =>
                                          {
@@ -673,7 +673,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             MemoryOffset offset = new MemoryOffset();
 
-            return LockExecute<KsReturn<McTriggerSource>>(KsFunctions.KS_FUNCTION_TRIGGER_GET,
+            return LockExecute<KsReturn<McTriggerSource>>(KsFunctions.fctGetTrigger,
                                          new Action(() =>
                                          {
                                              // The index goes in first, at offset 0. The reply is
@@ -694,7 +694,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                                              value.SourceBitOffset = BitConverter.ToInt32(GetParam(offset, 4), 0);
                                              value.DataType = (KsLogDataType)BitConverter.ToInt32(GetParam(offset, 4), 0);
                                              value.Variable = (McTriggerVariableType)BitConverter.ToInt32(GetParam(offset, 4), 0);
-                                             return new KsReturn<McTriggerSource>(KsError._0_KS_ERR_OK, value);
+                                             return new KsReturn<McTriggerSource>(KsError.errNoError, value);
                                          }),
                                          new Func<KsError, KsReturn<McTriggerSource>>((KsError ksErr) =>
                                          {
@@ -710,7 +710,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             MemoryOffset offset = new MemoryOffset();
 
-            return LockExecute<KsReturn<IList<McTriggerSource>>>(KsFunctions.KS_FUNCTION_TRIGGERS_GET,
+            return LockExecute<KsReturn<IList<McTriggerSource>>>(KsFunctions.fctGetTriggers,
                                          new Action(() =>
                                          {
                                          }),
@@ -735,7 +735,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                                                  values[i].Variable = (McTriggerVariableType)BitConverter.ToInt32(GetParam(offset, 4), 0);
                                              }
 
-                                             return new KsReturn<IList<McTriggerSource>>(KsError._0_KS_ERR_OK, values);
+                                             return new KsReturn<IList<McTriggerSource>>(KsError.errNoError, values);
                                          }),
                                          new Func<KsError, KsReturn<IList<McTriggerSource>>>((KsError ksErr) =>
                                          {

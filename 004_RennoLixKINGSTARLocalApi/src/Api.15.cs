@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.RTX64.RTAPI.IO;
-using Ipc;
 using Timeout = System.Threading.Timeout;
 
 namespace RennoLix.KINGSTAR.Local.Api
@@ -14,7 +13,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// Shared memories for user variables, keyed by parent id; ReadVariable and WriteVariable
         /// lock on this list while looking up and using an entry.
         /// </summary>
-        internal IList<KeyValuePair<ulong, RTSharedMemory>> VarMemories;
+        internal IList<KeyValuePair<ulong, RTSharedMemory>> VarMemories = new List<KeyValuePair<ulong, RTSharedMemory>>();
         internal EthercatState RequestedState;
     }
 }

@@ -3,9 +3,6 @@ using System.Linq;
 using System.Text;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.KINGSTAR.Core;
-using RennoLix.KINGSTAR.Local.Core;
-using RennoLix.RTX64.Win32API;
 using Action = System.Action;
 
 namespace RennoLix.KINGSTAR.Local.Api
@@ -15,98 +12,98 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableActualTorque(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ENABLE_ACTUAL_TORQUE, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctEnableActualTorque, () =>
                 {
                     // The flag is sent as a 4-byte integer, 1 or 0, not as a one-byte bool, so the
                     // controller reads a full int.
                     SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
-                }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+                }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError EnableActualCurrent(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ENABLE_ACTUAL_CURRENT, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctEnableActualCurrent, () =>
                 {
                     SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
-                }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+                }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError EnableSecondEncoder(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ENABLE_SECOND_ENCODER, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctEnableSecondEncoder, () =>
                 {
                     SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
-                }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+                }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError EnableFollowingError(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ENABLE_FOLLOWING_ERROR, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctEnableFollowingError, () =>
                 {
                     SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
-                }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+                }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError EnableTouchProbe(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ENABLE_TOUCH_PROBE, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctEnableTouchProbe, () =>
                 {
                     SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
-                }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+                }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
 
         public KsError EnableTorqueOffset(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ENABLE_TORQUE_OFFSET, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctEnableTorqueOffset, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
-            }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+            }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
 
         public KsError EnableSynchronizedControlMode(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ENABLE_SYNCHRONIZED_CONTROL_MODE, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctEnableSynchronizedControlMode, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
-            }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+            }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError EnableProfilePosition(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ENABLE_PROFILE_POSITION, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctEnableProfilePosition, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
-            }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+            }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError EnableMaxTorque(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ENABLE_MAX_TORQUE, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctEnableMaxTorque, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
-            }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+            }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError EnableMaxCurrent(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ENABLE_MAX_CURRENT, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctEnableMaxCurrent, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
-            }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+            }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
 
         public KsReturn<int> GetConfiguredModuleCount()
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_GET_CONFIGURED_MODULE_COUNT, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctGetConfiguredModuleCount, () =>
             {
             }, () =>
             {
                 // The count is read back as a 4-byte integer after the call succeeds. On failure
                 // the error is returned with no value.
-                return new KsReturn<int>(KsError.NONE, BitConverter.ToInt32(GetParam(offset, 4), 0));
+                return new KsReturn<int>(KsError.errNoError, BitConverter.ToInt32(GetParam(offset, 4), 0));
             }, ksErr =>
             {
                 return new KsReturn<int>(ksErr);
@@ -116,14 +113,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (Configuration == null)
             {
-                return KsError.KSERR_INVALID_PARAM;
+                return KsError.errNullParameter;
             }
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
             // The value written third in every AddModuleConfiguration overload tells the layouts
             // apart, because all overloads share one function code: 0 modular device, 1 IO-Link, 2
             // CANopen, 3 bridge terminal, 4 device description, 5 safety. Keep these values unique
             // and in the same position.
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ADD_MODULE_CONFIGURATION, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
             {
                 // A null RxPdos, TxPdos or SdoCommands array throws NullReferenceException inside
                 // the lambda instead of returning KSERR_INVALID_PARAM. Only the Configuration
@@ -201,16 +198,16 @@ namespace RennoLix.KINGSTAR.Local.Api
                     }
                     SetParam(offset, data);
                 }
-            }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+            }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError AddModuleConfiguration(EcatMdpSetting Configuration)
         {
             if (Configuration == null)
             {
-                return KsError.KSERR_INVALID_PARAM;
+                return KsError.errNullParameter;
             }
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ADD_MODULE_CONFIGURATION, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Configuration.SlaveId));
                 SetParam(offset, BitConverter.GetBytes(Configuration.Slot));
@@ -236,16 +233,16 @@ namespace RennoLix.KINGSTAR.Local.Api
                     }
                     SetParam(offset, data);
                 }
-            }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+            }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError AddModuleConfiguration(IoLinkSetting Configuration)
         {
             if (Configuration == null)
             {
-                return KsError.KSERR_INVALID_PARAM;
+                return KsError.errNullParameter;
             }
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ADD_MODULE_CONFIGURATION, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Configuration.SlaveId));
                 SetParam(offset, BitConverter.GetBytes(Configuration.Slot));
@@ -266,16 +263,16 @@ namespace RennoLix.KINGSTAR.Local.Api
                 data[10] = BitConverter.GetBytes(Configuration.OutputLength)[2];
                 data[11] = BitConverter.GetBytes(Configuration.OutputLength)[3];
                 SetParam(offset, data);
-            }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+            }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError AddModuleConfiguration(El6695Setting Configuration)
         {
             if (Configuration == null)
             {
-                return KsError.KSERR_INVALID_PARAM;
+                return KsError.errNullParameter;
             }
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ADD_MODULE_CONFIGURATION, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Configuration.SlaveId));
                 // In this layout Pdo takes the second slot, where other layouts put Slot or CanId.
@@ -285,16 +282,16 @@ namespace RennoLix.KINGSTAR.Local.Api
                 SetParam(offset, BitConverter.GetBytes(Configuration.OutputLength));
                 // ForceDownload is sent as a 4-byte integer, 1 or 0.
                 SetParam(offset, BitConverter.GetBytes(Configuration.ForceDownload ? 1 : 0));
-            }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+            }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError AddModuleConfiguration(EsiSetting Configuration)
         {
             if (Configuration == null)
             {
-                return KsError.KSERR_INVALID_PARAM;
+                return KsError.errNullParameter;
             }
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ADD_MODULE_CONFIGURATION, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Configuration.SlaveId));
                 // The length is the character count. Encoding.ASCII writes one byte per character
@@ -305,16 +302,16 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // The name is written without a terminating zero byte, so the controller relies on
                 // the length written above.
                 SetParam(offset, Encoding.ASCII.GetBytes(Configuration.DeviceName));
-            }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+            }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
         public KsError AddModuleConfiguration(SafetySetting Configuration)
         {
             if (Configuration == null)
             {
-                return KsError.KSERR_INVALID_PARAM;
+                return KsError.errNullParameter;
             }
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)ApiParamsLocalFunc.SLV_API_ADD_MODULE_CONFIGURATION, () =>
+            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Configuration.SlaveId));
                 // Type is written as its underlying int value, so reordering that enum changes
@@ -328,7 +325,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 SetParam(offset, BitConverter.GetBytes(Configuration.SafetyOutputLength));
                 SetParam(offset, BitConverter.GetBytes(Configuration.StandardInputLength));
                 SetParam(offset, BitConverter.GetBytes(Configuration.StandardOutputLength));
-            }, () => { return KsError.NONE; }, ksErr => { return ksErr; });
+            }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
         }
     }
 }

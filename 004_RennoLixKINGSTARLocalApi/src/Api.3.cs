@@ -19,7 +19,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Checked before any lock is taken so a stopped subsystem fails fast.
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<ModuleConfiguration>(KsError.NOT_RUNNING);
+                return new KsReturn<ModuleConfiguration>(KsError.errSubsystemNotRunning);
             }
 
             lock (CmdMemory)
@@ -27,12 +27,12 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // Gives up after one second so a stuck peer cannot hang the caller.
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<ModuleConfiguration>(KsError.RESOURCE_BUSY);
+                    return new KsReturn<ModuleConfiguration>(KsError.errLinkBusy);
                 }
 
                 try
                 {
-                    byte[] Cmd = BitConverter.GetBytes((int)KsFunctions.GET_MODULE_CONFIGURATION);
+                    byte[] Cmd = BitConverter.GetBytes((int)KsFunctions.fctGetModuleConfiguration);
                     // The whole block is zeroed first so no fields from an earlier command leak
                     // into this one.
                     byte[] Reset = new byte[APISMemSize];
@@ -58,7 +58,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<ModuleConfiguration>(KsError.COMMAND_TIMEOUT);
+                        return new KsReturn<ModuleConfiguration>(KsError.errTimeout);
                     }
 
                     // The configuration type is at byte 20 and decides how every other field is
@@ -71,7 +71,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     int SdoCommandCount = 0;
                     switch ((KsConfigurationType)BitConverter.ToInt32(Cmd, 0))
                     {
-                        case KsConfigurationType.CAN_OPEN_CFG:
+                        case KsConfigurationType.configCANopen:
                             config = new CanOpenSetting();
                             CmdMemory.Seek(12, SeekOrigin.Begin);
                             CmdMemory.Read(Cmd, 0, 4);
@@ -160,7 +160,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                                 (config as CanOpenSetting).SdoCommands[i] = command;
                             }
                             break;
-                        case KsConfigurationType.EL6695_CFG:
+                        case KsConfigurationType.configEl6695:
                             config = new El6695Setting();
                             CmdMemory.Seek(12, SeekOrigin.Begin);
                             CmdMemory.Read(Cmd, 0, 4);
@@ -178,7 +178,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                             CmdMemory.Read(Cmd, 0, 4);
                             (config as El6695Setting).OutputLength = BitConverter.ToInt32(Cmd, 0);
                             break;
-                        case KsConfigurationType.ESI_CFG:
+                        case KsConfigurationType.configEsi:
                             config = new EsiSetting();
                             CmdMemory.Seek(12, SeekOrigin.Begin);
                             CmdMemory.Read(Cmd, 0, 4);
@@ -195,7 +195,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                             CmdMemory.Read(Name, 0, Size);
                             (config as EsiSetting).DeviceName = new string(System.Text.Encoding.ASCII.GetChars(Name)).Trim('\0');
                             break;
-                        case KsConfigurationType.ECAT_MDP_CFG:
+                        case KsConfigurationType.configEtherCAT:
                             config = new EcatMdpSetting();
                             CmdMemory.Seek(12, SeekOrigin.Begin);
                             CmdMemory.Read(Cmd, 0, 4);
@@ -237,7 +237,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                                 (config as EcatMdpSetting).SdoCommands[i] = command;
                             }
                             break;
-                        case KsConfigurationType.IO_LINK:
+                        case KsConfigurationType.configIoLink:
                             config = new IoLinkSetting();
                             CmdMemory.Seek(12, SeekOrigin.Begin);
                             CmdMemory.Read(Cmd, 0, 4);
@@ -261,7 +261,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                             CmdMemory.Read(Cmd, 0, 4);
                             (config as IoLinkSetting).OutputLength = BitConverter.ToInt32(Cmd, 0);
                             break;
-                        case KsConfigurationType.ECAT_FSOE:
+                        case KsConfigurationType.configSafety:
                             config = new SafetySetting();
                             CmdMemory.Seek(12, SeekOrigin.Begin);
                             CmdMemory.Read(Cmd, 0, 4);
@@ -302,7 +302,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<ModuleConfiguration>(KsError.COMMAND_INSUFFICIENT_API_MEM);
+                    return new KsReturn<ModuleConfiguration>(KsError.errFailed);
                 }
             }
         }
@@ -312,14 +312,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError RemoveModuleConfiguration(int ConfigurationIndex)
         {
             MemoryOffset offset = new MemoryOffset();
-            return LockExecute((KsFunctions.REMOVE_MODULE_CONFIGURATION),
+            return LockExecute((KsFunctions.fctRemoveModuleConfiguration),
                 () =>
                 {
                     SetParam(offset, BitConverter.GetBytes(ConfigurationIndex));
                 },
                 () =>
                 {
-                    return KsError.NONE;
+                    return KsError.errNoError;
                 },
                 ksErr =>
                 {
@@ -332,22 +332,22 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<int> GetConfiguredIoCount()
         {
             MemoryOffset offset = new MemoryOffset();
-            return LockExecute(KsFunctions.GET_CONFIGURED_IO_COUNT,
+            return LockExecute(KsFunctions.fctGetConfiguredIoCount,
                 () => { },
-                () => { return new KsReturn<int>(KsError.NONE, BitConverter.ToInt32(GetParam(offset, 4), 0)); },
+                () => { return new KsReturn<int>(KsError.errNoError, BitConverter.ToInt32(GetParam(offset, 4), 0)); },
                 ksErr => { return new KsReturn<int>(ksErr); });
         }
         public KsError SetConfiguredIoCount(int Count)
         {
             MemoryOffset offset = new MemoryOffset();
-            return LockExecute(KsFunctions.SET_CONFIGURED_IO_COUNT,
+            return LockExecute(KsFunctions.fctSetConfiguredIoCount,
                 () =>
                 {
                     SetParam(offset, BitConverter.GetBytes(Count));
                 },
                 () =>
                 {
-                    return KsError.NONE;
+                    return KsError.errNoError;
                 },
                 ksErr =>
                 {
@@ -362,19 +362,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return KsError.NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
             }
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return KsError.RESOURCE_BUSY;
+                    return KsError.errLinkBusy;
                 }
 
                 try
                 {
-                    byte[] Cmd = BitConverter.GetBytes((int)KsFunctions.CONFIGURE_IO);
+                    byte[] Cmd = BitConverter.GetBytes((int)KsFunctions.fctConfigureIo);
                     byte[] Reset = new byte[APISMemSize];
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -457,7 +457,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.COMMAND_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     CmdMemory.Seek(4, SeekOrigin.Begin);
@@ -471,7 +471,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.COMMAND_INSUFFICIENT_API_MEM;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -482,22 +482,22 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<int> GetConfiguredAxesCount()
         {
             MemoryOffset offset = new MemoryOffset();
-            return LockExecute(KsFunctions.GET_CONFIGURED_AXES_COUNT,
+            return LockExecute(KsFunctions.fctGetConfiguredAxesCount,
                 () => { },
-                () => { return new KsReturn<int>(KsError.NONE, BitConverter.ToInt32(GetParam(offset, 4), 0)); },
+                () => { return new KsReturn<int>(KsError.errNoError, BitConverter.ToInt32(GetParam(offset, 4), 0)); },
                 ksErr => { return new KsReturn<int>(ksErr); });
         }
         public KsError SetConfiguredAxesCount(int Count)
         {
             MemoryOffset offset = new MemoryOffset();
-            return LockExecute(KsFunctions.SET_CONFIGURED_AXES_COUNT,
+            return LockExecute(KsFunctions.fctSetConfiguredAxesCount,
                 () =>
                 {
                     SetParam(offset, BitConverter.GetBytes(Count));
                 },
                 () =>
                 {
-                    return KsError.NONE;
+                    return KsError.errNoError;
                 },
                 ksErr =>
                 {

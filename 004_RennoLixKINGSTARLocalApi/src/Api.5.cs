@@ -26,9 +26,9 @@ namespace RennoLix.KINGSTAR.Local.Api
             // The subsystem check comes before any wait, so a stopped subsystem fails fast instead
             // of spending the one-second mutex timeout.
             if (SubsystemIsRunningInt(false).Value == false)
-                return KsError.ERROR_API_SUBSYSTEM_IS_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
             if (Status == null && Diagnostics == null)
-                return KsError.ERROR_API_BAD_POINTER;
+                return KsError.errNullParameter;
 
             // The lock serializes threads in this process that share the CmdMemory stream
             // position. CmdMutex serializes every process that uses the same shared area. Both are
@@ -41,18 +41,18 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // If WaitOne throws, for example because the mutex was abandoned or closed,
                     // the subsystem is treated as gone rather than surfacing an exception.
                     if (CmdMutex.WaitOne(1000) == false)
-                        return KsError.ERROR_API_TIMEOUT_ON_MUTEX;
+                        return KsError.errLinkBusy;
                 }
                 catch
                 {
-                    return KsError.ERROR_API_SUBSYSTEM_IS_NOT_RUNNING;
+                    return KsError.errSubsystemNotRunning;
                 }
 
 
                 // Set the function
                 try
                 {
-                    byte[] buf = BitConverter.GetBytes((int)KsFunctions.KS_FUNC_GET_STATUS_EX);
+                    byte[] buf = BitConverter.GetBytes((int)KsFunctions.fctGetStatusEx);
                     // The whole area is zeroed before the function code is written. Any field the
                     // subsystem leaves unwritten then reads back as 0, not as data left over from
                     // an earlier command.
@@ -77,7 +77,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // On an ACK timeout the mutex is still released, otherwise every later
                         // command from any process would fail on the mutex wait.
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERROR_API_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     // Get the result
@@ -85,7 +85,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The reply keeps the function code at byte 0 and the KsError result at byte
                     // 4. Payload fields are only meaningful when that result is KSSV_NO_ERROR.
                     CmdMemory.Read(buf, 0, 4);
-                    if (BitConverter.ToInt32(buf, 0) != (int)KsError.KSSV_NO_ERROR)
+                    if (BitConverter.ToInt32(buf, 0) != (int)KsError.errNoError)
                     {
                         CmdMutex.ReleaseMutex();
                         return (KsError)BitConverter.ToInt32(buf, 0);
@@ -450,14 +450,14 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // mapped size, still releases the mutex. It is reported as a generic internal
                     // error.
                     CmdMutex.ReleaseMutex();
-                    return KsError.KSSV_INTERNAL_EXCEPTION_ERROR;
+                    return KsError.errFailed;
                 }
             }
         }
 
         public KsError RegisterCallback()
         {
-            return KsError.ERROR_API_FUNC_NOT_IMPLEMENTED;
+            return KsError.errFeatureUnavailable;
         }
 
         /// <summary>
@@ -470,11 +470,11 @@ namespace RennoLix.KINGSTAR.Local.Api
             MemoryOffset offset = new MemoryOffset();
             return
                 LockExecute(
-                    KsFunctions.KS_FUNC_ALIASES_ENABLE,
+                    KsFunctions.fctEnableAliases,
                     () => SetParam(
                         offset,
                         BitConverter.GetBytes(Active ? 1 : 0)),
-                    () => KsError.KSSV_NO_ERROR,
+                    () => KsError.errNoError,
                     ksErr => ksErr);
         }
 
@@ -485,10 +485,10 @@ namespace RennoLix.KINGSTAR.Local.Api
             MemoryOffset offset = new MemoryOffset();
             return
                 LockExecute(
-                    KsFunctions.KS_FUNC_ALIASES_GET_STATUS,
+                    KsFunctions.fctGetAliasesStatus,
                     () => { },
                     () => new KsReturn<bool>(
-                        KsError.KSSV_NO_ERROR,
+                        KsError.errNoError,
                         BitConverter.ToInt32(GetParam(offset, 4), 0) == 1),
                     ksErr => new KsReturn<bool>(ksErr));
         }
@@ -501,12 +501,12 @@ namespace RennoLix.KINGSTAR.Local.Api
             MemoryOffset offset = new MemoryOffset();
             return
                 LockExecute(
-                    KsFunctions.KS_FUNC_GET_DC_SYSTEM_TIME,
+                    KsFunctions.fctGetDCSystemTime,
                     () => SetParam(
                         offset,
                         BitConverter.GetBytes((int)Cycle)),
                     () => new KsReturn<ulong>(
-                        KsError.KSSV_NO_ERROR,
+                        KsError.errNoError,
                         BitConverter.ToUInt64(GetParam(offset, 8), 0)),
                     ksErr => new KsReturn<ulong>(ksErr));
         }
@@ -524,23 +524,23 @@ namespace RennoLix.KINGSTAR.Local.Api
             double Duration)
         {
             if (SubsystemIsRunningInt(false).Value == false)
-                return new KsCommandStatus<int>(KsError.ERROR_API_SUBSYSTEM_IS_NOT_RUNNING);
+                return new KsCommandStatus<int>(KsError.errSubsystemNotRunning);
             // A null channel array is rejected, but an empty one is sent with a channel count of
             // 0.
             if (Channels == null)
-                return new KsCommandStatus<int>(KsError.ERROR_API_BAD_POINTER);
+                return new KsCommandStatus<int>(KsError.errNullParameter);
 
             lock (CmdMemory)
             {
                 // Unlike GetStatusEx, an exception from this wait is not caught here and
                 // propagates to the caller.
                 if (CmdMutex.WaitOne(1000) == false)
-                    return new KsCommandStatus<int>(KsError.ERROR_API_TIMEOUT_ON_MUTEX);
+                    return new KsCommandStatus<int>(KsError.errLinkBusy);
 
                 // Set the function and its parameters
                 try
                 {
-                    byte[] buf = BitConverter.GetBytes((int)KsFunctions.KS_FUNC_LOG_CHANNEL);
+                    byte[] buf = BitConverter.GetBytes((int)KsFunctions.fctLog);
                     byte[] zeroArray = new byte[APISMemSize];
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -607,7 +607,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus<int>(KsError.ERROR_API_TIMEOUT);
+                        return new KsCommandStatus<int>(KsError.errTimeout);
                     }
 
                     // The command status is parsed from byte 36 of the reply. The integer the
@@ -623,7 +623,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<int>(KsError.KSSV_INTERNAL_EXCEPTION_ERROR);
+                    return new KsCommandStatus<int>(KsError.errFailed);
                 }
             }
         }
@@ -635,7 +635,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsCommandStatus<int> StopLog()
         {
-            KsCommandStatus<int> cmd = new KsCommandStatus<int>(KsError.KSSV_NO_ERROR);
+            KsCommandStatus<int> cmd = new KsCommandStatus<int>(KsError.errNoError);
             cmd.Busy = true;
             cmd.Handle = 6;
             cmd.ValueLength = 0;

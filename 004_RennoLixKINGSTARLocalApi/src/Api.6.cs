@@ -177,7 +177,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             var offset = new MemoryOffset();
             // The master reads the parameters in this order, so Enable must come before Timeout.
             // Reordering them, or changing their widths, shifts every later field.
-            return LockExecute<KsError>(KsFunctions.KS_API_SETHEARTBEAT_ID, () =>
+            return LockExecute<KsError>(KsFunctions.fctSetHeartbeat, () =>
             {
                 // Enable goes over as a 4-byte integer, 1 or 0, not as a one-byte bool. For
                 // example, true is written as the bytes 01 00 00 00.
@@ -189,7 +189,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 // This branch runs only when the command was acknowledged. Nothing is read back,
                 // so success is reported directly.
-                return KsError.KS_NO_ERROR;
+                return KsError.errNoError;
             }, ksErr =>
             {
                 // Errors from LockExecute are passed through unchanged.
@@ -210,11 +210,11 @@ namespace RennoLix.KINGSTAR.Local.Api
             var offset = new MemoryOffset();
             // The command carries no parameters. Sending the function id alone resets the timer,
             // so the setup callback is left empty.
-            return LockExecute<KsError>(KsFunctions.KS_API_PULSEHEARTBEAT_ID, () =>
+            return LockExecute<KsError>(KsFunctions.fctPulseHeartbeat, () =>
             {
             }, () =>
             {
-                return KsError.KS_NO_ERROR;
+                return KsError.errNoError;
             }, ksErr =>
             {
                 return ksErr;
@@ -232,7 +232,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             ///         <member id="RequestSlaveState">
             /// </snippetAPIData>
             var offset = new MemoryOffset();
-            return LockExecute<KsCommandStatus>(KsFunctions.KS_API_RESTARTSLAVE_ID, () =>
+            return LockExecute<KsCommandStatus>(KsFunctions.fctRestartSlave, () =>
             {
                 // SlaveId is the only parameter. It is written as a 4-byte int.
                 SetParam(offset, BitConverter.GetBytes(SlaveId));
@@ -259,7 +259,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             ///         <member id="GetSlaveById">
             /// </snippetAPIData>
             var offset = new MemoryOffset();
-            return LockExecute<KsCommandStatus>(KsFunctions.KS_API_REQUESTSTATE_ID, () =>
+            return LockExecute<KsCommandStatus>(KsFunctions.fctRequestSlaveState, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(SlaveId));
                 // The enum is sent as its int value, so the master must number EthercatState the
@@ -291,7 +291,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 // Without a running subsystem the shared memory has no peer, so the command fails
                 // before anything is locked or written.
-                return new KsReturn<SlaveStatus>(KsError.KS_RIPSOCKET_ERROR);
+                return new KsReturn<SlaveStatus>(KsError.errSubsystemNotRunning);
             }
             // The monitor only serializes threads in this process. CmdMutex below is the separate
             // lock that guards the shared block against the other side. Both must be held, in this
@@ -302,7 +302,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // there is nothing to undo and no release is needed.
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<SlaveStatus>(KsError.KS_RTX_MUTEX_ERROR);
+                    return new KsReturn<SlaveStatus>(KsError.errLinkBusy);
                 }
 
                 // Every exit path from here must release CmdMutex, including the timeout and catch
@@ -336,7 +336,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<SlaveStatus>(KsError.KS_RTX_TIME_OUT_ERROR);
+                        return new KsReturn<SlaveStatus>(KsError.errTimeout);
                     }
                     // Reply layout: a 64-byte name at bytes 12 to 75, then fixed-width fields from
                     // byte 76 up to 129. Each field is read at its absolute offset, so the order
@@ -438,7 +438,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMutex.ReleaseMutex();
                     // Any exception during the exchange is reported as a client-side error after
                     // the mutex is released.
-                    return new KsReturn<SlaveStatus>(KsError.KS_LOCALAPI_CLIENT_EXCEPTION_ERROR);
+                    return new KsReturn<SlaveStatus>(KsError.errFailed);
                 }
             }
         }
@@ -447,7 +447,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // A new MemoryOffset per call keeps the position of each command independent.
             var offset = new MemoryOffset();
-            return LockExecute<KsCommandStatus<byte[]>>(KsFunctions.KS_API_READSLAVEREGISTER_ID, () =>
+            return LockExecute<KsCommandStatus<byte[]>>(KsFunctions.fctReadSlaveRegister, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(SlaveId));
                 SetParam(offset, BitConverter.GetBytes(Offset));
@@ -466,7 +466,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus WriteSlaveRegister(int SlaveId, int Offset, byte[] Data)
         {
             var offset = new MemoryOffset();
-            return LockExecute<KsCommandStatus<byte[]>>(KsFunctions.KS_API_WRITESLAVEREGISTER_ID, () =>
+            return LockExecute<KsCommandStatus<byte[]>>(KsFunctions.fctWriteSlaveRegister, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(SlaveId));
                 SetParam(offset, BitConverter.GetBytes(Offset));
@@ -493,7 +493,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus<uint> ReadSlaveEEprom(int SlaveId, int Offset)
         {
             var offset = new MemoryOffset();
-            return LockExecute<KsCommandStatus<uint>>(KsFunctions.KS_API_READSLAVEEEPROM_ID, () =>
+            return LockExecute<KsCommandStatus<uint>>(KsFunctions.fctReadSlaveEEprom, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(SlaveId));
                 // Two 4-byte parameters: SlaveId and Offset.
@@ -517,13 +517,13 @@ namespace RennoLix.KINGSTAR.Local.Api
             /// </snippetAPIData>
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return new KsCommandStatus(KsError.KS_RIPSOCKET_ERROR);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.KS_RTX_MUTEX_ERROR);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
@@ -553,7 +553,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KS_RTX_TIME_OUT_ERROR);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The status block starts at byte 20, just past the three 4-byte parameters.
                     KsCommandStatus s = new KsCommandStatus(CmdMemory, 20);
@@ -564,7 +564,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KS_LOCALAPI_CLIENT_EXCEPTION_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -581,13 +581,13 @@ namespace RennoLix.KINGSTAR.Local.Api
             /// </snippetAPIData>
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return new KsCommandStatus<ushort>(KsError.KS_RIPSOCKET_ERROR);
+                return new KsCommandStatus<ushort>(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsCommandStatus<ushort>(KsError.KS_RTX_MUTEX_ERROR);
+                    return new KsCommandStatus<ushort>(KsError.errLinkBusy);
                 }
 
                 try
@@ -610,7 +610,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus<ushort>(KsError.KS_RTX_TIME_OUT_ERROR);
+                        return new KsCommandStatus<ushort>(KsError.errTimeout);
                     }
                     // The status is read from byte 16, and the alias value sits before it at bytes
                     // 12 and 13.
@@ -635,7 +635,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<ushort>(KsError.KS_LOCALAPI_CLIENT_EXCEPTION_ERROR);
+                    return new KsCommandStatus<ushort>(KsError.errFailed);
                 }
             }
         }
@@ -644,13 +644,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return new KsCommandStatus(KsError.KS_RIPSOCKET_ERROR);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.KS_RTX_MUTEX_ERROR);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
@@ -676,7 +676,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KS_RTX_TIME_OUT_ERROR);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The status begins at byte 16, past the SlaveId at 8 and the alias area at
                     // 12.
@@ -688,7 +688,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KS_LOCALAPI_CLIENT_EXCEPTION_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -701,13 +701,13 @@ namespace RennoLix.KINGSTAR.Local.Api
             /// </snippetAPIData>
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return new KsCommandStatus(KsError.KS_RIPSOCKET_ERROR);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.KS_RTX_MUTEX_ERROR);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
@@ -730,7 +730,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KS_RTX_TIME_OUT_ERROR);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // With one 4-byte parameter at byte 8, the status begins at byte 12.
                     KsCommandStatus s = new KsCommandStatus(CmdMemory, 12);
@@ -741,7 +741,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KS_LOCALAPI_CLIENT_EXCEPTION_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -754,13 +754,13 @@ namespace RennoLix.KINGSTAR.Local.Api
             /// </api>
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return new KsCommandStatus(KsError.KS_RIPSOCKET_ERROR);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.KS_RTX_MUTEX_ERROR);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
@@ -782,7 +782,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KS_RTX_TIME_OUT_ERROR);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The status begins at byte 12, immediately after the SlaveId parameter.
                     KsCommandStatus s = new KsCommandStatus(CmdMemory, 12);
@@ -793,7 +793,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KS_LOCALAPI_CLIENT_EXCEPTION_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }

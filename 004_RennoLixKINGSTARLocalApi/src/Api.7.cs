@@ -3,10 +3,7 @@ using System.Text;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.RTX64.RTAPI.Threading;
-using RennoLix.RTX64.RTAPI.Win32;
 using System.ServiceModel;
-using RennoLix.RTX64.RTAPI.DebugLog;
-using RennoLix.RTX64.RTAPI.Exceptions;
 using RennoLix.RTX64.RTAPI;
 using RennoLix.RTX64.RTAPI.IO;
 
@@ -26,7 +23,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // never waits on the mutex or the acknowledge event.
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return KsError.KSERROR_SUBSYSTEM_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
             }
 
             // The lock only orders threads inside this process. The mutex below is taken as well,
@@ -38,7 +35,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // the shared buffer is left exactly as another holder put it.
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSERROR_COULD_NOT_LOCK_MUTEX;
+                    return KsError.errLinkBusy;
                 }
 
                 try
@@ -81,7 +78,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         // The command thread must be busy
                         CmdMutex.ReleaseMutex();
-                        return KsError.KSERROR_API_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
@@ -102,7 +99,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // is released so the command channel does not stay locked.
                     CmdMutex.ReleaseMutex();
 
-                    return KsError.KSERROR_API_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -116,7 +113,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<bool>(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+                return new KsReturn<bool>(KsError.errSubsystemNotRunning);
             }
 
             lock (CmdMemory)
@@ -124,7 +121,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<bool>(KsError.KSERROR_COULD_NOT_LOCK_MUTEX);
+                    return new KsReturn<bool>(KsError.errLinkBusy);
                 }
 
                 try
@@ -154,7 +151,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         // The command thread must be busy
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<bool>(KsError.KSERROR_API_TIMEOUT);
+                        return new KsReturn<bool>(KsError.errTimeout);
                     }
 
                     // The value is read before the result code, and both come from the same
@@ -178,7 +175,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     CmdMutex.ReleaseMutex();
 
-                    return new KsReturn<bool>(KsError.KSERROR_API_EXCEPTION);
+                    return new KsReturn<bool>(KsError.errFailed);
                 }
             }
         }
@@ -191,14 +188,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<byte>(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+                return new KsReturn<byte>(KsError.errSubsystemNotRunning);
             }
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<byte>(KsError.KSERROR_COULD_NOT_LOCK_MUTEX);
+                    return new KsReturn<byte>(KsError.errLinkBusy);
                 }
 
                 try
@@ -228,7 +225,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         // The command thread must be busy
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<byte>(KsError.KSERROR_API_TIMEOUT);
+                        return new KsReturn<byte>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(16, System.IO.SeekOrigin.Begin);
@@ -249,7 +246,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     CmdMutex.ReleaseMutex();
 
-                    return new KsReturn<byte>(KsError.KSERROR_API_EXCEPTION);
+                    return new KsReturn<byte>(KsError.errFailed);
                 }
             }
         }
@@ -262,14 +259,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<UInt16>(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+                return new KsReturn<UInt16>(KsError.errSubsystemNotRunning);
             }
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<UInt16>(KsError.KSERROR_COULD_NOT_LOCK_MUTEX);
+                    return new KsReturn<UInt16>(KsError.errLinkBusy);
                 }
 
                 try
@@ -299,7 +296,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         // The command thread must be busy
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<ushort>(KsError.KSERROR_API_TIMEOUT);
+                        return new KsReturn<ushort>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(16, System.IO.SeekOrigin.Begin);
@@ -320,7 +317,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     CmdMutex.ReleaseMutex();
 
-                    return new KsReturn<UInt16>(KsError.KSERROR_API_EXCEPTION);
+                    return new KsReturn<UInt16>(KsError.errFailed);
                 }
             }
         }
@@ -332,14 +329,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<UInt32>(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+                return new KsReturn<UInt32>(KsError.errSubsystemNotRunning);
             }
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<UInt32>(KsError.KSERROR_COULD_NOT_LOCK_MUTEX);
+                    return new KsReturn<UInt32>(KsError.errLinkBusy);
                 }
 
                 try
@@ -369,7 +366,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         // The command thread must be busy
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<UInt32>(KsError.KSERROR_API_TIMEOUT);
+                        return new KsReturn<UInt32>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(16, System.IO.SeekOrigin.Begin);
@@ -390,7 +387,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     CmdMutex.ReleaseMutex();
 
-                    return new KsReturn<UInt32>(KsError.KSERROR_API_EXCEPTION);
+                    return new KsReturn<UInt32>(KsError.errFailed);
                 }
             }
         }
@@ -403,14 +400,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return KsError.KSERROR_SUBSYSTEM_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
             }
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSERROR_COULD_NOT_LOCK_MUTEX;
+                    return KsError.errLinkBusy;
                 }
 
                 try
@@ -449,7 +446,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         // The command thread must be busy
                         CmdMutex.ReleaseMutex();
-                        return KsError.KSERROR_API_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
@@ -466,7 +463,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     CmdMutex.ReleaseMutex();
 
-                    return KsError.KSERROR_API_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -479,14 +476,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return KsError.KSERROR_SUBSYSTEM_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
             }
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSERROR_COULD_NOT_LOCK_MUTEX;
+                    return KsError.errLinkBusy;
                 }
 
                 try
@@ -519,7 +516,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         // The command thread must be busy
                         CmdMutex.ReleaseMutex();
-                        return KsError.KSERROR_API_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
@@ -539,7 +536,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     CmdMutex.ReleaseMutex();
 
-                    return KsError.KSERROR_API_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -552,14 +549,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return KsError.KSERROR_SUBSYSTEM_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
             }
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSERROR_COULD_NOT_LOCK_MUTEX;
+                    return KsError.errLinkBusy;
                 }
 
                 try
@@ -592,7 +589,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         // The command thread must be busy
                         CmdMutex.ReleaseMutex();
-                        return KsError.KSERROR_API_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
@@ -610,7 +607,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     CmdMutex.ReleaseMutex();
 
-                    return KsError.KSERROR_API_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -622,14 +619,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return KsError.KSERROR_SUBSYSTEM_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
             }
 
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSERROR_COULD_NOT_LOCK_MUTEX;
+                    return KsError.errLinkBusy;
                 }
 
                 try
@@ -662,7 +659,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         // The command thread must be busy
                         CmdMutex.ReleaseMutex();
-                        return KsError.KSERROR_API_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
@@ -681,7 +678,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     CmdMutex.ReleaseMutex();
 
-                    return KsError.KSERROR_API_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -695,7 +692,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<bool>(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+                return new KsReturn<bool>(KsError.errSubsystemNotRunning);
             }
 
             lock (CmdMemory)
@@ -703,7 +700,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<bool>(KsError.KSERROR_COULD_NOT_LOCK_MUTEX);
+                    return new KsReturn<bool>(KsError.errLinkBusy);
                 }
 
                 try
@@ -736,7 +733,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         // The command thread must be busy
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<bool>(KsError.KSERROR_API_TIMEOUT);
+                        return new KsReturn<bool>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(16, System.IO.SeekOrigin.Begin);
@@ -757,7 +754,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     CmdMutex.ReleaseMutex();
 
-                    return new KsReturn<bool>(KsError.KSERROR_API_EXCEPTION);
+                    return new KsReturn<bool>(KsError.errFailed);
                 }
             }
         }

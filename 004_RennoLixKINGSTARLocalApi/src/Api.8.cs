@@ -22,7 +22,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // The subsystem must be running; otherwise nothing would answer the request event and
             // the call would only end after the acknowledge timeout.
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<byte>(KsError.HEAD_NOT_INITIALIZED);
+                return new KsReturn<byte>(KsError.errSubsystemNotRunning);
             // The monitor lock serialises threads of this process first, so they queue here and do
             // not each spend part of the one-second wait on the named mutex.
             lock (CmdMemory)
@@ -30,10 +30,10 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // Only one second is allowed to gain the mutex. On failure the mutex was never
                 // taken, so this path must return without releasing it.
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsReturn<byte>(KsError.HEAD_TIMEOUT);
+                    return new KsReturn<byte>(KsError.errLinkBusy);
                 try
                 {
-                    Int32 Command = (Int32)KsFunctions.ReadInputByteCommand;
+                    Int32 Command = (Int32)KsFunctions.fctReadInputByte;
                     // Request layout used by this file: command at 0, result code at 4, arguments
                     // from 8 upwards, reply data at the offsets each method reads after the
                     // acknowledge.
@@ -72,7 +72,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!WaitResult)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<byte>(KsError.HEAD_TIMEOUT_ERROR);
+                        return new KsReturn<byte>(KsError.errTimeout);
                     }
 
                     // The reply value is read back into the four-byte argument buffer. Only its
@@ -97,7 +97,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Any exception inside the exchange still releases the mutex here; leaving it
                     // held would stall every later request until the mutex wait timed out.
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<byte>(KsError.HEAD_GENERAL_ERROR);
+                    return new KsReturn<byte>(KsError.errFailed);
                 }
             }
         }
@@ -108,16 +108,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<UInt16> ReadInputWord(Int32 Index, Int32 ByteOffset)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<UInt16>(KsError.HEAD_NOT_INITIALIZED);
+                return new KsReturn<UInt16>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 // A failed wait means the mutex is not owned, so this path returns without
                 // releasing it.
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsReturn<UInt16>(KsError.HEAD_TIMEOUT);
+                    return new KsReturn<UInt16>(KsError.errLinkBusy);
                 try
                 {
-                    Int32 Command = (Int32)KsFunctions.ReadInputWordCommand;
+                    Int32 Command = (Int32)KsFunctions.fctReadInputWord;
                     byte[] MemCmdValue = BitConverter.GetBytes(Command);
                     byte[] BlankArray = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -141,7 +141,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!WaitResult)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<UInt16>(KsError.HEAD_TIMEOUT_ERROR);
+                        return new KsReturn<UInt16>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(16, SeekOrigin.Begin);
@@ -161,7 +161,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<UInt16>(KsError.HEAD_GENERAL_ERROR);
+                    return new KsReturn<UInt16>(KsError.errFailed);
                 }
             }
         }
@@ -172,14 +172,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<UInt32> ReadInputDWord(Int32 Index, Int32 ByteOffset)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<UInt32>(KsError.HEAD_NOT_INITIALIZED);
+                return new KsReturn<UInt32>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsReturn<UInt32>(KsError.HEAD_TIMEOUT);
+                    return new KsReturn<UInt32>(KsError.errLinkBusy);
                 try
                 {
-                    Int32 Command = (Int32)KsFunctions.ReadInputDWordCommand;
+                    Int32 Command = (Int32)KsFunctions.fctReadInputDWord;
                     byte[] MemCmdValue = BitConverter.GetBytes(Command);
                     byte[] BlankArray = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -203,7 +203,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!WaitResult)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<UInt32>(KsError.HEAD_TIMEOUT_ERROR);
+                        return new KsReturn<UInt32>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(16, SeekOrigin.Begin);
@@ -221,7 +221,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<UInt32>(KsError.HEAD_GENERAL_ERROR);
+                    return new KsReturn<UInt32>(KsError.errFailed);
                 }
             }
         }
@@ -233,14 +233,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<AxisDetails> GetAxisByIndex(Int32 Index)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<AxisDetails>(KsError.HEAD_NOT_INITIALIZED);
+                return new KsReturn<AxisDetails>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsReturn<AxisDetails>(KsError.HEAD_TIMEOUT);
+                    return new KsReturn<AxisDetails>(KsError.errLinkBusy);
                 try
                 {
-                    Int32 Command = (Int32)KsFunctions.GetAxisByIndexCommand;
+                    Int32 Command = (Int32)KsFunctions.fctGetAxisByIndex;
 
                     byte[] MemCmdValue = BitConverter.GetBytes(Command);
                     byte[] BlankArray = new byte[APISMemSize];
@@ -262,7 +262,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!WaitResult)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<AxisDetails>(KsError.HEAD_TIMEOUT_ERROR);
+                        return new KsReturn<AxisDetails>(KsError.errTimeout);
                     }
 
                     // The name is a fixed 64-byte ASCII field at 24..87. Trimming '\0' removes the
@@ -412,7 +412,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Console.WriteLine(E.Message);
                     Console.WriteLine(E.StackTrace);
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<AxisDetails>(KsError.HEAD_GENERAL_ERROR);
+                    return new KsReturn<AxisDetails>(KsError.errFailed);
                 }
             }
         }
@@ -423,14 +423,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<Int32> ReadAxisAlias(Int32 Index)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<int>(KsError.HEAD_NOT_INITIALIZED);
+                return new KsReturn<int>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsReturn<Int32>(KsError.HEAD_TIMEOUT);
+                    return new KsReturn<Int32>(KsError.errLinkBusy);
                 try
                 {
-                    Int32 Command = (Int32)KsFunctions.ReadAxisAliasCommand;
+                    Int32 Command = (Int32)KsFunctions.fctReadAxisAlias;
                     byte[] MemCmdValue = BitConverter.GetBytes(Command);
                     byte[] BlankArray = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -450,7 +450,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!WaitResult)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<Int32>(KsError.HEAD_TIMEOUT_ERROR);
+                        return new KsReturn<Int32>(KsError.errTimeout);
                     }
 
                     // Offset 12 was zeroed before the request, so it reads 0 if the other side
@@ -470,7 +470,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<Int32>(KsError.HEAD_GENERAL_ERROR);
+                    return new KsReturn<Int32>(KsError.errFailed);
                 }
             }
         }
@@ -482,14 +482,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError WriteAxisAlias(Int32 Index, Int32 Alias)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return KsError.HEAD_NOT_INITIALIZED;
+                return KsError.errSubsystemNotRunning;
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return KsError.HEAD_TIMEOUT;
+                    return KsError.errLinkBusy;
                 try
                 {
-                    Int32 Command = (Int32)KsFunctions.WriteAxisAliasCommand;
+                    Int32 Command = (Int32)KsFunctions.fctWriteAxisAlias;
                     byte[] MemCmdValue = BitConverter.GetBytes(Command);
                     byte[] BlankArray = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -513,7 +513,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!WaitResult)
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.HEAD_TIMEOUT_ERROR;
+                        return KsError.errTimeout;
                     }
 
                     // The argument buffer is reused for the result code; it holds four bytes,
@@ -529,7 +529,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.HEAD_GENERAL_ERROR;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -540,14 +540,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<UInt16> ReadAxisStatusWord(Int32 Index)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<UInt16>(KsError.HEAD_NOT_INITIALIZED);
+                return new KsReturn<UInt16>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsReturn<UInt16>(KsError.HEAD_TIMEOUT);
+                    return new KsReturn<UInt16>(KsError.errLinkBusy);
                 try
                 {
-                    Int32 Command = (Int32)KsFunctions.ReadAxisStatusWordCommand;
+                    Int32 Command = (Int32)KsFunctions.fctReadAxisStatusWord;
                     byte[] MemCmdValue = BitConverter.GetBytes(Command);
                     byte[] BlankArray = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -567,7 +567,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!WaitResult)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<UInt16>(KsError.HEAD_TIMEOUT_ERROR);
+                        return new KsReturn<UInt16>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -585,7 +585,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<UInt16>(KsError.HEAD_GENERAL_ERROR);
+                    return new KsReturn<UInt16>(KsError.errFailed);
                 }
             }
         }
@@ -597,14 +597,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<Int32> ReadAxisActualPosition(Int32 Index)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return new KsReturn<Int32>(KsError.HEAD_NOT_INITIALIZED);
+                return new KsReturn<Int32>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
-                    return new KsReturn<Int32>(KsError.HEAD_TIMEOUT);
+                    return new KsReturn<Int32>(KsError.errLinkBusy);
                 try
                 {
-                    Int32 Command = (Int32)KsFunctions.ReadAxisActualPositionCommand;
+                    Int32 Command = (Int32)KsFunctions.fctReadAxisActualPosition;
                     byte[] MemCmdValue = BitConverter.GetBytes(Command);
                     byte[] BlankArray = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -624,7 +624,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!WaitResult)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<Int32>(KsError.HEAD_TIMEOUT_ERROR);
+                        return new KsReturn<Int32>(KsError.errTimeout);
                     }
 
                     // The reply slot is the same one used by ReadAxisAlias and ReadAxisStatusWord;
@@ -645,7 +645,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<Int32>(KsError.HEAD_GENERAL_ERROR);
+                    return new KsReturn<Int32>(KsError.errFailed);
                 }
             }
         }

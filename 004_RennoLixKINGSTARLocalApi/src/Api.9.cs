@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using RennoLix.KINGSTAR.Base;
-using static RennoLix.KINGSTAR.Base.KsCommons;
 using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.Local.Api
@@ -20,7 +19,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // This check runs before any lock is taken. A stopped runtime would never acknowledge,
             // and the caller would otherwise block for the full ten-second wait.
-            if (SubsystemIsRunningInt(false).Value == false) return KsError.ERR_KS_NOT_STARTED;
+            if (SubsystemIsRunningInt(false).Value == false) return KsError.errSubsystemNotRunning;
             // The monitor lock orders the threads of this process. The mutex below orders every
             // user of the shared block, so both are needed before any byte is written.
             lock (CmdMemory)
@@ -28,14 +27,14 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // The wait gives up after one second and returns a timeout without touching the
                 // block. The mutex is not owned on this path, so it must not be released here.
                 if (CmdMutex.WaitOne(1000) == false)
-                    return KsError.ERR_KS_TIMEOUT;
+                    return KsError.errLinkBusy;
                 try
                 {
                     byte[] CmdCode;
                     // The block is cleared to all zeros first. This stops fields left over from an
                     // earlier, longer command from being read as arguments of this one.
                     byte[] bCmd = new byte[APISMemSize];
-                    CmdCode = BitConverter.GetBytes((int)KsCommand.CMD_KS_WRITE_AXIS_PROFILE_ACCELERATION);
+                    CmdCode = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisProfileAcceleration);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(bCmd, 0, APISMemSize);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
@@ -62,7 +61,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_KS_MESSAGE_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     // The runtime writes its result code at offset 4. This reuses the four-byte
                     // CmdCode buffer, which last held the Int32 value.
@@ -81,7 +80,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // that later calls are not shut out, and a generic exception error is
                     // returned.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_KS_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -91,16 +90,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError WriteAxisProfileDeceleration(int Index, int Value)
         {
-            if (SubsystemIsRunningInt(false).Value == false) return KsError.ERR_KS_NOT_STARTED;
+            if (SubsystemIsRunningInt(false).Value == false) return KsError.errSubsystemNotRunning;
             lock (CmdMemory)
             {
                 if (CmdMutex.WaitOne(1000) == false)
-                    return KsError.ERR_KS_TIMEOUT;
+                    return KsError.errLinkBusy;
                 try
                 {
                     byte[] CmdCode;
                     byte[] bCmd = new byte[APISMemSize];
-                    CmdCode = BitConverter.GetBytes((int)KsCommand.CMD_KS_WRITE_AXIS_PROFILE_DECELERATION);
+                    CmdCode = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisProfileDeceleration);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(bCmd, 0, APISMemSize);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
@@ -119,7 +118,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_KS_MESSAGE_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
                     CmdMemory.Read(CmdCode, 0, 4);
@@ -131,7 +130,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_KS_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -141,16 +140,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError WriteAxisCustomOutput1(int Index, UInt32 Value)
         {
-            if (SubsystemIsRunningInt(false).Value == false) return KsError.ERR_KS_NOT_STARTED;
+            if (SubsystemIsRunningInt(false).Value == false) return KsError.errSubsystemNotRunning;
             lock (CmdMemory)
             {
                 if (CmdMutex.WaitOne(1000) == false)
-                    return KsError.ERR_KS_TIMEOUT;
+                    return KsError.errLinkBusy;
                 try
                 {
                     byte[] CmdCode;
                     byte[] bCmd = new byte[APISMemSize];
-                    CmdCode = BitConverter.GetBytes((int)KsCommand.CMD_KS_WRITE_AXIS_CUSTOM_OUTPUT1);
+                    CmdCode = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisCustomOutput1);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(bCmd, 0, APISMemSize);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
@@ -169,7 +168,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_KS_MESSAGE_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
                     CmdMemory.Read(CmdCode, 0, 4);
@@ -181,7 +180,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_KS_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -190,16 +189,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError WriteAxisCustomOutput2(int Index, UInt32 Value)
         {
-            if (SubsystemIsRunningInt(false).Value == false) return KsError.ERR_KS_NOT_STARTED;
+            if (SubsystemIsRunningInt(false).Value == false) return KsError.errSubsystemNotRunning;
             lock (CmdMemory)
             {
                 if (CmdMutex.WaitOne(1000) == false)
-                    return KsError.ERR_KS_TIMEOUT;
+                    return KsError.errLinkBusy;
                 try
                 {
                     byte[] CmdCode;
                     byte[] bCmd = new byte[APISMemSize];
-                    CmdCode = BitConverter.GetBytes((int)KsCommand.CMD_KS_WRITE_AXIS_CUSTOM_OUTPUT2);
+                    CmdCode = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisCustomOutput2);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(bCmd, 0, APISMemSize);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
@@ -218,7 +217,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_KS_MESSAGE_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
                     CmdMemory.Read(CmdCode, 0, 4);
@@ -230,7 +229,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_KS_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -239,7 +238,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError GetAxisBuffers(int Index)
         {
-            return KsError.ERR_KS_NOT_SUPPORTED;
+            return KsError.errFeatureUnavailable;
         }
         #endregion
         #region AxisIO
@@ -248,11 +247,11 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError WriteAxisOutputBit(int Index, int BitOffset, bool Value)
         {
-            if (SubsystemIsRunningInt(false).Value == false) return KsError.ERR_KS_NOT_STARTED;
+            if (SubsystemIsRunningInt(false).Value == false) return KsError.errSubsystemNotRunning;
             lock (CmdMemory)
             {
                 if (CmdMutex.WaitOne(1000) == false)
-                    return KsError.ERR_KS_TIMEOUT;
+                    return KsError.errLinkBusy;
                 try
                 {
                     byte[] CmdCode;
@@ -263,7 +262,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         iValue = 1;
                     }
 
-                    CmdCode = BitConverter.GetBytes((int)KsCommand.CMD_KS_WRITE_AXIS_OUTPUT_BIT);
+                    CmdCode = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisOutputBit);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(bCmd, 0, APISMemSize);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
@@ -288,7 +287,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_KS_MESSAGE_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
                     CmdMemory.Read(CmdCode, 0, 4);
@@ -300,7 +299,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_KS_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -310,17 +309,17 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError WriteAxisOutputByte(int Index, int ByteOffset, byte Value)
         {
-            if (SubsystemIsRunningInt(false).Value == false) return KsError.ERR_KS_NOT_STARTED;
+            if (SubsystemIsRunningInt(false).Value == false) return KsError.errSubsystemNotRunning;
             lock (CmdMemory)
             {
                 if (CmdMutex.WaitOne(1000) == false)
-                    return KsError.ERR_KS_TIMEOUT;
+                    return KsError.errLinkBusy;
                 try
                 {
                     byte[] CmdCode;
                     byte[] bCmd = new byte[APISMemSize];
 
-                    CmdCode = BitConverter.GetBytes((int)KsCommand.CMD_KS_WRITE_AXIS_OUTPUT_BYTE);
+                    CmdCode = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisOutputByte);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(bCmd, 0, APISMemSize);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
@@ -346,7 +345,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_KS_MESSAGE_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
                     // The value was sent as a two-byte Int16, so CmdCode is only two bytes long at
@@ -362,7 +361,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_KS_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -372,17 +371,17 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError WriteAxisOutputWord(int Index, int ByteOffset, UInt16 Value)
         {
-            if (SubsystemIsRunningInt(false).Value == false) return KsError.ERR_KS_NOT_STARTED;
+            if (SubsystemIsRunningInt(false).Value == false) return KsError.errSubsystemNotRunning;
             lock (CmdMemory)
             {
                 if (CmdMutex.WaitOne(1000) == false)
-                    return KsError.ERR_KS_TIMEOUT;
+                    return KsError.errLinkBusy;
                 try
                 {
                     byte[] CmdCode;
                     byte[] bCmd = new byte[APISMemSize];
 
-                    CmdCode = BitConverter.GetBytes((int)KsCommand.CMD_KS_WRITE_AXIS_OUTPUT_WORD);
+                    CmdCode = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisOutputWord);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(bCmd, 0, APISMemSize);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
@@ -407,7 +406,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_KS_MESSAGE_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
                     CmdCode = new byte[4];
@@ -420,7 +419,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_KS_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -430,17 +429,17 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError WriteAxisOutputDWord(int Index, int ByteOffset, UInt32 Value)
         {
-            if (SubsystemIsRunningInt(false).Value == false) return KsError.ERR_KS_NOT_STARTED;
+            if (SubsystemIsRunningInt(false).Value == false) return KsError.errSubsystemNotRunning;
             lock (CmdMemory)
             {
                 if (CmdMutex.WaitOne(1000) == false)
-                    return KsError.ERR_KS_TIMEOUT;
+                    return KsError.errLinkBusy;
                 try
                 {
                     byte[] CmdCode;
                     byte[] bCmd = new byte[APISMemSize];
 
-                    CmdCode = BitConverter.GetBytes((int)KsCommand.CMD_KS_WRITE_AXIS_OUTPUT_DWORD);
+                    CmdCode = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisOutputDWord);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(bCmd, 0, APISMemSize);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
@@ -463,7 +462,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_KS_MESSAGE_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
                     CmdMemory.Read(CmdCode, 0, 4);
@@ -475,7 +474,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_KS_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -487,16 +486,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Every failure path returns a KsReturn that carries only the error code, with no
             // value.
-            if (SubsystemIsRunningInt(false).Value == false) return new KsReturn<bool>(KsError.ERR_KS_NOT_STARTED);
+            if (SubsystemIsRunningInt(false).Value == false) return new KsReturn<bool>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (CmdMutex.WaitOne(1000) == false)
-                    return new KsReturn<bool>(KsError.ERR_KS_TIMEOUT);
+                    return new KsReturn<bool>(KsError.errLinkBusy);
                 try
                 {
                     byte[] CmdCode;
                     byte[] bCmd = new byte[APISMemSize];
-                    CmdCode = BitConverter.GetBytes((int)KsCommand.CMD_KS_READ_AXIS_OUTPUT_BIT);
+                    CmdCode = BitConverter.GetBytes((int)KsFunctions.fctReadAxisOutputBit);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(bCmd, 0, APISMemSize);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
@@ -515,7 +514,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<bool>(KsError.ERR_KS_MESSAGE_TIMEOUT);
+                        return new KsReturn<bool>(KsError.errTimeout);
                     }
                     // On reads, the runtime places the value at offset 16 and the error code at
                     // offset 4. Both are read only after the acknowledgement, so they reflect the
@@ -536,7 +535,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<bool>(KsError.ERR_KS_EXCEPTION);
+                    return new KsReturn<bool>(KsError.errFailed);
                 }
             }
         }
@@ -545,16 +544,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsReturn<byte> ReadAxisOutputByte(int Index, int ByteOffset)
         {
-            if (SubsystemIsRunningInt(false).Value == false) return new KsReturn<byte>(KsError.ERR_KS_NOT_STARTED);
+            if (SubsystemIsRunningInt(false).Value == false) return new KsReturn<byte>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (CmdMutex.WaitOne(1000) == false)
-                    return new KsReturn<byte>(KsError.ERR_KS_TIMEOUT);
+                    return new KsReturn<byte>(KsError.errLinkBusy);
                 try
                 {
                     byte[] CmdCode;
                     byte[] bCmd = new byte[APISMemSize];
-                    CmdCode = BitConverter.GetBytes((int)KsCommand.CMD_KS_READ_AXIS_OUTPUT_BYTE);
+                    CmdCode = BitConverter.GetBytes((int)KsFunctions.fctReadAxisOutputByte);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(bCmd, 0, APISMemSize);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
@@ -573,7 +572,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<byte>(KsError.ERR_KS_MESSAGE_TIMEOUT);
+                        return new KsReturn<byte>(KsError.errTimeout);
                     }
                     CmdMemory.Seek(16, System.IO.SeekOrigin.Begin);
                     CmdMemory.Read(CmdCode, 0, 4);
@@ -590,7 +589,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<byte>(KsError.ERR_KS_EXCEPTION);
+                    return new KsReturn<byte>(KsError.errFailed);
                 }
             }
         }
@@ -599,16 +598,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsReturn<UInt16> ReadAxisOutputWord(int Index, int ByteOffset)
         {
-            if (SubsystemIsRunningInt(false).Value == false) return new KsReturn<ushort>(KsError.ERR_KS_NOT_STARTED);
+            if (SubsystemIsRunningInt(false).Value == false) return new KsReturn<ushort>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {
                 if (CmdMutex.WaitOne(1000) == false)
-                    return new KsReturn<ushort>(KsError.ERR_KS_TIMEOUT);
+                    return new KsReturn<ushort>(KsError.errLinkBusy);
                 try
                 {
                     byte[] CmdCode;
                     byte[] bCmd = new byte[APISMemSize];
-                    CmdCode = BitConverter.GetBytes((int)KsCommand.CMD_KS_READ_AXIS_OUTPUT_WORD);
+                    CmdCode = BitConverter.GetBytes((int)KsFunctions.fctReadAxisOutputWord);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(bCmd, 0, APISMemSize);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
@@ -627,7 +626,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<ushort>(KsError.ERR_KS_MESSAGE_TIMEOUT);
+                        return new KsReturn<ushort>(KsError.errTimeout);
                     }
                     CmdMemory.Seek(16, System.IO.SeekOrigin.Begin);
                     CmdMemory.Read(CmdCode, 0, 4);
@@ -644,7 +643,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<ushort>(KsError.ERR_KS_EXCEPTION);
+                    return new KsReturn<ushort>(KsError.errFailed);
                 }
             }
         }

@@ -4,7 +4,6 @@ using System.Text;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.RTX64.RTAPI.Threading;
-using RennoLix.KINGSTAR.Local.Config;
 
 namespace RennoLix.KINGSTAR.Local.Api
 {
@@ -24,7 +23,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // ID (Int32), offset 4 holds the result error code written back by the controller,
             // offset 8 holds the axis index (Int32), and offset 12 holds the value. Nothing is
             // written or waited for when the subsystem is not running.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.ERR_SYSTEM_OFFLINE;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             // The lock serializes threads inside this process, and the mutex below serializes
             // every user of the shared block. Both are needed because the lock alone does not stop
@@ -34,12 +33,12 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // The wait is limited to one second, so a holder that never releases the mutex
                 // makes this call fail instead of blocking forever. The caller can tell this case
                 // from a controller timeout by the error code.
-                if (!CmdMutex.WaitOne(1000)) return KsError.ERR_API_MUTEX_TIMEOUT;
+                if (!CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
 
                 try
                 {
                     //command 
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_WR_AX_CONTROLWORD);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisControlWord);
                     // The whole block is zeroed before each command. A parameter narrower than 4
                     // bytes, such as this 2-byte control word, writes only bytes 12 and 13, so
                     // bytes 14 and 15 would otherwise keep whatever an earlier command left there.
@@ -76,7 +75,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_API_MSG_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     //Parameter 0
@@ -99,7 +98,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // keeps the shared block usable by others, and the exception itself is
                     // replaced by ERR_UNEXPECTED.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_UNEXPECTED;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -116,17 +115,17 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Sends the target position with the same block layout: index at 8, Int32 position at
             // 12, result at 4.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.ERR_SYSTEM_OFFLINE;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
                 // The mutex wait is limited to one second, the same as in the other commands.
-                if (!CmdMutex.WaitOne(1000)) return KsError.ERR_API_MUTEX_TIMEOUT;
+                if (!CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
 
                 try
                 {
                     //command 
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_WR_AX_TARGETPOSITION);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisTargetPosition);
                     // Zeroing the block clears earlier parameters, so only the fields written
                     // below reach the controller.
                     byte[] clear = new byte[APISMemSize];
@@ -154,7 +153,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_API_MSG_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     //Parameter 0
@@ -174,7 +173,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The mutex is released on any exception so later commands are not blocked.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_UNEXPECTED;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -191,16 +190,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Sends the target velocity with the same layout: index at 8, Int32 velocity at 12,
             // result at 4.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.ERR_SYSTEM_OFFLINE;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return KsError.ERR_API_MUTEX_TIMEOUT;
+                if (!CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
 
                 try
                 {
                     //command
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_WR_AX_TARGETVELOCITY);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisTargetVelocity);
                     // The block is zeroed before each command so that earlier parameters are not
                     // sent along with this one.
                     byte[] clear = new byte[APISMemSize];
@@ -228,7 +227,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_API_MSG_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     //Parameter 0
@@ -246,7 +245,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The mutex is released on any exception.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_UNEXPECTED;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -262,16 +261,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError WriteAxisTargetTorque(int Index, short Value)
         {
             // Sends the target torque: index at 8, Int16 torque at 12, result at 4.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.ERR_SYSTEM_OFFLINE;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return KsError.ERR_API_MUTEX_TIMEOUT;
+                if (!CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
 
                 try
                 {
                     //Command 
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_WR_AX_TARGETTORQUE);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisTargetTorque);
                     // Zeroing matters here because the torque fills only offsets 12 and 13, so
                     // bytes 14 and 15 must not keep stale data.
                     byte[] clear = new byte[APISMemSize];
@@ -298,7 +297,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_API_MSG_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     //Parameter 0
@@ -317,7 +316,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The mutex is released on any exception.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_UNEXPECTED;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -333,16 +332,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError WriteAxisTorqueOffset(int Index, short Value)
         {
             // Sends the torque offset: index at 8, Int16 offset at 12, result at 4.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.ERR_SYSTEM_OFFLINE;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return KsError.ERR_API_MUTEX_TIMEOUT;
+                if (!CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
 
                 try
                 {
                     //Command 
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_WR_AX_TORQUEOFFSET);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisTorqueOffset);
                     // The block is zeroed so that bytes 14 and 15, beyond the 2-byte value, are
                     // always zero.
                     byte[] clear = new byte[APISMemSize];
@@ -369,7 +368,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_API_MSG_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     //Parameter 0
@@ -387,7 +386,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The mutex is released on any exception.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_UNEXPECTED;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -403,16 +402,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError WriteAxisMaxTorque(int Index, short Value)
         {
             // Sends the maximum torque: index at 8, Int16 value at 12, result at 4.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.ERR_SYSTEM_OFFLINE;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return KsError.ERR_API_MUTEX_TIMEOUT;
+                if (!CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
 
                 try
                 {
                     //Command
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_WR_AX_MAXTORQUE);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisMaxTorque);
                     // The block is zeroed so that no bytes from an earlier command follow the
                     // 2-byte value.
                     byte[] clear = new byte[APISMemSize];
@@ -438,7 +437,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_API_MSG_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     //Parameter 0
@@ -456,7 +455,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The mutex is released on any exception.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_UNEXPECTED;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -472,16 +471,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError WriteAxisMaxCurrent(int Index, short Value)
         {
             // Sends the maximum current: index at 8, Int16 value at 12, result at 4.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.ERR_SYSTEM_OFFLINE;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return KsError.ERR_API_MUTEX_TIMEOUT;
+                if (!CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
 
                 try
                 {
                     //command 
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_WR_AX_MAXCURRENT);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisMaxCurrent);
                     // The block is zeroed so that no bytes from an earlier command follow the
                     // 2-byte value.
                     byte[] clear = new byte[APISMemSize];
@@ -507,7 +506,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_API_MSG_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     //Parameter 0
@@ -525,7 +524,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The mutex is released on any exception.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_UNEXPECTED;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -541,16 +540,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError WriteAxisTouchProbeControl(int Index, ushort Value)
         {
             // Sends the touch probe control word: index at 8, UInt16 value at 12, result at 4.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.ERR_SYSTEM_OFFLINE;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return KsError.ERR_API_MUTEX_TIMEOUT;
+                if (!CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
 
                 try
                 {
                     //command 
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_WR_AX_TOUCHPROBECNTR);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisTouchProbeControl);
                     // The block is zeroed so that no bytes from an earlier command follow the
                     // 2-byte value.
                     byte[] clear = new byte[APISMemSize];
@@ -576,7 +575,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_API_MSG_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     //Parameter 0
@@ -594,7 +593,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The mutex is released on any exception.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_UNEXPECTED;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -610,16 +609,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError WriteAxisMop(int Index, byte Value)
         {
             // Sends the mode of operation: index at 8, value at 12, result at 4.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.ERR_SYSTEM_OFFLINE;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return KsError.ERR_API_MUTEX_TIMEOUT;
+                if (!CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
 
                 try
                 {
                     //command
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_WR_AX_MOPS);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisMop);
                     // The block is zeroed so that no bytes from an earlier command follow the
                     // value.
                     byte[] clear = new byte[APISMemSize];
@@ -648,7 +647,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_API_MSG_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     //Parameter 0
@@ -666,7 +665,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The mutex is released on any exception.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_UNEXPECTED;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -683,16 +682,16 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Reads the 32-bit output word of an axis. The request carries only the index at
             // offset 8, and the reply holds the error code at 4 and the outputs at 12. On every
             // failure path the returned value is left at its default.
-            if (!SubsystemIsRunningInt(false).Value) return new KsReturn<uint>(KsError.ERR_SYSTEM_OFFLINE);
+            if (!SubsystemIsRunningInt(false).Value) return new KsReturn<uint>(KsError.errSubsystemNotRunning);
 
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return new KsReturn<uint>(KsError.ERR_API_MUTEX_TIMEOUT);
+                if (!CmdMutex.WaitOne(1000)) return new KsReturn<uint>(KsError.errLinkBusy);
 
                 try
                 {
                     //command 
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_RD_AX_OUTPUTS);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctReadAxisOutputs);
                     // Zeroing also clears offset 12, so any reply value there was put there by the
                     // controller after this request.
                     byte[] clear = new byte[APISMemSize];
@@ -714,7 +713,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<uint>(KsError.ERR_API_MSG_TIMEOUT);
+                        return new KsReturn<uint>(KsError.errTimeout);
                     }
 
                     //Parameter 1
@@ -741,7 +740,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The mutex is released on any exception, and no value is returned.
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<uint>(KsError.ERR_UNEXPECTED);
+                    return new KsReturn<uint>(KsError.errFailed);
                 }
             }
         }
@@ -757,16 +756,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError WriteAxisOutputs(int Index, uint Value)
         {
             // Writes the 32-bit output word: index at 8, UInt32 value at 12, result at 4.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.ERR_SYSTEM_OFFLINE;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return KsError.ERR_API_MUTEX_TIMEOUT;
+                if (!CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
 
                 try
                 {
                     //command 
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_WR_AX_OUTPUTS);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisOutputs);
                     // The block is zeroed before each command so that earlier parameters are not
                     // sent.
                     byte[] clear = new byte[APISMemSize];
@@ -794,7 +793,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_API_MSG_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     //Parameter 0
@@ -812,7 +811,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The mutex is released on any exception.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_UNEXPECTED;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -827,16 +826,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError WriteAxisProfileVelocity(int Index, int Value)
         {
             // Sends the profile velocity: index at 8, Int32 value at 12, result at 4.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.ERR_SYSTEM_OFFLINE;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return KsError.ERR_API_MUTEX_TIMEOUT;
+                if (!CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
 
                 try
                 {
                     //command
-                    byte[] data = BitConverter.GetBytes((int)EApiSmem.EXT_CMD_WR_AX_PROFILEVELOCITY);
+                    byte[] data = BitConverter.GetBytes((int)KsFunctions.fctWriteAxisProfileVelocity);
                     // The block is zeroed before each command so that earlier parameters are not
                     // sent.
                     byte[] clear = new byte[APISMemSize];
@@ -862,7 +861,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.ERR_API_MSG_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     //Parameter 0
@@ -880,7 +879,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The mutex is released on any exception.
                     CmdMutex.ReleaseMutex();
-                    return KsError.ERR_UNEXPECTED;
+                    return KsError.errFailed;
                 }
             }
         }

@@ -17,15 +17,15 @@ namespace RennoLix.KINGSTAR.Local.Api
             // A null parameter or null path is reported as an invalid buffer before anything is
             // locked.
             if (MotorLibraryParam == null || MotorLibraryParam.FilePath == null)
-                return new KsReturn<int>(KsError.API_INVALID_BUFFER);
+                return new KsReturn<int>(KsError.errNullParameter);
 
             // Paths longer than 260 characters are rejected; the Ram step copies the path as ASCII
             // with no length prefix.
             if (260 < MotorLibraryParam.FilePath.Length)
-                return new KsReturn<int>(KsError.API_GENERAL_ERR);
+                return new KsReturn<int>(KsError.errFailed);
 
             var offset = new MemoryOffset();
-            return LockExecute(KsFunctions.Ks_LibraryLoad,
+            return LockExecute(KsFunctions.fctLibraryLoad,
 
                 //Ram
                 () =>
@@ -60,9 +60,9 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError ConfigureAxis(int Index, AxisDetails Details, bool UseCustomMotor, int LibraryId)
         {
-            if (Details == null) return KsError.API_INVALID_BUFFER;
+            if (Details == null) return KsError.errNullParameter;
             var offset = new MemoryOffset();
-            return LockExecute(KsFunctions.Ks_ConfigureAxis,
+            return LockExecute(KsFunctions.fctConfigureAxis,
 
                 //Ram
                 () =>
@@ -110,7 +110,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 () =>
                 {
                     // No reply data is read; reaching this step counts as success.
-                    return KsError.ERR_SUCCESS;
+                    return KsError.errNoError;
                     
                 },
 
@@ -129,7 +129,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<McMotorType> GetAxisMotorType(int Index)
         {
             var offset = new MemoryOffset();
-            return LockExecute(KsFunctions.Ks_GetAxisMotorType,
+            return LockExecute(KsFunctions.fctGetAxisMotorType,
 
                 //Ram
                 () =>

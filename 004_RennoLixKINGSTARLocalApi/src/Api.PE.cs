@@ -3,7 +3,6 @@ using RennoLix.KINGSTAR.Base.Api;
 using System;
 using System.IO;
 using System.IO.MemoryMappedFiles;
-using RennoLix.RTX64.RTAPI.Memory;
 using RennoLix.RTX64.RTAPI.Threading;
 
 namespace RennoLix.KINGSTAR.Local.Api
@@ -22,7 +21,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // the subsystem is down.
             if (!_api.SubsystemIsRunning().Value)
             {
-                return KsError.KSE_SUBSYSTEM;
+                return KsError.errSubsystemNotRunning;
             }
             // The monitor only orders threads inside this process. CmdMutex, taken next, orders
             // every process that maps the same block. Take them in this order, and release only
@@ -33,7 +32,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // not owned, so this path must return without calling ReleaseMutex.
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSE_LOCK;
+                    return KsError.errLinkBusy;
                 }
                 try
                 {
@@ -67,7 +66,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return KsError.KSE_COMMANDTIMEOUT;
+                        return KsError.errTimeout;
                     }
                     // The reply is the controller's error code at offset 4. It is read into the
                     // existing bytes buffer. Only the first 4 bytes are filled and used by
@@ -85,7 +84,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Any exception after the mutex was acquired lands here. The mutex is released
                     // so that one failed command does not block all later callers.
                     _api.CmdMutex.ReleaseMutex();
-                    return KsError.KSE_UNKNOWNEXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -97,13 +96,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return KsError.KSE_SUBSYSTEM;
+                return KsError.errSubsystemNotRunning;
             }
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSE_LOCK;
+                    return KsError.errLinkBusy;
                 }
                 try
                 {
@@ -124,7 +123,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return KsError.KSE_COMMANDTIMEOUT;
+                        return KsError.errTimeout;
                     }
                     _api.CmdMemory.Seek(4L, SeekOrigin.Begin);
                     _api.CmdMemory.Read(bytes, 0, 4);
@@ -135,7 +134,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return KsError.KSE_UNKNOWNEXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -147,13 +146,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return KsError.KSE_SUBSYSTEM;
+                return KsError.errSubsystemNotRunning;
             }
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSE_LOCK;
+                    return KsError.errLinkBusy;
                 }
                 try
                 {
@@ -179,7 +178,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return KsError.KSE_COMMANDTIMEOUT;
+                        return KsError.errTimeout;
                     }
                     _api.CmdMemory.Seek(4L, SeekOrigin.Begin);
                     _api.CmdMemory.Read(bytes, 0, 4);
@@ -190,7 +189,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return KsError.KSE_UNKNOWNEXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -203,13 +202,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return KsError.KSE_SUBSYSTEM;
+                return KsError.errSubsystemNotRunning;
             }
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSE_LOCK;
+                    return KsError.errLinkBusy;
                 }
                 try
                 {
@@ -249,7 +248,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return KsError.KSE_COMMANDTIMEOUT;
+                        return KsError.errTimeout;
                     }
                     _api.CmdMemory.Seek(4L, SeekOrigin.Begin);
                     _api.CmdMemory.Read(bytes, 0, 4);
@@ -260,7 +259,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return KsError.KSE_UNKNOWNEXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -272,13 +271,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return KsError.KSE_SUBSYSTEM;
+                return KsError.errSubsystemNotRunning;
             }
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSE_LOCK;
+                    return KsError.errLinkBusy;
                 }
                 try
                 {
@@ -326,7 +325,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return KsError.KSE_COMMANDTIMEOUT;
+                        return KsError.errTimeout;
                     }
                     _api.CmdMemory.Seek(4L, SeekOrigin.Begin);
                     _api.CmdMemory.Read(bytes, 0, 4);
@@ -337,7 +336,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return KsError.KSE_UNKNOWNEXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -349,13 +348,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return KsError.KSE_SUBSYSTEM;
+                return KsError.errSubsystemNotRunning;
             }
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSE_LOCK;
+                    return KsError.errLinkBusy;
                 }
                 try
                 {
@@ -403,7 +402,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return KsError.KSE_COMMANDTIMEOUT;
+                        return KsError.errTimeout;
                     }
                     _api.CmdMemory.Seek(4L, SeekOrigin.Begin);
                     _api.CmdMemory.Read(bytes, 0, 4);
@@ -414,7 +413,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return KsError.KSE_UNKNOWNEXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -427,13 +426,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return KsError.KSE_SUBSYSTEM;
+                return KsError.errSubsystemNotRunning;
             }
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSE_LOCK;
+                    return KsError.errLinkBusy;
                 }
                 try
                 {
@@ -477,7 +476,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return KsError.KSE_COMMANDTIMEOUT;
+                        return KsError.errTimeout;
                     }
                     _api.CmdMemory.Seek(4L, SeekOrigin.Begin);
                     _api.CmdMemory.Read(bytes, 0, 4);
@@ -488,7 +487,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return KsError.KSE_UNKNOWNEXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -502,13 +501,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return KsError.KSE_SUBSYSTEM;
+                return KsError.errSubsystemNotRunning;
             }
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return KsError.KSE_LOCK;
+                    return KsError.errLinkBusy;
                 }
                 try
                 {
@@ -537,7 +536,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return KsError.KSE_COMMANDTIMEOUT;
+                        return KsError.errTimeout;
                     }
                     // bytes is 8 bytes long here, from JerkFactor. Read fills bytes 0 to 3 with
                     // the reply, and ToInt32 reads only those, so the leftover upper 4 bytes do
@@ -551,7 +550,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return KsError.KSE_UNKNOWNEXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }

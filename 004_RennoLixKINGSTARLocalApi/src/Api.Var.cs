@@ -17,7 +17,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         RennoLix.KINGSTAR.Base.Api.KsReturn<System.Collections.Generic.IList<System.Collections.Generic.KeyValuePair<ulong, int[]>>> IApiInternal.GetGroupsConfiguration()
         {
             var offset = new MemoryOffset();
-            return LockExecute(KsFunctions.Ks_GetGroupsConfiguration,
+            return LockExecute(KsFunctions.fctGetGroupsConfiguration,
 
                 //Ram
                 () =>
@@ -60,7 +60,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Nothing is touched while the subsystem is stopped, because the shared memory may not
             // be valid then.
             if (!SubsystemIsRunningInt(false).Value)
-                return createError(KsError.API_SUBSYSTEM_NOT_RUNNING_ERR);
+                return createError(KsError.errSubsystemNotRunning);
             // The lock on VarMemories serializes the lookup with the seek and read, since the
             // stream position is shared between callers.
             lock (VarMemories)
@@ -75,26 +75,26 @@ namespace RennoLix.KINGSTAR.Local.Api
                     }
                     catch
                     {
-                        return createError(KsError.API_USER_VARIABLE_IS_LOST);
+                        return createError(KsError.errFailed);
                     }
 
                 // The lookup can also return an entry whose memory is null, which is reported the
                 // same way.
                 if (memory == null)
-                    return createError(KsError.API_USER_VARIABLE_IS_LOST);
+                    return createError(KsError.errFailed);
                 //проверяем переменную на 0 - типа валидная ли она в памяти
                 var buf0 = new byte[2];
                 // The name field sits 152 bytes before the value, so for a value offset of 200 the
                 // name starts at 48; an offset below 152 cannot belong to a real variable.
                 var offset0 = offset - 152; //152 смещение name в юзер переменной
                 if (offset0 < 0)
-                    return createError(KsError.API_GENERAL_ERR);
+                    return createError(KsError.errFailed);
                 memory.Seek(offset0, SeekOrigin.Begin);
                 memory.Read(buf0, 0, 2);
                 // A first name character of zero marks the slot as not holding a live variable, so
                 // the read is refused.
                 if (Encoding.Unicode.GetChars(buf0)[0] == 0)
-                    return createError(KsError.API_GENERAL_ERR);
+                    return createError(KsError.errFailed);
                 // The value is always read as 8 bytes, the size of the widest type; each getter
                 // decodes only the prefix it needs.
                 var raw = new byte[8];
@@ -235,7 +235,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         private KsError WriteVariable(Stream memory, ulong parentId, int offset, byte[] value)
         {
             if (!SubsystemIsRunningInt(false).Value)
-                return KsError.API_SUBSYSTEM_NOT_RUNNING_ERR;
+                return KsError.errSubsystemNotRunning;
             lock (VarMemories)
             {
                 if (memory == null)
@@ -245,27 +245,27 @@ namespace RennoLix.KINGSTAR.Local.Api
                     }
                     catch
                     {
-                        return KsError.API_USER_VARIABLE_IS_LOST;
+                        return KsError.errFailed;
                     }
 
                 if (memory == null)
-                    return KsError.API_USER_VARIABLE_IS_LOST;
+                    return KsError.errFailed;
                 //проверяем переменную на 0 - типа валидная ли она в памяти
                 var buf0 = new byte[2];
                 // Same 152-byte name check as the read path, so a write never lands on a slot
                 // whose name is empty.
                 var offset0 = offset - 152; //152 смещение name в юзер переменной
                 if (offset0 < 0)
-                    return KsError.API_GENERAL_ERR;
+                    return KsError.errFailed;
                 memory.Seek(offset0, SeekOrigin.Begin);
                 memory.Read(buf0, 0, 2);
                 if (Encoding.Unicode.GetChars(buf0)[0] == 0)
-                    return KsError.API_GENERAL_ERR;
+                    return KsError.errFailed;
                 memory.Seek(offset, SeekOrigin.Begin);
                 // The byte count written follows value.Length, so each overload decides how wide
                 // the write is.
                 memory.Write(value, 0, value.Length);
-                return KsError.ERR_SUCCESS;
+                return KsError.errNoError;
             }
         }
 

@@ -26,9 +26,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         internal RTEventWaitHandle KsRunning = null;
         internal RTEventWaitHandle KsDestroy = null;
         internal RTEventWaitHandle KsLicense = null;
-        internal IList<KeyValuePair<ulong, RTSharedMemory>> VarMemories = new List<KeyValuePair<ulong, RTSharedMemory>>();
         internal int instance = 0;
-        internal EthercatState RequestedState;
         private DuplexChannelFactory<IWcfServiceClient> channelFactory;
         private IWcfServiceClient serviceClient;
         private System.Timers.Timer heartbeatTimer = null;
@@ -132,18 +130,18 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// <summary>
         /// This answers whether the runtime is up without needing a link. The steps are: a linked
         /// check, then the RTX64 subsystem state, then the NAL status, and last a probe of the
-        /// runtime's singleton mutex. Each failing step returns false with KsError.None.
+        /// runtime's singleton mutex. Each failing step returns false with KsError.errNoError.
         /// </summary>
         public KsReturn<bool> SubsystemIsRunning()
         {
             if (this.SubsystemIsRunningInt(false).Value)
-                return new KsReturn<bool>(KsError.None, true);
+                return new KsReturn<bool>(KsError.errNoError, true);
 
             var Status = new RennoLix.RTX64.Control.Subsystem();
-            if (Status.State != SubsystemState.Running)
+            if (Status.State != SubsystemState.STARTED)
             {
                 Status.Dispose();
-                return new KsReturn<bool>(KsError.None, false);
+                return new KsReturn<bool>(KsError.errNoError, false);
             }
 
             // GetNALStatus can throw. Any exception counts as not running, and the Subsystem
@@ -154,13 +152,13 @@ namespace RennoLix.KINGSTAR.Local.Api
                 if (Status.GetNALStatus(out Mode) != ComponentStatus.Started)
                 {
                     Status.Dispose();
-                    return new KsReturn<bool>(KsError.None, false);
+                    return new KsReturn<bool>(KsError.errNoError, false);
                 }
             }
             catch (Exception)
             {
                 Status.Dispose();
-                return new KsReturn<bool>(KsError.None, false);
+                return new KsReturn<bool>(KsError.errNoError, false);
             }
 
             Status.Dispose();
@@ -182,7 +180,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             KsSingleton.Close();
             KsSingleton.Dispose();
 
-            return new KsReturn<bool>(KsError.None, ret);
+            return new KsReturn<bool>(KsError.errNoError, ret);
         }
 
         /// <summary>
@@ -202,27 +200,27 @@ namespace RennoLix.KINGSTAR.Local.Api
         internal KsReturn<bool> SubsystemIsRunningInt(bool skipdestroy = false)
         {
             if (this.CmdMemory == null)
-                return new KsReturn<bool>(KsError.None, false);
+                return new KsReturn<bool>(KsError.errNoError, false);
             if (this.KsRunning == null)
-                return new KsReturn<bool>(KsError.None, false);
+                return new KsReturn<bool>(KsError.errNoError, false);
             if (this.KsRunning.WaitOne(0) == false)
-                return new KsReturn<bool>(KsError.None, false);
+                return new KsReturn<bool>(KsError.errNoError, false);
             if (this.KsDestroy == null)
-                return new KsReturn<bool>(KsError.None, false);
+                return new KsReturn<bool>(KsError.errNoError, false);
             if ((skipdestroy == false) && (this.KsDestroy.WaitOne(0) == true))
-                return new KsReturn<bool>(KsError.None, false);
+                return new KsReturn<bool>(KsError.errNoError, false);
             if (this.CmdMutex == null)
-                return new KsReturn<bool>(KsError.None, false);
+                return new KsReturn<bool>(KsError.errNoError, false);
             if (this.KsSingleton == null)
-                return new KsReturn<bool>(KsError.None, false);
+                return new KsReturn<bool>(KsError.errNoError, false);
             // Getting the singleton with a zero wait means no runtime owns it. It is released
             // again so this check never keeps ownership.
             if (this.KsSingleton.WaitOne(0) == true)
             {
                 this.KsSingleton.ReleaseMutex();
-                return new KsReturn<bool>(KsError.None, false);
+                return new KsReturn<bool>(KsError.errNoError, false);
             }
-            return new KsReturn<bool>(KsError.None, true);
+            return new KsReturn<bool>(KsError.errNoError, true);
         }
 
         /// <summary>
@@ -235,14 +233,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (this.SubsystemIsRunningInt().Value == false)
             {
-                return resultCreator(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+                return resultCreator(KsError.errSubsystemNotRunning);
             }
 
             lock (this.CmdMemory)
             {
                 if (!this.CmdMutex.WaitOne(1000))
                 {
-                    return resultCreator(KsError.KSERROR_TIMEOUT);
+                    return resultCreator(KsError.errLinkBusy);
                 }
 
                 try
@@ -261,7 +259,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     this.CmdMemory.Seek(0, SeekOrigin.Begin);
                     if (!this.CmdReqEvt.Set())
                     {
-                        return resultCreator(KsError.KSERROR_TIMEOUT);
+                        return resultCreator(KsError.errLinkBusy);
                     }
 
                     // This waits for the acknowledge in up to 100 slices of 100 ms, about 10 s in
@@ -274,7 +272,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (i >= 100)
                     {
                         this.CmdMutex.ReleaseMutex();
-                        return resultCreator(KsError.KSERROR_ACT_DEACTIVATED);
+                        return resultCreator(KsError.errTimeout);
                     }
 
                     var header = new byte[4];
@@ -299,7 +297,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch (Exception)
                 {
                     this.CmdMutex.ReleaseMutex();
-                    return resultCreator(KsError.KSERROR_INTERNAL_ERROR);
+                    return resultCreator(KsError.errFailed);
                 }
             }
         }
@@ -338,13 +336,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError SetCycleTime(double Cycle)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.SetCycleTime, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctSetCycleTime, () =>
             {
                 // The cycle goes as an 8-byte double.
                 this.SetParam(offset, BitConverter.GetBytes(Cycle));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -354,14 +352,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableServerLog(bool Active)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.EnableServerLog, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctEnableServerLog, () =>
             {
                 // A bool is sent as a 4-byte Int32 1 or 0, to match how GetSubsystemConfiguration
                 // reads flags back.
                 this.SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -371,12 +369,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableAutoRestart(bool Active)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.EnableAutoRestart, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctEnableAutoRestart, () =>
             {
                 this.SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -386,12 +384,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableAutoRepair(bool Active)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.EnableAutoRepair, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctEnableAutoRepair, () =>
             {
                 this.SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -401,12 +399,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableAutoConfig(bool Active)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.EnableAutoConfig, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctEnableAutoConfig, () =>
             {
                 this.SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -416,7 +414,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError ConfigureDc(bool Active, bool CheckStatus, bool MasterShift, int ReferenceIndex)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.ConfigureDC, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctConfigureDc, () =>
             {
                 // These are four consecutive Int32 values in this fixed order: Active,
                 // CheckStatus, MasterShift, ReferenceIndex. Booleans go as 1 or 0.
@@ -426,7 +424,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 this.SetParam(offset, BitConverter.GetBytes(ReferenceIndex));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -436,12 +434,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableRedundancy(bool Active)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.EnableRedundancy, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctEnableRedundancy, () =>
             {
                 this.SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -451,12 +449,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableHotConnect(bool Active)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.EnableHotConnect, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctEnableHotConnect, () =>
             {
                 this.SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -466,12 +464,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableShutdownHandler(bool Active)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.EnableShutdownHandler, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctEnableShutdownHandler, () =>
             {
                 this.SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -481,7 +479,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<double> GetFeatureStatus(KsFeature Feature)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsReturn<double>>(KsFunctions.GetFeatureStatus, () =>
+            return this.LockExecute<KsReturn<double>>(KsFunctions.fctGetFeatureStatus, () =>
             {
                 this.SetParam(offset, BitConverter.GetBytes((Int32)Feature));
             }, () =>
@@ -490,7 +488,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // therefore read right after the 4-byte feature id, not from the start of the
                 // parameter area.
                 var buffer = this.GetParam(offset, 8);
-                return new KsReturn<double>(KsError.KSERROR_OK, BitConverter.ToDouble(buffer, 0));
+                return new KsReturn<double>(KsError.errNoError, BitConverter.ToDouble(buffer, 0));
             }, (ksErr) =>
             {
                 return new KsReturn<double>(ksErr);
@@ -500,7 +498,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         KsReturn<SubsystemConfiguration> IApiInternal.GetSubsystemConfiguration()
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsReturn<SubsystemConfiguration>>(KsFunctions.GetSubsystemConfiguration, () =>
+            return this.LockExecute<KsReturn<SubsystemConfiguration>>(KsFunctions.fctGetSubsystemConfiguration, () =>
             {
             }, () =>
             {
@@ -571,7 +569,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 conf.ConfiguredIoCount = BitConverter.ToInt32(buffer, 0);
                 buffer = this.GetParam(offset, 4);
                 conf.ConfiguredModuleCount = BitConverter.ToInt32(buffer, 0);
-                return new KsReturn<SubsystemConfiguration>(KsError.KSERROR_OK, conf);
+                return new KsReturn<SubsystemConfiguration>(KsError.errNoError, conf);
             }, (ksErr) =>
             {
                 return new KsReturn<SubsystemConfiguration>(ksErr);
@@ -587,14 +585,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError SetFeatureStatus(KsFeature Feature, double Value)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.SetFeatureStatus, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctSetFeatureStatus, () =>
             {
                 // The layout is a 4-byte feature id followed by an 8-byte double.
                 this.SetParam(offset, BitConverter.GetBytes((Int32)Feature));
                 this.SetParam(offset, BitConverter.GetBytes(Value));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -604,12 +602,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError SetAxisAccessMode(KsAccessMode Mode)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.SetAxisAccessMode, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctSetAxisAccessMode, () =>
             {
                 this.SetParam(offset, BitConverter.GetBytes((Int32)Mode));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -619,12 +617,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableAxisInput(bool Active)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.EnableAxisInput, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctEnableAxisInput, () =>
             {
                 this.SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -634,12 +632,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableAxisOutput(bool Active)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.EnableAxisOutput, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctEnableAxisOutput, () =>
             {
                 this.SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;
@@ -649,12 +647,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableActualVelocity(bool Active)
         {
             var offset = new MemoryOffset();
-            return this.LockExecute<KsError>(KsFunctions.EnableActualVelocity, () =>
+            return this.LockExecute<KsError>(KsFunctions.fctEnableActualVelocity, () =>
             {
                 this.SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () =>
             {
-                return KsError.KSERROR_OK;
+                return KsError.errNoError;
             }, (ksErr) =>
             {
                 return ksErr;

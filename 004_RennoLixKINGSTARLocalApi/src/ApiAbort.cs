@@ -19,7 +19,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 	    public KsCommandStatus AbortCommand(KsCommandStatus Status)
 	    {
             // Tests if the API has been attached to the subsystem.
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus(KsError.NOT_ATTACHED);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // The lock keeps threads in this process from sharing the command block, and the named
             // mutex does the same across processes. The lock is taken first, then the mutex, and
@@ -28,7 +28,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 // If the mutex is not acquired within 1 second, API_BUSY is returned and shared
                 // memory is left untouched.
-                if (!CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.API_BUSY);
+                if (!CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
                     // The null check sits inside the mutex, so the mutex has to be released before
@@ -36,7 +36,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (Status == null)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.INVALID_PARAMETER);
+                        return new KsCommandStatus(KsError.errNullParameter);
                     }
 
                     AbortCommandBase(Status);
@@ -45,10 +45,10 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 catch
                 {
-                    // Any exception becomes KsError.EXCEPTION, and the mutex is released so later
+                    // Any exception becomes KsError.errFailed, and the mutex is released so later
                     // commands are not blocked.
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
 	    }
@@ -240,14 +240,14 @@ namespace RennoLix.KINGSTAR.Local.Api
     	/// Registers a MailboxCallback function for the API. This callback is invoked when a mailbox message is received for the specifed slave.
     	/// </summary>
     	/// <param name = "callback">Predefined MailboxCallback to be invoked when the event occurs.</param>
-    	/// <returns>Error or KsError.SUCCESS</returns>
+    	/// <returns>Error or KsError.errNoError</returns>
 	    public KsError RegisterMailboxCallback(MailboxCallback callback)
 	    {
             // Tests if the API has been attached to the subsystem.
-            if (!SubsystemIsRunningInt(false).Value) return KsError.NOT_ATTACHED;
+            if (!SubsystemIsRunningInt(false).Value) return KsError.errSubsystemNotRunning;
 
             // Tests if the callback parameter is invalid.
-            if (callback == null) return KsError.INVALID_PARAMETER;
+            if (callback == null) return KsError.errNullParameter;
 
             // Tests if the subsystem in the requested state is not DISABLED.
             var status = new SubsystemStatus();
@@ -255,14 +255,14 @@ namespace RennoLix.KINGSTAR.Local.Api
             GetStatus(status, null);
             // While the requested state is Disabled, no handler is created and MASTER_NOT_ENABLED
             // is returned.
-            if (status.RequestedState == EthercatState.Disabled) return KsError.MASTER_NOT_ENABLED;
+            if (status.RequestedState == EthercatState.ecatOffline) return KsError.errWrongSubsystemState;
 
             // Creates the callback handler.
             new MailboxCallbackHandler(this, instance, callback);
 
             // The handler object is not kept here, and SUCCESS is returned once it has been
             // constructed.
-            return KsError.SUCCESS;
+            return KsError.errNoError;
 	    }
 
         /// <summary>
@@ -285,16 +285,16 @@ namespace RennoLix.KINGSTAR.Local.Api
                 )
         {
             // Test if the API has been attached to the subsystem.
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<byte[]>(KsError.NOT_ATTACHED);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<byte[]>(KsError.errSubsystemNotRunning);
 
             // Tests if the Length parameter is zero or negative.
-            if (Length <= 0) return new KsCommandStatus<byte[]>(KsError.PARAMETER_OUT_OF_RANGE);
+            if (Length <= 0) return new KsCommandStatus<byte[]>(KsError.errWrongParameter);
 
             // The same lock-then-mutex order as the other commands applies, so only one request
             // occupies the block at a time.
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return new KsCommandStatus<byte[]>(KsError.API_BUSY);
+                if (!CmdMutex.WaitOne(1000)) return new KsCommandStatus<byte[]>(KsError.errLinkBusy);
 
                 try
                 {
@@ -353,7 +353,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus<byte[]>(KsError.INSTRUCTION_TIMEOUT);
+                        return new KsCommandStatus<byte[]>(KsError.errTimeout);
                     }
 
                     // The reply status is parsed at offset 32, directly after the last parameter
@@ -382,7 +382,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<byte[]>(KsError.EXCEPTION);
+                    return new KsCommandStatus<byte[]>(KsError.errFailed);
                 }
             }
         }
@@ -407,15 +407,15 @@ namespace RennoLix.KINGSTAR.Local.Api
                 )
         {
             // Test if the API has been attached to the subsystem.
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus(KsError.NOT_ATTACHED);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // Checks if the Value parameter is null.
-            if (Value == null) return new KsCommandStatus(KsError.INVALID_PARAMETER);
+            if (Value == null) return new KsCommandStatus(KsError.errNullParameter);
 
             // The same lock-then-mutex order as the other commands applies.
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.API_BUSY);
+                if (!CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -474,7 +474,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.INSTRUCTION_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Read the returned value and release
@@ -485,7 +485,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -508,15 +508,15 @@ namespace RennoLix.KINGSTAR.Local.Api
                 )
         {
             // Test if the API has been attached to the subsystem.
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<byte[]>(KsError.NOT_ATTACHED);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus<byte[]>(KsError.errSubsystemNotRunning);
 
             // Tests if the Length parameter is zero or negative.
-            if (Length <= 0) return new KsCommandStatus<byte[]>(KsError.PARAMETER_OUT_OF_RANGE);
+            if (Length <= 0) return new KsCommandStatus<byte[]>(KsError.errWrongParameter);
 
             // The same lock-then-mutex order as the other commands applies.
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return new KsCommandStatus<byte[]>(KsError.API_BUSY);
+                if (!CmdMutex.WaitOne(1000)) return new KsCommandStatus<byte[]>(KsError.errLinkBusy);
 
                 try
                 {
@@ -565,7 +565,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus<byte[]>(KsError.INSTRUCTION_TIMEOUT);
+                        return new KsCommandStatus<byte[]>(KsError.errTimeout);
                     }
 
                     // The reply status is parsed at offset 28, directly after the Length field (24
@@ -594,7 +594,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<byte[]>(KsError.EXCEPTION);
+                    return new KsCommandStatus<byte[]>(KsError.errFailed);
                 }
             }
         }
@@ -617,15 +617,15 @@ namespace RennoLix.KINGSTAR.Local.Api
                 )
         {
             // Test if the API has been attached to the subsystem.
-            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus(KsError.NOT_ATTACHED);
+            if (!SubsystemIsRunningInt(false).Value) return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // Checks if the Value parameter is null.
-            if (Value == null) return new KsCommandStatus(KsError.INVALID_PARAMETER);
+            if (Value == null) return new KsCommandStatus(KsError.errNullParameter);
 
             // The same lock-then-mutex order as the other commands applies.
             lock (CmdMemory)
             {
-                if (!CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.API_BUSY);
+                if (!CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -676,7 +676,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.INSTRUCTION_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The reply status is read at offset 28 while the mutex is still held.
@@ -687,7 +687,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }        

@@ -23,7 +23,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // touched and no mutex or event is used.
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<int>(KsError.SUBSYSTEMISNOTRUNNING);
+                return new KsReturn<int>(KsError.errSubsystemNotRunning);
             }
             // The process-local lock serialises threads of this process on the one command buffer;
             // the named mutex below serialises against other processes that share it. Both are
@@ -35,7 +35,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // be released.
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<Int32>(KsError.WAITFORINTERNALMUTEXFAILED);
+                    return new KsReturn<Int32>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -69,7 +69,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<Int32>(KsError.WAITFORINTERNALACKTIMEOUTERROR);
+                        return new KsReturn<Int32>(KsError.errTimeout);
                     }
 
                     // Reply layout: bytes 4-7 hold the error code and bytes 12-15 the value. The
@@ -96,7 +96,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // is released once, and this branch returns at once, so it is not released
                     // twice.
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<Int32>(KsError.FUNCTIONEXECUTIONFAILED);
+                    return new KsReturn<Int32>(KsError.errFailed);
                 }
             }
         }
@@ -111,13 +111,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<Int16>(KsError.SUBSYSTEMISNOTRUNNING);
+                return new KsReturn<Int16>(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<Int16>(KsError.WAITFORINTERNALMUTEXFAILED);
+                    return new KsReturn<Int16>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -139,7 +139,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<Int16>(KsError.WAITFORINTERNALACKTIMEOUTERROR);
+                        return new KsReturn<Int16>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -159,7 +159,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<Int16>(KsError.FUNCTIONEXECUTIONFAILED);
+                    return new KsReturn<Int16>(KsError.errFailed);
                 }
             }
         }
@@ -174,13 +174,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<Int16>(KsError.SUBSYSTEMISNOTRUNNING);
+                return new KsReturn<Int16>(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<Int16>(KsError.WAITFORINTERNALMUTEXFAILED);
+                    return new KsReturn<Int16>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -202,7 +202,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<Int16>(KsError.WAITFORINTERNALACKTIMEOUTERROR);
+                        return new KsReturn<Int16>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -221,7 +221,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<Int16>(KsError.FUNCTIONEXECUTIONFAILED);
+                    return new KsReturn<Int16>(KsError.errFailed);
                 }
             }
         }
@@ -236,13 +236,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<Int32>(KsError.SUBSYSTEMISNOTRUNNING);
+                return new KsReturn<Int32>(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<Int32>(KsError.WAITFORINTERNALMUTEXFAILED);
+                    return new KsReturn<Int32>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -264,7 +264,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<Int32>(KsError.WAITFORINTERNALACKTIMEOUTERROR);
+                        return new KsReturn<Int32>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -281,7 +281,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<Int32>(KsError.FUNCTIONEXECUTIONFAILED);
+                    return new KsReturn<Int32>(KsError.errFailed);
                 }
             }
         }
@@ -296,13 +296,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<Int32>(KsError.SUBSYSTEMISNOTRUNNING);
+                return new KsReturn<Int32>(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<Int32>(KsError.WAITFORINTERNALMUTEXFAILED);
+                    return new KsReturn<Int32>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -324,7 +324,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<Int32>(KsError.WAITFORINTERNALACKTIMEOUTERROR);
+                        return new KsReturn<Int32>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -341,7 +341,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<Int32>(KsError.FUNCTIONEXECUTIONFAILED);
+                    return new KsReturn<Int32>(KsError.errFailed);
                 }
             }
         }
@@ -356,13 +356,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<UInt16>(KsError.SUBSYSTEMISNOTRUNNING);
+                return new KsReturn<UInt16>(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<UInt16>(KsError.WAITFORINTERNALMUTEXFAILED);
+                    return new KsReturn<UInt16>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -384,7 +384,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<UInt16>(KsError.WAITFORINTERNALACKTIMEOUTERROR);
+                        return new KsReturn<UInt16>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -403,7 +403,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<UInt16>(KsError.FUNCTIONEXECUTIONFAILED);
+                    return new KsReturn<UInt16>(KsError.errFailed);
                 }
             }
         }
@@ -418,13 +418,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<Byte>(KsError.SUBSYSTEMISNOTRUNNING);
+                return new KsReturn<Byte>(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<Byte>(KsError.WAITFORINTERNALMUTEXFAILED);
+                    return new KsReturn<Byte>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -445,7 +445,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<Byte>(KsError.WAITFORINTERNALACKTIMEOUTERROR);
+                        return new KsReturn<Byte>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -465,7 +465,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<Byte>(KsError.FUNCTIONEXECUTIONFAILED);
+                    return new KsReturn<Byte>(KsError.errFailed);
                 }
             }
         }
@@ -480,13 +480,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<UInt32>(KsError.SUBSYSTEMISNOTRUNNING);
+                return new KsReturn<UInt32>(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<UInt32>(KsError.WAITFORINTERNALMUTEXFAILED);
+                    return new KsReturn<UInt32>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -508,7 +508,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<UInt32>(KsError.WAITFORINTERNALACKTIMEOUTERROR);
+                        return new KsReturn<UInt32>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -525,7 +525,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<UInt32>(KsError.FUNCTIONEXECUTIONFAILED);
+                    return new KsReturn<UInt32>(KsError.errFailed);
                 }
             }
         }
@@ -543,13 +543,13 @@ namespace RennoLix.KINGSTAR.Local.Api
             // KsReturn.
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return KsError.SUBSYSTEMISNOTRUNNING;
+                return KsError.errSubsystemNotRunning;
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return KsError.WAITFORINTERNALMUTEXFAILED;
+                    return KsError.errLinkBusy;
                 }
                 try
                 {
@@ -577,7 +577,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return KsError.WAITFORINTERNALACKTIMEOUTERROR;
+                        return KsError.errTimeout;
                     }
 
                     // For this command the reply has no value slot; the error code at offset 4 is
@@ -594,7 +594,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return KsError.FUNCTIONEXECUTIONFAILED;
+                    return KsError.errFailed;
                 }
 
             }
@@ -610,13 +610,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<UInt32>(KsError.SUBSYSTEMISNOTRUNNING);
+                return new KsReturn<UInt32>(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<UInt32>(KsError.WAITFORINTERNALMUTEXFAILED);
+                    return new KsReturn<UInt32>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -638,7 +638,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<UInt32>(KsError.WAITFORINTERNALACKTIMEOUTERROR);
+                        return new KsReturn<UInt32>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -655,7 +655,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<UInt32>(KsError.FUNCTIONEXECUTIONFAILED);
+                    return new KsReturn<UInt32>(KsError.errFailed);
                 }
             }
         }
@@ -670,13 +670,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<UInt32>(KsError.SUBSYSTEMISNOTRUNNING);
+                return new KsReturn<UInt32>(KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<UInt32>(KsError.WAITFORINTERNALMUTEXFAILED);
+                    return new KsReturn<UInt32>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -698,7 +698,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<UInt32>(KsError.WAITFORINTERNALACKTIMEOUTERROR);
+                        return new KsReturn<UInt32>(KsError.errTimeout);
                     }
 
                     CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -715,7 +715,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<UInt32>(KsError.FUNCTIONEXECUTIONFAILED);
+                    return new KsReturn<UInt32>(KsError.errFailed);
                 }
             }
         }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using KSType = RennoLix.KINGSTAR.Base.KsType;
 
 namespace RennoLix.KINGSTAR.Local.Api
 {
@@ -20,7 +19,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 			// no request is sent.
 			if (!Status.Busy)
 			{
-				Status.SetError(KsError.KS_RETRN_ARGUMENT_OUTOFRANGE);
+				Status.SetError(KsError.errWrongParameter);
 				return;
 			}
 			// This request code selects the abort operation. The request status block starts at
@@ -77,7 +76,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 			if (!CmdAckEvt.WaitOne(10000))
 			{
 				CmdMutex.ReleaseMutex();
-				Status.SetError(KsError.KS_RETRN_CMD_TIMEOUT);
+				Status.SetError(KsError.errTimeout);
 				return;
 			}
 			// An eight-byte buffer fits the Handle; the later four-byte reads reuse its first
@@ -133,13 +132,13 @@ namespace RennoLix.KINGSTAR.Local.Api
 			// memory.
 			if (!SubsystemIsRunningInt(false).Value)
 			{
-				return createStatus(KsError.KS_RETRN_INSYNC_SUBSYSTEM_FAIL);
+				return createStatus(KsError.errSubsystemNotRunning);
 			}
 			lock (CmdMemory)
 			{
 				if (!CmdMutex.WaitOne(1000))
 				{
-					return createStatus(KsError.KS_RETRN_API_MUTEX_TIMEOUT);
+					return createStatus(KsError.errLinkBusy);
 				}
 				try
 				{
@@ -148,7 +147,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					if (Status == null)
 					{
 						CmdMutex.ReleaseMutex();
-						return createStatus(KsError.KS_RETRN_ARGUMENT_NULL);
+						return createStatus(KsError.errNullParameter);
 					}
 					AbortCommandBase(Status);
 					// A buffer-type handle reports a size in ValueLength rather than a payload.
@@ -184,7 +183,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				catch
 				{
 					CmdMutex.ReleaseMutex();
-					return createStatus(KsError.KS_RETRN_CLIENT_EXCEPTION);
+					return createStatus(KsError.errFailed);
 				}
 			}
 			return Status;

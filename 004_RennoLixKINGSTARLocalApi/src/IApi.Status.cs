@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using KSType = RennoLix.KINGSTAR.Base.KsType;
 
 namespace RennoLix.KINGSTAR.Local.Api
 {
@@ -147,7 +146,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // shared memory.
             if (!SubsystemIsRunningInt(false).Value)
             {
-                return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.KS_RETRN_INSYNC_SUBSYSTEM_FAIL);
+                return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.errSubsystemNotRunning);
             }
             // The lock serializes threads in this process on the shared stream position; CmdMutex
             // serializes access with other processes sharing the region.
@@ -155,7 +154,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.KS_RETRN_API_MUTEX_TIMEOUT);
+                    return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -164,12 +163,12 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (Statuses == null)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.KS_RETRN_ARGUMENT_NULL);
+                        return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.errNullParameter);
                     }
                     if (Statuses.Length == 0)
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.KS_RETRN_ARGUMENT_OUTOFRANGE);
+                        return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.errWrongParameter);
                     }
                     // The request code goes in the first four bytes; the real-time side reads it
                     // to select the batch status operation.
@@ -239,7 +238,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.KS_RETRN_CMD_TIMEOUT);
+                        return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.errTimeout);
                     }
                     // The result code is read from byte 4, right after the request code.
                     CmdMemory.Seek(4L, SeekOrigin.Begin);
@@ -247,7 +246,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // the result.
                     CmdMemory.Read(array, 0, 4);
                     KsError ksError = (KsError)BitConverter.ToInt32(array, 0);
-                    if (ksError != KsError.KS_RETRN_COMMAND_SUCCESS)
+                    if (ksError != KsError.errNoError)
                     {
                         CmdMutex.ReleaseMutex();
                         return new KsReturn<KsCommandStatus<byte[]>[]>(ksError);
@@ -296,7 +295,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.KS_RETRN_CLIENT_EXCEPTION);
+                    return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.errFailed);
                 }
             }
         }

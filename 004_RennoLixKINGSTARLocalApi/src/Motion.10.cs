@@ -13,14 +13,14 @@ namespace RennoLix.KINGSTAR.Local.Api {
 		public KsCommandStatus SetAxisGear(int Master, int Slave, bool Permanent, double Ratio,
 			McSource MasterValueSource, double Acceleration, double Deceleration, double Jerk, McBufferMode BufferMode) {
 			if (!_api.SubsystemIsRunning().Value)
-				return new KsCommandStatus(KsError.ERR_SUBSYSTEMIDLE);
+				return new KsCommandStatus(KsError.errSubsystemNotRunning);
 			// The lock keeps threads in this process apart, and CmdMutex guards the command block
 			// against other users of the same memory; both are needed.
 			lock (_api.CmdMemory) {
 				// If the mutex is not obtained within 1 s, the call returns busy without touching
 				// the command memory.
 				if (!_api.CmdMutex.WaitOne(1000))
-					return new KsCommandStatus(KsError.ERR_ASYNCBUSY);
+					return new KsCommandStatus(KsError.errLinkBusy);
 
 				try {
 					byte[] bytes;
@@ -34,7 +34,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
                     // Layout: command id at offset 0, reply status at 4, parameters from 8. Ints
                     // take 4 bytes and doubles 8, so each Seek must match the size of the field
                     // before it.
-                    bytes = System.BitConverter.GetBytes((int)KsAPICommand.KS_CMD_MC_SET_AXIS_GEAR);
+                    bytes = System.BitConverter.GetBytes((int)KsFunctions.fctSetAxisGear);
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(8, System.IO.SeekOrigin.Begin);
 					bytes = System.BitConverter.GetBytes(Master);
@@ -82,7 +82,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					// the memory is not read, because the reply may not be complete.
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
-						return new KsCommandStatus(KsError.ERR_REQUESTTIMEOUT);
+						return new KsCommandStatus(KsError.errTimeout);
 					}
 					// The status is parsed starting at offset 60, just past the last request field
 					// (BufferMode at 56..59), so request and reply share one buffer without
@@ -92,7 +92,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					return aKsCommandStatus;
 				} catch {
 					_api.CmdMutex.ReleaseMutex();
-					return new KsCommandStatus(KsError.ERR_EXCEPTION);
+					return new KsCommandStatus(KsError.errFailed);
 				}
 			}
 		}
@@ -101,10 +101,10 @@ namespace RennoLix.KINGSTAR.Local.Api {
 			McSource MasterValueSource, double MasterSyncPosition, double SlaveSyncPosition, McSyncMode SyncMode,
 			double MasterStartDistance, double Velocity, double Acceleration, double Deceleration, double Jerk, McBufferMode BufferMode) {
 			if (!_api.SubsystemIsRunning().Value)
-				return new KsCommandStatus(KsError.ERR_SUBSYSTEMIDLE);
+				return new KsCommandStatus(KsError.errSubsystemNotRunning);
 			lock (_api.CmdMemory) {
 				if (!_api.CmdMutex.WaitOne(1000))
-					return new KsCommandStatus(KsError.ERR_ASYNCBUSY);
+					return new KsCommandStatus(KsError.errLinkBusy);
 
 				try {
 					byte[] bytes;
@@ -113,7 +113,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
                     _api.CmdMemory.Write(emptyBytes, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
-                    bytes = System.BitConverter.GetBytes((int)KsAPICommand.KS_CMD_MC_SET_AXIS_GEAR_IN_POS);
+                    bytes = System.BitConverter.GetBytes((int)KsFunctions.fctSetAxisGearInPos);
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(8, System.IO.SeekOrigin.Begin);
 					bytes = System.BitConverter.GetBytes(Master);
@@ -167,7 +167,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
-						return new KsCommandStatus(KsError.ERR_REQUESTTIMEOUT);
+						return new KsCommandStatus(KsError.errTimeout);
 					}
 					// The status is parsed at offset 96, just past BufferMode at 92..95; if fields
 					// are added to the request, this offset has to move with them.
@@ -176,7 +176,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					return aKsCommandStatus;
 				} catch {
 					_api.CmdMutex.ReleaseMutex();
-					return new KsCommandStatus(KsError.ERR_EXCEPTION);
+					return new KsCommandStatus(KsError.errFailed);
 				}
 			}
 		}
@@ -187,10 +187,10 @@ namespace RennoLix.KINGSTAR.Local.Api {
 		/// </summary>
 		public KsError AddAxisToGroup(int Index, int AxisIndex, int IndexInGroup) {
 			if (!_api.SubsystemIsRunning().Value)
-				return KsError.ERR_SUBSYSTEMIDLE;
+				return KsError.errSubsystemNotRunning;
 			lock (_api.CmdMemory) {
 				if (!_api.CmdMutex.WaitOne(1000))
-					return KsError.ERR_ASYNCBUSY;
+					return KsError.errLinkBusy;
 
 				try {
 					byte[] bytes;
@@ -199,7 +199,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
                     _api.CmdMemory.Write(emptyBytes, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
-                    bytes = System.BitConverter.GetBytes((int)KsAPICommand.KS_CMD_MC_ADD_AXIS_TO_GROUP);
+                    bytes = System.BitConverter.GetBytes((int)KsFunctions.fctAddAxisToGroup);
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(8, System.IO.SeekOrigin.Begin);
 					bytes = System.BitConverter.GetBytes(Index);
@@ -215,7 +215,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
-						return KsError.ERR_REQUESTTIMEOUT;
+						return KsError.errTimeout;
 					}
 					// The reply status is an int at offset 4, between the command id at 0 and the
 					// parameters from 8; the 4-byte buffer from the last parameter write is reused
@@ -227,7 +227,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					return (KsError)System.BitConverter.ToInt32(bytes, 0);
 				} catch {
 					_api.CmdMutex.ReleaseMutex();
-					return KsError.ERR_EXCEPTION;
+					return KsError.errFailed;
 				}
 			}
 		}
@@ -238,10 +238,10 @@ namespace RennoLix.KINGSTAR.Local.Api {
 		/// </summary>
 		public KsError RemoveAxisFromGroup(int Index, int IndexInGroup) {
 			if (!_api.SubsystemIsRunning().Value)
-				return KsError.ERR_SUBSYSTEMIDLE;
+				return KsError.errSubsystemNotRunning;
 			lock (_api.CmdMemory) {
 				if (!_api.CmdMutex.WaitOne(1000))
-					return KsError.ERR_ASYNCBUSY;
+					return KsError.errLinkBusy;
 
 				try {
 					byte[] bytes;
@@ -250,7 +250,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
                     _api.CmdMemory.Write(emptyBytes, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
-                    bytes = System.BitConverter.GetBytes((int)KsAPICommand.KS_CMD_MC_REMOVE_AXIS_FROM_GROUP);
+                    bytes = System.BitConverter.GetBytes((int)KsFunctions.fctRemoveAxisFromGroup);
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(8, System.IO.SeekOrigin.Begin);
 					bytes = System.BitConverter.GetBytes(Index);
@@ -263,7 +263,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
-						return KsError.ERR_REQUESTTIMEOUT;
+						return KsError.errTimeout;
 					}
 					_api.CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
 					_api.CmdMemory.Read(bytes, 0, 4);
@@ -272,7 +272,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					return (KsError)System.BitConverter.ToInt32(bytes, 0);
 				} catch {
 					_api.CmdMutex.ReleaseMutex();
-					return KsError.ERR_EXCEPTION;
+					return KsError.errFailed;
 				}
 			}
 		}
@@ -283,10 +283,10 @@ namespace RennoLix.KINGSTAR.Local.Api {
 		/// </summary>
 		public KsError UngroupAllAxes(int Index) {
 			if (!_api.SubsystemIsRunning().Value)
-				return KsError.ERR_SUBSYSTEMIDLE;
+				return KsError.errSubsystemNotRunning;
 			lock (_api.CmdMemory) {
 				if (!_api.CmdMutex.WaitOne(1000))
-					return KsError.ERR_ASYNCBUSY;
+					return KsError.errLinkBusy;
 
 				try {
 					byte[] bytes;
@@ -295,7 +295,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
                     _api.CmdMemory.Write(emptyBytes, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
-                    bytes = System.BitConverter.GetBytes((int)KsAPICommand.KS_CMD_MC_UNGROUP_ALL_AXES);
+                    bytes = System.BitConverter.GetBytes((int)KsFunctions.fctUngroupAllAxes);
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(8, System.IO.SeekOrigin.Begin);
 					bytes = System.BitConverter.GetBytes(Index);
@@ -305,7 +305,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
-						return KsError.ERR_REQUESTTIMEOUT;
+						return KsError.errTimeout;
 					}
 					_api.CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
 					_api.CmdMemory.Read(bytes, 0, 4);
@@ -314,7 +314,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					return (KsError)System.BitConverter.ToInt32(bytes, 0);
 				} catch {
 					_api.CmdMutex.ReleaseMutex();
-					return KsError.ERR_EXCEPTION;
+					return KsError.errFailed;
 				}
 			}
 		}
@@ -324,10 +324,10 @@ namespace RennoLix.KINGSTAR.Local.Api {
 		/// </summary>
 		public KsReturn<int> GetGroupConfiguration(int Index, int IndexInGroup, McCoordSystem CoordSystem) {
 			if (!_api.SubsystemIsRunning().Value)
-				return new KsReturn<int>(KsError.ERR_SUBSYSTEMIDLE);
+				return new KsReturn<int>(KsError.errSubsystemNotRunning);
 			lock (_api.CmdMemory) {
 				if (!_api.CmdMutex.WaitOne(1000))
-					return new KsReturn<int>(KsError.ERR_ASYNCBUSY);
+					return new KsReturn<int>(KsError.errLinkBusy);
 
 				try {
 					byte[] bytes;
@@ -336,7 +336,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
                     _api.CmdMemory.Write(emptyBytes, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
-                    bytes = System.BitConverter.GetBytes((int)KsAPICommand.KS_CMD_MC_GET_GROUP_CONFIGURATION);
+                    bytes = System.BitConverter.GetBytes((int)KsFunctions.fctGetGroupConfiguration);
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(8, System.IO.SeekOrigin.Begin);
 					bytes = System.BitConverter.GetBytes(Index);
@@ -352,7 +352,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
-						return new KsReturn<int>(KsError.ERR_REQUESTTIMEOUT);
+						return new KsReturn<int>(KsError.errTimeout);
 					}
 					// The configuration value is read from offset 20, right after the three
 					// request ints at 8, 12 and 16; the status code is read separately from offset
@@ -369,7 +369,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					return new KsReturn<int>((KsError)System.BitConverter.ToInt32(extBytes, 0), System.BitConverter.ToInt32(bytes, 0));
 				} catch {
 					_api.CmdMutex.ReleaseMutex();
-					return new KsReturn<int>(KsError.ERR_EXCEPTION);
+					return new KsReturn<int>(KsError.errFailed);
 				}
 			}
 		}
@@ -379,10 +379,10 @@ namespace RennoLix.KINGSTAR.Local.Api {
 		/// </summary>
 		public KsReturn<double[]> GetGroupPosition(int Index, McCoordSystem CoordSystem, McSource Source) {
 			if (!_api.SubsystemIsRunning().Value)
-				return new KsReturn<double[]>(KsError.ERR_SUBSYSTEMIDLE);
+				return new KsReturn<double[]>(KsError.errSubsystemNotRunning);
 			lock (_api.CmdMemory) {
 				if (!_api.CmdMutex.WaitOne(1000))
-					return new KsReturn<double[]>(KsError.ERR_ASYNCBUSY);
+					return new KsReturn<double[]>(KsError.errLinkBusy);
 
 				try {
 					byte[] bytes;
@@ -391,7 +391,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
                     _api.CmdMemory.Write(emptyBytes, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
-                    bytes = System.BitConverter.GetBytes((int)KsAPICommand.KS_CMD_MC_GET_GROUP_POSITION);
+                    bytes = System.BitConverter.GetBytes((int)KsFunctions.fctGetGroupPosition);
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(8, System.IO.SeekOrigin.Begin);
 					bytes = System.BitConverter.GetBytes(Index);
@@ -406,7 +406,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					// The count sent at offset 20 is 64 positions for ACS and 14 for any other
 					// coordinate system; the same count decides how many doubles are read back.
 					int count = 64;
-					if (CoordSystem != McCoordSystem.ACS)
+					if (CoordSystem != McCoordSystem.mcAxisCoordSystem)
 						count = 14;
 					bytes = System.BitConverter.GetBytes(count);
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
@@ -415,7 +415,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
-						return new KsReturn<double[]>(KsError.ERR_REQUESTTIMEOUT);
+						return new KsReturn<double[]>(KsError.errTimeout);
 					}
 					// The result array is always 64 long; slots at or beyond the requested count
 					// are left as 0 rather than read from memory.
@@ -439,7 +439,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					return new KsReturn<double[]>((KsError)System.BitConverter.ToInt32(bytes, 0), arPosition);
 				} catch {
 					_api.CmdMutex.ReleaseMutex();
-					return new KsReturn<double[]>(KsError.ERR_EXCEPTION);
+					return new KsReturn<double[]>(KsError.errFailed);
 				}
 			}
 		}

@@ -48,7 +48,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 			// reported at once and shared memory is never touched.
 			if (!_api.SubsystemIsRunning().Value)
 			{
-				return new KsCommandStatus(KsError.CMD_ERR_SUBSYSTEMNOTRUNNING);
+				return new KsCommandStatus(KsError.errSubsystemNotRunning);
 			}
 
 			lock (_api.CmdMemory)
@@ -58,7 +58,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				// nothing is written and the caller gets a mutex error.
 				if (_api.CmdMutex.WaitOne(1000) == false)
 				{
-					return new KsCommandStatus(KsError.CMD_ERR_WAITMUTEX);
+					return new KsCommandStatus(KsError.errLinkBusy);
 				}
 
 				try
@@ -77,7 +77,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
 					// Offset 0 holds the command code; offset 4 is left for the controller's
 					// return code, which is why the arguments begin at 8.
-					outBit = BitConverter.GetBytes((int)KsCommand.KsSETGROUP_PARAMETER);
+					outBit = BitConverter.GetBytes((int)KsFunctions.fctSetGroupParameter);
 					_api.CmdMemory.Write(outBit, 0, outBit.Length);
 
 					_api.CmdMemory.Seek(8, SeekOrigin.Begin);
@@ -110,7 +110,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 						// The mutex must be released on every exit path once it is held. Otherwise
 						// the next caller in any process would fail its one-second wait.
 						_api.CmdMutex.ReleaseMutex();
-						return new KsCommandStatus(KsError.CMD_ERR_WAITTIMEOUT);
+						return new KsCommandStatus(KsError.errTimeout);
 					}
 
 					// The command status is parsed from byte 28, just after the 4-byte execution
@@ -126,7 +126,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					// Any exception while the stream is accessed is turned into a generic error,
 					// and the mutex is still released.
 					_api.CmdMutex.ReleaseMutex();
-					return new KsCommandStatus(KsError.CMD_ERR_OTHERS);
+					return new KsCommandStatus(KsError.errFailed);
 				}
 			}
 		}
@@ -150,14 +150,14 @@ namespace RennoLix.KINGSTAR.Local.Api
 		{
 			if (!_api.SubsystemIsRunning().Value)
 			{
-				return new KsReturn<double>(KsError.CMD_ERR_SUBSYSTEMNOTRUNNING);
+				return new KsReturn<double>(KsError.errSubsystemNotRunning);
 			}
 
 			lock (_api.CmdMemory)
 			{
 				if (_api.CmdMutex.WaitOne(1000) == false)
 				{
-					return new KsReturn<double>(KsError.CMD_ERR_WAITMUTEX);
+					return new KsReturn<double>(KsError.errLinkBusy);
 				}
 
 				try
@@ -170,7 +170,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Write(clearBit, 0, _api.APISMemSize);
 
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
-					outBit = BitConverter.GetBytes((int)KsCommand.KsGETGROUP_PARAMETER);
+					outBit = BitConverter.GetBytes((int)KsFunctions.fctGetGroupParameter);
 					_api.CmdMemory.Write(outBit, 0, outBit.Length);
 
 					_api.CmdMemory.Seek(8, SeekOrigin.Begin);
@@ -191,7 +191,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					if (_api.CmdAckEvt.WaitOne(10000) == false)
 					{
 						_api.CmdMutex.ReleaseMutex();
-						return new KsReturn<double>(KsError.CMD_ERR_WAITTIMEOUT);
+						return new KsReturn<double>(KsError.errTimeout);
 					}
 
 					// After the acknowledgement the controller has replaced the request with the
@@ -213,7 +213,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				catch
 				{
 					_api.CmdMutex.ReleaseMutex();
-					return new KsReturn<double>(KsError.CMD_ERR_OTHERS);
+					return new KsReturn<double>(KsError.errFailed);
 				}
 			}
 		}
@@ -231,14 +231,14 @@ namespace RennoLix.KINGSTAR.Local.Api
 		{
 			if (!_api.SubsystemIsRunning().Value)
 			{
-				return KsError.CMD_ERR_SUBSYSTEMNOTRUNNING;
+				return KsError.errSubsystemNotRunning;
 			}
 
 			lock (_api.CmdMemory)
 			{
 				if (_api.CmdMutex.WaitOne(1000) == false)
 				{
-					return KsError.CMD_ERR_WAITMUTEX;
+					return KsError.errLinkBusy;
 				}
 
 				try
@@ -251,7 +251,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Write(clearBit, 0, _api.APISMemSize);
 
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
-					outBit = BitConverter.GetBytes((int)KsCommand.KsENABLE_GROUP);
+					outBit = BitConverter.GetBytes((int)KsFunctions.fctEnableGroup);
 					_api.CmdMemory.Write(outBit, 0, outBit.Length);
 
 					_api.CmdMemory.Seek(8, SeekOrigin.Begin);
@@ -268,7 +268,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					if (_api.CmdAckEvt.WaitOne(10000) == false)
 					{
 						_api.CmdMutex.ReleaseMutex();
-						return KsError.CMD_ERR_WAITTIMEOUT;
+						return KsError.errTimeout;
 					}
 
 					// Enable, disable and override return only the 4-byte error code at offset 4
@@ -285,7 +285,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				catch
 				{
 					_api.CmdMutex.ReleaseMutex();
-					return KsError.CMD_ERR_OTHERS;
+					return KsError.errFailed;
 				}
 			}
 		}
@@ -304,14 +304,14 @@ namespace RennoLix.KINGSTAR.Local.Api
 		{
 			if (!_api.SubsystemIsRunning().Value)
 			{
-				return KsError.CMD_ERR_SUBSYSTEMNOTRUNNING;
+				return KsError.errSubsystemNotRunning;
 			}
 
 			lock (_api.CmdMemory)
 			{
 				if (_api.CmdMutex.WaitOne(1000) == false)
 				{
-					return KsError.CMD_ERR_WAITMUTEX;
+					return KsError.errLinkBusy;
 				}
 
 				try
@@ -324,7 +324,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Write(clearBit, 0, _api.APISMemSize);
 
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
-					outBit = BitConverter.GetBytes((int)KsCommand.KsDISABLE_GROUP);
+					outBit = BitConverter.GetBytes((int)KsFunctions.fctDisableGroup);
 					_api.CmdMemory.Write(outBit, 0, outBit.Length);
 
 					_api.CmdMemory.Seek(8, SeekOrigin.Begin);
@@ -341,7 +341,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					if (_api.CmdAckEvt.WaitOne(10000) == false)
 					{
 						_api.CmdMutex.ReleaseMutex();
-						return KsError.CMD_ERR_WAITTIMEOUT;
+						return KsError.errTimeout;
 					}
 
 					_api.CmdMemory.Seek(4, SeekOrigin.Begin);
@@ -356,7 +356,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				catch
 				{
 					_api.CmdMutex.ReleaseMutex();
-					return KsError.CMD_ERR_OTHERS;
+					return KsError.errFailed;
 				}
 			}
 		}
@@ -397,19 +397,19 @@ namespace RennoLix.KINGSTAR.Local.Api
 			// over a stopped subsystem.
 			if (Position == null)
 			{
-				return new KsCommandStatus(KsError.CMD_ERR_NULLPOINTER);
+				return new KsCommandStatus(KsError.errNullParameter);
 			}
 
 			if (!_api.SubsystemIsRunning().Value)
 			{
-				return new KsCommandStatus(KsError.CMD_ERR_SUBSYSTEMNOTRUNNING);
+				return new KsCommandStatus(KsError.errSubsystemNotRunning);
 			}
 
 			lock (_api.CmdMemory)
 			{
 				if (_api.CmdMutex.WaitOne(1000) == false)
 				{
-					return new KsCommandStatus(KsError.CMD_ERR_WAITMUTEX);
+					return new KsCommandStatus(KsError.errLinkBusy);
 				}
 
 				try
@@ -422,7 +422,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Write(clearBit, 0, _api.APISMemSize);
 
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
-					outBit = BitConverter.GetBytes((int)KsCommand.KsSETGROUP_POSITION_OFFSET);
+					outBit = BitConverter.GetBytes((int)KsFunctions.fctSetGroupPositionOffset);
 					_api.CmdMemory.Write(outBit, 0, outBit.Length);
 
 					_api.CmdMemory.Seek(8, SeekOrigin.Begin);
@@ -474,7 +474,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					if (_api.CmdAckEvt.WaitOne(10000) == false)
 					{
 						_api.CmdMutex.ReleaseMutex();
-						return new KsCommandStatus(KsError.CMD_ERR_WAITTIMEOUT);
+						return new KsCommandStatus(KsError.errTimeout);
 					}
 
 					_api.CmdMemory.Seek(4, SeekOrigin.Begin);
@@ -491,7 +491,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				catch
 				{
 					_api.CmdMutex.ReleaseMutex();
-					return new KsCommandStatus(KsError.CMD_ERR_OTHERS);
+					return new KsCommandStatus(KsError.errFailed);
 				}
 			}
 		}
@@ -525,14 +525,14 @@ namespace RennoLix.KINGSTAR.Local.Api
 		{
 			if (!_api.SubsystemIsRunning().Value)
 			{
-				return KsError.CMD_ERR_SUBSYSTEMNOTRUNNING;
+				return KsError.errSubsystemNotRunning;
 			}
 
 			lock (_api.CmdMemory)
 			{
 				if (_api.CmdMutex.WaitOne(1000) == false)
 				{
-					return KsError.CMD_ERR_WAITMUTEX;
+					return KsError.errLinkBusy;
 				}
 
 				try
@@ -545,7 +545,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Write(clearBit, 0, _api.APISMemSize);
 
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
-					outBit = BitConverter.GetBytes((int)KsCommand.KsSETGROUP_MOTION_PROFILE_OVERRIDE);
+					outBit = BitConverter.GetBytes((int)KsFunctions.fctSetGroupMotionProfileOverride);
 					_api.CmdMemory.Write(outBit, 0, outBit.Length);
 
 					_api.CmdMemory.Seek(8, SeekOrigin.Begin);
@@ -575,7 +575,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					if (_api.CmdAckEvt.WaitOne(10000) == false)
 					{
 						_api.CmdMutex.ReleaseMutex();
-						return KsError.CMD_ERR_WAITTIMEOUT;
+						return KsError.errTimeout;
 					}
 
 					_api.CmdMemory.Seek(4, SeekOrigin.Begin);
@@ -590,7 +590,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				catch
 				{
 					_api.CmdMutex.ReleaseMutex();
-					return KsError.CMD_ERR_OTHERS;
+					return KsError.errFailed;
 				}
 			}
 		}
@@ -608,14 +608,14 @@ namespace RennoLix.KINGSTAR.Local.Api
 		{
 			if (!_api.SubsystemIsRunning().Value)
 			{
-				return new KsCommandStatus(KsError.CMD_ERR_SUBSYSTEMNOTRUNNING);
+				return new KsCommandStatus(KsError.errSubsystemNotRunning);
 			}
 
 			lock (_api.CmdMemory)
 			{
 				if (_api.CmdMutex.WaitOne(1000) == false)
 				{
-					return new KsCommandStatus(KsError.CMD_ERR_WAITMUTEX);
+					return new KsCommandStatus(KsError.errLinkBusy);
 				}
 
 				try
@@ -628,7 +628,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Write(clearBit, 0, _api.APISMemSize);
 
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
-					outBit = BitConverter.GetBytes((int)KsCommand.KsRESET_GROUP);
+					outBit = BitConverter.GetBytes((int)KsFunctions.fctResetGroup);
 					_api.CmdMemory.Write(outBit, 0, outBit.Length);
 
 					_api.CmdMemory.Seek(8, SeekOrigin.Begin);
@@ -644,7 +644,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					if (_api.CmdAckEvt.WaitOne(10000) == false)
 					{
 						_api.CmdMutex.ReleaseMutex();
-						return new KsCommandStatus(KsError.CMD_ERR_WAITTIMEOUT);
+						return new KsCommandStatus(KsError.errTimeout);
 					}
 
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -659,7 +659,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				catch
 				{
 					_api.CmdMutex.ReleaseMutex();
-					return new KsCommandStatus(KsError.CMD_ERR_OTHERS);
+					return new KsCommandStatus(KsError.errFailed);
 				}
 			}
 		}

@@ -11,9 +11,8 @@ namespace RennoLix.KINGSTAR.Local.Api
     /// <summary>
     /// Defines the <see cref="Motion" />
     /// </summary>
-    public class Motion : IMotion, IMotionInternal
+    public partial class Motion : IMotion, IMotionInternal
     {
-        private Api _api;
 
         /// <summary>
         /// Used to get the status of controller's group objects
@@ -25,19 +24,19 @@ namespace RennoLix.KINGSTAR.Local.Api
             if (Indexes == null)
             {
                 // A null array and an empty array return different error codes.
-                return new KsReturn<GroupStatus[]>(KsError.INVALID_ARGUMENT);
+                return new KsReturn<GroupStatus[]>(KsError.errNullParameter);
             }
 
             if (Indexes.Length == 0)
             {
-                return new KsReturn<GroupStatus[]>(KsError.INVALID_DIMENSION);
+                return new KsReturn<GroupStatus[]>(KsError.errWrongParameter);
             }
 
             // The subsystem check comes before locking, so a stopped subsystem costs no mutex
             // wait.
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsReturn<GroupStatus[]>(KsError.SUBSYS_NOT_RUNNING);
+                return new KsReturn<GroupStatus[]>(KsError.errSubsystemNotRunning);
             }
 
             // The lock serializes threads of this process on the shared stream. CmdMutex also
@@ -49,11 +48,11 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // touching the memory.
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<GroupStatus[]>(KsError.ETHERCAT_ERROR);
+                    return new KsReturn<GroupStatus[]>(KsError.errLinkBusy);
                 }
                 try
                 {
-                    byte[] byteArray = BitConverter.GetBytes((int)KsObjectId.K_GROUPS_GET_STATUS);
+                    byte[] byteArray = BitConverter.GetBytes((int)KsFunctions.fctGetGroupsStatus);
                     // The whole command area is zeroed first so that no leftover data from an
                     // earlier command can be read as part of this one.
                     byte[] resetByteArray = new byte[_api.APISMemSize];
@@ -88,7 +87,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<GroupStatus[]>(KsError.SUBSYSTEM_NOT_RESPONDING);
+                        return new KsReturn<GroupStatus[]>(KsError.errTimeout);
                     }
 
                     _api.CmdMemory.Seek(4, SeekOrigin.Begin);
@@ -307,7 +306,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<GroupStatus[]>(KsError.SUBSYS_COMMUNICATION_ERROR);
+                    return new KsReturn<GroupStatus[]>(KsError.errFailed);
                 }
             }
         }
@@ -321,18 +320,18 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsReturn<GroupState>(KsError.SUBSYS_NOT_RUNNING);
+                return new KsReturn<GroupState>(KsError.errSubsystemNotRunning);
             }
 
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<GroupState>(KsError.ETHERCAT_ERROR);
+                    return new KsReturn<GroupState>(KsError.errLinkBusy);
                 }
                 try
                 {
-                    byte[] byteArray = BitConverter.GetBytes((int)KsObjectId.K_GROUP_GET_STATE);
+                    byte[] byteArray = BitConverter.GetBytes((int)KsFunctions.fctGetGroupState);
                     byte[] resetByteArray = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdMemory.Write(resetByteArray, 0, _api.APISMemSize);
@@ -350,7 +349,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<GroupState>(KsError.SUBSYSTEM_NOT_RESPONDING);
+                        return new KsReturn<GroupState>(KsError.errTimeout);
                     }
                     // The subsystem returns the state in the slot at byte 12, the one right after
                     // the index it was sent. byteArray still holds four bytes from the index
@@ -372,7 +371,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<GroupState>(KsError.SUBSYS_COMMUNICATION_ERROR);
+                    return new KsReturn<GroupState>(KsError.errFailed);
                 }
             }
         }
@@ -386,18 +385,18 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsReturn<KsError>(KsError.SUBSYS_NOT_RUNNING);
+                return new KsReturn<KsError>(KsError.errSubsystemNotRunning);
             }
 
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<KsError>(KsError.ETHERCAT_ERROR);
+                    return new KsReturn<KsError>(KsError.errLinkBusy);
                 }
                 try
                 {
-                    byte[] byteArray = BitConverter.GetBytes((int)KsObjectId.K_GROUP_GET_ERROR);
+                    byte[] byteArray = BitConverter.GetBytes((int)KsFunctions.fctGetGroupError);
                     byte[] resetByteArray = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdMemory.Write(resetByteArray, 0, _api.APISMemSize);
@@ -415,7 +414,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<KsError>(KsError.SUBSYSTEM_NOT_RESPONDING);
+                        return new KsReturn<KsError>(KsError.errTimeout);
                     }
                     // The group's last error comes back at byte 12, and is returned as the value
                     // alongside the command's own error word from byte 4.
@@ -434,7 +433,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<KsError>(KsError.SUBSYS_COMMUNICATION_ERROR);
+                    return new KsReturn<KsError>(KsError.errFailed);
                 }
             }
         }
@@ -450,18 +449,18 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.SUBSYS_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
 
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.ETHERCAT_ERROR);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
                 try
                 {
-                    byte[] byteArray = BitConverter.GetBytes((int)KsObjectId.K_GROUP_STOP);
+                    byte[] byteArray = BitConverter.GetBytes((int)KsFunctions.fctStopGroup);
                     byte[] resetByteArray = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdMemory.Write(resetByteArray, 0, _api.APISMemSize);
@@ -489,7 +488,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.SUBSYSTEM_NOT_RESPONDING);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The command status is parsed from byte 28, the first byte after the jerk.
@@ -501,7 +500,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.SUBSYS_COMMUNICATION_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -518,18 +517,18 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.SUBSYS_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
 
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.ETHERCAT_ERROR);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
                 try
                 {
-                    byte[] byteArray = BitConverter.GetBytes((int)KsObjectId.K_GROUP_HALT);
+                    byte[] byteArray = BitConverter.GetBytes((int)KsFunctions.fctHaltGroup);
                     byte[] resetByteArray = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdMemory.Write(resetByteArray, 0, _api.APISMemSize);
@@ -561,7 +560,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.SUBSYSTEM_NOT_RESPONDING);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The status starts at byte 32 because HaltGroup's request has one more field
@@ -574,7 +573,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.SUBSYS_COMMUNICATION_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }

@@ -23,13 +23,13 @@ namespace RennoLix.KINGSTAR.Local.Api
             // stopped subsystem gets an error status back, and no command is written.
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             // Only null is rejected. An empty array passes through with a count of 0, and no
             // velocity slots are written.
             if (Velocity == null)
             {
-                return new KsCommandStatus(KsError.APIS_WRONG_CMD_PARAM);
+                return new KsCommandStatus(KsError.errNullParameter);
             }
             // The lock serialises threads in this process on the command area. The mutex below
             // also guards the area against every other user of the shared memory. Both must be
@@ -41,7 +41,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // attempted for a mutex that was never taken.
                 if (!((RTWaitHandle)_api.CmdMutex).WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.APIS_CMD_ACCESS_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
                 // Every exit path from here on must release the mutex: the ack timeout, the normal
                 // return and the catch. An exception would otherwise leave the mutex held, and
@@ -101,7 +101,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.APIS_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The reply status is parsed from offset 44 of the same area, after the last
                     // request field (CoordSystem, 40 to 43). The mutex is still held while it is
@@ -115,7 +115,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Any exception while writing or waiting is reported as a serious error. The
                     // mutex is released first so the area does not stay locked.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.INFO_SERIOUS_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -135,24 +135,24 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             // Both arrays are required. A null in either one is rejected before the lock is taken.
             if (Distance == null || Velocity == null)
             {
-                return new KsCommandStatus(KsError.APIS_WRONG_CMD_PARAM);
+                return new KsCommandStatus(KsError.errNullParameter);
             }
             // The count at offset 12 is taken from Velocity.Length and covers both arrays, so the
             // two lengths must match.
             if (Distance.Length != Velocity.Length)
             {
-                return new KsCommandStatus(KsError.APIS_CMD_PARAM_LENGTH_INVALID);
+                return new KsCommandStatus(KsError.errWrongParameter);
             }
             lock (_api.CmdMemory)
             {
                 if (!((RTWaitHandle)_api.CmdMutex).WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.APIS_CMD_ACCESS_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -197,7 +197,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.APIS_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // As in JogGroup, the status is read from offset 44, because the header for
                     // this command also ends with CoordSystem at 40.
@@ -208,7 +208,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.INFO_SERIOUS_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -232,19 +232,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             // Only Position is required. TransitionParameter may be null or empty, in which case
             // its slot stays zero from the clearing step.
             if (Position == null)
             {
-                return new KsCommandStatus(KsError.APIS_WRONG_CMD_PARAM);
+                return new KsCommandStatus(KsError.errNullParameter);
             }
             lock (_api.CmdMemory)
             {
                 if (!((RTWaitHandle)_api.CmdMutex).WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.APIS_CMD_ACCESS_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -306,7 +306,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.APIS_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The status offset is 60, not 44, because this header ends with
                     // TransitionMode at 56 to 59.
@@ -320,7 +320,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.INFO_SERIOUS_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -344,11 +344,11 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             if (Distance == null)
             {
-                return new KsCommandStatus(KsError.APIS_WRONG_CMD_PARAM);
+                return new KsCommandStatus(KsError.errNullParameter);
             }
             // This uses the same locking and release rules as the methods above: the lock first,
             // then the mutex with a 1000 ms limit, then a release on every exit path.
@@ -356,7 +356,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 if (!((RTWaitHandle)_api.CmdMutex).WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.APIS_CMD_ACCESS_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -416,7 +416,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.APIS_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The reply is read at 60, matching the longer header.
                     KsCommandStatus result = new KsCommandStatus(_api.CmdMemory, 60);
@@ -427,7 +427,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.INFO_SERIOUS_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -451,17 +451,17 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             if (Position == null)
             {
-                return new KsCommandStatus(KsError.APIS_WRONG_CMD_PARAM);
+                return new KsCommandStatus(KsError.errNullParameter);
             }
             lock (_api.CmdMemory)
             {
                 if (!((RTWaitHandle)_api.CmdMutex).WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.APIS_CMD_ACCESS_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -520,7 +520,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.APIS_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The status is read from offset 60, after TransitionMode.
                     KsCommandStatus result = new KsCommandStatus(_api.CmdMemory, 60);
@@ -531,7 +531,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.INFO_SERIOUS_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }

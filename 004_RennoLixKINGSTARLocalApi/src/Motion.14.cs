@@ -7,7 +7,6 @@ namespace RennoLix.KINGSTAR.Local.Api
     public partial class Motion : IMotion, IMotionInternal
     {
         // Configuration
-        private Api _api;
 
         // Implements IMotion
         public KsCommandStatus MoveLinearRelative(Int32 Index, Double[] Distance, Double Velocity, Double Acceleration, Double Deceleration, Double Jerk, McCoordSystem CoordSystem, McBufferMode BufferMode, McTransitionMode TransitionMode, Double[] TransitionParameter)
@@ -15,13 +14,13 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Test subsystem
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.KsSubsystemNotRunning);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
 
             // Check arguments
             if (Distance == null)
             {
-                return new KsCommandStatus(KsError.KsInputArgumentIsNull);
+                return new KsCommandStatus(KsError.errNullParameter);
             }
 
             // The in-process lock keeps threads of this client from interleaving writes to the
@@ -33,12 +32,12 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // The mutex is acquired outside the try block, so the catch handler never releases
                 // a mutex this thread does not own. A wait longer than 1 second returns
                 // KsClientCommandInUse, and nothing is written.
-                if (!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.KsClientCommandInUse);
+                if (!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
                     // Request command
-                    var SyncByte = BitConverter.GetBytes((Int32)Identifiers.McMoveLinearRelative);
+                    var SyncByte = BitConverter.GetBytes((Int32)KsFunctions.fctMoveLinearRelative);
                     var Buffer = new Byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The whole command area is zeroed first so that any field this command skips
@@ -123,7 +122,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // command from any holder would fail with KsClientCommandInUse.
                         _api.CmdMutex.ReleaseMutex();
 
-                        return new KsCommandStatus(KsError.KsNoResponseFromKernel);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The status block the kernel writes back starts at byte 60 for linear moves,
@@ -143,7 +142,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // always valid.
                     _api.CmdMutex.ReleaseMutex();
 
-                    return new KsCommandStatus(KsError.KsInternalErrorMemoryRW);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -157,23 +156,23 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Test subsystem
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.KsSubsystemNotRunning);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
 
             // Check arguments
             if (Distance == null)
             {
-                return new KsCommandStatus(KsError.KsInputArgumentIsNull);
+                return new KsCommandStatus(KsError.errNullParameter);
             }
 
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.KsClientCommandInUse);
+                if (!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
                     // Request command
-                    var SyncByte = BitConverter.GetBytes((Int32)Identifiers.McMoveLinearAdditive);
+                    var SyncByte = BitConverter.GetBytes((Int32)KsFunctions.fctMoveLinearAdditive);
                     var Buffer = new Byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(Buffer, 0, _api.APISMemSize); // Blank shared memory
@@ -242,7 +241,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         _api.CmdMutex.ReleaseMutex();
 
-                        return new KsCommandStatus(KsError.KsNoResponseFromKernel);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The status block is read from byte 60, matching the linear layout.
@@ -256,7 +255,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     _api.CmdMutex.ReleaseMutex();
 
-                    return new KsCommandStatus(KsError.KsInternalErrorMemoryRW);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -271,29 +270,29 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Test subsystem
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.KsSubsystemNotRunning);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
 
             // Check arguments
             if ((AuxPoint == null) || (EndPoint == null))
             {
-                return new KsCommandStatus(KsError.KsInputArgumentIsNull);
+                return new KsCommandStatus(KsError.errNullParameter);
             }
             // Equal lengths are required because the loop below indexes EndPoint with the bound
             // taken from AuxPoint.
             if (AuxPoint.Length != EndPoint.Length)
             {
-                return new KsCommandStatus(KsError.KsNumberOfAxisError);
+                return new KsCommandStatus(KsError.errWrongParameter);
             }
 
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.KsClientCommandInUse);
+                if (!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
                     // Request command
-                    var SyncByte = BitConverter.GetBytes((Int32)Identifiers.McMoveCircularAbsolute);
+                    var SyncByte = BitConverter.GetBytes((Int32)KsFunctions.fctMoveCircularAbsolute);
                     var Buffer = new Byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(Buffer, 0, _api.APISMemSize); // Blank shared memory
@@ -379,7 +378,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // it.
                         _api.CmdMutex.ReleaseMutex();
 
-                        return new KsCommandStatus(KsError.KsNoResponseFromKernel);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The status block for circular moves starts at byte 116, right after
@@ -397,7 +396,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // valid.
                     _api.CmdMutex.ReleaseMutex();
 
-                    return new KsCommandStatus(KsError.KsInternalErrorMemoryRW);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -411,28 +410,28 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Test subsystem
             if (!_api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.KsSubsystemNotRunning);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
 
             // Check arguments
             if ((AuxPoint == null) || (EndPoint == null))
             {
-                return new KsCommandStatus(KsError.KsInputArgumentIsNull);
+                return new KsCommandStatus(KsError.errNullParameter);
             }
             // Equal lengths are required because EndPoint is indexed with the AuxPoint bound.
             if (AuxPoint.Length != EndPoint.Length)
             {
-                return new KsCommandStatus(KsError.KsNumberOfAxisError);
+                return new KsCommandStatus(KsError.errWrongParameter);
             }
 
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.KsClientCommandInUse);
+                if (!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
                     // Request command
-                    var SyncByte = BitConverter.GetBytes((Int32)Identifiers.McMoveCircularRelative);
+                    var SyncByte = BitConverter.GetBytes((Int32)KsFunctions.fctMoveCircularRelative);
                     var Buffer = new Byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(Buffer, 0, _api.APISMemSize); // Blank shared memory
@@ -511,7 +510,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         _api.CmdMutex.ReleaseMutex();
 
-                        return new KsCommandStatus(KsError.KsNoResponseFromKernel);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The circular status block is read from byte 116, not 60.
@@ -525,7 +524,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     _api.CmdMutex.ReleaseMutex();
 
-                    return new KsCommandStatus(KsError.KsInternalErrorMemoryRW);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }

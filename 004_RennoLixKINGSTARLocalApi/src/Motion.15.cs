@@ -13,23 +13,23 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check if subsystem is running.
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.KSE_REFLECTIVE_MEMORY);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // Verify parameters.
             if ((AuxPoint == null) || (EndPoint == null))
-                return new KsCommandStatus(KsError.KSE_INVALID_DATA);
+                return new KsCommandStatus(KsError.errNullParameter);
             // Both arrays must have the same length because that length is written once, at offset
             // 16, as the axis count for the aux point and the end point together. Empty arrays
             // pass this check and send a count of zero with no coordinates.
             if (AuxPoint.Length != EndPoint.Length)
-                return new KsCommandStatus(KsError.KSE_DATA_DIMENSIONS_MISMATCH);
+                return new KsCommandStatus(KsError.errWrongParameter);
 
             // Enter critical section in order to access the shared command I/O memory now.
             lock (_api.CmdMemory)
             {
                 // Wait for mutex to get exclusive access to the shared command I/O memory.
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.KSE_MUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 // Every path out of this try block after WaitOne succeeds must release the mutex
                 // exactly once. That includes the timeout return and the catch.
@@ -143,7 +143,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // The mutex is released here, before returning, because this early return
                         // skips the release further down.
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSE_NO_DEVICE_RESPONSE);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Parse the response.
@@ -164,7 +164,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // The catch block returns a status instead of rethrowing. Callers only ever
                     // get a KsCommandStatus back, never an exception from the memory writes.
-                    return new KsCommandStatus(KsError.KSE_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -177,20 +177,20 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check if subsystem is running.
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.KSE_REFLECTIVE_MEMORY);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // Verify parameters.
             if ((AuxPoint == null) || (EndPoint == null))
-                return new KsCommandStatus(KsError.KSE_INVALID_DATA);
+                return new KsCommandStatus(KsError.errNullParameter);
             if (AuxPoint.Length != EndPoint.Length)
-                return new KsCommandStatus(KsError.KSE_DATA_DIMENSIONS_MISMATCH);
+                return new KsCommandStatus(KsError.errWrongParameter);
 
             // Enter critical section in order to access the shared command I/O memory now.
             lock (_api.CmdMemory)
             {
                 // Wait for mutex to get exclusive access to the shared command I/O memory.
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.KSE_MUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -292,7 +292,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // The mutex is released on this no-reply path because the normal release
                         // below is never reached.
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSE_NO_DEVICE_RESPONSE);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Parse the response.
@@ -313,7 +313,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Any exception during the writes or the status read ends in a released mutex
                     // and an exception status.
-                    return new KsCommandStatus(KsError.KSE_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -326,20 +326,20 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check if subsystem is running.
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.KSE_REFLECTIVE_MEMORY);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // Verify parameters.
             if ((AuxPoint == null) || (EndPoint == null))
-                return new KsCommandStatus(KsError.KSE_INVALID_DATA);
+                return new KsCommandStatus(KsError.errNullParameter);
             if (AuxPoint.Length != EndPoint.Length)
-                return new KsCommandStatus(KsError.KSE_DATA_DIMENSIONS_MISMATCH);
+                return new KsCommandStatus(KsError.errWrongParameter);
 
             // Enter critical section in order to access the shared command I/O memory now.
             lock (_api.CmdMemory)
             {
                 // Wait for mutex to get exclusive access to the shared command I/O memory.
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.KSE_MUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -435,7 +435,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // The mutex is released on this no-reply path for the same reason as in
                         // the other moves.
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSE_NO_DEVICE_RESPONSE);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Parse the response.
@@ -456,7 +456,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // The exception status is returned after the mutex is released, as in the
                     // other moves.
-                    return new KsCommandStatus(KsError.KSE_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -469,20 +469,20 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check if subsystem is running.
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.KSE_REFLECTIVE_MEMORY);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // Verify parameters.
             if ((AuxPoint == null) || (EndPoint == null))
-                return new KsCommandStatus(KsError.KSE_INVALID_DATA);
+                return new KsCommandStatus(KsError.errNullParameter);
             if (AuxPoint.Length != EndPoint.Length)
-                return new KsCommandStatus(KsError.KSE_DATA_DIMENSIONS_MISMATCH);
+                return new KsCommandStatus(KsError.errWrongParameter);
 
             // Enter critical section in order to access the shared command I/O memory now.
             lock (_api.CmdMemory)
             {
                 // Wait for mutex to get exclusive access to the shared command I/O memory.
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.KSE_MUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -580,7 +580,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // The mutex is released before returning the timeout status. The
                         // controller may still answer later into the same memory.
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSE_NO_DEVICE_RESPONSE);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Parse the response.
@@ -599,7 +599,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Exit the critical section and release the mutex.
                     _api.CmdMutex.ReleaseMutex();
 
-                    return new KsCommandStatus(KsError.KSE_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }

@@ -19,19 +19,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
                 // Not running error
-                return new KsCommandStatus(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // All three arrays are indexed below, so a null array is rejected before the shared
             // memory is touched.
             if (Switches == null || Outputs == null || Tracks == null)
                 // Invalid pointer
-                return new KsCommandStatus(KsError.KSERROR_INVALID_POINTER);
+                return new KsCommandStatus(KsError.errNullParameter);
 
             // Tracks[i] is read in the same loop as Outputs[i], so a length mismatch would run off
             // the end of Tracks or leave tracks unsent.
             if (Outputs.Length != Tracks.Length)
                 // Invalid parameter
-                return new KsCommandStatus(KsError.KSERROR_INVALID_PARAMETER);
+                return new KsCommandStatus(KsError.errWrongParameter);
 
             // The lock serialises threads in this process, and CmdMutex serialises every process
             // that shares the command block. Both must be held, since the block holds only one
@@ -41,7 +41,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // Gives up after one second rather than blocking behind another caller's command.
                 if (_api.CmdMutex.WaitOne(1000) == false)
                     // Timeout
-                    return new KsCommandStatus(KsError.KSERROR_MUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -57,7 +57,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The command code goes at offset 0. Bytes 4 to 7 are left zero here; the
                     // release and delete methods read their result from offset 4.
-                    Convert = BitConverter.GetBytes((int)KsCommands.KSCMD_SET_GROUP_PATH_CAM_SWITCHES);
+                    Convert = BitConverter.GetBytes((int)KsFunctions.fctSetGroupPathCamSwitch);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
                     // Write the Input
@@ -232,7 +232,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // later command would time out waiting for it.
                         _api.CmdMutex.ReleaseMutex();
                         // Response timeout        
-                        return new KsCommandStatus(KsError.KSERROR_SLAVE_RESPONSE_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Return the results from the input/output data
@@ -248,7 +248,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMutex.ReleaseMutex();
                     // Any exception, such as an out-of-range index on a too-short array, is
                     // reported as an error code and not thrown. The mutex is released first.
-                    return new KsCommandStatus(KsError.KSERROR_API_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -261,13 +261,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
                 // Not running error
-                return new KsCommandStatus(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
                     // Timeout
-                    return new KsCommandStatus(KsError.KSERROR_MUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -278,7 +278,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(Zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
-                    Convert = BitConverter.GetBytes((int)KsCommands.KSCMD_GROUP_WAIT_FOR_TRIGGER);
+                    Convert = BitConverter.GetBytes((int)KsFunctions.fctGroupWaitForTrigger);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
                     // Write the Input
@@ -303,7 +303,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         _api.CmdMutex.ReleaseMutex();
                         // Response timeout        
-                        return new KsCommandStatus(KsError.KSERROR_SLAVE_RESPONSE_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Return the results from the input/output data
@@ -317,7 +317,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // Some kind of exception, likely caused by bad input parameters.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_API_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -330,13 +330,13 @@ namespace RennoLix.KINGSTAR.Local.Api
             if (!_api.SubsystemIsRunning().Value)
 
                 // Not running error
-                return KsError.KSERROR_SUBSYSTEM_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
                     // Timeout
-                    return KsError.KSERROR_MUTEX_TIMEOUT;
+                    return KsError.errLinkBusy;
 
                 try
                 {
@@ -347,7 +347,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(Zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
-                    Convert = BitConverter.GetBytes((int)KsCommands.KSCMD_RELEASE_GROUP);
+                    Convert = BitConverter.GetBytes((int)KsFunctions.fctReleaseGroup);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
                     // Write the Input
@@ -364,7 +364,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         _api.CmdMutex.ReleaseMutex();
                         // Response timeout        
-                        return KsError.KSERROR_SLAVE_RESPONSE_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     // Return the results from the input/output data
@@ -381,7 +381,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // Some kind of exception, likely caused by bad input parameters.
                     _api.CmdMutex.ReleaseMutex();
-                    return KsError.KSERROR_API_EXCEPTION;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -395,17 +395,17 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
                 // Not running error
-                return new KsCommandStatus(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             if (SplineData == null)
                 // Invalid pointer
-                return new KsCommandStatus(KsError.KSERROR_INVALID_POINTER);
+                return new KsCommandStatus(KsError.errNullParameter);
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
                     // Timeout
-                    return new KsCommandStatus(KsError.KSERROR_MUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -416,7 +416,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(Zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
-                    Convert = BitConverter.GetBytes((int)KsCommands.KSCMD_CREATE_SPLINE);
+                    Convert = BitConverter.GetBytes((int)KsFunctions.fctCreateSpline);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
                     // Write the Input
@@ -506,7 +506,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         _api.CmdMutex.ReleaseMutex();
                         // Response timeout        
-                        return new KsCommandStatus(KsError.KSERROR_SLAVE_RESPONSE_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Return the results from the input/output data
@@ -520,7 +520,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // Some kind of exception, likely caused by bad input parameters.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_API_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -534,13 +534,13 @@ namespace RennoLix.KINGSTAR.Local.Api
             if (!_api.SubsystemIsRunning().Value)
 
                 // Not running error
-                return new KsCommandStatus(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
                     // Timeout
-                    return new KsCommandStatus(KsError.KSERROR_MUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -551,7 +551,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(Zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
-                    Convert = BitConverter.GetBytes((int)KsCommands.KSCMD_MOVE_SPLINE);
+                    Convert = BitConverter.GetBytes((int)KsFunctions.fctMoveSpline);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
                     // Write the Input
@@ -598,7 +598,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         _api.CmdMutex.ReleaseMutex();
                         // Response timeout        
-                        return new KsCommandStatus(KsError.KSERROR_SLAVE_RESPONSE_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Return the results from the input/output data
@@ -612,7 +612,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // Some kind of exception, likely caused by bad input parameters.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_API_EXCEPTION);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -625,13 +625,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!_api.SubsystemIsRunning().Value)
                 // Not running error
-                return KsError.KSERROR_SUBSYSTEM_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
                     // Timeout
-                    return KsError.KSERROR_MUTEX_TIMEOUT;
+                    return KsError.errLinkBusy;
 
                 try
                 {
@@ -642,7 +642,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(Zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
-                    Convert = BitConverter.GetBytes((int)KsCommands.KSCMD_DELETE_SPLINE);
+                    Convert = BitConverter.GetBytes((int)KsFunctions.fctDeleteSpline);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
                     // Write the Input
@@ -663,7 +663,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         _api.CmdMutex.ReleaseMutex();
                         // Response timeout        
-                        return KsError.KSERROR_SLAVE_RESPONSE_TIMEOUT;
+                        return KsError.errTimeout;
                     }
 
                     // Return the results from the input/output data
@@ -679,7 +679,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // Some kind of exception, likely caused by bad input parameters.
                     _api.CmdMutex.ReleaseMutex();
-                    return KsError.KSERROR_API_EXCEPTION;
+                    return KsError.errFailed;
                 }
 
             }

@@ -2,11 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using RennoLix.RTX64.RTAPI.Objects;
-using RennoLix.RTX64.RTAPI.Registry;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.IO;
-using RennoLix.RTX64.RTAPI.Kernel;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using System.Threading;
@@ -21,14 +18,14 @@ namespace RennoLix.KINGSTAR.Local.Api
 		{
 			// Check Subsystem is Running
 			if (!_api.SubsystemIsRunning().Value)
-				return KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING;
+				return KsError.errSubsystemNotRunning;
 
 			// Global Lock
 			lock (_api.CmdMemory)
 			{
 				// Acquire Global Mutex
 				if (!_api.CmdMutex.WaitOne(1000))
-					return KsError.KSERROR_MUTEX_TIMEOUT;
+					return KsError.errLinkBusy;
 
 				try
 				{
@@ -141,7 +138,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
 						// The mutex is released on timeout too. Otherwise every later call would
 						// fail with a mutex timeout.
-						return KsError.KSERROR_COMMAND_TIME_OUT;
+						return KsError.errTimeout;
 					}
 
 					// Retrieve Results
@@ -166,7 +163,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
 					// Any exception while composing or reading the block ends here. The mutex is
 					// released so the shared block does not stay locked.
-					return KsError.KSERROR_CHECK_API_LOG;
+					return KsError.errFailed;
 				}
 			}
 		}
@@ -176,14 +173,14 @@ namespace RennoLix.KINGSTAR.Local.Api
 		{
 			// Check Subsystem is Running
 			if (!_api.SubsystemIsRunning().Value)
-				return KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING;
+				return KsError.errSubsystemNotRunning;
 
 			// Global Lock
 			lock (_api.CmdMemory)
 			{
 				// Acquire Global Mutex
 				if (!_api.CmdMutex.WaitOne(1000))
-					return KsError.KSERROR_MUTEX_TIMEOUT;
+					return KsError.errLinkBusy;
 
 				try
 				{
@@ -284,7 +281,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
 						// The mutex is released before returning on timeout so later calls can
 						// still acquire it.
-						return KsError.KSERROR_COMMAND_TIME_OUT;
+						return KsError.errTimeout;
 					}
 
 					// Retrieve Results
@@ -306,7 +303,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
 					// On any exception the mutex is released and the caller is pointed to the API
 					// log.
-					return KsError.KSERROR_CHECK_API_LOG;
+					return KsError.errFailed;
 				}
 			}
 		}
@@ -316,14 +313,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check Subsystem is Running
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // Global Lock
             lock (_api.CmdMemory)
             {
                 // Acquire Global Mutex
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.KSERROR_MUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -376,7 +373,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         _api.CmdMutex.ReleaseMutex();
 
                         // The mutex is released on timeout to keep later calls from blocking.
-                        return new KsCommandStatus(KsError.KSERROR_COMMAND_TIME_OUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Retrieve Results
@@ -393,7 +390,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMutex.ReleaseMutex();
 
                     // The mutex is released on any exception.
-                    return new KsCommandStatus(KsError.KSERROR_CHECK_API_LOG);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -403,14 +400,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
 			// Check Subsystem is Running
 			if (!_api.SubsystemIsRunning().Value)
-				return new KsReturn<double>(KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING);
+				return new KsReturn<double>(KsError.errSubsystemNotRunning);
 
 			// Global Lock
 			lock (_api.CmdMemory)
 			{
 				// Acquire Global Mutex
 				if (!_api.CmdMutex.WaitOne(1000))
-					return new KsReturn<double>(KsError.KSERROR_MUTEX_TIMEOUT);
+					return new KsReturn<double>(KsError.errLinkBusy);
 
 				try
 				{
@@ -448,7 +445,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 						_api.CmdMutex.ReleaseMutex();
 
 						// The mutex is released on timeout. No value is returned in that case.
-						return new KsReturn<double>(KsError.KSERROR_COMMAND_TIME_OUT);
+						return new KsReturn<double>(KsError.errTimeout);
 					}
 
 					// Retrieve Results
@@ -478,7 +475,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMutex.ReleaseMutex();
 
 					// The mutex is released on any exception.
-					return new KsReturn<double>(KsError.KSERROR_CHECK_API_LOG);
+					return new KsReturn<double>(KsError.errFailed);
 				}
 			}
         }
@@ -488,14 +485,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check Subsystem is Running
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // Global Lock
             lock (_api.CmdMemory)
             {
                 // Acquire Global Mutex
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.KSERROR_MUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -541,7 +538,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         _api.CmdMutex.ReleaseMutex();
 
                         // The mutex is released on timeout.
-                        return new KsCommandStatus(KsError.KSERROR_COMMAND_TIME_OUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Retrieve Results
@@ -558,7 +555,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMutex.ReleaseMutex();
 
                     // The mutex is released on any exception.
-                    return new KsCommandStatus(KsError.KSERROR_CHECK_API_LOG);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -568,14 +565,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check Subsystem is Running
             if (!_api.SubsystemIsRunning().Value)
-                return new KsReturn<double>(KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING);
+                return new KsReturn<double>(KsError.errSubsystemNotRunning);
 
             // Global Lock
             lock (_api.CmdMemory)
             {
                 // Acquire Global Mutex
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsReturn<double>(KsError.KSERROR_MUTEX_TIMEOUT);
+                    return new KsReturn<double>(KsError.errLinkBusy);
 
                 try
                 {
@@ -613,7 +610,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         _api.CmdMutex.ReleaseMutex();
 
                         // The mutex is released on timeout.
-                        return new KsReturn<double>(KsError.KSERROR_COMMAND_TIME_OUT);
+                        return new KsReturn<double>(KsError.errTimeout);
                     }
 
                     // Retrieve Results
@@ -640,7 +637,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMutex.ReleaseMutex();
 
                     // The mutex is released on any exception.
-                    return new KsReturn<double>(KsError.KSERROR_CHECK_API_LOG);
+                    return new KsReturn<double>(KsError.errFailed);
                 }
             }
         }
@@ -650,14 +647,14 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check Subsystem is Running
             if (!_api.SubsystemIsRunning().Value)
-                return KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
 
             // Global Lock
             lock (_api.CmdMemory)
             {
                 // Acquire Global Mutex
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return KsError.KSERROR_MUTEX_TIMEOUT;
+                    return KsError.errLinkBusy;
 
                 try
                 {
@@ -695,7 +692,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         _api.CmdMutex.ReleaseMutex();
 
                         // The mutex is released on timeout.
-                        return KsError.KSERROR_COMMAND_TIME_OUT;
+                        return KsError.errTimeout;
                     }
 
                     // Retrieve Results
@@ -716,7 +713,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMutex.ReleaseMutex();
 
                     // The mutex is released on any exception.
-                    return KsError.KSERROR_CHECK_API_LOG;
+                    return KsError.errFailed;
                 }
             }
         }

@@ -15,17 +15,17 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // The running check is done before taking any lock, so a stopped subsystem returns at
             // once without touching shared memory.
-            if (!_api.SubsystemIsRunning().Value) return new KsReturn<double>(KsError.KSERR_SUBSYSTEM_STOPPED);
+            if (!_api.SubsystemIsRunning().Value) return new KsReturn<double>(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
                 // Two levels of locking are used. The lock on CmdMemory serialises threads in this
                 // process, which share the one stream position. The named CmdMutex serialises with
                 // other processes using the same shared memory. Every exit path after this point
                 // must release the mutex, including the two timeout returns and the catch.
-                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<double>(KsError.KSERR_SYNCMUTEX_TIMEOUT);
+                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<double>(KsError.errLinkBusy);
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)CmdID.GetAxisVelocity);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctGetAxisVelocity);
                     // A zeroed block the size of the whole shared area. Writing it first clears
                     // every field left by the previous command, so any argument this command does
                     // not set reads as zero on the controller side.
@@ -53,7 +53,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<double>(KsError.KSERR_SYNCEVENT_TIMEOUT);
+                        return new KsReturn<double>(KsError.errTimeout);
                     }
                     // Reply layout: the result double is at 16..23 and the error code is at 4..7,
                     // just after the command ID at 0..3. The value is returned together with the
@@ -77,7 +77,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<double>(KsError.KSERR_INTERNAL_ERROR);
+                    return new KsReturn<double>(KsError.errFailed);
                 }
             }
         }
@@ -87,15 +87,15 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError SetAxisVelocity(int Index, double Velocity)
         {
-            if (!_api.SubsystemIsRunning().Value) return (KsError)KsError.KSERR_SUBSYSTEM_STOPPED;
+            if (!_api.SubsystemIsRunning().Value) return (KsError)KsError.errSubsystemNotRunning;
             lock (_api.CmdMemory)
             {
                 // A mutex wait of one second bounds the wait for another process's command. The
                 // ack wait below allows up to ten seconds for the controller itself to answer.
-                if (!_api.CmdMutex.WaitOne(1000)) return (KsError)KsError.KSERR_SYNCMUTEX_TIMEOUT;
+                if (!_api.CmdMutex.WaitOne(1000)) return (KsError)KsError.errLinkBusy;
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)CmdID.SetAxisVelocity);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctSetAxisVelocity);
                     byte[] buf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(buf, 0, _api.APISMemSize);
@@ -112,7 +112,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return (KsError)KsError.KSERR_SYNCEVENT_TIMEOUT;
+                        return (KsError)KsError.errTimeout;
                     }
                     // The error code is read into the first 4 bytes of the 8-byte velocity buffer,
                     // and only those 4 bytes are converted below.
@@ -125,19 +125,19 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return (KsError)KsError.KSERR_INTERNAL_ERROR;
+                    return (KsError)KsError.errFailed;
                 }
             }
         }
         public KsReturn<double> GetAxisTorque(int Index, McSource Source)
         {
-            if (!_api.SubsystemIsRunning().Value) return new KsReturn<double>(KsError.KSERR_SUBSYSTEM_STOPPED);
+            if (!_api.SubsystemIsRunning().Value) return new KsReturn<double>(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<double>(KsError.KSERR_SYNCMUTEX_TIMEOUT);
+                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<double>(KsError.errLinkBusy);
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)CmdID.GetAxisTorque);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctGetAxisTorque);
                     byte[] buf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(buf, 0, _api.APISMemSize);
@@ -154,7 +154,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<double>(KsError.KSERR_SYNCEVENT_TIMEOUT);
+                        return new KsReturn<double>(KsError.errTimeout);
                     }
                     _api.CmdMemory.Seek(16, System.IO.SeekOrigin.Begin);
                     buffer = new byte[8];
@@ -170,7 +170,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<double>(KsError.KSERR_INTERNAL_ERROR);
+                    return new KsReturn<double>(KsError.errFailed);
                 }
             }
         }
@@ -181,13 +181,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError SetAxisTorque(int Index, double Torque)
         {
-            if (!_api.SubsystemIsRunning().Value) return (KsError)KsError.KSERR_SUBSYSTEM_STOPPED;
+            if (!_api.SubsystemIsRunning().Value) return (KsError)KsError.errSubsystemNotRunning;
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return (KsError)KsError.KSERR_SYNCMUTEX_TIMEOUT;
+                if (!_api.CmdMutex.WaitOne(1000)) return (KsError)KsError.errLinkBusy;
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)CmdID.SetAxisTorque);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctSetAxisTorque);
                     byte[] buf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(buf, 0, _api.APISMemSize);
@@ -204,7 +204,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return (KsError)KsError.KSERR_SYNCEVENT_TIMEOUT;
+                        return (KsError)KsError.errTimeout;
                     }
                     _api.CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Read(buffer, 0, 4);
@@ -215,7 +215,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return (KsError)KsError.KSERR_INTERNAL_ERROR;
+                    return (KsError)KsError.errFailed;
                 }
             }
         }
@@ -225,13 +225,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsReturn<double> GetAxisTorqueOffset(int Index)
         {
-            if (!_api.SubsystemIsRunning().Value) return new KsReturn<double>(KsError.KSERR_SUBSYSTEM_STOPPED);
+            if (!_api.SubsystemIsRunning().Value) return new KsReturn<double>(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<double>(KsError.KSERR_SYNCMUTEX_TIMEOUT);
+                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<double>(KsError.errLinkBusy);
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)CmdID.GetAxisTorqueOffset);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctGetAxisTorqueOffset);
                     byte[] buf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(buf, 0, _api.APISMemSize);
@@ -245,7 +245,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<double>(KsError.KSERR_SYNCEVENT_TIMEOUT);
+                        return new KsReturn<double>(KsError.errTimeout);
                     }
                     // This command takes no second argument, so the result double sits at offset
                     // 12 instead of 16. Keep this offset in step with the request layout if an
@@ -264,7 +264,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<double>(KsError.KSERR_INTERNAL_ERROR);
+                    return new KsReturn<double>(KsError.errFailed);
                 }
             }
         }
@@ -273,13 +273,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError SetAxisTorqueOffset(int Index, double Torque)
         {
-            if (!_api.SubsystemIsRunning().Value) return (KsError)KsError.KSERR_SUBSYSTEM_STOPPED;
+            if (!_api.SubsystemIsRunning().Value) return (KsError)KsError.errSubsystemNotRunning;
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return (KsError)KsError.KSERR_SYNCMUTEX_TIMEOUT;
+                if (!_api.CmdMutex.WaitOne(1000)) return (KsError)KsError.errLinkBusy;
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)CmdID.SetAxisTorqueOffset);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctSetAxisTorqueOffset);
                     byte[] buf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(buf, 0, _api.APISMemSize);
@@ -296,7 +296,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return (KsError)KsError.KSERR_SYNCEVENT_TIMEOUT;
+                        return (KsError)KsError.errTimeout;
                     }
                     _api.CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Read(buffer, 0, 4);
@@ -307,7 +307,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return (KsError)KsError.KSERR_INTERNAL_ERROR;
+                    return (KsError)KsError.errFailed;
                 }
             }
         }
@@ -317,13 +317,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsReturn<double> GetAxisFollowingError(int Index, McSource Source)
         {
-            if (!_api.SubsystemIsRunning().Value) return new KsReturn<double>(KsError.KSERR_SUBSYSTEM_STOPPED);
+            if (!_api.SubsystemIsRunning().Value) return new KsReturn<double>(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<double>(KsError.KSERR_SYNCMUTEX_TIMEOUT);
+                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<double>(KsError.errLinkBusy);
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)CmdID.GetAxisFollowingError);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctGetAxisFollowingError);
                     byte[] buf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(buf, 0, _api.APISMemSize);
@@ -340,7 +340,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<double>(KsError.KSERR_SYNCEVENT_TIMEOUT);
+                        return new KsReturn<double>(KsError.errTimeout);
                     }
                     _api.CmdMemory.Seek(16, System.IO.SeekOrigin.Begin);
                     buffer = new byte[8];
@@ -356,7 +356,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<double>(KsError.KSERR_INTERNAL_ERROR);
+                    return new KsReturn<double>(KsError.errFailed);
                 }
             }
         }
@@ -366,13 +366,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsReturn<bool> GetAxisDigitalInput(int Index, int InputNumber)
         {
-            if (!_api.SubsystemIsRunning().Value) return new KsReturn<bool>(KsError.KSERR_SUBSYSTEM_STOPPED);
+            if (!_api.SubsystemIsRunning().Value) return new KsReturn<bool>(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<bool>(KsError.KSERR_SYNCMUTEX_TIMEOUT);
+                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<bool>(KsError.errLinkBusy);
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)CmdID.GetAxisDI);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctGetAxisDigitalInput);
                     byte[] buf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(buf, 0, _api.APISMemSize);
@@ -389,7 +389,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<bool>(KsError.KSERR_SYNCEVENT_TIMEOUT);
+                        return new KsReturn<bool>(KsError.errTimeout);
                     }
                     // The 4-byte reply reuses the buffer that held the input number, which is also
                     // 4 bytes long.
@@ -407,7 +407,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<bool>(KsError.KSERR_INTERNAL_ERROR);
+                    return new KsReturn<bool>(KsError.errFailed);
                 }
             }
         }
@@ -417,13 +417,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsReturn<bool> GetAxisDigitalOutput(int Index, int OutputNumber)
         {
-            if (!_api.SubsystemIsRunning().Value) return new KsReturn<bool>(KsError.KSERR_SUBSYSTEM_STOPPED);
+            if (!_api.SubsystemIsRunning().Value) return new KsReturn<bool>(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<bool>(KsError.KSERR_SYNCMUTEX_TIMEOUT);
+                if (!_api.CmdMutex.WaitOne(1000)) return new KsReturn<bool>(KsError.errLinkBusy);
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)CmdID.GetAxisDO);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctGetAxisDigitalOutput);
                     byte[] buf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(buf, 0, _api.APISMemSize);
@@ -440,7 +440,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<bool>(KsError.KSERR_SYNCEVENT_TIMEOUT);
+                        return new KsReturn<bool>(KsError.errTimeout);
                     }
                     _api.CmdMemory.Seek(16, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Read(buffer, 0, 4);
@@ -456,7 +456,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<bool>(KsError.KSERR_INTERNAL_ERROR);
+                    return new KsReturn<bool>(KsError.errFailed);
                 }
             }
         }
@@ -469,13 +469,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Failures before the command is sent are wrapped in a KsCommandStatus carrying only
             // the error, so callers always get the same return type.
-            if (!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.KSERR_SUBSYSTEM_STOPPED);
+            if (!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.KSERR_SYNCMUTEX_TIMEOUT);
+                if (!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
-                    byte[] buffer = BitConverter.GetBytes((int)CmdID.SetAxisDO);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctSetAxisDigitalOutput);
                     byte[] buf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(buf, 0, _api.APISMemSize);
@@ -504,7 +504,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERR_SYNCEVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The command status is read from offset 24, just past the four int arguments
                     // written at 8, 12, 16 and 20. It is built while the mutex is still held, so
@@ -516,7 +516,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERR_INTERNAL_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }

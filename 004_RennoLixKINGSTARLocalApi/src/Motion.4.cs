@@ -16,7 +16,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Checked before taking any lock, so a stopped runtime is reported without waiting on
             // the mutex or the acknowledge event.
-            if (_api.SubsystemIsRunning().Value == false) return new KsReturn<AxisState>(KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING);
+            if (_api.SubsystemIsRunning().Value == false) return new KsReturn<AxisState>(KsError.errSubsystemNotRunning);
 
             // The in-process lock keeps threads of this process from mixing their writes into the
             // one shared stream. The named mutex below does the same across processes, so both
@@ -26,13 +26,13 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // Waits at most 1 s for another client to finish its request. No mutex is held on
                 // this path, so it must not be released here.
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsReturn<AxisState>(KsError.KSERROR_TIMEOUT_EXPIRED_ON_THE_BEFORE_EVENT);
+                    return new KsReturn<AxisState>(KsError.errLinkBusy);
 
                 // From here on the mutex is owned. Every return below releases it first, or the
                 // next client would hang until its own 1 s timeout.
                 try
                 {
-                    byte[] buffer = System.BitConverter.GetBytes((uint)KsAPIs.KsAPI_MC_GetAxisState);
+                    byte[] buffer = System.BitConverter.GetBytes((uint)KsFunctions.fctGetAxisState);
                     byte[] buffer2 = new byte[_api.APISMemSize];
 
                     // Clean the shared memory.
@@ -67,7 +67,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // The request may still be pending in the runtime. Releasing here lets the
                         // next caller clear the block and overwrite it.
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<AxisState>(KsError.KSERROR_TIMEOUT_EXPIRED_ON_THE_AFTER_EVENT);
+                        return new KsReturn<AxisState>(KsError.errTimeout);
                     }
 
                     // Get Value.
@@ -96,7 +96,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Any exception while holding the mutex is reported as KSERROR_OUTOFMEMORY,
                     // whatever its real cause. The mutex is still released.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<AxisState>(KsError.KSERROR_OUTOFMEMORY);
+                    return new KsReturn<AxisState>(KsError.errFailed);
                 }
             }
         }
@@ -110,22 +110,22 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Both argument checks run before the runtime check, so bad input is reported even
             // when the runtime is stopped.
             if (Indexes == null)
-                return new KsReturn<AxisStatus[]>(KsError.KSERROR_INVALID_ARGUMENT_INDEXES_WITH_NULL_VALUE);
+                return new KsReturn<AxisStatus[]>(KsError.errNullParameter);
             if (Indexes.Length == 0)
-                return new KsReturn<AxisStatus[]>(KsError.KSERROR_INVALID_ARGUMENT_INDEXES_WITH_ZERO_LENGTH);
+                return new KsReturn<AxisStatus[]>(KsError.errWrongParameter);
 
-            if (_api.SubsystemIsRunning().Value == false) return new KsReturn<AxisStatus[]>(KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING);
+            if (_api.SubsystemIsRunning().Value == false) return new KsReturn<AxisStatus[]>(KsError.errSubsystemNotRunning);
 
             // Same locking order as GetAxisState: process lock first, then the cross-process mutex
             // with a 1 s limit.
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsReturn<AxisStatus[]>(KsError.KSERROR_TIMEOUT_EXPIRED_ON_THE_BEFORE_EVENT);
+                    return new KsReturn<AxisStatus[]>(KsError.errLinkBusy);
 
                 try
                 {
-                    byte[] buffer = System.BitConverter.GetBytes((uint)KsAPIs.KsAPI_MC_GetAxesStatus);
+                    byte[] buffer = System.BitConverter.GetBytes((uint)KsFunctions.fctGetAxesStatus);
                     byte[] buffer2 = new byte[_api.APISMemSize];
 
                     // Clean the shared memory.
@@ -161,7 +161,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<AxisStatus[]>(KsError.KSERROR_TIMEOUT_EXPIRED_ON_THE_AFTER_EVENT);
+                        return new KsReturn<AxisStatus[]>(KsError.errTimeout);
                     }
 
                     // Get LastError.
@@ -346,7 +346,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<AxisStatus[]>(KsError.KSERROR_OUTOFMEMORY);
+                    return new KsReturn<AxisStatus[]>(KsError.errFailed);
                 }
             }
         }
@@ -357,16 +357,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsReturn<McStateDirection> GetAxisMotionState(int Index)
         {
-            if (_api.SubsystemIsRunning().Value == false) return new KsReturn<McStateDirection>(KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING);
+            if (_api.SubsystemIsRunning().Value == false) return new KsReturn<McStateDirection>(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsReturn<McStateDirection>(KsError.KSERROR_TIMEOUT_EXPIRED_ON_THE_BEFORE_EVENT);
+                    return new KsReturn<McStateDirection>(KsError.errLinkBusy);
 
                 try
                 {
-                    byte[] buffer = System.BitConverter.GetBytes((uint)KsAPIs.KsAPI_MC_GetAxisMotionState);
+                    byte[] buffer = System.BitConverter.GetBytes((uint)KsFunctions.fctGetAxisMotionState);
                     byte[] buffer2 = new byte[_api.APISMemSize];
 
                     // Clean the shared memory.
@@ -392,7 +392,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<McStateDirection>(KsError.KSERROR_TIMEOUT_EXPIRED_ON_THE_AFTER_EVENT);
+                        return new KsReturn<McStateDirection>(KsError.errTimeout);
                     }
 
                     // Built only after the acknowledge event, so a timeout returns no partial
@@ -426,7 +426,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<McStateDirection>(KsError.KSERROR_OUTOFMEMORY);
+                    return new KsReturn<McStateDirection>(KsError.errFailed);
                 }
             }
         }
@@ -437,16 +437,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsReturn<McAxisInfo> GetAxisInfo(int Index)
         {
-            if (_api.SubsystemIsRunning().Value == false) return new KsReturn<McAxisInfo>(KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING);
+            if (_api.SubsystemIsRunning().Value == false) return new KsReturn<McAxisInfo>(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsReturn<McAxisInfo>(KsError.KSERROR_TIMEOUT_EXPIRED_ON_THE_BEFORE_EVENT);
+                    return new KsReturn<McAxisInfo>(KsError.errLinkBusy);
 
                 try
                 {
-                    byte[] buffer = System.BitConverter.GetBytes((uint)KsAPIs.KsAPI_MC_GetAxisInfo);
+                    byte[] buffer = System.BitConverter.GetBytes((uint)KsFunctions.fctGetAxisInfo);
                     byte[] buffer2 = new byte[_api.APISMemSize];
 
                     // Clean the shared memory.
@@ -472,7 +472,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<McAxisInfo>(KsError.KSERROR_TIMEOUT_EXPIRED_ON_THE_AFTER_EVENT);
+                        return new KsReturn<McAxisInfo>(KsError.errTimeout);
                     }
 
                     McAxisInfo returnValue = new McAxisInfo();
@@ -539,7 +539,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<McAxisInfo>(KsError.KSERROR_OUTOFMEMORY);
+                    return new KsReturn<McAxisInfo>(KsError.errFailed);
                 }
             }
         }
@@ -550,16 +550,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsReturn<ushort> GetAxisError(int Index)
         {
-            if (_api.SubsystemIsRunning().Value == false) return new KsReturn<ushort>(KsError.KSERROR_SUBSYSTEM_IS_NOT_RUNNING);
+            if (_api.SubsystemIsRunning().Value == false) return new KsReturn<ushort>(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsReturn<ushort>(KsError.KSERROR_TIMEOUT_EXPIRED_ON_THE_BEFORE_EVENT);
+                    return new KsReturn<ushort>(KsError.errLinkBusy);
 
                 try
                 {
-                    byte[] buffer = System.BitConverter.GetBytes((uint)KsAPIs.KsAPI_MC_GetAxisError);
+                    byte[] buffer = System.BitConverter.GetBytes((uint)KsFunctions.fctGetAxisError);
                     byte[] buffer2 = new byte[_api.APISMemSize];
 
                     // Clean the shared memory.
@@ -585,7 +585,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<ushort>(KsError.KSERROR_TIMEOUT_EXPIRED_ON_THE_AFTER_EVENT);
+                        return new KsReturn<ushort>(KsError.errTimeout);
                     }
 
                     // Get Value.
@@ -608,7 +608,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<ushort>(KsError.KSERROR_OUTOFMEMORY);
+                    return new KsReturn<ushort>(KsError.errFailed);
                 }
             }
         }

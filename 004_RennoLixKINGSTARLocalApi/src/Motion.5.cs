@@ -16,7 +16,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check to see if the real-time subsystem is running first.
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // The lock serialises callers within this process. The RT mutex below guards the same
             // block against any other holder of CmdMutex. Both are needed before the block is
@@ -26,14 +26,14 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // Give up after 1000 ms rather than block the caller indefinitely. Nothing has
                 // been written yet, so returning here leaves the block untouched.
                 if (!((RTWaitHandle)_api.CmdMutex).WaitOne(1000))
-                    return new KsCommandStatus(KsError.CMD_MUTEX_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 // From here on, every return path releases CmdMutex exactly once: on success, on
                 // timeout and on any exception. A new early return must do the same, or later
                 // commands get CMD_MUTEX_BUSY.
                 try
                 {
-                    byte[] buf = BitConverter.GetBytes((int)KsCommand.MCResetAxis);
+                    byte[] buf = BitConverter.GetBytes((int)KsFunctions.fctResetAxis);
                     byte[] inibuf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Zero the whole command block before filling it. Any field this command does
@@ -63,7 +63,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.CMD_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The reply is parsed from the same memory the request was written to. This
@@ -78,7 +78,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Any exception while writing or parsing maps to CMD_UNKNOWN_ERROR. The mutex
                     // is still released so that the command channel stays usable.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.CMD_UNKNOWN_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -91,16 +91,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check to see if the real-time subsystem is running first.
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (!((RTWaitHandle)_api.CmdMutex).WaitOne(1000))
-                    return new KsCommandStatus(KsError.CMD_MUTEX_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
-                    byte[] buf = BitConverter.GetBytes((int)KsCommand.MCPowerAxis);
+                    byte[] buf = BitConverter.GetBytes((int)KsFunctions.fctPowerAxis);
                     byte[] inibuf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdMemory.Write(inibuf, 0, _api.APISMemSize);
@@ -140,7 +140,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.CMD_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     KsCommandStatus status = new KsCommandStatus(_api.CmdMemory, (int)KsStatus.AXIS_POWER);
@@ -150,7 +150,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.CMD_UNKNOWN_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -163,16 +163,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check to see if the real-time subsystem is running first.
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus<Double>(KsError.SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus<Double>(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (!((RTWaitHandle)_api.CmdMutex).WaitOne(1000))
-                    return new KsCommandStatus<Double>(KsError.CMD_MUTEX_BUSY);
+                    return new KsCommandStatus<Double>(KsError.errLinkBusy);
 
                 try
                 {
-                    byte[] buf = BitConverter.GetBytes((int)KsCommand.MCSetAxisTouchProbe);
+                    byte[] buf = BitConverter.GetBytes((int)KsFunctions.fctSetAxisTouchProbe);
                     byte[] inibuf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdMemory.Write(inibuf, 0, _api.APISMemSize);
@@ -252,7 +252,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus<Double>(KsError.CMD_TIMEOUT);
+                        return new KsCommandStatus<Double>(KsError.errTimeout);
                     }
                     // This command returns a Double payload alongside the status, parsed from the
                     // reply in the block.
@@ -263,7 +263,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus<Double>(KsError.CMD_UNKNOWN_ERROR);
+                    return new KsCommandStatus<Double>(KsError.errFailed);
                 }
             }
         }
@@ -277,26 +277,26 @@ namespace RennoLix.KINGSTAR.Local.Api
             // These checks run before the subsystem check and before any lock, so a bad argument
             // is reported without touching shared memory.
             if (Switches == null || Outputs == null || Tracks == null)
-               return new KsCommandStatus(KsError.CMD_NULL_ARG);
+               return new KsCommandStatus(KsError.errNullParameter);
 
             // Outputs[i] and Tracks[i] are written as one pair in the loop below, so the two
             // arrays must have equal length. This check also keeps Tracks[i] in range while the
             // loop runs over Outputs.Length.
             if (Outputs.Length != Tracks.Length)
-                return new KsCommandStatus(KsError.CMD_INVALID_ARG);
+                return new KsCommandStatus(KsError.errWrongParameter);
 
             // Check to see if the real-time subsystem is running first.
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (!((RTWaitHandle)_api.CmdMutex).WaitOne(1000))
-                    return new KsCommandStatus(KsError.CMD_MUTEX_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
-                    byte[] buf = BitConverter.GetBytes((int)KsCommand.MCSetAxisCamSwitch);
+                    byte[] buf = BitConverter.GetBytes((int)KsFunctions.fctSetAxisCamSwitch);
                     byte[] inibuf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdMemory.Write(inibuf, 0, _api.APISMemSize);
@@ -412,7 +412,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.CMD_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     KsCommandStatus status = new KsCommandStatus(_api.CmdMemory, (int)KsStatus.AXIS_CAM_SWITCH);
@@ -422,7 +422,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.CMD_UNKNOWN_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -435,16 +435,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check to see if the real-time subsystem is running first.
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (!((RTWaitHandle)_api.CmdMutex).WaitOne(1000))
-                    return new KsCommandStatus(KsError.CMD_MUTEX_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
-                    byte[] buf = BitConverter.GetBytes((int)KsCommand.MCSetAxisCyclicSwitch);
+                    byte[] buf = BitConverter.GetBytes((int)KsFunctions.fctSetAxisCyclicSwitch);
                     byte[] inibuf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdMemory.Write(inibuf, 0, _api.APISMemSize);
@@ -531,7 +531,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.CMD_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     KsCommandStatus status = new KsCommandStatus(_api.CmdMemory, (int)KsStatus.AXIS_CYCLIC_SWITCH);
@@ -541,7 +541,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.CMD_UNKNOWN_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -554,16 +554,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // Check to see if the real-time subsystem is running first.
             if (!_api.SubsystemIsRunning().Value)
-                return KsError.SUBSYSTEM_NOT_RUNNING;
+                return KsError.errSubsystemNotRunning;
 
             lock (_api.CmdMemory)
             {
                 if (!((RTWaitHandle)_api.CmdMutex).WaitOne(1000))
-                    return KsError.CMD_MUTEX_BUSY;
+                    return KsError.errLinkBusy;
 
                 try
                 {
-                    byte[] buf = BitConverter.GetBytes((int)KsCommand.MCReleaseAxis);
+                    byte[] buf = BitConverter.GetBytes((int)KsFunctions.fctReleaseAxis);
                     byte[] inibuf = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdMemory.Write(inibuf, 0, _api.APISMemSize);
@@ -579,7 +579,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return KsError.CMD_TIMEOUT;
+                        return KsError.errTimeout;
                     }
                     // ReleaseAxis returns only the error code. It reads the Int32 the controller
                     // wrote at byte 4, reusing the 4-byte buffer left from writing Index.
@@ -595,7 +595,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return KsError.CMD_UNKNOWN_ERROR;
+                    return KsError.errFailed;
                 }
             }
         }

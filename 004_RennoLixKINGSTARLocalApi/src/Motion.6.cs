@@ -3,7 +3,6 @@ using System.IO;
 using System.ServiceModel;
 using System.Text;
 using RennoLix.RTX64.RTAPI.Threading;
-using RennoLix.RTX64.RTAPI.Memory;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 
@@ -22,7 +21,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus UpdateCommand(double Position, double Velocity, double EndVelocity, double Acceleration, double Deceleration, double Jerk, KsCommandStatus Status)
         {
             byte[] ts;
-            if(!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+            if(!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             // The in-process lock keeps threads of this process apart, and CmdMutex is also needed
             // because the controller side shares the same command memory. Both must be held from
@@ -31,7 +30,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 // On a mutex timeout nothing has been written yet, so the result can be returned
                 // without releasing the mutex.
-                if(!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.KSERROR_MUTEX_TIMEOUT);
+                if(!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -40,7 +39,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if(Status == null)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_INVALID_INPUT_ARG);
+                        return new KsCommandStatus(KsError.errWrongParameter);
                     }
 
                     // Command opcode.
@@ -154,7 +153,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if(!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_EVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The buffer holds 8 bytes so the same array serves both the 8-byte Handle and
                     // the 4-byte reads that follow. The 4-byte reads overwrite only bytes 0..3,
@@ -309,7 +308,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // and the mutex is released here. Any partial updates already made to Status
                     // are not undone.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMD_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
             return Status;
@@ -324,13 +323,13 @@ namespace RennoLix.KINGSTAR.Local.Api
             // without gaps: the doubles go at 12..59, and Direction and HomingMode go as ints at
             // 60 and 64.
             byte[] ts;
-            if(!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+            if(!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock(_api.CmdMemory)
             {
                 // On a mutex timeout nothing has been written yet, so the result can be returned
                 // without releasing the mutex.
-                if(!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.KSERROR_MUTEX_TIMEOUT);
+                if(!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -393,7 +392,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if(!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_EVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The reply is parsed from 68, the first offset after the request fields
@@ -408,7 +407,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMD_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -421,11 +420,11 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Sends the stop request (opcode 131114). Index goes at 8, Deceleration at 12 and Jerk
             // at 20, and the reply follows at 28.
             byte[] ts;
-            if(!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+            if(!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock(_api.CmdMemory)
             {
-                if(!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.KSERROR_MUTEX_TIMEOUT);
+                if(!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -462,7 +461,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if(!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_EVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The reply offset is 28, right after Jerk, which spans 20..27.
@@ -473,7 +472,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMD_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -486,11 +485,11 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Sends the halt request (opcode 131115). The layout is the same as StopAxis plus
             // BufferMode at 28, so the reply moves to 32.
             byte[] ts;
-            if(!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+            if(!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock(_api.CmdMemory)
             {
-                if(!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.KSERROR_MUTEX_TIMEOUT);
+                if(!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -531,7 +530,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if(!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_EVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     KsCommandStatus cmdResult = new KsCommandStatus(_api.CmdMemory, 32);
@@ -541,7 +540,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMD_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -554,11 +553,11 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Sends the absolute-move request (opcode 131116). Index goes at 8, five doubles at
             // 12..51, Direction at 52 and BufferMode at 56, and the reply follows at 60.
             byte[] ts;
-            if(!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.KSERROR_SUBSYSTEM_NOT_RUNNING);
+            if(!_api.SubsystemIsRunning().Value) return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock(_api.CmdMemory)
             {
-                if(!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.KSERROR_MUTEX_TIMEOUT);
+                if(!_api.CmdMutex.WaitOne(1000)) return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -615,7 +614,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if(!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_EVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The reply offset is 60, right after BufferMode, which spans 56..59.
@@ -626,7 +625,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMD_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }

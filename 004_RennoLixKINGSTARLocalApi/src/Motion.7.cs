@@ -3,8 +3,6 @@ using System.ServiceModel;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.RTX64.RTAPI.Threading;
-using static RennoLix.KINGSTAR.Local.Defines;
-using Define = RennoLix.KINGSTAR.Local.Defines;
 
 namespace RennoLix.KINGSTAR.Local.Api
 {
@@ -27,7 +25,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // Checked before any lock is taken, so a stopped subsystem fails at once and never
             // waits on the mutex or the acknowledgement.
             if( _api.SubsystemIsRunning().Value == false)
-                return new KsCommandStatus(KsError.KSERROR_UDEV_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             // The lock keeps threads of this process from interleaving; the CmdMutex below must
             // also be held, so both guards are taken in this order on every call.
             lock (_api.CmdMemory)
@@ -35,13 +33,13 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // If the mutex is not free within one second, the call returns before touching the
                 // command memory, so a command in progress is never overwritten.
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsCommandStatus(KsError.KSERROR_CMDMUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
                     // The block layout for this command: function id at offset 0 (4 bytes), Index
                     // at 8 (4 bytes), then the doubles at 12, 20, 28, 36 and 44 (8 bytes each),
                     // and BufferMode at 52 (4 bytes). The status is read back from 52 + 4 = 56.
-                    byte[] intBytes = BitConverter.GetBytes((int)FunctionIds.MoveAxisRelative);
+                    byte[] intBytes = BitConverter.GetBytes((int)KsFunctions.fctMoveAxisRelative);
                     // The whole command area is zeroed first so that no field left by an earlier,
                     // longer command survives into this one. Any offset this command does not
                     // write, such as bytes 4 to 7, stays zero.
@@ -87,7 +85,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_CMDEVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The status is read from the first byte past the last argument, so this
                     // offset must move whenever a field is added or resized.
@@ -102,7 +100,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Any exception from the stream writes or the status read ends here, and the
                     // mutex is still released so later calls are not blocked until it times out.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMDMEMORY_FAILED);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -122,19 +120,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus MoveAxisAdditive(Int32 Index, double Distance, double Velocity, double Acceleration, double Deceleration, double Jerk, McBufferMode BufferMode)
         {
             if (_api.SubsystemIsRunning().Value == false)
-                return new KsCommandStatus(KsError.KSERROR_UDEV_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
                 // Waiting at most one second means a busy controller turns into an error status
                 // instead of a blocked caller.
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsCommandStatus(KsError.KSERROR_CMDMUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
                     // This uses the same layout as MoveAxisRelative: id at 0, Index at 8, five
                     // doubles from 12 to 44, and BufferMode at 52. Only the function id differs,
                     // and the status is read at 56.
-                    byte[] intBytes = BitConverter.GetBytes((int)FunctionIds.MoveAxisAdditive);
+                    byte[] intBytes = BitConverter.GetBytes((int)KsFunctions.fctMoveAxisAdditive);
                     byte[] TmpBuffer = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(TmpBuffer, 0, _api.APISMemSize);
@@ -170,7 +168,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_CMDEVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The status offset is 56, the same as in MoveAxisRelative, because the
                     // argument block is the same size.
@@ -181,7 +179,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMDMEMORY_FAILED);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -199,16 +197,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus MoveAxisVelocity(Int32 Index, double Velocity, double Acceleration, double Deceleration, double Jerk, McDirection Direction, McBufferMode BufferMode)
         {
             if (_api.SubsystemIsRunning().Value == false)
-                return new KsCommandStatus(KsError.KSERROR_UDEV_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsCommandStatus(KsError.KSERROR_CMDMUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
                     // There is no Distance here, so Velocity moves up to 12. The doubles take 12
                     // to 43, Direction sits at 44, BufferMode at 48, and the status follows at 52.
-                    byte[] intBytes = BitConverter.GetBytes((int)FunctionIds.MoveAxisVelocity);
+                    byte[] intBytes = BitConverter.GetBytes((int)KsFunctions.fctMoveAxisVelocity);
                     byte[] TmpBuffer = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(TmpBuffer, 0, _api.APISMemSize);
@@ -242,7 +240,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_CMDEVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // 48 + 4 = 52, the first byte after BufferMode.
                     var retVal = new KsCommandStatus(_api.CmdMemory, 52);
@@ -254,7 +252,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The mutex is released on every failure path so that the next command can
                     // acquire it.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMDMEMORY_FAILED);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -271,16 +269,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus JogAxis(Int32 Index, double Velocity, double Acceleration, double Deceleration, double Jerk, McDirection Direction)
         {
             if (_api.SubsystemIsRunning().Value == false)
-                return new KsCommandStatus(KsError.KSERROR_UDEV_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsCommandStatus(KsError.KSERROR_CMDMUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
                     // This is the MoveAxisVelocity layout without BufferMode: doubles from 12 to
                     // 43 and Direction at 44. The status therefore starts at 44 + 4 = 48.
-                    byte[] intBytes = BitConverter.GetBytes((int)FunctionIds.JogAxis);
+                    byte[] intBytes = BitConverter.GetBytes((int)KsFunctions.fctJogAxis);
                     byte[] TmpBuffer = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(TmpBuffer, 0, _api.APISMemSize);
@@ -311,7 +309,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_CMDEVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The offset is 48 because no BufferMode field follows Direction.
                     var retVal = new KsCommandStatus(_api.CmdMemory, 48);
@@ -323,7 +321,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The mutex is released on every failure path so that the next command can
                     // acquire it.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMDMEMORY_FAILED);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -343,16 +341,16 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus InchAxis(Int32 Index, double Distance, double Velocity, double Acceleration, double Deceleration, double Jerk, McDirection Direction)
         {
             if (_api.SubsystemIsRunning().Value == false)
-                return new KsCommandStatus(KsError.KSERROR_UDEV_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsCommandStatus(KsError.KSERROR_CMDMUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
                     // This follows the MoveAxisRelative layout, with Direction in the 4-byte slot
                     // at 52 where that command puts BufferMode. The status is read at 56.
-                    byte[] intBytes = BitConverter.GetBytes((int)FunctionIds.InchAxis);
+                    byte[] intBytes = BitConverter.GetBytes((int)KsFunctions.fctInchAxis);
                     byte[] TmpBuffer = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(TmpBuffer, 0, _api.APISMemSize);
@@ -386,7 +384,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_CMDEVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // 52 + 4 = 56, the first byte after Direction.
                     var retVal = new KsCommandStatus(_api.CmdMemory, 56);
@@ -398,7 +396,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The mutex is released on every failure path so that the next command can
                     // acquire it.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMDMEMORY_FAILED);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -412,18 +410,18 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus TestAxis(Int32 Index, double Amplitude)
         {
             if (_api.SubsystemIsRunning().Value == false)
-                return new KsCommandStatus(KsError.KSERROR_UDEV_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
                 // Waiting at most one second means a busy controller turns into an error status
                 // instead of a blocked caller.
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsCommandStatus(KsError.KSERROR_CMDMUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
                     // The layout is id at 0, Index at 8 and Amplitude at 12. The status is read at
                     // 12 + 8 = 20.
-                    byte[] intBytes = BitConverter.GetBytes((int)FunctionIds.TestAxis);
+                    byte[] intBytes = BitConverter.GetBytes((int)KsFunctions.fctTestAxis);
                     byte[] TmpBuffer = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(TmpBuffer, 0, _api.APISMemSize);
@@ -443,7 +441,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_CMDEVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // Offset 20 follows the 8-byte Amplitude that starts at 12.
                     var retVal = new KsCommandStatus(_api.CmdMemory, 20);
@@ -455,7 +453,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The mutex is released on every failure path so that the next command can
                     // acquire it.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMDMEMORY_FAILED);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -469,18 +467,18 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus AxisWaitForTrigger(Int32 Index, Int32 TriggerIndex, McBufferMode BufferMode)
         {
             if (_api.SubsystemIsRunning().Value == false)
-                return new KsCommandStatus(KsError.KSERROR_UDEV_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             lock (_api.CmdMemory)
             {
                 // Waiting at most one second means a busy controller turns into an error status
                 // instead of a blocked caller.
                 if (_api.CmdMutex.WaitOne(1000) == false)
-                    return new KsCommandStatus(KsError.KSERROR_CMDMUTEX_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 try
                 {
                     // This command carries only integers: Index at 8, TriggerIndex at 12 and
                     // BufferMode at 16, each 4 bytes. The status starts at 16 + 4 = 20.
-                    byte[] intBytes = BitConverter.GetBytes((int)FunctionIds.AxisWaitForTrigger);
+                    byte[] intBytes = BitConverter.GetBytes((int)KsFunctions.fctAxisWaitForTrigger);
                     byte[] TmpBuffer = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(TmpBuffer, 0, _api.APISMemSize);
@@ -502,7 +500,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KSERROR_CMDEVENT_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // 16 + 4 = 20, the first byte after BufferMode.
                     var retVal = new KsCommandStatus(_api.CmdMemory, 20);
@@ -514,7 +512,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The mutex is released on every failure path so that the next command can
                     // acquire it.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KSERROR_CMDMEMORY_FAILED);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }

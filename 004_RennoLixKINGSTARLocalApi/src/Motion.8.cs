@@ -12,14 +12,12 @@ namespace RennoLix.KINGSTAR.Local.Api
     /// zeroes the block, writes a request code at offset 0 and arguments from offset 8, signals the
     /// request, then reads results after the acknowledgment.
     /// </summary>
-    public class Motion : IMotion, IMotionInternal
+    public partial class Motion : IMotion, IMotionInternal
     {
-        private Api _api;
-
         public KsReturn<McMoveDuration> SimulateAxisAbsolute(int Index, double Position, double Velocity, double Acceleration, double Deceleration, double Jerk, McDirection Direction)
         {
             if (!_api.SubsystemIsRunning().Value)
-                return new KsReturn<McMoveDuration>(KsError.KERR_SUBSYSTEM_NOT_RUNNING);
+                return new KsReturn<McMoveDuration>(KsError.errSubsystemNotRunning);
 
             // The lock orders threads of this process before they contend for the cross-process
             // mutex, so two callers here never interleave seeks and writes on the same stream
@@ -29,7 +27,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // A one second wait for the mutex; if another client still holds the block, the
                 // call returns busy without touching memory.
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsReturn<McMoveDuration>(KsError.KERR_SUBSYSTEM_BUSY);
+                    return new KsReturn<McMoveDuration>(KsError.errLinkBusy);
 
                 try
                 {
@@ -86,7 +84,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<McMoveDuration>(KsError.KERR_ACK_TIMEOUT);
+                        return new KsReturn<McMoveDuration>(KsError.errTimeout);
                     }
 
                     McMoveDuration nTime = new McMoveDuration();
@@ -122,7 +120,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<McMoveDuration>(KsError.KERR_CALL_FAIL);
+                    return new KsReturn<McMoveDuration>(KsError.errFailed);
                 }
             }
         }
@@ -134,12 +132,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<McMoveDuration> SimulateAxisRelative(int Index, double Distance, double Velocity, double Acceleration, double Deceleration, double Jerk)
         {
             if (!_api.SubsystemIsRunning().Value)
-                return new KsReturn<McMoveDuration>(KsError.KERR_SUBSYSTEM_NOT_RUNNING);
+                return new KsReturn<McMoveDuration>(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsReturn<McMoveDuration>(KsError.KERR_SUBSYSTEM_BUSY);
+                    return new KsReturn<McMoveDuration>(KsError.errLinkBusy);
 
                 try
                 {
@@ -185,7 +183,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<McMoveDuration>(KsError.KERR_ACK_TIMEOUT);
+                        return new KsReturn<McMoveDuration>(KsError.errTimeout);
                     }
 
                     McMoveDuration nTime = new McMoveDuration();
@@ -217,7 +215,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     _api.CmdMutex.ReleaseMutex();
 
-                    return new KsReturn<McMoveDuration>(KsError.KERR_CALL_FAIL);
+                    return new KsReturn<McMoveDuration>(KsError.errFailed);
                 }
             }
         }
@@ -229,12 +227,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus MoveAxisContinuousAbsolute(int Index, double Position, double Velocity, double EndVelocity, double Acceleration, double Deceleration, double Jerk, McDirection Direction, McBufferMode BufferMode)
         {
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.KERR_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.KERR_SUBSYSTEM_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -293,7 +291,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         _api.CmdMutex.ReleaseMutex();
 
-                        return new KsCommandStatus(KsError.KERR_ACK_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The status is built from the block starting at 68, the first byte after
@@ -308,7 +306,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     _api.CmdMutex.ReleaseMutex();
 
-                    return new KsCommandStatus(KsError.KERR_CALL_FAIL);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -320,12 +318,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus MoveAxisContinuousRelative(int Index, double Distance, double Velocity, double EndVelocity, double Acceleration, double Deceleration, double Jerk, McBufferMode BufferMode)
         {
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.KERR_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.KERR_SUBSYSTEM_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -375,7 +373,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KERR_ACK_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Status offset 64 follows directly from BufferMode ending there.
@@ -389,7 +387,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     _api.CmdMutex.ReleaseMutex();
 
-                    return new KsCommandStatus(KsError.KERR_CALL_FAIL);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -400,12 +398,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         KsCommandStatus IMotionInternal.TuneAxisPid(int Index, int loopType, bool SingleDirection, bool TcurveReversed, double TcurveDis, double TcurveVel, double TcurveAcc, double TcurveDec, double TargetOvershoot, double TargetTime)
         {
             if (!_api.SubsystemIsRunning().Value)
-                return new KsCommandStatus(KsError.KERR_SUBSYSTEM_NOT_RUNNING);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory)
             {
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsCommandStatus(KsError.KERR_SUBSYSTEM_BUSY);
+                    return new KsCommandStatus(KsError.errLinkBusy);
 
                 try
                 {
@@ -468,7 +466,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KERR_ACK_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // The tuning status is read from 72, right after TargetTime.
@@ -481,7 +479,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KERR_CALL_FAIL);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }

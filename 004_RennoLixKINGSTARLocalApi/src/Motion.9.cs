@@ -19,7 +19,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // No lock or mutex is taken in that case.
             if (!this._api.SubsystemIsRunning().Value)
             {
-                return new KsReturn<McCamTable>(KsError.KS_ERROR_AXIS_OFFLINE);
+                return new KsReturn<McCamTable>(KsError.errSubsystemNotRunning);
             }
             // The lock serialises threads in this process on the shared command block. The named
             // mutex is waited on as well, for at most 1 s. Every exit path inside the try block
@@ -28,7 +28,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 if (!this._api.CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<McCamTable>(KsError.KS_ERROR_TIMEEXPIRED);
+                    return new KsReturn<McCamTable>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -58,7 +58,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!this._api.CmdAckEvt.WaitOne(10000))
                     {
                         this._api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<McCamTable>(KsError.KS_ERROR_ANSWER_TIMEOUT);
+                        return new KsReturn<McCamTable>(KsError.errTimeout);
                     }
                     McCamTable mcCamTable = new McCamTable();
                     // The buffer is 8 bytes so that it can hold the doubles. Integer fields read
@@ -87,7 +87,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         mcCamTable.MasterPositions = new double[num];
                         mcCamTable.SlavePositions = new double[num];
-                        if (mcCamTable.InterpolationType == McCamInterpolationType.McBSpline)
+                        if (mcCamTable.InterpolationType == McCamInterpolationType.camPoly5)
                         {
                             mcCamTable.PointParameters = new double[num];
                         }
@@ -107,7 +107,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                             this._api.CmdMemory.Seek(4105 + 2 * i << 2, SeekOrigin.Begin);
                             this._api.CmdMemory.Read(value, 0, 8);
                             mcCamTable.SlavePositions[i] = BitConverter.ToDouble(value, 0);
-                            if (mcCamTable.InterpolationType == McCamInterpolationType.McBSpline)
+                            if (mcCamTable.InterpolationType == McCamInterpolationType.camPoly5)
                             {
                                 // This offset is (8201 + 2*i) * 4, which equals 32804 + 8*i. That
                                 // is another 16384 bytes further on. It is read only for B-spline
@@ -130,7 +130,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     this._api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<McCamTable>(KsError.KS_ERROR_HARDWARE_NOT_RESPONDING);
+                    return new KsReturn<McCamTable>(KsError.errFailed);
                 }
             }
         }
@@ -145,27 +145,27 @@ namespace RennoLix.KINGSTAR.Local.Api
             // A null position array is reported as KS_ERROR_OUTOFMEMORY, not as an argument error.
             if (Table.MasterPositions == null || Table.SlavePositions == null)
             {
-                return new KsCommandStatus(KsError.KS_ERROR_OUTOFMEMORY);
+                return new KsCommandStatus(KsError.errNullParameter);
             }
             if (Table.MasterPositions.Length != Table.SlavePositions.Length)
             {
-                return new KsCommandStatus(KsError.KS_ERROR_INTERFACE_MISMATCH);
+                return new KsCommandStatus(KsError.errWrongParameter);
             }
             // The cap of 2048 comes from the 16384-byte spacing between the three arrays in the
             // command block.
             if (Table.MasterPositions.Length > 2048)
             {
-                return new KsCommandStatus(KsError.KS_ERROR_INTERFACE_MISMATCH);
+                return new KsCommandStatus(KsError.errWrongParameter);
             }
             if (!this._api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.KS_ERROR_AXIS_OFFLINE);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             lock (this._api.CmdMemory)
             {
                 if (!this._api.CmdMutex.WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.KS_ERROR_TIMEEXPIRED);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -216,7 +216,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // Point parameters are sent only for a B-spline table whose
                         // PointParameters array matches the master count exactly. A mismatched
                         // array is not rejected. It is silently replaced by zeros.
-                        bool flag = Table.PointParameters != null && Table.InterpolationType == McCamInterpolationType.McBSpline && Table.PointParameters.Length == Table.MasterPositions.Length;
+                        bool flag = Table.PointParameters != null && Table.InterpolationType == McCamInterpolationType.camPoly5 && Table.PointParameters.Length == Table.MasterPositions.Length;
                         for (int i = 0; i < Table.MasterPositions.Length; i++)
                         {
                             // This offset is (22 + 2*i) * 4, which equals 88 + 8*i. The master
@@ -258,7 +258,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!this._api.CmdAckEvt.WaitOne(10000))
                     {
                         this._api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KS_ERROR_ANSWER_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     // The command status is parsed from the reply starting at byte 32, which is
                     // just past the request header.
@@ -269,7 +269,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     this._api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KS_ERROR_HARDWARE_NOT_RESPONDING);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -283,13 +283,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!this._api.SubsystemIsRunning().Value)
             {
-                return new KsCommandStatus(KsError.KS_ERROR_AXIS_OFFLINE);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             lock (this._api.CmdMemory)
             {
                 if (!this._api.CmdMutex.WaitOne(1000))
                 {
-                    return new KsCommandStatus(KsError.KS_ERROR_TIMEEXPIRED);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -348,7 +348,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!this._api.CmdAckEvt.WaitOne(10000))
                     {
                         this._api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.KS_ERROR_ANSWER_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     KsCommandStatus result = new KsCommandStatus(this._api.CmdMemory, 76);
                     this._api.CmdMutex.ReleaseMutex();
@@ -357,7 +357,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     this._api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.KS_ERROR_HARDWARE_NOT_RESPONDING);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -370,13 +370,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!this._api.SubsystemIsRunning().Value)
             {
-                return new KsReturn<McCamInfo>(KsError.KS_ERROR_AXIS_OFFLINE);
+                return new KsReturn<McCamInfo>(KsError.errSubsystemNotRunning);
             }
             lock (this._api.CmdMemory)
             {
                 if (!this._api.CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<McCamInfo>(KsError.KS_ERROR_TIMEEXPIRED);
+                    return new KsReturn<McCamInfo>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -394,7 +394,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!this._api.CmdAckEvt.WaitOne(10000))
                     {
                         this._api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<McCamInfo>(KsError.KS_ERROR_ANSWER_TIMEOUT);
+                        return new KsReturn<McCamInfo>(KsError.errTimeout);
                     }
                     McCamInfo mcCamInfo = new McCamInfo();
                     value = new byte[8];
@@ -431,7 +431,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     this._api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<McCamInfo>(KsError.KS_ERROR_HARDWARE_NOT_RESPONDING);
+                    return new KsReturn<McCamInfo>(KsError.errFailed);
                 }
             }
         }
@@ -445,13 +445,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (!this._api.SubsystemIsRunning().Value)
             {
-                return new KsReturn<McCamInfo>(KsError.KS_ERROR_AXIS_OFFLINE);
+                return new KsReturn<McCamInfo>(KsError.errSubsystemNotRunning);
             }
             lock (this._api.CmdMemory)
             {
                 if (!this._api.CmdMutex.WaitOne(1000))
                 {
-                    return new KsReturn<McCamInfo>(KsError.KS_ERROR_TIMEEXPIRED);
+                    return new KsReturn<McCamInfo>(KsError.errLinkBusy);
                 }
                 try
                 {
@@ -486,7 +486,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!this._api.CmdAckEvt.WaitOne(10000))
                     {
                         this._api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<McCamInfo>(KsError.KS_ERROR_ANSWER_TIMEOUT);
+                        return new KsReturn<McCamInfo>(KsError.errTimeout);
                     }
                     McCamInfo mcCamInfo = new McCamInfo();
                     value = new byte[8];
@@ -519,7 +519,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     this._api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<McCamInfo>(KsError.KS_ERROR_HARDWARE_NOT_RESPONDING);
+                    return new KsReturn<McCamInfo>(KsError.errFailed);
                 }
             }
         }

@@ -1,6 +1,5 @@
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.RTX64.RTAPI.SharedMemory;
 using RennoLix.RTX64.RTAPI.Threading;
 using System;
 using System.Collections.Generic;
@@ -36,21 +35,21 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<McControlMode[]> GetAxisAvailableControlModes(Int32 Index)
         {
         //  Check to see if the subsystem is running
-            if (!_api.SubsystemIsRunning().Value) { return new KsReturn<McControlMode[]>(KsError.RTSSP_RENNOLIX_KINGSTAR_NOT_RUNNING); }
+            if (!_api.SubsystemIsRunning().Value) { return new KsReturn<McControlMode[]>(KsError.errSubsystemNotRunning); }
 
         //  Access the memory via a lock statement
             lock (_api.CmdMemory)
             {
         
         //  Check RTX Mutex
-            if (!_api.CmdMutex.WaitOne(1000)) { return new KsReturn<McControlMode[]>(KsError.RTSSP_RENNOLIX_KINGSTAR_ACCESS_TIMEOUT); }
+            if (!_api.CmdMutex.WaitOne(1000)) { return new KsReturn<McControlMode[]>(KsError.errLinkBusy); }
 
             // Every exit after a successful WaitOne must release CmdMutex exactly once. The
             // timeout branch and the catch do this themselves because there is no finally block.
             try {
 
         //  Clear Request memory area and write the API function code
-                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctionCode.STC_KS_Motion_GetAxisAvailableControlModes);
+                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctions.fctGetAxisAvailableControlModes);
                 // The buffer is all zeros, so writing it blanks the whole request area. Arguments
                 // from an earlier command with more parameters cannot leak into this one.
                 Byte[] APISMemRequest = new Byte[_api.APISMemSize];
@@ -79,7 +78,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         //  Issue Request Event to RennoLix.KINGSTAR
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
-                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return new KsReturn<McControlMode[]>(KsError.RTSSP_RENNOLIX_KINGSTAR_TASK_TIMEOUT); }
+                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return new KsReturn<McControlMode[]>(KsError.errTimeout); }
 
         //  Read back ReturnValue and Return structure
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.Request + 4, SeekOrigin.Begin);
@@ -103,16 +102,16 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // null. Bits above 0x200 are ignored.
                 UInt32 APISRetBitMask = BitConverter.ToUInt32(APISFunctionCode, 0);
 
-                if ((APISRetBitMask & 0x1U) == 0x1U) { APISRetBitList.Add(McControlMode.CyclicSynchronousPosition); }
-                if ((APISRetBitMask & 0x2U) == 0x2U) { APISRetBitList.Add(McControlMode.CyclicSynchronousVelocity); }
-                if ((APISRetBitMask & 0x4U) == 0x4U) { APISRetBitList.Add(McControlMode.CyclicSynchronousTorque); }
-                if ((APISRetBitMask & 0x8U) == 0x8U) { APISRetBitList.Add(McControlMode.ClockDirection); }
-                if ((APISRetBitMask & 0x10U) == 0x10U) { APISRetBitList.Add(McControlMode.Vendor01); }
-                if ((APISRetBitMask & 0x20U) == 0x20U) { APISRetBitList.Add(McControlMode.Vendor02); }
-                if ((APISRetBitMask & 0x40U) == 0x40U) { APISRetBitList.Add(McControlMode.Vendor03); }
-                if ((APISRetBitMask & 0x80U) == 0x80U) { APISRetBitList.Add(McControlMode.Vendor04); }
-                if ((APISRetBitMask & 0x100U) == 0x100U) { APISRetBitList.Add(McControlMode.Vendor05); }
-                if ((APISRetBitMask & 0x200U) == 0x200U) { APISRetBitList.Add(McControlMode.Vendor06); }
+                if ((APISRetBitMask & 0x1U) == 0x1U) { APISRetBitList.Add(McControlMode.modeManual); }
+                if ((APISRetBitMask & 0x2U) == 0x2U) { APISRetBitList.Add(McControlMode.modeDirectPos); }
+                if ((APISRetBitMask & 0x4U) == 0x4U) { APISRetBitList.Add(McControlMode.modeDirectVel); }
+                if ((APISRetBitMask & 0x8U) == 0x8U) { APISRetBitList.Add(McControlMode.modeDirectTor); }
+                if ((APISRetBitMask & 0x10U) == 0x10U) { APISRetBitList.Add(McControlMode.modePidVel); }
+                if ((APISRetBitMask & 0x20U) == 0x20U) { APISRetBitList.Add(McControlMode.modePidTor); }
+                if ((APISRetBitMask & 0x40U) == 0x40U) { APISRetBitList.Add(McControlMode.modeMasterIntPos); }
+                if ((APISRetBitMask & 0x80U) == 0x80U) { APISRetBitList.Add(McControlMode.modeMasterIntVel); }
+                if ((APISRetBitMask & 0x100U) == 0x100U) { APISRetBitList.Add(McControlMode.modeMasterIntTor); }
+                if ((APISRetBitMask & 0x200U) == 0x200U) { APISRetBitList.Add(McControlMode.modeSlaveInt); }
 
                 // The status comes from ReturnValue and the mode list from Request + 4. Both were
                 // read before the mutex was released, so a later caller's request cannot overwrite
@@ -126,7 +125,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // building threw. In the second case, this call releases a mutex this thread no
                 // longer owns.
                 _api.CmdMutex.ReleaseMutex();
-                return new KsReturn<McControlMode[]>(KsError.RTSSP_RENNOLIX_KINGSTAR_EXCEPTION);
+                return new KsReturn<McControlMode[]>(KsError.errFailed);
                 }
 
             }
@@ -139,21 +138,21 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus SetAxisControlMode(Int32 Index, McControlMode ControlMode)
         {
         //  Check to see if the subsystem is running
-            if (!_api.SubsystemIsRunning().Value) { return new KsCommandStatus(KsError.RTSSP_RENNOLIX_KINGSTAR_NOT_RUNNING); }
+            if (!_api.SubsystemIsRunning().Value) { return new KsCommandStatus(KsError.errSubsystemNotRunning); }
         
         //  Access the memory via a lock statement
             lock (_api.CmdMemory)
             {
         
         //  Check RTX Mutex
-            if (!_api.CmdMutex.WaitOne(1000)) { return new KsCommandStatus(KsError.RTSSP_RENNOLIX_KINGSTAR_ACCESS_TIMEOUT); }
+            if (!_api.CmdMutex.WaitOne(1000)) { return new KsCommandStatus(KsError.errLinkBusy); }
 
             // The lock only serializes threads in this process. CmdMutex, taken just above, is
             // what excludes other processes that use the same shared memory.
             try {
 
         //  Clear Request memory area and write the API function code
-                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctionCode.STC_KS_Motion_SetAxisControlMode);
+                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctions.fctSetAxisControlMode);
                 Byte[] APISMemRequest = new Byte[_api.APISMemSize];
 
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
@@ -178,7 +177,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         //  Issue Request Event to RennoLix.KINGSTAR
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
-                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return new KsCommandStatus(KsError.RTSSP_RENNOLIX_KINGSTAR_TASK_TIMEOUT); }
+                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return new KsCommandStatus(KsError.errTimeout); }
 
                 //  Read back ReturnValue and Return structure
                 KsCommandStatus Ret = new KsCommandStatus(_api.CmdMemory, (Int32)ApiMemoryOffset.Request + 8);
@@ -191,7 +190,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             catch
                 {
                 _api.CmdMutex.ReleaseMutex();
-                return new KsCommandStatus(KsError.RTSSP_RENNOLIX_KINGSTAR_EXCEPTION);
+                return new KsCommandStatus(KsError.errFailed);
                 }
 
             }
@@ -205,19 +204,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError SetVirtualAxis(Int32 Index, McVirtualAxis Axis)
         {
         //  Check to see if the subsystem is running
-            if (!_api.SubsystemIsRunning().Value) { return KsError.RTSSP_RENNOLIX_KINGSTAR_NOT_RUNNING; }
+            if (!_api.SubsystemIsRunning().Value) { return KsError.errSubsystemNotRunning; }
         
         //  Access the memory via a lock statement
             lock (_api.CmdMemory)
             {
         
         //  Check RTX Mutex
-            if (!_api.CmdMutex.WaitOne(1000)) { return KsError.RTSSP_RENNOLIX_KINGSTAR_ACCESS_TIMEOUT; }
+            if (!_api.CmdMutex.WaitOne(1000)) { return KsError.errLinkBusy; }
 
             try {
 
         //  Clear Request memory area and write the API function code
-                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctionCode.STC_KS_Motion_SetVirtualAxis);
+                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctions.fctSetVirtualAxis);
                 Byte[] APISMemRequest = new Byte[_api.APISMemSize];
 
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
@@ -341,7 +340,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         //  Issue Request Event to RennoLix.KINGSTAR
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
-                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.RTSSP_RENNOLIX_KINGSTAR_TASK_TIMEOUT; }
+                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.errTimeout; }
 
                 //  Read back ReturnValue and Return structure
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.ReturnValue, SeekOrigin.Begin);
@@ -360,7 +359,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             catch
                 {
                 _api.CmdMutex.ReleaseMutex();
-                return KsError.RTSSP_RENNOLIX_KINGSTAR_EXCEPTION;
+                return KsError.errFailed;
                 }
 
             }
@@ -373,19 +372,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsCommandStatus SetAxisInterpolation(Int32 Index, Double Cycle)
         {
         //  Check to see if the subsystem is running
-            if (!_api.SubsystemIsRunning().Value) { return new KsCommandStatus(KsError.RTSSP_RENNOLIX_KINGSTAR_NOT_RUNNING); }
+            if (!_api.SubsystemIsRunning().Value) { return new KsCommandStatus(KsError.errSubsystemNotRunning); }
         
         //  Access the memory via a lock statement
             lock (_api.CmdMemory)
             {
         
         //  Check RTX Mutex
-            if (!_api.CmdMutex.WaitOne(1000)) { return new KsCommandStatus(KsError.RTSSP_RENNOLIX_KINGSTAR_ACCESS_TIMEOUT); }
+            if (!_api.CmdMutex.WaitOne(1000)) { return new KsCommandStatus(KsError.errLinkBusy); }
 
             try {
 
         //  Clear Request memory area and write the API function code
-                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctionCode.STC_KS_Motion_SetAxisInterpolation);
+                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctions.fctSetAxisInterpolation);
                 Byte[] APISMemRequest = new Byte[_api.APISMemSize];
 
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
@@ -410,7 +409,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         //  Issue Request Event to RennoLix.KINGSTAR
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
-                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return new KsCommandStatus(KsError.RTSSP_RENNOLIX_KINGSTAR_TASK_TIMEOUT); }
+                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return new KsCommandStatus(KsError.errTimeout); }
 
                 //  Read back ReturnValue and Return structure
                 KsCommandStatus Ret = new KsCommandStatus(_api.CmdMemory, (Int32)ApiMemoryOffset.Request + 12);
@@ -423,7 +422,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             catch
                 {
                 _api.CmdMutex.ReleaseMutex();
-                return new KsCommandStatus(KsError.RTSSP_RENNOLIX_KINGSTAR_EXCEPTION);
+                return new KsCommandStatus(KsError.errFailed);
                 }
 
             }
@@ -437,19 +436,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError SetAxisCountsPerUnit(Int32 Index, Double Numerator, Double Denominator, Boolean Reverse)
         {
         //  Check to see if the subsystem is running
-            if (!_api.SubsystemIsRunning().Value) { return KsError.RTSSP_RENNOLIX_KINGSTAR_NOT_RUNNING; }
+            if (!_api.SubsystemIsRunning().Value) { return KsError.errSubsystemNotRunning; }
         
         //  Access the memory via a lock statement
             lock (_api.CmdMemory)
             {
         
         //  Check RTX Mutex
-            if (!_api.CmdMutex.WaitOne(1000)) { return KsError.RTSSP_RENNOLIX_KINGSTAR_ACCESS_TIMEOUT; }
+            if (!_api.CmdMutex.WaitOne(1000)) { return KsError.errLinkBusy; }
 
             try {
 
         //  Clear Request memory area and write the API function code
-                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctionCode.STC_KS_Motion_SetAxisCountsPerUnit);
+                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctions.fctSetAxisCountsPerUnit);
                 Byte[] APISMemRequest = new Byte[_api.APISMemSize];
 
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
@@ -483,7 +482,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         //  Issue Request Event to RennoLix.KINGSTAR
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
-                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.RTSSP_RENNOLIX_KINGSTAR_TASK_TIMEOUT; }
+                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.errTimeout; }
 
                 //  Read back ReturnValue and Return structure
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.ReturnValue, SeekOrigin.Begin);
@@ -502,7 +501,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             catch
                 {
                 _api.CmdMutex.ReleaseMutex();
-                return KsError.RTSSP_RENNOLIX_KINGSTAR_EXCEPTION;
+                return KsError.errFailed;
                 }
 
             }
@@ -515,19 +514,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError SetAxisSecondEncoderCountsPerUnit(Int32 Index, Double Numerator, Double Denominator, Boolean Reverse)
         {
         //  Check to see if the subsystem is running
-            if (!_api.SubsystemIsRunning().Value) { return KsError.RTSSP_RENNOLIX_KINGSTAR_NOT_RUNNING; }
+            if (!_api.SubsystemIsRunning().Value) { return KsError.errSubsystemNotRunning; }
         
         //  Access the memory via a lock statement
             lock (_api.CmdMemory)
             {
         
         //  Check RTX Mutex
-            if (!_api.CmdMutex.WaitOne(1000)) { return KsError.RTSSP_RENNOLIX_KINGSTAR_ACCESS_TIMEOUT; }
+            if (!_api.CmdMutex.WaitOne(1000)) { return KsError.errLinkBusy; }
 
             try {
 
         //  Clear Request memory area and write the API function code
-                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctionCode.STC_KS_Motion_SetAxisSecondEncoderCountsPerUnit);
+                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctions.fctSetAxisSecondEncoderCountsPerUnit);
                 Byte[] APISMemRequest = new Byte[_api.APISMemSize];
 
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
@@ -559,7 +558,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         //  Issue Request Event to RennoLix.KINGSTAR
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
-                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.RTSSP_RENNOLIX_KINGSTAR_TASK_TIMEOUT; }
+                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.errTimeout; }
 
                 //  Read back ReturnValue and Return structure
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.ReturnValue, SeekOrigin.Begin);
@@ -576,7 +575,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             catch
                 {
                 _api.CmdMutex.ReleaseMutex();
-                return KsError.RTSSP_RENNOLIX_KINGSTAR_EXCEPTION;
+                return KsError.errFailed;
                 }
 
             }
@@ -589,19 +588,19 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError SetAxisTorquePolarity(Int32 Index, McPolarity Polarity)
         {
         //  Check to see if the subsystem is running
-            if (!_api.SubsystemIsRunning().Value) { return KsError.RTSSP_RENNOLIX_KINGSTAR_NOT_RUNNING; }
+            if (!_api.SubsystemIsRunning().Value) { return KsError.errSubsystemNotRunning; }
         
         //  Access the memory via a lock statement
             lock (_api.CmdMemory)
             {
         
         //  Check RTX Mutex
-            if (!_api.CmdMutex.WaitOne(1000)) { return KsError.RTSSP_RENNOLIX_KINGSTAR_ACCESS_TIMEOUT; }
+            if (!_api.CmdMutex.WaitOne(1000)) { return KsError.errLinkBusy; }
 
             try {
 
         //  Clear Request memory area and write the API function code
-                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctionCode.STC_KS_Motion_SetAxisTorquePolarity);
+                Byte[] APISFunctionCode = BitConverter.GetBytes((Int32)KsFunctions.fctSetAxisTorquePolarity);
                 Byte[] APISMemRequest = new Byte[_api.APISMemSize];
 
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
@@ -624,7 +623,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         //  Issue Request Event to RennoLix.KINGSTAR
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
-                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.RTSSP_RENNOLIX_KINGSTAR_TASK_TIMEOUT; }
+                if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.errTimeout; }
 
                 //  Read back ReturnValue and Return structure
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.ReturnValue, SeekOrigin.Begin);
@@ -641,7 +640,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             catch
                 {
                 _api.CmdMutex.ReleaseMutex();
-                return KsError.RTSSP_RENNOLIX_KINGSTAR_EXCEPTION;
+                return KsError.errFailed;
                 }
 
             }

@@ -28,7 +28,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // instead of waiting out the acknowledge timeout.
             if( (_api.SubsystemIsRunning().Value) != true)
             {
-                return new KsReturn<McGroupValue>(KsError.RTLINK_E_PROC_DOESNT_EXIST);
+                return new KsReturn<McGroupValue>(KsError.errSubsystemNotRunning);
             }
 
             // The lock orders threads of this process on the shared stream and its position. The
@@ -39,7 +39,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // the mutex is not held, so there is nothing to release.
                 if (_api.CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsReturn<McGroupValue>(KsError.OS_E_TIMEOUT);
+                    return new KsReturn<McGroupValue>(KsError.errLinkBusy);
                 }
 
                 // Every exit path below must call ReleaseMutex itself, because there is no finally
@@ -48,7 +48,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
 
                     // Clear RTX buffer
-                    data = BitConverter.GetBytes((int)APISCmmds.GET_GROUP_VELOCITY);
+                    data = BitConverter.GetBytes((int)KsFunctions.fctGetGroupVelocity);
                     states = new byte[_api.APISMemSize];
                     
                     // Write zeros in requested memory space
@@ -80,7 +80,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The absolute system requests all 64 axes. Any other coordinate system
                     // requests 3 values, presumably the Cartesian ones.
                     numAxis = 64;
-                    if((int)CoordSystem != (int)McCoordSystem.MC_COORD_ABSOLUTE)
+                    if((int)CoordSystem != (int)McCoordSystem.mcAxisCoordSystem)
                     {
                         numAxis = 3;
                     }
@@ -101,7 +101,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // next command clears the buffer first, which limits the effect of a late
                         // reply.
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<McGroupValue>(KsError.K_E_TIMEOUT);
+                        return new KsReturn<McGroupValue>(KsError.errTimeout);
                     }
 
                     retVal.AxesValues = new double[64];
@@ -152,7 +152,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Any stream or conversion exception ends up here. The mutex is released
                     // before reporting, because it is held at this point.
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<McGroupValue>(KsError.K_E_PROG_FAILED);
+                    return new KsReturn<McGroupValue>(KsError.errFailed);
                 }
             }
         }
@@ -171,21 +171,21 @@ namespace RennoLix.KINGSTAR.Local.Api
 
             if ((_api.SubsystemIsRunning().Value) != true)
             {
-                return new KsReturn<McGroupValue>(KsError.RTLINK_E_PROC_DOESNT_EXIST);
+                return new KsReturn<McGroupValue>(KsError.errSubsystemNotRunning);
             }
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsReturn<McGroupValue>(KsError.OS_E_TIMEOUT);
+                    return new KsReturn<McGroupValue>(KsError.errLinkBusy);
                 }
 
                 try
                 {
 
                     // Clear RTX buffer
-                    data = BitConverter.GetBytes((int)APISCmmds.GET_GROUP_ACCELERATION);
+                    data = BitConverter.GetBytes((int)KsFunctions.fctGetGroupAcceleration);
                     states = new byte[_api.APISMemSize];
 
                     // Write zeros in requested memory space
@@ -215,7 +215,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The axis count follows the same rule as velocity: 64 for absolute, otherwise
                     // 3.
                     numAxis = 64;
-                    if ((int)CoordSystem != (int)McCoordSystem.MC_COORD_ABSOLUTE)
+                    if ((int)CoordSystem != (int)McCoordSystem.mcAxisCoordSystem)
                     {
                         numAxis = 3;
                     }
@@ -231,7 +231,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<McGroupValue>(KsError.K_E_TIMEOUT);
+                        return new KsReturn<McGroupValue>(KsError.errTimeout);
                     }
 
                     retVal.AxesValues = new double[64];
@@ -271,7 +271,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<McGroupValue>(KsError.K_E_PROG_FAILED);
+                    return new KsReturn<McGroupValue>(KsError.errFailed);
                 }
             }
         }    
@@ -283,16 +283,16 @@ namespace RennoLix.KINGSTAR.Local.Api
 
             if ((_api.SubsystemIsRunning().Value) != true)
             {
-                return new KsCommandStatus(KsError.RTLINK_E_PROC_DOESNT_EXIST);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
             
             // A transform type other than none requires a parameter array. A null array here is
             // rejected before any shared memory is touched.
-            if(KinTransform.KinType != McKinType.MC_KIN_TRANS_NONE)
+            if(KinTransform.KinType != McKinType.kinNone)
             {
                 if (KinTransform.KinParameters == null)
                 {
-                    return new KsCommandStatus(KsError.K_E_BAD_PARAM);
+                    return new KsCommandStatus(KsError.errNullParameter);
                 }
             }
 
@@ -300,14 +300,14 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsCommandStatus(KsError.OS_E_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
                 {
 
                     // Clear RTX buffer
-                    data = BitConverter.GetBytes((int)APISCmmds.SET_KIN_TRANSFORM);
+                    data = BitConverter.GetBytes((int)KsFunctions.fctSetKinTransform);
                     states = new byte[_api.APISMemSize];
 
                     // Write zeros in requested memory space
@@ -361,7 +361,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if(_api.CmdAckEvt.WaitOne(10000) == false )
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.K_E_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
                     
                     // Get ObjId and Error returned
@@ -373,7 +373,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.K_E_PROG_FAILED);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -386,21 +386,21 @@ namespace RennoLix.KINGSTAR.Local.Api
 
             if ((_api.SubsystemIsRunning().Value) != true)
             {
-                return new KsReturn<McKinRef>(KsError.RTLINK_E_PROC_DOESNT_EXIST);
+                return new KsReturn<McKinRef>(KsError.errSubsystemNotRunning);
             }
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsReturn<McKinRef>(KsError.OS_E_TIMEOUT);
+                    return new KsReturn<McKinRef>(KsError.errLinkBusy);
                 }
 
                 try
                 {
 
                     // Clear RTX buffer
-                    data = BitConverter.GetBytes((int)APISCmmds.GET_KIN_TRANSFORM);
+                    data = BitConverter.GetBytes((int)KsFunctions.fctGetKinTransform);
                     states = new byte[_api.APISMemSize];
 
                     // Write zeros in requested memory space
@@ -435,7 +435,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<McKinRef>(KsError.K_E_TIMEOUT);
+                        return new KsReturn<McKinRef>(KsError.errTimeout);
                     }
 
                     // Read values to send back to client
@@ -448,12 +448,12 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // The parameter count depends on the type: Davies has 4, Park has 3, and any
                     // other type keeps the default array of 3.
-                    if (retVal.KinType == McKinType.MC_KIN_TRANS_DAVIES)
+                    if (retVal.KinType == McKinType.kinDelta3D1)
                     {
                         retVal.KinParameters = new double[4];
                     }
 
-                    if (retVal.KinType == McKinType.MC_KIN_TRANS_PARK)
+                    if (retVal.KinType == McKinType.kinSCARA4D1)
                     {
                         retVal.KinParameters = new double[3];
                     }
@@ -485,7 +485,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<McKinRef>(KsError.K_E_PROG_FAILED);
+                    return new KsReturn<McKinRef>(KsError.errFailed);
                 }
             }
         }
@@ -497,21 +497,21 @@ namespace RennoLix.KINGSTAR.Local.Api
 
             if ((_api.SubsystemIsRunning().Value) != true)
             {
-                return new KsCommandStatus(KsError.RTLINK_E_PROC_DOESNT_EXIST);
+                return new KsCommandStatus(KsError.errSubsystemNotRunning);
             }
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsCommandStatus(KsError.OS_E_TIMEOUT);
+                    return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
                 {
 
                     // Clear RTX buffer
-                    data = BitConverter.GetBytes((int)APISCmmds.SET_CART_TRANSFORM);
+                    data = BitConverter.GetBytes((int)KsFunctions.fctSetCartesianTransform);
                     states = new byte[_api.APISMemSize];
 
                     // Write zeros in requested memory space
@@ -570,7 +570,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsCommandStatus(KsError.K_E_TIMEOUT);
+                        return new KsCommandStatus(KsError.errTimeout);
                     }
 
                     // Get ObjId and Error returned
@@ -582,7 +582,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsCommandStatus(KsError.K_E_PROG_FAILED);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
         }
@@ -595,21 +595,21 @@ namespace RennoLix.KINGSTAR.Local.Api
 
             if ((_api.SubsystemIsRunning().Value) != true)
             {
-                return new KsReturn<McCartTransParams>(KsError.RTLINK_E_PROC_DOESNT_EXIST);
+                return new KsReturn<McCartTransParams>(KsError.errSubsystemNotRunning);
             }
 
             lock (_api.CmdMemory)
             {
                 if (_api.CmdMutex.WaitOne(1000) == false)
                 {
-                    return new KsReturn<McCartTransParams>(KsError.OS_E_TIMEOUT);
+                    return new KsReturn<McCartTransParams>(KsError.errLinkBusy);
                 }
 
                 try
                 {
 
                     // Clear RTX buffer
-                    data = BitConverter.GetBytes((int)APISCmmds.GET_CART_TRANSFORM);
+                    data = BitConverter.GetBytes((int)KsFunctions.fctGetCartesianTransform);
                     states = new byte[_api.APISMemSize];
 
                     // Write zeros in requested memory space
@@ -635,7 +635,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return new KsReturn<McCartTransParams>(KsError.K_E_TIMEOUT);
+                        return new KsReturn<McCartTransParams>(KsError.errTimeout);
                     }
 
                     // A fresh 8-byte buffer is needed, because data held the 4-byte index.
@@ -682,7 +682,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return new KsReturn<McCartTransParams>(KsError.K_E_PROG_FAILED);
+                    return new KsReturn<McCartTransParams>(KsError.errFailed);
                 }
             }
         }

@@ -11,11 +11,11 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (File == null)
             {
-                return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.KSERROR_EEPROM_INVALIDFILE);
+                return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.errNullParameter);
             }
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_SUBSYSNOTREADY);
+                return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.errSubsystemNotRunning);
             }
             // The in-process lock keeps this process's threads in order before the named mutex is
             // taken, so one thread at a time owns the shared command block. The mutex then guards
@@ -26,7 +26,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // status and the shared memory is left untouched.
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_MUTEXTIMEOUT);
+                    return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.errLinkBusy);
                 }
                 try
                 {
@@ -64,7 +64,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_EVENTTIMEOUT);
+                        return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.errTimeout);
                     }
 
                     // The status object is built from the shared memory, starting at offset 12,
@@ -77,7 +77,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch 
                 {
                     CmdMutex.ReleaseMutex();
-                    return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_CATCH);
+                    return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.errFailed);
                 }
             }
         }
@@ -89,17 +89,17 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (File == null)
             {
-                return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.KSERROR_EEPROM_INVALIDFILE);
+                return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.errNullParameter);
             }
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_SUBSYSNOTREADY);
+                return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_MUTEXTIMEOUT);
+                    return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.errLinkBusy);
                 }
                 try
                 {
@@ -124,7 +124,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_EVENTTIMEOUT);
+                        return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.errTimeout);
                     }
 
                     RennoLix.KINGSTAR.Base.Api.KsCommandStatus Ret = new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(CmdMemory, 12);
@@ -134,7 +134,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch 
                 {
                     CmdMutex.ReleaseMutex();
-                    return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_CATCH);
+                    return new RennoLix.KINGSTAR.Base.Api.KsCommandStatus(RennoLix.KINGSTAR.Base.KsError.errFailed);
                 }
             }
         }
@@ -146,13 +146,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_SUBSYSNOTREADY;
+                return RennoLix.KINGSTAR.Base.KsError.errSubsystemNotRunning;
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_MUTEXTIMEOUT;
+                    return RennoLix.KINGSTAR.Base.KsError.errLinkBusy;
                 }
                 try
                 {
@@ -184,7 +184,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_EVENTTIMEOUT;
+                        return RennoLix.KINGSTAR.Base.KsError.errTimeout;
                     }
 
                     // The 4-byte array left over from writing the output length is reused to
@@ -201,7 +201,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch 
                 {
                     CmdMutex.ReleaseMutex();
-                    return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_CATCH;
+                    return RennoLix.KINGSTAR.Base.KsError.errFailed;
                 }
             }
         }
@@ -213,13 +213,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return new RennoLix.KINGSTAR.Base.Api.KsReturn<RennoLix.KINGSTAR.Base.Api.SlaveStatus>(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_SUBSYSNOTREADY);
+                return new RennoLix.KINGSTAR.Base.Api.KsReturn<RennoLix.KINGSTAR.Base.Api.SlaveStatus>(RennoLix.KINGSTAR.Base.KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new RennoLix.KINGSTAR.Base.Api.KsReturn<RennoLix.KINGSTAR.Base.Api.SlaveStatus>(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_MUTEXTIMEOUT);
+                    return new RennoLix.KINGSTAR.Base.Api.KsReturn<RennoLix.KINGSTAR.Base.Api.SlaveStatus>(RennoLix.KINGSTAR.Base.KsError.errLinkBusy);
                 }
                 try
                 {
@@ -240,7 +240,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new RennoLix.KINGSTAR.Base.Api.KsReturn<RennoLix.KINGSTAR.Base.Api.SlaveStatus>(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_EVENTTIMEOUT);
+                        return new RennoLix.KINGSTAR.Base.Api.KsReturn<RennoLix.KINGSTAR.Base.Api.SlaveStatus>(RennoLix.KINGSTAR.Base.KsError.errTimeout);
                     }
 
                     // The reply fields follow the fixed offsets below: the name takes bytes 12 to
@@ -315,7 +315,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch 
                 {
                     CmdMutex.ReleaseMutex();
-                    return new RennoLix.KINGSTAR.Base.Api.KsReturn<RennoLix.KINGSTAR.Base.Api.SlaveStatus>(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_CATCH);
+                    return new RennoLix.KINGSTAR.Base.Api.KsReturn<RennoLix.KINGSTAR.Base.Api.SlaveStatus>(RennoLix.KINGSTAR.Base.KsError.errFailed);
                 }
             }
         }
@@ -327,13 +327,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return new RennoLix.KINGSTAR.Base.Api.KsReturn<System.Int32>(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_SUBSYSNOTREADY);
+                return new RennoLix.KINGSTAR.Base.Api.KsReturn<System.Int32>(RennoLix.KINGSTAR.Base.KsError.errSubsystemNotRunning);
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return new RennoLix.KINGSTAR.Base.Api.KsReturn<System.Int32>(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_MUTEXTIMEOUT);
+                    return new RennoLix.KINGSTAR.Base.Api.KsReturn<System.Int32>(RennoLix.KINGSTAR.Base.KsError.errLinkBusy);
                 }
                 try
                 {
@@ -354,7 +354,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return new RennoLix.KINGSTAR.Base.Api.KsReturn<System.Int32>(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_EVENTTIMEOUT);
+                        return new RennoLix.KINGSTAR.Base.Api.KsReturn<System.Int32>(RennoLix.KINGSTAR.Base.KsError.errTimeout);
                     }
 
                     // The alias comes back at offset 12, the same offset used to send it in
@@ -372,7 +372,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch 
                 {
                     CmdMutex.ReleaseMutex();
-                    return new RennoLix.KINGSTAR.Base.Api.KsReturn<System.Int32>(RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_CATCH);
+                    return new RennoLix.KINGSTAR.Base.Api.KsReturn<System.Int32>(RennoLix.KINGSTAR.Base.KsError.errFailed);
                 }
             }
         }
@@ -384,13 +384,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_SUBSYSNOTREADY;
+                return RennoLix.KINGSTAR.Base.KsError.errSubsystemNotRunning;
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_MUTEXTIMEOUT;
+                    return RennoLix.KINGSTAR.Base.KsError.errLinkBusy;
                 }
                 try
                 {
@@ -415,7 +415,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_EVENTTIMEOUT;
+                        return RennoLix.KINGSTAR.Base.KsError.errTimeout;
                     }
 
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
@@ -428,7 +428,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch 
                 {
                     CmdMutex.ReleaseMutex();
-                    return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_CATCH;
+                    return RennoLix.KINGSTAR.Base.KsError.errFailed;
                 }
             }
         }
@@ -439,7 +439,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public RennoLix.KINGSTAR.Base.KsError GetIOBuffers(System.Int32 Index)
         {
             // This call never contacts the real-time side. It always returns not-implemented.
-            return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_NOTIMPLEMENTED;
+            return RennoLix.KINGSTAR.Base.KsError.errFeatureUnavailable;
         }
 
         /// <summary>
@@ -449,13 +449,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_SUBSYSNOTREADY;
+                return RennoLix.KINGSTAR.Base.KsError.errSubsystemNotRunning;
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_MUTEXTIMEOUT;
+                    return RennoLix.KINGSTAR.Base.KsError.errLinkBusy;
                 }
                 try
                 {
@@ -489,7 +489,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_EVENTTIMEOUT;
+                        return RennoLix.KINGSTAR.Base.KsError.errTimeout;
                     }
 
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
@@ -502,7 +502,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch 
                 {
                     CmdMutex.ReleaseMutex();
-                    return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_CATCH;
+                    return RennoLix.KINGSTAR.Base.KsError.errFailed;
                 }
             }
         }
@@ -514,13 +514,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_SUBSYSNOTREADY;
+                return RennoLix.KINGSTAR.Base.KsError.errSubsystemNotRunning;
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_MUTEXTIMEOUT;
+                    return RennoLix.KINGSTAR.Base.KsError.errLinkBusy;
                 }
                 try
                 {
@@ -552,7 +552,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_EVENTTIMEOUT;
+                        return RennoLix.KINGSTAR.Base.KsError.errTimeout;
                     }
 
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
@@ -568,7 +568,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch 
                 {
                     CmdMutex.ReleaseMutex();
-                    return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_CATCH;
+                    return RennoLix.KINGSTAR.Base.KsError.errFailed;
                 }
             }
         }
@@ -580,13 +580,13 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             if (SubsystemIsRunningInt(false).Value == false)
             {
-                return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_SUBSYSNOTREADY;
+                return RennoLix.KINGSTAR.Base.KsError.errSubsystemNotRunning;
             }
             lock (CmdMemory)
             {
                 if (!CmdMutex.WaitOne(1000))
                 {
-                    return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_MUTEXTIMEOUT;
+                    return RennoLix.KINGSTAR.Base.KsError.errLinkBusy;
                 }
                 try
                 {
@@ -617,7 +617,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!CmdAckEvt.WaitOne(10000))
                     {
                         CmdMutex.ReleaseMutex();
-                        return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_EVENTTIMEOUT;
+                        return RennoLix.KINGSTAR.Base.KsError.errTimeout;
                     }
 
                     CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
@@ -633,7 +633,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch 
                 {
                     CmdMutex.ReleaseMutex();
-                    return RennoLix.KINGSTAR.Base.KsError.KSERROR_IOCTL_CATCH;
+                    return RennoLix.KINGSTAR.Base.KsError.errFailed;
                 }
             }
         }

@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using RennoLix.RTX64.RTAPI.IO;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
 using System.Threading;
 using RennoLix.KINGSTAR.Local.Api;
 
@@ -13,23 +14,13 @@ namespace RennoLix.KINGSTAR.Local.Api
 {
 	public partial class Api : IApi, IApiInternal, IAction, IDisposable
 	{
-		internal RTEventWaitHandle CmdReqEvt;
-
-		internal RTEventWaitHandle CmdAckEvt;
-
-		internal RTMutex CmdMutex;
-
-		internal RTSharedMemory CmdMemory;
-
-		internal int APISMemSize;
-
 		KsReturn<AxisConfiguration> IApiInternal.GetAxisConfiguration(int Index)
 		{
 			MemoryOffset offset = new MemoryOffset();
 			// Every read below advances the shared offset by its width, so the field order and
 			// sizes must match the response layout exactly; reordering or resizing one misreads
 			// all later fields.
-			return this.LockExecute<KsReturn<AxisConfiguration>>(KsFunctions.Op_KS_GET_AXIS_CONFIGURATION, delegate
+			return this.LockExecute<KsReturn<AxisConfiguration>>(KsFunctions.fctGetAxisConfiguration, delegate
 			{
 				SetParam(offset, BitConverter.GetBytes(Index));
 			}, delegate
@@ -119,7 +110,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				axisConfiguration.JerkFactor = BitConverter.ToDouble(GetParam(offset, 8), 0);
 				axisConfiguration.ModuloValue = BitConverter.ToDouble(GetParam(offset, 8), 0);
 				axisConfiguration.EnableModulo = (BitConverter.ToInt32(GetParam(offset, 4), 0) == 1);
-				return new KsReturn<AxisConfiguration>(KsError.NoError, axisConfiguration);
+				return new KsReturn<AxisConfiguration>(KsError.errNoError, axisConfiguration);
 			}, delegate(KsError ksErr)
 			{
 				return new KsReturn<AxisConfiguration>(ksErr);
@@ -129,9 +120,9 @@ namespace RennoLix.KINGSTAR.Local.Api
 		internal KsReturn<ulong> GetVariableTableStamp()
 		{
 			// Checks the subsystem without taking locks, because the locks are taken just below.
-			if (!SubsystemIsRunningInt(UseLocks: false).Value)
+			if (!SubsystemIsRunningInt(skipdestroy: false).Value)
 			{
-				return new KsReturn<ulong>(KsError.ServiceNotPresent);
+				return new KsReturn<ulong>(KsError.errSubsystemNotRunning);
 			}
 			// The managed lock serialises threads in this process; CmdMutex also serialises with
 			// other users of the same shared memory.
@@ -140,7 +131,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				// Gives up after 1 second if another holder keeps the mutex.
 				if (!CmdMutex.WaitOne(1000))
 				{
-					return new KsReturn<ulong>(KsError.CommandTimeout);
+					return new KsReturn<ulong>(KsError.errLinkBusy);
 				}
 				try
 				{
@@ -161,7 +152,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					if (!CmdAckEvt.WaitOne(10000))
 					{
 						CmdMutex.ReleaseMutex();
-						return new KsReturn<ulong>(KsError.ServerNotAnswering);
+						return new KsReturn<ulong>(KsError.errTimeout);
 					}
 					bytes = new byte[8];
 					// The reply puts the status code at byte 4 and the 8-byte stamp at byte 8.
@@ -179,7 +170,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				catch
 				{
 					CmdMutex.ReleaseMutex();
-					return new KsReturn<ulong>(KsError.InternalServerError);
+					return new KsReturn<ulong>(KsError.errFailed);
 				}
 			}
 		}
@@ -188,10 +179,10 @@ namespace RennoLix.KINGSTAR.Local.Api
 		{
 			if (Data == null)
 			{
-				return new KsReturn<byte[]>(KsError.ParameterIsNull);
+				return new KsReturn<byte[]>(KsError.errNullParameter);
 			}
 			MemoryOffset offset = new MemoryOffset();
-			return this.LockExecute<KsReturn<byte[]>>(KsFunctions.Op_KS_DEVTST_COMMAND, delegate
+			return this.LockExecute<KsReturn<byte[]>>(KsFunctions.fctDeviceTestCommand, delegate
 			{
 				SetParam(offset, BitConverter.GetBytes(Command));
 				SetParam(offset, BitConverter.GetBytes(Data.Length));
@@ -214,7 +205,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				{
 					array = GetParam(offset, num);
 				}
-				return new KsReturn<byte[]>(KsError.NoError, array);
+				return new KsReturn<byte[]>(KsError.errNoError, array);
 			}, delegate(KsError ksErr)
 			{
 				return new KsReturn<byte[]>(ksErr);
@@ -250,7 +241,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 			this.Api = api;
 			Callback = callback;
 			// A mailbox cannot be opened while the requested state is Disable.
-			if ((this.Api as global::RennoLix.KINGSTAR.Local.Api.Api).RequestedState == EthercatState.Disable)
+			if ((this.Api as global::RennoLix.KINGSTAR.Local.Api.Api).RequestedState == EthercatState.ecatOffline)
 			{
 				throw new InvalidOperationException();
 			}
@@ -272,7 +263,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 		{
 			// Once the requested state becomes Disable, the timer is disposed and the handler
 			// stops polling for good.
-			if ((Api as global::RennoLix.KINGSTAR.Local.Api.Api).RequestedState == EthercatState.Disable)
+			if ((Api as global::RennoLix.KINGSTAR.Local.Api.Api).RequestedState == EthercatState.ecatOffline)
 			{
 				periodicTimer.Dispose();
 				return;

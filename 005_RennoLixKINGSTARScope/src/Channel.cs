@@ -273,8 +273,8 @@ namespace RennoLix.KINGSTAR.Scope
         public void Reset()
         {
             LogType = LogType.Axis;
-            Variable = KsLogVariable.NONE;
-            LogDataType = KsLogDataType.UINT32;
+            Variable = KsLogVariable.logNone;
+            LogDataType = KsLogDataType.logDWord;
             SlaveInfo = null;
             UserVariableInfo = null;
         }

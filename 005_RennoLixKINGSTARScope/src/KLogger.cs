@@ -267,7 +267,7 @@ namespace RennoLix.KINGSTAR.Scope
         /// </summary>
         private async Task waitUntilLogIsActive(KsLogTriggerType triggerType, KsCommandStatus<int> logCommandStatus)
         {
-            if (triggerType != KsLogTriggerType.ksLogImmediate)
+            if (triggerType != KsLogTriggerType.logImmediately)
             {
                 _chart.IsWaitingForTrigger = true;
             }
@@ -284,7 +284,7 @@ namespace RennoLix.KINGSTAR.Scope
                     await Task.Delay(50);
                 }
             }
-            else if (triggerType != KsLogTriggerType.ksLogImmediate)
+            else if (triggerType != KsLogTriggerType.logImmediately)
             {
                 for (int i = 0; i < 7; i++)
                 {
@@ -297,7 +297,7 @@ namespace RennoLix.KINGSTAR.Scope
                 }
             }
 
-            if (triggerType != KsLogTriggerType.ksLogImmediate)
+            if (triggerType != KsLogTriggerType.logImmediately)
             {
                 _chart.IsWaitingForTrigger = false;
             }

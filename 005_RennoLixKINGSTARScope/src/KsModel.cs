@@ -217,7 +217,7 @@ namespace RennoLix.KINGSTAR.Scope
                 if (_opcUaConnection.IsConnected)
                 {
                     var result = _api.GetStatus(_subsystemStatus);
-                    IsEcatLinkStarted = result == KsError.Ok && _subsystemStatus.State == EthercatState.Op;
+                    IsEcatLinkStarted = result == KsError.errNoError && _subsystemStatus.State == EthercatState.ecatOP;
                 }
                 else
                 {
@@ -239,8 +239,8 @@ namespace RennoLix.KINGSTAR.Scope
 
         private void updateCycleTime()
         {
-            var cycleTimeResult = _api.GetFeatureStatus(KsFeature.FeatureCycleTime);
-            if (cycleTimeResult.ErrorId == KsError.Ok)
+            var cycleTimeResult = _api.GetFeatureStatus(KsFeature.featureCycleTime);
+            if (cycleTimeResult.ErrorId == KsError.errNoError)
             {
                 // If the read fails, CycleTime keeps its previous value, which is null after a
                 // stop.
@@ -263,7 +263,7 @@ namespace RennoLix.KINGSTAR.Scope
                 if (isAliasesEnabled)
                 {
                     var aliasResult = _api.ReadIOAlias(ioIndex);
-                    if (aliasResult.ErrorId != KsError.Ok)
+                    if (aliasResult.ErrorId != KsError.errNoError)
                     {
                         // A device whose alias cannot be read is left out of the list.
                         continue;
@@ -272,7 +272,7 @@ namespace RennoLix.KINGSTAR.Scope
                 }
 
                 var ioResult = _api.GetIOByIndex(ioIndexForApiCall);
-                if (ioResult.ErrorId == KsError.Ok)
+                if (ioResult.ErrorId == KsError.errNoError)
                 {
                     GalvoDor.Add(new SlaveInfo(ioIndexForApiCall, false, ioResult.Value));
                 }
@@ -285,7 +285,7 @@ namespace RennoLix.KINGSTAR.Scope
                 if (isAliasesEnabled)
                 {
                     var aliasResult = _api.ReadAxisAlias(axisIndex);
-                    if (aliasResult.ErrorId != KsError.Ok)
+                    if (aliasResult.ErrorId != KsError.errNoError)
                     {
                         continue;
                     }
@@ -293,7 +293,7 @@ namespace RennoLix.KINGSTAR.Scope
                 }
 
                 var axisResult = _api.GetAxisByIndex(axisIndexForApiCall);
-                if (axisResult.ErrorId == KsError.Ok)
+                if (axisResult.ErrorId == KsError.errNoError)
                 {
                     Axes.Add(new SlaveInfo(axisIndexForApiCall, true, axisResult.Value.Status));
                 }
@@ -310,8 +310,8 @@ namespace RennoLix.KINGSTAR.Scope
 
         private void updateAxisIoEnableStatus()
         {
-            var inputResult = _api.GetFeatureStatus(KsFeature.FeatureAxisInput);
-            if (inputResult.ErrorId != KsError.Ok)
+            var inputResult = _api.GetFeatureStatus(KsFeature.featureAxisInput);
+            if (inputResult.ErrorId != KsError.errNoError)
             {
                 _logger.Error($"Failed to get featureAxisInput: {inputResult.ErrorId}");
                 IsAxisInputEnabled = AXIS_IO_DEFAULT_ENABLE_STATUS;
@@ -322,8 +322,8 @@ namespace RennoLix.KINGSTAR.Scope
                 IsAxisInputEnabled = inputResult.Value == 1;
             }
 
-            var outputResult = _api.GetFeatureStatus(KsFeature.FeatureAxisOutput);
-            if (outputResult.ErrorId != KsError.Ok)
+            var outputResult = _api.GetFeatureStatus(KsFeature.featureAxisOutput);
+            if (outputResult.ErrorId != KsError.errNoError)
             {
                 _logger.Error($"Failed to get featureAxisOutput: {outputResult.ErrorId}");
                 IsAxisOutputEnabled = AXIS_IO_DEFAULT_ENABLE_STATUS;

@@ -85,11 +85,11 @@ namespace RennoLix.KINGSTAR.Scope
                 _ioc.Register(() =>
                 {
                     var fakeApi = Substitute.For<IApi>();
-                    fakeApi.Create(default, default).ReturnsForAnyArgs(KsError.OK);
+                    fakeApi.Create(default, default).ReturnsForAnyArgs(KsError.errNoError);
                     fakeApi.GetVariables(default).Returns(ApiReflectionBuilder.ReflectionCreateKsReturn(new UserVariable[] { }));
                     // Arg.Do writes Op into the caller's status on every call, so the bus always
                     // appears operational.
-                    fakeApi.GetStatus(Arg.Do<SubsystemStatus>(status => status.State = EthercatState.Op), default).ReturnsForAnyArgs(KsError.OK);
+                    fakeApi.GetStatus(Arg.Do<SubsystemStatus>(status => status.State = EthercatState.ecatOP), default).ReturnsForAnyArgs(KsError.errNoError);
                     // Only the default feature value gets 0.001; the two TSC features below are
                     // set to 1.
                     fakeApi.GetFeatureStatus(default).Returns(ApiReflectionBuilder.ReflectionCreateKsReturn(0.001));

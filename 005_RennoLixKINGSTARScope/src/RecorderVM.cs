@@ -295,7 +295,7 @@ namespace RennoLix.KINGSTAR.Scope {
                 Channels = _manager.Channels.ToList(),
                 TriggerChannel = SelectedTriggerChannelValue,
                 TriggerValue = TriggerValueInputVal,
-                TriggerType = IsRisingTriggerSelected ? KsLogTriggerType.RISING : KsLogTriggerType.FALLING,
+                TriggerType = IsRisingTriggerSelected ? KsLogTriggerType.logAboveLimit : KsLogTriggerType.logBelowLimit,
                 ClearChartBeforeLog = clearChartBeforeLog,
                 LogDurationSeconds = XAxisSecondsInputVal.Value,
                 CycleTimeMicrosecond = _ksModel.CycleTime.Value,

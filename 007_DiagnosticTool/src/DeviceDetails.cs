@@ -449,12 +449,12 @@ namespace DiagnosticTool
 		/// <summary> 이중화 상태(PCP, SCP 등) </summary>
 		public RedundancyFlag RedundancyFlag { get => _redundancyFlag; set => Set(ref _redundancyFlag, value); }
 
-		bool IsOp => State == EthercatState.Op;
+		bool IsOp => State == EthercatState.ecatOP;
 		/// <summary>
 		/// This compares the enum's numeric values, so it relies on Init having the smallest
 		/// defined state value apart from 0.
 		/// </summary>
-		bool IsInitOrAbove => (int)State >= (int)EthercatState.Init;
+		bool IsInitOrAbove => (int)State >= (int)EthercatState.ecatInit;
 
 		#region "Errors"
 		/// <summary> 통신 에러 카운터 </summary>

@@ -69,7 +69,7 @@ namespace DiagnosticTool
             Details = deviceDetails;
             Address = Details.Address;
             // Counts the device as offline when its state is Unknown or the raw value is -1.
-            IsOffline = Details.State == EthercatState.Unknown || (int)Details.State == -1;
+            IsOffline = Details.State == EthercatState.ecatUnknown || (int)Details.State == -1;
             P0 = GetConnectState(0, Details);
             P1 = GetConnectState(1, Details);
             P2 = GetConnectState(2, Details);

@@ -218,8 +218,8 @@ namespace DiagnosticTool
         /// </summary>
         public bool IsNonOpMessageVisible =>
             IsMasterSelected
-                ? MasterInfo.State != EthercatState.Operation
-                : IsSlaveDeviceSelected && SelectedDeviceDetails.State != EthercatState.Operation;
+                ? MasterInfo.State != EthercatState.ecatOP
+                : IsSlaveDeviceSelected && SelectedDeviceDetails.State != EthercatState.ecatOP;
 
         public string NonOpMessage =>
             IsMasterSelected
@@ -235,7 +235,7 @@ namespace DiagnosticTool
             IsMasterSelected
                 ? LAN.FRAME_LOST_AVAILABLE_IN_OP :
                 IsSlaveDeviceSelected
-                    ? SelectedDeviceDetails.State == EthercatState.Offline
+                    ? SelectedDeviceDetails.State == EthercatState.ecatOffline
                         ? LAN.OFFLINE_DATA_NOTE
                         : LAN.NON_OP_DATA_NOTE
                     : "";

@@ -124,7 +124,7 @@ namespace DiagnosticTool
         protected override ushort GetKeyForRow(DeviceDetails device, object errorType) => device.Address;
         protected override bool HasError(DeviceDetails device, object arg, out List<object> errors)
         {
-            bool offline = device.State == Base.EthercatState.Offline;
+            bool offline = device.State == Base.EthercatState.ecatOffline;
             errors = offline ? new List<object>() { null } : null;
 
             return offline;
@@ -190,7 +190,7 @@ namespace DiagnosticTool
         protected override ushort GetKeyForRow(DeviceDetails device, object errorType) => device.Address;
         protected override bool HasError(DeviceDetails device, Base.EthercatState masterState, out List<object> errors)
         {
-            bool mismatchError = device.State != masterState && device.State != Base.EthercatState.Offline;
+            bool mismatchError = device.State != masterState && device.State != Base.EthercatState.ecatOffline;
             errors = mismatchError ? new List<object> { null } : null;
 
             return mismatchError;

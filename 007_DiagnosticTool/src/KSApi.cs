@@ -54,7 +54,7 @@ namespace DiagnosticTool
                     try
                     {
                         var r = _api.Create(_kingStarInstance, 0);
-                        if (r != KsError.SW_SUCCESS)
+                        if (r != KsError.errNoError)
                             _logger.Error("Failed to Create API after ECAT subsystem is running");
                         else
                             break;
@@ -88,7 +88,7 @@ namespace DiagnosticTool
 
             var status = _api.GetStatus(_subSystemStatus, _subsystemDiagnostics);
 
-            if (status != KsError.SW_SUCCESS)
+            if (status != KsError.errNoError)
                 throw new KsException(status);
 
             return SubsystemDiagnostics2.Create(_subsystemDiagnostics,_subSystemStatus.State);
@@ -127,7 +127,7 @@ namespace DiagnosticTool
         private void Run(KsCommandStatus commandStatus, int timeoutInSecond)
         {
             var cmdstate = _api.WaitForCommand(timeoutInSecond, true, commandStatus);
-            if (cmdstate.ErrorId != KsError.SW_SUCCESS)
+            if (cmdstate.ErrorId != KsError.errNoError)
             {
                 throw new KsException(cmdstate.ErrorId);
             }
@@ -139,7 +139,7 @@ namespace DiagnosticTool
         /// </summary>
         public bool SubsystemIsRunning()
         {
-            if (_rtxControl.State != SubsystemState.Running)
+            if (_rtxControl.State != SubsystemState.STARTED)
                 return false;
 
             var postfix = _kingStarInstance > 0 ? $"_{_kingStarInstance}" : "";

@@ -200,7 +200,7 @@ namespace DiagnosticTool
 
                         // Reset becomes available only in Operational; any other running state
                         // disables it.
-                        IsResetAllowed = diagnostic.SubsystemState == EthercatState.Operational;
+                        IsResetAllowed = diagnostic.SubsystemState == EthercatState.ecatOP;
                         BackgroundMessage = "";
                     }
 

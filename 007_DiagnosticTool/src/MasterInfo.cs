@@ -119,7 +119,7 @@ namespace DiagnosticTool
         /// Loss counters are shown only in Operation. In other states the text is empty.
         /// </summary>
         public string CyclicPacketLostText =>
-            State == EthercatState.Operation ? CyclicPacketLost.ToString() : "";
+            State == EthercatState.ecatOP ? CyclicPacketLost.ToString() : "";
 
         public uint AcyclicPacketLost
         {
@@ -137,11 +137,11 @@ namespace DiagnosticTool
         }
 
         public string AcyclicPacketLostText =>
-            State == EthercatState.Operation ? AcyclicPacketLost.ToString() : "";
+            State == EthercatState.ecatOP ? AcyclicPacketLost.ToString() : "";
 
         /// <summary>
         /// True only in Operation with any nonzero loss counter.
         /// </summary>
-        public bool HasFrameLost =>State == EthercatState.Operation &&(CyclicPacketLost > 0 || AcyclicPacketLost != 0);
+        public bool HasFrameLost =>State == EthercatState.ecatOP &&(CyclicPacketLost > 0 || AcyclicPacketLost != 0);
     }
 }

@@ -19,7 +19,7 @@ namespace DiagnosticTool
         {
             // Offline devices are reported by OfflineRowManager; skipping them keeps the same
             // device out of both lists.
-            if (device.State == Base.EthercatState.Offline)
+            if (device.State == Base.EthercatState.ecatOffline)
             {
                 errors = null;
                 return false;

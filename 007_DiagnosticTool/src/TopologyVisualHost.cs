@@ -115,13 +115,13 @@ namespace DiagnosticTool
         {
             switch (ethercatState)
             {
-                case EthercatState.Operational: return _opBrush;
-                case EthercatState.SafeOp: return _safeOpBrush;
-                case EthercatState.Preoperational: return _preOpBrush;
-                case EthercatState.Bootstrap: return _bootBrush;
-                case EthercatState.Init: return _initBrush;
+                case EthercatState.ecatOP: return _opBrush;
+                case EthercatState.ecatSafeOP: return _safeOpBrush;
+                case EthercatState.ecatPreOP: return _preOpBrush;
+                case EthercatState.ecatBoot: return _bootBrush;
+                case EthercatState.ecatInit: return _initBrush;
                 // Unknown, and any value not listed, is drawn with the offline grey.
-                case EthercatState.Unknown:
+                case EthercatState.ecatUnknown:
                 default:
                     return _offlineBrush;
             }

@@ -10,12 +10,12 @@ namespace RennoLix.KINGSTAR.AppCore
     {
         /// <summary>
         /// KsReturn&lt;T&gt; has no public constructor, so reflection builds a success result
-        /// carrying KsError.ERROR_NONE.
+        /// carrying KsError.errNoError.
         /// </summary>
         public static KsReturn<T> ReflectionCreateKsReturn<T>(T value)
         {
             return (KsReturn<T>)Activator.CreateInstance(typeof(KsReturn<T>), BindingFlags.NonPublic | BindingFlags.Instance, null,
-                new object[] {KsError.ERROR_NONE, value}, null);
+                new object[] {KsError.errNoError, value}, null);
         }
 
         public static KsCommandStatus<T> ReflectionCreateKsCommandStatus<T>(T value)
@@ -31,7 +31,7 @@ namespace RennoLix.KINGSTAR.AppCore
         public static KsCommandStatus ReflectionCreateKsCommandStatus()
         {
             return (KsCommandStatus)Activator.CreateInstance(typeof(KsCommandStatus), BindingFlags.NonPublic | BindingFlags.Instance, null,
-                new object[] {KsError.ERROR_NONE}, null);
+                new object[] {KsError.errNoError}, null);
         }
     }
 }

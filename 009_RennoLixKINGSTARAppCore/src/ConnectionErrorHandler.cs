@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
+using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
 using log4net;
 using Opc.Ua;
@@ -98,7 +99,7 @@ public class ConnectionErrorHandler
 
   private void ShowKsError(KsException ex)
   {
-    if (ex.Error == KsError.NO_LICENSE)
+    if (ex.Error == KsError.errNoLicense)
     {
       MessageBox.Show(KsLanguage.LAN.NO_LICENSE_NEED_ACTIVATE);
     }

@@ -20,32 +20,32 @@ namespace RennoLix.KINGSTAR.AppCore
 
             switch (controlMode)
             {
-                case McControlMode.MC_CM_UNKNOWN:
+                case McControlMode.modeNotSet:
                     {
                         return LAN.UNKNOWN;
                     }
-                case McControlMode.MC_CM_MANUAL:
+                case McControlMode.modeManual:
                     {
                         return LAN.MANUAL;
                     }
-                case McControlMode.MC_CM_POSITION:
-                case McControlMode.MC_CM_POSITION_TORQUE_FEED_FORWARD:
+                case McControlMode.modeDirectPos:
+                case McControlMode.modeMasterIntPos:
                     {
                         return LAN.POSITION;
                     }
-                case McControlMode.MC_CM_VELOCITY:
-                case McControlMode.MC_CM_VELOCITY_TORQUE_FEED_FORWARD:
-                case McControlMode.MC_CM_CYCLIC_SYNC_VELOCITY:
+                case McControlMode.modeDirectVel:
+                case McControlMode.modePidVel:
+                case McControlMode.modeMasterIntVel:
                     {
                         return LAN.VELOCITY;
                     }
-                case McControlMode.MC_CM_TORQUE:
-                case McControlMode.MC_CM_TORQUE_PROFIL:
-                case McControlMode.MC_CM_CYCLIC_SYNC_TORQUE:
+                case McControlMode.modeDirectTor:
+                case McControlMode.modePidTor:
+                case McControlMode.modeMasterIntTor:
                     {
                         return LAN.TORQUE;
                     }
-                case McControlMode.MC_CM_SLAVE:
+                case McControlMode.modeSlaveInt:
                     {
                         return LAN.SLAVE;
                     }

@@ -14,40 +14,40 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             switch (value)
             {
-                case KsLogDataType.Bool:
+                case KsLogDataType.logBool:
                     return DataType.Boolean;
                 
-                case KsLogDataType.Byte:
+                case KsLogDataType.logByte:
                     return DataType.Byte;
 
-                case KsLogDataType.Sbyte:
+                case KsLogDataType.logSInt:
                     return DataType.SByte;
 
-                case KsLogDataType.Ushort:
+                case KsLogDataType.logWord:
                     return DataType.UInt16;
 
-                case KsLogDataType.Short:
+                case KsLogDataType.logInt:
                     return DataType.Int16;
 
-                case KsLogDataType.Uint:
+                case KsLogDataType.logDWord:
                     return DataType.UInt32;
 
-                case KsLogDataType.Int:
+                case KsLogDataType.logDInt:
                     return DataType.Int32;
 
-                case KsLogDataType.Float:
+                case KsLogDataType.logFloat:
                     return DataType.Single;
 
-                case KsLogDataType.Ulong:
+                case KsLogDataType.logLWord:
                     return DataType.UInt64;
 
-                case KsLogDataType.Long:
+                case KsLogDataType.logLInt:
                     return DataType.Int64;
 
-                case KsLogDataType.Double:
+                case KsLogDataType.logDouble:
                     return DataType.Double;
 
-                case KsLogDataType.Directory:
+                case KsLogDataType.logDirectory:
                     return DataType.Directory;
             }
             // Reached only by a value with no case above, such as an enum member added later.

@@ -12,17 +12,17 @@ public static class EnumMessageGetter
   {
     switch (state)
     {
-      case GroupState.ERROR:
+      case GroupState.groupErrorStop:
         return "Error";
-      case GroupState.DISABLED:
+      case GroupState.groupDisabled:
         return "Disabled";
-      case GroupState.LOCKED:
+      case GroupState.groupLocked:
         return "Locked";
-      case GroupState.STAND_STILL:
+      case GroupState.groupStandStill:
         return "Stand Still";
-      case GroupState.HOMING:
+      case GroupState.groupHoming:
         return "Homing";
-      case GroupState.MOVING:
+      case GroupState.groupMoving:
         return "Moving";
       default:
         return state.ToString("G");
@@ -36,13 +36,13 @@ public static class EnumMessageGetter
   {
     switch (kinType)
     {
-      case McKinType.MC_KIN_NOTR:
+      case McKinType.kinNone:
         return "No Transform";
-      case McKinType.MC_KIN_PTR:
+      case McKinType.kinCartesian3D1:
         return "Pure Translation";
-      case McKinType.MC_KIN_DELTA_RRR:
+      case McKinType.kinDelta3D1:
         return "3D Delta type RRR";
-      case McKinType.MC_KIN_SCARA_RRPR:
+      case McKinType.kinSCARA4D1:
         return "4D SCARA type RRPR";
       default:
         return kinType.ToString("G");

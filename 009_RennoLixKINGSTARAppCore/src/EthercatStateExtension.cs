@@ -11,7 +11,7 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             // Unknown is grouped with Offline so callers treat an undetermined state as not
             // running.
-            return value == EthercatState.Offline || value == EthercatState.Unknown;
+            return value == EthercatState.ecatOffline || value == EthercatState.ecatUnknown;
         }
     }
 }

@@ -9,9 +9,9 @@ namespace RennoLix.KINGSTAR.AppCore
         /// </summary>
         public static bool IsTorqueEnabled(KsAccessMode accessMode)
         {
-            return accessMode == KsAccessMode.CYCLE_SYNC_TORQUE
-                || accessMode == KsAccessMode.TORQUE
-                || accessMode == KsAccessMode.VENDOR_CYCLE_SYNC_TORQUE;
+            return accessMode == KsAccessMode.accessPosVelTor
+                || accessMode == KsAccessMode.accessTor
+                || accessMode == KsAccessMode.accessVelPosTor;
         }
     }
 }

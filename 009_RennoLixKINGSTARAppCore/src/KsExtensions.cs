@@ -15,9 +15,9 @@ namespace RennoLix.KINGSTAR.AppCore
         /// </summary>
         public static bool IsTorqueModeSupported(this ISubsystemModel subsystem)
         {
-            return subsystem.Access == KsAccessMode.TORQUE
-                || subsystem.Access == KsAccessMode.CYCLE_SYNC_TORQUE
-                || subsystem.Access == KsAccessMode.VENDOR_CYCLE_SYNC_TORQUE;
+            return subsystem.Access == KsAccessMode.accessTor
+                || subsystem.Access == KsAccessMode.accessPosVelTor
+                || subsystem.Access == KsAccessMode.accessVelPosTor;
         }
 
         /// <summary>
@@ -29,17 +29,17 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             switch (type)
             {
-                case KsLogDataType.CMN_LOGDATA_BIT:    return 1;
-                case KsLogDataType.CMN_LOGDATA_UI8:    return 8;
-                case KsLogDataType.CMN_LOGDATA_I32:    return 32;
-                case KsLogDataType.CMN_LOGDATA_R64:    return 64;
-                case KsLogDataType.CMN_LOGDATA_UI32:   return 32;
-                case KsLogDataType.CMN_LOGDATA_R32:    return 32;
-                case KsLogDataType.CMN_LOGDATA_I16:    return 16;
-                case KsLogDataType.CMN_LOGDATA_I64:    return 64;
-                case KsLogDataType.CMN_LOGDATA_UI64:   return 64;
-                case KsLogDataType.CMN_LOGDATA_I8:     return 8;
-                case KsLogDataType.CMN_LOGDATA_UI16:   return 16;
+                case KsLogDataType.logBool:    return 1;
+                case KsLogDataType.logByte:    return 8;
+                case KsLogDataType.logDInt:    return 32;
+                case KsLogDataType.logDouble:    return 64;
+                case KsLogDataType.logDWord:   return 32;
+                case KsLogDataType.logFloat:    return 32;
+                case KsLogDataType.logInt:    return 16;
+                case KsLogDataType.logLInt:    return 64;
+                case KsLogDataType.logLWord:   return 64;
+                case KsLogDataType.logSInt:     return 8;
+                case KsLogDataType.logWord:   return 16;
                 default:
                     throw new Exception();
             }
@@ -49,17 +49,17 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             switch (type)
             {
-                case KsLogDataType.CMN_LOGDATA_BIT: return NumericDataType.Bool;
-                case KsLogDataType.CMN_LOGDATA_UI8: return NumericDataType.UInt8;
-                case KsLogDataType.CMN_LOGDATA_I32: return NumericDataType.Int32;
-                case KsLogDataType.CMN_LOGDATA_R64: return NumericDataType.Double;
-                case KsLogDataType.CMN_LOGDATA_UI32: return NumericDataType.UInt32;
-                case KsLogDataType.CMN_LOGDATA_R32: return NumericDataType.Float;
-                case KsLogDataType.CMN_LOGDATA_I16: return NumericDataType.Int16;
-                case KsLogDataType.CMN_LOGDATA_I64: return NumericDataType.Int64;
-                case KsLogDataType.CMN_LOGDATA_UI64: return NumericDataType.UInt64;
-                case KsLogDataType.CMN_LOGDATA_I8: return NumericDataType.Int8;
-                case KsLogDataType.CMN_LOGDATA_UI16: return NumericDataType.UInt16;
+                case KsLogDataType.logBool: return NumericDataType.Bool;
+                case KsLogDataType.logByte: return NumericDataType.UInt8;
+                case KsLogDataType.logDInt: return NumericDataType.Int32;
+                case KsLogDataType.logDouble: return NumericDataType.Double;
+                case KsLogDataType.logDWord: return NumericDataType.UInt32;
+                case KsLogDataType.logFloat: return NumericDataType.Float;
+                case KsLogDataType.logInt: return NumericDataType.Int16;
+                case KsLogDataType.logLInt: return NumericDataType.Int64;
+                case KsLogDataType.logLWord: return NumericDataType.UInt64;
+                case KsLogDataType.logSInt: return NumericDataType.Int8;
+                case KsLogDataType.logWord: return NumericDataType.UInt16;
                 default:
                     throw new Exception();
             }
@@ -74,25 +74,25 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             switch (type)
             {
-                case KsLogDataType.CMN_LOGDATA_BIT:
-                case KsLogDataType.CMN_LOGDATA_UI8:
-                case KsLogDataType.CMN_LOGDATA_I8:
-                case KsLogDataType.CMN_LOGDATA_I16:
-                case KsLogDataType.CMN_LOGDATA_UI16:
-                case KsLogDataType.CMN_LOGDATA_I32:
+                case KsLogDataType.logBool:
+                case KsLogDataType.logByte:
+                case KsLogDataType.logSInt:
+                case KsLogDataType.logInt:
+                case KsLogDataType.logWord:
+                case KsLogDataType.logDInt:
                     return SciChartNumericDataType.Int32;
 
-                case KsLogDataType.CMN_LOGDATA_UI32:
-                case KsLogDataType.CMN_LOGDATA_I64:
+                case KsLogDataType.logDWord:
+                case KsLogDataType.logLInt:
                     return SciChartNumericDataType.Int64;
 
-                case KsLogDataType.CMN_LOGDATA_R32:
+                case KsLogDataType.logFloat:
                     return SciChartNumericDataType.Float;
 
-                case KsLogDataType.CMN_LOGDATA_R64:
+                case KsLogDataType.logDouble:
                     return SciChartNumericDataType.Double;
 
-                case KsLogDataType.CMN_LOGDATA_UI64:
+                case KsLogDataType.logLWord:
                     return SciChartNumericDataType.UInt64;
 
                 default:
@@ -108,9 +108,9 @@ namespace RennoLix.KINGSTAR.AppCore
         public static bool IsMasterInterpolationMode(this McControlMode mode)
         {
             // Only these three modes count. Any other McControlMode returns false.
-            return mode == McControlMode.InterpolatedMove
-                || mode == McControlMode.LinearInterpolatedMove
-                || mode == McControlMode.CircularInterpolatedMove;
+            return mode == McControlMode.modeMasterIntPos
+                || mode == McControlMode.modeMasterIntVel
+                || mode == McControlMode.modeMasterIntTor;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.IO;
 using RennoLix.KINGSTAR.Base;
-using RennoLix.KINGSTAR.OpcUa.Class;
 
 namespace RennoLix.KINGSTAR.AppCore;
 

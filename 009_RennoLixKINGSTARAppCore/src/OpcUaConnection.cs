@@ -124,7 +124,7 @@ public class OpcUaConnection : PropertyChangedBase, IOpcUaConnection
   private bool IsSubsystemRunning()
   {
     var response = _api.SubsystemIsRunning();
-    return response.ErrorId == KsError.KSE_OK && response.Value;
+    return response.ErrorId == KsError.errNoError && response.Value;
   }
 
   public bool IsConnected
@@ -228,7 +228,7 @@ public class OpcUaConnection : PropertyChangedBase, IOpcUaConnection
       }
 
       KsReturn<bool> isSubsystemRunning = _api.SubsystemIsRunning();
-      return isSubsystemRunning.ErrorId == KsError.KSE_OK && isSubsystemRunning.Value;
+      return isSubsystemRunning.ErrorId == KsError.errNoError && isSubsystemRunning.Value;
     }
 
     var connected = GetConnected();
@@ -293,7 +293,7 @@ public class OpcUaConnection : PropertyChangedBase, IOpcUaConnection
     await Task.Run(() =>
     {
       KsError err = _api.Create(runtimeInstance, KsRuntimeConstants.KS_INSTANCE_FOR_PLC);
-      if (err != KsError.KSE_OK)
+      if (err != KsError.errNoError)
       {
         throw new KsException(err);
       }

@@ -38,15 +38,12 @@ namespace RennoLix.KINGSTAR.AppCore
                 var vNic = _network.InternalNetwork.GetFirstVirtualNic();
                 bool isVNicEnabled = vNic != null && vNic.Enabled;
 
-                // This message is overwritten by every later branch, so a missing fieldbus
-                // license, a disabled NIC, a failed ping or a timeout replaces it. When the PLC
-                // license alone is missing and the others pass, the runtime is still launched.
+                // Without the PLC license nothing later runs and the runtime is not launched.
                 if (!_licenseOwner.LicenseInfo.IsPLCLicensed)
                 {
                     errorMessage = KsLanguage.LAN.PLC_LICENSE_IS_REQUIRED;
                 }
-
-                if (!_licenseOwner.LicenseInfo.IsFieldBusLicensed)
+                else if (!_licenseOwner.LicenseInfo.IsFieldBusLicensed)
                 {
                     errorMessage = KsLanguage.LAN.FIELDBUS_LICENSE_IS_REQUIRED;
                 }

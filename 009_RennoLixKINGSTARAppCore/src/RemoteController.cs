@@ -6,23 +6,6 @@ using System.IO;
 
 namespace RennoLix.KINGSTAR.AppCore
 {
-    public interface IRemoteController : IRemoteDBAccess
-    {
-        Dictionary<int, bool> IsKsAlreadyExistOnConnected { get; }
-        string Host { get; }
-        Task Connect(string host, OpcUa.UserRole user, string password, int instanceToCheckForRuntimeExistance);
-        void Disconnect();
-        Task<KsLicenseInfo> GetKingstarLicenses(int InstanceId);
-        bool Connected { get; }
-        bool RtxBooted { get; }
-    }
-
-    public interface IRemoteDBAccess
-    {
-        Task ReadDatabase(string remoteDBName, string localDBPath);
-        Task<long?> GetDatabaseTimestamp(string remoteDBName);
-    }
-
     public class RemoteController : IRemoteController
     {
         private readonly Controller _controller;

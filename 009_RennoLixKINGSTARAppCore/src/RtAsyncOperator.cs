@@ -26,7 +26,7 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             // The check and the start are separate locked calls, so two concurrent callers could
             // both pass the check.
-            if (_controlSubsystem.GetState() != SubsystemState.Started)
+            if (_controlSubsystem.GetState() != SubsystemState.STARTED)
             {
                 await Task.Run(() =>
                 {
@@ -59,7 +59,7 @@ namespace RennoLix.KINGSTAR.AppCore
 
         public async Task Stop()
         {
-            if (_controlSubsystem.GetState() != SubsystemState.Stopped)
+            if (_controlSubsystem.GetState() != SubsystemState.STOPPED)
             {
                 await Task.Run(() =>
                 {

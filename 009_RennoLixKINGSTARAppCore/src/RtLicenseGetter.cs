@@ -58,7 +58,7 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             return _product.GetLicenses().
                 Where(b => b.majorVersion == 4).
-                Where(b => b.status == RT_FEATURE_LICENSE_STATUS.LICENSED_VALID || b.status == RT_FEATURE_LICENSE_STATUS.BUNDLED_LICENSE);
+                Where(b => b.status == RT_FEATURE_LICENSE_STATUS.RT_FEATURE_VALID || b.status == RT_FEATURE_LICENSE_STATUS.RT_FEATURE_BUNDLED);
         }
 
         public static LicenseInfo GetValidLicenseInfo()

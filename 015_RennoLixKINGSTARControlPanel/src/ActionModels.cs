@@ -63,7 +63,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
                         // Order matters: the closing message stops the background polling loops
                         // before the single-instance mutex is released and the application shuts
                         // down.
-                        GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new OnAppClosingMessage());
+                        GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new RennoLix.KINGSTAR.AppCore.OnAppClosingMessage());
                         LaunchManager.SingleInstanceMutex.ReleaseMutex();
                         System.Windows.Application.Current.Shutdown();
                     }

@@ -85,7 +85,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
                     KsError ksError = _ksApi.Create();
                     // Success yields null. Any other code becomes translated text that includes
                     // the original value.
-                    error = ksError == KsError.KSSUCCESS ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
+                    error = ksError == KsError.errNoError ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
                 });
                 t.Start();
                 await Task.Run(() => t.Join());
@@ -116,7 +116,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
                 Thread t = new Thread(() =>
                 {
                     KsError ksError = _ksApi.Destroy();
-                    error = ksError == KsError.KSSUCCESS ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
+                    error = ksError == KsError.errNoError ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
                 });
                 t.Start();
                 await Task.Run(() => t.Join());
@@ -161,7 +161,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
                 Thread t = new Thread(() =>
                 {
                     KsError ksError = _ksApi.Disconnect();
-                    error = ksError == KsError.KSSUCCESS ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
+                    error = ksError == KsError.errNoError ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
                 });
                 t.Start();
                 await Task.Run(() => t.Join());

@@ -121,7 +121,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
                         // Connected requires both a successful GetStatus and the OPERATIONAL
                         // state. Any other state, such as one not yet operational, reads
                         // Disconnected.
-                        ConnectionState = ksError == KsError.KSSUCCESS && subsystemStatus.State == EthercatState.EtherCAT_OPERATIONAL ? EcatConnectionState.Connected : EcatConnectionState.Disconnected;
+                        ConnectionState = ksError == KsError.errNoError && subsystemStatus.State == EthercatState.ecatOP ? EcatConnectionState.Connected : EcatConnectionState.Disconnected;
                     }
                     catch (Exception ex)
                     {

@@ -76,7 +76,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
 
                 // Mismatches are ignored unless the subsystem is Stopped. Once the condition
                 // holds, the error is raised again on every poll.
-                if (_controlSubsystem.GetState() == SubsystemState.Stopped)
+                if (_controlSubsystem.GetState() == SubsystemState.STOPPED)
                 {
                     RaiseSubsystemError();
                 }

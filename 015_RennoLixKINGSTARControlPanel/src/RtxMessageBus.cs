@@ -71,7 +71,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
             {
                 try
                 {
-                    MessageBusAPIs.RtmbRecieve(new[] { (int)RTMB_MESSAGE_TYPE.RTMB_MESSAGE_SUBSYSTEM }, out var msgType, out var senderId, out var messageBody);
+                    MessageBusAPIs.RtmbRecieve(new[] { (int)MessageRegistry.SUBSYSTEM_EVENT_QUEUE_ID }, out var msgType, out var senderId, out var messageBody);
                     // Plain subsystem messages are skipped. Only subsystem event messages are
                     // decoded.
                     if (msgType == RTMB_MESSAGE_TYPE.RTMB_MESSAGE_SUBSYSTEM)

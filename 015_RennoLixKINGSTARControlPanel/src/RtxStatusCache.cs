@@ -30,7 +30,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
             _updateKsProcessesLock = updateKsProcessesLock;
 
             // Starts as Started or Stopped only. Error comes only from the detector's event.
-            SimpleState = _controlSubsystem.GetState() == RennoLix.RTX64.Control.SubsystemState.Started ? SimpleRtxState.Started : SimpleRtxState.Stopped;
+            SimpleState = _controlSubsystem.GetState() == RennoLix.RTX64.Control.SubsystemState.STARTED ? SimpleRtxState.Started : SimpleRtxState.Stopped;
             updateNalAndTcpip();
             updateKsProcesses();
 
@@ -107,8 +107,8 @@ namespace RennoLix.KINGSTAR.ControlPanel
         {
             // Each flag checks the state separately. When the state is not Started, a flag is
             // false without touching the mutex.
-            IsKsMutexOccupied = _controlSubsystem.GetStateEx() == RennoLix.RTX64.Control.SubsystemState.Started ? checkIfKsMutexOccupied() : false;
-            IsPlcMutexOccupied = _controlSubsystem.GetStateEx() == RennoLix.RTX64.Control.SubsystemState.Started ? checkIfPlcMutexOccupied() : false;
+            IsKsMutexOccupied = _controlSubsystem.GetStateEx() == RennoLix.RTX64.Control.SubsystemState.STARTED ? checkIfKsMutexOccupied() : false;
+            IsPlcMutexOccupied = _controlSubsystem.GetStateEx() == RennoLix.RTX64.Control.SubsystemState.STARTED ? checkIfPlcMutexOccupied() : false;
         }
 
         private void updateNalAndTcpip()

@@ -56,7 +56,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
         {
             Subsystem rtxSubsystem = new Subsystem();
 
-            RtxStarted = (rtxSubsystem.State == SubsystemState.RtxSubsystemStateRunning);
+            RtxStarted = (rtxSubsystem.State == SubsystemState.STARTED);
         }
 
         private void _rtxMessageBus_SubsystemStopped(object sender, EventArgs e)

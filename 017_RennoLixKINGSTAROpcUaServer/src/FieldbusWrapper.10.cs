@@ -187,7 +187,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             
             outputArguments[0] = (int)ret.ErrorId;
 
-            if (ret.ErrorId == KsError.ERROR_SUCCESS && ret.Value != null)
+            if (ret.ErrorId == KsError.errNoError && ret.Value != null)
             {
                 outputArguments[1] = ret.Value.Length;
                 outputArguments[2] = ret.Value;

@@ -24,7 +24,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             if (client == null) return new ServiceResult(StatusCodes.BadInvalidState, new LocalizedText("Create not called"));
             switch ((int)inputArguments[2])
             {
-                case (int)KsConfigurationType.EtherCat:
+                case (int)KsConfigurationType.configEtherCAT:
                     EcatMdpSetting ecatSetting = new EcatMdpSetting();
                     ecatSetting.SlaveId = (int)inputArguments[0];
                     ecatSetting.Slot = (int)inputArguments[1];
@@ -58,7 +58,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                     }
                     outputArguments[0] = (int)client.AddModuleConfiguration(ecatSetting);
                     break;
-                case (int)KsConfigurationType.Ssc:
+                case (int)KsConfigurationType.configIoLink:
                     IoLinkSetting sscSetting = new IoLinkSetting();
                     sscSetting.SlaveId = (int)inputArguments[0];
                     sscSetting.Slot = (int)inputArguments[1];
@@ -70,7 +70,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                     sscSetting.OutputLength = BitConverter.ToInt32((byte[])inputArguments[3], 8);
                     outputArguments[0] = (int)client.AddModuleConfiguration(sscSetting);
                     break;
-                case (int)KsConfigurationType.CanOpen:
+                case (int)KsConfigurationType.configCANopen:
                     CanOpenSetting canSetting = new CanOpenSetting();
                     canSetting.SlaveId = (int)inputArguments[0];
                     canSetting.CanId = (int)inputArguments[1];
@@ -139,7 +139,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                     }
                     outputArguments[0] = (int)client.AddModuleConfiguration(canSetting);
                     break;
-                case (int)KsConfigurationType.El6695:
+                case (int)KsConfigurationType.configEl6695:
                     El6695Setting el6695Setting = new El6695Setting();
                     el6695Setting.SlaveId = (int)inputArguments[0];
                     el6695Setting.Pdo = (int)inputArguments[1];
@@ -150,14 +150,14 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                     el6695Setting.ForceDownload = ((byte[])inputArguments[3])[8] == 1;
                     outputArguments[0] = (int)client.AddModuleConfiguration(el6695Setting);
                     break;
-                case (int)KsConfigurationType.Esi:
+                case (int)KsConfigurationType.configEsi:
                     EsiSetting esiSetting = new EsiSetting();
                     esiSetting.SlaveId = (int)inputArguments[0];
                     // Extension
                     esiSetting.DeviceName = Encoding.Unicode.GetString((byte[])inputArguments[3]).Trim('\0');
                     outputArguments[0] = (int)client.AddModuleConfiguration(esiSetting);
                     break;
-                case (int)KsConfigurationType.Safety:
+                case (int)KsConfigurationType.configSafety:
                     SafetySetting safetySetting = new SafetySetting();
                     safetySetting.SlaveId = (int)inputArguments[0];
                     safetySetting.Type = (SafetyType)(int)inputArguments[1];
@@ -206,7 +206,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             if (ret.Value.GetType() == typeof(CanOpenSetting))
             {
                 outputArguments[2] = ((CanOpenSetting)ret.Value).CanId;
-                outputArguments[3] = KsConfigurationType.CanOpen;
+                outputArguments[3] = KsConfigurationType.configCANopen;
                 // The buffer is 364 bytes to cover the fixed SDO offset of 108 plus room for the
                 // entry data. Unused areas stay zero, so an absent PDO or SDO list reads back as a
                 // count of 0.
@@ -252,7 +252,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             if (ret.Value.GetType() == typeof(EcatMdpSetting))
             {
                 outputArguments[2] = ((EcatMdpSetting)ret.Value).Slot;
-                outputArguments[3] = KsConfigurationType.EtherCat;
+                outputArguments[3] = KsConfigurationType.configEtherCAT;
                 // EtherCAT uses a 268-byte buffer. The SDO count goes at 8 and the entries from
                 // 12.
                 outputArguments[4] = new byte[268]; // Extension.
@@ -273,7 +273,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             if (ret.Value.GetType() == typeof(IoLinkSetting))
             {
                 outputArguments[2] = ((IoLinkSetting)ret.Value).Slot;
-                outputArguments[3] = KsConfigurationType.Ssc;
+                outputArguments[3] = KsConfigurationType.configIoLink;
                 outputArguments[4] = new byte[12]; // Extension.
                 ((byte[])outputArguments[4])[0] = ((IoLinkSetting)ret.Value).Revision;
                 ((byte[])outputArguments[4])[1] = ((IoLinkSetting)ret.Value).Spdu;
@@ -284,7 +284,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             if (ret.Value.GetType() == typeof(El6695Setting))
             {
                 outputArguments[2] = ((El6695Setting)ret.Value).Pdo;
-                outputArguments[3] = KsConfigurationType.El6695;
+                outputArguments[3] = KsConfigurationType.configEl6695;
                 outputArguments[4] = new byte[268]; // Extension.
                 BitConverter.GetBytes(((El6695Setting)ret.Value).InputLength).CopyTo((byte[])outputArguments[4], 0);
                 BitConverter.GetBytes(((El6695Setting)ret.Value).OutputLength).CopyTo((byte[])outputArguments[4], 4);
@@ -297,13 +297,13 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                 // This is the name length in characters. The buffer below is in UTF-16, so it
                 // holds twice as many bytes.
                 outputArguments[2] = ((EsiSetting)ret.Value).DeviceName.Length;
-                outputArguments[3] = KsConfigurationType.Esi;
+                outputArguments[3] = KsConfigurationType.configEsi;
                 outputArguments[4] = Encoding.Unicode.GetBytes(((EsiSetting)ret.Value).DeviceName);
             }
             if (ret.Value.GetType() == typeof(SafetySetting))
             {
                 outputArguments[2] = (int)((SafetySetting)ret.Value).Type;
-                outputArguments[3] = KsConfigurationType.Safety;
+                outputArguments[3] = KsConfigurationType.configSafety;
                 outputArguments[4] = new byte[24]; // Extension.
                 BitConverter.GetBytes(((SafetySetting)ret.Value).ControllerIndex).CopyTo((byte[])outputArguments[4], 0);
                 ((byte[])outputArguments[4])[4] = (byte)(((SafetySetting)ret.Value).SafetyDataFirst ? 1 : 0);
@@ -449,7 +449,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                 KsError ret = client.Create((int)inputArguments[0], (int)inputArguments[1]);
 
                 // if no error, wait for RTX to start.
-                if (ret == KsError.KSE_OK) while (!_server.StatusManager.RtxStarted) Thread.Sleep(100);
+                if (ret == KsError.errNoError) while (!_server.StatusManager.RtxStarted) Thread.Sleep(100);
 
                 outputArguments[0] = (int)ret;
             }

@@ -40,7 +40,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
          }
 
          // The session is kept while Destroy fails, so the client can retry with the same session.
-         if (ret == KsError.KSE_OK)
+         if (ret == KsError.errNoError)
          {
             // This blocks the calling thread until the status manager reports that this instance
             // has stopped. It polls every 100 ms and has no timeout, so the call returns only
@@ -360,7 +360,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
 
          // On any error only output 0 is set. Outputs 1 and 2 are left as the caller supplied
          // them.
-         if ((KsError)outputArguments[0] != KsError.KSE_OK)
+         if ((KsError)outputArguments[0] != KsError.errNoError)
          {
             return ServiceResult.Good;
          }

@@ -167,7 +167,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             // Every exit path below disposes this Subsystem handle, including the one where
             // GetNALStatus throws.
             Subsystem subsystem = new Subsystem();
-            if (subsystem.State != SubsystemState.Started)
+            if (subsystem.State != SubsystemState.STARTED)
             {
                 subsystem.Dispose();
                 outputArguments[0] = 0;

@@ -1032,7 +1032,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             KsReturn<AxisStatus[]> returnValue = pClient.GetAxesStatus((int[])inputArguments[0]);
             outputArguments[0] = (int)returnValue.ErrorId;
             // On a failed read only output [0] is set, and output [1] is left unassigned.
-            if (returnValue.ErrorId != KsError.KSERROR_CODE_SUCCESS)
+            if (returnValue.ErrorId != KsError.errNoError)
             {
                 return ServiceResult.Good;
             }
@@ -2422,7 +2422,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             // get statuses
             KsReturn<GroupStatus[]> returnValue = pClient.GetGroupsStatus((int[])inputArguments[0]);
             outputArguments[0] = (int)returnValue.ErrorId;
-            if (returnValue.ErrorId != KsError.KSERROR_CODE_SUCCESS)
+            if (returnValue.ErrorId != KsError.errNoError)
             {
                 return ServiceResult.Good;
             }
@@ -2940,7 +2940,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             pClient = GetClientBySession(context.SessionId);
                         
             // arguments
-            KsCommandStatus pCommand = new KsCommandStatus((ulong)inputArguments[1], 0, 0, false, false, false, true, true, false, false, KsError.KSERROR_NOT_IN_BUFFERED_MODE);
+            KsCommandStatus pCommand = new KsCommandStatus((ulong)inputArguments[1], 0, 0, false, false, false, true, true, false, false, KsError.errWrongAxisState);
 
             // Cam switch entries use the same 36-byte layout as the axis version, but output
             // entries here need 12 bytes.

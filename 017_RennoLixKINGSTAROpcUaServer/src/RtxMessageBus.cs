@@ -48,8 +48,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
 				{
 					// Only the subsystem-info group is requested, so other bus traffic never
 					// reaches this loop.
-					MessageBusAPIs.RtmbRecieve(new int[] { (int)RTMB_GROUP.RTMB_GROUP_SUBSYSTEM_INFO }, out var messageType, out var entityId, out var message);
-					if (messageType != RTMB_MESSAGE_TYPE.RTMB_MSG_NOT_DEFINED && messageType == RTMB_MESSAGE_TYPE.RTMB_MSG_SUBSYSTEM_EVENT)
+					MessageBusAPIs.RtmbRecieve(new int[] { (int)MessageRegistry.SUBSYSTEM_EVENT_QUEUE_ID }, out var messageType, out var entityId, out var message);
+					if (messageType != RTMB_MESSAGE_TYPE.RTMB_MESSAGE_NOT_DEFINED && messageType == RTMB_MESSAGE_TYPE.RTMB_MESSAGE_SUBSYSTEM_EVENT)
 					{
 						var subsystemEventMessage = MessageBusAPIs.ByteArrayToSubsystemEventMessage(message);
 						handleSubsystemEvent(subsystemEventMessage);
@@ -68,16 +68,16 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
 		{
 			switch ((RTMB_SUBSYSTEM_EVENT)subsystemMessage.SubsystemEvent)
 			{
-				case RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_START:
+				case RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_STARTED:
 					RaiseSubsystemStarted();
 					break;
-				case RTMB_SUBSYSTEM_EVENT.RTMB_PROCESS_START:
+				case RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_PROCESS_STARTED:
 					RaiseProcessStarted();
 					break;
-				case RTMB_SUBSYSTEM_EVENT.RTMB_PROCESS_STOP:
+				case RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_PROCESS_TERMINATED:
 					RaiseProcessTerminated();
 					break;
-				case RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_STOP:
+				case RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_STOPPED:
 					RaiseSubsystemStopped();
 					break;
 			}

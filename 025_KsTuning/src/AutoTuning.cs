@@ -91,11 +91,11 @@ namespace KsTuning
         {
             switch (error)
             {
-                case KsError.TuningUnstable:
+                case KsError.errUnstableTuning:
                     return AutoTunerError.Unstable;
-                case KsError.TuningStale:
+                case KsError.errStaleTuning:
                     return AutoTunerError.Stale;
-                case KsError.KsSuccess:
+                case KsError.errNoError:
                     return AutoTunerError.NoError;
                 default:
                     throw new KsException(error);

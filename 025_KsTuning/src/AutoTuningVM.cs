@@ -398,7 +398,7 @@ namespace KsTuning {
 				// Errors in the list, such as an aborted operation, are not shown as failures.
 				return true;
 
-			}, new List<KsError>() { KsError.AP_ERROR_OPERATION_ABORTED }, _kMessageBoxService);
+			}, new List<KsError>() { KsError.errUserCancelled }, _kMessageBoxService);
 
 			// Reset here so the next run starts uncancelled; this runs even after an error, since
 			// ExecuteAndShowException handles it.
@@ -440,7 +440,7 @@ namespace KsTuning {
 				// after AutoTuningExecutionCountLimit + 1 runs; cnt exceeding the limit is how the
 				// caller detects the last case.
 				while (!_isCancelingAutoTune && !(result.StepOK && result.TCurveOK) &&
-				(result.Error == KsError.NONE && (int)result.TError == 0) // If RUN-TIME error occured.(in most cases, user did sth wrong)
+				(result.Error == KsError.errNoError && (int)result.TError == 0) // If RUN-TIME error occured.(in most cases, user did sth wrong)
 				&& cnt <= AppConfig.AutoTuningExecutionCountLimit
 				) {
 					TuneAndLog(ref result);
@@ -448,7 +448,7 @@ namespace KsTuning {
 					// A KsError with no tuner error means the run itself failed, so it is thrown
 					// as KsException and the caller's ExecuteAndShowException reports it instead
 					// of a tuning dialog.
-					if (result.Error != KsError.NONE
+					if (result.Error != KsError.errNoError
 					&& (int)result.TError == 0) {
 						throw new RennoLix.KINGSTAR.Base.Class.KsException(result.Error);
 					}
@@ -497,7 +497,7 @@ namespace KsTuning {
 				Axis.Index, LOG_VARS_USED_BY_AUTO_TUNER,
 				wasStepOK ? _stepDefaultVisibleLogVars : _curveDefaultVisibleLogVars,
 				durationMilliseconds: 0,
-				KsLogTriggerType.Immediate, StatisticsValues.None,
+				KsLogTriggerType.logImmediately, StatisticsValues.None,
 				null, null, null, true,
 				result.loggedCycles,
 				_controlMode == AutoTuneControlMode.Velocity ? new[] { KsLogVariable.TargetPosition } : null
@@ -524,7 +524,7 @@ namespace KsTuning {
 		private static AutoTunerResult GetDefaultTestResult() {
 			var result = default(AutoTunerResult);
 
-			result.Error = KsError.NONE;
+			result.Error = KsError.errNoError;
 			result.TError = AutoTunerError.NoError;
 			result.StepOK = false;
 			result.TCurveOK = false;

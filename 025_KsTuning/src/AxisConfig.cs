@@ -4,6 +4,7 @@ using log4net;
 using System;
 using System.Linq;
 using System.Reflection;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace KsTuning
 {
@@ -712,7 +713,7 @@ namespace KsTuning
         /// </summary>
         private static ModuleType getType(IModule module)
         {
-            if (module is RennoLix.KINGSTAR.Class.IAxis)
+            if (module is RennoLix.KINGSTAR.Base.Class.IAxis)
             {
                 return ModuleType.Axis;
             }

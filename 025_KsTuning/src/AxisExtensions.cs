@@ -4,6 +4,7 @@ using System.Windows;
 using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.Class;
 using log4net;
+using RennoLix.KINGSTAR.Base.Class;
 // extension methods must be defined in a top level static class
 // log4net wil work with or without the namespace specified here
 

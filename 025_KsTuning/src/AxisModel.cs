@@ -4,6 +4,7 @@ using RennoLix.KINGSTAR.Class;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace KsTuning {
     /// <summary>

@@ -503,7 +503,7 @@ namespace KsTuning
                                 AccelerationInputVal.Value,
                                 DecelerationInputVal.Value,
                                 JerkInputVal.Value,
-                                forward ? McDirection.Positive : McDirection.Negative).WaitAsync();
+                                forward ? McDirection.mcPositiveDirection : McDirection.mcNegativeDirection).WaitAsync();
                 return true;
             });
         }
@@ -532,8 +532,8 @@ namespace KsTuning
                                         AccelerationInputVal.Value,
                                         DecelerationInputVal.Value,
                                         JerkInputVal.Value,
-                                        McDirection.Shortest,
-                                        McBufferMode.Aborting).WaitAsync();
+                                        McDirection.mcShortestWay,
+                                        McBufferMode.mcAborting).WaitAsync();
                 return true;
             });
 
@@ -564,7 +564,7 @@ namespace KsTuning
                                         AccelerationInputVal.Value,
                                         DecelerationInputVal.Value,
                                         JerkInputVal.Value,
-                                        McBufferMode.Aborting).WaitAsync();
+                                        McBufferMode.mcAborting).WaitAsync();
                 return true;
             });
 
@@ -593,7 +593,7 @@ namespace KsTuning
                                         AccelerationInputVal.Value,
                                         DecelerationInputVal.Value,
                                         JerkInputVal.Value,
-                                        McBufferMode.Aborting).WaitAsync();
+                                        McBufferMode.mcAborting).WaitAsync();
                 return true;
             });
 
@@ -671,7 +671,7 @@ namespace KsTuning
                                     AccelerationInputVal.Value,
                                     DecelerationInputVal.Value,
                                     JerkInputVal.Value,
-                                    McBufferMode.Aborting);
+                                    McBufferMode.mcAborting);
 
                     await forthMove.WaitAsync();
 
@@ -689,7 +689,7 @@ namespace KsTuning
                                         AccelerationInputVal.Value,
                                         DecelerationInputVal.Value,
                                         JerkInputVal.Value,
-                                        McBufferMode.Aborting);
+                                        McBufferMode.mcAborting);
 
                     await backMove.WaitAsync();
                     aborted = backMove.CommandAborted;
@@ -866,7 +866,7 @@ namespace KsTuning
                 await Axis.Halt(
                     DecelerationInputVal.Value,
                     JerkInputVal.Value,
-                    McBufferMode.Aborting).WaitAsync();
+                    McBufferMode.mcAborting).WaitAsync();
                 return true;
             });
 

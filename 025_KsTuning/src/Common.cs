@@ -17,6 +17,7 @@ using System.Collections.ObjectModel;
 using KSM64;
 using System.Windows.Controls;
 using RennoLix.KINGSTAR.DataProcessing;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace KsTuning {
 	public enum ClassSubsystemType {

@@ -377,7 +377,7 @@ namespace KsTuning
                     // The plain connect/disconnect path is used for any call not from the sidebar,
                     // when position offsets are disabled, or in an intermediate EtherCAT state.
                     // Only sidebar calls in Offline or Op ask about saving or restoring offsets.
-                    if (callFromSidebar != true || !_subsystemConfig.IsPositionOffsetEnabled || (SubsystemInfo.State != EthercatState.Offline && SubsystemInfo.State != EthercatState.Op))
+                    if (callFromSidebar != true || !_subsystemConfig.IsPositionOffsetEnabled || (SubsystemInfo.State != EthercatState.ecatOffline && SubsystemInfo.State != EthercatState.ecatOP))
                     {
                         // A sidebar call here still asks for a yes/no confirmation, but other
                         // callers do not.
@@ -482,7 +482,7 @@ namespace KsTuning
         {
             // Only Offline asks about connecting to hardware. Every other non-Op state asks about
             // switching to Op.
-            return state == EthercatState.Offline ? LAN.CONNECT_TO_HW_QUESTION : LAN.SWITCH_TO_OP_QUESTION;
+            return state == EthercatState.ecatOffline ? LAN.CONNECT_TO_HW_QUESTION : LAN.SWITCH_TO_OP_QUESTION;
         }
 
         private bool isNullOrFalse(bool? target) => target != true;
@@ -652,11 +652,11 @@ namespace KsTuning
             (_connectAndRestoreCommand = new RelayCommand(
                 async () =>
                 {
-                    if (SubsystemInfo.State == EthercatState.Offline)
+                    if (SubsystemInfo.State == EthercatState.ecatOffline)
                     {
                         await LoadOffsetsAndConnect();
                     }
-                    else if (SubsystemInfo.State == EthercatState.Op)
+                    else if (SubsystemInfo.State == EthercatState.ecatOP)
                     {
                         await SaveOffsetsAndDisconect();
                     }
@@ -749,8 +749,8 @@ namespace KsTuning
             {
                 switch (SubsystemInfo.State)
                 {
-                    case EthercatState.Offline: return KsLanguage.LAN.CONNECT_AND_RESTORE_POSITION_OFFSETS_BUTTON;
-                    case EthercatState.Op: return KsLanguage.LAN.SAVE_POSITION_OFFSETS_AND_DISCONNECT_BUTTON;
+                    case EthercatState.ecatOffline: return KsLanguage.LAN.CONNECT_AND_RESTORE_POSITION_OFFSETS_BUTTON;
+                    case EthercatState.ecatOP: return KsLanguage.LAN.SAVE_POSITION_OFFSETS_AND_DISCONNECT_BUTTON;
                 }
                 return "";
             }
@@ -762,8 +762,8 @@ namespace KsTuning
             {
                 switch (SubsystemInfo.State)
                 {
-                    case EthercatState.Offline: return KsLanguage.LAN.CONNECT_AND_RESTORE_POSITION_OFFSETS_DESC;
-                    case EthercatState.Op: return KsLanguage.LAN.SAVE_POSITION_OFFSETS_AND_DISCONNECT_BUTTON_DESC;
+                    case EthercatState.ecatOffline: return KsLanguage.LAN.CONNECT_AND_RESTORE_POSITION_OFFSETS_DESC;
+                    case EthercatState.ecatOP: return KsLanguage.LAN.SAVE_POSITION_OFFSETS_AND_DISCONNECT_BUTTON_DESC;
                 }
                 return "";
             }
@@ -778,7 +778,7 @@ namespace KsTuning
             get
             {
                 return _subsystemConfig.IsPositionOffsetEnabled &&
-                    (SubsystemInfo.State == EthercatState.Offline || SubsystemInfo.State == EthercatState.Op);
+                    (SubsystemInfo.State == EthercatState.ecatOffline || SubsystemInfo.State == EthercatState.ecatOP);
             }
         }
     }

@@ -45,10 +45,10 @@ namespace KsTuning
         {
             // Trigger direction follows the sign of the speed: positive speed triggers on a rise,
             // while zero or negative speed triggers on a fall.
-            var logTriggerType = _params.SpeedVelocityInputValue > 0 ? KsLogTriggerType.Rise : KsLogTriggerType.Fall;
+            var logTriggerType = _params.SpeedVelocityInputValue > 0 ? KsLogTriggerType.logAboveLimit : KsLogTriggerType.logBelowLimit;
             // The small offset past the current set position keeps the trigger from firing before
             // motion starts.
-            var offset = logTriggerType == KsLogTriggerType.Rise ? 0.0001 : -0.0001;
+            var offset = logTriggerType == KsLogTriggerType.logAboveLimit ? 0.0001 : -0.0001;
 
             _scopeVM.LogAxis(_axis.Index,
                               LogVariables,
@@ -105,7 +105,7 @@ namespace KsTuning
                 DefaultMotionParameters.GetDefaultAcceleration(_axis, velocity),
                 DefaultMotionParameters.GetDefaultDeceleration(_axis, velocity),
                 DefaultMotionParameters.GetDefaultJerk(_axis, velocity),
-                _params.SpeedVelocityInputValue > 0 ? McDirection.POSITIVE_DIRECTION : McDirection.NEGATIVE_DIRECTION);
+                _params.SpeedVelocityInputValue > 0 ? McDirection.mcPositiveDirection : McDirection.mcNegativeDirection);
 
             _logger.Info("Wait for SpeedRunTimeInputVal (" + _params.SpeedRunTimeInputValue + " milliseconds)");
             await Task.Delay(_params.SpeedRunTimeInputValue, token);

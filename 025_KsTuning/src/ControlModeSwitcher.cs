@@ -4,6 +4,7 @@ using System.Windows;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.Class;
 using KsLanguage;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace KsTuning
 {

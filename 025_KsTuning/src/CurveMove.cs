@@ -55,11 +55,11 @@ namespace KsTuning
             {
                 KsLogTriggerType startingCurvedirection;
                 if (GetCurveDistance() > 0)
-                    startingCurvedirection = KsLogTriggerType.Rise;
+                    startingCurvedirection = KsLogTriggerType.logAboveLimit;
                 else
-                    startingCurvedirection = KsLogTriggerType.Fall;
+                    startingCurvedirection = KsLogTriggerType.logBelowLimit;
 
-                var offset = (startingCurvedirection == KsLogTriggerType.Rise) ? 0.0001 : -0.0001;
+                var offset = (startingCurvedirection == KsLogTriggerType.logAboveLimit) ? 0.0001 : -0.0001;
 
                 _scopeVM.LogAxis(_axis.Index,
                               LogVariables,
@@ -120,7 +120,7 @@ namespace KsTuning
                                             _params.AccelerationInputValue,
                                             _params.DecelerationInputValue,
                                             _params.IsTCurveSelected ? 0 : _params.JerkInputValue,
-                                            McBufferMode.enumAborting).WaitUntilDoneErrorOrAborted(30 * 1000, token);
+                                            McBufferMode.mcAborting).WaitUntilDoneErrorOrAborted(30 * 1000, token);
 
             // Flips the direction only after a move completes, so the next repeat goes back the
             // other way.

@@ -4,6 +4,7 @@ using System.Linq;
 using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Class;
+using RennoLix.KINGSTAR.Base.Class;
 using MotionProfileType = RennoLix.KINGSTAR.API.MotionProfileType;
 
 namespace KsTuning

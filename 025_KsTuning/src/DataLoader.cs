@@ -2,7 +2,7 @@ using RennoLix.KINGSTAR.Class;
 using KsTuning.Entities;
 using System.Collections.ObjectModel;
 using System.Linq;
-using UnitConversion = RennoLix.KINGSTAR.Class.UnitConversion;
+using UnitConversion = RennoLix.KINGSTAR.Base.Class.UnitConversion;
 
 namespace KsTuning
 {

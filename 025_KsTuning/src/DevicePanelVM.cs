@@ -199,7 +199,7 @@ namespace KsTuning
         {
             // With no selected axis, or an undefined slave state, nothing is written and the last
             // displayed values stay as they are.
-            if (Modules.SelectedAxis == null || Modules.SelectedAxis.Axis.SlaveState == EthercatState.Undefined)
+            if (Modules.SelectedAxis == null || Modules.SelectedAxis.Axis.SlaveState == EthercatState.ecatUnknown)
                 return;
 
             // All three values use the same display format.

@@ -45,8 +45,8 @@ namespace KsTuning
                 || _axis.State == AxisState.Stop;
             // Backward and forward can both be true together with IsNone; the view must give
             // IsNone priority.
-            IsBackwarding = _axis.Direction == McDirection.Negative;
-            IsForwarding = _axis.Direction == McDirection.Positive;
+            IsBackwarding = _axis.Direction == McDirection.mcNegativeDirection;
+            IsForwarding = _axis.Direction == McDirection.mcPositiveDirection;
 
         }
 

@@ -51,7 +51,7 @@ namespace KsTuning
                     InternalSlave = io.SlaveId == null ? null : new TestSlave
                     {
                         Index = io.SlaveId.Value,
-                        State = EthercatState.OP
+                        State = EthercatState.ecatOP
                     }
                 });
             }
@@ -72,7 +72,7 @@ namespace KsTuning
                     InternalSlave = axis.SlaveId == null ? null : new TestSlave
                     {
                         Index = axis.SlaveId.Value,
-                        State = EthercatState.OP
+                        State = EthercatState.ecatOP
                     }
                 });
             }

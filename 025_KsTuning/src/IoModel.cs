@@ -2,6 +2,7 @@ using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.Class;
 using System.ComponentModel;
 using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace KsTuning {
     /// <summary>

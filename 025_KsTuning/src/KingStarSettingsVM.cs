@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using RennoLix.KINGSTAR.Base;
 
 namespace KsTuning
 {

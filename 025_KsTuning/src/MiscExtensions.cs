@@ -6,6 +6,7 @@ using System;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace KsTuning
 {

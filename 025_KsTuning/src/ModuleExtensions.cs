@@ -1,5 +1,6 @@
 using RennoLix.KINGSTAR.Class;
 using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace KsTuning
 {

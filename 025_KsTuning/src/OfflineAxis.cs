@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.Class;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace KsTuning
 {

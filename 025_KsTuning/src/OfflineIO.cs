@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.Class;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace KsTuning
 {

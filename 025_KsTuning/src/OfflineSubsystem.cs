@@ -7,6 +7,7 @@ namespace KsTuning
     using RennoLix.KINGSTAR.Class;
     using RennoLix.KINGSTAR.AppCore;
     using RennoLix.KINGSTAR.API;
+    using RennoLix.KINGSTAR.Base.Class;
 
     public partial class OfflineSubsystem : PropertyChangedBase, IClassSubsystemEx
     {

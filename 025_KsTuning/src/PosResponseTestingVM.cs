@@ -49,9 +49,9 @@ namespace KsTuning
         /// </summary>
         private static readonly List<KsLogVariable> _visibleVariables = new List<KsLogVariable>
         {
-            KsLogVariable.ActualPosition,
+            KsLogVariable.logActualPosition,
             KsLogVariable.TrajectoryActualPosition,
-            KsLogVariable.ActualVelocity,
+            KsLogVariable.logActualVelocity,
             KsLogVariable.TrajectoryActualVelocity,
         };
     }

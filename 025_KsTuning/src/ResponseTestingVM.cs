@@ -332,7 +332,7 @@ namespace KsTuning
                 // past the current target.
                 ScopeVM.LogAxis(Axis.Index, LogVariables, VisibleVariables,
                     30000,
-                    KsLogTriggerType.Rising,
+                    KsLogTriggerType.logAboveLimit,
                     StatisticsValues.StandardDeviation,
                     KsLogVariable.PosCmd,
                     Axis.Live.TargetPosition + 0.0001);
@@ -399,7 +399,7 @@ namespace KsTuning
                 // it between 0 and the profile maximum velocity.
                 await Axis.MoveRelative(AmplitudeInputVal.Value, AdditionalVelocityInputVal.Value,
                     Axis.MotionProfile.Acceleration, Axis.MotionProfile.Deceleration, Axis.MotionProfile.Jerk,
-                    McBufferMode.Aborting).WaitUntilDoneErrorOrAborted(30000, token);//里面已经捕获异常，这里不要再捕获异常
+                    McBufferMode.mcAborting).WaitUntilDoneErrorOrAborted(30000, token);//里面已经捕获异常，这里不要再捕获异常
                 await ScopeVM.StopLog();
             }
             else
@@ -499,7 +499,7 @@ namespace KsTuning
         
         private static readonly List<KsLogVariable> _visibleVariables = new List<KsLogVariable>
         {
-            KsLogVariable.Torque, KsLogVariable.ActualTorque
+            KsLogVariable.Torque, KsLogVariable.logActualTorque
         };
 
         protected override List<KsLogVariable> VisibleVariables => _visibleVariables;
@@ -532,7 +532,7 @@ namespace KsTuning
 
         private static readonly List<KsLogVariable> _visibleVariables = new List<KsLogVariable>
         {
-            KsLogVariable.Velocity, KsLogVariable.ActualVelocity
+            KsLogVariable.Velocity, KsLogVariable.logActualVelocity
         };
 
         protected override List<KsLogVariable> VisibleVariables => _visibleVariables;

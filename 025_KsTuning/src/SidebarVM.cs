@@ -89,9 +89,9 @@ namespace KsTuning
             {
                 switch (SubsystemInfo.State)
                 {
-                    case EthercatState.Idle:
+                    case EthercatState.ecatOffline:
                         return LAN.KINGSTAR_IS_NOT_CONNECTED_TO_HW + Environment.NewLine + LAN.CLICK_TO_CONNECT;
-                    case EthercatState.Operational:
+                    case EthercatState.ecatOP:
                         return LAN.KINGSTAR_IS_CONNECTED_TO_HW + Environment.NewLine + LAN.CLICK_TO_DISCONNECT;
                     default:
                         return string.Format(LAN.CLICK_TO_SWITCH_TO_OP, SubsystemInfo.State.ToTranslation());

@@ -6,6 +6,7 @@ using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.Class;
 using System.Xml.Serialization;
 using System.IO;
+using RennoLix.KINGSTAR.Base.Class;
 
 
 namespace KsTuning

@@ -971,7 +971,7 @@ namespace KsTuning
                 // Started and State are set only after the scan and the licence check, so anyone
                 // who sees Operational also sees the final axis set and control modes.
                 Started = true;
-                State = EthercatState.Operational;
+                State = EthercatState.ecatOP;
 
                 // The result value carries no meaning; completion alone signals that the start has
                 // finished.

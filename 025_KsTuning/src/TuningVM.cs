@@ -19,6 +19,8 @@ using GalaSoft.MvvmLight.Messaging;
 using RennoLix.KINGSTAR.Class.Utils;
 using KsLanguage;
 using KsTuning.Properties;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace KsTuning
 {
@@ -1225,7 +1227,7 @@ namespace KsTuning
             // Ramps come from axis defaults scaled to the speed, not from the curve inputs.
             Axis.Jog(speed, (DefaultMotionParameters.GetDefaultAcceleration(Axis, speed)), DefaultMotionParameters.GetDefaultDeceleration(Axis, speed),
                 DefaultMotionParameters.GetDefaultJerk(Axis, speed),
-                SpeedVelocityInputVal.Value > 0 ? McDirection.Forward : McDirection.Backward);
+                SpeedVelocityInputVal.Value > 0 ? McDirection.mcPositiveDirection : McDirection.mcNegativeDirection);
 
             _logger.Info($"Wait for SpeedRunTimeInputVal ({SpeedRunTimeInputVal.Value} milliseconds)");
             await Task.Delay(SpeedRunTimeInputVal.Value, token);

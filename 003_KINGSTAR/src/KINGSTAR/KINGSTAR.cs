@@ -78,7 +78,7 @@ namespace KINGSTAR
 			}
 			Api api = new Api();
 			KsError error = api.Create(instance, idealProcessor.Value);
-			if (error != KsError.errNoErrors)
+			if (error != KsError.errNoError)
 			{
 				ErrorPrinter.WriteLine(TranslationHelper.ToTranslation(error));
 				// The Api object is returned even when Create fails. Callers check the exit code
@@ -112,7 +112,7 @@ namespace KINGSTAR
 				return startCode;
 			}
 			KsError error = api.Destroy();
-			if (error != KsError.errNoErrors)
+			if (error != KsError.errNoError)
 			{
 				ErrorPrinter.WriteLine(TranslationHelper.ToTranslation(error));
 				return ExitCode.KS_STOP_FAILED;

@@ -25,7 +25,7 @@ namespace KINGSTAR
             {
                 // Starting is skipped when the subsystem already runs, so a repeated start still
                 // returns SUCCESS.
-                if (_subsystem.State != SubsystemState.Running) _subsystem.Start();
+                if (_subsystem.State != SubsystemState.STARTED) _subsystem.Start();
                 return ExitCode.SUCCESS;
             }
             catch (Exception ex)
@@ -80,7 +80,7 @@ namespace KINGSTAR
 
                 // Retries up to 10 times, 300 ms apart, so a stop can wait about 3 seconds;
                 // exceptions from Stop are kept rather than ending the loop.
-                while (_subsystem.StateEx != SubsystemState.Stopped && attempts < 10)
+                while (_subsystem.StateEx != SubsystemState.STOPPED && attempts < 10)
                 {
                     try
                     {
@@ -98,7 +98,7 @@ namespace KINGSTAR
 
                 // Only the last Stop exception is printed; it is null when the state never reached
                 // Stopped without any Stop call throwing.
-                if (_subsystem.StateEx != SubsystemState.Stopped)
+                if (_subsystem.StateEx != SubsystemState.STOPPED)
                 {
                     ErrorPrinter.WriteLine(subSystemStopException);
                     return ExitCode.RTX_STOP_FAILED;
@@ -112,7 +112,7 @@ namespace KINGSTAR
                 return ExitCode.RTX_STOP_FAILED;
             }
         }
-        public static bool SubsystemStarted => _subsystem.StateEx == SubsystemState.Running;
+        public static bool SubsystemStarted => _subsystem.StateEx == SubsystemState.STARTED;
 
         /// <summary>
         /// The null in the pair means the state could not be read, as opposed to false for not

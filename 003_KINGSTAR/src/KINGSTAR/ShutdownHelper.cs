@@ -38,7 +38,7 @@ namespace KINGSTAR
             var subsystem = new Subsystem();
 
             // With the subsystem already stopped there are no real-time processes left to kill.
-            if (subsystem.State == SubsystemState.Stopped)
+            if (subsystem.State == SubsystemState.STOPPED)
                 return;
 
             // get all real-time processes

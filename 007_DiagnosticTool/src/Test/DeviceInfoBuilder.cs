@@ -38,7 +38,7 @@ namespace DiagnosticTool.Test
             {
                 Address = address,
                 Name = $"Device of {address}",
-                State = online ? EthercatState.Op : EthercatState.Unknown,
+                State = online ? EthercatState.ecatOP : EthercatState.ecatUnknown,
                 WorkingCounterError = 10,
                 AbnormalStateChange = 10,
                 SlaveNotPresent = 10,

@@ -3,6 +3,8 @@ using System.IO;
 using RennoLix.RTX64.RTAPI;
 using RennoLix.RTX64.RTAPI.IO;
 using RennoLix.RTX64.RTAPI.Threading;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -32,7 +34,7 @@ namespace RennoLix.KINGSTAR.API
                     // A zero buffer the size of the whole block, written first so that no field
                     // left over from an earlier command can be read back as part of this one.
                     byte[] Reset = new byte[APISMemSize];
-                    Command = BitConverter.GetBytes((UInt32)ApiCmd.AxisGetByIndex);
+                    Command = BitConverter.GetBytes((UInt32)KsFunctions.fctGetAxisByIndex);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Reset, 0, APISMemSize);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -192,7 +194,7 @@ namespace RennoLix.KINGSTAR.API
                 {
                     byte[] Command = null;
                     byte[] Reset = new byte[APISMemSize];
-                    Command = BitConverter.GetBytes((UInt32)ApiCmd.GetAxisAlias);
+                    Command = BitConverter.GetBytes((UInt32)KsFunctions.fctReadAxisAlias);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Reset, 0, APISMemSize);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -246,7 +248,7 @@ namespace RennoLix.KINGSTAR.API
                 {
                     byte[] Command = null;
                     byte[] Reset = new byte[APISMemSize];
-                    Command = BitConverter.GetBytes((UInt32)ApiCmd.SetAxisAlias);
+                    Command = BitConverter.GetBytes((UInt32)KsFunctions.fctWriteAxisAlias);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Reset, 0, APISMemSize);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -298,7 +300,7 @@ namespace RennoLix.KINGSTAR.API
                 {
                     byte[] Command = null;
                     byte[] Reset = new byte[APISMemSize];
-                    Command = BitConverter.GetBytes((UInt32)ApiCmd.GetStatusWord);
+                    Command = BitConverter.GetBytes((UInt32)KsFunctions.fctReadAxisStatusWord);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Reset, 0, APISMemSize);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -349,7 +351,7 @@ namespace RennoLix.KINGSTAR.API
                 {
                     byte[] Command = null;
                     byte[] Reset = new byte[APISMemSize];
-                    Command = BitConverter.GetBytes((UInt32)ApiCmd.GetActualPosition);
+                    Command = BitConverter.GetBytes((UInt32)KsFunctions.fctReadAxisActualPosition);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Reset, 0, APISMemSize);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -398,7 +400,7 @@ namespace RennoLix.KINGSTAR.API
                 {
                     byte[] Command = null;
                     byte[] Reset = new byte[APISMemSize];
-                    Command = BitConverter.GetBytes((UInt32)ApiCmd.GetActualVelocity);
+                    Command = BitConverter.GetBytes((UInt32)KsFunctions.fctReadAxisActualVelocity);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Reset, 0, APISMemSize);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -447,7 +449,7 @@ namespace RennoLix.KINGSTAR.API
                 {
                     byte[] Command = null;
                     byte[] Reset = new byte[APISMemSize];
-                    Command = BitConverter.GetBytes((UInt32)ApiCmd.GetActualTorque);
+                    Command = BitConverter.GetBytes((UInt32)KsFunctions.fctReadAxisActualTorque);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Reset, 0, APISMemSize);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -499,7 +501,7 @@ namespace RennoLix.KINGSTAR.API
                 {
                     byte[] Command = null;
                     byte[] Reset = new byte[APISMemSize];
-                    Command = BitConverter.GetBytes((UInt32)ApiCmd.GetActualCurrent);
+                    Command = BitConverter.GetBytes((UInt32)KsFunctions.fctReadAxisActualCurrent);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Reset, 0, APISMemSize);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -548,7 +550,7 @@ namespace RennoLix.KINGSTAR.API
                 {
                     byte[] Command = null;
                     byte[] Reset = new byte[APISMemSize];
-                    Command = BitConverter.GetBytes((UInt32)ApiCmd.GetSecondEncoder);
+                    Command = BitConverter.GetBytes((UInt32)KsFunctions.fctReadAxisSecondEncoder);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Reset, 0, APISMemSize);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -597,7 +599,7 @@ namespace RennoLix.KINGSTAR.API
                 {
                     byte[] Command = null;
                     byte[] Reset = new byte[APISMemSize];
-                    Command = BitConverter.GetBytes((UInt32)ApiCmd.GetFollowingError);
+                    Command = BitConverter.GetBytes((UInt32)KsFunctions.fctReadAxisFollowingError);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Reset, 0, APISMemSize);
                     CmdMemory.Seek(0, SeekOrigin.Begin);

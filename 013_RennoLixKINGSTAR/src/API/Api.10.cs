@@ -4,6 +4,8 @@ using System.Text;
 using RennoLix.RTX64.RTAPI;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.IO;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -57,7 +59,7 @@ namespace RennoLix.KINGSTAR.API
                         return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.errWrongParameter);
                     }
 
-                    var cmd_id = BitConverter.GetBytes((Int32)CmdCode.KS_GET_COMMANDS_STATUS);
+                    var cmd_id = BitConverter.GetBytes((Int32)KsFunctions.fctGetCommandsStatus);
                     // Clear the whole block first so fields this command doesn't set read as zero
                     // rather than as leftovers from the previous command.
                     var arr = new byte[APISMemSize];
@@ -178,7 +180,7 @@ namespace RennoLix.KINGSTAR.API
                             // For a timeout query the subsystem returns the timeout itself in
                             // ValueLength. It is repacked as a 4-byte value so callers read it
                             // like any other result.
-                            if (Results[i].Handle == (ulong)CmdType.KsGetTimeout)
+                            if (Results[i].Handle == 6)
                             {
                                 Results[i].Value = BitConverter.GetBytes(Results[i].ValueLength);
                                 Results[i].ValueLength = 4;
@@ -219,7 +221,7 @@ namespace RennoLix.KINGSTAR.API
                 return;
             }
 
-            var cmd_id = BitConverter.GetBytes((Int32)CmdCode.KS_ABORT_COMMAND);
+            var cmd_id = BitConverter.GetBytes((Int32)KsFunctions.fctAbortCommand);
             var arr = new byte[APISMemSize];
 
             CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -372,7 +374,7 @@ namespace RennoLix.KINGSTAR.API
 
                     // A timeout query carries its value in ValueLength. Only byte[] and int
                     // statuses are converted; any other T keeps Value untouched.
-                    if (Status.Handle == (ulong)CmdType.KsGetTimeout)
+                    if (Status.Handle == 6)
                     {
                         if (Status.GetType() == typeof(KsCommandStatus<byte[]>))
                         {
@@ -550,7 +552,7 @@ namespace RennoLix.KINGSTAR.API
 
                 try
                 {
-                    var cmd_id = BitConverter.GetBytes((Int32)CmdCode.KS_AOE_READ_SDO_OBJECT);
+                    var cmd_id = BitConverter.GetBytes((Int32)KsFunctions.fctAoeReadSdoObject);
                     var arr = new byte[APISMemSize];
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -649,7 +651,7 @@ namespace RennoLix.KINGSTAR.API
 
                 try
                 {
-                    var cmd_id = BitConverter.GetBytes((Int32)CmdCode.KS_AOE_WRITE_SDO_OBJECT);
+                    var cmd_id = BitConverter.GetBytes((Int32)KsFunctions.fctAoeWriteSdoObject);
                     var arr = new byte[APISMemSize];
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);

@@ -3,6 +3,8 @@ using RennoLix.RTX64.RTAPI.IO;
 using RennoLix.RTX64.RTAPI.Threading;
 using System;
 using System.IO;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {

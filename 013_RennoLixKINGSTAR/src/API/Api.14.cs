@@ -6,6 +6,8 @@ using RennoLix.RTX64.RTAPI;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.IO;
 using System.Runtime.InteropServices;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API {
    /// <summary>

@@ -7,6 +7,8 @@ using RennoLix.RTX64.RTAPI.UM;
 using RennoLix.RTX64.RTAPI.IO;
 using RennoLix.RTX64.RTAPI.Threading;
 using System.Threading;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {

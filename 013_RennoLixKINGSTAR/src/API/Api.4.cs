@@ -4,6 +4,8 @@ using RennoLix.RTX64.RTAPI.Threading;
 using System;
 using System.IO;
 using System.Text;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -39,7 +41,7 @@ namespace RennoLix.KINGSTAR.API
 				{
 					// Ask the real-time server to return information about the slave specified by Index
 					// Command ID
-					byte[] CmdBytes = BitConverter.GetBytes((int)KsApiCmd.KsApiCmdSlaveGetStatusByIndex);
+					byte[] CmdBytes = BitConverter.GetBytes((int)KsFunctions.fctGetIOByIndex);
 
 					// Zero the allocated shared memory before storing command data
 					byte[] EmptyBytes = new byte[APISMemSize];
@@ -212,7 +214,7 @@ namespace RennoLix.KINGSTAR.API
 				{
 					// Reads IO alias of specified IO
 					// Command ID
-					byte[] CmdBytes = BitConverter.GetBytes((int)KsApiCmd.KsApiCmdSlaveReadAlias);
+					byte[] CmdBytes = BitConverter.GetBytes((int)KsFunctions.fctReadIOAlias);
 
 					// Zero the allocated shared memory before storing command data
 					byte[] EmptyBytes = new byte[APISMemSize];
@@ -291,7 +293,7 @@ namespace RennoLix.KINGSTAR.API
 				{
 					// Writes IO alias on specified IO
 					// Command ID
-					byte[] CmdBytes = BitConverter.GetBytes((int)KsApiCmd.KsApiCmdSlaveWriteAlias);
+					byte[] CmdBytes = BitConverter.GetBytes((int)KsFunctions.fctWriteIOAlias);
 
 					// Zero the allocated shared memory before storing command data
 					byte[] EmptyBytes = new byte[APISMemSize];
@@ -372,7 +374,7 @@ namespace RennoLix.KINGSTAR.API
 				{
 					// Writes IO Output Bit
 					// Command ID
-					byte[] CmdBytes = BitConverter.GetBytes((int)KsApiCmd.KsApiCmdSlaveWriteOutputBit);
+					byte[] CmdBytes = BitConverter.GetBytes((int)KsFunctions.fctWriteOutputBit);
 
 					// Zero the allocated shared memory before storing command data
 					byte[] EmptyBytes = new byte[APISMemSize];
@@ -452,7 +454,7 @@ namespace RennoLix.KINGSTAR.API
 				{
 					// Writes IO Output Byte
 					// Command ID
-					byte[] CmdBytes = BitConverter.GetBytes((int)KsApiCmd.KsApiCmdSlaveWriteOutputByte);
+					byte[] CmdBytes = BitConverter.GetBytes((int)KsFunctions.fctWriteOutputByte);
 
 					// Zero the allocated shared memory before storing command data
 					byte[] EmptyBytes = new byte[APISMemSize];
@@ -535,7 +537,7 @@ namespace RennoLix.KINGSTAR.API
 				{
 					// Writes IO Output Word
 					// Command ID
-					byte[] CmdBytes = BitConverter.GetBytes((int)KsApiCmd.KsApiCmdSlaveWriteOutputWord);
+					byte[] CmdBytes = BitConverter.GetBytes((int)KsFunctions.fctWriteOutputWord);
 
 					// Zero the allocated shared memory before storing command data
 					byte[] EmptyBytes = new byte[APISMemSize];
@@ -614,7 +616,7 @@ namespace RennoLix.KINGSTAR.API
 				{
 					// Writes IO Output DWord
 					// Command ID
-					byte[] CmdBytes = BitConverter.GetBytes((int)KsApiCmd.KsApiCmdSlaveWriteOutputDWord);
+					byte[] CmdBytes = BitConverter.GetBytes((int)KsFunctions.fctWriteOutputDWord);
 
 					// Zero the allocated shared memory before storing command data
 					byte[] EmptyBytes = new byte[APISMemSize];
@@ -692,7 +694,7 @@ namespace RennoLix.KINGSTAR.API
 				{
 					// Reads IO Output Bit
 					// Command ID
-					byte[] CmdBytes = BitConverter.GetBytes((int)KsApiCmd.KsApiCmdSlaveReadOutputBit);
+					byte[] CmdBytes = BitConverter.GetBytes((int)KsFunctions.fctReadOutputBit);
 
 					// Zero the allocated shared memory before storing command data
 					byte[] EmptyBytes = new byte[APISMemSize];
@@ -773,7 +775,7 @@ namespace RennoLix.KINGSTAR.API
 				{
 					// Reads IO Output Byte
 					// Command ID
-					byte[] CmdBytes = BitConverter.GetBytes((int)KsApiCmd.KsApiCmdSlaveReadOutputByte);
+					byte[] CmdBytes = BitConverter.GetBytes((int)KsFunctions.fctReadOutputByte);
 
 					// Zero the allocated shared memory before storing command data
 					byte[] EmptyBytes = new byte[APISMemSize];
@@ -855,7 +857,7 @@ namespace RennoLix.KINGSTAR.API
 				{
 					// Reads IO Output Word
 					// Command ID
-					byte[] CmdBytes = BitConverter.GetBytes((int)KsApiCmd.KsApiCmdSlaveReadOutputWord);
+					byte[] CmdBytes = BitConverter.GetBytes((int)KsFunctions.fctReadOutputWord);
 
 					// Zero the allocated shared memory before storing command data
 					byte[] EmptyBytes = new byte[APISMemSize];

@@ -9,6 +9,8 @@ using RennoLix.RTX64.Status;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.IO;         //  RTSharedMemory
 using System.Runtime.CompilerServices;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {

@@ -6,6 +6,8 @@ using KSAPI = RennoLix.KINGSTAR.API;
 using System.Threading.Tasks;
 using RennoLix.RTX64.RTAPI.IO;
 using RennoLix.RTX64.RTAPI.Threading;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {

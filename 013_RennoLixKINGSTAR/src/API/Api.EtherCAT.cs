@@ -1,3 +1,5 @@
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 namespace RennoLix.KINGSTAR.API
 {
     using RennoLix.RTX64.RTAPI.IO;

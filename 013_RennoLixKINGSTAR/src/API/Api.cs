@@ -4,6 +4,8 @@ using System.Threading;
 using RennoLix.RTX64.Control;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.IO;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -89,7 +91,7 @@ namespace RennoLix.KINGSTAR.API
             // throws, so the platform handle does not leak.
             Subsystem subsystem = new Subsystem();
 
-            if (subsystem.State != SubsystemState.StateRunning)
+            if (subsystem.State != SubsystemState.STARTED)
             {
                 subsystem.Dispose();
                 return new KsReturn<bool>(KsError.errNoError, false);
@@ -1214,7 +1216,7 @@ namespace RennoLix.KINGSTAR.API
                     // Prot ID
                     SetParam(offset, BitConverter.GetBytes(Configuration.CanId));
                     // Type
-                    SetParam(offset, BitConverter.GetBytes((int)K1ModuleType.CanOpen));
+                    SetParam(offset, BitConverter.GetBytes((int)KsConfigurationType.configCANopen));
                     {
                         // Number of Rx Pdo
                         SetParam(offset, BitConverter.GetBytes(Configuration.RxPdos.Length));
@@ -1339,7 +1341,7 @@ namespace RennoLix.KINGSTAR.API
                     // Slot
                     SetParam(offset, BitConverter.GetBytes(Configuration.Slot));
                     // Type
-                    SetParam(offset, BitConverter.GetBytes((int)K1ModuleType.EtherCat));
+                    SetParam(offset, BitConverter.GetBytes((int)KsConfigurationType.configEtherCAT));
 
                     // EtherCAT layout: slave id, slot, type, input length, output length, then the
                     // SDO count and 16-byte SDO records packed one after another with no fixed
@@ -1406,7 +1408,7 @@ namespace RennoLix.KINGSTAR.API
                     // Slot
                     SetParam(offset, BitConverter.GetBytes(Configuration.Slot));
                     // Type
-                    SetParam(offset, BitConverter.GetBytes((int)K1ModuleType.IoLink));
+                    SetParam(offset, BitConverter.GetBytes((int)KsConfigurationType.configIoLink));
 
                     // IO-Link tail is one 12-byte record: revision, SPDU, control in 2-3, input
                     // length in 4-7, and output length in 8-11.
@@ -1462,7 +1464,7 @@ namespace RennoLix.KINGSTAR.API
                     // PDO
                     SetParam(offset, BitConverter.GetBytes(Configuration.Pdo));
                     // Type
-                    SetParam(offset, BitConverter.GetBytes((int)K1ModuleType.El6695));
+                    SetParam(offset, BitConverter.GetBytes((int)KsConfigurationType.configEl6695));
 
                     // ForceDownload is sent as an int of 1 or 0 after the two lengths.
                     SetParam(offset, BitConverter.GetBytes(Configuration.InputLength));
@@ -1504,7 +1506,7 @@ namespace RennoLix.KINGSTAR.API
                     // Device name length
                     SetParam(offset, BitConverter.GetBytes(Configuration.DeviceName.Length));
                     // Type
-                    SetParam(offset, BitConverter.GetBytes((int)K1ModuleType.EtherCatSlaveInformation));
+                    SetParam(offset, BitConverter.GetBytes((int)KsConfigurationType.configEsi));
                     // Device name
                     SetParam(offset, System.Text.Encoding.ASCII.GetBytes(Configuration.DeviceName));
                 },

@@ -4,6 +4,8 @@ using RennoLix.RTX64.RTAPI.Threading;
 using System;
 using System.IO;
 using System.Text;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 using static RennoLix.KINGSTAR.API.SystemCfg;
 
 namespace RennoLix.KINGSTAR.API
@@ -17,7 +19,7 @@ namespace RennoLix.KINGSTAR.API
 		/// <param name="SlaveId">The interval Alias of the Slave</param>
 		/// <param name="State">The new requested state for the slave</param>
 		/// <returns>
-		/// <para><see cref="KsError.Success"/> if the state is set; otherwise, the error that occurred</para>
+		/// <para><see cref="KsError.errNoError"/> if the state is set; otherwise, the error that occurred</para>
 		/// <para><see cref="KsError.errSubsystemNotRunning"/> if the kingstar subsystem is not running</para>
 		/// </returns>
 		public KsCommandStatus RequestSlaveState(
@@ -81,7 +83,7 @@ namespace RennoLix.KINGSTAR.API
 				try
 				{
 					// prepare the command
-					var cmd = BitConverter.GetBytes((Int32)KsFunctions.fctSlaveGetState); // 65583
+					var cmd = BitConverter.GetBytes((Int32)KsFunctions.fctGetSlaveById); // 65583
 
 					// clear the memory
 					var empty = new Byte[APISMemSize];
@@ -285,7 +287,7 @@ namespace RennoLix.KINGSTAR.API
 		/// <param name="Offset">The register address</param>
 		/// <param name="Data">Data to write, its lenght is used as the length to write</param>
 		/// <returns>
-		/// <see cref="KsError.Success"/> if the data is written; otherwise, the error that occurred
+		/// <see cref="KsError.errNoError"/> if the data is written; otherwise, the error that occurred
 		/// </returns>
 		public KsCommandStatus WriteSlaveRegister(
 			Int32 SlaveId,
@@ -611,7 +613,7 @@ namespace RennoLix.KINGSTAR.API
 				try
 				{
 					// prepare the command
-					var cmd = BitConverter.GetBytes((Int32)KsFunctions.fctResetSlave); // 65671
+					var cmd = BitConverter.GetBytes((Int32)KsFunctions.fctResetSlaveEsc); // 65671
 
 					// clear the memory
 					var empty = new Byte[APISMemSize];
@@ -880,7 +882,7 @@ namespace RennoLix.KINGSTAR.API
 		/// <param name="SlaveId">The interval Alias of the Slave</param>
 		/// <param name="InputLength">New Input size in number of bytes</param>
 		/// <param name="OutputLength">New Output size in number of bytes</param>
-		/// <returns><see cref="KsError.Success"/> if success</returns>
+		/// <returns><see cref="KsError.errNoError"/> if success</returns>
 		public KsError OverrideSlavePdoConfiguration(Int32 SlaveId, Int32 InputLength, Int32 OutputLength)
         {
 			// subustem running?

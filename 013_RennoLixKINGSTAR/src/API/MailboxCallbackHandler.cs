@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Threading;
 using RennoLix.RTX64.RTAPI;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {

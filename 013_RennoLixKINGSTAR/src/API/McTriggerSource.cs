@@ -1,4 +1,5 @@
 using System;
+using RennoLix.KINGSTAR.Base;
 
 namespace RennoLix.KINGSTAR.API {
    /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using RennoLix.RTX64.RTAPI.Threading;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -637,7 +639,7 @@ namespace RennoLix.KINGSTAR.API
                     // for MCS_MCS and 14 for any other value. The same count is written to byte 20
                     // and limits how many slots are read back below.
                     int nAxesCount = 64;
-                    if (CoordSystem != McCoordSystem.MCS_MCS)
+                    if (CoordSystem != McCoordSystem.mcAxisCoordSystem)
                     {
                         nAxesCount = 14;
                     }

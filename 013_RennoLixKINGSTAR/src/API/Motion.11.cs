@@ -2,6 +2,8 @@ using RennoLix.RTX64.RTAPI.Threading;
 using System;
 using System.Linq;
 using System.Text;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -39,7 +41,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // fill request parameters
-                    byte[] Buf = BitConverter.GetBytes((int)McCmdCode.KsGroupGetVelocity);
+                    byte[] Buf = BitConverter.GetBytes((int)KsFunctions.fctGetGroupVelocity);
                     // This buffer covers the whole shared area. Clearing it means that fields left
                     // over from an earlier command read as zero. It also means that slots this
                     // request does not set reach the controller as zero.
@@ -184,7 +186,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // fill request parameters
-                    byte[] Buf = BitConverter.GetBytes((int)McCmdCode.KsGroupGetAccel);
+                    byte[] Buf = BitConverter.GetBytes((int)KsFunctions.fctGetGroupAcceleration);
                     // The whole shared area is cleared first, so stale fields from earlier
                     // commands read as zero.
                     byte[] ZeroBuf = new byte[_api.APISMemSize];
@@ -298,7 +300,7 @@ namespace RennoLix.KINGSTAR.API
 
             // Every transform type other than Cartesian needs a parameter array. A Cartesian
             // transform may pass null, and then only its type is written.
-            if (KinTransform.KinType != McKinType.kinCartesian && KinTransform.KinParameters == null)
+            if (KinTransform.KinType != McKinType.kinCartesian3D1 && KinTransform.KinParameters == null)
             {
                 return new KsCommandStatus(KsError.errNullParameter);
             }
@@ -316,7 +318,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // fill request parameters
-                    byte[] Buf = BitConverter.GetBytes((int)McCmdCode.KsSetGroupKinTransform);
+                    byte[] Buf = BitConverter.GetBytes((int)KsFunctions.fctSetKinTransform);
                     // The shared area is cleared first, so parameter slots not written below reach
                     // the controller as zero.
                     byte[] ZeroBuf = new byte[_api.APISMemSize];
@@ -414,7 +416,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // fill request parameters
-                    byte[] Buf = BitConverter.GetBytes((int)McCmdCode.KsGetGroupKinTransform);
+                    byte[] Buf = BitConverter.GetBytes((int)KsFunctions.fctGetKinTransform);
                     // The whole shared area is cleared before the request fields are written.
                     byte[] ZeroBuf = new byte[_api.APISMemSize];
 
@@ -536,7 +538,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // fill request parameters
-                    byte[] Buf = BitConverter.GetBytes((int)McCmdCode.KsSetCartTransParams);
+                    byte[] Buf = BitConverter.GetBytes((int)KsFunctions.fctSetCartesianTransform);
                     // The whole shared area is cleared before the fields are written.
                     byte[] ZeroBuf = new byte[_api.APISMemSize];
 
@@ -638,7 +640,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // fill request parameters
-                    byte[] Buf = BitConverter.GetBytes((int)McCmdCode.KsGetCartTransParams);
+                    byte[] Buf = BitConverter.GetBytes((int)KsFunctions.fctGetCartesianTransform);
                     // The whole shared area is cleared before the request is written.
                     byte[] ZeroBuf = new byte[_api.APISMemSize];
 
@@ -742,7 +744,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // fill request parameters
-                    byte[] Buf = BitConverter.GetBytes((int)McCmdCode.KsSetGroupParameter);
+                    byte[] Buf = BitConverter.GetBytes((int)KsFunctions.fctSetGroupParameter);
                     // The whole shared area is cleared before the fields are written.
                     byte[] ZeroBuf = new byte[_api.APISMemSize];
 
@@ -827,7 +829,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // fill request parameters
-                    byte[] Buf = BitConverter.GetBytes((int)McCmdCode.KsGetGroupParameter);
+                    byte[] Buf = BitConverter.GetBytes((int)KsFunctions.fctGetGroupParameter);
                     // The whole shared area is cleared before the fields are written.
                     byte[] ZeroBuf = new byte[_api.APISMemSize];
 
@@ -914,7 +916,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // fill request parameters
-                    byte[] Buf = BitConverter.GetBytes((int)McCmdCode.KsGroupEnable);
+                    byte[] Buf = BitConverter.GetBytes((int)KsFunctions.fctEnableGroup);
                     // The whole shared area is cleared, so only the command code and group index
                     // are non-zero.
                     byte[] ZeroBuf = new byte[_api.APISMemSize];

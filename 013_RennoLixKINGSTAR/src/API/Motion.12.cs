@@ -1,6 +1,8 @@
 using RennoLix.RTX64.RTAPI.Threading;
 using System;
 using System.IO;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -350,7 +352,7 @@ namespace RennoLix.KINGSTAR.API
 
                     // When the reply reports an error, no group data is read. The mutex is
                     // released before returning.
-                    if (BitConverter.ToInt32(Error, 0) != (int)KsError.errOk)
+                    if (BitConverter.ToInt32(Error, 0) != (int)KsError.errNoError)
                     {
                         _api.CmdMutex.ReleaseMutex();
                         return new KsReturn<GroupStatus[]>((KsError)BitConverter.ToInt32(Error, 0));

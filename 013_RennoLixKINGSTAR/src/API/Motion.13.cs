@@ -3,6 +3,8 @@ using System;
 using System.ComponentModel.Design;
 using System.IO;
 using System.Text;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {

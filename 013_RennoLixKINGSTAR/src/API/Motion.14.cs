@@ -4,6 +4,8 @@ using RennoLix.RTX64.RTAPI.Threading;
 using System.IO;
 using RennoLix.RTX64.RTAPI.Communication;
 using System.Runtime.InteropServices;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -52,7 +54,7 @@ namespace RennoLix.KINGSTAR.API
                         // reply arrives, the acknowledge times out or an exception is thrown.
                         try
                         {
-                            var command = BitConverter.GetBytes((int)McCommands.MC_MoveLinearRelative);
+                            var command = BitConverter.GetBytes((int)KsFunctions.fctMoveLinearRelative);
 
                             // The whole block is cleared first. Any slot this command does not
                             // write therefore reads as zero, including a transition parameter that
@@ -194,7 +196,7 @@ namespace RennoLix.KINGSTAR.API
                     {
                         try
                         {
-                            var command = BitConverter.GetBytes((int)McCommands.MC_MoveLinearAdditive);
+                            var command = BitConverter.GetBytes((int)KsFunctions.fctMoveLinearAdditive);
 
                             // The block is cleared so unwritten slots read as zero rather than as
                             // data from the previous command.
@@ -334,7 +336,7 @@ namespace RennoLix.KINGSTAR.API
                     {
                         try
                         {
-                            var command = BitConverter.GetBytes((int)McCommands.MC_MoveCircularAbsolute);
+                            var command = BitConverter.GetBytes((int)KsFunctions.fctMoveCircularAbsolute);
 
                             // The block is cleared so that axes past the copied ones and an absent
                             // transition parameter read as zero.
@@ -487,7 +489,7 @@ namespace RennoLix.KINGSTAR.API
                     {
                         try
                         {
-                            var command = BitConverter.GetBytes((int)McCommands.MC_MoveCircularRelative);
+                            var command = BitConverter.GetBytes((int)KsFunctions.fctMoveCircularRelative);
 
                             // The block is cleared so that unused axes and a missing transition
                             // parameter read as zero.
@@ -634,7 +636,7 @@ namespace RennoLix.KINGSTAR.API
                     {
                         try
                         {
-                            var command = BitConverter.GetBytes((int)McCommands.MC_MoveCircularAdditive);
+                            var command = BitConverter.GetBytes((int)KsFunctions.fctMoveCircularAdditive);
 
                             // The block is cleared so that unwritten slots read as zero instead of
                             // holding the previous command's data.

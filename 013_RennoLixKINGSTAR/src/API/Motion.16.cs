@@ -10,6 +10,8 @@ using RennoLix.RTX64.Storage.Persistent;
 using RennoLix.RTX64.IO.EtherCat;
 using RennoLix.RTX64.Windows;
 using System.Timers;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {

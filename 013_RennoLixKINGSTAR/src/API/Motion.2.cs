@@ -4,6 +4,8 @@ using System.Text;
 using RennoLix.RTX64.Integration;
 using RennoLix.RTX64.RTAPI;
 using RennoLix.RTX64.RTAPI.Threading;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {

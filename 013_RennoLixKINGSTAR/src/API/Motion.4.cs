@@ -3,6 +3,8 @@ using System.Text;
 using System.IO;
 using RtxCSharpPlatform;
 using RennoLix.RTX64.RTAPI;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -43,7 +45,7 @@ namespace RennoLix.KINGSTAR.API
 
                 try // 向子系统发送命令，等待响应
                 {
-                    byte[] arry = BitConverter.GetBytes((int)KsMOCommand.oGetAxisTorqueOffset);
+                    byte[] arry = BitConverter.GetBytes((int)KsFunctions.fctGetAxisTorqueOffset);
                     // 初始化请求内存
                     var empty = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -129,7 +131,7 @@ namespace RennoLix.KINGSTAR.API
 
                 try // 向子系统发送命令，等待响应
                 {
-                    byte[] arry = BitConverter.GetBytes((int)KsMOCommand.oSetAxisTorqueOffset);
+                    byte[] arry = BitConverter.GetBytes((int)KsFunctions.fctSetAxisTorqueOffset);
                     // 初始化请求内存
                     var empty = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -197,7 +199,7 @@ namespace RennoLix.KINGSTAR.API
 
                 try // 向子系统发送命令，等待响应
                 {
-                    byte[] arry = BitConverter.GetBytes((int)KsMOCommand.oGetAxisFollowingError);
+                    byte[] arry = BitConverter.GetBytes((int)KsFunctions.fctGetAxisFollowingError);
                     // 初始化请求内存
                     var empty = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -263,7 +265,7 @@ namespace RennoLix.KINGSTAR.API
 
                 try // 向子系统发送命令，等待响应
                 {
-                    byte[] arry = BitConverter.GetBytes((int)KsMOCommand.oGetAxisDigitalInput);
+                    byte[] arry = BitConverter.GetBytes((int)KsFunctions.fctGetAxisDigitalInput);
                     // 初始化请求内存
                     var empty = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -328,7 +330,7 @@ namespace RennoLix.KINGSTAR.API
 
                 try // 向子系统发送命令，等待响应
                 {
-                    byte[] arry = BitConverter.GetBytes((int)KsMOCommand.oGetAxisDigitalOutput);
+                    byte[] arry = BitConverter.GetBytes((int)KsFunctions.fctGetAxisDigitalOutput);
                     // 初始化请求内存
                     var empty = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -381,8 +383,8 @@ namespace RennoLix.KINGSTAR.API
         /// <param name="Value">数字输出值，<see langword="True"/> 为 ON， <see langword="False"/> 为 OFF。</param>
         /// <param name="ExecutionMode">执行模式。</param>
         /// <remarks>
-        /// 1、<c>ExecutionMode</c> 提供了 <see cref="McExecutionMode.Buffered"/> 与 <see cref="McExecutionMode.Immediately"/> 两种执行模式，
-        /// 指定为 <see cref="McExecutionMode.Buffered"/> 时，将会按顺序执行；指定为 <see cref="McExecutionMode.Immediately"/> 时，
+        /// 1、<c>ExecutionMode</c> 提供了 <see cref="McExecutionMode.mcQueued"/> 与 <see cref="McExecutionMode.mcImmediately"/> 两种执行模式，
+        /// 指定为 <see cref="McExecutionMode.mcQueued"/> 时，将会按顺序执行；指定为 <see cref="McExecutionMode.mcImmediately"/> 时，
         /// 将立即执行，不影响队列。
         /// </remarks>
         public KsCommandStatus SetAxisDigitalOutput(int Index, int OutputNumber, bool Value, McExecutionMode ExecutionMode) // 设置给定轴指定数字输出点的状态
@@ -397,7 +399,7 @@ namespace RennoLix.KINGSTAR.API
 
                 try // 向子系统发送命令，等待响应
                 {
-                    byte[] arry = BitConverter.GetBytes((int)KsMOCommand.oSetAxisDigitalOutput);
+                    byte[] arry = BitConverter.GetBytes((int)KsFunctions.fctSetAxisDigitalOutput);
                     // 初始化请求内存
                     var empty = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -468,7 +470,7 @@ namespace RennoLix.KINGSTAR.API
 
                 try // 向子系统发送命令，等待响应
                 {
-                    byte[] arry = BitConverter.GetBytes((int)KsMOCommand.oGetAxisState);
+                    byte[] arry = BitConverter.GetBytes((int)KsFunctions.fctGetAxisState);
                     // 初始化请求内存
                     var empty = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);

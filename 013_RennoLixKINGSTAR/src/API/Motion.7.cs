@@ -2,6 +2,8 @@ using RennoLix.RTX64.RTAPI.Threading;
 using System;
 using System.Text;
 using System.IO;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -46,7 +48,7 @@ namespace RennoLix.KINGSTAR.API
                         return new KsCommandStatus(KsError.errNullParameter);
                     }
                     // Prepare and issue command
-                    byte[] _Buf = BitConverter.GetBytes((uint)KsCommandTypeId.KS_SMC_UPDATE_AXIS);
+                    byte[] _Buf = BitConverter.GetBytes((uint)KsFunctions.fctUpdateCommand);
                     // The whole command area is zeroed before each request. Any bytes this command
                     // does not write, such as the 4 bytes at offsets 4 to 7, then read as zero
                     // instead of holding data from an earlier, larger command.
@@ -308,7 +310,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // Prepare and issue command
-                    byte[] _Buf = BitConverter.GetBytes((uint)KsCommandTypeId.KS_SMC_HOME);
+                    byte[] _Buf = BitConverter.GetBytes((uint)KsFunctions.fctHomeAxis);
                     byte[] _Null = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(_Null, 0, _api.APISMemSize);
@@ -390,7 +392,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // Prepare and issue command
-                    byte[] _Buf = BitConverter.GetBytes((uint)KsCommandTypeId.KS_SMC_STOP);
+                    byte[] _Buf = BitConverter.GetBytes((uint)KsFunctions.fctStopAxis);
                     byte[] _Null = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(_Null, 0, _api.APISMemSize);
@@ -449,7 +451,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // Prepare and issue command
-                    byte[] _Buf = BitConverter.GetBytes((uint)KsCommandTypeId.KS_SMC_HALT);
+                    byte[] _Buf = BitConverter.GetBytes((uint)KsFunctions.fctHaltAxis);
                     byte[] _Null = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(_Null, 0, _api.APISMemSize);
@@ -514,7 +516,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // Prepare and issue command
-                    byte[] _Buf = BitConverter.GetBytes((uint)KsCommandTypeId.KS_SMC_MOVE_ABS);
+                    byte[] _Buf = BitConverter.GetBytes((uint)KsFunctions.fctMoveAxisAbsolute);
                     byte[] _Null = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(_Null, 0, _api.APISMemSize);
@@ -591,7 +593,7 @@ namespace RennoLix.KINGSTAR.API
                 try
                 {
                     // Prepare and issue command
-                    byte[] _Buf = BitConverter.GetBytes((uint)KsCommandTypeId.KS_SMC_MOVE_REL);
+                    byte[] _Buf = BitConverter.GetBytes((uint)KsFunctions.fctMoveAxisRelative);
                     byte[] _Null = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Write(_Null, 0, _api.APISMemSize);

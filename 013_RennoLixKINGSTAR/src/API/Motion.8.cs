@@ -2,6 +2,8 @@ using RennoLix.APIEXTENSIONS.Contracts;
 using RennoLix.RTX64.RTAPI.MessageChannel;
 using System;
 using System.IO;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 using RTWaitHandle = RennoLix.RTX64.RTAPI.Threading.RTWaitHandle;
 
 namespace RennoLix.KINGSTAR.API
@@ -31,14 +33,14 @@ namespace RennoLix.KINGSTAR.API
                 // If the mutex is not acquired within one second, errLinkBusy is returned and
                 // nothing is written. No release is needed on this path because the mutex is not
                 // held.
-                if (!_api.CmdMutex.WaitOne((int)MsgWait.Delay1S))
+                if (!_api.CmdMutex.WaitOne(1000))
                 {
                     return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
                 {
-                    Byte[] content = BitConverter.GetBytes((Int32)KSCOMMANDS.cmdMoveAxisAdditive);
+                    Byte[] content = BitConverter.GetBytes((Int32)KsFunctions.fctMoveAxisAdditive);
                     // The new array is all zeros. It is written over the whole shared region so
                     // that fields left by a previous, longer command do not reach the controller
                     // as parameters of this one.
@@ -88,7 +90,7 @@ namespace RennoLix.KINGSTAR.API
                     // The controller replies by setting CmdAckEvt. After ten seconds without it,
                     // errTimeout is returned and the mutex is released, so later callers are not
                     // locked out.
-                    if (!_api.CmdAckEvt.WaitOne((int)MsgWait.Delay10S))
+                    if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
                         return new KsCommandStatus(KsError.errTimeout);
@@ -126,14 +128,14 @@ namespace RennoLix.KINGSTAR.API
 
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne((int)MsgWait.Delay1S))
+                if (!_api.CmdMutex.WaitOne(1000))
                 {
                     return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
                 {
-                    Byte[] content = BitConverter.GetBytes((Int32)KSCOMMANDS.cmdMoveAxisVelocity);
+                    Byte[] content = BitConverter.GetBytes((Int32)KsFunctions.fctMoveAxisVelocity);
                     var buffer = new Byte[_api.APISMemSize];
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -166,7 +168,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdReqEvt.Set();
 
-                    if (!_api.CmdAckEvt.WaitOne((int)MsgWait.Delay10S))
+                    if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
                         return new KsCommandStatus(KsError.errTimeout);
@@ -200,14 +202,14 @@ namespace RennoLix.KINGSTAR.API
 
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne((int)MsgWait.Delay1S))
+                if (!_api.CmdMutex.WaitOne(1000))
                 {
                     return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
                 {
-                    Byte[] content = BitConverter.GetBytes((Int32)KSCOMMANDS.cmdJogAxis);
+                    Byte[] content = BitConverter.GetBytes((Int32)KsFunctions.fctJogAxis);
                     var buffer = new Byte[_api.APISMemSize];
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -237,7 +239,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdReqEvt.Set();
 
-                    if (!_api.CmdAckEvt.WaitOne((int)MsgWait.Delay10S))
+                    if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
                         return new KsCommandStatus(KsError.errTimeout);
@@ -270,14 +272,14 @@ namespace RennoLix.KINGSTAR.API
 
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne((int)MsgWait.Delay1S))
+                if (!_api.CmdMutex.WaitOne(1000))
                 {
                     return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
                 {
-                    Byte[] content = BitConverter.GetBytes((Int32)KSCOMMANDS.cmdInchAxis);
+                    Byte[] content = BitConverter.GetBytes((Int32)KsFunctions.fctInchAxis);
                     var buffer = new Byte[_api.APISMemSize];
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -310,7 +312,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdReqEvt.Set();
 
-                    if (!_api.CmdAckEvt.WaitOne((int)MsgWait.Delay10S))
+                    if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
                         return new KsCommandStatus(KsError.errTimeout);
@@ -341,14 +343,14 @@ namespace RennoLix.KINGSTAR.API
 
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne((int)MsgWait.Delay1S))
+                if (!_api.CmdMutex.WaitOne(1000))
                 {
                     return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
                 {
-                    Byte[] content = BitConverter.GetBytes((Int32)KSCOMMANDS.cmdTestAxis);
+                    Byte[] content = BitConverter.GetBytes((Int32)KsFunctions.fctTestAxis);
                     var buffer = new Byte[_api.APISMemSize];
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -367,7 +369,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdReqEvt.Set();
 
-                    if (!_api.CmdAckEvt.WaitOne((int)MsgWait.Delay10S))
+                    if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
                         return new KsCommandStatus(KsError.errTimeout);
@@ -399,14 +401,14 @@ namespace RennoLix.KINGSTAR.API
 
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne((int)MsgWait.Delay1S))
+                if (!_api.CmdMutex.WaitOne(1000))
                 {
                     return new KsCommandStatus(KsError.errLinkBusy);
                 }
 
                 try
                 {
-                    Byte[] content = BitConverter.GetBytes((Int32)KSCOMMANDS.cmdAxisWaitForTrigger);
+                    Byte[] content = BitConverter.GetBytes((Int32)KsFunctions.fctAxisWaitForTrigger);
                     var buffer = new Byte[_api.APISMemSize];
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -427,7 +429,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdReqEvt.Set();
 
-                    if (!_api.CmdAckEvt.WaitOne((int)MsgWait.Delay10S))
+                    if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
                         return new KsCommandStatus(KsError.errTimeout);
@@ -460,14 +462,14 @@ namespace RennoLix.KINGSTAR.API
 
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne((int)MsgWait.Delay1S))
+                if (!_api.CmdMutex.WaitOne(1000))
                 {
                     return new KsReturn<McMoveDuration>(KsError.errLinkBusy);
                 }
 
                 try
                 {
-                    Byte[] content = BitConverter.GetBytes((Int32)KSCOMMANDS.cmdSimulateMoveAxisAbsolute);
+                    Byte[] content = BitConverter.GetBytes((Int32)KsFunctions.fctSimulateAxisAbsolute);
                     var buffer = new Byte[_api.APISMemSize];
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -500,7 +502,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdReqEvt.Set();
 
-                    if (!_api.CmdAckEvt.WaitOne((int)MsgWait.Delay10S))
+                    if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
                         return new KsReturn<McMoveDuration>(KsError.errTimeout);
@@ -557,14 +559,14 @@ namespace RennoLix.KINGSTAR.API
 
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne((int)MsgWait.Delay1S))
+                if (!_api.CmdMutex.WaitOne(1000))
                 {
                     return new KsReturn<McMoveDuration>(KsError.errLinkBusy);
                 }
 
                 try
                 {
-                    Byte[] content = BitConverter.GetBytes((Int32)KSCOMMANDS.cmdSimulateMoveAxisRelative);
+                    Byte[] content = BitConverter.GetBytes((Int32)KsFunctions.fctSimulateAxisRelative);
                     var buffer = new Byte[_api.APISMemSize];
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -594,7 +596,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     _api.CmdReqEvt.Set();
 
-                    if (!_api.CmdAckEvt.WaitOne((int)MsgWait.Delay10S))
+                    if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
                         return new KsReturn<McMoveDuration>(KsError.errTimeout);

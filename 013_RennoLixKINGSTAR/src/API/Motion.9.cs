@@ -2,6 +2,8 @@ using RennoLix.RTX64.RTAPI.Storage;
 using System;
 using System.IO;
 using System.Text;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {

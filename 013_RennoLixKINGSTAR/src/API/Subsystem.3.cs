@@ -618,7 +618,7 @@ namespace RennoLix.KINGSTAR.API
                 {
                     // The state is checked so that a subsystem which is already down is not asked
                     // to stop its stack.
-                    if (mRTX.State == SubsystemState.SubsystemUp)
+                    if (mRTX.State == SubsystemState.STARTED)
                     {
                         mRTX.StopTcpipStack();
                     }
@@ -626,7 +626,7 @@ namespace RennoLix.KINGSTAR.API
                 catch { }
                 try
                 {
-                    if (mRTX.State == SubsystemState.SubsystemUp)
+                    if (mRTX.State == SubsystemState.STARTED)
                     {
                         mRTX.Stop();
                     }
@@ -634,7 +634,7 @@ namespace RennoLix.KINGSTAR.API
                     // returns after that time whether or not the state has changed.
                     for (int i = 0; i < 50; i++)
                     {
-                        if (mRTX.State != SubsystemState.SubsystemUp)
+                        if (mRTX.State != SubsystemState.STARTED)
                             break;
                         Thread.Sleep(100);
                     }

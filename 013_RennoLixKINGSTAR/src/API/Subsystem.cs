@@ -73,7 +73,7 @@ namespace RennoLix.KINGSTAR.API
 
                 lock (MemoryLock)
                 {
-                    if (mRTX.State != SubsystemState.Started)
+                    if (mRTX.State != SubsystemState.STARTED)
                         return false;
 
                     if (KSMSharedMem == null)
@@ -109,12 +109,12 @@ namespace RennoLix.KINGSTAR.API
                     }
                     try
                     {
-                        if (mRTX.State != SubsystemState.Started)
+                        if (mRTX.State != SubsystemState.STARTED)
                             mRTX.Start();
 
                         // Blocks in one-second steps with no upper limit until the subsystem
                         // reports Started.
-                        while (mRTX.State != SubsystemState.Started)
+                        while (mRTX.State != SubsystemState.STARTED)
                             {
                             Thread.Sleep(1000);
 

@@ -5,6 +5,8 @@ using System.Text;
 
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.IO;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -47,7 +49,7 @@ namespace RennoLix.KINGSTAR.API
 				}
 				try
 				{
-					Byte[] bCommand = BitConverter.GetBytes((Int32)KsCommand.SET_SLAVE_EOE_IP);
+					Byte[] bCommand = BitConverter.GetBytes((Int32)KsFunctions.fctEoeSetSlaveEoeIp);
 					Byte[] memData = new Byte[APISMemSize];
 					// The whole block is cleared first, so every field this command does not write
 					// reads as zero. Stale parameters or string tails left by an earlier command
@@ -153,7 +155,7 @@ namespace RennoLix.KINGSTAR.API
 				}
 				try
 				{
-					Byte[] bCommand = BitConverter.GetBytes((Int32)KsCommand.READ_FOE_FILE_TO_FILE);
+					Byte[] bCommand = BitConverter.GetBytes((Int32)KsFunctions.fctFoeReadFileToFile);
 					Byte[] memData = new Byte[APISMemSize];
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(memData, 0, APISMemSize);
@@ -236,7 +238,7 @@ namespace RennoLix.KINGSTAR.API
 				}
 				try
 				{
-					Byte[] bCommand = BitConverter.GetBytes((Int32)KsCommand.WRITE_FOE_FILE_FROM_FILE);
+					Byte[] bCommand = BitConverter.GetBytes((Int32)KsFunctions.fctFoeWriteFileFromFile);
 					Byte[] memData = new Byte[APISMemSize];
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(memData, 0, APISMemSize);
@@ -301,7 +303,7 @@ namespace RennoLix.KINGSTAR.API
 				}
 				try
 				{
-					Byte[] bCommand = BitConverter.GetBytes((Int32)KsCommand.READ_SOE_SSC);
+					Byte[] bCommand = BitConverter.GetBytes((Int32)KsFunctions.fctSoeReadSsc);
 					Byte[] memData = new Byte[APISMemSize];
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(memData, 0, APISMemSize);
@@ -382,7 +384,7 @@ namespace RennoLix.KINGSTAR.API
 				}
 				try
 				{
-					Byte[] bCommand = BitConverter.GetBytes((Int32)KsCommand.WRITE_SOE_SSC);
+					Byte[] bCommand = BitConverter.GetBytes((Int32)KsFunctions.fctSoeWriteSsc);
 					Byte[] memData = new Byte[APISMemSize];
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(memData, 0, APISMemSize);
@@ -450,7 +452,7 @@ namespace RennoLix.KINGSTAR.API
 				}
 				try
 				{
-					Byte[] bCommand = BitConverter.GetBytes((Int32)KsCommand.WRITE_VOE);
+					Byte[] bCommand = BitConverter.GetBytes((Int32)KsFunctions.fctVoeWrite);
 					Byte[] memData = new Byte[APISMemSize];
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(memData, 0, APISMemSize);
@@ -524,7 +526,7 @@ namespace RennoLix.KINGSTAR.API
 				}
 				try
 				{
-					Byte[] bCommand = BitConverter.GetBytes((Int32)KsCommand.READ_IO_SDO);
+					Byte[] bCommand = BitConverter.GetBytes((Int32)KsFunctions.fctReadIOSdoObject);
 					Byte[] memData = new Byte[APISMemSize];
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(memData, 0, APISMemSize);
@@ -609,7 +611,7 @@ namespace RennoLix.KINGSTAR.API
 				}
 				try
 				{
-					Byte[] bCommand = BitConverter.GetBytes((Int32)KsCommand.WRITE_IO_SDO);
+					Byte[] bCommand = BitConverter.GetBytes((Int32)KsFunctions.fctWriteIOSdoObject);
 					Byte[] memData = new Byte[APISMemSize];
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(memData, 0, APISMemSize);
@@ -685,7 +687,7 @@ namespace RennoLix.KINGSTAR.API
 				}
 				try
 				{
-					Byte[] bCommand = BitConverter.GetBytes((Int32)KsCommand.READ_AXIS_SDO);
+					Byte[] bCommand = BitConverter.GetBytes((Int32)KsFunctions.fctReadAxisSdoObject);
 					Byte[] memData = new Byte[APISMemSize];
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(memData, 0, APISMemSize);

@@ -8,6 +8,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Text;
 using System.Reflection;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
 
 
 namespace RennoLix.KINGSTAR.Class

@@ -1,5 +1,7 @@
 using System;
 using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {

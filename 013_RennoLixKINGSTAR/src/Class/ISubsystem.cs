@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.ProjectLoader;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {

@@ -1,4 +1,6 @@
 using System.ComponentModel;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {

@@ -1,5 +1,8 @@
 using RennoLix.KINGSTAR.API;
 using System.ComponentModel;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {

@@ -1,6 +1,9 @@
 using RennoLix.KINGSTAR.API;
 using System.ComponentModel;
 using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {

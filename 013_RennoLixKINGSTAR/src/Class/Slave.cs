@@ -4,6 +4,9 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using RennoLix.KINGSTAR.API;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {
@@ -92,7 +95,7 @@ namespace RennoLix.KINGSTAR.Class
 		internal void UpdateConfiguration(ulong stamp)
 		{
 			KsReturn<SlaveStatus> ks = this.container.aPI.GetSlaveById(this.Index);
-			bool flag = ks.ErrorId == KsError.errNone;
+			bool flag = ks.ErrorId == KsError.errNoError;
 			if (flag)
 			{
 				this.Name = ks.Value.Name;
@@ -111,7 +114,7 @@ namespace RennoLix.KINGSTAR.Class
 		public IKsCommand Restart()
 		{
 			KsCommandStatus ksCommandStatus = this.container.aPI.RestartSlave(this.Index);
-			bool flag = ksCommandStatus.ErrorId != KsError.errNone;
+			bool flag = ksCommandStatus.ErrorId != KsError.errNoError;
 			if (flag)
 			{
 				// MethodBase.GetCurrentMethod().Name puts the public method name into the
@@ -123,7 +126,7 @@ namespace RennoLix.KINGSTAR.Class
 		public IKsCommand RequestState(EthercatState state)
 		{
 			KsCommandStatus ksCommandStatus = this.container.aPI.RequestSlaveState(this.Index, state);
-			bool flag = ksCommandStatus.ErrorId != KsError.errNone;
+			bool flag = ksCommandStatus.ErrorId != KsError.errNoError;
 			if (flag)
 			{
 				throw new KsException(MethodBase.GetCurrentMethod().Name, ksCommandStatus.ErrorId, null);
@@ -195,7 +198,7 @@ namespace RennoLix.KINGSTAR.Class
 		public IKsCommand ResetEsc()
 		{
 			KsCommandStatus ksCommandStatus = this.container.aPI.ResetSlaveEsc(this.Index);
-			bool flag = ksCommandStatus.ErrorId != KsError.errNone;
+			bool flag = ksCommandStatus.ErrorId != KsError.errNoError;
 			if (flag)
 			{
 				throw new KsException(MethodBase.GetCurrentMethod().Name, ksCommandStatus.ErrorId, null);
@@ -205,7 +208,7 @@ namespace RennoLix.KINGSTAR.Class
 		public IKsCommand ReloadEEprom()
 		{
 			KsCommandStatus ksCommandStatus = this.container.aPI.ReloadSlaveEEprom(this.Index);
-			bool flag = ksCommandStatus.ErrorId != KsError.errNone;
+			bool flag = ksCommandStatus.ErrorId != KsError.errNoError;
 			if (flag)
 			{
 				throw new KsException(MethodBase.GetCurrentMethod().Name, ksCommandStatus.ErrorId, null);
@@ -215,7 +218,7 @@ namespace RennoLix.KINGSTAR.Class
 		public IKsCommand ReadAllEEprom(string file)
 		{
 			KsCommandStatus ksCommandStatus = this.container.aPI.ReadAllSlaveEEprom(this.Index, file);
-			bool flag = ksCommandStatus.ErrorId != KsError.errNone;
+			bool flag = ksCommandStatus.ErrorId != KsError.errNoError;
 			if (flag)
 			{
 				throw new KsException(MethodBase.GetCurrentMethod().Name, ksCommandStatus.ErrorId, null);
@@ -225,7 +228,7 @@ namespace RennoLix.KINGSTAR.Class
 		public IKsCommand WriteAllEEprom(string file)
 		{
 			KsCommandStatus ksCommandStatus = this.container.aPI.WriteAllSlaveEEprom(this.Index, file);
-			bool flag = ksCommandStatus.ErrorId != KsError.errNone;
+			bool flag = ksCommandStatus.ErrorId != KsError.errNoError;
 			if (flag)
 			{
 				throw new KsException(MethodBase.GetCurrentMethod().Name, ksCommandStatus.ErrorId, null);
@@ -499,7 +502,7 @@ namespace RennoLix.KINGSTAR.Class
 		public void OverridePdoConfiguration(int InputLength, int OutputLength)
 		{
 			KsError ksError = this.container.aPI.OverrideSlavePdoConfiguration(this.Index, InputLength, OutputLength);
-			bool flag = ksError != KsError.errNone;
+			bool flag = ksError != KsError.errNoError;
 			if (flag)
 			{
 				throw new KsException("OverrideSlavePdoConfiguration", ksError, null);

@@ -1,6 +1,7 @@
 using RennoLix.KINGSTAR.API;
 using System;
 using System.Runtime.Serialization;
+using RennoLix.KINGSTAR.Base;
 
 namespace RennoLix.KINGSTAR.Class {
     /// <summary>The exception that is thrown when a SoE/ SERCOS service (error code) return the values that don't indicate success.</summary>

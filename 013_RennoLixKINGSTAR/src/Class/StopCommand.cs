@@ -1,5 +1,7 @@
 using RennoLix.KINGSTAR.API;
 using System.ComponentModel;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {

@@ -6,6 +6,9 @@ using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.RTX64.Config;
 using RennoLix.RTX64.RTAPI;
 using RennoLix.RTX64.RTAPI.IO;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {
@@ -23,7 +26,7 @@ namespace RennoLix.KINGSTAR.Class
 			// The subsystem instance is created before anything else. If creation fails the
 			// constructor throws before any shared memory is opened.
 			KsError ksError = this.aPI.Create(instance, idealProcessor);
-			bool flag = ksError != KsError.errNone;
+			bool flag = ksError != KsError.errNoError;
 			if (flag)
 			{
 				throw new KsException("Create", ksError, null);
@@ -36,7 +39,7 @@ namespace RennoLix.KINGSTAR.Class
 				bool flag2 = license.featureName.ToLower() == "rtx64";
 				if (flag2)
 				{
-					bool flag3 = license.status == Product.RT_FEATURE_LICENSE_STATUS.RT_FEATURE_LICENSE_ACTIVE || license.status == Product.RT_FEATURE_LICENSE_STATUS.RT_FEATURE_LICENSE_ACTIVATING;
+					bool flag3 = license.status == Product.RT_FEATURE_LICENSE_STATUS.RT_FEATURE_VALID || license.status == Product.RT_FEATURE_LICENSE_STATUS.RT_FEATURE_ACTIVATING;
 					if (flag3)
 					{
 						this.CustomerId = license.options.RtCustomerId;
@@ -251,7 +254,7 @@ namespace RennoLix.KINGSTAR.Class
 				throw new KsException("Subsystem not running", KsError.errSubsystemNotRunning, null);
 			}
 			KsCommandStatus<int> ksCommandStatus = this.aPI.Log(Channels, TriggerChannel, TriggerValue, TriggerType, Duration);
-			bool flag2 = ksCommandStatus.ErrorId != KsError.errNone;
+			bool flag2 = ksCommandStatus.ErrorId != KsError.errNoError;
 			if (flag2)
 			{
 				throw new KsException("Logging failed", ksCommandStatus.ErrorId, null);

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using RennoLix.KINGSTAR.Base;
 
 namespace RennoLix.KINGSTAR.Class
 {	

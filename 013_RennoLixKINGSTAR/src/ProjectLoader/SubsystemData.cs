@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.ProjectLoader
 {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.Serialization;
+using RennoLix.KINGSTAR.Base;
 
 namespace RennoLix.KINGSTAR.ProjectLoader
 {

@@ -1,10 +1,163 @@
-// The types of 013's src/RennoLix.KINGSTAR.cs that the Base library's files use, moved here into the Base namespace where callers name them.
+// The types of 013's src/RennoLix.KINGSTAR.cs, moved here into the Base namespace where callers name them.
 namespace RennoLix.KINGSTAR.Base
 {
+    /// <summary>
+    /// Numbers are exchanged as parameter identifiers, so members must never be renumbered. 1 to 17
+    /// form one block and 1001 upward another; the gap between them is not a valid code.
+    /// default(McAxisParameter) is 0, which names no member.
+    /// </summary>
+    public enum McAxisParameter
+    {
+        mcCommandedPosition = 1,
+        mcSoftLimitPositive = 2,
+        mcSoftLimitNegative = 3,
+        mcEnableLimitPositive = 4,
+        mcEnableLimitNegative = 5,
+        mcEnablePosLagMonitoring = 6,
+        mcMaxPositionLag = 7,
+        mcMaxVelocitySystem = 8,
+        mcMaxVelocityApplication = 9,
+        mcActualVelocity = 10,
+        mcCommandedVelocity = 11,
+        mcMaxAccelerationSystem = 12,
+        mcMaxAccelerationApplication = 13,
+        mcMaxDecelerationSystem = 14,
+        mcMaxDecelerationApplication = 15,
+        mcMaxJerkSystem = 16,
+        mcMaxJerkApplication = 17,
+        mcAlias = 1001,
+        mcInterpolationTime = 1002,
+        mcAvailableControlModes = 1003,
+        mcControlMode = 1004,
+        mcHomeSwitchModuleType = 1005,
+        mcHomeSwitchModuleIndex = 1006,
+        mcHomeSwitchOffset = 1007,
+        mcHomeSwitchInvert = 1008,
+        mcPositiveLimitSwitchModuleType = 1009,
+        mcPositiveLimitSwitchModuleIndex = 1010,
+        mcPositiveLimitSwitchOffset = 1011,
+        mcPositiveLimitSwitchInvert = 1012,
+        mcNegativeLimitSwitchModuleType = 1013,
+        mcNegativeLimitSwitchModuleIndex = 1014,
+        mcNegativeLimitSwitchOffset = 1015,
+        mcNegativeLimitSwitchInvert = 1016,
+        mcSoftwareLimitPositive = 1017,
+        mcSoftwareLimitNegative = 1018,
+        mcEnablePositiveLimitSwitch = 1019,
+        mcEnableNegativeLimitSwitch = 1020,
+        mcEnableSoftwareLimitPositive = 1021,
+        mcEnableSoftwareLimitNegative = 1022,
+        mcEnableFollowingErrorMonitoring = 1023,
+        mcCountPerUnitNumerator = 1024,
+        mcCountPerUnitDenominator = 1025,
+        mcCountPerUnitReverse = 1026,
+        mcSecondaryCountPerUnitNumerator = 1027,
+        mcSecondaryCountPerUnitDenominator = 1028,
+        mcSecondaryCountPerUnitReverse = 1029,
+        mcPosToVelRatio = 1030,
+        mcTorquePolarityReverse = 1031,
+        mcRealUnitConversion = 1032,
+        mcActualFollowingError = 1033,
+        mcEnablePositiveDirection = 1034,
+        mcEnableNegativeDirection = 1035,
+        mcMotionProfileType = 1036,
+        mcMinimumFollowingError = 1037,
+        mcMaximumFollowingError = 1038,
+        mcMaximumVelocity = 1039,
+        mcAcceleration = 1040,
+        mcDeceleration = 1041,
+        mcJerk = 1042,
+        mcJolt = 1043,
+        mcFeedbackDelay = 1044,
+        mcVelocityKP = 1045,
+        mcVelocityKI = 1046,
+        mcVelocityKILimitPercent = 1047,
+        mcVelocityKD = 1048,
+        mcVelocityKV = 1049,
+        mcVelocityKAA = 1050,
+        mcVelocityKAD = 1051,
+        mcVelocityKJ = 1052,
+        mcVelocityReducedGainsDelay = 1053,
+        mcVelocityRgFactor = 1054,
+        mcVelocityKIStoppedOnly = 1055,
+        mcVelocityKDUseSecondEncoder = 1056,
+        mcVelocityMinimumOutput = 1057,
+        mcVelocityMaximumOutput = 1058,
+        mcTorqueKP = 1059,
+        mcTorqueKI = 1060,
+        mcTorqueKILimitPercent = 1061,
+        mcTorqueKD = 1062,
+        mcTorqueKV = 1063,
+        mcTorqueKAA = 1064,
+        mcTorqueKAD = 1065,
+        mcTorqueKJ = 1066,
+        mcTorqueReducedGainsDelay = 1067,
+        mcTorqueRgFactor = 1068,
+        mcTorqueKIStoppedOnly = 1069,
+        mcTorqueKDUseSecondEncoder = 1070,
+        mcTorqueMinimumOutput = 1071,
+        mcTorqueMaximumOutput = 1072,
+        mcSlaveHomeOffset = 1073,
+        mcSlaveHomingMode = 1074,
+        mcSlaveControlLimit = 1075,
+        mcCancelHome = 1076,
+        mcBacklashMode = 1077,
+        mcBacklashError = 1078,
+        mcBacklashReverseError = 1079,
+        mcVelocityFactor = 1080,
+        mcAccelerationFactor = 1081,
+        mcJerkFactor = 1082,
+        mcMotionStatusFilterDepth = 1083,
+        mcFollowActPosDuringPowerOn = 1084,
+        mcModuloAxisValue = 1085,
+        mcEnableModuloAxis = 1086,
+    }
+
+    /// <summary>
+    /// mcAborting is 0 and therefore the value of an uninitialized McBufferMode.
+    /// </summary>
+    public enum McBufferMode
+    {
+        mcAborting = 0,
+        mcBuffered = 1,
+        mcBlendingLow = 2,
+        mcBlendingPrevious = 3,
+        mcBlendingNext = 4,
+        mcBlendingHigh = 5,
+        mcCancel = 6,
+    }
+
     public enum McCamInterpolationType
     {
         camLinear = 1,
         camPoly5 = 2,
+    }
+
+    public enum McCamStartMode
+    {
+        camAbsolute = 1,
+        camRelative = 2,
+        camRampDistance = 3,
+        camRampTime = 4,
+    }
+
+    public enum McCamSwitchMode
+    {
+        camPosition = 0,
+        camTime = 1,
+    }
+
+    public enum McCircMode
+    {
+        mcBorder = 0,
+        mcCenter = 1,
+        mcRadius = 2,
+    }
+
+    public enum McCircPathChoice
+    {
+        mcShortPath = 0,
+        mcLongPath = 1,
     }
 
     /// <summary>
@@ -26,6 +179,13 @@ namespace RennoLix.KINGSTAR.Base
         modeSlaveInt = 9,
     }
 
+    public enum McCoordSystem
+    {
+        mcAxisCoordSystem = 0,
+        mcMachineCoordSystem = 1,
+        mcProductCoordSystem = 2,
+    }
+
     /// <summary>
     /// The order is not monotonic. mcShortestWay sits between the two fixed directions, so
     /// comparisons such as "value &gt; mcPositiveDirection" do not select negative motion.
@@ -38,12 +198,60 @@ namespace RennoLix.KINGSTAR.Base
         mcCurrentDirection = 3,
     }
 
+    public enum McEncoder
+    {
+        mcPrimary = 0,
+        mcSecondary = 1,
+    }
+
+    public enum McExecutionMode
+    {
+        mcImmediately = 0,
+        mcQueued = 1,
+    }
+
+    /// <summary>
+    /// Group codes start at 1001, in the same style as the upper block of McAxisParameter, but they
+    /// are a separate enum and must not be mixed with axis codes.
+    /// </summary>
+    public enum McGroupParameter
+    {
+        mcMotionProfileTypeACS = 1001,
+        mcMaxVelocityACS = 1002,
+        mcMaxAccelerationACS = 1003,
+        mcMaxDecelerationACS = 1004,
+        mcMaxJerkACS = 1005,
+        mcMaxJoltACS = 1006,
+    }
+
+    public enum McHomingMode
+    {
+        homingLatch = 0,
+        homingSoft = 1,
+        homingSensor = 2,
+        homingSlave = 3,
+        homingOnPosition = 4,
+        homingSlaveManual = 5,
+    }
+
     public enum McKinType
     {
         kinNone = 0,
         kinCartesian3D1 = 1,
         kinDelta3D1 = 2,
         kinSCARA4D1 = 3,
+    }
+
+    /// <summary>
+    /// mcTime and mcCount change the meaning of an accompanying length from a distance to seconds
+    /// or a count.
+    /// </summary>
+    public enum McLengthType
+    {
+        mcPosition = 0,
+        mcDistance = 1,
+        mcTime = 2,
+        mcCount = 3,
     }
 
     public enum McMotionState
@@ -54,6 +262,12 @@ namespace RennoLix.KINGSTAR.Base
         mcHalted = 3,
     }
 
+    public enum McPolarity
+    {
+        mcPositive = 0,
+        mcNegative = 1,
+    }
+
     public enum McProfileType
     {
         /// <summary>
@@ -61,6 +275,41 @@ namespace RennoLix.KINGSTAR.Base
         /// </summary>
         profileUnitPerSecond = 0,
         profileDelayInSecond = 1,
+    }
+
+    public enum McSource
+    {
+        mcCommandedValue = 0,
+        mcSetValue = 1,
+        mcActualValue = 2,
+        mcSecondEncoderValue = 3,
+    }
+
+    /// <summary>
+    /// The only member is 2, so default(McSplineMode) is 0 and holds no named value. The same
+    /// applies to McCamInterpolationType, McCamStartMode, McGroupParameter and SafetyType, whose
+    /// members start above 0.
+    /// </summary>
+    public enum McSplineMode
+    {
+        mcBSplines = 2,
+    }
+
+    public enum McSyncMode
+    {
+        mcShortest = 0,
+        mcCatchUp = 1,
+        mcSlowDown = 2,
+    }
+
+    /// <summary>
+    /// Values 1 and 2 are not defined; the defined members jump from 0 to 3.
+    /// </summary>
+    public enum McTransitionMode
+    {
+        mcNone = 0,
+        mcCornerDistance = 3,
+        mcMaxCornerDeviation = 4,
     }
 
     public enum McTriggerSourceType
@@ -110,6 +359,7 @@ namespace RennoLix.KINGSTAR.Base
         Axis = 0,
         IO = 1,
     }
+
 
     public enum SafetyType
     {
@@ -205,4 +455,5 @@ namespace RennoLix.KINGSTAR.Base
         errSoeSlaveNotReachable = 53252,
         errSoeChannelAborted = 53253,
         errSoeChannelReadOnly = 53254,
-    }}
+    }
+}

@@ -1,6 +1,7 @@
 using System;
 using RennoLix.KINGSTAR.Class;
 using RennoLix.KINGSTAR.Tuning;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.LogicLabx64LibsWrapper
 {

@@ -67,7 +67,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             {
                 // The error returned is the severity value added to the code value. A caller that
                 // compares against it must build the same sum.
-                return KsError.ERR_SEVERITY_ERROR + (int)KsError.ERR_ARGUMENT2_IS_NULL;
+                return KsError.errNoError + (int)KsError.errNullParameter;
             }
 
             // make the call.
@@ -165,7 +165,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             // check for null.
             if (Configuration == null)
             {
-                return KsError.ERR_SEVERITY_ERROR + (int)KsError.ERR_ARGUMENT2_IS_NULL;
+                return KsError.errNoError + (int)KsError.errNullParameter;
             }
 
             // make the call.
@@ -218,7 +218,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             // check for null.
             if (Configuration == null)
             {
-                return KsError.ERR_SEVERITY_ERROR + (int)KsError.ERR_ARGUMENT2_IS_NULL;
+                return KsError.errNoError + (int)KsError.errNullParameter;
             }
 
             // make the call.
@@ -254,7 +254,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             // check for null.
             if (Configuration == null)
             {
-                return KsError.ERR_SEVERITY_ERROR + (int)KsError.ERR_ARGUMENT2_IS_NULL;
+                return KsError.errNoError + (int)KsError.errNullParameter;
             }
 
             // make the call.
@@ -293,7 +293,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             {
                 // The ESI overload sends no fixed-layout blob. The device name is passed directly
                 // as the payload.
-                return KsError.ERR_SEVERITY_ERROR + (int)KsError.ERR_ARGUMENT2_IS_NULL;
+                return KsError.errNoError + (int)KsError.errNullParameter;
             }
 
             // make the call.
@@ -317,7 +317,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             // check for null.
             if (Configuration == null)
             {
-                return KsError.ERR_SEVERITY_ERROR + (int)KsError.ERR_ARGUMENT2_IS_NULL;
+                return KsError.errNoError + (int)KsError.errNullParameter;
             }
 
             // make the call.
@@ -514,7 +514,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             // An informational invalid-machine-state reply is treated as a sign that a previous
             // Create is still running. Create is then issued exactly once more, and whatever that
             // second call returns is passed on unchanged.
-            if ((int)ksErr == ((int)KsError.ERR_SEVERITY_INFORMATIONAL + (int)KsError.ERR_INVALID_MACHINE_STATE)) // Create already running
+            if ((int)ksErr == ((int)KsError.errNoError + (int)KsError.errWrongSubsystemState)) // Create already running
             {
                 // it seems that KingSTAR Create is asynchronous, so just do it again.
                 ksErr = LockExecute<KsError>(
@@ -591,7 +591,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 0);
 
             // catch for KingSTAR Arg really Server bug
-            if ((int)status.ErrorId == ((int)KsError.ERR_SEVERITY_INFORMATIONAL + (int)KsError.ERR_INVALID_MACHINE_STATE))
+            if ((int)status.ErrorId == ((int)KsError.errNoError + (int)KsError.errWrongSubsystemState))
             {
                 // When the reply is informational invalid-machine-state, the status is rebuilt as
                 // active, busy and error-free, and then re-read from the controller.

@@ -59,7 +59,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         {
             // argumentos de entrada nulos, retorna *Invalid Pointer*
             if (Status == null && Diagnostics == null)
-                return KsError.KSERR_INVALID_POINTER;
+                return KsError.errNullParameter;
 
             // Unlike GetStatusEx, this method decodes the buffers even when the return code is not
             // success, and that code is passed back to the caller.
@@ -253,7 +253,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
        public KsError GetStatusEx(SubsystemStatusEx Status, SubsystemDiagnostics Diagnostics){
             // argumentos de entrada nulos, retorna *Invalid Pointer*
             if (Status == null && Diagnostics == null)
-                return KsError.KSERR_INVALID_POINTER;
+                return KsError.errNullParameter;
 
             // Extended variant. The header is larger and every item type also has a 64-bit
             // configuration stamp table.
@@ -267,7 +267,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     int retVal = (int)outputArguments[0];
 
                     // se houver erro, retorna o erro
-                    if (retVal != (int)KsError.KSERR_SUCCESS)
+                    if (retVal != (int)KsError.errNoError)
                     {
                         // On any error the code returns before touching Status or Diagnostics, so
                         // the callers' objects keep their previous contents.

@@ -20,7 +20,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             // server.
             if (Channels == null)
             {
-                return new KsCommandStatus<int>(KsError.E_PARAMETER);
+                return new KsCommandStatus<int>(KsError.errNullParameter);
             }
 
             return LockExecute("Log",
@@ -103,14 +103,14 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 			// no greater than end.
 			if (StartIndex > EndIndex || StartIndex < 0 || EndIndex < 0)
 			{
-				return new KsReturn<LogData>(KsError.E_OUTOFRANGE);
+				return new KsReturn<LogData>(KsError.errWrongParameter);
 			}
 
 			// A single read spans at most 50,000 samples. For example, start 0 and end 49999 is
 			// accepted, while start 0 and end 50000 is rejected before any server call is made.
 			if ((EndIndex - StartIndex) > 49999)
 			{
-				return new KsReturn<LogData>(KsError.E_OUTOFRANGE);
+				return new KsReturn<LogData>(KsError.errWrongParameter);
 			}
 
 			return LockExecute("ReadLogData",

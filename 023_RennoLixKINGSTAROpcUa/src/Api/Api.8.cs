@@ -17,7 +17,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         private KsCommandStatus<T> GetCommandStatusInternal<T>(KsCommandStatus<T> Status, Func<KsError, KsCommandStatus<T>> createStatus, Func<byte[], T> getValue)
         {
             if (Status == null)
-                return createStatus(KsError.SYS_INVALID_PARAMETER);
+                return createStatus(KsError.errNullParameter);
 
             // A status that is no longer busy is returned unchanged, with no server call.
             if (!Status.Busy)
@@ -64,7 +64,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 // Any exception becomes a SYS_EXCEPTION status instead of reaching the caller.
                 Console.WriteLine(ex.Message);
                 Console.WriteLine(ex.StackTrace);
-                return createStatus(KsError.SYS_EXCEPTION);
+                return createStatus(KsError.errFailed);
             }
 
         }
@@ -216,7 +216,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         public KsReturn<KsCommandStatus<byte[]>[]> GetCommandsStatus(KsCommandStatus<byte[]>[] Statuses)
         {
             if (Statuses == null)
-                return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.SYS_INVALID_PARAMETER);
+                return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.errNullParameter);
 
             // An empty batch succeeds at once without a server call, and the same array is
             // returned.
@@ -227,7 +227,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             {
                 // Any entry whose value exceeds 8 bytes fails the whole batch, except handle 7.
                 if (Statuses[i].ValueLength > 8 && Statuses[i].Handle != 7)
-                    return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.SYS_INVALID_OPERATION);
+                    return new KsReturn<KsCommandStatus<byte[]>[]>(KsError.errWrongParameter);
             }
 
             return LockExecute("GetCommandsStatus", GetNodeId, () => {
@@ -268,13 +268,13 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         private KsCommandStatus<T> AbortCommandInternal<T>(KsCommandStatus<T> Status, Func<KsError, KsCommandStatus<T>> createStatus, Func<byte[], T> getValue)
         {
             if (Status == null)
-                return createStatus(KsError.SYS_INVALID_PARAMETER);
+                return createStatus(KsError.errNullParameter);
 
             // Aborting a command that is not busy marks Status with SYS_INVALID_OPERATION and
             // returns it without a server call.
             if (!Status.Busy)
             {
-                Status.SetError(KsError.SYS_INVALID_OPERATION);
+                Status.SetError(KsError.errWrongParameter);
                 return Status;
             }
 
@@ -331,7 +331,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             {
                 // Any exception becomes a SYS_EXCEPTION status. Unlike the get path, nothing is
                 // logged.
-                return createStatus(KsError.SYS_EXCEPTION);
+                return createStatus(KsError.errFailed);
             }
         }
 

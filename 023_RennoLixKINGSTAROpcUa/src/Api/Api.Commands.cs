@@ -336,7 +336,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 {
                     // On any non-OK status the payload indices are not read, so a failed call
                     // never throws on missing or null outputs. Only the error code is returned.
-                    if ((int)outputArguments[0] != (int)KsError.EcOk)
+                    if ((int)outputArguments[0] != (int)KsError.errNoError)
                     {
                         return new KsReturn<UserVariable>((KsError)(int)outputArguments[0]);
                     }
@@ -375,7 +375,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                },
                (outputArguments) =>
                {
-                   if ((int)outputArguments[0] != (int)KsError.EcOk)
+                   if ((int)outputArguments[0] != (int)KsError.errNoError)
                    {
                        return new KsReturn<UserVariable>((KsError)(int)outputArguments[0]);
                    }
@@ -402,7 +402,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             // variable and EcInvalidParam is returned at once.
             if (Variable == null)
             {
-                return KsError.EcInvalidParam;
+                return KsError.errNullParameter;
             }
 
             return LockExecute("RemoveVariable",
@@ -439,7 +439,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 },
                 (outputArguments) =>
                 {
-                    if ((int)outputArguments[0] != (int)KsError.EcOk)
+                    if ((int)outputArguments[0] != (int)KsError.errNoError)
                     {
                         return new KsReturn<UserVariable[]>((KsError)(int)outputArguments[0]);
                     }
@@ -490,7 +490,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 },
                 (outputArguments) =>
                 {
-                    if ((int)outputArguments[0] != (int)KsError.EcOk)
+                    if ((int)outputArguments[0] != (int)KsError.errNoError)
                     {
                         return new KsReturn<T>((KsError)(int)outputArguments[0]);
                     }

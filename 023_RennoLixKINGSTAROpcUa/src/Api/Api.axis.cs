@@ -220,7 +220,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             // gives callers the same error shape.
             if (Status == null)
             {
-                KsCommandStatus<T> error = new KsCommandStatus<T>(KsError.KSERROR_POINTER);
+                KsCommandStatus<T> error = new KsCommandStatus<T>(KsError.errNullParameter);
                 return error;
             }
 
@@ -253,7 +253,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             // A null status is reported as KSERROR_POINTER instead of throwing.
             if (Status == null)
             {
-                KsCommandStatus error = new KsCommandStatus(KsError.KSERROR_POINTER);
+                KsCommandStatus error = new KsCommandStatus(KsError.errNullParameter);
                 return error;
             }
 

@@ -421,7 +421,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         {
             if (!Connected)
             {
-                return new KeyValuePair<bool, T>(false, resultCreator(KsError.NotConnected));
+                return new KeyValuePair<bool, T>(false, resultCreator(KsError.errOpcDisconnected));
             }
 
             IList<NodeId> nodeIds = null;
@@ -454,7 +454,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 // lost connection.
                 if (ex.StatusCode == StatusCodes.BadRequestTimeout)
                 {
-                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.InvalidLicence));
+                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.errNoLicense));
                 }
                 else
                 {
@@ -468,7 +468,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     Connected = false;
                     DisposeSessionAndSetToNull();
 
-                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.NotConnected));
+                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.errOpcDisconnected));
                 }
             }
             catch (Exception ex)
@@ -483,7 +483,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     Session.OperationTimeout = m_sessionTimeout;
                 }
 
-                return new KeyValuePair<bool, T>(false, resultCreator(KsError.ServerException));
+                return new KeyValuePair<bool, T>(false, resultCreator(KsError.errOpcServiceException));
             }
 
             try
@@ -501,7 +501,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 
                 if (results == null)
                 {
-                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.SocketError));
+                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.errUnexpectedData));
                 }
                 else
                 {
@@ -519,15 +519,15 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 
                 if (ex.StatusCode == StatusCodes.BadUserAccessDenied)
                 {
-                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.NotLicensed));
+                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.errNoLicense));
                 }
                 else if (ex.StatusCode == StatusCodes.BadNoDataAvailable)
                 {
-                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.OutOfMemory));
+                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.errNoMemory));
                 }
                 else if (ex.StatusCode == StatusCodes.BadTimeout)
                 {
-                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.InvalidLicence));
+                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.errNoLicense));
                 }
                 else if (ex.StatusCode == StatusCodes.BadSecureChannelClosed)
                 {
@@ -537,15 +537,15 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                         Session.Reconnect();
                     }
 
-                    return new KeyValuePair<bool, T>(true, resultCreator(KsError.ConnectionLost));
+                    return new KeyValuePair<bool, T>(true, resultCreator(KsError.errOpcDisconnected));
                 }
                 else if (ex.StatusCode == StatusCodes.BadNodeIdUnknown)
                 {
-                    return new KeyValuePair<bool, T>(true, resultCreator(KsError.ConnectionLost));
+                    return new KeyValuePair<bool, T>(true, resultCreator(KsError.errOpcDisconnected));
                 }
                 else
                 {
-                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.ConnectionLost));
+                    return new KeyValuePair<bool, T>(false, resultCreator(KsError.errOpcDisconnected));
                 }
             }
             catch (Exception ex)
@@ -560,7 +560,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     Session.OperationTimeout = m_sessionTimeout;
                 }
 
-                return new KeyValuePair<bool, T>(false, resultCreator(KsError.UnknownError));
+                return new KeyValuePair<bool, T>(false, resultCreator(KsError.errOpcServiceException));
             }
         }
 
@@ -577,7 +577,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         {
             if (!Connected)
             {
-                return resultCreator(KsError.NotConnected);
+                return resultCreator(KsError.errOpcDisconnected);
             }
 
             lock (ExecuteLock)
@@ -659,7 +659,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             outputArguments =>
             {
                 // On a non-zero error code, the configuration buffer is not parsed.
-                if ((int)outputArguments[0] != (int)KsError.None)
+                if ((int)outputArguments[0] != (int)KsError.errNoError)
                 {
                     return new KsReturn<SubsystemConfiguration>(ksErr: (KsError)(int)outputArguments[0]);
                 }

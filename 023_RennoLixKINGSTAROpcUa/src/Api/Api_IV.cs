@@ -137,11 +137,11 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         {
             if (MotorLibraryParam == null || MotorLibraryParam.FilePath == null)
             {
-                return new KsReturn<Int32>(KsError.ERROR_KINGSTAR_USE_NULL_PARAMETER);
+                return new KsReturn<Int32>(KsError.errNullParameter);
             }
             else if (MotorLibraryParam.FilePath.Length > 260)
             {
-                return new KsReturn<Int32>(KsError.ERR_KINGSTAR_FILE_PATH_LIMIT);
+                return new KsReturn<Int32>(KsError.errWrongParameter);
             }
 
             return LockExecute("LoadCustomMotorLibrary", this.GetNodeId,
@@ -163,7 +163,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         {
             if (Details == null)
             {
-                return KsError.ERROR_KINGSTAR_USE_NULL_PARAMETER;
+                return KsError.errNullParameter;
             }
             return LockExecute("ConfigureAxisEx", this.GetNodeId,
                 () => new object[]
@@ -221,7 +221,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     Data
                 },
                 outputArguments =>
-                    (Int32)outputArguments[0] == (Int32)KsError.ERROR_SUCCESS ?
+                    (Int32)outputArguments[0] == (Int32)KsError.errNoError ?
                         new KsReturn<byte[]>((KsError)(Int32)outputArguments[0], (Byte[])outputArguments[2]) :
                         new KsReturn<byte[]>((KsError)(Int32)outputArguments[0]),
                 ksErr => new KsReturn<Byte[]>(ksErr),

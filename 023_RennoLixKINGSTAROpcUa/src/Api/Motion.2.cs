@@ -134,12 +134,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 			// KSNotAllowed code. Neither case calls the server.
 			if (Indexes == null)
 			{
-				return new Base.Api.KsReturn<Base.Api.AxisStatus[]>(Base.KsError.McParAxisInvalid);
+				return new Base.Api.KsReturn<Base.Api.AxisStatus[]>(Base.KsError.errNullParameter);
 			}
 
 			if (Indexes.Length == 0)
 			{
-				return new Base.Api.KsReturn<Base.Api.AxisStatus[]>(Base.KsError.KSNotAllowed);
+				return new Base.Api.KsReturn<Base.Api.AxisStatus[]>(Base.KsError.errWrongParameter);
 			}
 
 			return _api.LockExecute<Base.Api.KsReturn<Base.Api.AxisStatus[]>>("GetAxesStatus", GetNodeId,
@@ -148,7 +148,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 				{
 					// A non-OK code returns before the array in output 1 is touched, so the caller
 					// only ever gets the error code and no status array.
-					if ((int)outputArguments[0] != (int)Base.KsError.Ks_OK)
+					if ((int)outputArguments[0] != (int)Base.KsError.errNoError)
 					{
 						return new Base.Api.KsReturn<Base.Api.AxisStatus[]>((Base.KsError)((int)outputArguments[0]));
 					}
@@ -344,21 +344,21 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 			// returns an error without contacting the server.
 			if (Switches == null || Outputs == null || Tracks == null)
 			{
-				return new Base.Api.KsCommandStatus(Base.KsError.McParAxisInvalid);
+				return new Base.Api.KsCommandStatus(Base.KsError.errNullParameter);
 			}
 
 			// Outputs and tracks must pair one-to-one, because the packing below indexes both with
 			// the same loop.
 			if (Tracks.Length != Outputs.Length)
 			{
-				return new Base.Api.KsCommandStatus(Base.KsError.KSNotAllowed);
+				return new Base.Api.KsCommandStatus(Base.KsError.errWrongParameter);
 			}
 
 			for (int i = 0; i < Switches.Length; i++)
 			{
 				if (Switches[i] == null)
 				{
-					return new Base.Api.KsCommandStatus(Base.KsError.McParAxisInvalid);
+					return new Base.Api.KsCommandStatus(Base.KsError.errNullParameter);
 				}
 			}
 
@@ -368,7 +368,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 			{
 				if (Outputs[i] == null || Tracks[i] == null)
 				{
-					return new Base.Api.KsCommandStatus(Base.KsError.McParAxisInvalid);
+					return new Base.Api.KsCommandStatus(Base.KsError.errNullParameter);
 				}
 			}
 
@@ -443,7 +443,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 		{
 			if (Output == null || CyclicSwitch == null)
 			{
-				return new Base.Api.KsCommandStatus(Base.KsError.McParAxisInvalid);
+				return new Base.Api.KsCommandStatus(Base.KsError.errNullParameter);
 			}
 
 			return _api.LockExecute<Base.Api.KsCommandStatus>("SetAxisCyclicSwitch", GetNodeId,

@@ -321,15 +321,15 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         {
             if (Table.MasterPositions == null || Table.SlavePositions == null)
             {
-                return new KsCommandStatus(KsError.InvalidParameter);
+                return new KsCommandStatus(KsError.errNullParameter);
             }
             if (Table.MasterPositions.Length != Table.SlavePositions.Length)
             {
-                return new KsCommandStatus(KsError.ArrayLengthMismatch);
+                return new KsCommandStatus(KsError.errWrongParameter);
             }
             if (Table.MasterPositions.Length > 2048)
             {
-                return new KsCommandStatus(KsError.ArrayLengthMismatch);
+                return new KsCommandStatus(KsError.errWrongParameter);
             }
             return _api.LockExecute("SetCamTable", GetNodeId,
                 () =>

@@ -17,9 +17,9 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             // A null array is reported as a null pointer, but an empty one is reported as out of
             // range. Callers may depend on telling these two cases apart.
             if (Indexes == null)
-                return new KsReturn<GroupStatus[]>(KsError.ERROR_NULL_POINTER);
+                return new KsReturn<GroupStatus[]>(KsError.errNullParameter);
             if (Indexes.Length == 0)
-                return new KsReturn<GroupStatus[]>(KsError.ERROR_ARG_OUT_OF_RANGE);
+                return new KsReturn<GroupStatus[]>(KsError.errWrongParameter);
             return _api.LockExecute(
                 "GetGroupsStatus",
                 GetNodeId,
@@ -29,7 +29,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     // Reply layout: [0] is the result code, [1] is the record count and [2] is a
                     // jagged array of raw records. When the code is not good, [1] and [2] are
                     // never read.
-                    if ((int)outputArguments[0] != (int)KsError.RESULT_GOOD)
+                    if ((int)outputArguments[0] != (int)KsError.errNoError)
                         return new KsReturn<GroupStatus[]>((KsError)((int)outputArguments[0]));
 
                     // The count comes from the server rather than from Indexes.Length. Each of the

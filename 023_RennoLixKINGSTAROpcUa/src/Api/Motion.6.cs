@@ -96,13 +96,13 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 || outputs == null
                 || tracks == null)
             {
-                return new KsCommandStatus(KsError.KSERROR_UNEXPECTED_ERROR);
+                return new KsCommandStatus(KsError.errFailed);
             }
 
             // Zero or negative counts are rejected locally. The arrays are never sent empty.
             if (switchLength <= 0 || trackLength <= 0)
             {
-                return new KsCommandStatus(KsError.KSERROR_INVALID_PARAMETER);
+                return new KsCommandStatus(KsError.errWrongParameter);
             }
 
             return _api.LockExecute("SetGroupPathCamSwitch",
@@ -236,7 +236,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             // call.
             if (splineData == null)
             {
-                return new KsCommandStatus(KsError.KSERROR_UNEXPECTED_ERROR);
+                return new KsCommandStatus(KsError.errFailed);
             }
 
             // Every entry needs a Point, because the packing below always reads Point[0] through
@@ -246,7 +246,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
             {
                 if (splineData[i].Point == null)
                 {
-                    return new KsCommandStatus(KsError.KSERROR_UNEXPECTED_ERROR);
+                    return new KsCommandStatus(KsError.errFailed);
                 }
             }
 

@@ -576,7 +576,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     {
                         ret[i] = (double)outputArguments[i];
                     }
-                    return new KsReturn<double[]>(KsError.KS_NO_ERROR, ret);
+                    return new KsReturn<double[]>(KsError.errNoError, ret);
                 },
                 (ksErr) =>
                 {
@@ -600,7 +600,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     {
                         ret[i] = (double)outputArguments[i];
                     }
-                    return new KsReturn<double[]>(KsError.KS_NO_ERROR, ret);
+                    return new KsReturn<double[]>(KsError.errNoError, ret);
                 },
                 (ksErr) =>
                 {
@@ -629,7 +629,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                         // argument.
                         Values.Value[i] = (double)outputArguments[i];
                     }
-                    return KsError.KS_NO_ERROR;
+                    return KsError.errNoError;
                 },
                 (ksErr) =>
                 {

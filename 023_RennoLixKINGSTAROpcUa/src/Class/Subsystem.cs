@@ -47,15 +47,15 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
             get
             {
                 if (command.Active)
-                    return LogStatus.InProgress;
+                    return LogStatus.Logging;
                 if (command.Busy)
-                    return LogStatus.Waiting;
+                    return LogStatus.WaitingForTrigger;
                 if (command.CommandAborted)
                     return LogStatus.Aborted;
                 if (_run.Task.IsCompleted)
                     return LogStatus.Done;
 
-                return LogStatus.InProgress;
+                return LogStatus.Logging;
             }
         }
         /// <summary>
@@ -132,7 +132,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
                     // Each request fetches at most 50000 cycles.
                     int iCycles = Math.Min(remainingCycles, 50000);
                     ret = api.ReadLogData(Channels.Length, lastRead + cycleOffset + 1, lastRead + cycleOffset + iCycles);
-                    if (ret.ErrorId != KsError.NO_ERROR)
+                    if (ret.ErrorId != KsError.errNoError)
                         break;
 
                     // Each cycle takes 8 bytes per channel, and every channel receives one entry
@@ -177,7 +177,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
                 {
                     int iCycles = Math.Min(remainingCycles, 50000);
                     ret = api.ReadLogData(Channels.Length, lastRead + cycleOffset + 1, lastRead + cycleOffset + iCycles);
-                    if (ret.ErrorId != KsError.NO_ERROR)
+                    if (ret.ErrorId != KsError.errNoError)
                         break;
 
                     for (int cycle = 0; cycle < ret.Value.Data[0].Length / 8; ++cycle)
@@ -345,14 +345,14 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
         public override ILogCommand Log(KsLogChannel[] Channels, int TriggerChannel, double TriggerValue, KsLogTriggerType TriggerType, double Duration)
         {
             if (!aPI.SubsystemIsRunning().Value)
-                throw new KsException("Subsystem not running", KsError.SERVER_NOT_RESPONDING);
+                throw new KsException("Subsystem not running", KsError.errSubsystemNotRunning);
 
             var ret = aPI.Log(Channels, TriggerChannel,
                  TriggerValue,
                  TriggerType,
                  Duration);
             
-            if (ret.ErrorId != KsError.NO_ERROR)
+            if (ret.ErrorId != KsError.errNoError)
                 throw new KsException("Logging failed", ret.ErrorId);
 
             // len is Duration divided by Cycle, truncated to an integer. The tick value is Cycle
@@ -374,7 +374,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
             // The Anonymous and Hmi roles are rejected before any connection attempt is made.
             if (user == UserRole.Anonymous || user == UserRole.Hmi)
             {
-                throw new KsException("User invalid", KsError.PERMISSION_DENIED);
+                throw new KsException("User invalid", KsError.errOpcUserAccessDenied);
             }
             await (aPI as Api.Api).Connect(serverUrl, user, user_pasword, port, path);
             // Creation and configuration run on the thread pool. A KsException thrown here
@@ -382,7 +382,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
             await Task.Run(() =>
             {
                 KsError ret = aPI.Create(_instance, _idealProcessor);
-                if (ret != KsError.NO_ERROR)
+                if (ret != KsError.errNoError)
                     throw new KsException("Create", ret);
                 LoadAndSetConfiguration(remotefile);
                 // Guards against starting a second tick loop after a reconnect.

@@ -69,7 +69,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
         {  
             if (!_controller.Connected)
             {
-                return resultCreator(KsError.ERROR_KSCONFIG_NOT_CONNECTED_TO_SERVER);
+                return resultCreator(KsError.errOpcDisconnected);
             }
             IList<NodeId> objectIds = null;
             try
@@ -81,7 +81,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 // A failed browse marks the controller as disconnected, so later calls return at
                 // the check above without contacting the server.
                 _controller.Connected = false;
-                return resultCreator(KsError.ERROR_KSCONFIG_NOT_CONNECTED_TO_SERVER);
+                return resultCreator(KsError.errOpcDisconnected);
             }
             IList<object> outputArguments;
             try
@@ -95,30 +95,30 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             {
                 if (se.StatusCode == StatusCodes.BadAccessDenied)
                 {
-                    return resultCreator(KsError.ERROR_ACCESS_DENIED);
+                    return resultCreator(KsError.errOpcUserAccessDenied);
                 }
 
                 if (se.StatusCode == 0x80B10000u)
                 {
-                    return resultCreator(KsError.ERROR_KSCONFIG_NOT_CONNECTED_TO_SERVER);
+                    return resultCreator(KsError.errOpcDisconnected);
                 }
                 
                 if (se.StatusCode == StatusCodes.BadTimeout)
                 {
-                    return resultCreator(KsError.ERROR_OUT_OF_MEMORY);
+                    return resultCreator(KsError.errOpcTimeout);
                 }
                 
-                return resultCreator(KsError.ERROR_KSCONFIG_OPCEXCEPION);
+                return resultCreator(KsError.errOpcServiceException);
             }
             catch
             {
-                return resultCreator(KsError.RESULT_KSCONFIG_USER_ERROR);
+                return resultCreator(KsError.errFailed);
             }
             // A null reply is kept apart from an empty one. An empty reply is passed on to
             // readOutputs.
             if (outputArguments == null )
             {
-                return resultCreator(KsError.ERROR_KSCONFIG_ASSERT);
+                return resultCreator(KsError.errUnexpectedData);
             }
             return readOutputs(outputArguments);
         }
@@ -174,11 +174,11 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                     licInfo[i].options.RtCustomerId = BitConverter.ToInt32(((Byte[][])outputArguments[1])[i], 440);
                 }
 
-                return new KsReturn<RT_LICENSE_INFO[]>(KsError.ERROR_SUCCESS, licInfo);
+                return new KsReturn<RT_LICENSE_INFO[]>(KsError.errNoError, licInfo);
             }, (KsError ksErr) => { return new KsReturn<RT_LICENSE_INFO[]>(ksErr); });
             // Any code other than success, including the ones LockExecute produces, becomes a
             // KsException here.
-            if (result.ErrorId != KsError.ERROR_SUCCESS)
+            if (result.ErrorId != KsError.errNoError)
             {
                 throw new KsException(result.ErrorId);
             }
@@ -206,9 +206,9 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 licInfo.Motion = (int)outputArguments[6];
                 licInfo.Axes = (int)outputArguments[7];
                 licInfo.PLC = (bool)outputArguments[8];
-                return new KsReturn<KsLicenseInfo>(KsError.ERROR_SUCCESS, licInfo);
+                return new KsReturn<KsLicenseInfo>(KsError.errNoError, licInfo);
             }, (KsError ksErr) => { return new KsReturn<KsLicenseInfo>(ksErr); });
-            if (result.ErrorId != KsError.ERROR_SUCCESS)
+            if (result.ErrorId != KsError.errNoError)
             {
                 throw new KsException(result.ErrorId);
             }

@@ -36,23 +36,23 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
         internal void Initialize()
         {
             KsReturn<bool> res = GetStatus("RtxLinked", 0);
-            if (res.ErrorId == KsError.Success)
+            if (res.ErrorId == KsError.errNoError)
                 LinkedToRtx = res.Value;
 
             res = GetStatus("RtxBooted", 0);
-            if (res.ErrorId == KsError.Success)
+            if (res.ErrorId == KsError.errNoError)
                 RtxBooted = res.Value;
 
             res = GetStatus("RtxStarted", 0);
-            if (res.ErrorId == KsError.Success)
+            if (res.ErrorId == KsError.errNoError)
                 RtxStarted = res.Value;
 
             res = GetStatus("KingstarStarted", 0);
-            if (res.ErrorId == KsError.Success)
+            if (res.ErrorId == KsError.errNoError)
                 KingstarStarted = res.Value;
 
             res = GetStatus("PlcStarted", 0);
-            if (res.ErrorId == KsError.Success)
+            if (res.ErrorId == KsError.errNoError)
                 PlcStarted = res.Value;
         }
 
@@ -104,7 +104,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
         {
             // When disconnected, this returns without contacting the server.
             if (!_controller.Connected)
-                return resultCreator(KsError.CommunicationError);
+                return resultCreator(KsError.errOpcDisconnected);
 
             IList<NodeId> nodeId = null;
             try
@@ -116,7 +116,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 // Any lookup failure marks the controller as disconnected. Later calls then
                 // short-circuit above until something resets Connected.
                 _controller.Connected = false;
-                return resultCreator(KsError.CommunicationError);
+                return resultCreator(KsError.errOpcDisconnected);
             }
 
             IList<object> outputs;
@@ -131,33 +131,33 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 // falls through to Unknown.
                 if (e.StatusCode == 0x801F_0000)
                 {
-                    return resultCreator(KsError.AuthorityIsRequiredException);
+                    return resultCreator(KsError.errOpcUserAccessDenied);
                 }
                 else if (e.StatusCode == 0x80B1_0000)
                 {
-                    return resultCreator(KsError.CommunicationError);
+                    return resultCreator(KsError.errOpcDisconnected);
                 }
                 else if (e.StatusCode == 0x800A_0000)
                 {
-                    return resultCreator(KsError.LockedBySuperiorHierarchyError);
+                    return resultCreator(KsError.errOpcTimeout);
                 }
                 else
                 {
-                    return resultCreator(KsError.Unknown);
+                    return resultCreator(KsError.errOpcServiceException);
                 }
             }
             catch
             {
                 // Non-OPC UA failures during the call, including a failing writeInputs, end up
                 // here.
-                return resultCreator(KsError.CommunicationException);
+                return resultCreator(KsError.errFailed);
             }
 
             // A call that returned no output list is reported as an argument error rather than
             // handed to readOutputs.
             if (outputs == null)
             {
-                return resultCreator(KsError.ArgumentException);
+                return resultCreator(KsError.errUnexpectedData);
             }
 
             // This runs outside the try blocks. A cast or index error while reading outputs
@@ -180,7 +180,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             {
                 return new KsReturn<bool>
                 (
-                    KsError.Success,
+                    KsError.errNoError,
                     (bool)outputArguments[0]
                 );
             },
@@ -200,7 +200,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             },
             readOutputs: delegate (IList<object> outputArguments)
             {
-                return KsError.Success;
+                return KsError.errNoError;
             },
             resultCreator: delegate (KsError ksErr)
             {
@@ -217,7 +217,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             },
             readOutputs: delegate (IList<object> outputArguments)
             {
-                return KsError.Success;
+                return KsError.errNoError;
             },
             resultCreator: delegate (KsError ksErr)
             {
@@ -234,7 +234,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             },
             readOutputs: delegate (IList<object> outputArguments)
             {
-                return KsError.Success;
+                return KsError.errNoError;
             },
             resultCreator: delegate (KsError ksErr)
             {
@@ -253,7 +253,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             {
                 return new KsReturn<String>
                 (
-                    KsError.Success,
+                    KsError.errNoError,
                     (string)outputArguments[0]
                 );
             },
@@ -334,10 +334,10 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                     //
                     _monitoringEnabled = true;
                     KsReturn<bool> res = GetStatus("KingstarStarted", 0);
-                    if (res.ErrorId == KsError.Success)
+                    if (res.ErrorId == KsError.errNoError)
                         KingstarStarted = res.Value;
                     res = GetStatus("PlcStarted", 0);
-                    if (res.ErrorId == KsError.Success)
+                    if (res.ErrorId == KsError.errNoError)
                         PlcStarted = res.Value;
                     return kingstarStarted;
                 }
@@ -368,10 +368,10 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                     //
                     _monitoringEnabled = true;
                     KsReturn<bool> res = GetStatus("KingstarStarted", 0);
-                    if (res.ErrorId == KsError.Success)
+                    if (res.ErrorId == KsError.errNoError)
                         KingstarStarted = res.Value;
                     res = GetStatus("PlcStarted", 0);
-                    if (res.ErrorId == KsError.Success)
+                    if (res.ErrorId == KsError.errNoError)
                         PlcStarted = res.Value;
                     return plcStarted;
                 }
@@ -444,10 +444,10 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                     _monitoringEnabled = true;
                     _initialRead = false;
                     KsReturn<bool> res = GetStatus("KingstarStarted", 0);
-                    if (res.ErrorId == KsError.Success)
+                    if (res.ErrorId == KsError.errNoError)
                         KingstarStarted = res.Value;
                     res = GetStatus("PlcStarted", 0);
-                    if (res.ErrorId == KsError.Success)
+                    if (res.ErrorId == KsError.errNoError)
                         PlcStarted = res.Value;
                 }
                 else
@@ -465,28 +465,28 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             // first access after connecting.
             _initialRead = true;
             KsReturn<bool> res = GetStatus("RtxBooted", 0);
-            if (res.ErrorId == KsError.Success)
+            if (res.ErrorId == KsError.errNoError)
                 RtxBooted = res.Value;
             res = GetStatus("LinkedToRtx", 0);
-            if (res.ErrorId == KsError.Success)
+            if (res.ErrorId == KsError.errNoError)
                 LinkedToRtx = res.Value;
             res = GetStatus("RtxStarted", 0);
-            if (res.ErrorId == KsError.Success)
+            if (res.ErrorId == KsError.errNoError)
                 RtxStarted = res.Value;
 
             res = GetStatus("MonitoringEnabled", 0);
             // This is assigned to the field, not the property, so no event is raised and the
             // setter does not do its own refresh.
-            if (res.ErrorId == KsError.Success)
+            if (res.ErrorId == KsError.errNoError)
                 _monitoringEnabled = res.Value;
             KsReturn<String> res2 = GetKingstarVersion();
             _license = res2.Value;
 
             res = GetStatus("PlcSessions", 0);
-            if (res.ErrorId == KsError.Success)
+            if (res.ErrorId == KsError.errNoError)
                 HasPlcClients = res.Value;
             res = GetStatus("RuntimeSessions", 0);
-            if (res.ErrorId == KsError.Success)
+            if (res.ErrorId == KsError.errNoError)
                 HasRuntimeClients = res.Value;
 
             // The started flags are read eagerly only when the getters would expose them or the
@@ -495,10 +495,10 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 LinkedToRtx)
             {
                 res = GetStatus("KingstarStarted", 0);
-                if (res.ErrorId == KsError.Success)
+                if (res.ErrorId == KsError.errNoError)
                     KingstarStarted = res.Value;
                 res = GetStatus("PlcStarted", 0);
-                if (res.ErrorId == KsError.Success)
+                if (res.ErrorId == KsError.errNoError)
                     PlcStarted = res.Value;
             }
         }
@@ -509,13 +509,13 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             // than reported as false.
             if (instanceId < 0)
             {
-                throw new KsException(KsError.ArgumentException);
+                throw new KsException(KsError.errUnexpectedData);
             }
             else
             {
                 KsReturn<bool> ret = GetStatus("KingstarStarted", instanceId);
 
-                if (ret.ErrorId != KsError.Success)
+                if (ret.ErrorId != KsError.errNoError)
                     throw new KsException(ret.ErrorId);
 
                 return ret.Value;
@@ -525,27 +525,27 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
         public void CloseAllRuntimeConnections()
         {
             KsError err = CloseAllRuntimeSessions();
-            if (err != KsError.Success)
+            if (err != KsError.errNoError)
                 throw new KsException(err);
         }
 
         public void CloseAllPlcConnections()
         {
             KsError err = CloseAllPlcSessions();
-            if (err != KsError.Success)
+            if (err != KsError.errNoError)
                 throw new KsException(err);
         }
 
         public void UnloadRtx64()
         {
             KsError err = UnloadRtx();
-            if (err != KsError.Success)
+            if (err != KsError.errNoError)
                 throw new KsException(err);
 
             // The link state is re-read after unloading. If the read fails, the previous cached
             // value is kept.
             KsReturn<bool> ret = GetStatus("LinkedToRtx", 0);
-            if (ret.ErrorId == KsError.Success)
+            if (ret.ErrorId == KsError.errNoError)
                 LinkedToRtx = ret.Value;
         }
 

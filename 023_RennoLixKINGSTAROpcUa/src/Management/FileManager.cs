@@ -92,7 +92,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             // offline.
             if (!_controller.Connected)
             {
-                return resultCreator(KsError.DISCONNECTED);
+                return resultCreator(KsError.errOpcDisconnected);
             }
             IList<NodeId> NodeId = null;
             // Any failure to resolve the browse paths is taken to mean the session is gone, so the
@@ -104,7 +104,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             }
             catch {
                 _controller.Connected = false;
-                return resultCreator(KsError.DISCONNECTED);
+                return resultCreator(KsError.errOpcDisconnected);
             }
 
             IList<object> outputArguments;
@@ -124,32 +124,32 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 // become METHOD_CALL_FAILED below.
                 if (ex.StatusCode == 0x801F0000)
                 {
-                    return resultCreator(KsError.ACCESS_DENIED);
+                    return resultCreator(KsError.errOpcUserAccessDenied);
                 }
                 else if (ex.StatusCode == 0x80B10000)
                 {
-                    return resultCreator(KsError.DISCONNECTED);
+                    return resultCreator(KsError.errOpcDisconnected);
                 }
                 else if (ex.StatusCode == 0x800A0000)
                 {
-                    return resultCreator(KsError.INVALID_INPUT_TYPE);
+                    return resultCreator(KsError.errOpcTimeout);
                 }
                 else if (ex.StatusCode == 0x803E0000)
                 {
-                    return resultCreator(KsError.FILE_NOT_FOUND);
+                    return resultCreator(KsError.errNoFile);
                 }
                 else if (ex.StatusCode == 0x80040000)
                 {
-                    return resultCreator(KsError.FILE_TIMEOUT);
+                    return resultCreator(KsError.errOpcFileInUse);
                 }
                 else
                 {
-                    return resultCreator(KsError.FILE_ACCESS_FAILED);
+                    return resultCreator(KsError.errOpcServiceException);
                 }
             }
             catch
             {
-                return resultCreator(KsError.METHOD_CALL_FAILED);
+                return resultCreator(KsError.errFailed);
             }
 
 
@@ -157,7 +157,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             // is called.
             if (outputArguments == null)
             {
-                return resultCreator(KsError.NULL_RESPONSE);
+                return resultCreator(KsError.errUnexpectedData);
             }
 
             // readOutputs runs outside the try blocks. A cast or index error in an output reader
@@ -179,7 +179,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 },
                 (outputArguments) =>
                 {
-                    return new KsReturn<string>(KsError.OK, (string)outputArguments[0]);
+                    return new KsReturn<string>(KsError.errNoError, (string)outputArguments[0]);
                 },
                 (ksErr) =>
                 {
@@ -201,7 +201,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                         DestinationFolderName
                     };
                 },
-                (outputArguments) => KsError.OK,
+                (outputArguments) => KsError.errNoError,
                 (ksErr) => ksErr
             );
         }
@@ -223,7 +223,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 },
                 (outputArguments) =>
                 {
-                    return new KsReturn<ulong>(KsError.OK, (ulong)outputArguments[0]);
+                    return new KsReturn<ulong>(KsError.errNoError, (ulong)outputArguments[0]);
                 },
                 (ksErr) =>
                 {
@@ -252,7 +252,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                     // For example, count 312 with a 1000-byte buffer yields 312 bytes.
                     byte[] value = new byte[(int)outputArguments[0]];
                     ((byte[])outputArguments[1]).Take((int)outputArguments[0]).ToArray().CopyTo(value, 0);
-                    return new KsReturn<byte[]>(KsError.OK, value);
+                    return new KsReturn<byte[]>(KsError.errNoError, value);
                 },
                 (ksErr) =>
                 {
@@ -278,7 +278,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                         data
                     };
                 },
-                (outputArguments) => KsError.OK,
+                (outputArguments) => KsError.errNoError,
                 (ksErr) => ksErr
             );
         }
@@ -295,7 +295,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                         Handle
                     };
                 },
-                (outputArguments) => KsError.OK,
+                (outputArguments) => KsError.errNoError,
                 (ksErr) => ksErr
             );
         }
@@ -313,7 +313,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                         ReportErrorIfNotExist
                     };
                 },
-                (outputArguments) => KsError.OK,
+                (outputArguments) => KsError.errNoError,
                 (ksErr) => ksErr
             );
         }
@@ -331,7 +331,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                         ReportErrorIfNotExist
                     };
                 },
-                (outputArguments) => KsError.OK,
+                (outputArguments) => KsError.errNoError,
                 (ksErr) => ksErr
             );
         }
@@ -354,7 +354,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                     // output 1 form the hash.
                     byte[] value = new byte[(int)outputArguments[0]];
                     ((byte[])outputArguments[1]).Take((int)outputArguments[0]).ToArray().CopyTo(value, 0);
-                    return new KsReturn<byte[]>(KsError.OK, value);
+                    return new KsReturn<byte[]>(KsError.errNoError, value);
                 },
                 (ksErr) =>
                 {
@@ -377,7 +377,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 },
                 (outputArguments) =>
                 {
-                    return new KsReturn<long>(KsError.OK, (long)outputArguments[0]);
+                    return new KsReturn<long>(KsError.errNoError, (long)outputArguments[0]);
                 },
                 (ksErr) =>
                 {
@@ -417,16 +417,16 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 // The timestamp is read before zipping. This confirms the database exists and
                 // supplies the value stamped onto the local copy at the end.
                 KsReturn<long> timestamp = GetFileLastWriteTimeInt(@"Esi Database\" + Name + @"\Database.esidb");
-                if (timestamp.ErrorId == KsError.FILE_NOT_FOUND)
+                if (timestamp.ErrorId == KsError.errNoFile)
                 {
                     throw new FileNotFoundException("Could not find the database file", "Database.esidb");
                 }
-                else if (timestamp.ErrorId != KsError.OK)
+                else if (timestamp.ErrorId != KsError.errNoError)
                 {
                     throw new KsException(timestamp.ErrorId);
                 }
                 KsReturn<string> outFile = Zip(@"Esi Database\" + Name);
-                if (outFile.ErrorId != KsError.OK)
+                if (outFile.ErrorId != KsError.errNoError)
                 {
                     //We already determined that it is there so there should not be a permissions problem.
                     throw new FileNotFoundException("This database is not on the controller", Name);
@@ -523,7 +523,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 // The controller unpacks the uploaded zip into the database folder. If this fails,
                 // the uploaded zip is left in TMP_FILES_DIR because the delete below is skipped.
                 KsError result = Unzip(RemoteFilePath, RemoteFolder);
-                if (result != KsError.OK)
+                if (result != KsError.errNoError)
                 {
                     throw new KsException(result);
                 }
@@ -541,12 +541,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             return Task.Run(() =>
             {
                 KsReturn<ulong> handle = OpenFile(Name, FileMode.Open);
-                if (handle.ErrorId == KsError.FILE_NOT_FOUND)
+                if (handle.ErrorId == KsError.errNoFile)
                 {
                     //We already determined that it is there so there should not be a permissions problem.
                     throw new FileNotFoundException("This file is not on the controller", Name);
                 }
-                else if (handle.ErrorId != KsError.OK)
+                else if (handle.ErrorId != KsError.errNoError)
                 {
                     throw new KsException(handle.ErrorId);
                 }
@@ -567,7 +567,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                     while (length == 1000)
                     {
                         KsReturn<byte[]> data = ReadFile(handle.Value, 1000);
-                        if (data.ErrorId != KsError.OK)
+                        if (data.ErrorId != KsError.errNoError)
                         {
                             throw new Exception("Failed to read file");
                         }
@@ -602,12 +602,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 // Names are resolved under the controller's "User Files" folder. The controller
                 // creates the zip and returns its path.
                 KsReturn<string> outFile = Zip(@"User Files\" + Name);
-                if (outFile.ErrorId == KsError.FILE_NOT_FOUND)
+                if (outFile.ErrorId == KsError.errNoFile)
                 {
                     //We already determined that the folder is there so there should not be a permissions problem with it.
                     throw new FileNotFoundException("This folder is not on the controller", Name);
                 }
-                else if (outFile.ErrorId != KsError.OK)
+                else if (outFile.ErrorId != KsError.errNoError)
                 {
                     throw new KsException(outFile.ErrorId);
                 }
@@ -689,7 +689,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 DeleteFile(Name, false);
 
                 KsReturn<ulong> handle = OpenFile(Name, FileMode.Create);
-                if (handle.ErrorId != KsError.OK)
+                if (handle.ErrorId != KsError.errNoError)
                 {
                     throw new KsException(handle.ErrorId);
                 }
@@ -707,7 +707,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                         byte[] data = new byte[1000];
                         length = fs.Read(data, 0, 1000);
                         KsError ksErr = WriteFile(handle.Value, data, length);
-                        if (ksErr != KsError.OK)
+                        if (ksErr != KsError.errNoError)
                         {
                             throw new KsException(ksErr);
                         }
@@ -772,12 +772,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
 
             KsReturn<byte[]> serverHash = GetFileHashInt("User Files\\" + Name);
 
-            if (serverHash.ErrorId == KsError.FILE_NOT_FOUND)
+            if (serverHash.ErrorId == KsError.errNoFile)
             {
                 //We already determined that it is there so there should not be a permissions problem.
                 throw new FileNotFoundException("Could not create file on server", Name);
             }
-            else if (serverHash.ErrorId != KsError.OK)
+            else if (serverHash.ErrorId != KsError.errNoError)
             {
                 throw new KsException(serverHash.ErrorId);
             }
@@ -825,12 +825,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
 
             KsReturn<long> serverTime = GetFileLastWriteTimeInt("User Files\\" + Name);
 
-            if (serverTime.ErrorId == KsError.FILE_NOT_FOUND)
+            if (serverTime.ErrorId == KsError.errNoFile)
             {
                 //We already determined that it is there so there should not be a permissions problem.
                 throw new FileNotFoundException("Could not create file on server", Name);
             }
-            else if (serverTime.ErrorId != KsError.OK)
+            else if (serverTime.ErrorId != KsError.errNoError)
             {
                 throw new KsException(serverTime.ErrorId);
             }
@@ -858,12 +858,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             // Names are relative to "User Files", as in the other file methods.
             KsReturn<byte[]> serverHash = GetFileHashInt("User Files\\" + Name);
 
-            if (serverHash.ErrorId == KsError.FILE_NOT_FOUND)
+            if (serverHash.ErrorId == KsError.errNoFile)
             {
                 //We already determined that it is there so there should not be a permissions problem.
                 throw new FileNotFoundException("Could not create file on server", Name);
             }
-            else if (serverHash.ErrorId != KsError.OK)
+            else if (serverHash.ErrorId != KsError.errNoError)
             {
                 throw new KsException(serverHash.ErrorId);
             }
@@ -889,12 +889,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             // The value is returned as raw ticks. Pass it to new DateTime to get a date.
             KsReturn<long> serverTime = GetFileLastWriteTimeInt("User Files\\" + Name);
 
-            if (serverTime.ErrorId == KsError.FILE_NOT_FOUND)
+            if (serverTime.ErrorId == KsError.errNoFile)
             {
                 //We already determined that it is there so there should not be a permissions problem.
                 throw new FileNotFoundException("Could not create file on server", Name);
             }
-            else if (serverTime.ErrorId != KsError.OK)
+            else if (serverTime.ErrorId != KsError.errNoError)
             {
                 throw new KsException(serverTime.ErrorId);
             }
@@ -935,12 +935,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             // "\AutoConfig.dat".
             KsReturn<byte[]> serverHash = GetFileHashInt(@"Esi Database\" + Name + @"\AutoConfig.dat");
 
-            if (serverHash.ErrorId == KsError.FILE_NOT_FOUND)
+            if (serverHash.ErrorId == KsError.errNoFile)
             {
                 //We already determined that it is there so there should not be a permissions problem.
                 throw new FileNotFoundException("Could not create file on server", Name);
             }
-            else if (serverHash.ErrorId != KsError.OK)
+            else if (serverHash.ErrorId != KsError.errNoError)
             {
                 throw new KsException(serverHash.ErrorId);
             }
@@ -978,12 +978,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             // Returns the hash of AutoConfig.dat only, matching what CompareDatabaseHash checks.
             KsReturn<byte[]> serverHash = GetFileHashInt(@"Esi Database\" + Name + @"\AutoConfig.dat");
 
-            if (serverHash.ErrorId == KsError.FILE_NOT_FOUND)
+            if (serverHash.ErrorId == KsError.errNoFile)
             {
                 //We already determined that it is there so there should not be a permissions problem.
                 throw new FileNotFoundException("Could not create file on server", Name);
             }
-            else if (serverHash.ErrorId != KsError.OK)
+            else if (serverHash.ErrorId != KsError.errNoError)
             {
                 throw new KsException(serverHash.ErrorId);
             }
@@ -1016,12 +1016,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
 
             KsReturn<long> serverTime = GetFileLastWriteTimeInt(@"Esi Database\" + Name + @"\Database.esidb");
 
-            if (serverTime.ErrorId == KsError.FILE_NOT_FOUND)
+            if (serverTime.ErrorId == KsError.errNoFile)
             {
                 //We already determined that it is there so there should not be a permissions problem.
                 throw new FileNotFoundException("Could not create file on server", Name);
             }
-            else if (serverTime.ErrorId != KsError.OK)
+            else if (serverTime.ErrorId != KsError.errNoError)
             {
                 throw new KsException(serverTime.ErrorId);
             }
@@ -1048,12 +1048,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             // The value is in DateTime ticks, the same form ReadDatabase passes to new DateTime.
             KsReturn<long> serverTime = GetFileLastWriteTimeInt(@"Esi Database\" + Name + @"\Database.esidb");
 
-            if (serverTime.ErrorId == KsError.FILE_NOT_FOUND)
+            if (serverTime.ErrorId == KsError.errNoFile)
             {
                 //We already determined that it is there so there should not be a permissions problem.
                 throw new FileNotFoundException("Could not create file on server", Name);
             }
-            else if (serverTime.ErrorId != KsError.OK)
+            else if (serverTime.ErrorId != KsError.errNoError)
             {
                 throw new KsException(serverTime.ErrorId);
             }

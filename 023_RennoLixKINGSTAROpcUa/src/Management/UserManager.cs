@@ -69,7 +69,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
         private T LockExecute<T>(string Function, Func<object[]> writeInputs, Func<IList<object>, T> readOutputs, Func<KsError, T> resultCreator)
         {
             if (_controller.Connected == false)
-                return resultCreator(KsError.SERVER_NOT_RESPONDING);
+                return resultCreator(KsError.errOpcDisconnected);
 
             IList<NodeId> functionId = null;
             try
@@ -81,7 +81,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
             catch
             {
                 _controller.Connected = false;
-                return resultCreator(KsError.SERVER_NOT_RESPONDING);
+                return resultCreator(KsError.errOpcDisconnected);
             }
             IList<object> outputArguments;
             try
@@ -98,27 +98,27 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 // becomes SERVER_INTERNAL_ERROR.
                 if (e.StatusCode == 0x801F0000)
                 {
-                    return resultCreator(KsError.PERMISSION_DENIED);
+                    return resultCreator(KsError.errOpcUserAccessDenied);
                 }
                 else if (e.StatusCode == 0x80B10000)
                 {
-                    return resultCreator(KsError.SERVER_NOT_RESPONDING);
+                    return resultCreator(KsError.errOpcDisconnected);
                 }
                 else if (e.StatusCode == 0x800A0000)
                 {
-                    return resultCreator(KsError.INVALID_OPERATION);
+                    return resultCreator(KsError.errOpcTimeout);
                 }
-                return resultCreator(KsError.SERVER_INTERNAL_ERROR);
+                return resultCreator(KsError.errOpcServiceException);
             }
             catch
             {
-                return resultCreator(KsError.CLIENT_INTERNAL_ERROR);
+                return resultCreator(KsError.errFailed);
             }
 
             // A call that returns no output list is reported as an operation failure, not as
             // success.
             if (outputArguments == null)
-                return resultCreator(KsError.CLIENT_OPERATION_FAILED);
+                return resultCreator(KsError.errUnexpectedData);
 
             return readOutputs(outputArguments);
         }
@@ -175,7 +175,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                             users.Add(UserRole.Local);
                     }
 
-                    return new KsReturn<IList<UserRole>>(KsError.NO_ERROR, users);
+                    return new KsReturn<IList<UserRole>>(KsError.errNoError, users);
                 },
                 (ksErr) =>
                 {
@@ -212,7 +212,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 },
                 (outputArguments) =>
                 {
-                    return KsError.NO_ERROR;
+                    return KsError.errNoError;
                 },
                 (ksErr) =>
                 {
@@ -251,7 +251,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 },
                 (outputArguments) =>
                 {
-                    return KsError.NO_ERROR;
+                    return KsError.errNoError;
                 },
                 (ksErr) =>
                 {
@@ -288,7 +288,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
                 (outputArguments) =>
                 {
                     // Output 0 is the enabled flag and output 1 is the password-protected flag.
-                    return new KsReturn<KeyValuePair<bool, bool>>(KsError.NO_ERROR, new KeyValuePair<bool, bool>((bool)outputArguments[0], (bool)outputArguments[1]));
+                    return new KsReturn<KeyValuePair<bool, bool>>(KsError.errNoError, new KeyValuePair<bool, bool>((bool)outputArguments[0], (bool)outputArguments[1]));
                 },
                 (ksErr) =>
                 {
@@ -303,7 +303,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
         public void SetUserEnable(UserRole User, bool Enable)
         {
             var error = SetEnable(User, Enable);
-            if (error != KsError.NO_ERROR)
+            if (error != KsError.errNoError)
                 throw new KsException(error);
         }
         /// <summary>
@@ -314,7 +314,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
         public void SetUserPassword(UserRole User, string Password)
         {
             var error = SetPassword(User, Password);
-            if (error != KsError.NO_ERROR)
+            if (error != KsError.errNoError)
                 throw new KsException(error);
         }
         /// <summary>
@@ -325,7 +325,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
         public bool IsRoleEnabled(UserRole User)
         {
             KsReturn<KeyValuePair<bool, bool>> result = GetAuthentication(User);
-            if (result.ErrorId != KsError.NO_ERROR)
+            if (result.ErrorId != KsError.errNoError)
                 throw new KsException(result.ErrorId);
             // The key of the pair is the enabled flag.
             return result.Value.Key;
@@ -338,7 +338,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
         public bool IsRolePasswordProtected(UserRole User)
         {
             KsReturn<KeyValuePair<bool, bool>> result = GetAuthentication(User);
-            if (result.ErrorId != KsError.NO_ERROR)
+            if (result.ErrorId != KsError.errNoError)
                 throw new KsException(result.ErrorId);
             // The value of the pair is the password-protected flag.
             return result.Value.Value;
@@ -350,7 +350,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
         public IList<UserRole> GetUsers()
         {
             KsReturn<IList<UserRole>> result = GetUserList();
-            if (result.ErrorId != KsError.NO_ERROR)
+            if (result.ErrorId != KsError.errNoError)
                 throw new KsException(result.ErrorId);
             return result.Value;
         }

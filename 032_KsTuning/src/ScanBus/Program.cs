@@ -61,7 +61,7 @@ namespace ScanBus
       }
       catch (KsException kex) {
         // just returns empty list of slaves in case of ERR_ADAPTER_NOT_SUPPORTED or ERR_ADAPTER_ERROR
-        if (kex.Error == KsStatus.ERR_ADAPTER_NOT_SUPPORTED || kex.Error == KsStatus.ERR_ADAPTER_ERROR) {
+        if (kex.Error == KsError.errNicNotFound || kex.Error == KsError.errNoNicSelected) {
           // These adapter errors give a result with empty lists and no exception text.
           return result;
         }

@@ -122,25 +122,25 @@ namespace RennoLix.FENBEVEL.AnalysisConsole
                 {
                     case KsLogDataType.logBool:
                         return BitConverter.ToBoolean(data, field.ByteOffset).ToString();
-                    case KsLogDataType.logChar:
+                    case KsLogDataType.logByte:
                         return ToText(format => data[field.ByteOffset].ToString(format), field, state);
-                    case KsLogDataType.logSChar:
+                    case KsLogDataType.logSInt:
                         return ToText(format => ((sbyte)data[field.ByteOffset]).ToString(format), field, state);
-                    case KsLogDataType.logUShort:
+                    case KsLogDataType.logWord:
                         return ToText(format => BitConverter.ToUInt16(data, field.ByteOffset).ToString(format), field, state);
-                    case KsLogDataType.logShort:
+                    case KsLogDataType.logInt:
                         return ToText(format => BitConverter.ToInt16(data, field.ByteOffset).ToString(format), field, state);
-                    case KsLogDataType.logULong:
+                    case KsLogDataType.logDWord:
                         return ToText(format => BitConverter.ToUInt32(data, field.ByteOffset).ToString(format), field, state);
-                    case KsLogDataType.logLong:
+                    case KsLogDataType.logDInt:
                         return ToText(format => BitConverter.ToInt32(data, field.ByteOffset).ToString(format), field, state);
                     case KsLogDataType.logFloat:
                         // Floating point values ignore the hex print format and always use the
                         // shared decimal format string.
                         return BitConverter.ToSingle(data, field.ByteOffset).ToString(logFormatGetter.DecimalFormatString);
-                    case KsLogDataType.logULongLong:
+                    case KsLogDataType.logLWord:
                         return ToText(format => BitConverter.ToUInt64(data, field.ByteOffset).ToString(format), field, state);
-                    case KsLogDataType.logLongLong:
+                    case KsLogDataType.logLInt:
                         return ToText(format => BitConverter.ToInt64(data, field.ByteOffset).ToString(format), field, state);
                     case KsLogDataType.logDouble:
                         return BitConverter.ToDouble(data, field.ByteOffset).ToString(logFormatGetter.DecimalFormatString);

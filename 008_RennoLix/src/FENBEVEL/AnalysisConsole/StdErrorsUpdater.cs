@@ -39,14 +39,14 @@ namespace RennoLix.FENBEVEL.AnalysisConsole
 
                     break;
                 case DbgMsgType.dbgUser:
-                    if (entry.UserLogSeverity == KsLogSeverity.Fatal)
+                    if (entry.UserLogSeverity == KsLogSeverity.logFatal)
                     {
                         lock (_standardErrorCounter.AccessLock)
                         {
                             _standardErrorCounter.UserFatalErrors.Add(entry.UtcTime);
                         }
                     }
-                    else if (entry.UserLogSeverity == KsLogSeverity.Error)
+                    else if (entry.UserLogSeverity == KsLogSeverity.logError)
                     {
                         lock (_standardErrorCounter.AccessLock)
                         {

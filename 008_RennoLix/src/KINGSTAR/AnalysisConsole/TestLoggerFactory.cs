@@ -82,7 +82,7 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 var entry = EntryParser.GetEntry(_entriesBuffer);
                 entry.UtcTime = time + GetTimeOffset();
                 entry.MessageType = GetMessageType(isError);
-                entry.UserLogSeverity = isError ? KsLogSeverity.LogSevError : KsLogSeverity.LogSevInfo;
+                entry.UserLogSeverity = isError ? KsLogSeverity.logError : KsLogSeverity.logInfo;
                 // _msgCount keeps rising across batches, so every message text is unique.
                 entry.RawMessage = $"{GetRawMessage()}{_msgCount}";
                 entry.UpdateReadonlyProperties();

@@ -118,7 +118,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
         private void updateIsRestartSubsystemNeeded()
         {
             // A subsystem restart need, or a restart need on either network stack, sets the flag.
-            IsRestartSubsystemOrNetworkNeeded = _configSubsystem.RestartNeeded == RestartKind.Subsystem || _network.NALStack.RestartNeeded || _network.TCPIPStack.RestartNeeded;
+            IsRestartSubsystemOrNetworkNeeded = _configSubsystem.RestartNeeded == RestartKind.SUBSYSTEM || _network.NALStack.RestartNeeded || _network.TCPIPStack.RestartNeeded;
         }
 
         public IConfigNetworkInterface CreateNetworkInterface(string name, string driverDllPath, string deviceInstanceID, string pciBusLocation)

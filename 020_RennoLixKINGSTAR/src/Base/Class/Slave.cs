@@ -108,7 +108,7 @@ namespace RennoLix.KINGSTAR.Base.Class
             // Fires only on the rising edge, using the enum's numeric order. ESM_PREOP to
             // ESM_SAFEOP triggers a refresh. Moving within or above ESM_SAFEOP, or dropping back
             // below it, does not.
-            if (previous < EthercatState.ESM_SAFEOP && state >= EthercatState.ESM_SAFEOP)
+            if (previous < EthercatState.ecatSafeOP && state >= EthercatState.ecatSafeOP)
             {
                 // This refresh assigns State again from the device's own answer. If that answer
                 // differs from state, a second PropertyChanged is raised. It also resets
@@ -130,7 +130,7 @@ namespace RennoLix.KINGSTAR.Base.Class
             // passed are the arguments. The cached properties are left unchanged.
             KsError errorId = container.aPI.OverrideSlavePdoConfiguration( Index, InputLength, OutputLength );
 
-            if ( errorId != KsError.noError )
+            if ( errorId != KsError.errNoError )
                 throw new KsException( "OverrideSlavePdoConfiguration", errorId );
         }
 
@@ -158,7 +158,7 @@ namespace RennoLix.KINGSTAR.Base.Class
             // If the query fails, none of the properties below are assigned and no exception is
             // raised.
             KsReturn<SlaveStatus> slaveStatus = container.aPI.GetSlaveById(Index);
-            if (slaveStatus.ErrorId == KsError.noError)
+            if (slaveStatus.ErrorId == KsError.errNoError)
             {
                 Name = slaveStatus.Value.Name;
                 VendorId = slaveStatus.Value.VendorId;
@@ -192,7 +192,7 @@ namespace RennoLix.KINGSTAR.Base.Class
             // Only a failure reported when the request is issued is thrown here. The command's
             // later result is carried by the returned object.
             KsCommandStatus commandStatus = container.aPI.RestartSlave(Index);
-            if (commandStatus.ErrorId != KsError.noError)
+            if (commandStatus.ErrorId != KsError.errNoError)
                 throw new KsException(MethodBase.GetCurrentMethod().Name, commandStatus.ErrorId);
             return new KsCommand(container, commandStatus);
         }
@@ -205,7 +205,7 @@ namespace RennoLix.KINGSTAR.Base.Class
             // No state validation happens locally; any state value is forwarded and only the API's
             // answer decides.
             KsCommandStatus commandStatus = container.aPI.RequestSlaveState(Index, state);
-            if (commandStatus.ErrorId != KsError.noError)
+            if (commandStatus.ErrorId != KsError.errNoError)
             {
                 throw new KsException(MethodBase.GetCurrentMethod().Name, commandStatus.ErrorId);
             }
@@ -303,7 +303,7 @@ namespace RennoLix.KINGSTAR.Base.Class
         public IKsCommand ResetEsc()
         {
             KsCommandStatus commandStatus = container.aPI.ResetSlaveEsc(Index);
-            if (commandStatus.ErrorId != KsError.noError)
+            if (commandStatus.ErrorId != KsError.errNoError)
                 throw new KsException(MethodBase.GetCurrentMethod().Name, commandStatus.ErrorId);
             return new KsCommand(container, commandStatus);
         }
@@ -318,7 +318,7 @@ namespace RennoLix.KINGSTAR.Base.Class
         public IKsCommand ReloadEEprom()
         {
             KsCommandStatus commandStatus = container.aPI.ReloadSlaveEEprom(Index);
-            if (commandStatus.ErrorId != KsError.noError)
+            if (commandStatus.ErrorId != KsError.errNoError)
                 throw new KsException(MethodBase.GetCurrentMethod().Name, commandStatus.ErrorId);
             return new KsCommand(container, commandStatus);
         }
@@ -332,7 +332,7 @@ namespace RennoLix.KINGSTAR.Base.Class
             // The file path is handed to the API unchanged; this method neither opens nor checks
             // it.
             KsCommandStatus commandStatus = container.aPI.ReadAllSlaveEEprom(Index, file);
-            if (commandStatus.ErrorId != KsError.noError)
+            if (commandStatus.ErrorId != KsError.errNoError)
                 throw new KsException(MethodBase.GetCurrentMethod().Name, commandStatus.ErrorId);
             return new KsCommand(container, commandStatus);
         }
@@ -345,7 +345,7 @@ namespace RennoLix.KINGSTAR.Base.Class
         public IKsCommand WriteAllEEprom(string file)
         {
             KsCommandStatus commandStatus = container.aPI.WriteAllSlaveEEprom(Index, file);
-            if (commandStatus.ErrorId != KsError.noError)
+            if (commandStatus.ErrorId != KsError.errNoError)
                 throw new KsException(MethodBase.GetCurrentMethod().Name, commandStatus.ErrorId);
             return new KsCommand(container, commandStatus);
         }

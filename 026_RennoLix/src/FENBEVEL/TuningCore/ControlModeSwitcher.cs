@@ -113,7 +113,7 @@ namespace RennoLix.FENBEVEL.TuningCore {
 			catch (KsException ex) {
 				// A license shortage ends the attempt at once, because cycling power would not
 				// free a license.
-				if (ex.Error == KsError.Kserror_NotEnoughLicenseForAllAxes) {
+				if (ex.Error == KsError.errNoLicense) {
 					_kMessageBoxService.ShowDialogue(string.Format(LAN.ALL_AXIS_LICENSE_USED, _licenseStore.CurrentLicenses.MaxMotionAxisCount));
 					return false;
 				}

@@ -18,7 +18,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         /// device kind; an attribute with no states lists none, so the function is not offered for
         /// that device kind.
         /// </summary>
-        [MotionAxisStates(EthercatState.Op, EthercatState.SafeOp, EthercatState.Bootstrap, EthercatState.Preop, EthercatState.Init, EthercatState.Offline)]
+        [MotionAxisStates(EthercatState.ecatOP, EthercatState.ecatSafeOP, EthercatState.ecatBoot, EthercatState.ecatPreOP, EthercatState.ecatInit, EthercatState.ecatOffline)]
         [ManualAxisStates]
         [IoDeviceStates]
         Config = 0, // for Axes: Op, SafeOp, Bootstrap, Preop, Init, Offline\\ for IoDevices: All
@@ -27,7 +27,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         /// Testing is offered only for motion axes in Op; manual axes and I/O devices list no
         /// states, so they never get it.
         /// </summary>
-        [MotionAxisStates(EthercatState.Op)]
+        [MotionAxisStates(EthercatState.ecatOP)]
         [ManualAxisStates]
         [IoDeviceStates]
         Testing = 1,
@@ -36,24 +36,24 @@ namespace RennoLix.FENBEVEL.TuningCore
         /// Axes need Op for input and output, while I/O devices may use it in any state, including
         /// Offline.
         /// </summary>
-        [MotionAxisStates(EthercatState.Op)]
-        [ManualAxisStates(EthercatState.Op)]
-        [IoDeviceStates(EthercatState.Op, EthercatState.SafeOp, EthercatState.Bootstrap, EthercatState.Preop, EthercatState.Init, EthercatState.Offline)]
+        [MotionAxisStates(EthercatState.ecatOP)]
+        [ManualAxisStates(EthercatState.ecatOP)]
+        [IoDeviceStates(EthercatState.ecatOP, EthercatState.ecatSafeOP, EthercatState.ecatBoot, EthercatState.ecatPreOP, EthercatState.ecatInit, EthercatState.ecatOffline)]
         InputOutput = 2, // for Axes: Op\\ for IoDevices: All
 
         /// <summary>
         /// SDO access is listed for every state on every device kind, so it is the one function
         /// reachable from Offline for all of them.
         /// </summary>
-        [MotionAxisStates(EthercatState.Op, EthercatState.SafeOp, EthercatState.Bootstrap, EthercatState.Preop, EthercatState.Init, EthercatState.Offline)]
-        [ManualAxisStates(EthercatState.Op, EthercatState.SafeOp, EthercatState.Bootstrap, EthercatState.Preop, EthercatState.Init, EthercatState.Offline)]
-        [IoDeviceStates(EthercatState.Op, EthercatState.SafeOp, EthercatState.Bootstrap, EthercatState.Preop, EthercatState.Init, EthercatState.Offline)]
+        [MotionAxisStates(EthercatState.ecatOP, EthercatState.ecatSafeOP, EthercatState.ecatBoot, EthercatState.ecatPreOP, EthercatState.ecatInit, EthercatState.ecatOffline)]
+        [ManualAxisStates(EthercatState.ecatOP, EthercatState.ecatSafeOP, EthercatState.ecatBoot, EthercatState.ecatPreOP, EthercatState.ecatInit, EthercatState.ecatOffline)]
+        [IoDeviceStates(EthercatState.ecatOP, EthercatState.ecatSafeOP, EthercatState.ecatBoot, EthercatState.ecatPreOP, EthercatState.ecatInit, EthercatState.ecatOffline)]
         SDO = 3, // all
 
         /// <summary>
         /// Tuning is listed only for motion axes in Op, the same set as Testing.
         /// </summary>
-        [MotionAxisStates(EthercatState.Op)]
+        [MotionAxisStates(EthercatState.ecatOP)]
         [ManualAxisStates]
         [IoDeviceStates]
         Tuning = 4, // for Axes: Op

@@ -72,7 +72,7 @@ public abstract class ModuleModel : PropertyChangedBase, IModuleModel
             Module = module;
 
             // A module without a slave is treated as Op, so it counts as online.
-            SlaveState = Module.Slave == null ? ks.EthercatState.Op : Module.Slave.State;
+            SlaveState = Module.Slave == null ? ks.EthercatState.ecatOP : Module.Slave.State;
 
             // Subscribe after the state is read so the first Slave or State change is the only one
             // that updates SlaveState.
@@ -144,9 +144,9 @@ public abstract class ModuleModel : PropertyChangedBase, IModuleModel
         {
             get
             {
-                return (SlaveState == ks.EthercatState.Op ||
-                        SlaveState == ks.EthercatState.SafeOp ||
-                        SlaveState == ks.EthercatState.PreOp);
+                return (SlaveState == ks.EthercatState.ecatOP ||
+                        SlaveState == ks.EthercatState.ecatSafeOP ||
+                        SlaveState == ks.EthercatState.ecatPreOP);
             }
         }
 
@@ -159,15 +159,15 @@ public abstract class ModuleModel : PropertyChangedBase, IModuleModel
         {
             get
             {
-                return (SlaveState == ks.EthercatState.Op ||
-                        SlaveState == ks.EthercatState.SafeOp ||
-                        SlaveState == ks.EthercatState.PreOp);
+                return (SlaveState == ks.EthercatState.ecatOP ||
+                        SlaveState == ks.EthercatState.ecatSafeOP ||
+                        SlaveState == ks.EthercatState.ecatPreOP);
             }
         }
 
         public bool IsOp
         {
-            get { return (SlaveState == ks.EthercatState.Op); }
+            get { return (SlaveState == ks.EthercatState.ecatOP); }
         }
 
         /// <summary>
@@ -177,8 +177,8 @@ public abstract class ModuleModel : PropertyChangedBase, IModuleModel
         {
             get
             {
-                return (SlaveState == ks.EthercatState.Op ||
-                        SlaveState == ks.EthercatState.Boot);
+                return (SlaveState == ks.EthercatState.ecatOP ||
+                        SlaveState == ks.EthercatState.ecatBoot);
             }
         }
 

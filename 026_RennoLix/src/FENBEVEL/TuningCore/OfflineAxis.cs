@@ -203,7 +203,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             PosToVelRatio = 1;
             Unit = new UnitConversion();
             ControlMode = McControlMode.CYCLIC_POSITION;
-            Direction = McDirection.POSITIVE;
+            Direction = McDirection.mcPositiveDirection;
             SecondEncoder = new UnitConversion();
             MotionProfile = McProfileSettings.Default(131072);
             Override = new McOverride();

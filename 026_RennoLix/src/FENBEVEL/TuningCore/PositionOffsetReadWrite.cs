@@ -37,7 +37,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             // hardware identity to save, so the whole save is refused before anything is written.
             foreach (var axisCamp in axes)
             {
-                if (axisCamp.Module.SlaveState == EthercatState.None && !axisCamp.ModuleConfig.Simulation.ConfigValue 
+                if (axisCamp.Module.SlaveState == EthercatState.ecatOffline && !axisCamp.ModuleConfig.Simulation.ConfigValue 
                     && axisCamp.ModuleConfig.SlaveId.ConfigValue < 0)
                 {
                     throw new InvalidOperationException(KsLanguage.LAN.AXES_NEED_ETHERCAT_CONNECTION_INFO);
@@ -72,7 +72,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 {
                     // Only OP or None are allowed; a transitional EtherCAT state would give
                     // neither a reliable live position nor a settled config.
-                    if (axis.Module.SlaveState != EthercatState.Op && axis.Module.SlaveState != EthercatState.None)
+                    if (axis.Module.SlaveState != EthercatState.ecatOP && axis.Module.SlaveState != EthercatState.ecatOffline)
                     {
                         throw new InvalidOperationException(KsLanguage.LAN.POSITION_OFFSET_AXIS_STATE_REQUIREMENT);
                     }
@@ -133,7 +133,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 var matchingAxis = _modules.Axes.FirstOrDefault(a => a.Index == data.AxisIndex) 
                     ?? throw new InvalidOperationException(String.Format(KsLanguage.LAN.AXIS_WITH_INDEX_NOT_FOUND_IN_PROJECT, data.AxisIndex));
                 
-                if (matchingAxis.Module.SlaveState != EthercatState.Op && matchingAxis.Module.SlaveState != EthercatState.None)
+                if (matchingAxis.Module.SlaveState != EthercatState.ecatOP && matchingAxis.Module.SlaveState != EthercatState.ecatOffline)
                 {
                     throw new InvalidOperationException(KsLanguage.LAN.POSITION_OFFSET_AXIS_STATE_REQUIREMENT);
                 }

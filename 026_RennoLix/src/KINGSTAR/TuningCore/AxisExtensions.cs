@@ -60,7 +60,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         public static async Task Halt(this IAxisModel axis, IWindow mainWindow)
         {
             _logger.Info("Halt start");
-            axis.Halt(DefaultMotionParameters.GetDefaultDeceleration(axis), DefaultMotionParameters.GetDefaultJerk(axis), McBufferMode.Aborting);
+            axis.Halt(DefaultMotionParameters.GetDefaultDeceleration(axis), DefaultMotionParameters.GetDefaultJerk(axis), McBufferMode.mcAborting);
             await WaitForStop(axis, true, mainWindow);
         }
 

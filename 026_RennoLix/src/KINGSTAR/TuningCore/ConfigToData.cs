@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using RennoLix.KINGSTAR.Class;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.TuningCore
 {

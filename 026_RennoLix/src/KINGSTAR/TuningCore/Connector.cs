@@ -143,7 +143,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 try
                 {
-                    await _subsystemInfo.RequestState(EthercatState.EthercatStateOperational).WaitAsync();
+                    await _subsystemInfo.RequestState(EthercatState.ecatOP).WaitAsync();
                 }
                 catch (KsException kex)
                 {
@@ -158,7 +158,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
                 // Success is judged by the resulting state, so a failed or timed-out request
                 // returns false after its error has been shown.
-                return _subsystemInfo.State == EthercatState.EthercatStateOperational;
+                return _subsystemInfo.State == EthercatState.ecatOP;
             }
         }
 

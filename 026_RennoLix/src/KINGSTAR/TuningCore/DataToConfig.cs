@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using RennoLix.KINGSTAR.Class;
 using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base.Class;
 using IKMessageBoxService = RennoLix.KINGSTAR.AppCore.IKMessageBoxService;
 
 namespace RennoLix.KINGSTAR.TuningCore

@@ -42,7 +42,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             var soErrors = await ChangeStateAndRunCommands("SO", moduleConfigs);
             // A final push to Operational covers slaves whose modules have no init commands and
             // were untouched by the phases above.
-            var operationalErrors = await ChangeStateConcurrently(moduleConfigs, EthercatState.Operational);//to be sure all is operational at the end
+            var operationalErrors = await ChangeStateConcurrently(moduleConfigs, EthercatState.ecatOP);//to be sure all is operational at the end
 
             var allErrors = ipErrors.Concat(psErrors).Concat(soErrors).Concat(operationalErrors);
             // Returns an empty string when everything succeeded; callers treat empty as no error.
@@ -63,16 +63,16 @@ namespace RennoLix.KINGSTAR.TuningCore
             switch (targetTransition)
             {
                 case "IP":
-                    targetState = EthercatState.PreOperational;
+                    targetState = EthercatState.ecatPreOP;
                     postState = null;
                     break;
                 case "PS":
-                    targetState = EthercatState.PreOperational;
-                    postState = EthercatState.SafeOperational;
+                    targetState = EthercatState.ecatPreOP;
+                    postState = EthercatState.ecatSafeOP;
                     break;
                 case "SO":
-                    targetState = EthercatState.SafeOperational;
-                    postState = EthercatState.Operational;
+                    targetState = EthercatState.ecatSafeOP;
+                    postState = EthercatState.ecatOP;
                     break;
                 default:
                     // Only "IP", "PS" and "SO" are valid transitions.

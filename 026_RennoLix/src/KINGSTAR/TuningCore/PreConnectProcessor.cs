@@ -37,7 +37,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             // With no EtherCAT state at all there is nothing to connect to, so the error is shown
             // before a backup is made or licences are checked.
-            if (_subsystemInfo.State == EthercatState.EthercatStateNone)
+            if (_subsystemInfo.State == EthercatState.ecatOffline)
             {
                 _kMessageBoxService.ShowDialogue(LAN.ERROR+". EtherCAT state: "+TranslationHelper.ToTranslation(_subsystemInfo.State));
                 return (MasterEcatConnectionType.None, null);
@@ -53,7 +53,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             }
 
             // Init needs a full start; any other state only needs a request to operational.
-            return _subsystemInfo.State == EthercatState.EthercatStateInit
+            return _subsystemInfo.State == EthercatState.ecatInit
                 ? (MasterEcatConnectionType.StartEtherCAT, backup)
                 : (MasterEcatConnectionType.RequestStateToOp, backup);
         }

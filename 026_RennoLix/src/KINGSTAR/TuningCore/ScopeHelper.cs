@@ -13,7 +13,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         private static readonly List<KsLogVariable> _logVariables = new List<KsLogVariable>
         {
             KsLogVariable.MasterState,
-            KsLogVariable.ActualPosition,
+            KsLogVariable.logActualPosition,
             KsLogVariable.MotorCurrent,
             KsLogVariable.TargetPosition,
             KsLogVariable.ErrorCode,

@@ -682,7 +682,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 // it happens when user selected Object Address from dialog box but saved it in this way.
                 this.CurrentValue = "";
                 this.IsCurrentValueReadFailed = true;
-                return new SdoReadResult(KsError.EC_SUCCESS);
+                return new SdoReadResult(KsError.errNoError);
             }
             try
             {
@@ -780,7 +780,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 SetCurrentValueToReadFailed();
                 return new SdoReadResult(ex.ToString());
             }
-            return new SdoReadResult(KsError.EC_SUCCESS);
+            return new SdoReadResult(KsError.errNoError);
         }
 
         /// <summary>

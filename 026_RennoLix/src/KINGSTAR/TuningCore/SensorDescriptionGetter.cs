@@ -71,7 +71,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // The live value appears only when the module exists and is in EtherCAT OPERATION
             // state. For axis modules, AxisInput on the subsystem must also be enabled. Otherwise
             // nothing is added.
-            if (sensorModule == null || !_subsystemInfo.AxisInput && sensorModule.ModuleType == ModuleType.Axis || sensorModule.Module.SlaveState != EthercatState.OPERATION)
+            if (sensorModule == null || !_subsystemInfo.AxisInput && sensorModule.ModuleType == ModuleType.Axis || sensorModule.Module.SlaveState != EthercatState.ecatOP)
                 value = "";
             else
                 value = " (" + LAN.CURRENT_VALUE + " " + sensorModule.Module.ReadDigitalInput(bitOffset) + ")";

@@ -5,6 +5,7 @@ using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Class;
 using log4net;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.TuningCore
 {

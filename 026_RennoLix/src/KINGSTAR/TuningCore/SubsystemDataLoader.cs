@@ -39,13 +39,13 @@ namespace RennoLix.KINGSTAR.TuningCore
             }
             catch (Exception e)
             {
-                throw new KsException( KsError.ErrTuningProjectFileLoadFail, e );
+                throw new KsException( KsError.errNoFile, e );
             }
             // Only the major number must match the product version. For example, a 4.1 project
             // loads under 4.5.5.5326, but a 3.x project is rejected.
             if ( loadedVersion.Major != Version.Parse( VersionInternal.ProductVersion.VERSION ).Major )
             {
-                throw new KsException( KsError.ErrTuningProjectNotSupportedVersion );
+                throw new KsException( KsError.errFileVersionNotSupported );
             }
 
             var serializer = new XmlSerializer( typeof( SubsystemData ) );
@@ -79,7 +79,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 }
                 catch (Exception e)
                 {
-                    throw new KsException( KsError.ErrTuningProjectFileLoadFail, e );
+                    throw new KsException( KsError.errNoFile, e );
                 }
             }
         }

@@ -105,7 +105,7 @@ namespace RennoLix.FENBEVEL.Scope
                 var channel = Locator.ChannelsOwner.Channels[i];
                 channel.LogType = LogType.Axis;
                 channel.Variable = KsLogVariable.AxisVcmdSetOut;
-                channel.LogDataType = KsLogDataType.Float64;
+                channel.LogDataType = KsLogDataType.logDouble;
                 channel.IoOffset = 0;
                 // The overall channel index i is passed, not a per-type counter, so the value is
                 // distinct across all four blocks.
@@ -127,7 +127,7 @@ namespace RennoLix.FENBEVEL.Scope
                 var channel = Locator.ChannelsOwner.Channels[i];
                 channel.LogType = LogType.IO;
                 channel.Variable = KsLogVariable.Touchpanel;
-                channel.LogDataType = KsLogDataType.Int32;
+                channel.LogDataType = KsLogDataType.logDInt;
                 channel.IoOffset = 0;
                 channel.SlaveInfo = new SlaveInfo(i, true, new SlaveStatus()
                 {
@@ -145,7 +145,7 @@ namespace RennoLix.FENBEVEL.Scope
                 var channel = Locator.ChannelsOwner.Channels[i];
                 channel.LogType = LogType.IO;
                 channel.Variable = KsLogVariable.Touchpanel;
-                channel.LogDataType = KsLogDataType.Uint8;
+                channel.LogDataType = KsLogDataType.logByte;
                 channel.IoOffset = 0;
                 channel.SlaveInfo = new SlaveInfo(i, true, new SlaveStatus()
                 {
@@ -163,7 +163,7 @@ namespace RennoLix.FENBEVEL.Scope
                 var channel = Locator.ChannelsOwner.Channels[i];
                 channel.LogType = LogType.IO;
                 channel.Variable = KsLogVariable.Touchpanel;
-                channel.LogDataType = KsLogDataType.Bool;
+                channel.LogDataType = KsLogDataType.logBool;
                 channel.IoOffset = 0;
                 channel.SlaveInfo = new SlaveInfo(i, true, new SlaveStatus()
                 {

@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.AppCore
+namespace RennoLix.KINGSTAR.AppCore
 {
     /// <summary>
     /// Tells axis devices apart from input/output devices.

@@ -1,6 +1,6 @@
 using KsLanguage;
 
-namespace RennoLix.FENBEVEL.AppCore
+namespace RennoLix.KINGSTAR.AppCore
 {
     public static class TestUtils
     {

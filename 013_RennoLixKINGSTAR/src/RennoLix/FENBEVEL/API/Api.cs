@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using RennoLix.RTX64.RTAPI.IO;
 using RennoLix.RTX64.RTAPI.Threading;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.FENBEVEL.API
 {
@@ -44,7 +46,7 @@ namespace RennoLix.FENBEVEL.API
 					// input for force calls and output for reads. Every field is a 4-byte
 					// little-endian integer except where noted.
 					Byte[] Inbytes = new byte[this.APISMemSize];
-					bytes = BitConverter.GetBytes((int)InterLink.READ_OUTPUT_DWORD);
+					bytes = BitConverter.GetBytes((int)KsFunctions.fctReadOutputDWord);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					// Zeroing the whole block first means fields this command leaves unset read as
 					// 0 and not as values left over from the previous command. This is why only
@@ -129,7 +131,7 @@ namespace RennoLix.FENBEVEL.API
 					// 0.
 					if (Value) Val = 1;
 
-					bytes = BitConverter.GetBytes((int)InterLink.FORCE_INPUT_BIT);
+					bytes = BitConverter.GetBytes((int)KsFunctions.fctForceInputBit);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(Inbytes, 0, this.APISMemSize);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -192,7 +194,7 @@ namespace RennoLix.FENBEVEL.API
 					Byte[] bytes;
 					Byte[] Inbytes = new byte[this.APISMemSize];
 
-					bytes = BitConverter.GetBytes((int)InterLink.FORCE_INPUT_BYTE);
+					bytes = BitConverter.GetBytes((int)KsFunctions.fctForceInputByte);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(Inbytes, 0, this.APISMemSize);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -261,7 +263,7 @@ namespace RennoLix.FENBEVEL.API
 					Byte[] bytes;
 					Byte[] Inbytes = new byte[this.APISMemSize];
 
-					bytes = BitConverter.GetBytes((int)InterLink.FORCE_INPUT_WORD);
+					bytes = BitConverter.GetBytes((int)KsFunctions.fctForceInputWord);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(Inbytes, 0, this.APISMemSize);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -329,7 +331,7 @@ namespace RennoLix.FENBEVEL.API
 					Byte[] bytes;
 					Byte[] Inbytes = new byte[this.APISMemSize];
 
-					bytes = BitConverter.GetBytes((int)InterLink.FORCE_INPUT_DWORD);
+					bytes = BitConverter.GetBytes((int)KsFunctions.fctForceInputDWord);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(Inbytes, 0, this.APISMemSize);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -394,7 +396,7 @@ namespace RennoLix.FENBEVEL.API
 					Byte[] bytes;
 					Byte[] Inbytes = new byte[this.APISMemSize];
 
-					bytes = BitConverter.GetBytes((int)InterLink.READ_INPUT_BIT);
+					bytes = BitConverter.GetBytes((int)KsFunctions.fctReadInputBit);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(Inbytes, 0, this.APISMemSize);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -466,7 +468,7 @@ namespace RennoLix.FENBEVEL.API
 					Byte[] bytes;
 					Byte[] Inbytes = new byte[this.APISMemSize];
 
-					bytes = BitConverter.GetBytes((int)InterLink.READ_INPUT_BYTE);
+					bytes = BitConverter.GetBytes((int)KsFunctions.fctReadInputByte);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(Inbytes, 0, this.APISMemSize);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -531,7 +533,7 @@ namespace RennoLix.FENBEVEL.API
 					Byte[] bytes;
 					Byte[] Inbytes = new byte[this.APISMemSize];
 
-					bytes = BitConverter.GetBytes((int)InterLink.READ_INPUT_WORD);
+					bytes = BitConverter.GetBytes((int)KsFunctions.fctReadInputWord);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(Inbytes, 0, this.APISMemSize);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -596,7 +598,7 @@ namespace RennoLix.FENBEVEL.API
 					Byte[] bytes;
 					Byte[] Inbytes = new byte[this.APISMemSize];
 
-					bytes = BitConverter.GetBytes((int)InterLink.READ_INPUT_DWORD);
+					bytes = BitConverter.GetBytes((int)KsFunctions.fctReadInputDWord);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					CmdMemory.Write(Inbytes, 0, this.APISMemSize);
 					CmdMemory.Seek(0, SeekOrigin.Begin);

@@ -26,7 +26,7 @@ namespace RennoLix.KINGSTAR.Local.Class
             {
                 if (command.Active) return LogStatus.Logging;
 
-                if (command.Busy) return LogStatus.Idle;
+                if (command.Busy) return LogStatus.WaitingForTrigger;
 
                 if (command.CommandAborted) return LogStatus.Aborted;
 

@@ -46,7 +46,7 @@ namespace RennoLix.KINGSTAR.Local.Class
             aPI = new Api.Api();
             motion = new Api.Motion(aPI as Api.Api);
             KsError ret = (aPI as Api.Api).Create(instance, idealProcessor);
-            if (ret != KsError.KSE_Success)
+            if (ret != KsError.errNoError)
             {
                 throw new KsException("Create", ret);
             }
@@ -58,8 +58,8 @@ namespace RennoLix.KINGSTAR.Local.Class
             {
                 if (info.featureName.ToLower() == "rtx64")
                 {
-                    if (info.status == RT_FEATURE_LICENSE_STATUS.RtState_Installed ||
-                        info.status == RT_FEATURE_LICENSE_STATUS.RtState_Tampered)
+                    if (info.status == RT_FEATURE_LICENSE_STATUS.RT_FEATURE_VALID ||
+                        info.status == RT_FEATURE_LICENSE_STATUS.RT_FEATURE_TAMPERED)
                     {
                         CustomerId = info.options.RtCustomerId;
                     }
@@ -269,9 +269,9 @@ namespace RennoLix.KINGSTAR.Local.Class
 
         public override ILogCommand Log(KsLogChannel[] Channels, int TriggerChannel, double TriggerValue, KsLogTriggerType TriggerType, double Duration)
         {
-            if (!aPI.SubsystemIsRunning().Value) throw new KsException("Subsystem not running", KsError.KSE_SubsystemNotRunning);
+            if (!aPI.SubsystemIsRunning().Value) throw new KsException("Subsystem not running", KsError.errSubsystemNotRunning);
             KsCommandStatus<int> ret = aPI.Log(Channels, TriggerChannel, TriggerValue, TriggerType, Duration);
-            if (ret.ErrorId != KsError.KSE_Success) throw new KsException("Logging failed", ret.ErrorId);
+            if (ret.ErrorId != KsError.errNoError) throw new KsException("Logging failed", ret.ErrorId);
             return new LogCommand(new KsCommand(this, ret), LogMemory, Channels, ret.Value, (int)(Duration / Cycle), (int)(Cycle * 10000000));
         }
     }

@@ -1,7 +1,0 @@
-namespace RennoLix.KINGSTAR.API
-{
-    /// <summary>
-    /// Called with the id of the slave that sent the message.
-    /// </summary>
-    public delegate void MailboxCallback(int SlaveId, IMailboxMessage Message);
-}

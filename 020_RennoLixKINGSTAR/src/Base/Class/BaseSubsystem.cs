@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base.Api;
+
+namespace RennoLix.KINGSTAR.Base.Class
+{
+    /// <summary>
+    /// What the local, remote and K4 subsystems share: the settings handed to the runtime at a
+    /// start, the commands in progress and the tick that refreshes them, the subsystem state and
+    /// its slaves. A derived class creates aPI and motion and reads its project file.
+    /// </summary>
+    public abstract class BaseSubsystem : INotifyPropertyChanged
+    {
+        internal IApi aPI;
+        internal IMotion motion;
+        internal readonly object tickLock = new object();
+        private readonly List<KsCommand> commands = new List<KsCommand>();
+        private readonly List<ISlave> slaves = new List<ISlave>();
+        internal readonly List<IAxis> axes = new List<IAxis>();
+        internal readonly List<IIoModule> galvoDor = new List<IIoModule>();
+
+        protected bool _initialized;
+        protected bool _initializing = true;
+        protected int _instance;
+        protected int _idealProcessor;
+        protected int _updateInterval;
+        protected int MailboxReadIndex;
+        protected bool isRunningTickActionLoop;
+        protected CancellationTokenSource cancelTickAction = new CancellationTokenSource();
+
+        protected BaseSubsystem(string configurationFile, int idealProcessor, int instance, int updateInterval)
+        {
+            _idealProcessor = idealProcessor;
+            _instance = instance;
+            _updateInterval = updateInterval;
+            ConfigurationFile = configurationFile;
+            Axes = new ReadOnlyCollection<IAxis>(axes);
+            GalvoDor = new ReadOnlyCollection<IIoModule>(galvoDor);
+            Slaves = new ReadOnlyCollection<ISlave>(slaves);
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        #region Settings applied to the runtime before a start
+        public double Cycle { get; set; } = 0.001;
+        public bool ServerLog { get; set; }
+        public bool AutoRestart { get; set; }
+        public bool AutoRepair { get; set; }
+        public bool Dc { get; set; }
+        public bool DcCheck { get; set; }
+        public bool DcMasterShift { get; set; }
+        public int DcReference { get; set; }
+        public bool Redundancy { get; set; }
+        public bool HotConnect { get; set; }
+        public KsAccessMode Access { get; set; }
+        public bool AxisInput { get; set; }
+        public bool AxisOutput { get; set; }
+        public bool SecondEncoder { get; set; }
+        public bool ActualVelocity { get; set; }
+        public bool ActualTorque { get; set; }
+        public bool ActualCurrent { get; set; }
+        public bool FollowingError { get; set; }
+        public bool TorqueOffset { get; set; }
+        public bool SynchronizedControlMode { get; set; }
+        public bool TouchProbe { get; set; }
+        public IList<AxisConfiguration> ConfiguredAxes { get; set; } = new List<AxisConfiguration>();
+        public IList<IoConfiguration> ConfiguredGalvodor { get; set; } = new List<IoConfiguration>();
+        public string ConfigurationFile { get; protected set; }
+        #endregion
+
+        public int CustomerId { get; protected set; }
+        public bool Initialized => _initialized;
+        public EthercatState State { get; private set; } = EthercatState.ecatOffline;
+        public bool Started => State != EthercatState.ecatOffline && State != EthercatState.ecatUnknown;
+        public ReadOnlyCollection<IAxis> Axes { get; }
+        public ReadOnlyCollection<IIoModule> GalvoDor { get; }
+        public ReadOnlyCollection<ISlave> Slaves { get; }
+
+        public bool Alias
+        {
+            get => aPI.GetAliasesStatus().Value;
+            set => Check("EnableAliases", aPI.EnableAliases(value));
+        }
+
+        internal abstract bool IsConnected();
+
+        protected abstract void CheckMailbox();
+
+        protected abstract void LoadConfiguration(string configurationFile);
+
+        public abstract ILogCommand Log(KsLogChannel[] Channels, int TriggerChannel, double TriggerValue, KsLogTriggerType TriggerType, double Duration);
+
+        private static void Check(string command, KsError error)
+        {
+            if (error != KsError.errNoError)
+                throw new KsException(command, error);
+        }
+
+        /// <summary>Reads the project file, when one is given, into the settings a start hands to the runtime.</summary>
+        protected void LoadAndSetConfiguration(string configurationFile)
+        {
+            if (configurationFile != null)
+                LoadConfiguration(configurationFile);
+        }
+
+        /// <summary>The end of a derived constructor: the project file, then the tick.</summary>
+        protected void FinalizeCreator(string configurationFile)
+        {
+            LoadAndSetConfiguration(configurationFile);
+            StartTickActionLoop();
+        }
+
+        private void ApplyConfiguration()
+        {
+            Check("SetCycleTime", aPI.SetCycleTime(Cycle));
+            Check("EnableServerLog", aPI.EnableServerLog(ServerLog));
+            Check("EnableAutoRestart", aPI.EnableAutoRestart(AutoRestart));
+            Check("EnableAutoRepair", aPI.EnableAutoRepair(AutoRepair));
+            Check("ConfigureDc", aPI.ConfigureDc(Dc, DcCheck, DcMasterShift, DcReference));
+            Check("EnableRedundancy", aPI.EnableRedundancy(Redundancy));
+            Check("EnableHotConnect", aPI.EnableHotConnect(HotConnect));
+            Check("SetAxisAccessMode", aPI.SetAxisAccessMode(Access));
+            Check("EnableAxisInput", aPI.EnableAxisInput(AxisInput));
+            Check("EnableAxisOutput", aPI.EnableAxisOutput(AxisOutput));
+            Check("EnableSecondEncoder", aPI.EnableSecondEncoder(SecondEncoder));
+            Check("EnableActualVelocity", aPI.EnableActualVelocity(ActualVelocity));
+            Check("EnableActualTorque", aPI.EnableActualTorque(ActualTorque));
+            Check("EnableActualCurrent", aPI.EnableActualCurrent(ActualCurrent));
+            Check("EnableFollowingError", aPI.EnableFollowingError(FollowingError));
+            Check("EnableTorqueOffset", aPI.EnableTorqueOffset(TorqueOffset));
+            Check("EnableSynchronizedControlMode", aPI.EnableSynchronizedControlMode(SynchronizedControlMode));
+            Check("EnableTouchProbe", aPI.EnableTouchProbe(TouchProbe));
+            // The axes and I/O modules go to the runtime only when a project configured them; without
+            // one the runtime keeps what it found on the bus.
+            if (ConfiguredAxes.Count > 0)
+                Check("SetConfiguredAxesCount", aPI.SetConfiguredAxesCount(ConfiguredAxes.Count));
+            for (int i = 0; i < ConfiguredAxes.Count; i++)
+            {
+                AxisConfiguration axis = ConfiguredAxes[i];
+                AxisDetails details = new AxisDetails { Resolution = axis.Resolution };
+                details.Status.Name = axis.Name;
+                details.Status.VendorId = axis.VendorId;
+                details.Status.ProductCode = axis.ProductCode;
+                details.Status.RevisionNumber = axis.RevisionNumber;
+                Check("ConfigureAxis", aPI.ConfigureAxis(i, details));
+            }
+            if (ConfiguredGalvodor.Count > 0)
+                Check("SetConfiguredIoCount", aPI.SetConfiguredIoCount(ConfiguredGalvodor.Count));
+            for (int i = 0; i < ConfiguredGalvodor.Count; i++)
+            {
+                IoConfiguration io = ConfiguredGalvodor[i];
+                Check("ConfigureIo", aPI.ConfigureIo(i, new SlaveStatus
+                {
+                    Name = io.Name,
+                    VendorId = io.VendorId,
+                    ProductCode = io.ProductCode,
+                    RevisionNumber = io.RevisionNumber,
+                    InputLength = io.InputLength,
+                    OutputLength = io.OutputLength
+                }));
+            }
+        }
+
+        public IKsCommand Start()
+        {
+            ApplyConfiguration();
+            return Issue("Start", aPI.Start());
+        }
+
+        public IKsCommand Stop()
+        {
+            return Issue("Stop", aPI.Stop());
+        }
+
+        private IKsCommand Issue(string command, KsCommandStatus status)
+        {
+            if (status.Error)
+                throw new KsException(command, status.ErrorId);
+            return new KsCommand(this, status);
+        }
+
+        internal void AddCommand(KsCommand command)
+        {
+            lock (tickLock)
+                commands.Add(command);
+        }
+
+        internal void RemoveCommand(KsCommand command)
+        {
+            lock (tickLock)
+                commands.Remove(command);
+        }
+
+        /// <summary>Hands a mailbox message to the slave it came from.</summary>
+        protected void MbCallback(int slaveId, IMailboxMessage message)
+        {
+            Slave slave;
+            lock (tickLock)
+                slave = slaves.OfType<Slave>().FirstOrDefault(s => s.Index == slaveId);
+            slave?.SendMailboxMessage(message);
+        }
+
+        /// <summary>
+        /// Every update interval: refresh the commands in progress, the state and the slaves, and
+        /// read the mailbox, until cancelTickAction is cancelled.
+        /// </summary>
+        protected void StartTickActionLoop()
+        {
+            isRunningTickActionLoop = true;
+            CancellationToken token = cancelTickAction.Token;
+            Task.Run(async () =>
+            {
+                while (!token.IsCancellationRequested)
+                {
+                    if (IsConnected())
+                        Tick();
+                    try
+                    {
+                        await Task.Delay(_updateInterval, token).ConfigureAwait(false);
+                    }
+                    catch (TaskCanceledException)
+                    {
+                    }
+                }
+                isRunningTickActionLoop = false;
+            });
+        }
+
+        private void Tick()
+        {
+            lock (tickLock)
+            {
+                foreach (KsCommand command in commands.ToArray())
+                {
+                    bool remove = false;
+                    command.Refresh(ref remove);
+                    if (remove)
+                        commands.Remove(command);
+                }
+                SubsystemStatus status = new SubsystemStatus();
+                if (aPI.GetStatus(status, new SubsystemDiagnostics()) == KsError.errNoError)
+                {
+                    bool wasStarted = Started;
+                    State = status.State;
+                    for (int i = slaves.Count; i < status.SlaveCount; i++)
+                        slaves.Add(new Slave(this, i));
+                    if (slaves.Count > status.SlaveCount)
+                        slaves.RemoveRange(status.SlaveCount, slaves.Count - status.SlaveCount);
+                    for (int i = 0; i < status.SlaveCount && status.SlaveStates != null && i < status.SlaveStates.Length; i++)
+                        ((Slave)slaves[i]).UpdateStatus(status.SlaveStates[i]);
+                    if (wasStarted != Started)
+                        OnPropertyChanged(nameof(Started));
+                }
+            }
+            CheckMailbox();
+        }
+    }
+}

@@ -1,0 +1,26 @@
+// Moved from 013's src/Class/IHaltCommand.cs into the Base library, where callers name it.
+using System.ComponentModel;
+
+namespace RennoLix.KINGSTAR.Base.Class
+{
+    /// <summary>
+    /// Decelerates to rest; only the dynamics can change while the command runs.
+    /// </summary>
+    public interface IHaltCommand : IKsCommand, INotifyPropertyChanged
+    {
+        McBufferMode BufferMode
+        {
+            get;
+        }
+
+        double Deceleration
+        {
+            get; set;
+        }
+
+        double Jerk
+        {
+            get; set;
+        }
+    }
+}

@@ -1,0 +1,357 @@
+// Stands in for the EtherCAT runtime, the RTSS process KSruntime.rtss that the local API (004) starts for an
+// instance through the real-time subsystem (RTProcess.Start(...\bin\KSruntime.rtss, "<instance>")); here the
+// real-time subsystem's stand-in starts this program for that image through its launch.txt. It holds the
+// instance's singleton mutex, creates the command memory, events and mutex, signals KsRunning and answers each
+// command written to the command memory from the bus of Bus.cs, until KsDestroy is set or it is killed.
+// Command layout (as the API writes it): function id at 0, the answer's KsError at 4, the arguments from 8 and
+// the answer right after them; a command's status record is 56 bytes (handle at +0, value length at +16, then
+// done, in-sync, in-velocity, busy, active, aborted, error and error id, 4 bytes each).
+// An unknown function answers errFeatureUnavailable, the runtime's "not available" answer.
+// The older protocol of 013's EtherCATLink (ksm64link.rtss: KSMSpace, KSMAPICmd/KSMAPIAck, KSMAPIMutex) is meant
+// to be a second link class beside K4Link over the same Bus, chosen by an argument that launch.txt gives for that
+// image (ksm64link.rtss=.../KSruntime.exe ksm); it is not built yet.
+using System;
+using System.IO;
+using System.Text;
+using System.Threading;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.RTX64.RTAPI.IO;
+using RennoLix.RTX64.RTAPI.Threading;
+
+namespace RennoLix.KINGSTAR.Runtime
+{
+    /// <summary>A command's bytes, read and answered at a cursor that starts at the arguments.</summary>
+    internal class Frame
+    {
+        public readonly byte[] Data;
+        public int At = 8;
+
+        public Frame(byte[] data)
+        {
+            Data = data;
+        }
+
+        public int Int() => BitConverter.ToInt32(Data, (At += 4) - 4);
+        public double Double() => BitConverter.ToDouble(Data, (At += 8) - 8);
+        public ulong ULong() => BitConverter.ToUInt64(Data, (At += 8) - 8);
+
+        public byte[] Bytes(int length)
+        {
+            byte[] bytes = new byte[Math.Max(0, Math.Min(length, Data.Length - At))];
+            Array.Copy(Data, At, bytes, 0, bytes.Length);
+            At += length;
+            return bytes;
+        }
+
+        public string Text(int length) => Encoding.ASCII.GetString(Bytes(length)).TrimEnd('\0');
+
+        public void Put(byte[] bytes, int length = -1)
+        {
+            Array.Copy(bytes, 0, Data, At, Math.Min(bytes.Length, length < 0 ? bytes.Length : length));
+            At += length < 0 ? bytes.Length : length;
+        }
+
+        public void Put(int value) => Put(BitConverter.GetBytes(value));
+        public void Put(uint value) => Put(BitConverter.GetBytes(value));
+        public void Put(ushort value) => Put(BitConverter.GetBytes(value));
+        public void Put(double value) => Put(BitConverter.GetBytes(value));
+        public void Put(string text, int length) => Put(Encoding.ASCII.GetBytes(text), length);
+
+        public void Put(Command command)
+        {
+            Put(BitConverter.GetBytes(command.Handle));
+            At += 8;
+            foreach (int value in new[] { command.ValueLength, command.Done ? 1 : 0, 0, 0, command.Busy ? 1 : 0, command.Busy ? 1 : 0,
+                                          command.Aborted ? 1 : 0, command.Error != KsError.errNoError ? 1 : 0, (int)command.Error, 0 })
+                Put(value);
+        }
+
+        /// <summary>A slave's record: name, identity, addresses, states, image sizes and cycle.</summary>
+        public void Put(Slave slave, Bus bus)
+        {
+            Put(slave.Name, 64);
+            foreach (uint value in new[] { slave.Vendor, slave.Product, slave.Revision, slave.Serial, (uint)slave.Id, 0u })
+                Put(value);
+            Put((ushort)(0x1001 + slave.Id));
+            Put(slave.Alias);
+            Put((ushort)0);
+            At += 2;
+            foreach (int value in new[] { (int)slave.State, (int)slave.Requested, slave.Inputs.Length, slave.Outputs.Length, (int)(bus.CycleTime * 1000) })
+                Put(value);
+            Put((ushort)0);
+        }
+    }
+
+    /// <summary>The command link of the K4 protocol that 004 and 013's Api speak.</summary>
+    internal class K4Link
+    {
+        private const int CommandSize = 70000;
+        private readonly RTSharedMemory _memory;
+        private readonly RTSharedMemory _ksMemory;
+        private readonly RTEventWaitHandle _request;
+        private readonly RTEventWaitHandle _acknowledge;
+        private readonly Bus _bus;
+
+        public K4Link(string suffix, Bus bus)
+        {
+            _bus = bus;
+            _memory = new RTSharedMemory(CommandSize, "KsCmdMemory" + suffix);
+            _ksMemory = new RTSharedMemory(1048576, "KsMemory" + suffix);
+            new RTMutex(false, "KsCmdMutex" + suffix);
+            _request = new RTEventWaitHandle(false, EventResetMode.AutoReset, "KsCmdReqEvt" + suffix);
+            _acknowledge = new RTEventWaitHandle(false, EventResetMode.AutoReset, "KsCmdAckEvt" + suffix);
+            _request.Reset();
+            _acknowledge.Reset();
+        }
+
+        /// <summary>Answers the command waiting in the command memory, if one is.</summary>
+        public void Serve()
+        {
+            _bus.Advance();
+            if (!_request.WaitOne(0))
+                return;
+            var frame = new Frame(new byte[CommandSize]);
+            _memory.Seek(0, SeekOrigin.Begin);
+            _memory.Read(frame.Data, 0, CommandSize);
+            KsError error;
+            try
+            {
+                error = Execute((KsFunctions)BitConverter.ToInt32(frame.Data, 0), frame);
+            }
+            catch (Exception)
+            {
+                error = KsError.errFailed;
+            }
+            Array.Copy(BitConverter.GetBytes((int)error), 0, frame.Data, 4, 4);
+            _memory.Seek(0, SeekOrigin.Begin);
+            _memory.Write(frame.Data, 0, CommandSize);
+            _acknowledge.Set();
+        }
+
+        private bool Configurable => _bus.State == EthercatState.ecatOffline;
+
+        private KsError Execute(KsFunctions function, Frame f)
+        {
+            int io = function - KsFunctions.fctWriteOutputBit;
+            if (io >= 0 && io < 16)
+            {
+                // Write outputs, read outputs, force inputs, read inputs; bit, byte, word, dword each.
+                int index = f.Int(), offset = f.Int();
+                uint value = io / 4 % 2 == 0 ? (io % 4 == 0 ? (uint)f.Int() : BitConverter.ToUInt32(f.Data, f.At)) : 0;
+                KsError error = _bus.Io(index, io / 4, io % 4 == 0 ? 0 : 1 << (io % 4 - 1), offset, ref value);
+                if (io / 4 % 2 == 1)
+                    f.Put(value);
+                return error;
+            }
+            string name = function.ToString();
+            if (name.StartsWith("fctEnable") && Enum.TryParse("feature" + name.Substring(9), out KsFeature feature))
+            {
+                if (!Configurable)
+                    return KsError.errWrongSubsystemState;
+                _bus.Features[feature] = f.Int();
+                return KsError.errNoError;
+            }
+            switch (function)
+            {
+                case KsFunctions.fctSetCycleTime:
+                    double cycle = f.Double();
+                    if (!Configurable)
+                        return KsError.errWrongSubsystemState;
+                    if (cycle <= 0)
+                        return KsError.errInvalidCycleTime;
+                    _bus.CycleTime = cycle;
+                    return KsError.errNoError;
+                case KsFunctions.fctGetFeatureStatus:
+                    var asked = (KsFeature)f.Int();
+                    f.Put(asked == KsFeature.featureCycleTime ? _bus.CycleTime : _bus.Features.TryGetValue(asked, out double value) ? value : 0);
+                    return KsError.errNoError;
+                case KsFunctions.fctSetConfiguredIoCount:
+                case KsFunctions.fctSetConfiguredAxesCount:
+                    int count = f.Int();
+                    if (!Configurable)
+                        return KsError.errWrongSubsystemState;
+                    if (count < 0)
+                        return KsError.errWrongParameter;
+                    if (function == KsFunctions.fctSetConfiguredIoCount)
+                        _bus.ConfiguredIoCount = count;
+                    else
+                        _bus.ConfiguredAxesCount = count;
+                    return KsError.errNoError;
+                case KsFunctions.fctGetConfiguredIoCount:
+                    f.Put(_bus.ConfiguredIoCount);
+                    return KsError.errNoError;
+                case KsFunctions.fctGetConfiguredAxesCount:
+                    f.Put(_bus.ConfiguredAxesCount);
+                    return KsError.errNoError;
+
+                case KsFunctions.fctStart:
+                    f.Put(_bus.Start(null));
+                    return KsError.errNoError;
+                case KsFunctions.fctStartFromConfiguration:
+                    string file = f.Text(260);
+                    f.Put(_bus.Start(file));
+                    return KsError.errNoError;
+                case KsFunctions.fctStop:
+                    f.Put(_bus.Stop());
+                    return KsError.errNoError;
+                case KsFunctions.fctRestart:
+                    f.Put(_bus.Restart());
+                    return KsError.errNoError;
+                case KsFunctions.fctRequestState:
+                    var state = (EthercatState)f.Int();
+                    f.Put(_bus.RequestState(state));
+                    return KsError.errNoError;
+                case KsFunctions.fctGetStatus:
+                    PutStatus(f);
+                    return KsError.errNoError;
+
+                case KsFunctions.fctGetSlaveById:
+                case KsFunctions.fctGetIOByIndex:
+                    int at = f.Int();
+                    Slave slave = function == KsFunctions.fctGetSlaveById ? _bus.SlaveAt(at) : at >= 0 && at < _bus.IoModules.Count ? _bus.IoModules[at] : null;
+                    if (slave == null)
+                        return KsError.errWrongParameter;
+                    f.Put(slave, _bus);
+                    return KsError.errNoError;
+                case KsFunctions.fctGetAxisByIndex:
+                    Axis axis = _bus.AxisAt(f.Int());
+                    if (axis == null)
+                        return KsError.errWrongParameter;
+                    // Resolution, then the mapped inputs (status word, actual position) and outputs (control word, target position).
+                    f.Put(axis.Slave.Resolution);
+                    f.Put(3);
+                    f.Put(3);
+                    f.Put(axis.Slave, _bus);
+                    return KsError.errNoError;
+                case KsFunctions.fctRequestSlaveState:
+                    slave = _bus.SlaveAt(f.Int());
+                    f.Put(_bus.RequestSlaveState(slave, (EthercatState)f.Int()));
+                    return KsError.errNoError;
+
+                case KsFunctions.fctCoeReadSdoObject:
+                case KsFunctions.fctCoeWriteSdoObject:
+                case KsFunctions.fctReadIOSdoObject:
+                case KsFunctions.fctWriteIOSdoObject:
+                case KsFunctions.fctReadAxisSdoObject:
+                case KsFunctions.fctWriteAxisSdoObject:
+                    at = f.Int();
+                    slave = function <= KsFunctions.fctCoeWriteSdoObject ? _bus.SlaveAt(at)
+                        : function <= KsFunctions.fctWriteIOSdoObject ? (at >= 0 && at < _bus.IoModules.Count ? _bus.IoModules[at] : null)
+                        : _bus.AxisAt(at)?.Slave;
+                    int index = f.Int(), subIndex = f.Int(), completeAccess = f.Int(), length = f.Int();
+                    bool write = function == KsFunctions.fctCoeWriteSdoObject || function == KsFunctions.fctWriteIOSdoObject || function == KsFunctions.fctWriteAxisSdoObject;
+                    int record = f.At;
+                    f.At = record + 56;
+                    Command sdo = _bus.Sdo(slave, index, subIndex, write ? f.Bytes(length) : null, out byte[] read);
+                    f.At = record;
+                    f.Put(sdo);
+                    if (!write && sdo.Done)
+                        f.Put(read, Math.Min(read.Length, length));
+                    return KsError.errNoError;
+
+                case KsFunctions.fctGetCommandStatus:
+                case KsFunctions.fctAbortCommand:
+                    ulong handle = f.ULong();
+                    f.At = 64;
+                    f.Put(function == KsFunctions.fctAbortCommand ? _bus.Abort(handle) : _bus.Find(handle));
+                    return KsError.errNoError;
+
+                case KsFunctions.fctPowerAxis:
+                    axis = _bus.AxisAt(f.Int());
+                    bool enable = f.Int() == 1;
+                    f.At += 8;
+                    f.Put(_bus.Power(axis, enable));
+                    return KsError.errNoError;
+                case KsFunctions.fctMoveAxisAbsolute:
+                case KsFunctions.fctMoveAxisRelative:
+                    axis = _bus.AxisAt(f.Int());
+                    double position = f.Double(), velocity = f.Double();
+                    f.At += 24 + (function == KsFunctions.fctMoveAxisAbsolute ? 8 : 4);
+                    f.Put(_bus.Move(axis, function == KsFunctions.fctMoveAxisRelative, position, velocity));
+                    return KsError.errNoError;
+                case KsFunctions.fctGetAxisPosition:
+                    axis = _bus.AxisAt(f.Int());
+                    f.At += 4;
+                    if (axis == null)
+                        return KsError.errWrongParameter;
+                    f.Put(axis.Position(Bus.Now));
+                    return KsError.errNoError;
+                case KsFunctions.fctGetAxisState:
+                    axis = _bus.AxisAt(f.Int());
+                    if (axis == null)
+                        return KsError.errWrongParameter;
+                    f.Put((int)_bus.StateOf(axis));
+                    return KsError.errNoError;
+            }
+            return KsError.errFeatureUnavailable;
+        }
+
+        /// <summary>The status answer at its fixed places: states and counts, then each slave's diagnostics from 3124.</summary>
+        private void PutStatus(Frame f)
+        {
+            foreach (int value in new[] { (int)_bus.State, (int)_bus.Requested, _bus.Slaves.Count, _bus.IoModules.Count, _bus.Axes.Count })
+                f.Put(value);
+            for (int i = 0; i < _bus.Slaves.Count && i < 256; i++)
+                f.Put((int)_bus.Slaves[i].State);
+            for (int i = 0; i < _bus.IoModules.Count && i < 256; i++)
+            {
+                f.At = (263 + i) * 4;
+                f.Put((int)_bus.IoModules[i].State);
+            }
+            for (int i = 0; i < _bus.Axes.Count && i < 256; i++)
+            {
+                f.At = (519 + i) * 4;
+                f.Put((int)_bus.StateOf(_bus.Axes[i]));
+            }
+            f.At = 3124;
+            f.Put(_bus.Slaves.Count);
+            foreach (Slave slave in _bus.Slaves)
+            {
+                f.At = (782 + 51 * slave.Id) * 4;
+                f.Put((ushort)(0x1001 + slave.Id));
+                f.Put(slave.Kind, 64);
+                f.At = (798 + 51 * slave.Id) * 4 + 2;
+                f.Put(slave.Name, 64);
+                f.At = (816 + 51 * slave.Id) * 4;
+                foreach (uint value in new[] { slave.Vendor, slave.Product, slave.Revision, slave.Serial })
+                    f.Put(value);
+                f.At += 4;
+                f.Put((ushort)(0x1001 + slave.Id));
+                f.At += 2;
+                f.Put((ushort)slave.State);
+            }
+        }
+    }
+
+    internal static class Program
+    {
+        /// <summary>Arguments as the API starts the runtime: the instance number.</summary>
+        private static int Main(string[] args)
+        {
+            int instance = args.Length > 0 && int.TryParse(args[args.Length - 1], out int n) ? n : 0;
+            string suffix = instance > 0 ? "_" + instance : "";
+            var singleton = new RTMutex(false, "KsRuntimeSingleton" + suffix);
+            if (!singleton.WaitOne(0))
+            {
+                Console.Error.WriteLine("KSruntime: instance " + instance + " is already running");
+                return 1;
+            }
+            var running = new RTEventWaitHandle(false, EventResetMode.ManualReset, "KsRunning" + suffix);
+            var destroy = new RTEventWaitHandle(false, EventResetMode.ManualReset, "KsDestroy" + suffix);
+            destroy.Reset();
+            string folder = Environment.GetEnvironmentVariable("RTX64_STANDIN_DIR");
+            if (string.IsNullOrEmpty(folder))
+                folder = Path.Combine(Path.GetTempPath(), "rtx64-standin");
+            var link = new K4Link(suffix, new Bus(Path.Combine(folder, "ksbus" + suffix + ".txt")));
+            running.Set();
+            while (!destroy.WaitOne(0))
+            {
+                link.Serve();
+                Thread.Sleep(1);
+            }
+            running.Reset();
+            singleton.ReleaseMutex();
+            return 0;
+        }
+    }
+}
