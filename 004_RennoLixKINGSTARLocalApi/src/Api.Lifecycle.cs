@@ -29,11 +29,12 @@ namespace RennoLix.KINGSTAR.Local.Api
 
         /// <summary>
         /// The port of the management service the OPC UA server hosts for the local clients
-        /// (net.tcp://localhost:port/KingstarService), next to the server's own port 62567.
+        /// (net.tcp://localhost:port/KingstarService), next to the server's own port 62567; the server's
+        /// configuration key may name another (ManagementServicePort).
         /// </summary>
         public static int GetManagementServicePortNumber()
         {
-            return 62568;
+            return (int)(Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\RennoLix\KINGSTAR\Configuration", "ManagementServicePort", null) ?? 62568);
         }
 
         internal static string InstanceSuffix(int Instance)

@@ -2,6 +2,7 @@ using RennoLix.RTX64.RTAPI.IO;
 using log4net;
 using System;
 using System.Reflection;
+using RennoLix.KINGSTAR.OpcUa.Management;
 
 namespace RennoLix.KINGSTAR.AppCore 
 {
@@ -78,82 +79,59 @@ namespace RennoLix.KINGSTAR.AppCore
     }
 
     /// <summary>
-    /// License fields read from shared memory. Setters are internal, so only this assembly fills
-    /// them.
+    /// The licence checks over 023's KsLicenseInfo, the one copy of the licence fields (KsLicenseGetter
+    /// fills it from shared memory, the remote controller from the server).
     /// </summary>
-    public class KsLicenseInfo
+    public static class KsLicenseInfoExtensions
     {
-        public int CustomerId { get; internal set; }
-
-        public bool Fieldbus { get; internal set; }
-        
-        public int Cycle { get; internal set; }
-
-        /// <summary>
-        /// A Cycle below 1000 counts as high speed.
-        /// </summary>
-        public bool HighSpeed => Cycle < 1000;
-
-        public bool Redundancy { get; internal set; }
-
-        public bool Hotconnect { get; internal set; }
-        
-        public bool MultiInstance { get; internal set; }
-
-        public int Motion { get; internal set; }
-
-        public int Axes { get; internal set; }
-
-        public bool PLC { get; internal set; }
-
         /// <summary>
         /// Every flag must match, with HighSpeed derived from Cycle, and a null rtLicense never
         /// matches. CustomerId is not compared.
         /// </summary>
-        public bool IsLicenseMatched(LicenseInfo rtLicense)
+        public static bool IsLicenseMatched(this KsLicenseInfo ks, LicenseInfo rtLicense)
         {
             if (rtLicense == null)
             {
                 return false;
             }
 
-            return Fieldbus == rtLicense.IsFieldBusLicensed
-                && HighSpeed == rtLicense.IsHighSpeedLicensed
-                && Redundancy == rtLicense.IsCableRedundancyLicensed
-                && Hotconnect == rtLicense.IsHotConnectLicensed
-                && MultiInstance == rtLicense.IsMultiMasterLicensed
-                && Motion == rtLicense.MotionLevel
-                && IsAxisLicenseMatch(rtLicense)
-                && PLC == rtLicense.IsPLCLicensed;
+            return ks.Fieldbus == rtLicense.IsFieldBusLicensed
+                && ks.HighSpeed == rtLicense.IsHighSpeedLicensed
+                && ks.Redundancy == rtLicense.IsCableRedundancyLicensed
+                && ks.Hotconnect == rtLicense.IsHotConnectLicensed
+                && ks.MultiInstance == rtLicense.IsMultiMasterLicensed
+                && ks.Motion == rtLicense.MotionLevel
+                && ks.IsAxisLicenseMatch(rtLicense)
+                && ks.PLC == rtLicense.IsPLCLicensed;
         }
 
         /// <summary>
         /// The axis count is ignored when Motion is 0. Any two counts above 32 are treated as
         /// equal, e.g. 64 and 40 match but 16 and 32 do not.
         /// </summary>
-        private bool IsAxisLicenseMatch(LicenseInfo rtLicense)
+        private static bool IsAxisLicenseMatch(this KsLicenseInfo ks, LicenseInfo rtLicense)
         {
-            if (Motion == 0){ return true; }
+            if (ks.Motion == 0){ return true; }
 
-            return Axes == rtLicense.MaxMotionAxisCount
-                || (Axes > 32 && rtLicense.MaxMotionAxisCount > 32); 
+            return ks.Axes == rtLicense.MaxMotionAxisCount
+                || (ks.Axes > 32 && rtLicense.MaxMotionAxisCount > 32); 
         }
         
         /// <summary>
         /// CustomerId is not copied, Cycle carries over only through HighSpeed, and Axes goes into
         /// AxisCountInAxisPackage.
         /// </summary>
-        public LicenseInfo ToLicenseInfo()
+        public static LicenseInfo ToLicenseInfo(this KsLicenseInfo ks)
         {
             var l = new LicenseInfo();
-            l.AxisCountInAxisPackage = Axes;
-            l.IsCableRedundancyLicensed = Redundancy;
-            l.IsFieldBusLicensed = Fieldbus;
-            l.IsHighSpeedLicensed = HighSpeed;
-            l.IsHotConnectLicensed = Hotconnect;
-            l.IsMultiMasterLicensed = MultiInstance;
-            l.IsPLCLicensed = PLC;
-            l.MotionLevel = Motion;
+            l.AxisCountInAxisPackage = ks.Axes;
+            l.IsCableRedundancyLicensed = ks.Redundancy;
+            l.IsFieldBusLicensed = ks.Fieldbus;
+            l.IsHighSpeedLicensed = ks.HighSpeed;
+            l.IsHotConnectLicensed = ks.Hotconnect;
+            l.IsMultiMasterLicensed = ks.MultiInstance;
+            l.IsPLCLicensed = ks.PLC;
+            l.MotionLevel = ks.Motion;
             return l;
         }
     }

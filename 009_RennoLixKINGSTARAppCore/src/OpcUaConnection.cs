@@ -243,8 +243,8 @@ public class OpcUaConnection : PropertyChangedBase, IOpcUaConnection
 
     IsConnected = connected && initialized;
     // Only ADMIN_LOCAL counts as local; any other role is treated as remote.
-    IsLocalRuntimeConnected = IsConnected && _roleUsed == UserRole.ADMIN_LOCAL;
-    IsRemoteRuntimeConnected = IsConnected && _roleUsed != UserRole.ADMIN_LOCAL;
+    IsLocalRuntimeConnected = IsConnected && _roleUsed == UserRole.Local;
+    IsRemoteRuntimeConnected = IsConnected && _roleUsed != UserRole.Local;
     // Keeps ConnectedHost empty whenever IsConnected is false.
     ConnectedHost = IsConnected ? _destinationHost : "";
   }
@@ -254,7 +254,7 @@ public class OpcUaConnection : PropertyChangedBase, IOpcUaConnection
   {
     var warningMessage = "";
     // For a local admin the stored host is the localised LOCAL text, not the URL.
-    _destinationHost = user == UserRole.ADMIN_LOCAL ? KsLanguage.LAN.LOCAL : serverUrl;
+    _destinationHost = user == UserRole.Local ? KsLanguage.LAN.LOCAL : serverUrl;
     _roleUsed = user;
 
     // A null task from the controller is treated as already completed.

@@ -288,8 +288,8 @@ namespace RennoLix.KINGSTAR.AppCore
             // ConnectionUserRole. Each enumeration creates new BindingItem instances.
             get
             {
-                yield return new BindingItem { Value = UserRole.User, Text = UserRole.User.ToTranslation() };
-                yield return new BindingItem { Value = UserRole.Administrator, Text = UserRole.Administrator.ToTranslation() };
+                yield return new BindingItem { Value = UserRole.Api, Text = UserRole.Api.ToTranslation() };
+                yield return new BindingItem { Value = UserRole.Full, Text = UserRole.Full.ToTranslation() };
             }
         }
 
@@ -299,7 +299,7 @@ namespace RennoLix.KINGSTAR.AppCore
             get => _selectedUserRole;
             set
             {
-                if (_selectedUserRole == value)
+                if (_selectedUserRole.Equals(value))
                 {
                     return;
                 }
@@ -405,6 +405,6 @@ namespace RennoLix.KINGSTAR.AppCore
         /// <summary>
         /// Local connections always use the System role; the selected role applies only to remote.
         /// </summary>
-        UserRole ConnectionUserRole => IsConnectToLocalChecked ? UserRole.System : SelectedUserRoleVal;
+        UserRole ConnectionUserRole => IsConnectToLocalChecked ? UserRole.Local : SelectedUserRoleVal;
     }
 }

@@ -126,7 +126,7 @@ namespace RennoLix.KINGSTAR.AppCore
             KingStarLocalInstance = AppConstants.GetInstanceIdFromStartArgs(startupArgs) ?? userSettings.DefaultLocalRuntimeInstance;
             KingStarRemoteInstance = userSettings.DefaultRemoteRuntimeInstance;
             IsConnectLocalByDefault = userSettings.IsConnectToLocalByDefault;
-            DefaultUserRole = Enum.TryParse(userSettings.DefaultUserRole, out UserRole tmpUserRole) ? tmpUserRole : UserRole.User;
+            DefaultUserRole = Enum.TryParse(userSettings.DefaultUserRole, out UserRole tmpUserRole) ? tmpUserRole : UserRole.Api;
         }
 
         public void SaveTo(IConnectionUserSettings userSettings)

@@ -7,7 +7,6 @@ using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Local;
 using RennoLix.KINGSTAR.Local.Api;
-using RennoLix.KINGSTAR.OpcUa.Server.Properties;
 
 namespace RennoLix.KINGSTAR.OpcUa.Server
 {

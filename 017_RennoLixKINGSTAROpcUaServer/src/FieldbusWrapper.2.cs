@@ -4,7 +4,6 @@ using Opc.Ua;
 using Opc.Ua.Server;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Local.Api;
-using RennoLix.KINGSTAR.Local.Config;
 using RennoLix.KINGSTAR.OpcUa;
 using System.ServiceModel;
 using RennoLix.KINGSTAR.Local;

@@ -1,6 +1,5 @@
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.KINGSTAR.Base.Ecm;
 using RennoLix.KINGSTAR.Local.Api;
 using Opc.Ua;
 using System.Collections.Generic;

@@ -9,6 +9,7 @@ using log4net;
 using RennoLix.KINGSTAR.Local.Api;
 
 using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.OpcUa.Server
 {
@@ -29,7 +30,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
         /// 'create' is true, and otherwise returns null. Only SubsystemIsRunning passes true, so
         /// the other methods answer "Create not called" until that method has run for the session.
         /// </summary>
-        public Api GetClientBySession(NodeId sessionId, bool create)
+        public Api GetClientBySession(NodeId sessionId, bool create = false)
         {
             // The list is created lazily on first use. RemoveSession treats a null list as having
             // no sessions.
@@ -181,7 +182,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                 // The subsystem must be both started and report an Available network abstraction
                 // layer before the session is registered with the client manager and the server is
                 // marked as linked.
-                if (subsystem.GetNALStatus(out status)!= ComponentStatus.Available)
+                if (subsystem.GetNALStatus(out status)!= ComponentStatus.Started)
                 {
                     subsystem.Dispose();
                     outputArguments[0] = 0;

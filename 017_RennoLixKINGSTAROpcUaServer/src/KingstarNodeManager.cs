@@ -46,7 +46,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             // With this manager as the factory, nodes created without an explicit NodeId get one
             // from New.
             SystemContext.NodeIdFactory = this;
-            SetNamespaces("http://automation.example/", "http://automation.example/");
+            SetNamespaces("http://www.kingstar.com/", "http://www.kingstar.com/");
             m_configuration = configuration.ParseExtension<KingstarServerConfiguration>();
             // When the configuration has no extension of this type, default settings are used.
             if (m_configuration == null)
@@ -301,13 +301,13 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             return null;
         }
 
-        private void CreateMethod(NodeState parent, string name, Argument[] inputs, Argument[] outputs, GenericMethodCalledEventHandler callback)
+        private void CreateMethod(NodeState parent, string name, Argument[] inputs, Argument[] outputs, GenericMethodCalledEventHandler callback, string idPrefix = "")
         {
             MethodState method = new MethodState(parent);
 
             method.SymbolicName = name;
             method.ReferenceTypeId = Opc.Ua.ReferenceTypeIds.HasComponent;
-            method.NodeId = new Opc.Ua.NodeId(name, NamespaceIndex);
+            method.NodeId = new Opc.Ua.NodeId(idPrefix + name, NamespaceIndex);
             method.BrowseName = new Opc.Ua.QualifiedName(name, NamespaceIndex);
             method.DisplayName = new Opc.Ua.LocalizedText("en", name);
             method.WriteMask = 0;
@@ -327,7 +327,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                 // The argument properties get the method name plus "InArgs" or "OutArgs" as their
                 // id. A folder or method literally named, for example, "MoveInArgs" would clash
                 // with the inputs of "Move".
-                method.InputArguments.NodeId = new Opc.Ua.NodeId(method.BrowseName.Name + "InArgs", NamespaceIndex);
+                method.InputArguments.NodeId = new Opc.Ua.NodeId(idPrefix + method.BrowseName.Name + "InArgs", NamespaceIndex);
                 method.InputArguments.BrowseName = Opc.Ua.BrowseNames.InputArguments;
                 method.InputArguments.DisplayName = method.InputArguments.BrowseName.Name;
                 method.InputArguments.TypeDefinitionId = Opc.Ua.VariableTypeIds.PropertyType;
@@ -340,7 +340,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             if (outputs != null)
             {
                 method.OutputArguments = new PropertyState<Argument[]>(method);
-                method.OutputArguments.NodeId = new Opc.Ua.NodeId(method.BrowseName.Name + "OutArgs", NamespaceIndex);
+                method.OutputArguments.NodeId = new Opc.Ua.NodeId(idPrefix + method.BrowseName.Name + "OutArgs", NamespaceIndex);
                 method.OutputArguments.BrowseName = Opc.Ua.BrowseNames.OutputArguments;
                 method.OutputArguments.DisplayName = method.OutputArguments.BrowseName.Name;
                 method.OutputArguments.TypeDefinitionId = Opc.Ua.VariableTypeIds.PropertyType;

@@ -9,7 +9,7 @@
 // An unknown function answers errFeatureUnavailable, the runtime's "not available" answer.
 // The older protocol of 013's EtherCATLink (ksm64link.rtss: KSMSpace, KSMAPICmd/KSMAPIAck, KSMAPIMutex) is meant
 // to be a second link class beside K4Link over the same Bus, chosen by an argument that launch.txt gives for that
-// image (ksm64link.rtss=.../KSruntime.exe ksm); it is not built yet.
+// image (ksm64link.rtss=.../KSruntime.exe ksm): KsmLink.cs.
 using System;
 using System.IO;
 using System.Text;
@@ -164,6 +164,19 @@ namespace RennoLix.KINGSTAR.Runtime
                 case KsFunctions.fctGetFeatureStatus:
                     var asked = (KsFeature)f.Int();
                     f.Put(asked == KsFeature.featureCycleTime ? _bus.CycleTime : _bus.Features.TryGetValue(asked, out double value) ? value : 0);
+                    return KsError.errNoError;
+                case KsFunctions.fctConfigureDc:
+                case KsFunctions.fctSetAxisAccessMode:
+                case KsFunctions.fctEnableSynchronizedControlMode:
+                    // Settings kept under a feature named otherwise than the command. DC: active, check, master shift,
+                    // then the reference slave, which no feature reads back.
+                    if (!Configurable)
+                        return KsError.errWrongSubsystemState;
+                    if (function == KsFunctions.fctConfigureDc)
+                        foreach (KsFeature dc in new[] { KsFeature.featureDc, KsFeature.featureDcCheck, KsFeature.featureDcMasterShift })
+                            _bus.Features[dc] = f.Int();
+                    else
+                        _bus.Features[function == KsFunctions.fctSetAxisAccessMode ? KsFeature.featureAccessMode : KsFeature.featureSyncControlMode] = f.Int();
                     return KsError.errNoError;
                 case KsFunctions.fctSetConfiguredIoCount:
                 case KsFunctions.fctSetConfiguredAxesCount:
@@ -328,6 +341,8 @@ namespace RennoLix.KINGSTAR.Runtime
         /// <summary>Arguments as the API starts the runtime: the instance number.</summary>
         private static int Main(string[] args)
         {
+            if (args.Length > 0 && args[0] == "ksm")
+                return KsmLink.Run();
             int instance = args.Length > 0 && int.TryParse(args[args.Length - 1], out int n) ? n : 0;
             string suffix = instance > 0 ? "_" + instance : "";
             var singleton = new RTMutex(false, "KsRuntimeSingleton" + suffix);

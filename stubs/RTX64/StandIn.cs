@@ -3,7 +3,8 @@
 // RTX64_STANDIN_DIR (default: <temp>/rtx64-standin), so that a second process sees what the first one did.
 //   subsystem.txt   Key=Value lines (State, StartMode, WindowsProcessors, RtssProcessorsRequested, ...)
 //   processes.txt   the RTSS process table, one process a line: pid|image|affinity|ideal|exitcode|flags|hostpid
-//                   (exitcode 259 = still running; flags as ProcessFlagDefinitions; trailing fields optional)
+//                   (exitcode 259 = still running; flags as ProcessFlagDefinitions; trailing fields optional;
+//                   a process whose host program has ended reads as ended, exit code 0)
 //   scheduled.txt   scheduled tasks in order: file|parameters|ideal|affinity|initKB|expandKB|allocAtStart|pid
 //   launch.txt      optional: name.rtss=program [args]; starting that .rtss also starts the program
 //   devices.txt     rtx64|windows + |classGuid|hardwareId|instanceId|pciBusLocation|description
@@ -86,7 +87,17 @@ namespace RennoLix.RTX64
         internal static string[] ReadLines(string name)
         {
             string path = PathOf(name);
-            return File.Exists(path) ? File.ReadAllLines(path).Where(l => l.Trim().Length > 0).ToArray() : new string[0];
+            for (int tries = 0; ; tries++)
+            {
+                try
+                {
+                    return File.Exists(path) ? File.ReadAllLines(path).Where(l => l.Trim().Length > 0).ToArray() : new string[0];
+                }
+                catch (IOException) when (tries < 100)
+                {
+                    Thread.Sleep(10); // another thread of this process is writing it
+                }
+            }
         }
 
         internal static void WriteLines(string name, IEnumerable<string> lines) => File.WriteAllLines(PathOf(name), lines.ToArray());
@@ -168,7 +179,15 @@ namespace RennoLix.RTX64
                 if (f.Length > 4) int.TryParse(f[4], out p.ExitCode);
                 if (f.Length > 5) uint.TryParse(f[5], out p.Flags);
                 if (f.Length > 6) int.TryParse(f[6], out p.HostPid);
+                if (p.Running && p.HostPid != 0 && !HostAlive(p.HostPid))
+                    p.ExitCode = 0; // its program has ended on its own
                 return p;
+            }
+
+            private static bool HostAlive(int pid)
+            {
+                try { return !Process.GetProcessById(pid).HasExited; }
+                catch (Exception) { return false; }
             }
 
             public override string ToString() => string.Join("|", Pid, Image, Affinity, Ideal, ExitCode, Flags, HostPid);

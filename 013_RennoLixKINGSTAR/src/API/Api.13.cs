@@ -505,9 +505,10 @@ namespace RennoLix.KINGSTAR.API
         /// <summary>
         /// Registers a user variable on the real-time side. The name is cut to 128 bytes (64 UTF-16
         /// characters); the reply holds the new id at 8 and the variable's offset at 156. A null
-        /// Name ends in errFailed through the catch.
+        /// Name ends in errFailed through the catch. This protocol has only the root level: the parent
+        /// slot at 160 stays zero, so Parent and FolderSize (IApi's folders) are not sent.
         /// </summary>
-        public KsReturn<UserVariable> AddVariable(String Name, KsLogDataType Type)
+        public KsReturn<UserVariable> AddVariable(String Name, KsLogDataType Type, UserVariable Parent = null, long FolderSize = 0)
         {
             if (SubsystemIsRunningInt(false).Value == false)
                 return new KsReturn<UserVariable>(KsError.errSubsystemNotRunning);
@@ -593,7 +594,7 @@ namespace RennoLix.KINGSTAR.API
         /// Looks a variable up by name; the name is sent and cut the same way as in AddVariable,
         /// and the type, id and offset come from the reply.
         /// </summary>
-        public KsReturn<UserVariable> GetVariable(String Name)
+        public KsReturn<UserVariable> GetVariable(String Name, UserVariable Parent = null)
         {
             if (SubsystemIsRunningInt(false).Value == false)
                 return new KsReturn<UserVariable>(KsError.errSubsystemNotRunning);

@@ -37,7 +37,7 @@ namespace RennoLix.KINGSTAR.API {
         /// _maxUserVar entries from the reply. The lock on CmdMemory serializes threads of this
         /// process, and CmdMutex serializes against other processes sharing the same zone.
         /// </summary>
-        public KsReturn<UserVariable[]> GetVariables() {
+        public KsReturn<UserVariable[]> GetVariables(UserVariable Parent = null) {
 
             /* check for Subsystem running */
             if (!SubsystemIsRunningInt(false).Value) {

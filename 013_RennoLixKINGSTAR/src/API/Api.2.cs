@@ -128,13 +128,13 @@ namespace RennoLix.KINGSTAR.API
                         {
                             // Likewise all 256 axis slots are copied. They span (519)*4 = 2076 up
                             // to 3100, where the diagnostics header begins.
-                            Status.AxesStates = new AxisState[256];
+                            Status.AxesStates = new Base.AxisState[256];
 
                             for (int i = 0; i < 256; i++)
                             {
                                 CmdMemory.Seek((519 + i) * 4, SeekOrigin.Begin);
                                 CmdMemory.Read(data, 0, 4);
-                                Status.AxesStates[i] = (AxisState)BitConverter.ToInt32(data, 0);
+                                Status.AxesStates[i] = (Base.AxisState)BitConverter.ToInt32(data, 0);
                             }
                         }
                     }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using RennoLix.RTX64.RTAPI;
-using RennoLix.RTX64.RTAPI.UM;
 using RennoLix.RTX64.RTAPI.IO;
 using RennoLix.RTX64.RTAPI.Threading;
 using System.Threading;
@@ -141,13 +140,13 @@ namespace RennoLix.KINGSTAR.API
             if (Status.AxesCount > 0)
             {
               // As with I/O, all 256 axis entries are read whenever AxesCount is positive.
-              Status.AxesStates = new AxisState[256];
+              Status.AxesStates = new Base.AxisState[256];
 
               for (int i = 0; i < 256; i++)
               {
                 CmdMemory.Seek((long)(sizeof(int) * (524 + i)), SeekOrigin.Begin);
                 CmdMemory.Read(tempFunc, 0, sizeof(int));
-                Status.AxesStates[i] = (AxisState)(BitConverter.ToInt32(tempFunc, 0));
+                Status.AxesStates[i] = (Base.AxisState)(BitConverter.ToInt32(tempFunc, 0));
               }
             }
 

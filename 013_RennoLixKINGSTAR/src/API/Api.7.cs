@@ -5,7 +5,6 @@ using System.Security.Principal;
 
 using RennoLix.RTX64;
 using RennoLix.RTX64.RTAPI;
-using RennoLix.RTX64.Status;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.IO;         //  RTSharedMemory
 using System.Runtime.CompilerServices;

@@ -14,25 +14,6 @@ namespace RennoLix.KINGSTAR.API
     public partial class Api : IApi
     {
         /// <summary>
-        /// Signalled to tell the subsystem that a request has been written to CmdMemory; the caller
-        /// then waits on CmdAckEvt for the reply.
-        /// </summary>
-        internal RTEventWaitHandle CmdReqEvt;
-        internal RTEventWaitHandle CmdAckEvt;
-        /// <summary>
-        /// Cross-process lock on the shared command block. Callers also take lock(CmdMemory) first,
-        /// so threads in this process queue on the monitor and only one of them at a time contends
-        /// for this mutex.
-        /// </summary>
-        internal RTMutex CmdMutex;
-        internal RTSharedMemory CmdMemory;
-        /// <summary>
-        /// Byte size of the command block. Each request zeroes this many bytes before writing its
-        /// fields, so every offset used below must stay within it.
-        /// </summary>
-        internal int APISMemSize;
-
-        /// <summary>
         /// Reads one 32-bit input of an axis through the command block. Index is written at offset
         /// 8 and ByteOffset at 12. The reply gives the error code at 4 and the value at 16.
         /// </summary>
@@ -51,7 +32,7 @@ namespace RennoLix.KINGSTAR.API
                     return new KsReturn<uint>(KsError.errLinkBusy);
                 try
                 {
-                    Api.CommandCode CmdCode = Api.CommandCode.ReadAxisInputDWord;
+                    KsFunctions CmdCode = KsFunctions.fctReadAxisInputDWord;
                     byte[] cmdCode = BitConverter.GetBytes((int)CmdCode);
                     // Zeroing the block keeps fields left by a previous command from reaching the
                     // subsystem.
@@ -452,7 +433,7 @@ namespace RennoLix.KINGSTAR.API
             if (Status.Busy == false)
                 return;
 
-            Api.CommandCode CmdCode = Api.CommandCode.GetCommandStatus;
+            KsFunctions CmdCode = KsFunctions.fctGetCommandStatus;
             byte[] cmdCode = BitConverter.GetBytes((int)CmdCode);
             // Zeroing the whole block first stops fields left by an earlier command from being
             // read as part of this request.

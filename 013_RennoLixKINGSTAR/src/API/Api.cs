@@ -13,16 +13,17 @@ namespace RennoLix.KINGSTAR.API
     {
         #region Fields
 
-        internal RTEventWaitHandle CmdReqEvt;
-        internal RTEventWaitHandle CmdAckEvt;
-        internal RTMutex CmdMutex;
-        internal RTMutex KsSingleton;
-        internal RTSharedMemory CmdMemory;
-        internal RTSharedMemory KsMemory;
-        internal RTEventWaitHandle KsRunning;
-        internal RTEventWaitHandle KsDestroy;
+        // The runtime's objects are those of the link (Api.Lifecycle.cs), which opens and closes them.
+        internal RTEventWaitHandle CmdReqEvt { get => link.CmdReqEvt; set => link.CmdReqEvt = value; }
+        internal RTEventWaitHandle CmdAckEvt { get => link.CmdAckEvt; set => link.CmdAckEvt = value; }
+        internal RTMutex CmdMutex { get => link.CmdMutex; set => link.CmdMutex = value; }
+        internal RTMutex KsSingleton { get => link.KsSingleton; set => link.KsSingleton = value; }
+        internal RTSharedMemory CmdMemory { get => link.CmdMemory; set => link.CmdMemory = value; }
+        internal RTSharedMemory KsMemory { get => link.KsMemory; set => link.KsMemory = value; }
+        internal RTEventWaitHandle KsRunning { get => link.KsRunning; set => link.KsRunning = value; }
+        internal RTEventWaitHandle KsDestroy { get => link.KsDestroy; set => link.KsDestroy = value; }
         internal RTSharedMemory VarMemory;
-        private int instance;
+        private int instance => link.instance;
         /// <summary>
         /// Size in bytes of the command area that is cleared before each command. Every command and
         /// its reply must fit in it.
@@ -89,7 +90,7 @@ namespace RennoLix.KINGSTAR.API
 
             // Subsystem is disposed on every return path below, including when GetNALStatus
             // throws, so the platform handle does not leak.
-            Subsystem subsystem = new Subsystem();
+            RennoLix.RTX64.Control.Subsystem subsystem = new RennoLix.RTX64.Control.Subsystem();
 
             if (subsystem.State != SubsystemState.STARTED)
             {
@@ -103,7 +104,7 @@ namespace RennoLix.KINGSTAR.API
             {
                 uint status = 0;
 
-                if (subsystem.GetNALStatus(out status) != ComponentStatus.StatusInitSuccess)
+                if (subsystem.GetNALStatus(out status) != ComponentStatus.Started)
                 {
                     subsystem.Dispose();
                     return new KsReturn<bool>(KsError.errNoError, false);

@@ -1,4 +1,5 @@
 using System;
+using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.API {
     /// <summary>
@@ -344,7 +345,7 @@ namespace RennoLix.KINGSTAR.API {
         /// </summary>
         /// <returns>Result code</returns>
         /// <param name="Status">The current bus state</param>
-        ReturnCode GetFullStatus(ref SubsystemStatus Status);
+        ReturnCode GetFullStatus(ref Subsystem.SubsystemStatus Status);
 
         /// <summary>
         /// Scans the EtherCAT network for any non configured slaves

@@ -234,7 +234,7 @@ namespace RennoLix.KINGSTAR.API
         /// <param name="Index">Target device index</param>
         /// <param name="Details">Settings of the device.</param>
         /// <returns>Result code</returns>
-        ReturnCode Configure(int Index, SlaveStatus Details);
+        ReturnCode Configure(int Index, Subsystem.SlaveStatus Details);
 
         /// <summary>
         ///  Configures an input alias, lets the enduser recall the correct index from memory by this code.
@@ -296,6 +296,6 @@ namespace RennoLix.KINGSTAR.API
         /// <param name="Index">The absolute index in the IO configuration list. </param>
         /// <param name="Details">Device configuration, error, status and synchronisation details.</param>
         /// <returns>Result code</returns>
-        ReturnCode GetDetails(int Index, ref SlaveStatus Details);
+        ReturnCode GetDetails(int Index, ref Subsystem.SlaveStatus Details);
     }
 }

@@ -48,7 +48,7 @@ namespace RennoLix.KINGSTAR.API
                         }
 
                         //Command
-                        b = BitConverter.GetBytes((int)Commands.CMD_IO_MAX_COUNT);
+                        b = BitConverter.GetBytes((int)KSFunctions.eConfigureIoCount);
                         //Clear Shared Memory
                         byte[] Zero = new byte[APISMemSize];
                         KSMSharedMem.Seek((long)APIOffset, SeekOrigin.Begin);
@@ -119,7 +119,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //Command
-                        b = BitConverter.GetBytes((int)Commands.CMD_IO_COUNT);
+                        b = BitConverter.GetBytes((int)KSFunctions.eGetConfiguredIoCount);
                         
                         //Clear Shared Memory
                         byte[] Zero = new byte[APISMemSize];

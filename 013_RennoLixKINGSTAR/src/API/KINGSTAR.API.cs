@@ -1,4 +1,3 @@
-using RennoLix.KINGSTAR.API.RTM;
 using RennoLix.RTX64.RTAPI.IO;
 using RennoLix.RTX64.RTAPI.Threading;
 using System;
@@ -6,7 +5,6 @@ using System.IO;
 using System.Text;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using static RennoLix.KINGSTAR.API.SystemCfg;
 
 namespace RennoLix.KINGSTAR.API
 {

@@ -54,7 +54,7 @@ namespace RennoLix.KINGSTAR.API
             SubsystemStatus ss = new SubsystemStatus();
             Api.GetStatus(ss, null);
             // A subsystem that is already destroyed has no mailbox memory to map.
-            if (ss.RequestedState == KsState.Undetectable) // Undetectable == destroyed
+            if (ss.RequestedState == EthercatState.ecatOffline) // Undetectable == destroyed
             {
                 throw new InvalidOperationException();
             }
@@ -82,7 +82,7 @@ namespace RennoLix.KINGSTAR.API
             // before doing any operations on non transactional RTX64 functions the status of the Subsystem must be checked
             SubsystemStatus ss = new SubsystemStatus();
             Api.GetStatus(ss, null);
-            if (ss.RequestedState == KsState.Undetectable) // Undetectable == destroyed
+            if (ss.RequestedState == EthercatState.ecatOffline) // Undetectable == destroyed
             {
                 // The timer disposes itself when the subsystem is destroyed, so polling stops for
                 // good.

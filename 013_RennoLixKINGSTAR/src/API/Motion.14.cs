@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using RennoLix.RTX64.RTAPI.Threading;
 using System.IO;
-using RennoLix.RTX64.RTAPI.Communication;
 using System.Runtime.InteropServices;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
@@ -13,9 +12,8 @@ namespace RennoLix.KINGSTAR.API
     /// Client for the MC_ motion commands. Each call fills one shared command block, signals the
     /// controller and reads its reply from the same block.
     /// </summary>
-    public class Motion : IMotion
+    public partial class Motion : IMotion
     {
-        Api _api;
 
 
         #region MC_ level commands

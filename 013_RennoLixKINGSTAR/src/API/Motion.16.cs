@@ -1,14 +1,9 @@
-using RennoLix.RTX64.IO;
 using System;
 using System.Text;
 using System.IO;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI;
-using RennoLix.RTX64.Kernel;
 using RennoLix.RTX64;
-using RennoLix.RTX64.Storage.Persistent;
-using RennoLix.RTX64.IO.EtherCat;
-using RennoLix.RTX64.Windows;
 using System.Timers;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using RennoLix.RTX64.Integration;
 using RennoLix.RTX64.RTAPI;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.KINGSTAR.Base;

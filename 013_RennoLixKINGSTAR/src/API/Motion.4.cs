@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.IO;
-using RtxCSharpPlatform;
 using RennoLix.RTX64.RTAPI;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
@@ -457,16 +456,16 @@ namespace RennoLix.KINGSTAR.API
         /// </summary>
         /// <param name="Index">轴号。</param>
         /// <remarks>返回对应轴的轴状态值，详见<see cref="AxisState"/>。</remarks>
-        public KsReturn<AxisState> GetAxisState(int Index)
+        public KsReturn<Base.AxisState> GetAxisState(int Index)
         {
             // Checks that the subsystem is running before any locking or memory access.
             if (!_api.SubsystemIsRunning().Value)
-                return new KsReturn<AxisState>(KsError.errSubsystemNotRunning);
+                return new KsReturn<Base.AxisState>(KsError.errSubsystemNotRunning);
 
             lock (_api.CmdMemory) // 获取命令内存锁
             {
                 if (!_api.CmdMutex.WaitOne(1000))
-                    return new KsReturn<AxisState>(KsError.errLinkBusy);
+                    return new KsReturn<Base.AxisState>(KsError.errLinkBusy);
 
                 try // 向子系统发送命令，等待响应
                 {
@@ -489,7 +488,7 @@ namespace RennoLix.KINGSTAR.API
                     {
                         _api.CmdMutex.ReleaseMutex();
 
-                        return new KsReturn<AxisState>(KsError.errTimeout);
+                        return new KsReturn<Base.AxisState>(KsError.errTimeout);
                     }
                     // 子系统响应完成
                     _api.CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -505,7 +504,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMutex.ReleaseMutex();
 
                     // 返回读取的轴状态
-                    return new KsReturn<AxisState>((KsError)BitConverter.ToInt32(retBuf, 0), (AxisState)BitConverter.ToInt32(arry, 0));
+                    return new KsReturn<Base.AxisState>((KsError)BitConverter.ToInt32(retBuf, 0), (Base.AxisState)BitConverter.ToInt32(arry, 0));
                 }
                 catch
                 {
@@ -513,7 +512,7 @@ namespace RennoLix.KINGSTAR.API
                     // AxisState.
                     _api.CmdMutex.ReleaseMutex();
 
-                    return new KsReturn<AxisState>(KsError.errFailed);
+                    return new KsReturn<Base.AxisState>(KsError.errFailed);
                 }
             }
         }

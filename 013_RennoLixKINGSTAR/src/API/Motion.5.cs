@@ -104,7 +104,7 @@ namespace RennoLix.KINGSTAR.API
                         // bytes). Axis 1 starts at slot 298, byte 1192.
                         _api.CmdMemory.Seek((260 + (i * 38)) * 4, SeekOrigin.Begin);
                         _api.CmdMemory.Read(outDataBuf, 0, 4);
-                        axStatus[i].State = (AxisState)BitConverter.ToInt32(outDataBuf, 0);
+                        axStatus[i].State = (Base.AxisState)BitConverter.ToInt32(outDataBuf, 0);
 
                         _api.CmdMemory.Seek((261 + (i * 38)) * 4, SeekOrigin.Begin);
                         _api.CmdMemory.Read(outDataBuf, 0, 4);

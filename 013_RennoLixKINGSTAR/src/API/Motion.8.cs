@@ -1,5 +1,3 @@
-using RennoLix.APIEXTENSIONS.Contracts;
-using RennoLix.RTX64.RTAPI.MessageChannel;
 using System;
 using System.IO;
 using RennoLix.KINGSTAR.Base;

@@ -1,4 +1,3 @@
-using RennoLix.RTX64.RTAPI.Storage;
 using System;
 using System.IO;
 using System.Text;

@@ -14,7 +14,7 @@ namespace RennoLix.KINGSTAR.API
     /// command word at offset 0 and arguments from offset 8, signal CmdReqEvt, wait on CmdAckEvt,
     /// then read the status at offset 4 and any results after the arguments.
     /// </summary>
-    public class Motion : IMotion
+    public partial class Motion : IMotion
     {
         /// <summary>
         /// All state goes through this object: the shared memory stream, the mutex and the two

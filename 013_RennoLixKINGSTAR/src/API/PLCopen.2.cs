@@ -1,13 +1,11 @@
 using RennoLix.RTX64.RTAPI;
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.IO;
-using RennoLix.RTX64.RTAPI.Communications;
 using System;
 using System.Text;
 using System.IO;
 using System.Xml.Serialization;
 using System.Windows;
-using KSM;
 using Microsoft.Win32.SafeHandles;
 using System.Collections;
 using System.Collections.Generic;
@@ -54,7 +52,7 @@ namespace RennoLix.KINGSTAR.API
                     if (!CheckLinkStatus())
                     {
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_COMM_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcWrongEnvironment;
                         return;
                     }
 
@@ -63,13 +61,13 @@ namespace RennoLix.KINGSTAR.API
                     if (hAPIMutex.WaitOne(1000) == false)
                     {
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_MUTEX_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         return;
                     }
 
                     try
                     {
-                        byte[] StdID = BitConverter.GetBytes((int)KSMAPI.CMD.MC_GROUP_JOG);
+                        byte[] StdID = BitConverter.GetBytes((int)KSFunctions.eMC_GroupJog);
                         byte[] WriteUint32Data = new byte[4];
                         byte[] WriteFLOATData = new byte[8];
                         byte[] EmptyArray = new byte[APISMemSize];
@@ -150,7 +148,7 @@ namespace RennoLix.KINGSTAR.API
                         if (hAPIAckEvt.WaitOne(10000) == false)
                         {
                             Error = true;
-                            ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_ACK_TIMEOUT;
+                            ErrorID = (ushort)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -204,7 +202,7 @@ namespace RennoLix.KINGSTAR.API
                     catch
                     {
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_MUTEX_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                         return;
                     }
@@ -242,20 +240,20 @@ namespace RennoLix.KINGSTAR.API
                     if (!CheckLinkStatus())
                     {
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_COMM_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcWrongEnvironment;
                         return;
                     }
 
                     if (hAPIMutex.WaitOne(1000) == false)
                     {
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_MUTEX_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         return;
                     }
 
                     try
                     {
-                        byte[] StdID = BitConverter.GetBytes((int)KSMAPI.CMD.MC_GROUP_INCH);
+                        byte[] StdID = BitConverter.GetBytes((int)KSFunctions.eMC_GroupInch);
                         byte[] WriteUint32Data = new byte[4];
                         byte[] WriteFLOATData = new byte[8];
                         byte[] EmptyArray = new byte[APISMemSize];
@@ -339,7 +337,7 @@ namespace RennoLix.KINGSTAR.API
                         if (hAPIAckEvt.WaitOne(10000) == false)
                         {
                             Error = true;
-                            ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_ACK_TIMEOUT;
+                            ErrorID = (ushort)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -389,7 +387,7 @@ namespace RennoLix.KINGSTAR.API
                         // Every exception in the exchange is reported with the mutex-timeout code,
                         // and the mutex is released before returning.
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_MUTEX_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                         return;
                     }
@@ -420,7 +418,7 @@ namespace RennoLix.KINGSTAR.API
                     if (!CheckLinkStatus())
                     {
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_COMM_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcWrongEnvironment;
                         return;
                     }
 
@@ -429,13 +427,13 @@ namespace RennoLix.KINGSTAR.API
                     if (hAPIMutex.WaitOne(1000) == false)
                     {
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_MUTEX_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         return;
                     }
 
                     try
                     {
-                        byte[] StdID = BitConverter.GetBytes((int)KSMAPI.CMD.MC_EC_READ_BYTE_PARAM);
+                        byte[] StdID = BitConverter.GetBytes((int)KSFunctions.eEC_ReadByteParameter);
                         byte[] WriteUint32Data = new byte[4];
                         byte[] EmptyArray = new byte[APISMemSize];
 
@@ -480,7 +478,7 @@ namespace RennoLix.KINGSTAR.API
                         if (hAPIAckEvt.WaitOne(10000) == false)
                         {
                             Error = true;
-                            ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_ACK_TIMEOUT;
+                            ErrorID = (ushort)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -527,7 +525,7 @@ namespace RennoLix.KINGSTAR.API
                         // Any exception is reported with the mutex-timeout code, and the mutex is
                         // released.
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_MUTEX_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                         return;
                     }
@@ -558,7 +556,7 @@ namespace RennoLix.KINGSTAR.API
                     if (!CheckLinkStatus())
                     {
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_COMM_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcWrongEnvironment;
                         return;
                     }
 
@@ -567,13 +565,13 @@ namespace RennoLix.KINGSTAR.API
                     if (hAPIMutex.WaitOne(1000) == false)
                     {
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_MUTEX_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         return;
                     }
 
                     try
                     {
-                        byte[] StdID = BitConverter.GetBytes((int)KSMAPI.CMD.MC_EC_READ_WORD_PARAM);
+                        byte[] StdID = BitConverter.GetBytes((int)KSFunctions.eEC_ReadWordParameter);
                         byte[] WriteUint32Data = new byte[4];
                         byte[] EmptyArray = new byte[APISMemSize];
 
@@ -617,7 +615,7 @@ namespace RennoLix.KINGSTAR.API
                         if (hAPIAckEvt.WaitOne(10000) == false)
                         {
                             Error = true;
-                            ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_ACK_TIMEOUT;
+                            ErrorID = (ushort)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -663,7 +661,7 @@ namespace RennoLix.KINGSTAR.API
                         // Every exception is reported with the mutex-timeout code, and the mutex
                         // is released before returning.
                         Error = true;
-                        ErrorID = (ushort)KSMAPI.MC_ERROR_CODE.MC_ERROR_MUTEX_TIMEOUT;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                         return;
                     }

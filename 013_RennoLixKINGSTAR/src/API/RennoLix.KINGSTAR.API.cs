@@ -1,3 +1,6 @@
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
+
 namespace RennoLix.KINGSTAR.API
 {
     /// <summary>
@@ -206,7 +209,7 @@ namespace RennoLix.KINGSTAR.API
         ReturnCode ConfigParam(KSParam Param, System.Collections.Generic.IList<int> Indexes, System.Collections.Generic.IList<double> Values);
         ReturnCode ConfigPid(int Index, double Kp, double Ki, double Kd, double RgDelay, double RgFactor);
         ReturnCode ConfigTorquePid(int Index, PidSettings Settings);
-        ReturnCode Configure(int Index, SlaveStatus Details);
+        ReturnCode Configure(int Index, Subsystem.SlaveStatus Details);
         ReturnCode ConfigureCount(int Count);
         ReturnCode ConfigVelocityPid(int Index, PidSettings Settings);
         ReturnCode DefineAbsolute(int Index, double Target);
@@ -216,7 +219,7 @@ namespace RennoLix.KINGSTAR.API
         ReturnCode GetControlMode(int Index, ref ControlMode ControlMode);
         ReturnCode GetCustomInput1(int Index, ref int Value);
         ReturnCode GetCustomInput2(int Index, ref int Value);
-        ReturnCode GetDetails(int Index, ref SlaveStatus Details);
+        ReturnCode GetDetails(int Index, ref Subsystem.SlaveStatus Details);
         ReturnCode GetHomingStatus(int Index, ref HomingStatus Status);
         ReturnCode GetInternalPosition(int Index, ref double Position);
         ReturnCode GetInterpolation(int Index, ref int Cycle);
@@ -286,7 +289,7 @@ namespace RennoLix.KINGSTAR.API
         ReturnCode SetTorque(int Index, double Torque);
         ReturnCode SetTorqueOffset(int Index, double Torque);
         ReturnCode SetVelocity(int Index, double Velocity);
-        ReturnCode SetVirtualAxis(int Index, VirtualAxis Axis);
+        ReturnCode SetVirtualAxis(int Index, McVirtualAxis Axis);
         /// <summary>
         /// This is a dry run: it only computes AccTime, DecTime and Duration for a move to Target,
         /// and it does not move the axis.

@@ -14,7 +14,7 @@ namespace RennoLix.KINGSTAR.API
         /// MemoryLock and hAPIMutex for the whole write, signal and acknowledge cycle, so only one
         /// command occupies the block at a time.
         /// </summary>
-        public class ServoAmplifier : IServoAmplifier
+        public partial class ServoAmplifier : IServoAmplifier
         {
             #region Pitch Ratio
 

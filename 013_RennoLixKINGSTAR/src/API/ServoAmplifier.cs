@@ -4,7 +4,6 @@ using System.IO.Pipes;
 using System.Threading;
 using System.Security.AccessControl;
 using System.Security.Principal;
-using RennoLix.RTX64.RTAPI.Ext;
 
 
 namespace RennoLix.KINGSTAR.API
@@ -63,7 +62,7 @@ namespace RennoLix.KINGSTAR.API
                         }
 
                         //Send "Servo Get Torque" command
-                        cmd = BitConverter.GetBytes((int)Command.ServoGetTorque);
+                        cmd = BitConverter.GetBytes((int)KSFunctions.eServoGetTor);
                         // Sizes tmp to 8 bytes, which is the width of the double read back from
                         // +12.
                         tmp = BitConverter.GetBytes(dummy);
@@ -200,7 +199,7 @@ namespace RennoLix.KINGSTAR.API
                         }
 
                         //Send "Servo Get Torque Target value" command
-                        cmd = BitConverter.GetBytes((int)Command.ServoGetTargetTorque);
+                        cmd = BitConverter.GetBytes((int)KSFunctions.eServoGetTargetTor);
                         // Gives tmp its 8-byte size for the double read from +12.
                         tmp = BitConverter.GetBytes(dummy);
 
@@ -311,7 +310,7 @@ namespace RennoLix.KINGSTAR.API
                         }
 
                         //Send "Servo Get Torque Offset value" command
-                        cmd = BitConverter.GetBytes((int)Command.ServoGetTorqueOffset);
+                        cmd = BitConverter.GetBytes((int)KSFunctions.eServoGetTorOff);
                         // Gives tmp its 8-byte size for the double read from +12.
                         tmp = BitConverter.GetBytes(dummy);
 
@@ -416,7 +415,7 @@ namespace RennoLix.KINGSTAR.API
                         }
 
                         //Send "Servo Set Position" with Index and Position
-                        cmd = BitConverter.GetBytes((int)Command.ServoSetPosition);
+                        cmd = BitConverter.GetBytes((int)KSFunctions.eServoSetPos);
 
                         //
                         // Clear a command area.
@@ -518,7 +517,7 @@ namespace RennoLix.KINGSTAR.API
                         }
 
                         //Send "Servo Set Internal Position" with Index and Position
-                        cmd = BitConverter.GetBytes((int)Command.ServoSetInternalPos);
+                        cmd = BitConverter.GetBytes((int)KSFunctions.eServoSetIntPos);
 
                         //
                         // Clear a command area.
@@ -617,7 +616,7 @@ namespace RennoLix.KINGSTAR.API
                         }
 
                         //Send "Servo Set Feedback" with Index and Feedback
-                        cmd = BitConverter.GetBytes((int)Command.ServoSetFeedback);
+                        cmd = BitConverter.GetBytes((int)KSFunctions.eSetServoFeedback);
 
                         //
                         // Clear a command area.
@@ -723,7 +722,7 @@ namespace RennoLix.KINGSTAR.API
                         }
 
                         //Send "Servo Get Position Error" command
-                        cmd = BitConverter.GetBytes((int)Command.ServoGetPositionError);
+                        cmd = BitConverter.GetBytes((int)KSFunctions.eServoGetPosErr);
                         // Gives tmp its 8-byte size for the double read from +12.
                         tmp = BitConverter.GetBytes(dummy);
 
@@ -828,7 +827,7 @@ namespace RennoLix.KINGSTAR.API
                         }
 
                         //Send "Servo Get Gantry Position Error" command
-                        cmd = BitConverter.GetBytes((int)Command.ServoGetGantryPositionError);
+                        cmd = BitConverter.GetBytes((int)KSFunctions.eGantryGetPosErr);
                         // Gives tmp its 8-byte size for the double read from +12.
                         tmp = BitConverter.GetBytes(dummy);
 
@@ -933,7 +932,7 @@ namespace RennoLix.KINGSTAR.API
                         }
 
                         //Send "Servo Set Gantry MaxPositionError" with Index and MaxError
-                        cmd = BitConverter.GetBytes((int)Command.ServoSetGantryMaxPositionError);
+                        cmd = BitConverter.GetBytes((int)KSFunctions.eGantrySetMaxErr);
 
                         //
                         // Clear a command area.
@@ -1036,7 +1035,7 @@ namespace RennoLix.KINGSTAR.API
                         }
 
                         //Send "Servo Get Motion Status" command
-                        cmd = BitConverter.GetBytes((int)Command.ServoGetMotionStatus);
+                        cmd = BitConverter.GetBytes((int)KSFunctions.eServoGetMotionSts);
 
                         //
                         // Clear a command area.

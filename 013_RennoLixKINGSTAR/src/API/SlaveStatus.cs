@@ -1,4 +1,3 @@
-using RennoLix.RTX64.IO.EtherCat;
 using RennoLix.KINGSTAR.Base;
 
 namespace RennoLix.KINGSTAR.API

@@ -16,7 +16,7 @@ namespace RennoLix.KINGSTAR.API
         /// offset 8 the axis index, and offset 12 the parameter or the returned value. All integers
         /// are 4 bytes in host byte order, as BitConverter produces them.
         /// </summary>
-        public class ServoAmplifier : IServoAmplifier
+        public partial class ServoAmplifier : IServoAmplifier
         {
             /// <summary>
             /// Sends the interpolation cycle for axis Index as a 4-byte int at offset 12. Returns

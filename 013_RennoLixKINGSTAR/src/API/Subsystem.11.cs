@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using RennoLix.RTX64.RTAPI.Synchronization;
-using RennoLix.RTX64.RTAPI.Memory;
 using RennoLix.RTX64.RTAPI.Threading;
 
 namespace RennoLix.KINGSTAR.API
@@ -38,7 +36,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)APICmd.ApiCmdWriteDO);
+                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eWriteServoDO);
                         // Zeroing the whole block first means argument slots this command does not
                         // write read as zero, rather than leftovers from the previous command.
                         Byte[] Owner = new Byte[APISMemSize];
@@ -112,7 +110,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)APICmd.ApiCmdServoOn);
+                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoOn);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
@@ -166,7 +164,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)APICmd.ApiCmdServoOff);
+                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoOff);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
@@ -224,7 +222,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)APICmd.ApiCmdSetEcamSlave);
+                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoSetEcamSlave);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
@@ -285,7 +283,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)APICmd.ApiCmdSetGantrySlave);
+                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoSetGantrySlave);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
@@ -349,7 +347,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)APICmd.ApiCmdSetServoToPidCtrl);
+                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eSetServoToPidCtrl);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
@@ -418,7 +416,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)APICmd.ApiCmdRemoveAsSlave);
+                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoRemoveSlave);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
@@ -474,7 +472,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)APICmd.ApiCmdSetResetAlarm);
+                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoAlmReset);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
@@ -531,7 +529,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)APICmd.ApiCmdConfigParam);
+                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoCfgParam);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
@@ -613,7 +611,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)APICmd.ApiCmdReadParam);
+                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoReadParam);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);

@@ -1,13 +1,10 @@
-using RennoLix.KINGSTAR.API.Impl;
 using System;
 using System.Linq;
 using System.Text;
 using System.IO;
 using System.Xml.Serialization;
 
-using RennoLix.KINGSTAR.API.Unmanaged;
 using RennoLix.RTX64.RTAPI.Threading;
-using RennoLix.RTX64.RTAPI.Queues;
 
 
 namespace RennoLix.KINGSTAR.API {
@@ -45,7 +42,7 @@ namespace RennoLix.KINGSTAR.API {
                         }
 
                         // Write command to the shared memory.
-                        var CmdBuf = BitConverter.GetBytes((int)APICmd.APICmd_SetMotionProfileType);
+                        var CmdBuf = BitConverter.GetBytes((int)KSFunctions.eSetServoMotionUseMs);
                         // The whole command block is zeroed first, so no parameter left over from
                         // an earlier command is still in a slot this command does not write. The
                         // command code has to be written after the zeroing, or the zeroing would
@@ -126,7 +123,7 @@ namespace RennoLix.KINGSTAR.API {
                         }
 
                         // Write command to the shared memory.
-                        var CmdBuf = BitConverter.GetBytes((int)APICmd.APICmd_ConfigMotion);
+                        var CmdBuf = BitConverter.GetBytes((int)KSFunctions.eServoMoveCfg);
                         // The block is cleared before the command code is written, for the same
                         // reason as in SetMotionProfileType.
                         var zeroBuf = new byte[APISMemSize];
@@ -214,7 +211,7 @@ namespace RennoLix.KINGSTAR.API {
                         }
 
                         // Write command to the shared memory.
-                        var CmdBuf = BitConverter.GetBytes((int)APICmd.APICmd_ConfigHoming);
+                        var CmdBuf = BitConverter.GetBytes((int)KSFunctions.eServoHomeCfg);
                         // The block is zeroed so that slots beyond P+36 read as zero on the
                         // real-time side.
                         var zeroBuf = new byte[APISMemSize];
@@ -287,7 +284,7 @@ namespace RennoLix.KINGSTAR.API {
                         }
 
                         // Convert from enum to int.
-                        int CmdCode = (int)APICmd.APICmd_SetHomeInput;
+                        int CmdCode = (int)KSFunctions.eServoSetHomeInput;
                         // Convert from boolean to int.
                         int SenserType = 0;
                         // The bool is sent as an explicit 0 or 1 int so that it fills a full
@@ -369,7 +366,7 @@ namespace RennoLix.KINGSTAR.API {
                         }
 
                         // Convert from enum to int.
-                        int CmdCode = (int)APICmd.APICmd_SetMaxSensor;
+                        int CmdCode = (int)KSFunctions.eServoSetMaxSensor;
                         // Convert from boolean to int.
                         int SenserType = 0;
                         if (ServoSensor)
@@ -455,7 +452,7 @@ namespace RennoLix.KINGSTAR.API {
                         }
 
                         // Convert from enum to int.
-                        int CmdCode = (int)APICmd.APICmd_SetMinSensor;
+                        int CmdCode = (int)KSFunctions.eServoSetMinSensor;
                         // Convert from boolean to int.
                         int SenserType = 0;
                         if (ServoSensor)
@@ -541,7 +538,7 @@ namespace RennoLix.KINGSTAR.API {
                         }
 
                         // Write encoder setup to the shared memory.
-                        var CmdBuf = BitConverter.GetBytes((int)APICmd.APICmd_SetEncoderResolution);
+                        var CmdBuf = BitConverter.GetBytes((int)KSFunctions.eServoSetEncRes);
                         var zeroBuf = new byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(zeroBuf, 0, APISMemSize);
@@ -604,7 +601,7 @@ namespace RennoLix.KINGSTAR.API {
                         }
 
                         // Write command to the shared memory.
-                        var CmdBuf = BitConverter.GetBytes((int)APICmd.APICmd_SetPitch);
+                        var CmdBuf = BitConverter.GetBytes((int)KSFunctions.eServoSetPitch);
                         var zeroBuf = new byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(zeroBuf, 0, APISMemSize);

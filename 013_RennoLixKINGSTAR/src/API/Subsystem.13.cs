@@ -1,8 +1,6 @@
 using System;
 using System.Security.Principal;
 using RennoLix.RTX64.RTAPI.Threading;
-using RennoLix.RTX64.RTAPI.SharedMemory;
-using RennoLix.RTX64.RTAPI.Time;
 using System.IO;
 
 namespace RennoLix.KINGSTAR.API
@@ -17,7 +15,7 @@ namespace RennoLix.KINGSTAR.API
 		/// flags, and three more doubles follow. For example, Kp sits at 12 + 8 = 20, and MaxOutput
 		/// takes 124..131, so the record ends at byte 132.
 		/// </summary>
-		public class ServoAmplifier : IServoAmplifier
+		public partial class ServoAmplifier : IServoAmplifier
 		{
 			public ReturnCode ConfigVelocityPid(
 				int Index,

@@ -38,7 +38,7 @@ namespace RennoLix.KINGSTAR.API
 
                         //Operation ID
                         byte[] Data;
-                        Data = BitConverter.GetBytes((int)OPERATION_ID.OP_GET_HOMING_STATUS);
+                        Data = BitConverter.GetBytes((int)KSFunctions.eHomeGetSts);
 
                         //Clear 
                         byte[] Empty = new byte[APISMemSize];
@@ -131,7 +131,7 @@ namespace RennoLix.KINGSTAR.API
                         // The exchange follows the same order as GetHomingStatus: clear the block,
                         // write the ID, write the arguments, signal, wait, then read the return
                         // code.
-                        Data = BitConverter.GetBytes((int)OPERATION_ID.OP_START_HOMING);
+                        Data = BitConverter.GetBytes((int)KSFunctions.eHomeStart);
 
                         //Clear 
                         byte[] Empty = new byte[APISMemSize];
@@ -207,7 +207,7 @@ namespace RennoLix.KINGSTAR.API
                         byte[] Data;
                         // Only Index is written. All other argument slots stay zero from the clear
                         // step.
-                        Data = BitConverter.GetBytes((int)OPERATION_ID.OP_ABORT_HOMING);
+                        Data = BitConverter.GetBytes((int)KSFunctions.eHomeAbort);
 
                         //Clear 
                         byte[] Empty = new byte[APISMemSize];

@@ -3,10 +3,10 @@ using System;
 using System.Linq;
 using System.IO;
 using System.Windows;
-using RennoLix.RTX64.Utility.Logging;
 using RennoLix.RTX64.RTAPI;
 using System.Net.NetworkInformation;
 using System.Text;
+using RennoLix.KINGSTAR.Base;
 
 namespace RennoLix.KINGSTAR.API
 {

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using RennoLix.RTX64.RTAPI.Threading;
-using RennoLix.RTX64.RTAPI.Memory;
-using RennoLix.RTX64.RTAPI.File;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -42,7 +40,7 @@ namespace RennoLix.KINGSTAR.API
                         // Command block layout: offset 0 holds the command code, 4 holds the
                         // status the engine writes back, and parameters start at 8. All fields use
                         // BitConverter's byte order.
-                        Temp = System.BitConverter.GetBytes((int)ApiCommand_t.AOE_WRITE);
+                        Temp = System.BitConverter.GetBytes((int)KSFunctions.eAoeWriteCommand);
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
                         // The block is cleared before the command code is written. Writing the
                         // code first and then clearing would wipe it out.
@@ -129,7 +127,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
 
-                        Temp = System.BitConverter.GetBytes((int)ApiCommand_t.AOE_WRITE_CONTROL);
+                        Temp = System.BitConverter.GetBytes((int)KSFunctions.eAoeWriteControlCommand);
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
                         KSMSharedMem.Write(btClear, 0, APISMemSize);
 
@@ -207,7 +205,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
 
-                        Temp = System.BitConverter.GetBytes((int)ApiCommand_t.AOE_READWRITE);
+                        Temp = System.BitConverter.GetBytes((int)KSFunctions.eAoeReadWriteCommand);
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
                         KSMSharedMem.Write(btClear, 0, APISMemSize);
 
@@ -312,7 +310,7 @@ namespace RennoLix.KINGSTAR.API
 
                     try
                     {
-                        Temp1 = System.BitConverter.GetBytes((int)ApiCommand_t.MC_FB_ABORT_COMMAND_AXIS);
+                        Temp1 = System.BitConverter.GetBytes((int)KSFunctions.eMC_AbortCommand);
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
                         KSMSharedMem.Write(btClear, 0, APISMemSize);
 
@@ -396,7 +394,7 @@ namespace RennoLix.KINGSTAR.API
 
                     try
                     {
-                        Temp1 = System.BitConverter.GetBytes((int)ApiCommand_t.MC_FB_POWER);
+                        Temp1 = System.BitConverter.GetBytes((int)KSFunctions.eMC_Power);
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
                         KSMSharedMem.Write(btClear, 0, APISMemSize);
 
@@ -494,7 +492,7 @@ namespace RennoLix.KINGSTAR.API
 
                     try
                     {
-                        Temp1 = System.BitConverter.GetBytes((int)ApiCommand_t.MC_FB_HOME);
+                        Temp1 = System.BitConverter.GetBytes((int)KSFunctions.eMC_Home);
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
                         KSMSharedMem.Write(btClear, 0, APISMemSize);
 

@@ -10,7 +10,6 @@ namespace RennoLix.KINGSTAR.API
   using System.Runtime.InteropServices;
 
   using RennoLix.RTX64.RTAPI.Threading;
-  using RennoLix.RTX64.RTAPI.Timers;
 
   /// <summary>
   /// Subsystem public APIs.
@@ -56,7 +55,7 @@ namespace RennoLix.KINGSTAR.API
           if (!CheckLinkStatus())
           {
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_LINK_NOT_ESTABLISHED;
+            ErrorID = (ushort)MC_Error.mcWrongEnvironment;
             return;
           }
 
@@ -66,7 +65,7 @@ namespace RennoLix.KINGSTAR.API
             // The mutex wait is capped at 1 second. On timeout nothing has been written to shared
             // memory.
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_API_MUTEX_WAIT_ERROR;
+            ErrorID = (ushort)MC_Error.mcLinkBusy;
             return;
           }
 
@@ -75,7 +74,7 @@ namespace RennoLix.KINGSTAR.API
             // Each field lives at APIOffset plus a slot number times 4 bytes, the size of a uint.
             // A double takes two slots, so Deceleration fills slots 5 and 6 and Jerk starts at
             // slot 7, which is 28 bytes past APIOffset.
-            byte[] uRequest = System.BitConverter.GetBytes((int)EnumApisTable.ePlcApiStop);
+            byte[] uRequest = System.BitConverter.GetBytes((int)KSFunctions.eMC_Stop);
             byte[] iBuff = new byte[4];
             byte[] ullBuff = new byte[8];
             byte[] aEmptyMem = new byte[APISMemSize];
@@ -131,7 +130,7 @@ namespace RennoLix.KINGSTAR.API
             {
               Error = true;
               // The unchecked cast keeps only the low 16 bits of the enum value.
-              ErrorID = (unchecked((ushort)EnumApiRetValues.API_MEM_STS_TIMEOUT));
+              ErrorID = (unchecked((ushort)MC_Error.mcTimeout));
               hAPIMutex.ReleaseMutex();
               return;
             }
@@ -182,7 +181,7 @@ namespace RennoLix.KINGSTAR.API
             // Any exception thrown while the shared memory is accessed is reported with the
             // mutex-wait error code, and the mutex taken above is released.
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_API_MUTEX_WAIT_ERROR;
+            ErrorID = (ushort)MC_Error.mcLinkBusy;
             hAPIMutex.ReleaseMutex();
           }
           finally
@@ -216,7 +215,7 @@ namespace RennoLix.KINGSTAR.API
           if (!CheckLinkStatus())
           {
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_LINK_NOT_ESTABLISHED;
+            ErrorID = (ushort)MC_Error.mcWrongEnvironment;
             return;
           }
 
@@ -224,14 +223,14 @@ namespace RennoLix.KINGSTAR.API
           if (!hAPIMutex.WaitOne(1000))
           {
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_API_MUTEX_WAIT_ERROR;
+            ErrorID = (ushort)MC_Error.mcLinkBusy;
             return;
           }
 
           try
           {
             // The first int value of shared memory is API's call request define value
-            byte[] uRequest = System.BitConverter.GetBytes((int)EnumApisTable.ePlcApiHalt);
+            byte[] uRequest = System.BitConverter.GetBytes((int)KSFunctions.eMC_Halt);
             byte[] iBuff = new byte[Marshal.SizeOf(typeof(int))];
             byte[] ullBuff = new byte[Marshal.SizeOf(typeof(UInt64))];
             // Zeroing the area also clears the slots that Halt does not use, such as slot 4, which
@@ -286,7 +285,7 @@ namespace RennoLix.KINGSTAR.API
               // If the acknowledge does not arrive within 10 seconds, the outputs are not read.
               // The caller gets only Error and the timeout code.
               Error = true;
-              ErrorID = (unchecked((ushort)EnumApiRetValues.API_MEM_STS_TIMEOUT));
+              ErrorID = (unchecked((ushort)MC_Error.mcTimeout));
               hAPIMutex.ReleaseMutex();
               return;
             }
@@ -334,7 +333,7 @@ namespace RennoLix.KINGSTAR.API
           catch
           {
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_API_MUTEX_WAIT_ERROR;
+            ErrorID = (ushort)MC_Error.mcLinkBusy;
             hAPIMutex.ReleaseMutex();
           }
           finally
@@ -373,7 +372,7 @@ namespace RennoLix.KINGSTAR.API
           if (!CheckLinkStatus())
           {
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_LINK_NOT_ESTABLISHED;
+            ErrorID = (ushort)MC_Error.mcWrongEnvironment;
             return;
           }
 
@@ -381,14 +380,14 @@ namespace RennoLix.KINGSTAR.API
           if (!hAPIMutex.WaitOne(1000))
           {
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_API_MUTEX_WAIT_ERROR;
+            ErrorID = (ushort)MC_Error.mcLinkBusy;
             return;
           }
 
           try
           {
             // The first int value of shared memory is API's call request define value
-            byte[] uRequest = System.BitConverter.GetBytes((int)EnumApisTable.ePlcApiMoveAbsolute);
+            byte[] uRequest = System.BitConverter.GetBytes((int)KSFunctions.eMC_MoveAbsolute);
             byte[] iBuff = new byte[Marshal.SizeOf(typeof(int))];
             byte[] ullBuff = new byte[Marshal.SizeOf(typeof(UInt64))];
             byte[] aEmptyMem = new byte[APISMemSize];
@@ -465,7 +464,7 @@ namespace RennoLix.KINGSTAR.API
             if (!hAPIAckEvt.WaitOne(10000))
             {
               Error = true;
-              ErrorID = (unchecked((ushort)EnumApiRetValues.API_MEM_STS_TIMEOUT));
+              ErrorID = (unchecked((ushort)MC_Error.mcTimeout));
               hAPIMutex.ReleaseMutex();
               return;
             }
@@ -514,7 +513,7 @@ namespace RennoLix.KINGSTAR.API
           catch
           {
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_API_MUTEX_WAIT_ERROR;
+            ErrorID = (ushort)MC_Error.mcLinkBusy;
             hAPIMutex.ReleaseMutex();
           }
           finally
@@ -551,7 +550,7 @@ namespace RennoLix.KINGSTAR.API
           if (!CheckLinkStatus())
           {
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_LINK_NOT_ESTABLISHED;
+            ErrorID = (ushort)MC_Error.mcWrongEnvironment;
             return;
           }
 
@@ -559,14 +558,14 @@ namespace RennoLix.KINGSTAR.API
           if (!hAPIMutex.WaitOne(1000))
           {
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_API_MUTEX_WAIT_ERROR;
+            ErrorID = (ushort)MC_Error.mcLinkBusy;
             return;
           }
 
           try
           {
             // The first int value of shared memory is API's call request define value
-            byte[] uRequest = System.BitConverter.GetBytes((int)EnumApisTable.ePlcApiMoveRelative);
+            byte[] uRequest = System.BitConverter.GetBytes((int)KSFunctions.eMC_MoveRelative);
             byte[] iBuff = new byte[Marshal.SizeOf(typeof(int))];
             byte[] ullBuff = new byte[Marshal.SizeOf(typeof(UInt64))];
             byte[] aEmptyMem = new byte[APISMemSize];
@@ -639,7 +638,7 @@ namespace RennoLix.KINGSTAR.API
             if (!hAPIAckEvt.WaitOne(10000))
             {
               Error = true;
-              ErrorID = (unchecked((ushort)EnumApiRetValues.API_MEM_STS_TIMEOUT));
+              ErrorID = (unchecked((ushort)MC_Error.mcTimeout));
               hAPIMutex.ReleaseMutex();
               return;
             }
@@ -690,7 +689,7 @@ namespace RennoLix.KINGSTAR.API
           catch
           {
             Error = true;
-            ErrorID = (ushort)EnumEtherCATMasterErrors.ETHERCAT_MASTER_API_MUTEX_WAIT_ERROR;
+            ErrorID = (ushort)MC_Error.mcLinkBusy;
             hAPIMutex.ReleaseMutex();
           }
           finally

@@ -28,15 +28,15 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                 {
                     // The link check runs before the mutex is taken, so this return needs no
                     // release.
-                    if (!CheckLinkStatus()) { Error = true; ErrorID = (UInt16)APIERR.SUBSYSTEM; return; }
+                    if (!CheckLinkStatus()) { Error = true; ErrorID = (UInt16)MC_Error.mcWrongEnvironment; return; }
 
                     // When the wait fails the mutex is not owned, so this return must not call
                     // ReleaseMutex.
-                    if (!hAPIMutex.WaitOne(FBCallTimeoutInterval)) { Error = true; ErrorID = (UInt16)APIERR.APIMUTEX_TIMEOUT; return; }
+                    if (!hAPIMutex.WaitOne(FBCallTimeoutInterval)) { Error = true; ErrorID = (UInt16)MC_Error.mcLinkBusy; return; }
 
                     try
                     {
-                        var Command = BitConverter.GetBytes((Int32)PLcDisplacementCtrlCmdSel.PLC_MOVECONTINUOUSABSOLUTE);
+                        var Command = BitConverter.GetBytes((Int32)KSFunctions.eMC_MoveContinuousAbsolute);
                         // byInt and byDouble are reassigned by BitConverter.GetBytes for each
                         // field, so these first arrays are only used by the reads after the ack,
                         // which fill byInt in place.
@@ -113,7 +113,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                             // from Error and ErrorID. The subsystem may still act on the command
                             // afterward.
                             Error = true;
-                            ErrorID = (UInt16)APIERR.USERAPP_TIMEOUT;
+                            ErrorID = (UInt16)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -165,7 +165,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                         // Any exception during the exchange is reported with the same error code
                         // as a mutex timeout, so ErrorID alone cannot tell the two apart.
                         Error = true;
-                        ErrorID = (UInt16)APIERR.APIMUTEX_TIMEOUT;
+                        ErrorID = (UInt16)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                         return;
                     }
@@ -181,13 +181,13 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
 
                 lock (MemoryLock) // make sure just one command is executing at a time
                 {
-                    if (!CheckLinkStatus()) { Error = true; ErrorID = (UInt16)APIERR.SUBSYSTEM; return; }
+                    if (!CheckLinkStatus()) { Error = true; ErrorID = (UInt16)MC_Error.mcWrongEnvironment; return; }
 
-                    if (!hAPIMutex.WaitOne(FBCallTimeoutInterval)) { Error = true; ErrorID = (UInt16)APIERR.APIMUTEX_TIMEOUT; return; }
+                    if (!hAPIMutex.WaitOne(FBCallTimeoutInterval)) { Error = true; ErrorID = (UInt16)MC_Error.mcLinkBusy; return; }
 
                     try
                     {
-                        var Command = BitConverter.GetBytes((Int32)PLcDisplacementCtrlCmdSel.PLC_MOVECONTINUOUSRELATIVE);
+                        var Command = BitConverter.GetBytes((Int32)KSFunctions.eMC_MoveContinuousRelative);
                         var byInt = new byte[4]; // we define this here to improve performance. It would end up being redefined many times below
                         var byDouble = new byte[8]; // ditto
                         var byCleanFuncStatus = new byte[APISMemSize]; // Clean Up Function Status
@@ -249,7 +249,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                         if (!hAPIAckEvt.WaitOne(AckTimeoutInterval))
                         {
                             Error = true;
-                            ErrorID = (UInt16)APIERR.USERAPP_TIMEOUT;
+                            ErrorID = (UInt16)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -292,7 +292,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                     {
                         // Exceptions are reported with the same code as a mutex timeout.
                         Error = true;
-                        ErrorID = (UInt16)APIERR.APIMUTEX_TIMEOUT;
+                        ErrorID = (UInt16)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                         return;
                     }
@@ -310,14 +310,14 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
 
                 lock (MemoryLock) // make sure just one command is executing at a time
                 {
-                    if (!CheckLinkStatus()) { Error = true; ErrorID = (UInt16)APIERR.SUBSYSTEM; return; }
+                    if (!CheckLinkStatus()) { Error = true; ErrorID = (UInt16)MC_Error.mcWrongEnvironment; return; }
 
                     // If the wait fails the mutex is not held, so there is nothing to release.
-                    if (!hAPIMutex.WaitOne(FBCallTimeoutInterval)) { Error = true; ErrorID = (UInt16)APIERR.APIMUTEX_TIMEOUT; return; }
+                    if (!hAPIMutex.WaitOne(FBCallTimeoutInterval)) { Error = true; ErrorID = (UInt16)MC_Error.mcLinkBusy; return; }
 
                     try
                     {
-                        var Command = BitConverter.GetBytes((Int32)PLcDisplacementCtrlCmdSel.PLC_SETPOSITION);
+                        var Command = BitConverter.GetBytes((Int32)KSFunctions.eMC_SetPosition);
                         var byInt = new byte[4]; // we define this here to improve performance. It would end up being redefined many times below
                         var byDouble = new byte[8]; // ditto
                         var byCleanFuncStatus = new byte[APISMemSize]; // Clean Up Function Status
@@ -357,7 +357,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                         if (!hAPIAckEvt.WaitOne(AckTimeoutInterval))
                         {
                             Error = true;
-                            ErrorID = (UInt16)APIERR.USERAPP_TIMEOUT;
+                            ErrorID = (UInt16)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -392,7 +392,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                     {
                         // Exceptions are reported with the same code as a mutex timeout.
                         Error = true;
-                        ErrorID = (UInt16)APIERR.APIMUTEX_TIMEOUT;
+                        ErrorID = (UInt16)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                         return;
                     }
@@ -409,14 +409,14 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
 
                 lock (MemoryLock) // make sure just one command is executing at a time
                 {
-                    if (!CheckLinkStatus()) { Error = true; ErrorID = (UInt16)APIERR.SUBSYSTEM; return; }
+                    if (!CheckLinkStatus()) { Error = true; ErrorID = (UInt16)MC_Error.mcWrongEnvironment; return; }
 
                     // If the wait fails the mutex is not held, so there is nothing to release.
-                    if (!hAPIMutex.WaitOne(FBCallTimeoutInterval)) { Error = true; ErrorID = (UInt16)APIERR.APIMUTEX_TIMEOUT; return; }
+                    if (!hAPIMutex.WaitOne(FBCallTimeoutInterval)) { Error = true; ErrorID = (UInt16)MC_Error.mcLinkBusy; return; }
 
                     try
                     {
-                        var Command = BitConverter.GetBytes((Int32)PLcDisplacementCtrlCmdSel.PLC_SETOVERRIDE);
+                        var Command = BitConverter.GetBytes((Int32)KSFunctions.eMC_SetOverride);
                         var byInt = new byte[4]; // we define this here to improve performance. It would end up being redefined many times below
                         var byDouble = new byte[8]; // ditto
                         var byCleanFuncStatus = new byte[APISMemSize]; // Clean Up Function Status
@@ -456,7 +456,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                         if (!hAPIAckEvt.WaitOne(AckTimeoutInterval))
                         {
                             Error = true;
-                            ErrorID = (UInt16)APIERR.USERAPP_TIMEOUT;
+                            ErrorID = (UInt16)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -487,7 +487,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                     {
                         // Exceptions are reported with the same code as a mutex timeout.
                         Error = true;
-                        ErrorID = (UInt16)APIERR.APIMUTEX_TIMEOUT;
+                        ErrorID = (UInt16)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                         return;
                     }

@@ -38,7 +38,7 @@ namespace RennoLix.KINGSTAR.API
                         // This operation takes only Index at offset 8. The real-time side puts the
                         // input value at offset 12, the same slot that SetCustomOutput1 uses for
                         // its argument.
-                        Data = BitConverter.GetBytes((int)OPERATION_ID.OP_GET_CUSTOMINPUT1);
+                        Data = BitConverter.GetBytes((int)KSFunctions.eGetServoCustomInput1);
 
                         //Clear 
                         byte[] Empty = new byte[APISMemSize];
@@ -120,7 +120,7 @@ namespace RennoLix.KINGSTAR.API
                         // This is the same exchange as GetCustomInput1 and differs only in the
                         // operation ID. It has the same slots: Index at 8 and the value returned
                         // at 12.
-                        Data = BitConverter.GetBytes((int)OPERATION_ID.OP_GET_CUSTOMINPUT2);
+                        Data = BitConverter.GetBytes((int)KSFunctions.eGetServoCustomInput2);
 
                         //Clear 
                         byte[] Empty = new byte[APISMemSize];
@@ -197,7 +197,7 @@ namespace RennoLix.KINGSTAR.API
                         byte[] Data;
                         // The arguments are Index at offset 8 and the output value at offset 12,
                         // and nothing is read back except the return code.
-                        Data = BitConverter.GetBytes((int)OPERATION_ID.OP_SET_CUSTOMOUTPUT1);
+                        Data = BitConverter.GetBytes((int)KSFunctions.eSetServoCustomOutput1);
 
                         //Clear 
                         byte[] Empty = new byte[APISMemSize];
@@ -272,7 +272,7 @@ namespace RennoLix.KINGSTAR.API
                         //Operation ID
                         byte[] Data;
                         // This is identical to SetCustomOutput1 except for the operation ID.
-                        Data = BitConverter.GetBytes((int)OPERATION_ID.OP_SET_CUSTOMOUTPUT2);
+                        Data = BitConverter.GetBytes((int)KSFunctions.eSetServoCustomOutput2);
 
                         //Clear 
                         byte[] Empty = new byte[APISMemSize];

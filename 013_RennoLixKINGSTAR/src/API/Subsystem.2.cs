@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 
-using RennoLix.RTX64.RTAPI.Common;
 using RennoLix.RTX64.RTAPI.Threading;
 
 namespace RennoLix.KINGSTAR.API
@@ -44,7 +43,7 @@ namespace RennoLix.KINGSTAR.API
 						}
 
 						// build and issue the command to the back end
-						byte[] k = BitConverter.GetBytes((int)(APICommandID.SetNIC));
+						byte[] k = BitConverter.GetBytes((int)(KSFunctions.eKSSetNIC));
 						// The buffer is APISMemSize bytes, so the clear covers exactly the command
 						// area and nothing past it.
 						byte[] clrbytes = new byte[APISMemSize];
@@ -129,7 +128,7 @@ namespace RennoLix.KINGSTAR.API
 						}
 						
 						// build and issue the command to the back end
-						byte[] k = BitConverter.GetBytes((int)(APICommandID.SetInterpolation));
+						byte[] k = BitConverter.GetBytes((int)(KSFunctions.eKSSetInterpolation));
 						byte[] clrbytes = new byte[APISMemSize];
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -193,7 +192,7 @@ namespace RennoLix.KINGSTAR.API
 						}
 
 						// build and issue the command to the back end
-						byte[] k = BitConverter.GetBytes((int)(APICommandID.SetAccessMode));
+						byte[] k = BitConverter.GetBytes((int)(KSFunctions.eKSSetAccessMode));
 						byte[] clrbytes = new byte[APISMemSize];
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -263,7 +262,7 @@ namespace RennoLix.KINGSTAR.API
 							Level = 1;
 
 						// build and issue the command to the back end
-						byte[] k = BitConverter.GetBytes((int)(APICommandID.EnableVerbosity));
+						byte[] k = BitConverter.GetBytes((int)(KSFunctions.eKSSetVerbosity));
 						byte[] clrbytes = new byte[APISMemSize];
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -330,7 +329,7 @@ namespace RennoLix.KINGSTAR.API
 							Level = 1;
 
 						// build and issue the command to the back end
-						byte[] k = BitConverter.GetBytes((int)(APICommandID.EnableServoInputAccess));
+						byte[] k = BitConverter.GetBytes((int)(KSFunctions.eKSEnableFeatureServoInput));
 						byte[] clrbytes = new byte[APISMemSize];
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -398,7 +397,7 @@ namespace RennoLix.KINGSTAR.API
 							Level = 1;
 
 						// build and issue the command to the back end
-						byte[] k = BitConverter.GetBytes((int)(APICommandID.EnableServoOutputAccess));
+						byte[] k = BitConverter.GetBytes((int)(KSFunctions.eKSEnableFeatureServoOutput));
 						byte[] clrbytes = new byte[APISMemSize];
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -466,7 +465,7 @@ namespace RennoLix.KINGSTAR.API
 							Level = 1;
 
 						// build and issue the command to the back end
-						byte[] k = BitConverter.GetBytes((int)(APICommandID.EnableInternalPositionAccess));
+						byte[] k = BitConverter.GetBytes((int)(KSFunctions.eKSEnableFeatureInternalPos));
 						byte[] clrbytes = new byte[APISMemSize];
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -534,7 +533,7 @@ namespace RennoLix.KINGSTAR.API
 							Level = 1;
 
 						// build and issue the command to the back end
-						byte[] k = BitConverter.GetBytes((int)(APICommandID.EnableTorqueControl));
+						byte[] k = BitConverter.GetBytes((int)(KSFunctions.eKSEnableFeatureTorqueCtrl));
 						byte[] clrbytes = new byte[APISMemSize];
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -601,7 +600,7 @@ namespace RennoLix.KINGSTAR.API
 							Level = 1; // 1 = enabled
 
 						// build and issue the command to the back end
-						byte[] k = BitConverter.GetBytes((int)(APICommandID.EnableSynchronizedControlMode));
+						byte[] k = BitConverter.GetBytes((int)(KSFunctions.eKSEnableFeatureSynchronizedMop));
 						byte[] clrbytes = new byte[APISMemSize];
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -669,7 +668,7 @@ namespace RennoLix.KINGSTAR.API
 							Level = 1;
 
 						// build and issue the command to the back end
-						byte[] k = BitConverter.GetBytes((int)(APICommandID.EnableAutoRestart));
+						byte[] k = BitConverter.GetBytes((int)(KSFunctions.eKSEnableAutoRestart));
 						byte[] clrbytes = new byte[APISMemSize];
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -736,7 +735,7 @@ namespace RennoLix.KINGSTAR.API
 							Level = 1;
 
 						// build and issue the command to the back end
-						byte[] k = BitConverter.GetBytes((int)(APICommandID.EnableAutoRepair));
+						byte[] k = BitConverter.GetBytes((int)(KSFunctions.eKSEnableAutoRepair));
 						byte[] clrbytes = new byte[APISMemSize];
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);

@@ -34,7 +34,7 @@ namespace RennoLix.KINGSTAR.API
                     if (!CheckLinkStatus())
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_NOT_ENABLED;
+                        ErrorID = (ushort)MC_Error.mcWrongEnvironment;
                         return;
                     }
                     // Waits at most 1000 ms for the mutex. On timeout nothing has been written to
@@ -43,14 +43,14 @@ namespace RennoLix.KINGSTAR.API
                     if (!hAPIMutex.WaitOne(1000))
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         return;
                     }
                     try
                     {
                         // The command code is a 4-byte int at offset 0. Offsets 4 to 7 are not
                         // written, so they stay zero from the clearing step below.
-                        byte[] apiRTX = BitConverter.GetBytes((int)API_FUNCTION.API_CMD_READ_PARAMETER);
+                        byte[] apiRTX = BitConverter.GetBytes((int)KSFunctions.eMC_ReadParameter);
                         byte[] iRTX = new byte[4];
                         byte[] lRTX = new byte[8];
 
@@ -88,7 +88,7 @@ namespace RennoLix.KINGSTAR.API
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
                             Error = true;
-                            ErrorID = (ushort)API_ERROR.API_ACK_TIMEOUT;
+                            ErrorID = (ushort)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -121,7 +121,7 @@ namespace RennoLix.KINGSTAR.API
                     catch
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                     }
                 }
@@ -139,18 +139,18 @@ namespace RennoLix.KINGSTAR.API
                     if (!CheckLinkStatus())
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_NOT_ENABLED;
+                        ErrorID = (ushort)MC_Error.mcWrongEnvironment;
                         return;
                     }
                     if (!hAPIMutex.WaitOne(1000))
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         return;
                     }
                     try
                     {
-                        byte[] apiRTX = BitConverter.GetBytes((int)API_FUNCTION.API_CMD_READ_BOOL_PARAMETER);
+                        byte[] apiRTX = BitConverter.GetBytes((int)KSFunctions.eMC_ReadBoolParameter);
                         byte[] iRTX = new byte[4];
                         // Despite its name, this buffer is only the zeroing block the size of the
                         // whole shared area. It is not used for reading the value.
@@ -174,7 +174,7 @@ namespace RennoLix.KINGSTAR.API
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
                             Error = true;
-                            ErrorID = (ushort)API_ERROR.API_ACK_TIMEOUT;
+                            ErrorID = (ushort)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -199,7 +199,7 @@ namespace RennoLix.KINGSTAR.API
                     catch
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                     }
                 }
@@ -221,18 +221,18 @@ namespace RennoLix.KINGSTAR.API
                     if (!CheckLinkStatus())
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_NOT_ENABLED;
+                        ErrorID = (ushort)MC_Error.mcWrongEnvironment;
                         return;
                     }
                     if (!hAPIMutex.WaitOne(1000))
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         return;
                     }
                     try
                     {
-                        byte[] apiRTX = BitConverter.GetBytes((int)API_FUNCTION.API_CMD_WRITE_PARAMETER);
+                        byte[] apiRTX = BitConverter.GetBytes((int)KSFunctions.eMC_WriteParameter);
                         byte[] iRTX = new byte[4];
                         byte[] lRTX = new byte[8];
                         byte[] bkill = new byte[APISMemSize];
@@ -266,7 +266,7 @@ namespace RennoLix.KINGSTAR.API
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
                             Error = true;
-                            ErrorID = (ushort)API_ERROR.API_ACK_TIMEOUT;
+                            ErrorID = (ushort)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -293,7 +293,7 @@ namespace RennoLix.KINGSTAR.API
                     catch
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                     }
                 }
@@ -313,18 +313,18 @@ namespace RennoLix.KINGSTAR.API
                     if (!CheckLinkStatus())
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_NOT_ENABLED;
+                        ErrorID = (ushort)MC_Error.mcWrongEnvironment;
                         return;
                     }
                     if (!hAPIMutex.WaitOne(1000))
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         return;
                     }
                     try
                     {
-                        byte[] apiRTX = BitConverter.GetBytes((int)API_FUNCTION.API_CMD_WRITE_BOOL_PARAMETER);
+                        byte[] apiRTX = BitConverter.GetBytes((int)KSFunctions.eMC_WriteBoolParameter);
                         byte[] iRTX = new byte[4];
                         byte[] lRTX = new byte[APISMemSize];
                         for (int i = 0; i < APISMemSize; i++) lRTX[i] = 0;
@@ -354,7 +354,7 @@ namespace RennoLix.KINGSTAR.API
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
                             Error = true;
-                            ErrorID = (ushort)API_ERROR.API_ACK_TIMEOUT;
+                            ErrorID = (ushort)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -379,7 +379,7 @@ namespace RennoLix.KINGSTAR.API
                     catch
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                     }
                 }
@@ -398,18 +398,18 @@ namespace RennoLix.KINGSTAR.API
                     if (!CheckLinkStatus())
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_NOT_ENABLED;
+                        ErrorID = (ushort)MC_Error.mcWrongEnvironment;
                         return;
                     }
                     if (!hAPIMutex.WaitOne(1000))
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         return;
                     }
                     try
                     {
-                        byte[] apiRTX = BitConverter.GetBytes((int)API_FUNCTION.API_CMD_READ_DI);
+                        byte[] apiRTX = BitConverter.GetBytes((int)KSFunctions.eMC_ReadDigitalInput);
                         byte[] iRTX = new byte[4];
                         byte[] lRTX = new byte[APISMemSize];
                         for (int i = 0; i < APISMemSize; i++) lRTX[i] = 0;
@@ -431,7 +431,7 @@ namespace RennoLix.KINGSTAR.API
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
                             Error = true;
-                            ErrorID = (ushort)API_ERROR.API_ACK_TIMEOUT;
+                            ErrorID = (ushort)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -456,7 +456,7 @@ namespace RennoLix.KINGSTAR.API
                     catch
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                     }
                 }
@@ -474,18 +474,18 @@ namespace RennoLix.KINGSTAR.API
                     if (!CheckLinkStatus())
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_NOT_ENABLED;
+                        ErrorID = (ushort)MC_Error.mcWrongEnvironment;
                         return;
                     }
                     if (!hAPIMutex.WaitOne(1000))
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         return;
                     }
                     try
                     {
-                        byte[] apiRTX = BitConverter.GetBytes((int)API_FUNCTION.API_CMD_READ_DO);
+                        byte[] apiRTX = BitConverter.GetBytes((int)KSFunctions.eMC_ReadDigitalOutput);
                         byte[] iRTX = new byte[4];
                         byte[] lRTX = new byte[APISMemSize];
                         for (int i = 0; i < APISMemSize; i++) lRTX[i] = 0;
@@ -507,7 +507,7 @@ namespace RennoLix.KINGSTAR.API
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
                             Error = true;
-                            ErrorID = (ushort)API_ERROR.API_ACK_TIMEOUT;
+                            ErrorID = (ushort)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -532,7 +532,7 @@ namespace RennoLix.KINGSTAR.API
                     catch
                     {
                         Error = true;
-                        ErrorID = (ushort)API_ERROR.API_BUSY;
+                        ErrorID = (ushort)MC_Error.mcLinkBusy;
                         hAPIMutex.ReleaseMutex();
                     }
                 }

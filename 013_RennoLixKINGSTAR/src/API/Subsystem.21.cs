@@ -1,13 +1,9 @@
 using RennoLix.RTX64.RTAPI.Threading;
-using RennoLix.RTX64.RTAPI.Memory;
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using RennoLix.RTX64.RTAPI.Kernel;
 using System.Windows;
 using System.Windows.Controls;
-using RennoLix.RTX64.RTAPI.Events;
-using RennoLix.RTX64.RTAPI.Process;
 
 namespace RennoLix.KINGSTAR.API
 {

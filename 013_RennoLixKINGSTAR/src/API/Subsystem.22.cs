@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
-using RennoLix.RTX64.RTCore.IO;
-using RennoLix.RTX64.RTAPI.Services;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -38,7 +36,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!CheckLinkStatus())
 					{
 						Error = true;
-						ErrorID = (ushort)CML.Error.ErrRuntimeNotStarted;
+						ErrorID = (ushort)MC_Error.mcWrongEnvironment;
 						return;
 					}
 					
@@ -46,7 +44,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!hAPIMutex.WaitOne(1000))
 					{
 						Error = true;
-						ErrorID = (ushort)CML.Error.ErrBusBusy;
+						ErrorID = (ushort)MC_Error.mcLinkBusy;
 						return;
 					}
 					else
@@ -54,7 +52,7 @@ namespace RennoLix.KINGSTAR.API
 						try
 						{
 							// Assemble command message
-							byte[] data  = BitConverter.GetBytes((int)APIFunction.MC_ReadMotionState);			// Offset 0: MC_ReadMotionState function
+							byte[] data  = BitConverter.GetBytes((int)KSFunctions.eMC_ReadMotionState);			// Offset 0: MC_ReadMotionState function
 							byte[] value = new byte[4];															// Initialize value
 							byte[] clear = new byte[APISMemSize];												// Initialize memory clearing buffer
 
@@ -92,7 +90,7 @@ namespace RennoLix.KINGSTAR.API
 							if (!hAPIAckEvt.WaitOne(10000))
 							{
 								Error = true;
-								ErrorID = (ushort)CML.Error.ErrAPINoResp;
+								ErrorID = (ushort)MC_Error.mcTimeout;
 								hAPIMutex.ReleaseMutex();
 								return;
 							}
@@ -139,7 +137,7 @@ namespace RennoLix.KINGSTAR.API
 							// Any exception during the exchange is reported as ErrBusBusy, and the
 							// mutex taken above is released so that later calls are not blocked.
 							Error = true;
-							ErrorID = (ushort)CML.Error.ErrBusBusy;
+							ErrorID = (ushort)MC_Error.mcLinkBusy;
 							hAPIMutex.ReleaseMutex();
 							return;
 						}
@@ -165,7 +163,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!CheckLinkStatus())
 					{
 						Error = true;
-						ErrorID = (ushort)CML.Error.ErrRuntimeNotStarted;
+						ErrorID = (ushort)MC_Error.mcWrongEnvironment;
 						return;
 					}
 					
@@ -173,7 +171,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!hAPIMutex.WaitOne(1000))
 					{
 						Error = true;
-						ErrorID = (ushort)CML.Error.ErrBusBusy;
+						ErrorID = (ushort)MC_Error.mcLinkBusy;
 						return;
 					}
 					else
@@ -181,7 +179,7 @@ namespace RennoLix.KINGSTAR.API
 						try
 						{
 							// Assemble command message
-							byte[] data  = BitConverter.GetBytes((int)APIFunction.MC_ReadAxisInfo);		// Offset 0: MC_ReadAxisInfo function
+							byte[] data  = BitConverter.GetBytes((int)KSFunctions.eMC_ReadAxisInfo);		// Offset 0: MC_ReadAxisInfo function
 							byte[] value = new byte[4];													// Initialize value
 							byte[] clear = new byte[APISMemSize];										// Initialize memory clearing buffer
 
@@ -207,7 +205,7 @@ namespace RennoLix.KINGSTAR.API
 							if (!hAPIAckEvt.WaitOne(10000))
 							{
 								Error = true;
-								ErrorID = (ushort)CML.Error.ErrAPINoResp;
+								ErrorID = (ushort)MC_Error.mcTimeout;
 								hAPIMutex.ReleaseMutex();
 								return;
 							}
@@ -260,7 +258,7 @@ namespace RennoLix.KINGSTAR.API
 						catch
 						{
 							Error = true; 
-							ErrorID = (ushort)CML.Error.ErrBusBusy;
+							ErrorID = (ushort)MC_Error.mcLinkBusy;
 							hAPIMutex.ReleaseMutex();
 							return;
 						}
@@ -285,7 +283,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!CheckLinkStatus())
 					{
 						Error = true;
-						ErrorID = (ushort)CML.Error.ErrRuntimeNotStarted;
+						ErrorID = (ushort)MC_Error.mcWrongEnvironment;
 						return;
 					}
 					
@@ -293,7 +291,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!hAPIMutex.WaitOne(1000))
 					{
 						Error = true;
-						ErrorID = (ushort)CML.Error.ErrBusBusy;
+						ErrorID = (ushort)MC_Error.mcLinkBusy;
 						return;
 					}
 					else
@@ -301,7 +299,7 @@ namespace RennoLix.KINGSTAR.API
 						try
 						{
 							// Assemble command message
-							byte[] data  = BitConverter.GetBytes((int)APIFunction.MC_ReadAxisError);	// Offset 0: MC_ReadAxisError function
+							byte[] data  = BitConverter.GetBytes((int)KSFunctions.eMC_ReadAxisError);	// Offset 0: MC_ReadAxisError function
 							byte[] value = new byte[4];													// Initialize value
 							byte[] clear = new byte[APISMemSize];										// Initialize memory clearing buffer
 
@@ -327,7 +325,7 @@ namespace RennoLix.KINGSTAR.API
 							if (!hAPIAckEvt.WaitOne(10000))
 							{
 								Error = true;
-								ErrorID = (ushort)CML.Error.ErrAPINoResp;
+								ErrorID = (ushort)MC_Error.mcTimeout;
 								hAPIMutex.ReleaseMutex();
 								return;
 							}
@@ -357,7 +355,7 @@ namespace RennoLix.KINGSTAR.API
 						catch
 						{
 							Error = true; 
-							ErrorID = (ushort)CML.Error.ErrBusBusy;
+							ErrorID = (ushort)MC_Error.mcLinkBusy;
 							hAPIMutex.ReleaseMutex();
 							return;
 						}
@@ -382,7 +380,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!CheckLinkStatus())
 					{
 						Error = true;
-						ErrorID = (ushort)CML.Error.ErrRuntimeNotStarted;
+						ErrorID = (ushort)MC_Error.mcWrongEnvironment;
 						return;
 					}
 					
@@ -390,7 +388,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!hAPIMutex.WaitOne(1000))
 					{
 						Error = true;
-						ErrorID = (ushort)CML.Error.ErrBusBusy;
+						ErrorID = (ushort)MC_Error.mcLinkBusy;
 						return;
 					}
 					else
@@ -398,7 +396,7 @@ namespace RennoLix.KINGSTAR.API
 						try
 						{
 							// Assemble command message
-							byte[] data  = BitConverter.GetBytes((int)APIFunction.MC_Reset);			// Offset 0: MC_Reset function
+							byte[] data  = BitConverter.GetBytes((int)KSFunctions.eMC_Reset);			// Offset 0: MC_Reset function
 							byte[] value = new byte[4];													// Initialize value
 							byte[] clear = new byte[APISMemSize];										// Initialize memory clearing buffer
 
@@ -420,7 +418,7 @@ namespace RennoLix.KINGSTAR.API
 							if (!hAPIAckEvt.WaitOne(10000))
 							{
 								Error = true;
-								ErrorID = (ushort)CML.Error.ErrAPINoResp;
+								ErrorID = (ushort)MC_Error.mcTimeout;
 								hAPIMutex.ReleaseMutex();
 								return;
 							}
@@ -446,7 +444,7 @@ namespace RennoLix.KINGSTAR.API
 						catch
 						{
 							Error = true;
-							ErrorID = (ushort)CML.Error.ErrBusBusy;
+							ErrorID = (ushort)MC_Error.mcLinkBusy;
 							hAPIMutex.ReleaseMutex();
 							return;
 						}
@@ -472,7 +470,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!CheckLinkStatus())
 					{
 						Error = true;
-						ErrorID = (ushort)CML.Error.ErrRuntimeNotStarted;
+						ErrorID = (ushort)MC_Error.mcWrongEnvironment;
 						return;
 					}
 					
@@ -480,7 +478,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!hAPIMutex.WaitOne(1000))
 					{
 						Error = true;
-						ErrorID = (ushort)CML.Error.ErrBusBusy;
+						ErrorID = (ushort)MC_Error.mcLinkBusy;
 						return;
 					}
 					else
@@ -488,7 +486,7 @@ namespace RennoLix.KINGSTAR.API
 						try
 						{
 							// Assemble command message
-							byte[] data  = BitConverter.GetBytes((int)APIFunction.MC_CamTableSelect);	// Offset 0: MC_CamTableSelect function
+							byte[] data  = BitConverter.GetBytes((int)KSFunctions.eMC_CamTableSelect);	// Offset 0: MC_CamTableSelect function
 							byte[] value = new byte[4];													// Initialize value
 							// Each cam point is a double, so it needs an 8-byte buffer instead of
 							// the 4-byte one used for ints.
@@ -558,7 +556,7 @@ namespace RennoLix.KINGSTAR.API
 							if (!hAPIAckEvt.WaitOne(10000))
 							{
 								Error = true;
-								ErrorID = (ushort)CML.Error.ErrAPINoResp;
+								ErrorID = (ushort)MC_Error.mcTimeout;
 								hAPIMutex.ReleaseMutex();
 								return;
 							}
@@ -584,7 +582,7 @@ namespace RennoLix.KINGSTAR.API
 						catch
 						{
 							Error = true;
-							ErrorID = (ushort)CML.Error.ErrBusBusy;
+							ErrorID = (ushort)MC_Error.mcLinkBusy;
 							hAPIMutex.ReleaseMutex();
 							return;
 						}

@@ -25,7 +25,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!CheckLinkStatus())
 					{
 						Error = true;
-						ErrorID = (ushort)ErrorCodes.KSM_NOT_STARTED;
+						ErrorID = (ushort)MC_Error.mcWrongEnvironment;
 						return;
 					}
 					// Waits up to 1000 ms for the named mutex. On timeout the shared block is left
@@ -33,7 +33,7 @@ namespace RennoLix.KINGSTAR.API
 					if (!hAPIMutex.WaitOne(1000))
 					{
 						Error = true;
-						ErrorID = (ushort)ErrorCodes.SHARED_MEM_CONTENTION;
+						ErrorID = (ushort)MC_Error.mcLinkBusy;
 						return;
 					}
 					try
@@ -49,7 +49,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 						// Offset 0 holds the command id. Bytes 4 to 7 are left at zero from the
 						// clear.
-						intValue = BitConverter.GetBytes(((int)KSMMotionApiCommandIds.MoveLinearRelativeEx));
+						intValue = BitConverter.GetBytes(((int)KSFunctions.eMC_MoveLinearRelative));
 						KSMSharedMem.Write(intValue, 0, intValue.Length);
 						KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
 						intValue = BitConverter.GetBytes(Index);
@@ -122,7 +122,7 @@ namespace RennoLix.KINGSTAR.API
 						if (!hAPIAckEvt.WaitOne(10000))
 						{
 							Error = true;
-							ErrorID = (ushort)ErrorCodes.DOWNLOAD_TIMEOUT;
+							ErrorID = (ushort)MC_Error.mcTimeout;
 							hAPIMutex.ReleaseMutex();
 							return;
 						}
@@ -160,7 +160,7 @@ namespace RennoLix.KINGSTAR.API
 					catch
 					{
 						Error = true;
-						ErrorID = (ushort)ErrorCodes.SHARED_MEM_CONTENTION;
+						ErrorID = (ushort)MC_Error.mcLinkBusy;
 						hAPIMutex.ReleaseMutex();
 						return;
 					}
@@ -178,13 +178,13 @@ namespace RennoLix.KINGSTAR.API
 					if (!CheckLinkStatus())
 					{
 						Error = true;
-						ErrorID = (ushort)ErrorCodes.KSM_NOT_STARTED;
+						ErrorID = (ushort)MC_Error.mcWrongEnvironment;
 						return;
 					}
 					if (!hAPIMutex.WaitOne(1000))
 					{
 						Error = true;
-						ErrorID = (ushort)ErrorCodes.SHARED_MEM_CONTENTION;
+						ErrorID = (ushort)MC_Error.mcLinkBusy;
 						return;
 					}
 					try
@@ -195,7 +195,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 						KSMSharedMem.Write(clearBuf, 0, APISMemSize);
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
-						intValue = BitConverter.GetBytes(((int)KSMMotionApiCommandIds.MoveLinearAdditive));
+						intValue = BitConverter.GetBytes(((int)KSFunctions.eMC_MoveLinearAdditive));
 						KSMSharedMem.Write(intValue, 0, intValue.Length);
 						KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
 						intValue = BitConverter.GetBytes(Index);
@@ -253,7 +253,7 @@ namespace RennoLix.KINGSTAR.API
 						if (!hAPIAckEvt.WaitOne(10000))
 						{
 							Error = true;
-							ErrorID = (ushort)ErrorCodes.DOWNLOAD_TIMEOUT;
+							ErrorID = (ushort)MC_Error.mcTimeout;
 							hAPIMutex.ReleaseMutex();
 							return;
 						}
@@ -285,7 +285,7 @@ namespace RennoLix.KINGSTAR.API
 					catch
 					{
 						Error = true;
-						ErrorID = (ushort)ErrorCodes.SHARED_MEM_CONTENTION;
+						ErrorID = (ushort)MC_Error.mcLinkBusy;
 						hAPIMutex.ReleaseMutex();
 						return;
 					}
@@ -305,13 +305,13 @@ namespace RennoLix.KINGSTAR.API
 					if (!CheckLinkStatus())
 					{
 						Error = true;
-						ErrorID = (ushort)ErrorCodes.KSM_NOT_STARTED;
+						ErrorID = (ushort)MC_Error.mcWrongEnvironment;
 						return;
 					}
 					if (!hAPIMutex.WaitOne(1000))
 					{
 						Error = true;
-						ErrorID = (ushort)ErrorCodes.SHARED_MEM_CONTENTION;
+						ErrorID = (ushort)MC_Error.mcLinkBusy;
 						return;
 					}
 					try
@@ -322,7 +322,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 						KSMSharedMem.Write(clearBuf, 0, APISMemSize);
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
-						intValue = BitConverter.GetBytes(((int)KSMMotionApiCommandIds.MoveCircularAbsolute));
+						intValue = BitConverter.GetBytes(((int)KSFunctions.eMC_MoveCircularAbsolute));
 						KSMSharedMem.Write(intValue, 0, intValue.Length);
 						KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
 						intValue = BitConverter.GetBytes(Index);
@@ -388,7 +388,7 @@ namespace RennoLix.KINGSTAR.API
 						if (!hAPIAckEvt.WaitOne(10000))
 						{
 							Error = true;
-							ErrorID = (ushort)ErrorCodes.DOWNLOAD_TIMEOUT;
+							ErrorID = (ushort)MC_Error.mcTimeout;
 							hAPIMutex.ReleaseMutex();
 							return;
 						}
@@ -425,7 +425,7 @@ namespace RennoLix.KINGSTAR.API
 						// Any exception is reported as SHARED_MEM_CONTENTION, and the mutex is
 						// released before returning.
 						Error = true;
-						ErrorID = (ushort)ErrorCodes.SHARED_MEM_CONTENTION;
+						ErrorID = (ushort)MC_Error.mcLinkBusy;
 						hAPIMutex.ReleaseMutex();
 						return;
 					}

@@ -38,7 +38,7 @@ namespace RennoLix.KINGSTAR.API
                     // (already cleared) and the error fields are changed in that case.
                     if (!CheckLinkStatus())
                     {
-                        Error = true; ErrorID = (UInt16)ErrorCode.LinkNotActive;
+                        Error = true; ErrorID = (UInt16)MC_Error.mcWrongEnvironment;
                         return;
                     }
 
@@ -46,12 +46,12 @@ namespace RennoLix.KINGSTAR.API
                     // ListBusyTimeOut and touches no shared memory.
                     if (!hAPIMutex.WaitOne(1000))
                     {
-                        Error = true; ErrorID = (UInt16)ErrorCode.ListBusyTimeOut;
+                        Error = true; ErrorID = (UInt16)MC_Error.mcLinkBusy;
                         return;
                     }
                     try
                     {
-                        byte[] CmdWr = BitConverter.GetBytes((int)FCT_CODE.FCT_CODE_MoveCircularRelative);
+                        byte[] CmdWr = BitConverter.GetBytes((int)KSFunctions.eMC_MoveCircularRelative);
                         byte[] RAData = new byte[4];
                         byte[] DAData = new byte[8];
                         // A zero-filled buffer of APISMemSize bytes is written over the whole
@@ -144,7 +144,7 @@ namespace RennoLix.KINGSTAR.API
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
                             Error = true;
-                            ErrorID = (UInt16)ErrorCode.MasterAckTimeOut;
+                            ErrorID = (UInt16)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -186,7 +186,7 @@ namespace RennoLix.KINGSTAR.API
                     catch
                     {
                         Error = true;
-                        ErrorID = (UInt16)ErrorCode.ListBusyTimeOut; hAPIMutex.ReleaseMutex();
+                        ErrorID = (UInt16)MC_Error.mcLinkBusy; hAPIMutex.ReleaseMutex();
                         return;
                     }
                 }
@@ -210,18 +210,18 @@ namespace RennoLix.KINGSTAR.API
                 {
                     if (!CheckLinkStatus())
                     {
-                        Error = true; ErrorID = (UInt16)ErrorCode.LinkNotActive;
+                        Error = true; ErrorID = (UInt16)MC_Error.mcWrongEnvironment;
                         return;
                     }
 
                     if (!hAPIMutex.WaitOne(1000))
                     {
-                        Error = true; ErrorID = (UInt16)ErrorCode.ListBusyTimeOut;
+                        Error = true; ErrorID = (UInt16)MC_Error.mcLinkBusy;
                         return;
                     }
                     try
                     {
-                        byte[] CmdWr = BitConverter.GetBytes((int)FCT_CODE.FCT_CODE_MoveCircularAdditive);
+                        byte[] CmdWr = BitConverter.GetBytes((int)KSFunctions.eMC_MoveCircularAdditive);
                         byte[] RAData = new byte[4];
                         byte[] DAData = new byte[8];
                         byte[] MemSerialize = new byte[APISMemSize];
@@ -285,7 +285,7 @@ namespace RennoLix.KINGSTAR.API
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
                             Error = true;
-                            ErrorID = (UInt16)ErrorCode.MasterAckTimeOut;
+                            ErrorID = (UInt16)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -317,7 +317,7 @@ namespace RennoLix.KINGSTAR.API
                     catch
                     {
                         Error = true;
-                        ErrorID = (UInt16)ErrorCode.ListBusyTimeOut; hAPIMutex.ReleaseMutex();
+                        ErrorID = (UInt16)MC_Error.mcLinkBusy; hAPIMutex.ReleaseMutex();
                         return;
                     }
                 }
@@ -341,18 +341,18 @@ namespace RennoLix.KINGSTAR.API
                 {
                     if (!CheckLinkStatus())
                     {
-                        Error = true; ErrorID = (UInt16)ErrorCode.LinkNotActive;
+                        Error = true; ErrorID = (UInt16)MC_Error.mcWrongEnvironment;
                         return;
                     }
 
                     if (!hAPIMutex.WaitOne(1000))
                     {
-                        Error = true; ErrorID = (UInt16)ErrorCode.ListBusyTimeOut;
+                        Error = true; ErrorID = (UInt16)MC_Error.mcLinkBusy;
                         return;
                     }
                     try
                     {
-                        byte[] CmdWr = BitConverter.GetBytes((int)FCT_CODE.FCT_CODE_MoveHelicalAbsolute);
+                        byte[] CmdWr = BitConverter.GetBytes((int)KSFunctions.eMC_MoveHelicalAbsolute);
                         byte[] RAData = new byte[4];
                         byte[] DAData = new byte[8];
                         byte[] MemSerialize = new byte[APISMemSize];
@@ -428,7 +428,7 @@ namespace RennoLix.KINGSTAR.API
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
                             Error = true;
-                            ErrorID = (UInt16)ErrorCode.MasterAckTimeOut;
+                            ErrorID = (UInt16)MC_Error.mcTimeout;
                             hAPIMutex.ReleaseMutex();
                             return;
                         }
@@ -464,7 +464,7 @@ namespace RennoLix.KINGSTAR.API
                     catch
                     {
                         Error = true;
-                        ErrorID = (UInt16)ErrorCode.ListBusyTimeOut; hAPIMutex.ReleaseMutex();
+                        ErrorID = (UInt16)MC_Error.mcLinkBusy; hAPIMutex.ReleaseMutex();
                         return;
                     }
                 }

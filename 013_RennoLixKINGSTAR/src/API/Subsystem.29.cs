@@ -3,9 +3,7 @@ using System.IO;
 using System.Text;
 using System.Xml.Serialization;
 using RennoLix.RTX64.RTAPI;
-using RennoLix.RTX64.RTAPI.Sync;
 using RennoLix.RTX64.RTAPI.Threading;
-using RennoLix.RTX64.RTAPI.Memory;
 
 namespace RennoLix.KINGSTAR.API
 {
@@ -63,7 +61,7 @@ namespace RennoLix.KINGSTAR.API
                     try
                     {
                         //Instantiate the local variables
-                        byte[] TempBytes = BitConverter.GetBytes((Int32)KSM_API_CODES.API_READ_DWORD_PARAMETER);
+                        byte[] TempBytes = BitConverter.GetBytes((Int32)KSFunctions.eEC_ReadDWordParameter);
                         // This 4-byte array is reassigned by each BitConverter.GetBytes call and
                         // is then reused as the read buffer for the 4-byte reply fields.
                         byte[] Temp = new byte[4];
@@ -238,7 +236,7 @@ namespace RennoLix.KINGSTAR.API
                     try
                     {
                         //Instantiate the local variables
-                        byte[] TempBytes = BitConverter.GetBytes((Int32)KSM_API_CODES.API_READ_STRING_PARAMETER);
+                        byte[] TempBytes = BitConverter.GetBytes((Int32)KSFunctions.eEC_ReadStringParameter);
                         byte[] Temp = new byte[4];
                         // Fixed 128-byte receive buffer. Its size is the cap applied to the
                         // reported length below.
@@ -416,7 +414,7 @@ namespace RennoLix.KINGSTAR.API
                     try
                     {
                         //Instantiate the local variables
-                        byte[] TempBytes = BitConverter.GetBytes((Int32)KSM_API_CODES.API_WRITE_BYTE_PARAMETER);
+                        byte[] TempBytes = BitConverter.GetBytes((Int32)KSFunctions.eEC_WriteByteParameter);
                         byte[] Temp = new byte[4];
 
                         //Clear the shared memory buffer
@@ -570,7 +568,7 @@ namespace RennoLix.KINGSTAR.API
                     try
                     {
                         //Instantiate the local variables
-                        byte[] TempBytes = BitConverter.GetBytes((Int32)KSM_API_CODES.API_WRITE_WORD_PARAMETER);
+                        byte[] TempBytes = BitConverter.GetBytes((Int32)KSFunctions.eEC_WriteWordParameter);
                         byte[] Temp = new byte[4];
 
                         //Clear the shared memory buffer
@@ -722,7 +720,7 @@ namespace RennoLix.KINGSTAR.API
                     try
                     {
                         //Instantiate the local variables
-                        byte[] TempBytes = BitConverter.GetBytes((Int32)KSM_API_CODES.API_WRITE_DWORD_PARAMETER);
+                        byte[] TempBytes = BitConverter.GetBytes((Int32)KSFunctions.eEC_WriteDWordParameter);
                         byte[] Temp = new byte[4];
 
                         //Clear the shared memory buffer

@@ -39,7 +39,7 @@ namespace RennoLix.KINGSTAR.API
 
                         //Operation ID
                         byte[] Data;
-                        Data = BitConverter.GetBytes((int)OPERATION_ID.OP_SDO_READ);
+                        Data = BitConverter.GetBytes((int)KSFunctions.eSdoReadParam);
 
                         //Clear 
                         byte[] Empty = new byte[APISMemSize];
@@ -134,7 +134,7 @@ namespace RennoLix.KINGSTAR.API
                         byte[] Data;
                         // The layout matches Read: SlaveID, ObIndex, ObSubIndex and Length at
                         // offsets 8 to 20, and the payload at 24.
-                        Data = BitConverter.GetBytes((int)OPERATION_ID.OP_SDO_WRITE);
+                        Data = BitConverter.GetBytes((int)KSFunctions.eSdoWriteParam);
 
                         //Clear 
                         byte[] Empty = new byte[APISMemSize];

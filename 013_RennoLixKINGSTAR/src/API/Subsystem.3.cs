@@ -4,20 +4,14 @@ using System.IO;
 using System.Runtime;
 using RennoLix.RTX64;
 using RennoLix.RTX64.RTAPI;
-using RennoLix.RTX64.RTAPI.Time;
 using RennoLix.RTX64.RTAPI.Threading;
-using RennoLix.RTX64.RTAPI.Memory;
 using RennoLix.RTX64.Control;
-using RennoLix.KINGSTAR.API.KSM;
 using System.Threading;
 using System.IO.MemoryMappedFiles;
 
 namespace RennoLix.KINGSTAR.API
 {
-    using RennoLix.RTX64.Devices;
-    using KSM;
     using static Subsystem;
-    using static ErrorCodes;
     public partial class Subsystem : IApiSubsystem
     {
         public partial class EtherCATLink : IEtherCATLink
@@ -51,7 +45,7 @@ namespace RennoLix.KINGSTAR.API
                             Value = 1;
                         // The command block is laid out as an int32 command at APIOffset, the
                         // int32 result at APIOffset+4 and the argument from APIOffset+8.
-                        byte[] data = BitConverter.GetBytes((int)ApiCommands.API_LNK_SETAUTOCONFIG);
+                        byte[] data = BitConverter.GetBytes((int)KSFunctions.eKSEnableAutoConfig);
                         // The whole command area is zeroed first. Otherwise an argument or result
                         // left by an earlier command would still be there for the engine to read.
                         byte[] byteData = new byte[APISMemSize];
@@ -114,7 +108,7 @@ namespace RennoLix.KINGSTAR.API
                         int Value = 0;
                         if (Active == true)
                             Value = 1;
-                        byte[] data = BitConverter.GetBytes((int)ApiCommands.API_LNK_DCMASTERSHIFT);
+                        byte[] data = BitConverter.GetBytes((int)KSFunctions.eEnableDcMasterShift);
                         byte[] byteData = new byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(byteData, 0, APISMemSize);
@@ -163,7 +157,7 @@ namespace RennoLix.KINGSTAR.API
                         int Value = 0;
                         if (Active == true)
                             Value = 1;
-                        byte[] data = BitConverter.GetBytes((int)ApiCommands.API_LNK_DCCHECK);
+                        byte[] data = BitConverter.GetBytes((int)KSFunctions.eEnableDcCheck);
                         byte[] byteData = new byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(byteData, 0, APISMemSize);
@@ -208,7 +202,7 @@ namespace RennoLix.KINGSTAR.API
                             hAPIMutex.ReleaseMutex();
                             return ReturnCode.WrongEnv;
                         }
-                        byte[] data = BitConverter.GetBytes((int)ApiCommands.API_LNK_START);
+                        byte[] data = BitConverter.GetBytes((int)KSFunctions.eKSStart);
                         byte[] byteData = new byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(byteData, 0, APISMemSize);
@@ -258,7 +252,7 @@ namespace RennoLix.KINGSTAR.API
                             hAPIMutex.ReleaseMutex();
                             return MC_Error.mcWrongEnvironment;
                         }
-                        byte[] data = BitConverter.GetBytes((int)ApiCommands.API_LNK_STARTFROMCONFIG);
+                        byte[] data = BitConverter.GetBytes((int)KSFunctions.eStartFromConfiguration);
                         byte[] byteData = new byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(byteData, 0, APISMemSize);
@@ -316,7 +310,7 @@ namespace RennoLix.KINGSTAR.API
                             hAPIMutex.ReleaseMutex();
                             return ReturnCode.WrongEnv;
                         }
-                        byte[] data = BitConverter.GetBytes((int)ApiCommands.API_LNK_GETSTARTUPERR);
+                        byte[] data = BitConverter.GetBytes((int)KSFunctions.eGetStartupError);
                         byte[] byteData = new byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(byteData, 0, APISMemSize);
@@ -371,7 +365,7 @@ namespace RennoLix.KINGSTAR.API
                             hAPIMutex.ReleaseMutex();
                             return ReturnCode.WrongEnv;
                         }
-                        byte[] data = BitConverter.GetBytes((int)ApiCommands.API_LNK_RESTART);
+                        byte[] data = BitConverter.GetBytes((int)KSFunctions.eKSRestart);
                         byte[] byteData = new byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(byteData, 0, APISMemSize);
@@ -414,7 +408,7 @@ namespace RennoLix.KINGSTAR.API
                             hAPIMutex.ReleaseMutex();
                             return ReturnCode.WrongEnv;
                         }
-                        byte[] data = BitConverter.GetBytes((int)ApiCommands.API_LNK_RESTARTSLAVE);
+                        byte[] data = BitConverter.GetBytes((int)KSFunctions.eKSRestartSlave);
                         byte[] byteData = new byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(byteData, 0, APISMemSize);
@@ -459,7 +453,7 @@ namespace RennoLix.KINGSTAR.API
                             hAPIMutex.ReleaseMutex();
                             return ReturnCode.WrongEnv;
                         }
-                        byte[] data = BitConverter.GetBytes((int)ApiCommands.API_LNK_STOP);
+                        byte[] data = BitConverter.GetBytes((int)KSFunctions.eKSStop);
                         byte[] byteData = new byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(byteData, 0, APISMemSize);
@@ -496,7 +490,7 @@ namespace RennoLix.KINGSTAR.API
                 {
                     if (!hAPIMutex.WaitOne(1000))
                         return (ReturnCode.LinkBusy);
-                    byte[] data = BitConverter.GetBytes((int)ApiCommands.API_LNK_STOP);
+                    byte[] data = BitConverter.GetBytes((int)KSFunctions.eKSStop);
                     byte[] byteData = new byte[APISMemSize];
                     // ret starts at 1 so that the polling loop below does not end at once unless
                     // the engine has cleared the flag.

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Runtime.ConstrainedExecution;
 using System.Security.Principal;
 using System.IO;
+using RennoLix.KINGSTAR.Base;
 
 using RennoLix.RTX64.RTAPI;
 
@@ -50,7 +51,7 @@ namespace RennoLix.KINGSTAR.API
 
                         //Command
                         b = new byte[4];
-                        b = BitConverter.GetBytes((int)Commands.CMD_LINKIO_CONFIG);
+                        b = BitConverter.GetBytes((int)KSFunctions.eConfigLinkedDevice);
 
                         //Clear Shared Memory
                         byte[] Zero = new byte[APISMemSize];
@@ -92,12 +93,12 @@ namespace RennoLix.KINGSTAR.API
                             KSMSharedMem.Write(b, 0, b.Length);
 
                             KSMSharedMem.Seek((long)APIOffset + 28, SeekOrigin.Begin);
-                            b = BitConverter.GetBytes((Settings as EcatMdpSetting).SdoCommandCount);
+                            b = BitConverter.GetBytes((Settings as EcatMdpSetting).SdoCommands.Length);
                             KSMSharedMem.Write(b, 0, b.Length);
 
                             // SdoCommands must hold at least SdoCommandCount entries; otherwise
                             // the index throws and the call returns Failed.
-                            for (int i = 0; i < (Settings as EcatMdpSetting).SdoCommandCount; i++)
+                            for (int i = 0; i < (Settings as EcatMdpSetting).SdoCommands.Length; i++)
                             {
                                 // (8 + i*4)*4 = 32 + 16*i, so entry 0 is at +32 and entry 2 is at
                                 // +64.
@@ -109,10 +110,10 @@ namespace RennoLix.KINGSTAR.API
                                 indexBytes[1] = BitConverter.GetBytes((Settings as EcatMdpSetting).SdoCommands[i].Index)[1];
                                 indexBytes[2] = (Settings as EcatMdpSetting).SdoCommands[i].SubIndex;
                                 //indexBytes[3] is a pad and isn't set - align next element to 32bit
-                                indexBytes[4] = BitConverter.GetBytes((Settings as EcatMdpSetting).SdoCommands[i].Length)[0];
-                                indexBytes[5] = BitConverter.GetBytes((Settings as EcatMdpSetting).SdoCommands[i].Length)[1];
-                                indexBytes[6] = BitConverter.GetBytes((Settings as EcatMdpSetting).SdoCommands[i].Length)[2];
-                                indexBytes[7] = BitConverter.GetBytes((Settings as EcatMdpSetting).SdoCommands[i].Length)[3];
+                                indexBytes[4] = BitConverter.GetBytes((Settings as EcatMdpSetting).SdoCommands[i].Data.Length)[0];
+                                indexBytes[5] = BitConverter.GetBytes((Settings as EcatMdpSetting).SdoCommands[i].Data.Length)[1];
+                                indexBytes[6] = BitConverter.GetBytes((Settings as EcatMdpSetting).SdoCommands[i].Data.Length)[2];
+                                indexBytes[7] = BitConverter.GetBytes((Settings as EcatMdpSetting).SdoCommands[i].Data.Length)[3];
                                 // At most 8 data bytes are copied, and shorter Data leaves the
                                 // rest zero. Length is sent as given; it is not tied to how many
                                 // bytes were copied.
@@ -151,10 +152,10 @@ namespace RennoLix.KINGSTAR.API
                         if (Protocol == CouplerProtocol.protoCANopen)
                         {
                             KSMSharedMem.Seek((long)APIOffset + 20, SeekOrigin.Begin);
-                            b = BitConverter.GetBytes((Settings as CanOpenSetting).RxPdoCount);
+                            b = BitConverter.GetBytes((Settings as CanOpenSetting).RxPdos.Length);
                             KSMSharedMem.Write(b, 0, b.Length);
 
-                            for (int i = 0; i < (Settings as CanOpenSetting).RxPdoCount; i++)
+                            for (int i = 0; i < (Settings as CanOpenSetting).RxPdos.Length; i++)
                             {
                                 // (6 + i*3)*4 = 24 + 12*i, so Rx entry 3 lands at +60.
                                 KSMSharedMem.Seek((long)APIOffset + ((6 + i * 3) * 4), SeekOrigin.Begin);
@@ -180,10 +181,10 @@ namespace RennoLix.KINGSTAR.API
                             }
 
                             KSMSharedMem.Seek((long)APIOffset + 72, SeekOrigin.Begin);
-                            b = BitConverter.GetBytes((Settings as CanOpenSetting).TxPdoCount);
+                            b = BitConverter.GetBytes((Settings as CanOpenSetting).TxPdos.Length);
                             KSMSharedMem.Write(b, 0, b.Length);
 
-                            for (int i = 0; i < (Settings as CanOpenSetting).TxPdoCount; i++)
+                            for (int i = 0; i < (Settings as CanOpenSetting).TxPdos.Length; i++)
                             {
                                 // (19 + i*3)*4 = 76 + 12*i, so Tx entry 3 lands at +112 and ends
                                 // at +124, where the SDO count sits.
@@ -210,10 +211,10 @@ namespace RennoLix.KINGSTAR.API
                             }
 
                             KSMSharedMem.Seek((long)APIOffset + 124, SeekOrigin.Begin);
-                            b = BitConverter.GetBytes((Settings as CanOpenSetting).SdoCommandCount);
+                            b = BitConverter.GetBytes((Settings as CanOpenSetting).SdoCommands.Length);
                             KSMSharedMem.Write(b, 0, b.Length);
 
-                            for (int i = 0; i < (Settings as CanOpenSetting).SdoCommandCount; i++)
+                            for (int i = 0; i < (Settings as CanOpenSetting).SdoCommands.Length; i++)
                             {
                                 // (32 + i*4)*4 = 128 + 16*i. The SDO entry format is the same as
                                 // in the EtherCAT case.
@@ -225,10 +226,10 @@ namespace RennoLix.KINGSTAR.API
                                 indexBytes[1] = BitConverter.GetBytes((Settings as CanOpenSetting).SdoCommands[i].Index)[1];
                                 indexBytes[2] = (Settings as CanOpenSetting).SdoCommands[i].SubIndex;
                                 //indexBytes[3] is a pad and isn't set - align next element to 32bit
-                                indexBytes[4] = BitConverter.GetBytes((Settings as CanOpenSetting).SdoCommands[i].Length)[0];
-                                indexBytes[5] = BitConverter.GetBytes((Settings as CanOpenSetting).SdoCommands[i].Length)[1];
-                                indexBytes[6] = BitConverter.GetBytes((Settings as CanOpenSetting).SdoCommands[i].Length)[2];
-                                indexBytes[7] = BitConverter.GetBytes((Settings as CanOpenSetting).SdoCommands[i].Length)[3];
+                                indexBytes[4] = BitConverter.GetBytes((Settings as CanOpenSetting).SdoCommands[i].Data.Length)[0];
+                                indexBytes[5] = BitConverter.GetBytes((Settings as CanOpenSetting).SdoCommands[i].Data.Length)[1];
+                                indexBytes[6] = BitConverter.GetBytes((Settings as CanOpenSetting).SdoCommands[i].Data.Length)[2];
+                                indexBytes[7] = BitConverter.GetBytes((Settings as CanOpenSetting).SdoCommands[i].Data.Length)[3];
                                 for (int x = 0; x < 8 && x < (Settings as CanOpenSetting).SdoCommands[i].Data.Length; x++)
                                 {
                                     indexBytes[8 + x] = (Settings as CanOpenSetting).SdoCommands[i].Data[x];
@@ -333,7 +334,7 @@ namespace RennoLix.KINGSTAR.API
 
                         //Command
                         b = new byte[4];
-                        b = BitConverter.GetBytes((int)Commands.CMD_GETFULLSTS);
+                        b = BitConverter.GetBytes((int)KSFunctions.eGetSubsystemStatus);
 
                         //Clear Shared Memory
                         byte[] Zero = new byte[APISMemSize];

@@ -3,8 +3,6 @@ using System.Text;
 using System.Xml.Serialization;
 using System.IO;
 using System.IO.MemoryMappedFiles;
-using RennoLix.RTX64.RTAPI.Execution;
-using TestCS;
 using System.Resources;
 using RennoLix.RTX64.RTAPI.Threading;
 

@@ -3,7 +3,6 @@ using System.IO;
 
 using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.Diagnostics;
-using RennoLix.RTX64.RTAPI.MMX;
 
 namespace RennoLix.KINGSTAR.API
 {

@@ -3,10 +3,9 @@ using System.IO;
 using System.Timers;
 
 using RennoLix.RTX64.RTAPI;
-using RennoLix.RTX64.RTAPI.Memory;
 using RennoLix.RTX64.RTAPI.Threading;
 
-using RennoLix.KINGSTAR.API;
+using RennoLix.KINGSTAR.Base.Api;
 
 
 namespace RennoLix.KINGSTAR.API
@@ -323,7 +322,7 @@ namespace RennoLix.KINGSTAR.API
                 }
             }
             // Configure the virtual axis module
-            public ReturnCode SetVirtualAxis(Int32 Index, VirtualAxis Axis)
+            public ReturnCode SetVirtualAxis(Int32 Index, McVirtualAxis Axis)
             {
                 // synchronize memory access
                 lock (MemoryLock)

@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Threading;
-using RennoLix.RTX64.API;
-using RennoLix.RTX64.Base;
 using RennoLix.RTX64.RTAPI.Threading;
-using RennoLix.RTX64.RTAPI.DeviceInterface;
-using RennoLix.RTX64.RTAPI.DeviceInterface.UsbIo;
 using System.Collections;
 
 namespace RennoLix.KINGSTAR.API

@@ -14,7 +14,7 @@ namespace RennoLix.KINGSTAR.API
         /// hAPIAckEvt, read the reply, release the mutex. Every exit after WaitOne succeeds
         /// releases the mutex itself, because there is no finally block.
         /// </summary>
-        public class EtherCATLink : IEtherCATLink
+        public partial class EtherCATLink : IEtherCATLink
         {
             #region IEtherCATLink
 

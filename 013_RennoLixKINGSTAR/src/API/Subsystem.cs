@@ -7,7 +7,6 @@ using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.RTX64.RTAPI.IO;
 using System.Linq;
 using System.Text;
-using RennoLix.RTX64.RTAPI.Rtss;
 using System.Diagnostics;
 using Microsoft.Win32;
 using RennoLix.RTX64.Control;
@@ -56,7 +55,6 @@ namespace RennoLix.KINGSTAR.API
 
         public partial class EtherCATLink : IEtherCATLink
         {
-            private RennoLix.RTX64.Control.Subsystem mRTX = null;
 
             private void WaitForProcess()
             {
@@ -390,7 +388,7 @@ namespace RennoLix.KINGSTAR.API
                         return false;
                     }
 
-                    byte[] bCmd = BitConverter.GetBytes((Int32)FunctionCode.IsStarted);
+                    byte[] bCmd = BitConverter.GetBytes((Int32)KSFunctions.eKSStarted);
 
                     // Clearing the region first means fields the link does not write read back as
                     // zero instead of leftovers from the previous command.
@@ -444,7 +442,7 @@ namespace RennoLix.KINGSTAR.API
                         return ReturnCode.WrongEnv;
                     }
 
-                    byte[] bCmd = BitConverter.GetBytes((Int32)FunctionCode.ScanBus);
+                    byte[] bCmd = BitConverter.GetBytes((Int32)KSFunctions.eScanBus);
 
                     byte[] bString = new byte[64];
 
@@ -561,7 +559,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
 
-                        byte[] bA = BitConverter.GetBytes((Int32)FunctionCode.TestDevice);
+                        byte[] bA = BitConverter.GetBytes((Int32)KSFunctions.eTestDevice);
 
                         byte[] bClear = new byte[APISMemSize];
 
@@ -614,7 +612,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
 
-                        byte[] bA = BitConverter.GetBytes((Int32)FunctionCode.Create);
+                        byte[] bA = BitConverter.GetBytes((Int32)KSFunctions.eKSCreate);
 
                         byte[] bClear = new byte[APISMemSize];
 
@@ -740,7 +738,7 @@ namespace RennoLix.KINGSTAR.API
             if (!hAPIMutex.WaitOne(1000))
                 return ReturnCode.LinkBusy;
 
-            byte[] bCmd = BitConverter.GetBytes((Int32)FunctionCode.SlaveGetByID);
+            byte[] bCmd = BitConverter.GetBytes((Int32)KSFunctions.eSlaveGetByID);
 
             byte[] bClear = new byte[APISMemSize];
 

@@ -1,5 +1,3 @@
-using EtherCATFieldbus;
-using RennoLix.KINGSTAR.API;
 using RennoLix.RTX64;
 using System;
 using System.Collections.Generic;
@@ -15,7 +13,7 @@ using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {
-    partial class Axis : IAxis, IModule, INotifyPropertyChanged
+    public partial class Axis : IAxis, IModule, INotifyPropertyChanged
     {
         #region IAxis implementation
 
@@ -87,6 +85,14 @@ namespace RennoLix.KINGSTAR.Class
             // Null when the configured slave id fell outside container.Slaves. The constructor
             // marks such an axis as simulated.
             get { return _slave; }
+        }
+
+        /// <summary>
+        /// Physical EtherCAT address of the associated slave
+        /// </summary>
+        public UInt16 PhysAddress
+        {
+            get; private set;
         }
 
         /// <summary>
@@ -1105,7 +1111,7 @@ namespace RennoLix.KINGSTAR.Class
         /// </summary>
         private IList<McControlMode> _availableControlModes = new List<McControlMode>() { McControlMode.modeManual };
         
-        private readonly BaseSubsystem container;
+        internal readonly BaseSubsystem container;
         private readonly ControlStatus motionStatus;
         private readonly IoStatus ioStatus;
 
@@ -1243,6 +1249,7 @@ namespace RennoLix.KINGSTAR.Class
                     Simulation = true;
                 }
 
+                PhysAddress     = configuration.Value.Status.PhysAddress;
                 AliasAddress    = configuration.Value.Status.AliasAddress; 
                 ExplicitId      = configuration.Value.Status.ExplicitId;
 

@@ -1,4 +1,5 @@
 using System;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {
@@ -8,7 +9,7 @@ namespace RennoLix.KINGSTAR.Class
     /// </summary>
     public class AxisSensors
     {
-        public IoModule PowerStatusModule = default(IoModule);
+        public IIoModule PowerStatusModule = default(IIoModule);
         public Int32    PowerStatusOffset = 0;
         /// <summary>
         /// When true, the raw bit is taken with inverted sense for this signal; the same applies to
@@ -16,15 +17,15 @@ namespace RennoLix.KINGSTAR.Class
         /// </summary>
         public Boolean  PowerStatusInvert = false;
 
-        public IoModule AlarmModule = default(IoModule);
+        public IIoModule AlarmModule = default(IIoModule);
         public Int32    AlarmOffset = 0;
         public Boolean  AlarmInvert = false;
 
-        public IoModule PowerControlModule = default(IoModule);
+        public IIoModule PowerControlModule = default(IIoModule);
         public Int32    PowerControlOffset = 0;
         public Boolean  PowerControlInvert = false;
 
-        public IoModule ResetModule = default(IoModule);
+        public IIoModule ResetModule = default(IIoModule);
         public Int32    ResetOffset = 0;
         public Boolean  ResetInvert = false;
 
@@ -32,19 +33,19 @@ namespace RennoLix.KINGSTAR.Class
         /// Multi-byte values carry a length alongside the offset; a length of 0 means the field is
         /// not configured.
         /// </summary>
-        public IoModule EncoderModule = default(IoModule);
+        public IIoModule EncoderModule = default(IIoModule);
         public Int32    EncoderOffset = 0;
         public Int32    EncoderLength = 0;
 
-        public IoModule TargetPositionModule = default(IoModule);
+        public IIoModule TargetPositionModule = default(IIoModule);
         public Int32    TargetPositionOffset = 0;
         public Int32    TargetPositionLength = 0;
 
-        public IoModule TargetVelocityModule = default(IoModule);
+        public IIoModule TargetVelocityModule = default(IIoModule);
         public Int32    TargetVelocityOffset = 0;
         public Int32    TargetVelocityLength = 0;
 
-        public IoModule TargetTorqueModule = default(IoModule);
+        public IIoModule TargetTorqueModule = default(IIoModule);
         public Int32    TargetTorqueOffset = 0;
         public Int32    TargetTorqueLength = 0;
     }

@@ -1,4 +1,4 @@
-using RennoLix.KINGSTAR.API;
+using RennoLix.KINGSTAR.Base;
 
 namespace RennoLix.KINGSTAR.Class
 {
@@ -8,7 +8,7 @@ namespace RennoLix.KINGSTAR.Class
     /// </summary>
     public interface ISdoObject
     {
-        MC_Error LastError { get; }
+        KsError LastError { get; }
         /// <summary>
         /// Object index of SDO
         /// </summary>

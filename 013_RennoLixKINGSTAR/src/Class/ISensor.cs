@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {
@@ -27,7 +28,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        public ByteSdoObject(Module commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
+        public ByteSdoObject(IModule commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
         {
             // Both boxes start as a Byte because the getter unboxes _value as Byte; a box of
             // another numeric type would throw InvalidCastException on the cast.
@@ -97,7 +98,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        public SByteSdoObject(Module commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
+        public SByteSdoObject(IModule commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
         {
             _value = (SByte)0;
             newValue = (SByte)0;
@@ -159,7 +160,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        public UInt16SdoObject(Module commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
+        public UInt16SdoObject(IModule commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
         {
             _value = (UInt16)0;
             newValue = (UInt16)0;
@@ -217,7 +218,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        public Int16SdoObject(Module commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
+        public Int16SdoObject(IModule commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
         {
             _value = (Int16)0;
             newValue = (Int16)0;
@@ -279,7 +280,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        public UInt32SdoObject(Module commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
+        public UInt32SdoObject(IModule commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
         {
             _value = (UInt32)0;
             newValue = (UInt32)0;
@@ -337,7 +338,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        public Int32SdoObject(Module commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
+        public Int32SdoObject(IModule commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
         {
             _value = (Int32)0;
             newValue = (Int32)0;
@@ -397,7 +398,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        public SingleSdoObject(Module commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
+        public SingleSdoObject(IModule commandedModule, UInt16 index, Byte subIndex) : base(commandedModule, index, subIndex)
         {
             _value = (Single)0.0f;
             newValue = (Single)0.0f;
@@ -460,7 +461,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        public StringSdoObject(Module commandedModule, UInt16 index, Byte subIndex, Int32 length, Encoding encoding) : base(commandedModule, index, subIndex)
+        public StringSdoObject(IModule commandedModule, UInt16 index, Byte subIndex, Int32 length, Encoding encoding) : base(commandedModule, index, subIndex)
         {
             // Starts from an empty string rather than null so the comparison and consumers see a
             // value before the first read.
@@ -527,7 +528,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        public BufferSdoObject(Module commandedModule, UInt16 index, Byte subIndex, Int32 length) : base(commandedModule, index, subIndex)
+        public BufferSdoObject(IModule commandedModule, UInt16 index, Byte subIndex, Int32 length) : base(commandedModule, index, subIndex)
         {
             // The initial buffer is zero-filled and already sized to length, so readers see a
             // buffer of the expected size before any read.

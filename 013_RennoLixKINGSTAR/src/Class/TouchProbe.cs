@@ -1,5 +1,6 @@
 using System;
 using RennoLix.KINGSTAR.API;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {
@@ -21,7 +22,7 @@ namespace RennoLix.KINGSTAR.Class
         public bool Software { get { return _trigger.Software; } set { if (value == _trigger.Software) return; if (Busy) throw new InvalidOperationException("This value cannot be updated when the motion is running"); _trigger.Software = value; OnPropertyChanged("Software"); } }
         public bool Edge { get { return _trigger.Edge; } set { if (value == _trigger.Edge) return; if (Busy) throw new InvalidOperationException("This value cannot be updated when the motion is running"); _trigger.Edge = value; OnPropertyChanged("Edge"); } }
         public bool IndexPulse { get { return _trigger.IndexPulse; } set { if (value == _trigger.IndexPulse) return; if (Busy) throw new InvalidOperationException("This value cannot be updated when the motion is running"); _trigger.IndexPulse = value; OnPropertyChanged("IndexPulse"); } }
-        public Module Source
+        public IModule Source
         {
             get
             {

@@ -1,8 +1,8 @@
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
 using Opc.Ua;
 using System;
-using static RennoLix.KINGSTAR.OpcUa.Client.Client;
 
 namespace RennoLix.KINGSTAR.OpcUa.Api
 {

@@ -4,7 +4,6 @@ using Opc.Ua.Client;
 using Opc.Ua;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.KINGSTAR.Base.Callback;
 
 
 namespace RennoLix.KINGSTAR.OpcUa.Api

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
-using static RennoLix.KINGSTAR.OpcUa.Client.KsClient;
 
 namespace RennoLix.KINGSTAR.OpcUa.Api
 {

@@ -1,6 +1,5 @@
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.KINGSTAR.OpcUa.Client;
 using Opc.Ua;
 using System;
 using System.Collections.Generic;

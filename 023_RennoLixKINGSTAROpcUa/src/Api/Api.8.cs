@@ -1,7 +1,6 @@
 using System;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.KINGSTAR.Base.Log;
 using Opc.Ua;
 using System.Collections.Generic;
 using System.Collections.Concurrent;

@@ -395,17 +395,17 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         internal KsCommandStatus ParseCommandStatus(IList<object> outputArguments)
         {
             return new KsCommandStatus(
-                           timeStamp: (ulong)outputArguments[0],
-                           progressPos: (int)outputArguments[1],
-                           progressMax: (int)outputArguments[2],
-                           inExecute: (bool)outputArguments[3],
-                           inJog: (bool)outputArguments[4],
-                           inCommand: (bool)outputArguments[5],
-                           inHome: (bool)outputArguments[6],
-                           inCreep: (bool)outputArguments[7],
-                           doneAxes: (bool)outputArguments[8],
-                           busyAxes: (bool)outputArguments[9],
-                           lastError: (KsError)(int)outputArguments[10]
+                           handle: (ulong)outputArguments[0],
+                           valueLength: (int)outputArguments[1],
+                           inSyncLatch: (int)outputArguments[2],
+                           done: (bool)outputArguments[3],
+                           inSync: (bool)outputArguments[4],
+                           inVelocity: (bool)outputArguments[5],
+                           busy: (bool)outputArguments[6],
+                           active: (bool)outputArguments[7],
+                           commandAborted: (bool)outputArguments[8],
+                           error: (bool)outputArguments[9],
+                           errorId: (KsError)(int)outputArguments[10]
                        );
         }
 
@@ -568,16 +568,16 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         /// Lock execution to prevent mutliple simultaneous requests (needed for old server)
         /// Retried three times before giving up
         /// </summary>
-        internal T LockExecute<T>(string Function,
-                    Func<string, IList<NodeId>> getNodeId,
-                    Func<object[]> writeInputs,
-                    Func<IList<object>, T> readOutputs,
-                    Func<KsError, T> resultCreator,
+        internal T LockExecute<T>(string methodName,
+                    Func<string, IList<NodeId>> GetNodeId,
+                    Func<object[]> getInputArguments,
+                    Func<IList<object>, T> getOutput,
+                    Func<KsError, T> getError,
                     int OperationTimeout = 0)
         {
             if (!Connected)
             {
-                return resultCreator(KsError.errOpcDisconnected);
+                return getError(KsError.errOpcDisconnected);
             }
 
             lock (ExecuteLock)
@@ -586,7 +586,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 // the loop ends.
                 Executing = true;
 
-                var result = ExecuteSingle(Function, getNodeId, writeInputs, readOutputs, resultCreator, OperationTimeout);
+                var result = ExecuteSingle(methodName, GetNodeId, getInputArguments, getOutput, getError, OperationTimeout);
 
                 for (int i = 0; i < 3; i++)
                 {
@@ -597,7 +597,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 
                     Task.Delay(100).Wait();
 
-                    result = ExecuteSingle(Function, getNodeId, writeInputs, readOutputs, resultCreator, OperationTimeout);
+                    result = ExecuteSingle(methodName, GetNodeId, getInputArguments, getOutput, getError, OperationTimeout);
                 }
 
                 Executing = false;
@@ -616,8 +616,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     outputArguments =>
                     {
                         return new KsReturn<bool>(
-                           ksErr: (KsError)(int)outputArguments[0],
-                           returnVal: (bool)outputArguments[1]
+                           error: (KsError)(int)outputArguments[0],
+                           value: (bool)outputArguments[1]
                        );
                     },
                     ksErr =>
@@ -639,8 +639,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     outputArguments =>
                     {
                         return new KsReturn<bool>(
-                           ksErr: (KsError)(int)outputArguments[0],
-                           returnVal: (bool)outputArguments[1]
+                           error: (KsError)(int)outputArguments[0],
+                           value: (bool)outputArguments[1]
                        );
                     },
                     ksErr =>
@@ -661,7 +661,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 // On a non-zero error code, the configuration buffer is not parsed.
                 if ((int)outputArguments[0] != (int)KsError.errNoError)
                 {
-                    return new KsReturn<SubsystemConfiguration>(ksErr: (KsError)(int)outputArguments[0]);
+                    return new KsReturn<SubsystemConfiguration>(error: (KsError)(int)outputArguments[0]);
                 }
 
                 var data = new SubsystemConfiguration();
@@ -706,8 +706,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 data.ConfiguredModuleCount = BitConverter.ToInt32((Byte[])outputArguments[3], 120);
 
                 return new KsReturn<SubsystemConfiguration>(
-                   ksErr: (KsError)(int)outputArguments[0],
-                   returnVal: data);
+                   error: (KsError)(int)outputArguments[0],
+                   value: data);
             },
             ksErr =>
             {
@@ -747,8 +747,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 
                 // The list is returned even when the error code is not None.
                 return new KsReturn<IList<McTriggerSource>>(
-                   ksErr: (KsError)(int)outputArguments[0],
-                   returnVal: data);
+                   error: (KsError)(int)outputArguments[0],
+                   value: data);
             },
             ksErr =>
             {
@@ -784,8 +784,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 }
 
                 return new KsReturn<IList<KeyValuePair<ulong, int[]>>>(
-                    ksErr: (KsError)(int)outputArguments[0],
-                    returnVal: data);
+                    error: (KsError)(int)outputArguments[0],
+                    value: data);
             },
             ksErr =>
             {

@@ -7,7 +7,6 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 {
     public partial class Motion : IMotion, IMotionInternal
     {
-        private Api _api;
 
         public KsCommandStatus UpdateCommand(Double Position, Double Velocity, Double EndVelocity, Double Acceleration, Double Deceleration, Double Jerk, KsCommandStatus Status)
         {
@@ -298,9 +297,13 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     // error code reports success.
                     var camTable = new McCamTable
                     {
-                        MasterPositions = outputArguments[1] as double[],
-                        SlavePositions = outputArguments[2] as double[],
-                        PointParameters = outputArguments[3] as McCamPointParameter[]
+                        MasterAbsolute = (bool)outputArguments[1],
+                        SlaveAbsolute = (bool)outputArguments[2],
+                        Periodic = (bool)outputArguments[3],
+                        InterpolationType = (McCamInterpolationType)(int)outputArguments[4],
+                        MasterPositions = outputArguments[5] as double[],
+                        SlavePositions = outputArguments[6] as double[],
+                        PointParameters = outputArguments[7] as double[]
                     };
                     // Element 0 is the status code. Here it is unboxed straight to KsError, while
                     // the other parsers go through Int32 first. Both forms work only while the

@@ -196,7 +196,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                         new McKinRef()
                         {
                             KinType = (McKinType)outputArguments[1],
-                            KinParameters = (string)outputArguments[2],
+                            KinParameters = (double[])outputArguments[2],
                         });
                 },
                 ksErr => new KsReturn<McKinRef>(ksErr));

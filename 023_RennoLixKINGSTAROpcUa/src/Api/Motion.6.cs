@@ -8,7 +8,6 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
     public partial class Motion : IMotion, IMotionInternal
     {
 
-        private Api _api;
         #region Helical Interpolation Motion Commands
 
         /// <summary>

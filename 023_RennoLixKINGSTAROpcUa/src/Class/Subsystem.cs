@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.OpcUa.Api;
 using System.ComponentModel;
 

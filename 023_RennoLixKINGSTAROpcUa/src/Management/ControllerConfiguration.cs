@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Text;
-using RennoLix.KINGSTAR.OpcUa.Client;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
 using RennoLix.KINGSTAR.Base.Api;

@@ -467,7 +467,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Management
 
                 //If the user does not have full permissions then they cannot delete the file. We don't
                 //want operators to be deleting things.
-                if (_controller.Role == UserRole.Admin || _controller.Role == UserRole.Full)
+                if (_controller.Role == UserRole.Local || _controller.Role == UserRole.Full)
                 {
                     // The remote zip produced by Zip is removed only for Admin and Full roles. For
                     // other roles it stays on the controller.

@@ -54,7 +54,9 @@ namespace RennoLix.RTX64.Config
 
         public void ResetStartMode() => StartMode = SubsystemStartMode.DEMAND_START;
 
-        public uint WindowsProcessors => StandIn.Get("WindowsProcessors", 1u);
+        public uint WindowsProcessors => StandIn.State == SubsystemState.NOT_CONFIGURED
+            ? throw new RTX64NotConfiguredException("The RTX64 Subsystem is not configured.")
+            : StandIn.Get("WindowsProcessors", 1u);
 
         public uint RtssProcessorsRequested => StandIn.Get("RtssProcessorsRequested", 1u);
 

@@ -5,7 +5,7 @@ using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 
-namespace RennoLix.FENBEVEL.API
+namespace RennoLix.KINGSTAR.API
 {
 	public partial class Api : IApi
 	{

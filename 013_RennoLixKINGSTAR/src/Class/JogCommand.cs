@@ -1,0 +1,55 @@
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
+
+namespace RennoLix.KINGSTAR.Class
+{
+    /// <summary>
+    /// Provides the result of an invocation of Axis.Jog. The direction is fixed; the profile values
+    /// can change while the axis jogs.
+    /// </summary>
+    internal class JogCommand : KsCommand, IJogCommand
+    {
+        private double _velocity;
+        private double _acceleration;
+        private double _deceleration;
+        private double _jerk;
+
+        public McDirection Direction { get; private set; }
+
+        public double Velocity { get => _velocity; set { _velocity = value; Update(); } }
+
+        public double Acceleration { get => _acceleration; set { _acceleration = value; Update(); } }
+
+        public double Deceleration { get => _deceleration; set { _deceleration = value; Update(); } }
+
+        public double Jerk { get => _jerk; set { _jerk = value; Update(); } }
+
+        internal JogCommand(BaseSubsystem subsystem, KsCommandStatus status, double velocity, double acceleration, double deceleration, double jerk,
+                            McDirection direction) : base(subsystem, status)
+        {
+            _velocity = velocity;
+            _acceleration = acceleration;
+            _deceleration = deceleration;
+            _jerk = jerk;
+            Direction = direction;
+        }
+
+        /// <summary>A jog has no position, so 0 is sent for it and for the end velocity.</summary>
+        private void Update()
+        {
+            lock (_subsystem.tickLock)
+            {
+                if (!_status.Busy)
+                    return;
+
+                _status = new KsCommandStatus<byte[]>(_subsystem.motion.UpdateCommand(0, Velocity, 0, Acceleration, Deceleration, Jerk, _status));
+
+                var removeCommand = false;
+                UpdateProperties(ref removeCommand);
+                if (removeCommand)
+                    _subsystem.RemoveCommand(this);
+            }
+        }
+    }
+}

@@ -1,0 +1,98 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.Class;
+using RennoLix.RTX64.RTAPI.Diagnostics;
+using Xunit;
+
+namespace KINGSTAR.API.Tests
+{
+    /// <summary>
+    /// The object model (RennoLix.KINGSTAR.Class) against the EtherCAT runtime's stand-in, which the K4 Api's
+    /// Create starts through the real-time subsystem's stand-in (launch.txt); a state folder and bus per test.
+    /// </summary>
+    [Collection("RTX64 stand-in")]
+    public class ClassTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "ksclass-tests-" + Guid.NewGuid().ToString("N"));
+
+        public ClassTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
+            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
+            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
+            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
+            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
+            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
+            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[] { "axis Drive1 vendor=0x539 product=0x2200001 resolution=131072" });
+        }
+
+        public void Dispose()
+        {
+            foreach (RTProcess process in RTProcess.EnumerateProcesses())
+                process.Kill();
+            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
+            Environment.SetEnvironmentVariable("KINGSTARDir", null);
+            Directory.Delete(_dir, true);
+        }
+
+        /// <summary>A started subsystem, once its tick has found the bus in OP and made its axis.</summary>
+        private static async Task<IAxis> StartedAxis(Subsystem subsystem)
+        {
+            await subsystem.Start().WaitAsync(5000, false);
+            for (int i = 0; i < 250 && subsystem.Axes.Count == 0; i++)
+                Thread.Sleep(20);
+            Assert.Equal("Drive1", subsystem.Axes[0].Name);
+            return subsystem.Axes[0];
+        }
+
+        [Fact]
+        public async Task AxisMoveCommandReachesItsDoneState()
+        {
+            IAxis axis = await StartedAxis(new Subsystem(0, 0, 10));
+            await axis.Power(true, true, true).WaitAsync(5000, false);
+
+            IMoveAbsoluteCommand move = axis.MoveAbsolute(50, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting);
+            Assert.True(move.Busy);
+            await move.WaitAsync(5000, false);
+
+            Assert.True(move.Done);
+            Assert.False(move.Busy);
+        }
+
+        [Fact]
+        public async Task MotionCommandCallsItsBlockUntilTheMoveIsDone()
+        {
+            var axis = (Axis)await StartedAxis(new Subsystem(0, 0, 10));
+            await axis.Power(true, true, true).WaitAsync(5000, false);
+            var move = new MotionMoveRelative(axis) { Distance = 20, Velocity = 1000, Acceleration = 10000, Deceleration = 10000 };
+
+            Task run = move.RunCommandAsync();
+            Assert.True(move.Busy);
+            await run;
+
+            Assert.True(move.Done);
+            Assert.False(move.Busy);
+        }
+
+        [Fact]
+        public async Task RefusedCommandThrowsWithItsErrorAndTimeoutAbortsTheMove()
+        {
+            IAxis axis = await StartedAxis(new Subsystem(0, 0, 10));
+
+            var refused = Assert.Throws<KsException>(() => axis.MoveRelative(10, 100, 1000, 1000, 0, McBufferMode.mcAborting));
+            Assert.Equal(KsError.errWrongAxisState, refused.Error);
+
+            await axis.Power(true, true, true).WaitAsync(5000, false);
+            IMoveRelativeCommand move = axis.MoveRelative(1000, 100, 1000, 1000, 0, McBufferMode.mcAborting);
+            var timeout = await Assert.ThrowsAsync<KsException>(() => move.WaitAsync(50, true));
+            Assert.Equal(KsError.errTimeout, timeout.Error);
+            for (int i = 0; i < 250 && move.Busy; i++)
+                Thread.Sleep(20);
+            Assert.True(move.CommandAborted);
+        }
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.RTX64.RTAPI.Diagnostics;
+using Xunit;
+
+namespace RennoLix.KINGSTAR.API.Tests
+{
+    /// <summary>
+    /// The K4 API (Api, Motion) against the EtherCAT runtime's stand-in, which Create starts as
+    /// %KINGSTARDir%\bin\KSruntime.rtss through the real-time subsystem's stand-in (its launch.txt runs the
+    /// stand-in program). Each test has a state folder and a bus of its own.
+    /// </summary>
+    [Collection("RTX64 stand-in")]
+    public class K4Tests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "k4-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly Api _api = new Api();
+        private readonly Motion _motion;
+
+        public K4Tests()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
+            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
+            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
+            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
+            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
+            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
+            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[]
+            {
+                "io EL2008 vendor=0x2 product=0x07d83052 out=1",
+                "axis Drive1 vendor=0x539 product=0x2200001 resolution=131072",
+            });
+            _motion = new Motion(_api);
+        }
+
+        public void Dispose()
+        {
+            _api.Unlink();
+            foreach (RTProcess process in RTProcess.EnumerateProcesses())
+                process.Kill();
+            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
+            Environment.SetEnvironmentVariable("KINGSTARDir", null);
+            Directory.Delete(_dir, true);
+        }
+
+        private void CreateAndStart()
+        {
+            Assert.Equal(KsError.errNoError, _api.Create(0, 1));
+            Assert.True(_api.WaitForCommand(5, false, _api.Start()).Done);
+        }
+
+        [Fact]
+        public void CreateStartStatusAndStop()
+        {
+            CreateAndStart();
+
+            var status = new SubsystemStatus();
+            Assert.Equal(KsError.errNoError, _api.GetStatus(status, null));
+            Assert.Equal(EthercatState.ecatOP, status.State);
+            Assert.Equal(new[] { 2, 1, 1 }, new[] { status.SlaveCount, status.IOCount, status.AxesCount });
+            Assert.Equal(131072, _api.GetAxisByIndex(0).Value.Resolution);
+
+            Assert.True(_api.Stop().Done);
+            _api.GetStatus(status, null);
+            Assert.Equal(EthercatState.ecatOffline, status.State);
+        }
+
+        [Fact]
+        public void PoweredAxisMovesToTheAbsolutePosition()
+        {
+            CreateAndStart();
+            Assert.True(_motion.PowerAxis(0, true, true, true).Done);
+
+            KsCommandStatus move = _motion.MoveAxisAbsolute(0, 100, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting);
+            Assert.True(_api.WaitForCommand(5, false, move).Done);
+
+            Assert.Equal(100, _motion.GetAxisPosition(0, McSource.mcActualValue).Value);
+        }
+
+        [Fact]
+        public void CommandsWithoutARuntimeFail()
+        {
+            Assert.Equal(KsError.errSubsystemNotRunning, _api.GetStatus(new SubsystemStatus(), null));
+            Assert.Equal(KsError.errSubsystemNotRunning, _motion.PowerAxis(0, true, true, true).ErrorId);
+
+            CreateAndStart();
+            string host = File.ReadAllLines(Path.Combine(_dir, "processes.txt")).Single().Split('|')[6];
+            Process.Start("kill", "-STOP " + host).WaitForExit();
+
+            Assert.Equal(KsError.errTimeout, _motion.GetAxisPosition(0, McSource.mcActualValue).ErrorId);
+        }
+    }
+}
