@@ -87,20 +87,15 @@ namespace RennoLix.RTX64
         internal static string[] ReadLines(string name)
         {
             string path = PathOf(name);
-            for (int tries = 0; ; tries++)
-            {
-                try
-                {
-                    return File.Exists(path) ? File.ReadAllLines(path).Where(l => l.Trim().Length > 0).ToArray() : new string[0];
-                }
-                catch (IOException) when (tries < 100)
-                {
-                    Thread.Sleep(10); // another thread of this process is writing it
-                }
-            }
+            lock (Gate) // Mono refuses a read while another thread of this process writes the file
+                return File.Exists(path) ? File.ReadAllLines(path).Where(l => l.Trim().Length > 0).ToArray() : new string[0];
         }
 
-        internal static void WriteLines(string name, IEnumerable<string> lines) => File.WriteAllLines(PathOf(name), lines.ToArray());
+        internal static void WriteLines(string name, IEnumerable<string> lines)
+        {
+            lock (Gate)
+                File.WriteAllLines(PathOf(name), lines.ToArray());
+        }
 
         #region subsystem.txt
 
@@ -216,10 +211,17 @@ namespace RennoLix.RTX64
             if (program != null)
             {
                 string[] command = program.Split(new[] { ' ' }, 2);
-                var info = new ProcessStartInfo(command[0], ((command.Length > 1 ? command[1] : "") + " " + arguments).Trim()) { UseShellExecute = false };
+                // An RTSS process has no console: it does not hold the starter's standard handles open.
+                var info = new ProcessStartInfo(command[0], ((command.Length > 1 ? command[1] : "") + " " + arguments).Trim())
+                    { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
                 info.EnvironmentVariables["RTX64_STANDIN_DIR"] = Folder;
                 info.EnvironmentVariables["RTX64_STANDIN_PID"] = process.Pid.ToString();
-                process.HostPid = Process.Start(info).Id;
+                Process host = Process.Start(info);
+                host.OutputDataReceived += (s, e) => { };
+                host.ErrorDataReceived += (s, e) => { };
+                host.BeginOutputReadLine();
+                host.BeginErrorReadLine();
+                process.HostPid = host.Id;
             }
             table.Add(process);
             SaveProcesses(table);

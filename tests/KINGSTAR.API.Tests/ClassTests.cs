@@ -33,7 +33,7 @@ namespace KINGSTAR.API.Tests
         public void Dispose()
         {
             foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                process.Kill();
+                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
             Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
             Environment.SetEnvironmentVariable("KINGSTARDir", null);
             Directory.Delete(_dir, true);

@@ -35,7 +35,7 @@ namespace RennoLix.KINGSTAR.API.Tests
         public void Dispose()
         {
             foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                process.Kill();
+                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
             Environment.CurrentDirectory = _cwd;
             Environment.SetEnvironmentVariable("PATH", _path);
             Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);

@@ -46,7 +46,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
         {
             _api.Dispose();
             foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                process.Kill();
+                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
             Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
             Environment.SetEnvironmentVariable("KINGSTARDir", null);
             Directory.Delete(_dir, true);

@@ -69,7 +69,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
         {
             _application.Stop();
             foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                process.Kill();
+                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
             // The server's message-bus listener keeps running in this process: it is sent to the default
             // state folder before this one goes.
             Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);

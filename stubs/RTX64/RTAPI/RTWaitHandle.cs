@@ -21,6 +21,8 @@ namespace RennoLix.RTX64.RTAPI.Threading
 
         internal readonly FileStream File;
         internal readonly MemoryMappedViewAccessor State;
+        // Kept: finalising the mapping closes a handle of the file, and POSIX then drops the process's locks on it.
+        private readonly MemoryMappedFile _map;
         internal readonly bool Created;
         internal int OwnerThread;
         internal int Count;
@@ -38,7 +40,8 @@ namespace RennoLix.RTX64.RTAPI.Threading
             }
             if (File.Length < 8)
                 File.SetLength(8);
-            State = MemoryMappedFile.CreateFromFile(File, null, 8, MemoryMappedFileAccess.ReadWrite, null, HandleInheritability.None, true).CreateViewAccessor(0, 8);
+            _map = MemoryMappedFile.CreateFromFile(File, null, 8, MemoryMappedFileAccess.ReadWrite, null, HandleInheritability.None, true);
+            State = _map.CreateViewAccessor(0, 8);
         }
 
         /// <summary>The file of an object: the name with the characters a file name cannot hold replaced.</summary>

@@ -1,0 +1,129 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Win32;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.RTX64.Config;
+using RennoLix.RTX64.RTAPI.Diagnostics;
+using Xunit;
+
+namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
+{
+    /// <summary>
+    /// PlcDeviceLink.exe against the PLC runtime's stand-in (stubs/PlcRuntime), which the real-time subsystem's
+    /// stand-in starts for the RTSS image LLExec_RTX64.rtss (launch.txt), listening on loopback. Each test has a
+    /// state folder of its own.
+    /// </summary>
+    public class PlcDeviceLinkTests : IDisposable
+    {
+        /// <summary>The device link's port, as PlcDeviceLink names it.</summary>
+        private const int DeviceLinkPort = 5040;
+        private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+        private static readonly string DeviceLink = Path.Combine(Bin, "RennoLix.KINGSTAR.PlcDeviceLink.exe");
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "plclink-tests-" + Guid.NewGuid().ToString("N"));
+
+        public PlcDeviceLinkTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
+            File.WriteAllText(Path.Combine(_dir, "bin", "LLExec_RTX64.rtss"), "");
+            foreach (string name in new[] { "RTX64_STANDIN_DIR", "KINGSTARDir", "RTX64Dir", "RTX64Common" })
+                Environment.SetEnvironmentVariable(name, _dir);
+            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED" });
+            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "LLExec_RTX64.rtss=" + Path.Combine(Bin, "PlcRuntime.exe") + " 127.0.0.1");
+        }
+
+        public void Dispose()
+        {
+            foreach (RTProcess process in RTProcess.EnumerateProcesses())
+                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
+            foreach (string name in new[] { "RTX64_STANDIN_DIR", "KINGSTARDir", "RTX64Dir", "RTX64Common" })
+                Environment.SetEnvironmentVariable(name, null);
+            Directory.Delete(_dir, true);
+        }
+
+        /// <summary>AppCore's RtNetwork names a WPF message box, which Mono cannot load: the same calls, unlocked.</summary>
+        private class Net : IRtNetwork
+        {
+            public Network InternalNetwork { get; } = new Network();
+            public bool GetIsNalStarted() => InternalNetwork.NALStack.Started;
+            public bool GetIsTcpipStackStarted() => InternalNetwork.TCPIPStack.Started;
+            public bool IsNalRestartNeeded => InternalNetwork.NALStack.RestartNeeded;
+            public IConfigNetworkInterface[] GetAllNetworkInterfaces() => InternalNetwork.GetAllNetworkInterfaces();
+        }
+
+        private static bool PlcExists() => RTProcess.EnumerateProcesses().Any(p => p.ProcessName.EndsWith("LLExec_RTX64.rtss"));
+
+        /// <summary>Starts the PLC process and waits until its device link answers.</summary>
+        private void StartPlc()
+        {
+            RTProcess.Start(Path.Combine(_dir, "bin", "LLExec_RTX64.rtss"), "-rem").Dispose();
+            for (int i = 0; i < 200; i++)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", DeviceLinkPort))
+                        return;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(50);
+                }
+            }
+        }
+
+        private static int Run(string exe, string arguments)
+        {
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            var info = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + arguments) { UseShellExecute = false, RedirectStandardError = true };
+            using (Process process = Process.Start(info))
+            {
+                process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+
+        [Fact]
+        public void ShutdownEndsThePlcProcess()
+        {
+            StartPlc();
+
+            Assert.Equal(0, Run(DeviceLink, "127.0.0.1"));
+
+            for (int i = 0; i < 100 && PlcExists(); i++)
+                Thread.Sleep(50);
+            Assert.False(PlcExists());
+            Assert.StartsWith("Shutdown=127.0.0.1:", File.ReadAllText(Path.Combine(_dir, "plcruntime.txt")));
+        }
+
+        [Fact]
+        public void NoPlcAtTheAddressFails()
+        {
+            Assert.NotEqual(0, Run(DeviceLink, "127.0.0.1"));
+        }
+
+        [Fact]
+        public async Task PlcStopperShutsThePlcDownThroughTheDeviceLink()
+        {
+            // The TCP/IP stack's key, made by the installer: new interfaces are named after its subkeys.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(_dir, "registry"));
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\RennoLix\RTX64\RtTCPIP\TCPIP00").Dispose();
+            var network = new Net();
+            network.InternalNetwork.CreateNetworkInterface("RtVirtualNic", "RtVirtualNic.rtdll", true, "127.0.0.1", "255.0.0.0");
+            // KsRuntimeConstants.PLC_DEV_LINK_EXE_PATH, whose backslashes the process start reads as separators.
+            Directory.CreateDirectory(Path.Combine(_dir, "bin", "ControlPanelMain"));
+            File.Copy(DeviceLink, Path.Combine(_dir, "bin", "ControlPanelMain", "RennoLix.KINGSTAR.PlcDeviceLink.exe"));
+            StartPlc();
+
+            Assert.Null(await new PlcStopper(network).Stop(PlcExists));
+
+            Assert.False(PlcExists());
+            // Recorded by the PLC itself: the device link shut it down, not the stopper's fallback kill.
+            Assert.True(File.Exists(Path.Combine(_dir, "plcruntime.txt")));
+        }
+    }
+}

@@ -1,0 +1,129 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Xml.Serialization;
+using KsTuning;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Local.Api;
+using RennoLix.RTX64.RTAPI.Diagnostics;
+using Xunit;
+
+namespace ScanBus.Tests
+{
+    /// <summary>
+    /// ScanBus.exe run as a child process, as 025's ScanBusVM runs it, against the EtherCAT runtime's stand-in
+    /// (started through the real-time subsystem's stand-in, as in RennoLix.KINGSTAR.Local.Tests); its output is
+    /// parsed back as ScanBusVM parses it. Each test has a state folder and a bus of its own.
+    /// </summary>
+    public class ScanBusTests : IDisposable
+    {
+        private const string BEGIN = "-----SCANBUS_RESULT_BEGIN-----";
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "scanbus-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly Api _api = new Api();
+
+        public ScanBusTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
+            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
+            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
+            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
+            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
+            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
+            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[]
+            {
+                "coupler EK1100 vendor=0x2",
+                "io EL1008 vendor=0x2 in=1",
+                "io EL2008 vendor=0x2 out=1",
+                "axis Drive1 vendor=0x539 resolution=131072",
+            });
+        }
+
+        public void Dispose()
+        {
+            _api.Dispose();
+            foreach (RTProcess process in RTProcess.EnumerateProcesses())
+                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
+            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
+            Environment.SetEnvironmentVariable("KINGSTARDir", null);
+            Directory.Delete(_dir, true);
+        }
+
+        /// <summary>
+        /// Runs ScanBus.exe and parses what follows the marker. The runtime it starts keeps the inherited output
+        /// open, so the output is read up to the document's end rather than to the stream's.
+        /// </summary>
+        private static ScanResult Scan()
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ScanBus.exe");
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            var info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "") { UseShellExecute = false, RedirectStandardOutput = true };
+            var output = new StringBuilder();
+            var end = new ManualResetEventSlim();
+            using (Process process = Process.Start(info))
+            {
+                process.OutputDataReceived += (sender, e) =>
+                {
+                    lock (output)
+                        output.AppendLine(e.Data);
+                    if (e.Data == null || e.Data.StartsWith("</ScanResult>"))
+                        end.Set();
+                };
+                process.BeginOutputReadLine();
+                Assert.True(end.Wait(60000));
+            }
+            string text;
+            lock (output)
+                text = output.ToString();
+            string xml = text.Substring(text.IndexOf(BEGIN) + BEGIN.Length).Trim();
+            return (ScanResult)new XmlSerializer(typeof(ScanResult)).Deserialize(new StringReader(xml));
+        }
+
+        private SubsystemStatus Status()
+        {
+            Assert.Equal(KsError.errNoError, _api.Create(0, 0));
+            var status = new SubsystemStatus();
+            Assert.Equal(KsError.errNoError, _api.GetStatus(status, null));
+            return status;
+        }
+
+        [Fact]
+        public void ScanStartsTheBusWithDcAndStopsItAgain()
+        {
+            ScanResult result = Scan();
+
+            Assert.True(result.Exception == null, result.Exception);
+            SubsystemStatus status = Status();
+            Assert.Equal(EthercatState.ecatOffline, status.State);
+            Assert.Equal(4, status.SlaveCount);
+            Assert.Equal(1, _api.GetFeatureStatus(KsFeature.featureDc).Value);
+            Assert.Equal(1, _api.GetFeatureStatus(KsFeature.featureDcMasterShift).Value);
+            Assert.Equal(0, _api.GetFeatureStatus(KsFeature.featureDcCheck).Value);
+        }
+
+        [Fact]
+        public void ABusStartedBeforeStaysStarted()
+        {
+            Status();
+            Assert.True(_api.WaitForCommand(5, false, _api.Start()).Done);
+
+            Assert.True(Scan().Exception == null);
+
+            Assert.Equal(EthercatState.ecatOP, Status().State);
+        }
+
+        [Fact]
+        public void ABusThatCannotStartGivesAnEmptyResult()
+        {
+            File.Delete(Path.Combine(_dir, "ksbus.txt"));
+
+            ScanResult result = Scan();
+
+            Assert.True(result.Exception == null, result.Exception);
+            Assert.Empty(result.Axes);
+            Assert.Empty(result.GalvoDor);
+        }
+    }
+}
