@@ -137,6 +137,6 @@ namespace RennoLix.KINGSTAR.AppCore {
         /// <summary>
         /// RGB 22, 160, 192 at full opacity.
         /// </summary>
-        public static readonly Color KINGSTAR_BLUE = Color.FromRgb(22, 160, 192);
+        public static Color KINGSTAR_BLUE => Color.FromRgb(22, 160, 192);
     }
 }

@@ -26,8 +26,7 @@ namespace RennoLix.KINGSTAR.AppCore
                 _logger.Error(exception);
                 if (exception.InnerException is UnauthorizedAccessException)
                 {
-                    MessageBox.Show(LAN.APP_PREVENT_CONTROL_PANEL_START, LAN.KINGSTAR_CONTROL_PANEL, MessageBoxButton.OK, MessageBoxImage.Hand);
-                    MessageBox.Show(LAN.APP_PREVENT_CONTROL_PANEL_START, LAN.KINGSTAR_CONTROL_PANEL, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    ShowPreventStart();
 
                     System.Environment.Exit(1);
                 }
@@ -40,6 +39,13 @@ namespace RennoLix.KINGSTAR.AppCore
             // The lock is assigned only after the Network is created. If creation fails, the
             // process exits or the exception is rethrown first.
             _rtxApiLock = rtxApiLock;
+        }
+
+        // The message boxes sit in a method of their own, so a console host without WPF (Mono) can compile the constructor.
+        private static void ShowPreventStart()
+        {
+            MessageBox.Show(LAN.APP_PREVENT_CONTROL_PANEL_START, LAN.KINGSTAR_CONTROL_PANEL, MessageBoxButton.OK, MessageBoxImage.Hand);
+            MessageBox.Show(LAN.APP_PREVENT_CONTROL_PANEL_START, LAN.KINGSTAR_CONTROL_PANEL, MessageBoxButton.OK, MessageBoxImage.Hand);
         }
 
         public bool GetIsNalStarted()

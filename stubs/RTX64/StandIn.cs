@@ -181,7 +181,13 @@ namespace RennoLix.RTX64
 
             private static bool HostAlive(int pid)
             {
-                try { return !Process.GetProcessById(pid).HasExited; }
+                try
+                {
+                    string stat = "/proc/" + pid + "/stat"; // an ended program not yet reaped still has a pid
+                    if (File.Exists(stat) && File.ReadAllText(stat).Split(')').Last().Trim().StartsWith("Z"))
+                        return false;
+                    return !Process.GetProcessById(pid).HasExited;
+                }
                 catch (Exception) { return false; }
             }
 

@@ -164,9 +164,10 @@ namespace KINGSTAR
             try
             {
 
-                // Connects anonymously on port 62567 to the local KINGSTAR OPC UA endpoint; Wait
-                // blocks until the connection attempt completes.
-                controller.Connect(null, UserRole.Anonymous, null, 62567, "RennoLix/KINGSTAR/OpcUa/Server").Wait();
+                // Connects as this machine's local user (the server's per-start local key) on port
+                // 62567, the role the server lets close sessions and unload; Wait blocks until the
+                // connection attempt completes.
+                controller.Connect(null, UserRole.Local, null, 62567, "RennoLix/KINGSTAR/OpcUa/Server").Wait();
                 controller.Control.CloseAllPlcConnections();
                 controller.Control.CloseAllRuntimeConnections();
                 // PLC and runtime connections are closed before the server is asked to unload

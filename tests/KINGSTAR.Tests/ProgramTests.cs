@@ -1,0 +1,145 @@
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.Win32;
+using RennoLix.RTX64.RTAPI.Diagnostics;
+using Xunit;
+
+namespace KINGSTAR.Tests
+{
+    /// <summary>
+    /// The machine the program runs on: Mono's HKLM (MONO_REGISTRY_PATH) and the KINGSTARDir/RTX64Dir/RTX64Common
+    /// folders are read once a process, so one temp folder holds them and the real-time subsystem stand-in's state
+    /// (RTX64_STANDIN_DIR) for the whole run. Instance 0's affinity in the registry is processor 1.
+    /// </summary>
+    public class Machine : IDisposable
+    {
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "kingstar-tests-" + Guid.NewGuid().ToString("N"));
+
+        public Machine()
+        {
+            Directory.CreateDirectory(Path.Combine(Dir, "bin"));
+            File.WriteAllText(Path.Combine(Dir, "bin", "KSruntime.rtss"), "");
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Dir, "registry"));
+            foreach (var name in new[] { "RTX64_STANDIN_DIR", "KINGSTARDir", "RTX64Dir", "RTX64Common" })
+                Environment.SetEnvironmentVariable(name, Dir);
+            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\RennoLix\KingStar\Runtime0"))
+                key.SetValue("CoreAffinity", 1);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
+            Directory.Delete(Dir, true);
+        }
+    }
+
+    [CollectionDefinition("machine")]
+    public class MachineCollection : ICollectionFixture<Machine>
+    {
+    }
+
+    /// <summary>
+    /// KINGSTAR.exe's commands through Program.Execute against the stand-ins: each test starts with the real-time
+    /// subsystem stopped and no RTSS process; launch.txt runs the EtherCAT runtime's stand-in for KSruntime.rtss.
+    /// </summary>
+    [Collection("machine")]
+    public class ProgramTests : IDisposable
+    {
+        private readonly string _dir;
+        private readonly StringWriter _out = new StringWriter();
+        private readonly TextWriter _console = Console.Out;
+
+        public ProgramTests(Machine machine)
+        {
+            _dir = machine.Dir;
+            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STOPPED" });
+            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
+            File.WriteAllText(Path.Combine(_dir, "ksbus.txt"), "axis Drive1 vendor=0x539");
+            Console.SetOut(_out);
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_console);
+            foreach (RTProcess process in RTProcess.EnumerateProcesses())
+                process.Kill();
+            File.Delete(Path.Combine(_dir, "processes.txt"));
+        }
+
+        private static ExitCode Run(params string[] args) => Program.Execute(new KingStarInvoker(new KingStarHelper()), args);
+
+        private string[] Printed() => _out.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+
+        [Fact]
+        public void NoCommandOrAHelpSwitchPrintsTheHelp()
+        {
+            Assert.Equal(ExitCode.SUCCESS, Run());
+            Assert.Equal(ExitCode.SUCCESS, Run("-HELP"));
+
+            Assert.Equal(2, Printed().Count(l => l.Trim() == "Start-KingstarSubsystem [-instanceid m] [-idealprocessor n]"));
+        }
+
+        [Theory]
+        [InlineData("Start-Everything")]
+        [InlineData("Stop-RealtimeSubsystem -forc")]
+        [InlineData("Stop-RealtimeSubsystem -force /FORCE")]
+        [InlineData("Start-KingstarSubsystem -instanceid")]
+        [InlineData("Start-KingstarSubsystem -instanceid one")]
+        [InlineData("Check-PlcProcess -instanceid 1")]
+        public void AnUnknownCommandOrABadRepeatedOrValuelessOptionIsNotAValidCommand(string commandLine)
+        {
+            Assert.Equal(ExitCode.NOT_A_VALID_COMMAND, Run(commandLine.Split(' ')));
+            Assert.Equal(ExitCode.FALSE, Run("Check-RealtimeSubsystem"));
+        }
+
+        [Fact]
+        public void TheRealtimeSubsystemStartsIsSeenStartedAndStops()
+        {
+            Assert.Equal(ExitCode.FALSE, Run("Check-RealtimeSubsystem"));
+            Assert.Equal(ExitCode.SUCCESS, Run("start-realtimesubsystem"));
+            Assert.Equal(ExitCode.SUCCESS, Run("Check-RealtimeSubsystem"));
+            Assert.Equal(ExitCode.SUCCESS, Run("Stop-RealtimeSubsystem"));
+            Assert.Equal(ExitCode.FALSE, Run("Check-RealtimeSubsystem"));
+
+            Assert.Equal(new[] { "False", "True", "False" }, Printed());
+        }
+
+        [Fact]
+        public void ARunningRealtimeProcessBlocksTheStopUnlessForced()
+        {
+            Assert.Equal(ExitCode.SUCCESS, Run("Start-RealtimeSubsystem"));
+            File.WriteAllText(Path.Combine(_dir, "processes.txt"), @"1|C:\apps\Demo.rtss");
+
+            Assert.Equal(ExitCode.RTX_STOP_FAILED, Run("Stop-RealtimeSubsystem"));
+            Assert.Contains("Demo.rtss", _out.ToString());
+            Assert.Equal(ExitCode.SUCCESS, Run("Stop-RealtimeSubsystem", "-force"));
+            Assert.Equal(ExitCode.FALSE, Run("Check-RealtimeSubsystem"));
+        }
+
+        [Fact]
+        public void AKingstarInstanceStartsOnTheRegistrysProcessorIsSeenStartedAndStops()
+        {
+            Assert.Equal(ExitCode.SUCCESS, Run("Start-KingstarSubsystem"));
+
+            Assert.Equal(1u, RTProcess.EnumerateProcesses().Single().IdealProcessor);
+            Assert.Equal(ExitCode.SUCCESS, Run("Check-KingstarSubsystem", "-instanceid", "0"));
+            Assert.Equal(ExitCode.FALSE, Run("Check-KingstarSubsystem", "-instanceid", "1"));
+            Assert.Equal(ExitCode.SUCCESS, Run("Stop-KingstarSubsystem"));
+            Assert.Equal(ExitCode.FALSE, Run("Check-KingstarSubsystem"));
+            Assert.Equal(ExitCode.SUCCESS, Run("Check-RealtimeSubsystem"));
+        }
+
+        [Fact]
+        public void ThePlcAndItsOpcUaServerAreRefusedWithoutAPlcLicence()
+        {
+            Assert.Equal(ExitCode.PLC_START_FAILED, Run("Start-PlcProcess"));
+            Assert.Equal(ExitCode.PLC_START_FAILED, Run("Start-PlcOpcuaServer"));
+
+            Assert.Equal(2, Printed().Count(l => l.Contains(KsLanguage.LAN.PLC_LICENSE_IS_REQUIRED)));
+            Assert.Equal(ExitCode.FALSE, Run("Check-PlcProcess"));
+            Assert.Equal(ExitCode.FALSE, Run("Check-PlcOpcuaServer"));
+            Assert.Equal(ExitCode.SUCCESS, Run("Stop-PlcProcess"));
+        }
+    }
+}
