@@ -295,6 +295,27 @@ namespace RennoLix.KINGSTAR.Runtime
                         return KsError.errWrongParameter;
                     f.Put((int)_bus.StateOf(axis));
                     return KsError.errNoError;
+                case KsFunctions.fctGetAxesStatus:
+                    // The count and the indexes; each axis's record from word 260, 38 words apiece: state, power on,
+                    // actual and set position.
+                    int[] indexes = new int[f.Int()];
+                    for (int i = 0; i < indexes.Length; i++)
+                        indexes[i] = f.Int();
+                    for (int i = 0; i < indexes.Length; i++)
+                    {
+                        axis = _bus.AxisAt(indexes[i]);
+                        if (axis == null)
+                            return KsError.errWrongParameter;
+                        f.At = (260 + 38 * i) * 4;
+                        f.Put((int)_bus.StateOf(axis));
+                        f.At = (269 + 38 * i) * 4;
+                        f.Put(axis.Powered ? 1 : 0);
+                        f.At = (276 + 38 * i) * 4;
+                        f.Put(axis.Position(Bus.Now));
+                        f.At = (280 + 38 * i) * 4;
+                        f.Put(axis.Position(Bus.Now));
+                    }
+                    return KsError.errNoError;
             }
             return KsError.errFeatureUnavailable;
         }

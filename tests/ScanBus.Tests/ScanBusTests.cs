@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Xml.Serialization;
@@ -95,6 +96,11 @@ namespace ScanBus.Tests
             ScanResult result = Scan();
 
             Assert.True(result.Exception == null, result.Exception);
+            // The bus's axis and IO modules, as the subsystem listed them while the bus was up.
+            ConnectedAxis axis = Assert.Single(result.Axes);
+            Assert.Equal(("Drive1", 0x539u, 131072.0, (int?)3), (axis.Name, axis.VendorId, axis.Resolution, axis.SlaveId));
+            Assert.Equal(new[] { ("EL1008", 1u, 0u, (int?)1), ("EL2008", 0u, 1u, (int?)2) },
+                result.GalvoDor.Select(io => (io.Name, io.InputLength, io.OutputLength, io.SlaveId)));
             SubsystemStatus status = Status();
             Assert.Equal(EthercatState.ecatOffline, status.State);
             Assert.Equal(4, status.SlaveCount);
@@ -109,7 +115,10 @@ namespace ScanBus.Tests
             Status();
             Assert.True(_api.WaitForCommand(5, false, _api.Start()).Done);
 
-            Assert.True(Scan().Exception == null);
+            ScanResult result = Scan();
+
+            Assert.True(result.Exception == null, result.Exception);
+            Assert.Single(result.Axes);
 
             Assert.Equal(EthercatState.ecatOP, Status().State);
         }

@@ -1,5 +1,6 @@
 using System;
 using RennoLix.KINGSTAR.API;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.API;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {

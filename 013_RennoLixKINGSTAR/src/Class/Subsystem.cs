@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using RennoLix.KINGSTAR.API;
@@ -62,32 +61,11 @@ namespace RennoLix.KINGSTAR.Class
 			// offsets used in CheckMailbox.
 			this.MailboxMemory = new RTSharedMemory(10348, "KsMbMemory" + suffix);
 			this._initializing = false;
-			base.PropertyChanged += this.OnStartedChanged;
 			base.FinalizeCreator(configurationFile);
 		}
 		internal override bool IsConnected()
 		{
 			return true;
-		}
-		/// <summary>
-		/// The tick announces Started when the bus comes up or goes offline: the axes the runtime
-		/// reports are created then, and dropped when it stops.
-		/// </summary>
-		private void OnStartedChanged(object sender, PropertyChangedEventArgs e)
-		{
-			if (e.PropertyName != "Started")
-			{
-				return;
-			}
-			this.axes.Clear();
-			SubsystemStatus status = new SubsystemStatus();
-			if (this.Started && this.aPI.GetStatus(status, new SubsystemDiagnostics()) == KsError.errNoError)
-			{
-				for (int i = 0; i < status.AxesCount; i++)
-				{
-					this.axes.Add(new Axis(this, i));
-				}
-			}
 		}
 		~Subsystem()
 		{

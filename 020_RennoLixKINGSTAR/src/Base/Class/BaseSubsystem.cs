@@ -213,11 +213,14 @@ namespace RennoLix.KINGSTAR.Base.Class
 
         /// <summary>
         /// Every update interval: refresh the commands in progress, the state and the slaves, and
-        /// read the mailbox, until cancelTickAction is cancelled.
+        /// read the mailbox, until cancelTickAction is cancelled. The first tick runs before the
+        /// constructor returns, so Started, Slaves, Axes and GalvoDor already show a bus that is up.
         /// </summary>
         protected void StartTickActionLoop()
         {
             isRunningTickActionLoop = true;
+            if (IsConnected())
+                Tick();
             CancellationToken token = cancelTickAction.Token;
             Task.Run(async () =>
             {
@@ -259,6 +262,20 @@ namespace RennoLix.KINGSTAR.Base.Class
                         slaves.RemoveRange(status.SlaveCount, slaves.Count - status.SlaveCount);
                     for (int i = 0; i < status.SlaveCount && status.SlaveStates != null && i < status.SlaveStates.Length; i++)
                         ((Slave)slaves[i]).UpdateStatus(status.SlaveStates[i]);
+                    // The axes and I/O modules the runtime reports are made while the bus is up and
+                    // dropped when it goes offline; each axis takes its status every tick.
+                    int axesCount = Started ? status.AxesCount : 0, ioCount = Started ? status.IOCount : 0;
+                    for (int i = axes.Count; i < axesCount; i++)
+                        axes.Add(new Axis(this, i));
+                    if (axes.Count > axesCount)
+                        axes.RemoveRange(axesCount, axes.Count - axesCount);
+                    for (int i = galvoDor.Count; i < ioCount; i++)
+                        galvoDor.Add(new IoModule(this, i));
+                    if (galvoDor.Count > ioCount)
+                        galvoDor.RemoveRange(ioCount, galvoDor.Count - ioCount);
+                    KsReturn<AxisStatus[]> axesStatus = axes.Count > 0 ? motion.GetAxesStatus(axes.Select(a => a.IndexAlias).ToArray()) : null;
+                    for (int i = 0; axesStatus?.ErrorId == KsError.errNoError && i < axes.Count; i++)
+                        ((Axis)axes[i]).UpdateStatus(axesStatus.Value[i]);
                     if (wasStarted != Started)
                         OnPropertyChanged(nameof(Started));
                 }

@@ -1,8 +1,9 @@
+// Moved from 013's src/Class/IoStatus.cs into the Base library, with the Axis that creates it.
 using System.ComponentModel;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
     /// The digital I/O words of one axis (Axis.IoStatus), filled by Axis.UpdateStatus. As in

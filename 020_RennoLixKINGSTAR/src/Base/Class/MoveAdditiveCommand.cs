@@ -1,14 +1,15 @@
+// Moved from 013's src/Class/MoveAdditiveCommand.cs into the Base library, with the Axis that creates it.
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
-    /// Provides the result of an invocation of Axis.Inch. The direction is fixed; the step distance
-    /// and the profile values can change while the axis inches.
+    /// Provides the result of an invocation of Axis.MoveAdditive. Distance and profile values can
+    /// change while the move runs; the buffer mode is fixed.
     /// </summary>
-    internal class InchCommand : KsCommand, IInchCommand
+    internal class MoveAdditiveCommand : KsCommand, IMoveAdditiveCommand
     {
         private double _distance;
         private double _velocity;
@@ -16,7 +17,7 @@ namespace RennoLix.KINGSTAR.Class
         private double _deceleration;
         private double _jerk;
 
-        public McDirection Direction { get; private set; }
+        public McBufferMode BufferMode { get; private set; }
 
         public double Distance { get => _distance; set { _distance = value; Update(); } }
 
@@ -28,17 +29,21 @@ namespace RennoLix.KINGSTAR.Class
 
         public double Jerk { get => _jerk; set { _jerk = value; Update(); } }
 
-        internal InchCommand(BaseSubsystem subsystem, KsCommandStatus status, double distance, double velocity, double acceleration, double deceleration,
-                             double jerk, McDirection direction) : base(subsystem, status)
+        internal MoveAdditiveCommand(BaseSubsystem subsystem, KsCommandStatus status, double distance, double velocity, double acceleration,
+                                     double deceleration, double jerk, McBufferMode bufferMode) : base(subsystem, status)
         {
             _distance = distance;
             _velocity = velocity;
             _acceleration = acceleration;
             _deceleration = deceleration;
             _jerk = jerk;
-            Direction = direction;
+            BufferMode = bufferMode;
         }
 
+        /// <summary>
+        /// Sends distance and profile values under the subsystem tick lock, as MoveRelativeCommand
+        /// does; nothing once the command is no longer busy.
+        /// </summary>
         private void Update()
         {
             lock (_subsystem.tickLock)

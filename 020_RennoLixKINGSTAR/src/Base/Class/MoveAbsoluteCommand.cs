@@ -1,24 +1,27 @@
+// Moved from 013's src/Class/MoveAbsoluteCommand.cs into the Base library, with the Axis that creates it.
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
-    /// Provides the result of an invocation of Axis.MoveAdditive. Distance and profile values can
-    /// change while the move runs; the buffer mode is fixed.
+    /// Provides the result of an invocation of Axis.MoveAbsolute. Position and profile values can
+    /// change while the move runs; direction and buffer mode are fixed.
     /// </summary>
-    internal class MoveAdditiveCommand : KsCommand, IMoveAdditiveCommand
+    internal class MoveAbsoluteCommand : KsCommand, IMoveAbsoluteCommand
     {
-        private double _distance;
+        private double _position;
         private double _velocity;
         private double _acceleration;
         private double _deceleration;
         private double _jerk;
 
+        public McDirection Direction { get; private set; }
+
         public McBufferMode BufferMode { get; private set; }
 
-        public double Distance { get => _distance; set { _distance = value; Update(); } }
+        public double Position { get => _position; set { _position = value; Update(); } }
 
         public double Velocity { get => _velocity; set { _velocity = value; Update(); } }
 
@@ -28,19 +31,20 @@ namespace RennoLix.KINGSTAR.Class
 
         public double Jerk { get => _jerk; set { _jerk = value; Update(); } }
 
-        internal MoveAdditiveCommand(BaseSubsystem subsystem, KsCommandStatus status, double distance, double velocity, double acceleration,
-                                     double deceleration, double jerk, McBufferMode bufferMode) : base(subsystem, status)
+        internal MoveAbsoluteCommand(BaseSubsystem subsystem, KsCommandStatus status, double position, double velocity, double acceleration,
+                                     double deceleration, double jerk, McDirection direction, McBufferMode bufferMode) : base(subsystem, status)
         {
-            _distance = distance;
+            _position = position;
             _velocity = velocity;
             _acceleration = acceleration;
             _deceleration = deceleration;
             _jerk = jerk;
+            Direction = direction;
             BufferMode = bufferMode;
         }
 
         /// <summary>
-        /// Sends distance and profile values under the subsystem tick lock, as MoveRelativeCommand
+        /// Sends position and profile values under the subsystem tick lock, as MoveRelativeCommand
         /// does; nothing once the command is no longer busy.
         /// </summary>
         private void Update()
@@ -50,7 +54,7 @@ namespace RennoLix.KINGSTAR.Class
                 if (!_status.Busy)
                     return;
 
-                _status = new KsCommandStatus<byte[]>(_subsystem.motion.UpdateCommand(Distance, Velocity, 0, Acceleration, Deceleration, Jerk, _status));
+                _status = new KsCommandStatus<byte[]>(_subsystem.motion.UpdateCommand(Position, Velocity, 0, Acceleration, Deceleration, Jerk, _status));
 
                 var removeCommand = false;
                 UpdateProperties(ref removeCommand);

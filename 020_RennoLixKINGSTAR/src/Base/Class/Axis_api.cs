@@ -1,4 +1,4 @@
-using RennoLix.KINGSTAR.API;
+// Moved from 013's src/Class/Axis_api.cs into the Base library, where BaseSubsystem creates the axes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +9,7 @@ using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     partial class Axis : IAxis
     {

@@ -1,9 +1,9 @@
-using RennoLix.KINGSTAR.API;
+// Moved from 013's src/Class/GearInPosCommand.cs into the Base library, with the Axis that creates it.
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class;
+namespace RennoLix.KINGSTAR.Base.Class;
 
 /// <summary>
 /// Gearing that reaches the ratio at given master and slave positions. Every parameter is fixed at

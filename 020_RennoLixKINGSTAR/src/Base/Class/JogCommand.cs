@@ -1,30 +1,24 @@
+// Moved from 013's src/Class/JogCommand.cs into the Base library, with the Axis that creates it.
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
-    /// Provides the result of an invocation of Axis.Home. The home position, direction and homing
-    /// mode are fixed; the profile values can change while the homing runs.
+    /// Provides the result of an invocation of Axis.Jog. The direction is fixed; the profile values
+    /// can change while the axis jogs.
     /// </summary>
-    internal class HomeCommand : KsCommand, IHomeCommand
+    internal class JogCommand : KsCommand, IJogCommand
     {
         private double _velocity;
-        private double _endVelocity;
         private double _acceleration;
         private double _deceleration;
         private double _jerk;
 
-        public double Position { get; private set; }
-
         public McDirection Direction { get; private set; }
 
-        public McHomingMode HomingMode { get; private set; }
-
         public double Velocity { get => _velocity; set { _velocity = value; Update(); } }
-
-        public double EndVelocity { get => _endVelocity; set { _endVelocity = value; Update(); } }
 
         public double Acceleration { get => _acceleration; set { _acceleration = value; Update(); } }
 
@@ -32,20 +26,17 @@ namespace RennoLix.KINGSTAR.Class
 
         public double Jerk { get => _jerk; set { _jerk = value; Update(); } }
 
-        internal HomeCommand(BaseSubsystem subsystem, KsCommandStatus status, double position, double velocity, double endVelocity, double acceleration,
-                             double deceleration, double jerk, McDirection direction, McHomingMode homingMode) : base(subsystem, status)
+        internal JogCommand(BaseSubsystem subsystem, KsCommandStatus status, double velocity, double acceleration, double deceleration, double jerk,
+                            McDirection direction) : base(subsystem, status)
         {
-            Position = position;
             _velocity = velocity;
-            _endVelocity = endVelocity;
             _acceleration = acceleration;
             _deceleration = deceleration;
             _jerk = jerk;
             Direction = direction;
-            HomingMode = homingMode;
         }
 
-        /// <summary>Sends the home position with the profile values, as the move commands do.</summary>
+        /// <summary>A jog has no position, so 0 is sent for it and for the end velocity.</summary>
         private void Update()
         {
             lock (_subsystem.tickLock)
@@ -53,7 +44,7 @@ namespace RennoLix.KINGSTAR.Class
                 if (!_status.Busy)
                     return;
 
-                _status = new KsCommandStatus<byte[]>(_subsystem.motion.UpdateCommand(Position, Velocity, EndVelocity, Acceleration, Deceleration, Jerk, _status));
+                _status = new KsCommandStatus<byte[]>(_subsystem.motion.UpdateCommand(0, Velocity, 0, Acceleration, Deceleration, Jerk, _status));
 
                 var removeCommand = false;
                 UpdateProperties(ref removeCommand);

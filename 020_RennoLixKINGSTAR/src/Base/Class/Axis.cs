@@ -1,4 +1,4 @@
-using RennoLix.RTX64;
+// Moved from 013's src/Class/Axis.cs into the Base library, where BaseSubsystem creates the axes.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -11,7 +11,7 @@ using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     public partial class Axis : IAxis, IModule, INotifyPropertyChanged
     {

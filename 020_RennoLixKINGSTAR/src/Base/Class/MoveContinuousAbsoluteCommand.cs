@@ -1,52 +1,56 @@
-using RennoLix.KINGSTAR.API;
+// Moved from 013's src/Class/MoveContinuousAbsoluteCommand.cs into the Base library, with the Axis that creates it.
 using System.ComponentModel;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
-    /// Provides the result of an invocation of <see cref="Motion.ContinuousRelativeMove(double, double, double, double, double, double, McBufferMode)"/>.
+    /// Provides the result of an invocation of <see cref="Motion.ContinuousAbsoluteMove(double, double, double, double, double, double, McDirection, McBufferMode)"/>.
     /// </summary>
-    /// <seealso cref="Motion.ContinuousRelativeMove(double, double, double, double, double, double, McBufferMode)"/>
+    /// <seealso cref="Motion.ContinuousAbsoluteMove(double, double, double, double, double, double, McDirection, McBufferMode)"/>
     /// <seealso cref="View.MotionsForm"/>
     /// <seealso cref="CommandConverter"/>
     /// <seealso cref="MotionPropertyGrid"/>
-    internal class MoveContinuousRelativeCommand : KsCommand, IMoveContinuousRelativeCommand
+    internal class MoveContinuousAbsoluteCommand : KsCommand, IMoveContinuousAbsoluteCommand
     {
         /// <summary>
         /// Backing fields. The constructor writes them directly, so building the command sends
         /// nothing to the controller.
         /// </summary>
-        private double _distance;
+        private double _position;
         private double _velocity;
         private double _endVelocity;
         private double _acceleration;
         private double _deceleration;
         private double _jerk;
 
-        /// <inheritdoc cref="IMoveContinuousRelativeCommand.BufferMode"/>
+        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Direction"/>
+        [Description("Move direction.")]
+        public McDirection Direction { get; private set; }
+
+        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.BufferMode"/>
         public McBufferMode BufferMode { get; private set; }
 
 
-        /// <inheritdoc cref="IMoveContinuousRelativeCommand.Distance"/>
-        [DisplayName("Distance")]
-        [Description("Distance relative to the current position to move.")]
-        public double Distance
+        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Position"/>
+        [DisplayName("Position")]
+        [Description("Target position to move to.")]
+        public double Position
         {
-            get => this._distance;
-            // Distance goes in the same first argument of UpdateCommand that the absolute move
-            // uses for its target position. The field is stored before Update, which reads it
-            // back.
+            get => this._position;
+            // The target position can change while the move runs; it goes in the first argument of
+            // UpdateCommand. The field is stored before Update, which reads it back through the
+            // property.
             set
             {
-                this._distance = value;
+                this._position = value;
                 Update();
             }
         }
 
-        /// <inheritdoc cref="IMoveContinuousRelativeCommand.Velocity"/>
+        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Velocity"/>
         [DisplayName("Velocity")]
         [Description("Target maximum speed.")]
         public double Velocity
@@ -59,7 +63,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        /// <inheritdoc cref="IMoveContinuousRelativeCommand.EndVelocity"/>
+        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.EndVelocity"/>
         [DisplayName("End Velocity")]
         [Description("Motor speed after completing this position.")]
         public double EndVelocity
@@ -72,7 +76,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        /// <inheritdoc cref="IMoveContinuousRelativeCommand.Acceleration"/>
+        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Acceleration"/>
         [DisplayName("Acceleration")]
         [Description("Acceleration of the move path.")]
         public double Acceleration
@@ -85,7 +89,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        /// <inheritdoc cref="IMoveContinuousRelativeCommand.Deceleration"/>
+        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Deceleration"/>
         [DisplayName("Deceleration")]
         [Description("Deceleration of the move path.")]
         public double Deceleration
@@ -98,7 +102,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        /// <inheritdoc cref="IMoveContinuousRelativeCommand.Jerk"/>
+        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Jerk"/>
         [DisplayName("Jerk")]
         [Description("Jerk of the move profile.")]
         public double Jerk
@@ -113,32 +117,32 @@ namespace RennoLix.KINGSTAR.Class
 
 
         /// <summary>
-        /// Buffer mode has no public setter. Only the distance and the profile values can change
-        /// while the command runs.
+        /// Direction and buffer mode have no public setter, so they keep the values given here.
         /// </summary>
-        internal MoveContinuousRelativeCommand(BaseSubsystem subsystem,
+        internal MoveContinuousAbsoluteCommand(BaseSubsystem subsystem,
                                                KsCommandStatus status,
-                                               double distance,
+                                               double position,
                                                double velocity,
                                                double endVelocity,
                                                double acceleration,
                                                double deceleration,
                                                double jerk,
+                                               McDirection direction,
                                                McBufferMode bufferMode) : base(subsystem, status)
         {
-            this._distance = distance;
-            this._velocity = velocity;
+            this._position = position;
+            this._velocity  = velocity;
             this._endVelocity = endVelocity;
             this._acceleration = acceleration;
             this._deceleration = deceleration;
             this._jerk = jerk;
+            this.Direction = direction;
             this.BufferMode = bufferMode;
         }
 
         /// <summary>
-        /// Sends distance and profile values to the running move under the subsystem tick lock.
-        /// Does nothing once the command is no longer busy, so later edits only change the local
-        /// field.
+        /// Sends all adjustable values to the running move under the subsystem tick lock. Does
+        /// nothing once the command is no longer busy, so later edits only change the local field.
         /// </summary>
         private void Update()
         {
@@ -149,12 +153,13 @@ namespace RennoLix.KINGSTAR.Class
                     return;
                 }
 
-                // End velocity is sent as set, not forced to 0.
-                this._status = new KsCommandStatus<byte[]>(this._subsystem.motion.UpdateCommand(this.Distance, this.Velocity, this.EndVelocity, this.Acceleration, this.Deceleration, this.Jerk, this._status));
+                // All six values are sent in order. Unlike the path moves, position and end
+                // velocity are not forced to 0 here.
+                this._status = new KsCommandStatus<byte[]>(this._subsystem.motion.UpdateCommand(this.Position, this.Velocity, this.EndVelocity, this.Acceleration, this.Deceleration, this.Jerk, this._status));
 
                 var removeCommand = false;
-                // If UpdateProperties asks for removal, the command leaves the subsystem while the
-                // lock is still held.
+                // Refreshes state from the new status. If a removal is requested, the command
+                // leaves the subsystem before the lock is released.
                 this.UpdateProperties(ref removeCommand);
 
                 if (removeCommand)

@@ -1,11 +1,11 @@
-using RennoLix.KINGSTAR.API;
+// Moved from 013's src/Class/MoveRelativeCommand.cs into the Base library, with the Axis that creates it.
 using System.ComponentModel;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
     /// Provides the result of an invocation of <see cref="Motion.RelativeMove(double, double, double, double, double, McBufferMode)"/>.

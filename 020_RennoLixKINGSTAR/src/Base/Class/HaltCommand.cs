@@ -1,8 +1,9 @@
+// Moved from 013's src/Class/HaltCommand.cs into the Base library, with the Axis that creates it.
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
     /// Provides the result of an invocation of Axis.Halt. As with StopCommand, only the braking

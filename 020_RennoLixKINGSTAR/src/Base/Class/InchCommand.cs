@@ -1,16 +1,17 @@
+// Moved from 013's src/Class/InchCommand.cs into the Base library, with the Axis that creates it.
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
-    /// Provides the result of an invocation of Axis.MoveAbsolute. Position and profile values can
-    /// change while the move runs; direction and buffer mode are fixed.
+    /// Provides the result of an invocation of Axis.Inch. The direction is fixed; the step distance
+    /// and the profile values can change while the axis inches.
     /// </summary>
-    internal class MoveAbsoluteCommand : KsCommand, IMoveAbsoluteCommand
+    internal class InchCommand : KsCommand, IInchCommand
     {
-        private double _position;
+        private double _distance;
         private double _velocity;
         private double _acceleration;
         private double _deceleration;
@@ -18,9 +19,7 @@ namespace RennoLix.KINGSTAR.Class
 
         public McDirection Direction { get; private set; }
 
-        public McBufferMode BufferMode { get; private set; }
-
-        public double Position { get => _position; set { _position = value; Update(); } }
+        public double Distance { get => _distance; set { _distance = value; Update(); } }
 
         public double Velocity { get => _velocity; set { _velocity = value; Update(); } }
 
@@ -30,22 +29,17 @@ namespace RennoLix.KINGSTAR.Class
 
         public double Jerk { get => _jerk; set { _jerk = value; Update(); } }
 
-        internal MoveAbsoluteCommand(BaseSubsystem subsystem, KsCommandStatus status, double position, double velocity, double acceleration,
-                                     double deceleration, double jerk, McDirection direction, McBufferMode bufferMode) : base(subsystem, status)
+        internal InchCommand(BaseSubsystem subsystem, KsCommandStatus status, double distance, double velocity, double acceleration, double deceleration,
+                             double jerk, McDirection direction) : base(subsystem, status)
         {
-            _position = position;
+            _distance = distance;
             _velocity = velocity;
             _acceleration = acceleration;
             _deceleration = deceleration;
             _jerk = jerk;
             Direction = direction;
-            BufferMode = bufferMode;
         }
 
-        /// <summary>
-        /// Sends position and profile values under the subsystem tick lock, as MoveRelativeCommand
-        /// does; nothing once the command is no longer busy.
-        /// </summary>
         private void Update()
         {
             lock (_subsystem.tickLock)
@@ -53,7 +47,7 @@ namespace RennoLix.KINGSTAR.Class
                 if (!_status.Busy)
                     return;
 
-                _status = new KsCommandStatus<byte[]>(_subsystem.motion.UpdateCommand(Position, Velocity, 0, Acceleration, Deceleration, Jerk, _status));
+                _status = new KsCommandStatus<byte[]>(_subsystem.motion.UpdateCommand(Distance, Velocity, 0, Acceleration, Deceleration, Jerk, _status));
 
                 var removeCommand = false;
                 UpdateProperties(ref removeCommand);

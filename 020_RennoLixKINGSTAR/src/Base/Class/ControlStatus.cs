@@ -1,9 +1,10 @@
+// Moved from 013's src/Class/ControlStatus.cs into the Base library, with the Axis that creates it.
 using System;
 using System.ComponentModel;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
     /// The control values of one axis (Axis.ControlStatus). Axis.UpdateStatus fills the actual

@@ -1,56 +1,52 @@
-using RennoLix.KINGSTAR.API;
+// Moved from 013's src/Class/MoveContinuousRelativeCommand.cs into the Base library, with the Axis that creates it.
 using System.ComponentModel;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
-    /// Provides the result of an invocation of <see cref="Motion.ContinuousAbsoluteMove(double, double, double, double, double, double, McDirection, McBufferMode)"/>.
+    /// Provides the result of an invocation of <see cref="Motion.ContinuousRelativeMove(double, double, double, double, double, double, McBufferMode)"/>.
     /// </summary>
-    /// <seealso cref="Motion.ContinuousAbsoluteMove(double, double, double, double, double, double, McDirection, McBufferMode)"/>
+    /// <seealso cref="Motion.ContinuousRelativeMove(double, double, double, double, double, double, McBufferMode)"/>
     /// <seealso cref="View.MotionsForm"/>
     /// <seealso cref="CommandConverter"/>
     /// <seealso cref="MotionPropertyGrid"/>
-    internal class MoveContinuousAbsoluteCommand : KsCommand, IMoveContinuousAbsoluteCommand
+    internal class MoveContinuousRelativeCommand : KsCommand, IMoveContinuousRelativeCommand
     {
         /// <summary>
         /// Backing fields. The constructor writes them directly, so building the command sends
         /// nothing to the controller.
         /// </summary>
-        private double _position;
+        private double _distance;
         private double _velocity;
         private double _endVelocity;
         private double _acceleration;
         private double _deceleration;
         private double _jerk;
 
-        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Direction"/>
-        [Description("Move direction.")]
-        public McDirection Direction { get; private set; }
-
-        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.BufferMode"/>
+        /// <inheritdoc cref="IMoveContinuousRelativeCommand.BufferMode"/>
         public McBufferMode BufferMode { get; private set; }
 
 
-        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Position"/>
-        [DisplayName("Position")]
-        [Description("Target position to move to.")]
-        public double Position
+        /// <inheritdoc cref="IMoveContinuousRelativeCommand.Distance"/>
+        [DisplayName("Distance")]
+        [Description("Distance relative to the current position to move.")]
+        public double Distance
         {
-            get => this._position;
-            // The target position can change while the move runs; it goes in the first argument of
-            // UpdateCommand. The field is stored before Update, which reads it back through the
-            // property.
+            get => this._distance;
+            // Distance goes in the same first argument of UpdateCommand that the absolute move
+            // uses for its target position. The field is stored before Update, which reads it
+            // back.
             set
             {
-                this._position = value;
+                this._distance = value;
                 Update();
             }
         }
 
-        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Velocity"/>
+        /// <inheritdoc cref="IMoveContinuousRelativeCommand.Velocity"/>
         [DisplayName("Velocity")]
         [Description("Target maximum speed.")]
         public double Velocity
@@ -63,7 +59,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.EndVelocity"/>
+        /// <inheritdoc cref="IMoveContinuousRelativeCommand.EndVelocity"/>
         [DisplayName("End Velocity")]
         [Description("Motor speed after completing this position.")]
         public double EndVelocity
@@ -76,7 +72,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Acceleration"/>
+        /// <inheritdoc cref="IMoveContinuousRelativeCommand.Acceleration"/>
         [DisplayName("Acceleration")]
         [Description("Acceleration of the move path.")]
         public double Acceleration
@@ -89,7 +85,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Deceleration"/>
+        /// <inheritdoc cref="IMoveContinuousRelativeCommand.Deceleration"/>
         [DisplayName("Deceleration")]
         [Description("Deceleration of the move path.")]
         public double Deceleration
@@ -102,7 +98,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        /// <inheritdoc cref="IMoveContinuousAbsoluteCommand.Jerk"/>
+        /// <inheritdoc cref="IMoveContinuousRelativeCommand.Jerk"/>
         [DisplayName("Jerk")]
         [Description("Jerk of the move profile.")]
         public double Jerk
@@ -117,32 +113,32 @@ namespace RennoLix.KINGSTAR.Class
 
 
         /// <summary>
-        /// Direction and buffer mode have no public setter, so they keep the values given here.
+        /// Buffer mode has no public setter. Only the distance and the profile values can change
+        /// while the command runs.
         /// </summary>
-        internal MoveContinuousAbsoluteCommand(BaseSubsystem subsystem,
+        internal MoveContinuousRelativeCommand(BaseSubsystem subsystem,
                                                KsCommandStatus status,
-                                               double position,
+                                               double distance,
                                                double velocity,
                                                double endVelocity,
                                                double acceleration,
                                                double deceleration,
                                                double jerk,
-                                               McDirection direction,
                                                McBufferMode bufferMode) : base(subsystem, status)
         {
-            this._position = position;
-            this._velocity  = velocity;
+            this._distance = distance;
+            this._velocity = velocity;
             this._endVelocity = endVelocity;
             this._acceleration = acceleration;
             this._deceleration = deceleration;
             this._jerk = jerk;
-            this.Direction = direction;
             this.BufferMode = bufferMode;
         }
 
         /// <summary>
-        /// Sends all adjustable values to the running move under the subsystem tick lock. Does
-        /// nothing once the command is no longer busy, so later edits only change the local field.
+        /// Sends distance and profile values to the running move under the subsystem tick lock.
+        /// Does nothing once the command is no longer busy, so later edits only change the local
+        /// field.
         /// </summary>
         private void Update()
         {
@@ -153,13 +149,12 @@ namespace RennoLix.KINGSTAR.Class
                     return;
                 }
 
-                // All six values are sent in order. Unlike the path moves, position and end
-                // velocity are not forced to 0 here.
-                this._status = new KsCommandStatus<byte[]>(this._subsystem.motion.UpdateCommand(this.Position, this.Velocity, this.EndVelocity, this.Acceleration, this.Deceleration, this.Jerk, this._status));
+                // End velocity is sent as set, not forced to 0.
+                this._status = new KsCommandStatus<byte[]>(this._subsystem.motion.UpdateCommand(this.Distance, this.Velocity, this.EndVelocity, this.Acceleration, this.Deceleration, this.Jerk, this._status));
 
                 var removeCommand = false;
-                // Refreshes state from the new status. If a removal is requested, the command
-                // leaves the subsystem before the lock is released.
+                // If UpdateProperties asks for removal, the command leaves the subsystem while the
+                // lock is still held.
                 this.UpdateProperties(ref removeCommand);
 
                 if (removeCommand)

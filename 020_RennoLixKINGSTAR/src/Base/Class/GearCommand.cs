@@ -1,10 +1,10 @@
+// Moved from 013's src/Class/GearCommand.cs into the Base library, with the Axis that creates it.
 using System.Runtime.CompilerServices;
-using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class;
+namespace RennoLix.KINGSTAR.Base.Class;
 
 /// <summary>
 /// Gear coupling of this axis to a master axis. Acceleration, deceleration and jerk stay writable
