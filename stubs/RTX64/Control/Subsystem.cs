@@ -65,6 +65,11 @@ namespace RennoLix.RTX64.Control
             return componentStatus;
         }
 
+        /// <summary>Lets this process go of the subsystem's API so that the subsystem can stop; a stand-in process holds no such link.</summary>
+        public void UnloadRtapi()
+        {
+        }
+
         public void StartNAL() => SetComponent("NAL", ComponentStatus.Started, RTX64ErrorCode.RT_ERROR_NAL_STARTED);
 
         public bool StopNAL() => SetComponent("NAL", ComponentStatus.Stopped, RTX64ErrorCode.RT_ERROR_NAL_STOPPED);
