@@ -36,10 +36,6 @@ namespace RennoLix.KINGSTAR.ControlPanel
     void ShowWindow();
   }
 
-  /// <summary>
-  /// True comes first, so default(CancelAction) is True, not False.
-  /// </summary>
-  public enum CancelAction { True, False }
   public enum ToggleState { Started, Starting, Stopping, Stopped }
 
   public interface IKsApi : INotifyPropertyChanged

@@ -116,7 +116,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
                         }
 
                         SubsystemStatus subsystemStatus = new SubsystemStatus();
-                        KsError ksError = _api.GetStatus(subsystemStatus);
+                        KsError ksError = _api.GetStatus(subsystemStatus, null);
 
                         // Connected requires both a successful GetStatus and the OPERATIONAL
                         // state. Any other state, such as one not yet operational, reads
@@ -169,7 +169,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
 
                 SubsystemStatus subsystemStatus = new SubsystemStatus();
 
-                _api.GetStatus(subsystemStatus);
+                _api.GetStatus(subsystemStatus, null);
 
                 // Powers off each axis that is neither disabled nor stopping, waiting on each
                 // command, then stops the master. The bound on AxesStates guards against AxesCount
@@ -178,15 +178,15 @@ namespace RennoLix.KINGSTAR.ControlPanel
                 Motion motion = new Motion((Api)_api);
                 for (int i = 0; i < n; i++)
                 {
-                    if (subsystemStatus.AxesStates.Count() > i && subsystemStatus.AxesStates[i] != AxisState.AXIS_STATE_DISABLED && subsystemStatus.AxesStates[i] != AxisState.AXIS_STATE_STOPPING)
+                    if (subsystemStatus.AxesStates.Count() > i && subsystemStatus.AxesStates[i] != AxisState.axisDisabled && subsystemStatus.AxesStates[i] != AxisState.axisLocked)
                     {
-                        int cmd = motion.PowerAxis(i, false);
+                        KsCommandStatus cmd = motion.PowerAxis(i, false, false, false);
                         _api.WaitForCommand(1, false, cmd);
                     }
                 }
 
-                int cmdStop = _api.Stop();
-                WaitResult waitResult = _api.WaitForCommand(10, true, cmdStop);
+                KsCommandStatus cmdStop = _api.Stop();
+                KsCommandStatus waitResult = _api.WaitForCommand(10, true, cmdStop);
                 // Only the stop wait's ErrorId is returned. GetStatus and power-off results are
                 // ignored.
                 return waitResult.ErrorId;

@@ -60,10 +60,10 @@ namespace RennoLix.KINGSTAR.ControlPanel
                 }
                 
                 var (error, action) = await _kingstarSystem.Stop();
-                // BackToConnected is handled as a cancel: state restored, false returned and no
+                // A cancel (True) restores the state and returns false with no
                 // dialog. It is checked before the error, so an error message that comes with it
                 // is not shown.
-                if (action == CancelAction.BackToConnected)
+                if (action == CancelAction.True)
                 {
                     _ksState.ForceUpdate();
                     return false;

@@ -6,6 +6,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
     using System.Threading.Tasks;
     using GalaSoft.MvvmLight.Messaging;
     using RennoLix.KINGSTAR.AppCore;
+    using RennoLix.KINGSTAR.OpcUa.Management;
     using log4net;
     using static KsLanguage.LAN;
 

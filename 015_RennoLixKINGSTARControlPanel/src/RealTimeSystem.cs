@@ -151,7 +151,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
         /// Cancel is True when another panel is running or the user declined. In that case the
         /// subsystem is left running and the error stays null.
         /// </summary>
-        public async Task<(string error, CancelAction cancle)> Stop()
+        public async Task<(string error, CancelAction action)> Stop()
         {
             _isStopping = true;
             updateStatus();

@@ -45,7 +45,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
                 var (msg, cancelAction) = await _realTimeSystem.Stop();
                 // A cancel counts as failure with no dialog. It is checked before the message, so
                 // a cancel that carries text shows nothing.
-                if (cancelAction == CancelAction.CancelAndReturnOldState)
+                if (cancelAction == CancelAction.True)
                 {
                     _rtx64State.ForceUpdate();
                     return false;

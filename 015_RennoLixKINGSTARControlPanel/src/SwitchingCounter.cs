@@ -25,12 +25,12 @@ namespace RennoLix.KINGSTAR.ControlPanel
 
         /// <summary>
         /// A count rather than a flag, so nested Execute calls keep IsSwitching true until the
-        /// outermost one finishes. OnlyWhenNotSwitching during a switch returns false without
+        /// outermost one finishes. SkipIfSwitching during a switch returns false without
         /// running func.
         /// </summary>
         public async Task<bool> Execute(ExeCondition condition, Func<Task<bool>> func)
         {
-            if (condition == ExeCondition.OnlyWhenNotSwitching && IsSwitching) return false;
+            if (condition == ExeCondition.SkipIfSwitching && IsSwitching) return false;
 
             SwitchingCount++;
             var result = await func();
