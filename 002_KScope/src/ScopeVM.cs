@@ -118,14 +118,14 @@ namespace KScope
 
 		public void LogOnCommandVelocityChanged(int axisIndex, IEnumerable<KsLogVariable> variables, List<KsLogVariable> visibleVariables, double logMilliseconds, StatisticsValues statistics, DelayType? delayToShow = null)
 		{
-			LogAxis(axisIndex, variables, visibleVariables, logMilliseconds, KsLogTriggerType.OnCommandVelocityChanged, statistics, KsLogVariable.TargetVelocity, 1E-05, delayToShow);
+			LogAxis(axisIndex, variables, visibleVariables, logMilliseconds, KsLogTriggerType.logAboveAbs, statistics, KsLogVariable.logInterpolationVelocity, 1E-05, delayToShow);
 		}
 
 		public void LogOnCommandTorqueChanged(int axisIndex, IEnumerable<KsLogVariable> variables, List<KsLogVariable> visibleVariables, double logMilliseconds, StatisticsValues statistics, DelayType? delayToShow = null)
 		{
-			// Uses the velocity-change trigger type with the TargetCurrent channel as trigger
+			// Uses the velocity log's trigger type with the command torque channel as trigger
 			// source and a threshold of 1E-05.
-			LogAxis(axisIndex, variables, visibleVariables, logMilliseconds, KsLogTriggerType.OnCommandVelocityChanged, statistics, KsLogVariable.TargetCurrent, 1E-05, delayToShow);
+			LogAxis(axisIndex, variables, visibleVariables, logMilliseconds, KsLogTriggerType.logAboveAbs, statistics, KsLogVariable.logInterpolationTorque, 1E-05, delayToShow);
 		}
 
 		public void LogAxis(int axisIndex, IEnumerable<KsLogVariable> variables, List<KsLogVariable> visibleVariables, double logMilliseconds, KsLogTriggerType triggerType, StatisticsValues statistics, KsLogVariable? triggerVariable = null, double? triggerValue = null, DelayType? delayToShow = null, bool logTriggerByOther = false, int logPointCount = 0, IEnumerable<KsLogVariable> variablesExcludedFromChart = null)
@@ -136,7 +136,7 @@ namespace KScope
 			{
 				KsLogChannel ksLogChannel2 = new KsLogChannel
 				{
-					Source = KsLogSource.Subsystem,
+					Source = KsLogSource.logAxis,
 					Index = axisIndex,
 					Variable = variable
 				};
@@ -172,7 +172,7 @@ namespace KScope
 			IsProgressVisible = true;
 			if (!_subsystemInfo.IsTorqueModeSupported() && !logTriggerByOther)
 			{
-				channels = channels.Where((KsLogChannel e) => e.Variable != KsLogVariable.logActualCurrent && e.Variable != KsLogVariable.TargetCurrent).ToList();
+				channels = channels.Where((KsLogChannel e) => e.Variable != KsLogVariable.logActualCurrent && e.Variable != KsLogVariable.logInterpolationTorque).ToList();
 				// Clears the bit with value 2 (mask -3 is all bits except 0x2), so a statistic
 				// that needs torque data is not computed when the current channels have just been
 				// filtered out.
@@ -407,17 +407,17 @@ namespace KScope
 			{
 			case DelayType.Position:
 				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualPosition);
-				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.TargetPosition);
+				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logInterpolationPosition);
 				DelayTooltip = LAN.DELAY_CMD_POS_ACT_POS;
 				break;
 			case DelayType.Velocity:
 				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualVelocity);
-				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.TargetVelocity);
+				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logInterpolationVelocity);
 				DelayTooltip = LAN.DELAY_CMD_VEL_ACT_VEL;
 				break;
 			case DelayType.Torque:
 				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualCurrent);
-				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.TargetCurrent);
+				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logInterpolationTorque);
 				DelayTooltip = LAN.DELAY_CMD_TOR_ACT_TOR;
 				break;
 			default:
@@ -888,14 +888,14 @@ namespace KScope
 			case KsLogVariable.logFollowingError:
 				return "FollowingErrorAxis";
 			case KsLogVariable.logActualPosition:
-			case KsLogVariable.InternalPosition:
-			case KsLogVariable.TargetPosition:
+			case KsLogVariable.logSecondEncoder:
+			case KsLogVariable.logInterpolationPosition:
 				return "PositionAxis";
 			case KsLogVariable.logActualVelocity:
-			case KsLogVariable.TargetVelocity:
+			case KsLogVariable.logInterpolationVelocity:
 				return "VelocityAxis";
 			case KsLogVariable.logActualCurrent:
-			case KsLogVariable.TargetCurrent:
+			case KsLogVariable.logInterpolationTorque:
 				return "TorqueAxis";
 			default:
 				// Only the channels mapped here can be drawn; any other variable passed to a log
@@ -910,19 +910,19 @@ namespace KScope
 			{
 			case KsLogVariable.logActualPosition:
 				return LAN.ACTUAL_POSITION;
-			case KsLogVariable.TargetPosition:
+			case KsLogVariable.logInterpolationPosition:
 				return LAN.COMMAND_POSITION;
-			case KsLogVariable.InternalPosition:
+			case KsLogVariable.logSecondEncoder:
 				return LAN.INTERNAL_POSITION;
 			case KsLogVariable.logFollowingError:
 				return LAN.FOLLOWING_ERROR;
 			case KsLogVariable.logActualVelocity:
 				return LAN.ACTUAL_VELOCITY;
-			case KsLogVariable.TargetVelocity:
+			case KsLogVariable.logInterpolationVelocity:
 				return LAN.COMMAND_VELOCITY;
 			case KsLogVariable.logActualCurrent:
 				return LAN.ACTUAL_TORQUE;
-			case KsLogVariable.TargetCurrent:
+			case KsLogVariable.logInterpolationTorque:
 				return LAN.COMMAND_TORQUE;
 			default:
 				throw new NotSupportedException(variable.ToString());

@@ -93,13 +93,15 @@ namespace RennoLix.KINGSTAR.Local.Api
             }
 
             // The client is closed only when it is Opened. Errors while closing are ignored so
-            // that Dispose finishes and sets isDisposed.
+            // that Dispose finishes and sets isDisposed. Once the callback is deleted the session
+            // has nothing left to finish, so its channel is aborted rather than closed: a close
+            // would wait on the service's end of the session.
             if (this.serviceClient?.State == CommunicationState.Opened)
             {
                 try
                 {
                     this.serviceClient.DeleteCallback();
-                    this.serviceClient.Close();
+                    this.serviceClient.Abort();
                     this.channelFactory.Close();
                 }
                 catch

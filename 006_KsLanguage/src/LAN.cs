@@ -2247,7 +2247,7 @@ namespace KsLanguage
             // skipped. Reading the metadata for typeof(DependencyObject) works without an
             // instance, which a static constructor does not have. DefaultValue is typed as object,
             // so the cast to bool is needed, and it would throw if the value were ever null.
-            // A runtime without WPF (Mono) cannot compile that check and runs no designer, so it is
+            // A runtime without WPF cannot compile that check and runs no designer, so it is
             // asked only where PresentationFramework is loaded, from a method of its own.
             if (System.AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "PresentationFramework") && IsInDesignMode())
             {

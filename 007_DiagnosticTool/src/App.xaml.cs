@@ -50,8 +50,6 @@ namespace DiagnosticTool
         {
             _logger.Error(e.ExceptionObject.ToString());
             MessageBox.Show(e.ExceptionObject.ToString());
-
-            MessageBox.Show(e.ExceptionObject.ToString());
         }
 
         private void Application_Startup(object sender, StartupEventArgs e)

@@ -641,6 +641,11 @@ namespace DiagnosticTool
 			return Enum.IsDefined(typeof(EthercatState), result) ? result : 0;
 		}
 
+		/// <summary> The bit readers of GetBitHelper, called by name. </summary>
+		static bool Bit(byte value, int bitNumber) => GetBitHelper.Bit(value, bitNumber);
+		static bool Bit(ushort value, int bitNumber) => GetBitHelper.Bit(value, bitNumber);
+		static byte Bits(byte value, int startBit, int length) => GetBitHelper.Bits(value, startBit, length);
+
 
 		/// <summary> UI에 표시할 에러 문구 </summary>
 		public string GetErrors()

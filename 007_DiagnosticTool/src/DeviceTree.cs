@@ -42,7 +42,7 @@ namespace DiagnosticTool
             if (device.P0.ExpectAddress == null) throw new Exception($"{device.Address}'s P0 is not expect connected");
             DevicesInTree.TryGetValue(device.P0.ExpectAddress.Value, out IDeviceNode exsistingDevice);
             //even exsistingDevice is null, GetPortNumberForAddress() will still return null
-            return exsistingDevice?.GetPortNumberForAddress(device.Address) != null;
+            return exsistingDevice?.GetPortNumberForAddress(device.Address, isDownstreamPort: true) != null;
         }
 
         public bool AddToTree(IDeviceInfo deviceInfo)
@@ -61,7 +61,7 @@ namespace DiagnosticTool
             // chain.
             var oldestSiblingForNewDevice = !deviceInTree.Info.IsDeviceExpectWithPortNodes() ? GetOldestSiblingDevice(deviceInTree) : newDevice;
 
-            int? portNumberInParent = parentDevice.GetPortNumberForAddress(oldestSiblingForNewDevice.Address);
+            int? portNumberInParent = parentDevice.GetPortNumberForAddress(oldestSiblingForNewDevice.Address, isDownstreamPort: true);
 
             if (portNumberInParent == null)
                 throw new Exception($"Error! No port of the \"address {parentDevice.Address} device\" is connected to address {oldestSiblingForNewDevice.Address}");
@@ -95,7 +95,7 @@ namespace DiagnosticTool
 
             var redundancyLoopbackInfo = new RedundancyLoopbackInfo(
                 ancestor.IsMasterNode ? ancestor.NodeDrawingInfo : AddRedundancyEndPortUnderAncestor().NodeDrawingInfo,
-                ancestor.IsMasterNode ? RedundancyType.MasterRedundancy : RedundancyType.SlaveRedundancy,
+                ancestor.IsMasterNode ? RedundancyType.SecondaryNic : RedundancyType.SlavePort,
                 portToAncestor.Port);
 
             // With more than one connected downstream port, the loopback hangs on its own port
@@ -110,11 +110,11 @@ namespace DiagnosticTool
 
             PortNode AddRedundancyEndPortUnderAncestor()
             {
-                int? portNumber = ancestor.GetPortNumberForAddress(device.Address, findRedundancyPort: false);
+                int? portNumber = ancestor.GetPortNumberForAddress(device.Address, isDownstreamPort: false);
                 if (portNumber == null)
                     throw new Exception($"Error! No port of {ancestor.Address} connected to {device.Address}");
 
-                var targetPort = new PortNode(portNumber.Value, ancestor, isRedundancyPort: true);
+                var targetPort = new PortNode(portNumber.Value, ancestor, isRedundancyEndPort: true);
                 ancestor.PortChildren.Add(targetPort);
 
                 return targetPort;

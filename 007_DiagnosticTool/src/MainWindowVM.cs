@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.AppCore;
-using RennoLix.KINGSTAR.AppCore.UI;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
 using KsLanguage;

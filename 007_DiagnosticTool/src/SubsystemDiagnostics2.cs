@@ -1,6 +1,5 @@
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.KINGSTAR.Base.Utils;
 
 using System.Linq;
 using System.Xml.Serialization;

@@ -85,7 +85,7 @@ namespace RennoLix.KINGSTAR.AppCore
         /// read first. The delegate returns target.CompareTo(item). Returns the index of the first
         /// item strictly greater than the target, or null when the last item is not greater.
         /// </summary>
-        public static int? FirstIndexGreater<TItem>(IReadOnlyList<TItem> uniqueAccList, Func<TItem, int> targetComapreToArg)
+        public static int? FirstIndexGreater<TItem>(this IReadOnlyList<TItem> uniqueAccList, Func<TItem, int> targetComapreToArg)
         {
             var lo = 0;
             var hi = uniqueAccList.Count - 1;
@@ -129,7 +129,7 @@ namespace RennoLix.KINGSTAR.AppCore
         /// <summary>
         /// Example with [1.0, 2.0, 3.0]: a target of 2.0 gives 2, 0.5 gives 0 and 3.0 gives null.
         /// </summary>
-        public static int? FirstIndexGreater(IReadOnlyList<double> uniqueAccList, double targetValue)
+        public static int? FirstIndexGreater(this IReadOnlyList<double> uniqueAccList, double targetValue)
         {
             return ListExtension.FirstIndexGreater(uniqueAccList, delegate (double b)
             {

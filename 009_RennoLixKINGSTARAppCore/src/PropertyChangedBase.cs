@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
@@ -23,6 +25,34 @@ namespace RennoLix.KINGSTAR.AppCore
             // Raised synchronously on the caller's thread. When no name is passed, the calling
             // member's name is used.
             this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Stores the value and notifies subscribers when it differs from the field.
+        /// </summary>
+        /// <returns>True when the value changed.</returns>
+        protected bool Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return false;
+
+            field = value;
+            RaisePropertyChanged(propertyName);
+            return true;
+        }
+
+        /// <summary>
+        /// Stores the text and notifies subscribers when it differs from the field by the given comparison.
+        /// </summary>
+        /// <returns>True when the text changed.</returns>
+        protected bool Set(ref string field, string value, StringComparison comparison, [CallerMemberName] string propertyName = null)
+        {
+            if (string.Equals(field, value, comparison))
+                return false;
+
+            field = value;
+            RaisePropertyChanged(propertyName);
+            return true;
         }
 
         /// <summary>

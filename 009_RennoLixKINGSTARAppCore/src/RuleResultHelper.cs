@@ -30,7 +30,7 @@ namespace RennoLix.KINGSTAR.AppCore
         /// <summary>
         /// For a Nullable value, an unset value counts as null.
         /// </summary>
-        public static RuleResult AssertNotNull<T>(T value)
+        public static RuleResult AssertNotNull<T>(this T value)
         {
             var result = new RuleResult();
 
@@ -98,7 +98,7 @@ namespace RennoLix.KINGSTAR.AppCore
         /// IncludeLimit.Min accepts 0 and rejects 10. Any failure reports one message describing
         /// the whole range.
         /// </summary>
-        public static RuleResult AssertBetween_andNotNull(double? value, double? min, double? max,
+        public static RuleResult AssertBetween_andNotNull(this double? value, double? min, double? max,
             IncludeLimit includeLimit)
         {
             if (!value.HasValue)

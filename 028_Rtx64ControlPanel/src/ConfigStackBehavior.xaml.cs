@@ -14,7 +14,7 @@ namespace Rtx64ControlPanel
     {
         string _nalStatusSentence, _tcpipStatusSentence, _nalProcessor, _stackProcessor, _stackTimerProcessor,
             _stackTimerPriorityDisplay, _stackTimerExecutePriorityDisplay, _stackTimerIntervalDisplay,
-            _stackIpReassmblyTimeoutDisplay, _stackMaxArpEntriesDisplay, _stackMaxSocketsDisplay, _stackMaxConcurrencyDisplay;
+            _stackIpReassmblyTimeoutDisplay, _stackMaxArpEntriesDisplay, _stackMaxSocketsDisplay, _stackMaxConcurrencyDisplay, _stackMemoryDisplay;
         bool _networkVerboseMode, _startNalWithSubsystem, _startStackwithNal;
         string _isStackLicensed;
 
@@ -48,9 +48,12 @@ namespace Rtx64ControlPanel
         public string StackMaxArpEntriesDisplay { get => _stackMaxArpEntriesDisplay; set => Set(ref _stackMaxArpEntriesDisplay, value); }
         public string StackMaxSocketsDisplay { get => _stackMaxSocketsDisplay; set => Set(ref _stackMaxSocketsDisplay, value); }
         public string StackMaxConcurrencyDisplay { get => _stackMaxConcurrencyDisplay; set => Set(ref _stackMaxConcurrencyDisplay, value); }
+        public string StackMemoryDisplay { get => _stackMemoryDisplay; set => Set(ref _stackMemoryDisplay, value); }
 
         public void UpdateNalProcessor() => NalProcessor = RoutedCommands.ConfigRtxNetworkNal.IdealProcessor.ToString();
         public void UpdateStackProcessor() => StackProcessor = RoutedCommands.ConfigRtxNetworkTcpip.IdealProcessor.ToString();
+        public void UpdateStackTimerProcessor() => StackTimerProcessor = RoutedCommands.ConfigRtxNetworkTcpip.TimerIdealProcessor.ToString();
+        public void UpdateStackMemory() => StackMemoryDisplay = RoutedCommands.ConfigRtxNetworkTcpip.Memory.ToString();
         public void UpdateStackTimerPriority() => StackTimerPriorityDisplay = RoutedCommands.ConfigRtxNetworkTcpip.TimerPriority.ToString();
         public void UpdateStackTimerExecutePriority() => StackTimerExecutePriorityDisplay = RoutedCommands.ConfigRtxNetworkTcpip.TimerExecutePriority.ToString();
         public void UpdateStackTimerInterval() => StackTimerIntervalDisplay = RoutedCommands.ConfigRtxNetworkTcpip.TickInterval.ToString();
@@ -76,6 +79,8 @@ namespace Rtx64ControlPanel
             IsStackLicensed = MainWindow.IsTcpipLicensed ? "true" : "false";
             UpdateNalProcessor();
             UpdateStackProcessor();
+            UpdateStackTimerProcessor();
+            UpdateStackMemory();
             UpdateStackTimerPriority();
             UpdateStackTimerExecutePriority();
             UpdateStackTimerInterval();

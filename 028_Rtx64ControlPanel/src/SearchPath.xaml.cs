@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -17,9 +19,35 @@ namespace Rtx64ControlPanel
         public void UpdateSearchPathGui()
         {
             SearchPathList.Items.Clear();
-            foreach (var folder in RoutedCommands.ConfigSubsystem.SearchPath ?? new string[0])
+            foreach (var folder in StoredFolders)
             {
                 SearchPathList.Items.Add(new ListBoxItem { Content = folder });
+            }
+        }
+
+        static string[] StoredFolders => RoutedCommands.ConfigSubsystem.SearchPath ?? new string[0];
+
+        static void SetSearchPath(IEnumerable<string> folders)
+        {
+            RoutedCommands.SearchPathCmd.Execute(string.Join(";", folders), RoutedCommands.BoundWindow);
+        }
+
+        void AddSearchPathClick(object sender, RoutedEventArgs e)
+        {
+            if (string.IsNullOrWhiteSpace(NewSearchPathTextBox.Text))
+            {
+                return;
+            }
+            SetSearchPath(StoredFolders.Concat(new[] { NewSearchPathTextBox.Text.Trim() }));
+            NewSearchPathTextBox.Clear();
+        }
+
+        void RemoveSearchPathClick(object sender, RoutedEventArgs e)
+        {
+            var index = SearchPathList.SelectedIndex;
+            if (index >= 0)
+            {
+                SetSearchPath(StoredFolders.Where((_, i) => i != index));
             }
         }
 

@@ -17,7 +17,21 @@ namespace Rtx64ControlPanel
 
         public void RefreshHalTimerGui()
         {
-            HalTimerPeriodTextBlock.Text = RoutedCommands.ConfigSubsystem.HALTimerPeriod.ToString();
+            HalTimerPeriodTextBox.Text = RoutedCommands.ConfigSubsystem.HALTimerPeriod.ToString();
+        }
+
+        /// <summary>
+        /// Runs the startup type command only when the selection differs from the stored start
+        /// mode, so the page's own refreshes do not run it again.
+        /// </summary>
+        void StartupTypeSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var automatic = StartupTypeComboBox.SelectedIndex == 1;
+            if (StartupTypeComboBox.SelectedIndex >= 0 &&
+                automatic != (RoutedCommands.ConfigSubsystem.StartMode == SubsystemStartMode.BOOT_START))
+            {
+                RoutedCommands.SubsystemStartupTypeCmd.Execute(automatic ? "automatic" : "manual", RoutedCommands.BoundWindow);
+            }
         }
 
         void PageLoaded(object sender, RoutedEventArgs e)
@@ -25,7 +39,7 @@ namespace Rtx64ControlPanel
             this.SetCurrentPage();
             this.SetHelpTopic(4001003.ToString());
             var subsystem = RoutedCommands.ConfigSubsystem;
-            StartupTypeComboBox.SelectedIndex = subsystem.StartMode == SubsystemStartMode.BOOT_START ? 0 : 1;
+            StartupTypeComboBox.SelectedIndex = subsystem.StartMode == SubsystemStartMode.BOOT_START ? 1 : 0;
             RefreshHalTimerGui();
             TimequantumTextBlock.Text = subsystem.DefaultTimeQuantum.ToString();
             UsePriorityInversionCheckBox.IsChecked = subsystem.PriorityInversionEnabled;

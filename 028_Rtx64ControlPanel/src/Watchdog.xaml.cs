@@ -20,6 +20,7 @@ namespace Rtx64ControlPanel
             this.SetHelpTopic(4001006.ToString());
             MonitorforRunawayThreadsCheckBox.IsChecked = RoutedCommands.ConfigSubsystem.WatchdogEnabled;
             WatchdogTimeoutTextBox.Text = RoutedCommands.ConfigSubsystem.WatchdogTimeout.ToString();
+            WatchdogTimeoutTextBox.IsEnabled = RoutedCommands.ConfigSubsystem.WatchdogEnabled;
         }
     }
 }

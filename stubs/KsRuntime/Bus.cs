@@ -1,15 +1,24 @@
 // Stands in for the EtherCAT runtime's master, the RTSS process that commands the machines on the bus: here a bus
 // that a setting describes instead of real slaves. Its states follow the start, stop and state requests after a
-// short simulated time, IO images and CoE objects keep what was written, and an axis moves to the position it is
-// sent to at the velocity it is given. Protocol-neutral: the command links (KsRuntime.cs) decode and answer.
+// short simulated time, IO images and CoE objects keep what was written, and the axes follow their motion
+// commands (Axes.cs). Protocol-neutral: the command links (KsRuntime.cs) decode and answer.
 //
 // The setting, ksbus.txt in the stand-in's state folder (ksbus_N.txt for instance N), one slave a line in bus
 // order, '#' starts a comment:
 //   kind name [key=value ...]                (name: one word)
 //   kind    io (an IO module), axis (a drive), anything else (e.g. coupler) a plain slave
 //   keys    vendor, product, revision, serial, alias (numbers, 0x for hex), in, out (process-image bytes),
-//           resolution (an axis's counts per unit), and CoE objects 0xIIII:S=bytes (hex, in wire order)
+//           resolution (an axis's counts per unit), CoE objects 0xIIII:S=bytes (hex, in wire order), and
+//           the error counters that the diagnostics report (Diagnostics.cs): crc, phy, lost (frame, physical
+//           layer and lost-link errors per port, e.g. crc=0,3), wc (working counter errors), notpresent,
+//           abnormal (abnormal state changes)
 // Each slave also holds its identity objects 0x1008:0 (name) and 0x1018:1-4, read-only.
+//
+// When axes or IO modules were configured before the start (SetConfigured*Count, ConfigureAxis, ConfigureIo), the
+// runtime's axes and IO modules are the configured ones, in their order: each takes the first slave of its kind on
+// the bus, not yet taken, whose identity matches every field the configuration sets (a name, a non-zero vendor,
+// product, revision, serial, alias or address, and for IO modules non-zero image sizes); one that finds none is
+// simulated (slave id -1). Without a configuration they are the bus's axes and IO modules.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -27,7 +36,7 @@ namespace RennoLix.KINGSTAR.Runtime
         public string Kind;
         public string Name;
         public uint Vendor, Product, Revision, Serial;
-        public ushort Alias;
+        public ushort Alias, Address;
         public int Resolution = 10000;
         public byte[] Inputs = new byte[0];
         public byte[] Outputs = new byte[0];
@@ -35,40 +44,46 @@ namespace RennoLix.KINGSTAR.Runtime
         public EthercatState Requested = EthercatState.ecatOffline;
         public readonly Dictionary<int, byte[]> Objects = new Dictionary<int, byte[]>();
         public readonly HashSet<int> ReadOnly = new HashSet<int>();
+        public byte[] FrameCrc = new byte[4], PhyCrc = new byte[4], LostLink = new byte[4];
+        public uint CyclicWc, NotPresent, AbnormalState;
+
+        /// <summary>The physical address: 0x1001 on for the slaves on the bus, none for a simulated one.</summary>
+        public ushort PhysAddress => Id < 0 ? (ushort)0 : (ushort)(0x1001 + Id);
+
+        /// <summary>True when this slave has every identity field that a configured one sets.</summary>
+        public bool Matches(Slave wanted) =>
+            (string.IsNullOrEmpty(wanted.Name) || wanted.Name == Name)
+            && (wanted.Vendor == 0 || wanted.Vendor == Vendor) && (wanted.Product == 0 || wanted.Product == Product)
+            && (wanted.Revision == 0 || wanted.Revision == Revision) && (wanted.Serial == 0 || wanted.Serial == Serial)
+            && (wanted.Alias == 0 || wanted.Alias == Alias) && (wanted.Address == 0 || wanted.Address == PhysAddress)
+            && (wanted.Inputs.Length == 0 || wanted.Inputs.Length == Inputs.Length)
+            && (wanted.Outputs.Length == 0 || wanted.Outputs.Length == Outputs.Length);
     }
 
-    internal class Axis
-    {
-        public Slave Slave;
-        public bool Powered;
-        public double From, Target;
-        public long Begin, End;
-        public Command Motion;
-
-        public double Position(long now) => now >= End ? Target : From + (Target - From) * (now - Begin) / (End - Begin);
-    }
-
-    /// <summary>A command's status record: busy until its simulated time has passed, then done.</summary>
+    /// <summary>A command's status record: busy until its simulated time has passed (or its axis ends it), then done.</summary>
     internal class Command
     {
         public ulong Handle;
         public long Due;
         public Action Complete;
         public Action Stopped;
-        public bool Done, Aborted;
+        public bool Done, Aborted, Active, InVelocity, InSync;
         public KsError Error;
-        public int ValueLength;
+        public int ValueLength, InSyncLatch;
 
         public bool Busy => !Done && !Aborted && Error == KsError.errNoError;
     }
 
-    internal class Bus
+    internal partial class Bus
     {
         private static readonly Stopwatch Clock = Stopwatch.StartNew();
         private readonly Dictionary<ulong, Command> _commands = new Dictionary<ulong, Command>();
         private ulong _lastHandle = 0x100;
 
         public static long Now => Clock.ElapsedMilliseconds;
+
+        /// <summary>The time in seconds, which the axes' profiles are laid in.</summary>
+        public static double Seconds => Clock.Elapsed.TotalSeconds;
 
         public readonly string SettingFile;
         public string LoadedFile;
@@ -77,16 +92,19 @@ namespace RennoLix.KINGSTAR.Runtime
         public List<Axis> Axes = new List<Axis>();
         public EthercatState State = EthercatState.ecatOffline;
         public EthercatState Requested = EthercatState.ecatOffline;
-        public double CycleTime = 1;
+        public double CycleTime = 0.001;
         public int ConfiguredIoCount, ConfiguredAxesCount;
+        public readonly Dictionary<int, Slave> ConfiguredIo = new Dictionary<int, Slave>();
+        public readonly Dictionary<int, Slave> ConfiguredAxes = new Dictionary<int, Slave>();
         public readonly Dictionary<KsFeature, double> Features = new Dictionary<KsFeature, double>();
+        public Messages Messages;
 
         public Bus(string settingFile)
         {
             SettingFile = settingFile;
         }
 
-        /// <summary>Completes the commands whose time has come.</summary>
+        /// <summary>Completes the commands whose time has come, then moves the axes on and records the log.</summary>
         public void Advance()
         {
             foreach (Command command in _commands.Values.Where(c => c.Busy && c.Due <= Now).ToList())
@@ -94,13 +112,16 @@ namespace RennoLix.KINGSTAR.Runtime
                 command.Done = true;
                 command.Complete?.Invoke();
             }
+            double t = Seconds;
+            AdvanceAxes(t);
+            Record(t);
         }
 
         public static Command Immediate(KsError error) => new Command { Done = error == KsError.errNoError, Error = error };
 
         private Command Later(long milliseconds, Action complete)
         {
-            var command = new Command { Handle = (1UL << 56) | ++_lastHandle, Due = Now + milliseconds, Complete = complete };
+            var command = new Command { Handle = (1UL << 56) | ++_lastHandle, Due = Now + milliseconds, Complete = complete, Active = true };
             _commands[command.Handle] = command;
             return command;
         }
@@ -113,6 +134,7 @@ namespace RennoLix.KINGSTAR.Runtime
             if (command.Busy)
             {
                 command.Aborted = true;
+                command.Active = false;
                 command.Stopped?.Invoke();
             }
             return command;
@@ -124,6 +146,16 @@ namespace RennoLix.KINGSTAR.Runtime
             text.StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? uint.Parse(text.Substring(2), NumberStyles.HexNumber) : uint.Parse(text);
 
         private static int Key(int index, int subIndex) => (index << 8) | subIndex;
+
+        /// <summary>Four per-port counters from a list of up to four numbers, port 0 first.</summary>
+        private static byte[] PortCounters(string text)
+        {
+            byte[] counters = new byte[4];
+            string[] values = text.Split(',');
+            for (int i = 0; i < values.Length && i < 4; i++)
+                counters[i] = (byte)Number(values[i]);
+            return counters;
+        }
 
         /// <summary>Reads the bus from a setting file (see the head of this file).</summary>
         private KsError Load(string path)
@@ -150,6 +182,12 @@ namespace RennoLix.KINGSTAR.Runtime
                             case "in": slave.Inputs = new byte[Number(value)]; break;
                             case "out": slave.Outputs = new byte[Number(value)]; break;
                             case "resolution": slave.Resolution = (int)Number(value); break;
+                            case "crc": slave.FrameCrc = PortCounters(value); break;
+                            case "phy": slave.PhyCrc = PortCounters(value); break;
+                            case "lost": slave.LostLink = PortCounters(value); break;
+                            case "wc": slave.CyclicWc = Number(value); break;
+                            case "notpresent": slave.NotPresent = Number(value); break;
+                            case "abnormal": slave.AbnormalState = Number(value); break;
                             default:
                                 string[] address = pair[0].Split(':');
                                 slave.Objects[Key((int)Number(address[0]), (int)Number(address[1]))] =
@@ -172,17 +210,67 @@ namespace RennoLix.KINGSTAR.Runtime
             if (slaves.Count == 0)
                 return KsError.errNoSlave;
             Slaves = slaves;
-            IoModules = slaves.Where(s => s.Kind == "io").ToList();
-            Axes = slaves.Where(s => s.Kind == "axis").Select(s => new Axis { Slave = s }).ToList();
+            IoModules = Assign(slaves.Where(s => s.Kind == "io").ToList(), ConfiguredIoCount, ConfiguredIo, "io");
+            List<Slave> drives = Assign(slaves.Where(s => s.Kind == "axis").ToList(), ConfiguredAxesCount, ConfiguredAxes, "axis");
+            Axes = drives.Select((s, i) => new Axis
+            {
+                Slave = s,
+                Resolution = i < ConfiguredAxesCount && ConfiguredAxes.TryGetValue(i, out Slave wanted) && wanted.Resolution > 0 ? wanted.Resolution : s.Resolution,
+                ControlMode = AvailableControlModes().Contains(McControlMode.modeMasterIntPos) ? McControlMode.modeMasterIntPos : AvailableControlModes().Last(),
+            }).ToList();
             LoadedFile = path;
             return KsError.errNoError;
         }
 
+        /// <summary>
+        /// The runtime's axes or IO modules: the configured ones, each on the first free matching slave of the bus or
+        /// simulated (id -1) where none matches; without a configuration, the slaves of that kind on the bus.
+        /// </summary>
+        private static List<Slave> Assign(List<Slave> found, int count, Dictionary<int, Slave> configured, string kind)
+        {
+            if (count == 0)
+                return found;
+            var assigned = new List<Slave>();
+            for (int i = 0; i < count; i++)
+            {
+                Slave wanted = configured.TryGetValue(i, out Slave c) ? c : new Slave { Name = "" };
+                Slave slave = found.FirstOrDefault(s => !assigned.Contains(s) && s.Matches(wanted));
+                assigned.Add(slave ?? new Slave
+                {
+                    Id = -1, Kind = kind, Name = string.IsNullOrEmpty(wanted.Name) ? kind + i : wanted.Name,
+                    Vendor = wanted.Vendor, Product = wanted.Product, Revision = wanted.Revision, Serial = wanted.Serial,
+                    Resolution = wanted.Resolution > 0 ? wanted.Resolution : 10000,
+                    Inputs = new byte[wanted.Inputs.Length], Outputs = new byte[wanted.Outputs.Length],
+                });
+            }
+            return assigned;
+        }
+
+        /// <summary>Keeps an axis or IO module the runtime is to look for at the next start.</summary>
+        public KsError Configure(bool axis, int index, Slave wanted)
+        {
+            if (State != EthercatState.ecatOffline)
+                return KsError.errWrongSubsystemState;
+            if (index < 0 || index >= (axis ? ConfiguredAxesCount : ConfiguredIoCount))
+                return KsError.errWrongParameter;
+            (axis ? ConfiguredAxes : ConfiguredIo)[index] = wanted;
+            return KsError.errNoError;
+        }
+
+        /// <summary>The slaves whose states follow the bus: those on it and the simulated axes and IO modules.</summary>
+        private IEnumerable<Slave> AllSlaves => Slaves.Concat(IoModules.Concat(Axes.Select(a => a.Slave)).Where(s => s.Id < 0)).Concat(new[] { Master });
+
         private void SetStates(EthercatState state)
         {
+            if (State != state)
+                Messages?.State(KsLogSource.logEthercat, 0, "EtherCAT state", (int)state);
             State = Requested = state;
-            foreach (Slave slave in Slaves)
+            foreach (Slave slave in AllSlaves)
+            {
+                if (slave.State != state && slave.Id >= 0)
+                    Messages?.State(KsLogSource.logSlave, slave.Id, slave.Name, (int)state);
                 slave.State = slave.Requested = state;
+            }
         }
 
         /// <summary>Finds the bus (from the given file, else the setting) and brings it to OP.</summary>
@@ -230,7 +318,11 @@ namespace RennoLix.KINGSTAR.Runtime
             if (State == EthercatState.ecatOffline)
                 return Immediate(KsError.errWrongSubsystemState);
             slave.Requested = state;
-            return Later(50, () => slave.State = state);
+            return Later(50, () =>
+            {
+                Messages?.State(KsLogSource.logSlave, slave.Id, slave.Name, (int)state);
+                slave.State = state;
+            });
         }
 
         public Slave SlaveAt(int id) => id >= 0 && id < Slaves.Count ? Slaves[id] : null;
@@ -282,6 +374,8 @@ namespace RennoLix.KINGSTAR.Runtime
                 return Immediate(KsError.errSdoReadOnly);
             if (write != null)
                 slave.Objects[key] = value = write;
+            if (write != null && slave == Master && key == Key(0xF200, 0x10) && write.Any(b => b != 0))
+                ResetErrorCounters();
             Command done = Immediate(KsError.errNoError);
             done.ValueLength = value.Length;
             return done;
@@ -289,55 +383,5 @@ namespace RennoLix.KINGSTAR.Runtime
 
         #endregion
 
-        #region axes
-
-        public Axis AxisAt(int index) => index >= 0 && index < Axes.Count ? Axes[index] : null;
-
-        public AxisState StateOf(Axis axis)
-        {
-            if (State != EthercatState.ecatOP || axis.Slave.State != EthercatState.ecatOP)
-                return AxisState.axisOffline;
-            if (!axis.Powered)
-                return AxisState.axisDisabled;
-            return axis.Motion != null && axis.Motion.Busy ? AxisState.axisDiscreteMotion : AxisState.axisStandStill;
-        }
-
-        private void Halt(Axis axis)
-        {
-            axis.From = axis.Target = axis.Position(Now);
-            axis.Begin = axis.End = Now;
-        }
-
-        public Command Power(Axis axis, bool enable)
-        {
-            if (axis == null)
-                return Immediate(KsError.errWrongParameter);
-            if (StateOf(axis) == AxisState.axisOffline)
-                return Immediate(KsError.errWrongSubsystemState);
-            if (!enable && axis.Motion != null)
-                Abort(axis.Motion.Handle);
-            axis.Powered = enable;
-            return Immediate(KsError.errNoError);
-        }
-
-        /// <summary>Moves at the given velocity (units per second) from where the axis is; a new move aborts the last.</summary>
-        public Command Move(Axis axis, bool relative, double position, double velocity)
-        {
-            if (axis == null || velocity <= 0)
-                return Immediate(KsError.errWrongParameter);
-            if (StateOf(axis) != AxisState.axisStandStill && StateOf(axis) != AxisState.axisDiscreteMotion)
-                return Immediate(KsError.errWrongAxisState);
-            if (axis.Motion != null)
-                Abort(axis.Motion.Handle);
-            axis.From = axis.Position(Now);
-            axis.Target = relative ? axis.From + position : position;
-            axis.Begin = Now;
-            axis.End = Now + (long)Math.Ceiling(Math.Abs(axis.Target - axis.From) / velocity * 1000);
-            Command motion = axis.Motion = Later(axis.End - Now, null);
-            motion.Stopped = () => Halt(axis);
-            return motion;
-        }
-
-        #endregion
     }
 }

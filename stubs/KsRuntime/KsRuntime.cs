@@ -2,7 +2,8 @@
 // instance through the real-time subsystem (RTProcess.Start(...\bin\KSruntime.rtss, "<instance>")); here the
 // real-time subsystem's stand-in starts this program for that image through its launch.txt. It holds the
 // instance's singleton mutex, creates the command memory, events and mutex, signals KsRunning and answers each
-// command written to the command memory from the bus of Bus.cs, until KsDestroy is set or it is killed.
+// command written to the command memory from the bus of Bus.cs (its axes: Axes.cs and K4Motion.cs; its data log:
+// Log.cs; its diagnostics: Diagnostics.cs; its message logs: Messages.cs), until KsDestroy is set or it is killed.
 // Command layout (as the API writes it): function id at 0, the answer's KsError at 4, the arguments from 8 and
 // the answer right after them; a command's status record is 56 bytes (handle at +0, value length at +16, then
 // done, in-sync, in-velocity, busy, active, aborted, error and error id, 4 bytes each).
@@ -25,6 +26,9 @@ namespace RennoLix.KINGSTAR.Runtime
     {
         public readonly byte[] Data;
         public int At = 8;
+
+        /// <summary>The error of the last status record put, if it had one.</summary>
+        public KsError CommandError;
 
         public Frame(byte[] data)
         {
@@ -59,31 +63,46 @@ namespace RennoLix.KINGSTAR.Runtime
 
         public void Put(Command command)
         {
+            if (command.Error != KsError.errNoError)
+                CommandError = command.Error;
             Put(BitConverter.GetBytes(command.Handle));
             At += 8;
-            foreach (int value in new[] { command.ValueLength, command.Done ? 1 : 0, 0, 0, command.Busy ? 1 : 0, command.Busy ? 1 : 0,
-                                          command.Aborted ? 1 : 0, command.Error != KsError.errNoError ? 1 : 0, (int)command.Error, 0 })
+            foreach (int value in new[] { command.ValueLength, command.Done ? 1 : 0, command.InSync ? 1 : command.InSyncLatch, command.InVelocity ? 1 : 0, command.Busy ? 1 : 0,
+                                          command.Busy && command.Active ? 1 : 0, command.Aborted ? 1 : 0, command.Error != KsError.errNoError ? 1 : 0, (int)command.Error, 0 })
                 Put(value);
         }
 
-        /// <summary>A slave's record: name, identity, addresses, states, image sizes and cycle.</summary>
+        /// <summary>Reads the identity of a slave's record (as Put(Slave, Bus) writes it) and its image sizes.</summary>
+        public Slave Slave()
+        {
+            var slave = new Slave { Name = Text(64), Vendor = (uint)Int(), Product = (uint)Int(), Revision = (uint)Int(), Serial = (uint)Int() };
+            At += 8;
+            slave.Address = BitConverter.ToUInt16(Data, At);
+            slave.Alias = BitConverter.ToUInt16(Data, At + 2);
+            At += 16;
+            slave.Inputs = new byte[Int()];
+            slave.Outputs = new byte[Int()];
+            return slave;
+        }
+
+        /// <summary>A slave's record: name, identity, addresses, states, image sizes and cycle (microseconds).</summary>
         public void Put(Slave slave, Bus bus)
         {
             Put(slave.Name, 64);
             foreach (uint value in new[] { slave.Vendor, slave.Product, slave.Revision, slave.Serial, (uint)slave.Id, 0u })
                 Put(value);
-            Put((ushort)(0x1001 + slave.Id));
+            Put(slave.PhysAddress);
             Put(slave.Alias);
             Put((ushort)0);
             At += 2;
-            foreach (int value in new[] { (int)slave.State, (int)slave.Requested, slave.Inputs.Length, slave.Outputs.Length, (int)(bus.CycleTime * 1000) })
+            foreach (int value in new[] { (int)slave.State, (int)slave.Requested, slave.Inputs.Length, slave.Outputs.Length, (int)Math.Round(bus.CycleTime * 1e6) })
                 Put(value);
             Put((ushort)0);
         }
     }
 
     /// <summary>The command link of the K4 protocol that 004 and 013's Api speak.</summary>
-    internal class K4Link
+    internal partial class K4Link
     {
         private const int CommandSize = 70000;
         private readonly RTSharedMemory _memory;
@@ -91,10 +110,14 @@ namespace RennoLix.KINGSTAR.Runtime
         private readonly RTEventWaitHandle _request;
         private readonly RTEventWaitHandle _acknowledge;
         private readonly Bus _bus;
+        private readonly Messages _messages;
+        private readonly string _suffix;
 
         public K4Link(string suffix, Bus bus)
         {
             _bus = bus;
+            _suffix = suffix;
+            _messages = bus.Messages = new Messages(suffix);
             _memory = new RTSharedMemory(CommandSize, "KsCmdMemory" + suffix);
             _ksMemory = new RTSharedMemory(1048576, "KsMemory" + suffix);
             new RTMutex(false, "KsCmdMutex" + suffix);
@@ -113,15 +136,21 @@ namespace RennoLix.KINGSTAR.Runtime
             var frame = new Frame(new byte[CommandSize]);
             _memory.Seek(0, SeekOrigin.Begin);
             _memory.Read(frame.Data, 0, CommandSize);
+            var function = (KsFunctions)BitConverter.ToInt32(frame.Data, 0);
+            KsLogSource source = SourceOf(function, frame.Data, out int index);
+            string name = function.ToString().StartsWith("fct") ? function.ToString().Substring(3) : function.ToString();
+            _messages.Trace(source, index, name);
             KsError error;
             try
             {
-                error = Execute((KsFunctions)BitConverter.ToInt32(frame.Data, 0), frame);
+                error = Execute(function, frame);
             }
             catch (Exception)
             {
                 error = KsError.errFailed;
             }
+            if (error != KsError.errNoError || frame.CommandError != KsError.errNoError)
+                _messages.Error(source, index, name, error != KsError.errNoError ? error : frame.CommandError);
             Array.Copy(BitConverter.GetBytes((int)error), 0, frame.Data, 4, 4);
             _memory.Seek(0, SeekOrigin.Begin);
             _memory.Write(frame.Data, 0, CommandSize);
@@ -129,6 +158,27 @@ namespace RennoLix.KINGSTAR.Runtime
         }
 
         private bool Configurable => _bus.State == EthercatState.ecatOffline;
+
+        /// <summary>What a command addresses, for the message logs: a group, axis, cam table, IO module or slave (the index its first argument gives), else the bus.</summary>
+        private static KsLogSource SourceOf(KsFunctions function, byte[] request, out int index)
+        {
+            index = BitConverter.ToInt32(request, 8);
+            string name = function.ToString();
+            if (function >= KsFunctions.fctAddAxisToGroup)
+                return KsLogSource.logGroup;
+            if (function == KsFunctions.fctSetCamTable || function == KsFunctions.fctGetCamTable)
+                return KsLogSource.logCam;
+            if (function >= KsFunctions.fctGetAxisAvailableControlModes && function != KsFunctions.fctUpdateCommand && function != KsFunctions.fctGetAxesStatus
+                || name.Contains("Axis") && function != KsFunctions.fctSetAxisAccessMode)
+                return KsLogSource.logAxis;
+            if (name.Contains("IO") || name.Contains("Output") || name.Contains("Input"))
+                return KsLogSource.logModule;
+            if (name.Contains("Slave") || name.StartsWith("fctCoe") || name.StartsWith("fctAoe") || name.StartsWith("fctFoe")
+                || name.StartsWith("fctSoe") || name.StartsWith("fctVoe") || name.StartsWith("fctEoe"))
+                return KsLogSource.logSlave;
+            index = 0;
+            return KsLogSource.logEthercat;
+        }
 
         private KsError Execute(KsFunctions function, Frame f)
         {
@@ -151,6 +201,7 @@ namespace RennoLix.KINGSTAR.Runtime
                 _bus.Features[feature] = f.Int();
                 return KsError.errNoError;
             }
+            int at;
             switch (function)
             {
                 case KsFunctions.fctSetCycleTime:
@@ -196,6 +247,17 @@ namespace RennoLix.KINGSTAR.Runtime
                 case KsFunctions.fctGetConfiguredAxesCount:
                     f.Put(_bus.ConfiguredAxesCount);
                     return KsError.errNoError;
+                case KsFunctions.fctConfigureAxis:
+                    // Index, resolution, custom motor and its library, then the slave record from 24.
+                    at = f.Int();
+                    int resolution = f.Int();
+                    f.At = 24;
+                    Slave wanted = f.Slave();
+                    wanted.Resolution = resolution;
+                    return _bus.Configure(true, at, wanted);
+                case KsFunctions.fctConfigureIo:
+                    at = f.Int();
+                    return _bus.Configure(false, at, f.Slave());
 
                 case KsFunctions.fctStart:
                     f.Put(_bus.Start(null));
@@ -220,7 +282,7 @@ namespace RennoLix.KINGSTAR.Runtime
 
                 case KsFunctions.fctGetSlaveById:
                 case KsFunctions.fctGetIOByIndex:
-                    int at = f.Int();
+                    at = f.Int();
                     Slave slave = function == KsFunctions.fctGetSlaveById ? _bus.SlaveAt(at) : at >= 0 && at < _bus.IoModules.Count ? _bus.IoModules[at] : null;
                     if (slave == null)
                         return KsError.errWrongParameter;
@@ -230,10 +292,11 @@ namespace RennoLix.KINGSTAR.Runtime
                     Axis axis = _bus.AxisAt(f.Int());
                     if (axis == null)
                         return KsError.errWrongParameter;
-                    // Resolution, then the mapped inputs (status word, actual position) and outputs (control word, target position).
-                    f.Put(axis.Slave.Resolution);
-                    f.Put(3);
-                    f.Put(3);
+                    // Resolution, then the objects mapped to its inputs and outputs, a bit each.
+                    _bus.Mapping(axis, out uint inputs, out uint outputs);
+                    f.Put(axis.Resolution);
+                    f.Put(inputs);
+                    f.Put(outputs);
                     f.Put(axis.Slave, _bus);
                     return KsError.errNoError;
                 case KsFunctions.fctRequestSlaveState:
@@ -248,7 +311,7 @@ namespace RennoLix.KINGSTAR.Runtime
                 case KsFunctions.fctReadAxisSdoObject:
                 case KsFunctions.fctWriteAxisSdoObject:
                     at = f.Int();
-                    slave = function <= KsFunctions.fctCoeWriteSdoObject ? _bus.SlaveAt(at)
+                    slave = function <= KsFunctions.fctCoeWriteSdoObject ? _bus.MailboxSlave(at)
                         : function <= KsFunctions.fctWriteIOSdoObject ? (at >= 0 && at < _bus.IoModules.Count ? _bus.IoModules[at] : null)
                         : _bus.AxisAt(at)?.Slave;
                     int index = f.Int(), subIndex = f.Int(), completeAccess = f.Int(), length = f.Int();
@@ -262,65 +325,26 @@ namespace RennoLix.KINGSTAR.Runtime
                         f.Put(read, Math.Min(read.Length, length));
                     return KsError.errNoError;
 
+                case KsFunctions.fctLog:
+                    return Log(f);
+                case KsFunctions.fctDebugMessage:
+                    return _messages.User(f);
+                case KsFunctions.fctSetCategoryName:
+                    return _messages.SetCategoryName(f);
+                case KsFunctions.fctGetCategoryName:
+                    return _messages.GetCategoryName(f);
+
                 case KsFunctions.fctGetCommandStatus:
                 case KsFunctions.fctAbortCommand:
                     ulong handle = f.ULong();
                     f.At = 64;
                     f.Put(function == KsFunctions.fctAbortCommand ? _bus.Abort(handle) : _bus.Find(handle));
                     return KsError.errNoError;
-
-                case KsFunctions.fctPowerAxis:
-                    axis = _bus.AxisAt(f.Int());
-                    bool enable = f.Int() == 1;
-                    f.At += 8;
-                    f.Put(_bus.Power(axis, enable));
-                    return KsError.errNoError;
-                case KsFunctions.fctMoveAxisAbsolute:
-                case KsFunctions.fctMoveAxisRelative:
-                    axis = _bus.AxisAt(f.Int());
-                    double position = f.Double(), velocity = f.Double();
-                    f.At += 24 + (function == KsFunctions.fctMoveAxisAbsolute ? 8 : 4);
-                    f.Put(_bus.Move(axis, function == KsFunctions.fctMoveAxisRelative, position, velocity));
-                    return KsError.errNoError;
-                case KsFunctions.fctGetAxisPosition:
-                    axis = _bus.AxisAt(f.Int());
-                    f.At += 4;
-                    if (axis == null)
-                        return KsError.errWrongParameter;
-                    f.Put(axis.Position(Bus.Now));
-                    return KsError.errNoError;
-                case KsFunctions.fctGetAxisState:
-                    axis = _bus.AxisAt(f.Int());
-                    if (axis == null)
-                        return KsError.errWrongParameter;
-                    f.Put((int)_bus.StateOf(axis));
-                    return KsError.errNoError;
-                case KsFunctions.fctGetAxesStatus:
-                    // The count and the indexes; each axis's record from word 260, 38 words apiece: state, power on,
-                    // actual and set position.
-                    int[] indexes = new int[f.Int()];
-                    for (int i = 0; i < indexes.Length; i++)
-                        indexes[i] = f.Int();
-                    for (int i = 0; i < indexes.Length; i++)
-                    {
-                        axis = _bus.AxisAt(indexes[i]);
-                        if (axis == null)
-                            return KsError.errWrongParameter;
-                        f.At = (260 + 38 * i) * 4;
-                        f.Put((int)_bus.StateOf(axis));
-                        f.At = (269 + 38 * i) * 4;
-                        f.Put(axis.Powered ? 1 : 0);
-                        f.At = (276 + 38 * i) * 4;
-                        f.Put(axis.Position(Bus.Now));
-                        f.At = (280 + 38 * i) * 4;
-                        f.Put(axis.Position(Bus.Now));
-                    }
-                    return KsError.errNoError;
             }
-            return KsError.errFeatureUnavailable;
+            return ExecuteMotion(function, f);
         }
 
-        /// <summary>The status answer at its fixed places: states and counts, then each slave's diagnostics from 3124.</summary>
+        /// <summary>The status answer at its fixed places: states and counts, then the diagnostics from 3100.</summary>
         private void PutStatus(Frame f)
         {
             foreach (int value in new[] { (int)_bus.State, (int)_bus.Requested, _bus.Slaves.Count, _bus.IoModules.Count, _bus.Axes.Count })
@@ -337,23 +361,7 @@ namespace RennoLix.KINGSTAR.Runtime
                 f.At = (519 + i) * 4;
                 f.Put((int)_bus.StateOf(_bus.Axes[i]));
             }
-            f.At = 3124;
-            f.Put(_bus.Slaves.Count);
-            foreach (Slave slave in _bus.Slaves)
-            {
-                f.At = (782 + 51 * slave.Id) * 4;
-                f.Put((ushort)(0x1001 + slave.Id));
-                f.Put(slave.Kind, 64);
-                f.At = (798 + 51 * slave.Id) * 4 + 2;
-                f.Put(slave.Name, 64);
-                f.At = (816 + 51 * slave.Id) * 4;
-                foreach (uint value in new[] { slave.Vendor, slave.Product, slave.Revision, slave.Serial })
-                    f.Put(value);
-                f.At += 4;
-                f.Put((ushort)(0x1001 + slave.Id));
-                f.At += 2;
-                f.Put((ushort)slave.State);
-            }
+            PutDiagnostics(f);
         }
     }
 

@@ -141,14 +141,15 @@ namespace RennoLix.KINGSTAR.Runtime
                 case Fct.MoveAbsolute:
                     axis = _bus.AxisAt(f.Int());
                     double target = f.Double();
-                    return Code(_bus.Move(axis, function == Fct.MoveRelative, target, axis != null && _velocity.TryGetValue(axis, out double v) ? v : 0).Error);
+                    return Code(_bus.Move(axis, function == Fct.MoveRelative ? MoveKind.Relative : MoveKind.Absolute, target,
+                        axis != null && _velocity.TryGetValue(axis, out double v) ? v : 0, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting).Error);
                 case Fct.GetPosition:
                 case Fct.GetMotionStatus:
                     axis = _bus.AxisAt(f.Int());
                     if (axis == null)
                         return WrongParam;
                     if (function == Fct.GetPosition)
-                        f.Put(axis.Position(Bus.Now));
+                        f.Put(axis.Position(Bus.Seconds));
                     else
                         f.Put(axis.Motion != null && axis.Motion.Busy ? 3 : 0); // MotionStatus Moving, Stopped
                     return NoError;

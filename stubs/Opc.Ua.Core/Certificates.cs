@@ -1,5 +1,5 @@
 // Stand-in for the OPC UA stack (not served here): application instance certificates. It writes a
-// plain self-signed X.509 certificate (RSA, SHA-256) in DER form by hand, since Mono lacks
+// plain self-signed X.509 certificate (RSA, SHA-256) in DER form by hand, without
 // CertificateRequest; the callers only check its subject and validity dates, and the stand-in's
 // channel uses no certificates, so the private key is not kept.
 using System;

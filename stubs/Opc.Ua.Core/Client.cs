@@ -1,6 +1,6 @@
 // Stand-in for the OPC UA stack (not served here): the client side. A Session holds one TCP
-// connection to the server, calls methods, translates browse paths, browses and reads, keeps itself
-// alive, and hands pushed events to the monitored items of its subscriptions.
+// connection to the server, calls methods, translates browse paths, keeps itself alive (reading
+// the server's state), and hands pushed events to the monitored items of its subscriptions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,11 +27,10 @@ namespace Opc.Ua.Client
 
     public class KeepAliveEventArgs : EventArgs
     {
-        internal KeepAliveEventArgs(ServiceResult status, DateTime currentTime) { Status = status; CurrentTime = currentTime; }
+        internal KeepAliveEventArgs(ServiceResult status) { Status = status; }
 
         /// <summary>Good while the server answers; the failure otherwise.</summary>
         public ServiceResult Status { get; }
-        public DateTime CurrentTime { get; }
     }
 
     public delegate void KeepAliveEventHandler(ISession session, KeepAliveEventArgs e);
@@ -46,7 +45,7 @@ namespace Opc.Ua.Client
             using (ClientChannel channel = ClientChannel.Connect(discoveryUrl))
             {
                 object[] reply = channel.Request("GetEndpoints", null, new object[] { discoveryUrl }, DiscoveryTimeout);
-                return new EndpointDescription { EndpointUrl = (string)reply[0], ServerApplicationUri = (string)reply[1] };
+                return new EndpointDescription { EndpointUrl = (string)reply[0] };
             }
         }
     }
@@ -60,7 +59,7 @@ namespace Opc.Ua.Client
         private ClientChannel m_channel;
         private NodeId m_authenticationToken;
         private Timer m_keepAliveTimer;
-        private int m_keepAliveInterval = 5000;
+        private readonly int m_keepAliveInterval = 5000;
         private volatile bool m_closed;
 
         private sealed class TypeTable : ITypeTable { }
@@ -80,12 +79,6 @@ namespace Opc.Ua.Client
         public int OperationTimeout { get; set; }
         public NamespaceTable NamespaceUris { get; private set; }
         public ITypeTable TypeTree { get; } = new TypeTable();
-
-        public int KeepAliveInterval
-        {
-            get { return m_keepAliveInterval; }
-            set { m_keepAliveInterval = value; m_keepAliveTimer?.Change(value, Timeout.Infinite); }
-        }
 
         /// <summary>Raised after each keep-alive request, with a bad status when the server did not answer.</summary>
         public event KeepAliveEventHandler KeepAlive;
@@ -164,50 +157,16 @@ namespace Opc.Ua.Client
             return new ResponseHeader();
         }
 
-        public ResponseHeader Browse(RequestHeader requestHeader, ViewDescription view, uint requestedMaxReferencesPerNode, BrowseDescriptionCollection nodesToBrowse, out BrowseResultCollection results, out DiagnosticInfoCollection diagnosticInfos)
-        {
-            object[] nodes = nodesToBrowse.Select(n => (object)new object[] { n.NodeId, (int)n.BrowseDirection }).ToArray();
-            object[] reply = Request("Browse", new object[] { nodes });
-            results = new BrowseResultCollection();
-            foreach (object[] r in ((object[])reply[0]).Cast<object[]>())
-            {
-                var result = new BrowseResult { StatusCode = (uint)r[0] };
-                result.References.AddRange(((object[])r[1]).Cast<object[]>().Select(x => new ReferenceDescription
-                {
-                    ReferenceTypeId = (NodeId)x[0], IsForward = (bool)x[1], NodeId = (NodeId)x[2],
-                    BrowseName = (QualifiedName)x[3], DisplayName = (LocalizedText)x[4], NodeClass = (NodeClass)(int)x[5],
-                }));
-                results.Add(result);
-            }
-            diagnosticInfos = new DiagnosticInfoCollection();
-            return new ResponseHeader();
-        }
-
-        public ResponseHeader Read(RequestHeader requestHeader, double maxAge, TimestampsToReturn timestampsToReturn, ReadValueIdCollection nodesToRead, out DataValueCollection results, out DiagnosticInfoCollection diagnosticInfos)
-        {
-            object[] nodes = nodesToRead.Select(n => (object)new object[] { n.NodeId, n.AttributeId }).ToArray();
-            object[] reply = Request("Read", new object[] { nodes });
-            results = new DataValueCollection();
-            results.AddRange(((object[])reply[0]).Cast<object[]>().Select(v => new DataValue
-            {
-                Value = v[0], StatusCode = (uint)v[1], SourceTimestamp = (DateTime)v[2], ServerTimestamp = (DateTime)v[3],
-            }));
-            diagnosticInfos = new DiagnosticInfoCollection();
-            return new ResponseHeader();
-        }
-
         /// <summary>Reads the server's state; any failure is reported to KeepAlive as a bad status.</summary>
         private void OnKeepAlive(object state)
         {
             if (m_closed) return;
             ServiceResult status = ServiceResult.Good;
-            DateTime time = DateTime.UtcNow;
             try
             {
                 object[] node = { VariableIds.Server_ServerStatus_State, Attributes.Value };
                 var value = (object[])((object[])Request("Read", new object[] { new object[] { node } }, Math.Max(OperationTimeout, m_keepAliveInterval))[0])[0];
                 status = new ServiceResult((uint)value[1]);
-                time = (DateTime)value[3];
             }
             catch (ServiceResultException e)
             {
@@ -218,7 +177,7 @@ namespace Opc.Ua.Client
                 status = new ServiceResult(StatusCodes.BadUnexpectedError, e.Message);
             }
             if (m_closed) return;
-            try { KeepAlive?.Invoke(this, new KeepAliveEventArgs(status, time)); }
+            try { KeepAlive?.Invoke(this, new KeepAliveEventArgs(status)); }
             catch (Exception e) { Utils.LogError(e, "A KeepAlive handler failed."); }
             if (!m_closed) m_keepAliveTimer?.Change(m_keepAliveInterval, Timeout.Infinite);
         }

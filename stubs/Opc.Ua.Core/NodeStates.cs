@@ -112,10 +112,7 @@ namespace Opc.Ua
         public object Value { get; set; }
         public NodeId DataType { get; set; }
         public int ValueRank { get; set; } = ValueRanks.Scalar;
-        public byte AccessLevel { get; set; } = 1;
-        public byte UserAccessLevel { get; set; } = 1;
         public StatusCode StatusCode { get; set; }
-        public DateTime Timestamp { get; set; }
         /// <summary>Called on each read, before Value is returned; it may replace the value.</summary>
         public NodeValueSimpleEventHandler OnSimpleReadValue;
 
@@ -125,9 +122,9 @@ namespace Opc.Ua
             ServiceResult result = OnSimpleReadValue?.Invoke(context, this, ref value);
             if (ServiceResult.IsBad(result))
             {
-                return new DataValue { StatusCode = result.StatusCode, ServerTimestamp = DateTime.UtcNow };
+                return new DataValue { StatusCode = result.StatusCode };
             }
-            return new DataValue { Value = value, StatusCode = StatusCode, SourceTimestamp = Timestamp, ServerTimestamp = DateTime.UtcNow };
+            return new DataValue { Value = value, StatusCode = StatusCode };
         }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the OPC UA stack (not served here): the server side. A StandardServer listens on the
 // opc.tcp base address of its configuration, keeps sessions whose user the ImpersonateUser hook
-// checks, and serves browse, translate, read, method calls and event subscriptions from the node
+// checks, and serves translate, read, method calls and event subscriptions from the node
 // trees its node managers build.
 using System;
 using System.Collections.Generic;
@@ -339,14 +339,13 @@ namespace Opc.Ua.Server
             return null;
         }
 
-        private ReferenceDescription Describe(NodeId referenceTypeId, bool isForward, NodeId targetId)
+        private ReferenceDescription Describe(NodeId referenceTypeId, NodeId targetId)
         {
             NodeState target = Find(targetId, out _);
             string coreName = targetId == ObjectIds.ObjectsFolder ? "Objects" : targetId == ObjectIds.Server ? "Server" : null;
             return new ReferenceDescription
             {
                 ReferenceTypeId = referenceTypeId,
-                IsForward = isForward,
                 NodeId = targetId,
                 BrowseName = target?.BrowseName ?? coreName,
                 DisplayName = target?.DisplayName ?? coreName,
@@ -362,7 +361,7 @@ namespace Opc.Ua.Server
             var references = new List<ReferenceDescription>();
             if (node != null && direction != BrowseDirection.Inverse)
             {
-                foreach (BaseInstanceState child in node.Children) references.Add(Describe(child.ReferenceTypeId ?? ReferenceTypeIds.HasComponent, true, child.NodeId));
+                foreach (BaseInstanceState child in node.Children) references.Add(Describe(child.ReferenceTypeId ?? ReferenceTypeIds.HasComponent, child.NodeId));
             }
             IEnumerable<IReference> set = node?.References ?? Enumerable.Empty<IReference>();
             if (m_external.TryGetValue(nodeId, out List<IReference> registered)) set = set.Concat(registered);
@@ -370,7 +369,7 @@ namespace Opc.Ua.Server
             {
                 if (direction == BrowseDirection.Both || reference.IsInverse == (direction == BrowseDirection.Inverse))
                 {
-                    references.Add(Describe(reference.ReferenceTypeId, !reference.IsInverse, ExpandedNodeId.ToNodeId(reference.TargetId, null)));
+                    references.Add(Describe(reference.ReferenceTypeId, ExpandedNodeId.ToNodeId(reference.TargetId, null)));
                 }
             }
             return references;
@@ -397,7 +396,7 @@ namespace Opc.Ua.Server
             {
                 if (item.NodeId == VariableIds.Server_ServerStatus_State && item.AttributeId == Attributes.Value)
                 {
-                    values.Add(new DataValue { Value = 0, ServerTimestamp = DateTime.UtcNow });
+                    values.Add(new DataValue { Value = 0 });
                     continue;
                 }
                 NodeState node = Find(item.NodeId, out CustomNodeManager2 owner);
@@ -600,7 +599,6 @@ namespace Opc.Ua.Server
     public class StandardServer : IDisposable
     {
         private ServerCore m_core;
-        private ApplicationConfiguration m_configuration;
         private TcpListener m_listener;
         private Timer m_watchdog;
         private readonly List<ServerConnection> m_connections = new List<ServerConnection>();
@@ -613,7 +611,6 @@ namespace Opc.Ua.Server
         /// </summary>
         public virtual void Start(ApplicationConfiguration configuration)
         {
-            m_configuration = configuration;
             string url = configuration.ServerConfiguration?.BaseAddresses.FirstOrDefault(a => a.StartsWith("opc.tcp://", StringComparison.OrdinalIgnoreCase));
             if (url == null) throw new ServiceResultException(StatusCodes.BadConfigurationError, "The configuration has no opc.tcp base address.");
             var uri = new Uri(url);
@@ -711,7 +708,7 @@ namespace Opc.Ua.Server
             switch (service)
             {
                 case "GetEndpoints":
-                    return new object[] { (string)body[0], m_configuration.ApplicationUri };
+                    return new object[] { (string)body[0] };
 
                 case "CreateSession":
                 {
@@ -733,21 +730,12 @@ namespace Opc.Ua.Server
                     return null;
                 }
 
-                case "Browse":
-                {
-                    var nodes = new BrowseDescriptionCollection();
-                    nodes.AddRange(((object[])body[0]).Cast<object[]>().Select(n => new BrowseDescription { NodeId = (NodeId)n[0], BrowseDirection = (BrowseDirection)(int)n[1] }));
-                    Browse(header, null, 0, nodes, out BrowseResultCollection results, out _);
-                    return new object[] { results.Select(r => (object)new object[] { r.StatusCode.Code, r.References.Select(x => (object)new object[]
-                        { x.ReferenceTypeId, x.IsForward, ExpandedNodeId.ToNodeId(x.NodeId, null), x.BrowseName, x.DisplayName, (int)x.NodeClass }).ToArray() }).ToArray() };
-                }
-
                 case "Read":
                 {
                     var nodes = new ReadValueIdCollection();
                     nodes.AddRange(((object[])body[0]).Cast<object[]>().Select(n => new ReadValueId { NodeId = (NodeId)n[0], AttributeId = (uint)n[1] }));
                     Read(header, 0, TimestampsToReturn.Both, nodes, out DataValueCollection values, out _);
-                    return new object[] { values.Select(v => (object)new object[] { v.Value, v.StatusCode.Code, v.SourceTimestamp, v.ServerTimestamp }).ToArray() };
+                    return new object[] { values.Select(v => (object)new object[] { v.Value, v.StatusCode.Code }).ToArray() };
                 }
 
                 case "TranslateBrowsePathsToNodeIds":

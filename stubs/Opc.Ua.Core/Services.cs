@@ -38,7 +38,6 @@ namespace Opc.Ua
     {
         public NodeId ReferenceTypeId { get; set; } = ReferenceTypeIds.HierarchicalReferences;
         public bool IsInverse { get; set; }
-        public bool IncludeSubtypes { get; set; } = true;
         public QualifiedName TargetName { get; set; }
     }
 
@@ -82,7 +81,6 @@ namespace Opc.Ua
     public class BrowsePathTarget
     {
         public ExpandedNodeId TargetId { get; set; }
-        public uint RemainingPathIndex { get; set; } = uint.MaxValue;
     }
 
     public class BrowsePathTargetCollection : List<BrowsePathTarget> { }
@@ -106,7 +104,6 @@ namespace Opc.Ua
     public class ReferenceDescription
     {
         public NodeId ReferenceTypeId { get; set; }
-        public bool IsForward { get; set; }
         public ExpandedNodeId NodeId { get; set; }
         public QualifiedName BrowseName { get; set; }
         public LocalizedText DisplayName { get; set; }
@@ -223,7 +220,6 @@ namespace Opc.Ua
     {
         public string EndpointUrl { get; set; }
         public MessageSecurityMode SecurityMode { get; set; } = MessageSecurityMode.None;
-        public string ServerApplicationUri { get; set; }
     }
 
     public class EndpointConfiguration

@@ -110,7 +110,6 @@ namespace Opc.Ua
     {
         public const uint Good = 0;
         public const uint BadUnexpectedError = 0x80010000;
-        public const uint BadInternalError = 0x80020000;
         public const uint BadResourceUnavailable = 0x80040000;
         public const uint BadEncodingError = 0x80060000;
         public const uint BadTimeout = 0x800A0000;
@@ -189,8 +188,6 @@ namespace Opc.Ua
     {
         public object Value { get; set; }
         public StatusCode StatusCode { get; set; }
-        public DateTime SourceTimestamp { get; set; }
-        public DateTime ServerTimestamp { get; set; }
     }
 
     public class DataValueCollection : List<DataValue> { }

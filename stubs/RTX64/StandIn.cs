@@ -8,7 +8,9 @@
 //   scheduled.txt   scheduled tasks in order: file|parameters|ideal|affinity|initKB|expandKB|allocAtStart|pid
 //   launch.txt      optional: name.rtss=program [args]; starting that .rtss also starts the program
 //   devices.txt     rtx64|windows + |classGuid|hardwareId|instanceId|pciBusLocation|description
+//   proxies.txt     the Windows processes that hold the subsystem's objects (named RT objects), one id a line
 //   *.bin           network, TCP/IP, NAL and remote-debugger settings as the native structures hold them
+// Each change of the subsystem and its RTSS processes is posted to the message bus's subsystem event queue.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -18,6 +20,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using RennoLix.RTX64.Control;
+using RTX64MessageBusManaged;
 
 namespace RennoLix.RTX64
 {
@@ -29,6 +32,16 @@ namespace RennoLix.RTX64
         private static int _lockDepth;
         private static readonly MethodInfo SetLastWin32Error =
             typeof(Marshal).GetMethod("SetLastWin32Error", BindingFlags.NonPublic | BindingFlags.Static);
+
+        /// <summary>The id the stand-in gave this process when it started it as an RTSS process; 0 for a Windows process.</summary>
+        private static readonly int RtssPid = int.TryParse(Environment.GetEnvironmentVariable("RTX64_STANDIN_PID"), out int pid) ? pid : 0;
+
+        static StandIn()
+        {
+            // An RTSS process that ends on its own is seen ended, and its end is posted, as it goes.
+            if (RtssPid != 0)
+                AppDomain.CurrentDomain.ProcessExit += (sender, e) => EndedOnItsOwn(RtssPid, Environment.ExitCode);
+        }
 
         internal static string Folder
         {
@@ -43,6 +56,19 @@ namespace RennoLix.RTX64
         }
 
         internal static string PathOf(string name) => Path.Combine(Folder, name);
+
+        /// <summary>Posts a subsystem event (with the process it is about) to the message bus's subsystem event queue.</summary>
+        internal static void Post(RTMB_SUBSYSTEM_EVENT subsystemEvent, int processId)
+        {
+            var body = new MemoryStream();
+            using (var writer = new BinaryWriter(body))
+            {
+                writer.Write((int)subsystemEvent);
+                writer.Write(processId);
+                writer.Write(Thread.CurrentThread.ManagedThreadId);
+            }
+            MessageBusAPIs.RtmbSend((int)MessageRegistry.SUBSYSTEM_EVENT_QUEUE_ID, RTMB_MESSAGE_TYPE.RTMB_MESSAGE_SUBSYSTEM_EVENT, body.ToArray(), false);
+        }
 
         /// <summary>Sets the error that Marshal.GetLastWin32Error returns next, as a native call would.</summary>
         internal static void SetLastError(int error) => SetLastWin32Error.Invoke(null, new object[] { error });
@@ -87,7 +113,7 @@ namespace RennoLix.RTX64
         internal static string[] ReadLines(string name)
         {
             string path = PathOf(name);
-            lock (Gate) // Mono refuses a read while another thread of this process writes the file
+            lock (Gate) // a read is refused while another thread of this process writes the file
                 return File.Exists(path) ? File.ReadAllLines(path).Where(l => l.Trim().Length > 0).ToArray() : new string[0];
         }
 
@@ -179,7 +205,7 @@ namespace RennoLix.RTX64
                 return p;
             }
 
-            private static bool HostAlive(int pid)
+            internal static bool HostAlive(int pid)
             {
                 try
                 {
@@ -231,6 +257,7 @@ namespace RennoLix.RTX64
             }
             table.Add(process);
             SaveProcesses(table);
+            Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_PROCESS_STARTED, process.Pid);
             return process;
         });
 
@@ -244,11 +271,69 @@ namespace RennoLix.RTX64
             process.ExitCode = exitCode;
             if (process.HostPid != 0)
             {
-                try { Process.GetProcessById(process.HostPid).Kill(); } catch (Exception) { }
+                try
+                {
+                    Process host = Process.GetProcessById(process.HostPid);
+                    host.Kill();
+                    host.WaitForExit(2000); // the objects it held are free once it has gone
+                }
+                catch (Exception) { }
             }
             SaveProcesses(table);
+            Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_PROCESS_TERMINATED, pid);
             return true;
         });
+
+        /// <summary>Records that this process, the program of the RTSS process pid, ends with the exit code.</summary>
+        private static void EndedOnItsOwn(int pid, int exitCode) => Locked(() =>
+        {
+            List<RtssProcess> table = Processes();
+            RtssProcess process = table.FirstOrDefault(p => p.Pid == pid && p.Running && p.HostPid == Process.GetCurrentProcess().Id);
+            if (process == null)
+                return;
+            process.ExitCode = exitCode;
+            SaveProcesses(table);
+            Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_PROCESS_TERMINATED, pid);
+        });
+
+        #endregion
+
+        #region proxies.txt
+
+        private static readonly HashSet<string> HeldIn = new HashSet<string>();
+
+        /// <summary>
+        /// Records this process, once a state folder, among the Windows processes that hold the subsystem's objects; an
+        /// RTSS process is none of them.
+        /// </summary>
+        internal static void HoldObjects()
+        {
+            string folder = Folder;
+            lock (HeldIn)
+            {
+                if (RtssPid != 0 || !HeldIn.Add(folder))
+                    return;
+            }
+            string self = Process.GetCurrentProcess().Id.ToString();
+            Locked(() => WriteLines("proxies.txt", Proxies().Select(pid => pid.ToString()).Concat(new[] { self })));
+        }
+
+        /// <summary>This process lets go of the subsystem's objects.</summary>
+        internal static void ReleaseObjects()
+        {
+            lock (HeldIn)
+                HeldIn.Remove(Folder);
+            string self = Process.GetCurrentProcess().Id.ToString();
+            Locked(() => WriteLines("proxies.txt", ReadLines("proxies.txt").Where(l => l.Trim() != self)));
+        }
+
+        /// <summary>The other running Windows processes that hold the subsystem's objects.</summary>
+        internal static int[] Proxies()
+        {
+            int self = Process.GetCurrentProcess().Id;
+            return ReadLines("proxies.txt").Select(l => int.TryParse(l.Trim(), out int pid) ? pid : 0)
+                .Where(pid => pid != 0 && pid != self && RtssProcess.HostAlive(pid)).Distinct().ToArray();
+        }
 
         #endregion
 

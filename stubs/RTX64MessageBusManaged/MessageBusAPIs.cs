@@ -3,6 +3,10 @@
 // %RTX64_STANDIN_DIR%\messagebus (default: <temp>\rtx64-standin\messagebus), each message a file
 // (type, sender process id, body) written under a temporary name and renamed into place; a
 // receiver claims the oldest file of its queues by renaming it, reads it and deletes it.
+// A process that receives from a queue has its own folder in it (named by its process id): a
+// message posted to the queue goes to each such folder of a running process. With no receiver it
+// waits in the queue's folder for the next one, except a subsystem event, which only the
+// receivers listening when it happens get.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -45,17 +49,61 @@ namespace RTX64MessageBusManaged
 
         static void Post(long queueId, RTMB_MESSAGE_TYPE messageType, byte[] body)
         {
-            var folder = QueueFolder(queueId);
             var name = DateTime.UtcNow.Ticks.ToString("D20") + "-" + Guid.NewGuid().ToString("N");
-            var temp = Path.Combine(folder, name + ".tmp");
-            using (var writer = new BinaryWriter(File.Create(temp)))
+            var folders = Receivers(queueId);
+            if (folders.Length == 0 && messageType != RTMB_MESSAGE_TYPE.RTMB_MESSAGE_SUBSYSTEM_EVENT)
             {
-                writer.Write((int)messageType);
-                writer.Write(Process.GetCurrentProcess().Id);
-                writer.Write(body.Length);
-                writer.Write(body);
+                folders = new[] { QueueFolder(queueId) };
             }
-            File.Move(temp, Path.Combine(folder, name + ".msg"));
+            foreach (var folder in folders)
+            {
+                var temp = Path.Combine(folder, name + ".tmp");
+                try
+                {
+                    using (var writer = new BinaryWriter(File.Create(temp)))
+                    {
+                        writer.Write((int)messageType);
+                        writer.Write(Process.GetCurrentProcess().Id);
+                        writer.Write(body.Length);
+                        writer.Write(body);
+                    }
+                    File.Move(temp, Path.Combine(folder, name + ".msg"));
+                }
+                catch (DirectoryNotFoundException)
+                {
+                    // the receiver's folder went with its process meanwhile
+                }
+            }
+        }
+
+        /// <summary>The folders of the running processes that receive from the queue; those of ended ones are removed.</summary>
+        static string[] Receivers(long queueId)
+        {
+            var receivers = Directory.GetDirectories(QueueFolder(queueId)).Where(d => int.TryParse(Path.GetFileName(d), out _)).ToList();
+            foreach (var ended in receivers.Where(d => !Running(int.Parse(Path.GetFileName(d)))).ToList())
+            {
+                receivers.Remove(ended);
+                try
+                {
+                    Directory.Delete(ended, true);
+                }
+                catch (IOException)
+                {
+                }
+            }
+            return receivers.ToArray();
+        }
+
+        static bool Running(int processId)
+        {
+            try
+            {
+                return !Process.GetProcessById(processId).HasExited;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>
@@ -65,7 +113,9 @@ namespace RTX64MessageBusManaged
         public static void RtmbRecieve(int[] queueIds, out RTMB_MESSAGE_TYPE messageType, out int senderId, out byte[] message)
         {
             var generation = Volatile.Read(ref _closeGeneration);
-            var folders = queueIds.Select(id => QueueFolder(id)).ToArray();
+            var self = Process.GetCurrentProcess().Id.ToString();
+            var queues = queueIds.Select(id => QueueFolder(id)).ToArray();
+            var folders = queues.Concat(queues.Select(f => Directory.CreateDirectory(Path.Combine(f, self)).FullName)).ToArray();
             while (Volatile.Read(ref _closeGeneration) == generation)
             {
                 foreach (var file in folders.SelectMany(f => Directory.GetFiles(f, "*.msg")).OrderBy(Path.GetFileName, StringComparer.Ordinal))

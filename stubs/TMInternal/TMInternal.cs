@@ -1,11 +1,10 @@
 // Stands in for the task-manager agent's side (RTX64TMAgent.rtss): the layout of the RT shared memories it
-// shares with the Task Manager (RTX64TMAGENT_COMMSM, the process/thread memory and the CPU memory), and the
-// host-side records the Task Manager builds from them. Compiled into RTX64TaskManager.
+// shares with the Task Manager (RTX64TMAGENT_COMMSM, the process/thread memory and the CPU memory). Compiled
+// into RTX64TaskManager and into the agent's stand-in (stubs/RTX64TMAgent).
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
-using RTX64TaskManager;
+using FILETIME = System.Runtime.InteropServices.ComTypes.FILETIME;
 
 namespace TMInternal
 {
@@ -76,7 +75,7 @@ namespace TMInternal
         public ERTSTATE ProcessState;
         public uint AffinedProcessorNum;
         public ulong ProcessorAffinityMask;
-        public NativeMethods.FILETIME ProcessCreationTime;
+        public FILETIME ProcessCreationTime;
         public ulong LocalMemoryUsage;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 260)]
         public byte[] ProcessPath;
@@ -100,50 +99,10 @@ namespace TMInternal
         public uint AffinedProcessorNum;
         public ulong ProcessorAffinityMask;
         public int Priority;
-        public NativeMethods.FILETIME ThreadCreationTime;
-        public NativeMethods.FILETIME ThreadExitTime;
-        public NativeMethods.FILETIME ThreadExecuteTime;
-        public uint uNoStopCount;
-    }
-
-    /// <summary>A process as the Task Manager shows it, with its threads.</summary>
-    public class TM_PROCESS
-    {
-        public uint ProcessId;
-        public uint NtProcessId;
-        public ERTSTATE ProcessState;
-        public uint AffinedProcessorNum;
-        public ulong ProcessorAffinityMask;
-        public NativeMethods.FILETIME ProcessCreationTime;
-        public ulong LocalMemoryUsage;
-        public string ProcessPath;
-        public string ProcessArguments;
-        public uint NumOfHandles;
-        public uint LocalMemoryExpandEnabled;
-        public ulong LocalPoolExternalMinimumSize;
-        public ulong LocalPoolExternalExpandSize;
-        public ulong TotalLocalPoolExternalSize;
-        public uint ExtAllocateExtMSpaceAtStartup;
-        public double CpuPerCent;
-        public List<TM_THREAD> Threads = new List<TM_THREAD>();
-    }
-
-    /// <summary>A thread as the Task Manager shows it.</summary>
-    public class TM_THREAD
-    {
-        public uint ProcessId;
-        public uint ThreadId;
-        public ERTSTATE ThreadState;
-        public string ThreadStateDisplay;
-        public uint AffinedProcessorNum;
-        public ulong ProcessorAffinityMask;
-        public int Priority;
-        public NativeMethods.FILETIME ThreadCreationTime;
-        public NativeMethods.FILETIME ThreadExitTime;
+        public FILETIME ThreadCreationTime;
+        public FILETIME ThreadExitTime;
         public FILETIME ThreadExecuteTime;
         public uint uNoStopCount;
-        public double CpuPerCent;
-        public bool WindowsThread;
     }
 
     public static class TMExtensions

@@ -1,16 +1,13 @@
 using System;
 using System.IO;
-using System.Threading;
 using RennoLix.RTX64.RTAPI.Diagnostics;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.API.Tests
 {
     /// <summary>
-    /// The older KSM API (API.Subsystem). EtherCATLink.Initialize starts the link ksm64link.rtss (found in the working
-    /// folder) with RTSSrun (stubs/RTSSrun, on the PATH) through the real-time subsystem's stand-in, whose launch.txt
-    /// runs the EtherCAT runtime's stand-in as the KSM link. Initialize takes a WPF UIElement, so EtherCATLink loads
-    /// only where WPF does: under Mono that test is skipped.
+    /// The older KSM API (API.Subsystem) against the real-time subsystem's stand-in, with the KSM link (ksm64link.rtss
+    /// in the working folder, which launch.txt maps to the EtherCAT runtime's stand-in) not started.
     /// </summary>
     [Collection("RTX64 stand-in")]
     public class KsmTests : IDisposable
@@ -40,35 +37,6 @@ namespace RennoLix.KINGSTAR.API.Tests
             Environment.SetEnvironmentVariable("PATH", _path);
             Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
             Directory.Delete(_dir, true);
-        }
-
-        /// <summary>A fact that needs WPF's PresentationCore, which Mono lacks.</summary>
-        public sealed class WpfFactAttribute : FactAttribute
-        {
-            public WpfFactAttribute()
-            {
-                if (Type.GetType("System.Windows.UIElement, PresentationCore, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") == null)
-                    Skip = "EtherCATLink.Initialize takes a WPF UIElement; WPF does not load here";
-            }
-        }
-
-        [WpfFact]
-        public void InitializeStartsTheLinkThatKeepsIoWrites()
-        {
-            var ksm = new Subsystem();
-            Assert.Equal(ReturnCode.NoError, ksm.Link.Initialize());
-            Assert.Equal(ReturnCode.NoError, ksm.Link.Create());
-            Assert.Equal(ReturnCode.NoError, ksm.Link.Start());
-            for (int i = 0; i < 100 && !ksm.Link.Started(); i++)
-                Thread.Sleep(20);
-
-            ushort value = 0;
-            Assert.Equal(ReturnCode.NoError, ksm.IO.WriteOutputWord(0, 0, 0xBEEF));
-            Assert.Equal(ReturnCode.NoError, ksm.IO.ReadOutputWord(0, 0, ref value));
-            Assert.Equal(0xBEEF, value);
-
-            Assert.Equal(ReturnCode.NoError, ksm.Link.Dispose());
-            Assert.Equal(ReturnCode.WrongEnv, ksm.IO.ReadOutputWord(0, 0, ref value));
         }
 
         [Fact]

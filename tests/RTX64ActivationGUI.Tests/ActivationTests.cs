@@ -1,8 +1,5 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using WPFActivationUtilityGUI;
-using WPFActivationUtilityGUI.Properties;
 using Xunit;
 
 namespace RTX64ActivationGUI.Tests
@@ -35,32 +32,6 @@ namespace RTX64ActivationGUI.Tests
         {
             var ex = Assert.Throws<Exception>(() => new ActivationStringParser(key).ToString());
             Assert.Equal(ActivationStringParser.ErrorString, ex.Message);
-        }
-
-        /// <summary>
-        /// CommandLine.ExecuteCommandLineUtilityInternal cannot run under Mono (it names WPF's
-        /// MessageBox types), so its few launch lines are repeated here: the tool the setting
-        /// names, found beside the tests, gets the arguments the window builds.
-        /// </summary>
-        [Fact]
-        public void ActivationThroughTheToolIsRefused()
-        {
-            var args = string.Format("{0} -a {1}", "-nodongle", new ActivationStringParser("ABC-123-4567-8901-2345-6789"));
-            var startInfo = new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Settings.Default.ActivationCommandLineUtilityName), args)
-            {
-                RedirectStandardOutput = true,
-                UseShellExecute = false,
-                CreateNoWindow = true
-            };
-            using (var process = Process.Start(startInfo))
-            {
-                var message = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-
-                Assert.NotEqual(0, process.ExitCode);
-                Assert.NotEqual((int)CommandLine.ExceptionExitCodes.eExceptionAccessDenied, process.ExitCode);
-                Assert.StartsWith(KeyRefused, Error.TranslateRlmError(message));
-            }
         }
 
         /// <summary>

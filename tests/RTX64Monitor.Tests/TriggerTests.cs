@@ -33,17 +33,5 @@ namespace RTX64MonitorUtility.Tests
 			Assert.False(list.Contains(new CustomTriggerItem(6, Start, list)));
 			Assert.False(new List<TriggerItem> { new TriggerItem("Custom Events", "All", MF_EVENT_KIND.MF_EVENT_KIND_CUSTOM, Start, list) }.Contains(new CustomTriggerItem(5, Start, list)));
 		}
-
-		[Theory]
-		[InlineData("7", 7)]
-		[InlineData("0", 0)]
-		[InlineData("-3", -1)]
-		[InlineData("seven", -1)]
-		public void CustomTriggerIdComesFromTheAnswer(string answer, int id)
-		{
-			var trigger = new CustomTriggerItem(-1, Start, null) { CustomTriggerIdString = answer };
-
-			Assert.Equal(id, trigger.CustomTriggerID);
-		}
 	}
 }

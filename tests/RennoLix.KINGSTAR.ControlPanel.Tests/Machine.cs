@@ -52,17 +52,6 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
 
         public T Get<T>() => SimpleIoc.Default.GetInstance<T>();
 
-        /// <summary>
-        /// Posts a subsystem event on the message bus, as the real-time subsystem does when it starts or stops and
-        /// when one of its processes starts or ends; its stand-in posts none.
-        /// </summary>
-        public void Post(RTMB_SUBSYSTEM_EVENT subsystemEvent)
-        {
-            var body = new byte[12];
-            BitConverter.GetBytes((int)subsystemEvent).CopyTo(body, 0);
-            MessageBusAPIs.RtmbSend((int)MessageRegistry.SUBSYSTEM_EVENT_QUEUE_ID, RTMB_MESSAGE_TYPE.RTMB_MESSAGE_SUBSYSTEM_EVENT, body, true);
-        }
-
         public static void WaitUntil(Func<bool> condition)
         {
             for (var i = 0; i < 200 && !condition(); i++)

@@ -27,7 +27,6 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
         private async Task StartRealTimeSystem()
         {
             Assert.Null(await _machine.Get<IRealTimeSystem>().Start());
-            _machine.Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_STARTED);
             Machine.WaitUntil(() => _machine.Get<IRealTimeSystem>().State == RealTimeState.Started);
         }
 
@@ -38,7 +37,6 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
         private async Task StopRealTimeSystem()
         {
             await _machine.Get<IRtAsyncOperator>().Stop();
-            _machine.Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_STOPPED);
             Machine.WaitUntil(() => _machine.Get<IRealTimeSystem>().State == RealTimeState.Stopped);
         }
 
@@ -73,12 +71,10 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
 
             var runtime = RTProcess.EnumerateProcesses().Single(p => p != null && p.ProcessName.EndsWith("KSruntime.rtss"));
             Assert.Equal(1u, runtime.IdealProcessor);
-            _machine.Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_PROCESS_STARTED);
             Machine.WaitUntil(() => kingstar.State == KingstarState.Started);
 
             var stop = kingstar.Stop();
             Machine.WaitUntil(() => runtime.HasExited);
-            _machine.Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_PROCESS_TERMINATED);
             var (error, action) = await stop;
 
             Assert.Null(error);

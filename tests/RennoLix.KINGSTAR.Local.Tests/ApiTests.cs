@@ -131,6 +131,104 @@ namespace RennoLix.KINGSTAR.Local.Tests
         }
 
         [Fact]
+        public void BufferedMoveStartsWhenTheMoveBeforeItIsDone()
+        {
+            CreateAndStart();
+            _motion.PowerAxis(0, true, true, true);
+
+            KsCommandStatus first = _motion.MoveAxisRelative(0, 10, 100, 1000, 1000, 0, McBufferMode.mcAborting);
+            KsCommandStatus second = _motion.MoveAxisRelative(0, 10, 100, 1000, 1000, 0, McBufferMode.mcBuffered);
+
+            Assert.True(second.Busy && !second.Active);
+            Assert.True(_api.WaitForCommand(5, false, second).Done);
+            Assert.True(_api.GetCommandStatus(first).Done);
+            Assert.Equal(20, _motion.GetAxisPosition(0, McSource.mcActualValue).Value, 6);
+        }
+
+        [Fact]
+        public void StopLocksTheAxisUntilItStands()
+        {
+            CreateAndStart();
+            _motion.PowerAxis(0, true, true, true);
+            KsCommandStatus jog = _motion.JogAxis(0, 100, 1000, 1000, 0, McDirection.mcPositiveDirection);
+            Assert.True(jog.InVelocity && jog.Busy);
+
+            KsCommandStatus stop = _motion.StopAxis(0, 400, 0);
+
+            Assert.Equal(AxisState.axisLocked, _motion.GetAxisState(0).Value);
+            Assert.Equal(KsError.errWrongAxisState, _motion.MoveAxisRelative(0, 10, 100, 1000, 1000, 0, McBufferMode.mcAborting).ErrorId);
+            Assert.True(_api.WaitForCommand(5, false, stop).Done);
+            Assert.True(_api.GetCommandStatus(jog).CommandAborted);
+            Assert.Equal(AxisState.axisStandStill, _motion.GetAxisState(0).Value);
+        }
+
+        [Fact]
+        public void HomingTravelsToTheSwitchAndTakesThePosition()
+        {
+            CreateAndStart();
+            _motion.PowerAxis(0, true, true, true);
+            _api.WaitForCommand(5, false, _motion.MoveAxisAbsolute(0, 50, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting));
+
+            KsCommandStatus home = _motion.HomeAxis(0, 10, 500, 0, 1000, 1000, 0, McDirection.mcNegativeDirection, McHomingMode.homingSoft);
+
+            Assert.Equal(AxisState.axisHoming, _motion.GetAxisState(0).Value);
+            Assert.InRange(_motion.GetAxisPosition(0, McSource.mcActualValue).Value, 0, 50);
+            Assert.True(_api.WaitForCommand(5, false, home).Done);
+            AxisStatus status = _motion.GetAxesStatus(new[] { 0 }).Value[0];
+            Assert.Equal(new object[] { 10.0, true, true }, new object[] { status.PositionActualValue, status.IsHomed, status.HomeAbsSwitch });
+        }
+
+        [Fact]
+        public void GearedAxisFollowsItsMaster()
+        {
+            File.AppendAllLines(Path.Combine(_dir, "ksbus.txt"), new[] { "axis Drive2 vendor=0x539" });
+            CreateAndStart();
+            _motion.PowerAxis(0, true, true, true);
+            _motion.PowerAxis(1, true, true, true);
+
+            KsCommandStatus gear = _motion.SetAxisGear(0, 1, false, 2, McSource.mcActualValue, 1000, 1000, 0, McBufferMode.mcAborting);
+            Assert.True(gear.InSync);
+            Assert.True(_api.WaitForCommand(5, false, _motion.MoveAxisRelative(0, 15, 300, 1000, 1000, 0, McBufferMode.mcAborting)).Done);
+
+            Assert.Equal(30, _motion.GetAxisPosition(1, McSource.mcActualValue).Value, 6);
+            Assert.Equal(AxisState.axisSynchronizedMotion, _motion.GetAxisState(1).Value);
+            Assert.Equal(KsError.errWrongParameter, _motion.SetAxisGear(1, 0, false, 1, McSource.mcActualValue, 0, 0, 0, McBufferMode.mcAborting).ErrorId);
+        }
+
+        [Fact]
+        public void AxisMapsTheObjectsOfItsAccessModeAndFeatures()
+        {
+            Assert.Equal(KsError.errNoError, _api.Create(0, 1));
+            _api.SetAxisAccessMode(KsAccessMode.accessPosVel);
+            _api.EnableActualVelocity(true);
+            Assert.True(_api.WaitForCommand(5, false, _api.Start()).Done);
+
+            AxisDetails axis = _api.GetAxisByIndex(0).Value;
+
+            Assert.Equal(new[] { true, true, true, false, true }, new[] { axis.StatusWord, axis.ActualPosition, axis.ActualVelocity, axis.ActualTorque, axis.MopDisplay });
+            Assert.Equal(new[] { true, true, true, false, true }, new[] { axis.ControlWord, axis.TargetPosition, axis.TargetVelocity, axis.TargetTorque, axis.Mop });
+        }
+
+        [Fact]
+        public void DiagnosticsShowTheLineOfSlavesAndTheirErrorCountersUntilReset()
+        {
+            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[] { "coupler EK1100 vendor=0x2", "axis Drive1 vendor=0x539 crc=0,3 wc=7" });
+            CreateAndStart();
+
+            var diagnostics = new SubsystemDiagnostics();
+            Assert.Equal(KsError.errNoError, _api.GetStatus(new SubsystemStatus(), diagnostics));
+
+            SlaveDiagnostics coupler = diagnostics.Slaves[0], drive = diagnostics.Slaves[1];
+            Assert.Equal(new ushort[] { 0, drive.FixedAddress, 0, 0 }, coupler.PortAddress);
+            Assert.Equal(new ushort[] { coupler.FixedAddress, 0, 0, 0 }, drive.PortAddress);
+            Assert.Equal((ushort)EthercatState.ecatOP, drive.AlStatus);
+            Assert.Equal(new object[] { (byte)3, 7u }, new object[] { drive.FrameCrc[1], drive.CyclicWc });
+            Assert.True(_api.CoeWriteSdoObject(0xFFFF, 0xF200, 0x10, false, new byte[] { 1 }).Done);
+            _api.GetStatus(new SubsystemStatus(), diagnostics);
+            Assert.Equal(new object[] { (byte)0, 0u }, new object[] { diagnostics.Slaves[1].FrameCrc[1], diagnostics.Slaves[1].CyclicWc });
+        }
+
+        [Fact]
         public void AbortedMoveStopsWhereTheAxisIs()
         {
             CreateAndStart();

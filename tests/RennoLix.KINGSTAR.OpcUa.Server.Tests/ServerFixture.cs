@@ -96,13 +96,6 @@ namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
             return results[0].Targets.Count == 0 ? null : ExpandedNodeId.ToNodeId(results[0].Targets[0].TargetId, session.NamespaceUris);
         }
 
-        public static string[] Browse(Session session, NodeId node)
-        {
-            session.Browse(null, null, 0, new BrowseDescriptionCollection { new BrowseDescription { NodeId = node, BrowseDirection = BrowseDirection.Forward } },
-                out BrowseResultCollection results, out _);
-            return results[0].References.Select(r => r.DisplayName.Text).ToArray();
-        }
-
         /// <summary>Calls the method of the folder (e.g. "API/Fieldbus", "Create") found by browse path, as the clients do.</summary>
         public static IList<object> Call(Session session, string folder, string method, params object[] args)
         {

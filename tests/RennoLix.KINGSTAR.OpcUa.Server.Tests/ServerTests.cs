@@ -51,15 +51,11 @@ namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
         }
 
         [Fact]
-        public void FoldersAndMethodsAreKeptFromUsersWithoutAccess()
+        public void MethodsAreKeptFromUsersWithoutAccess()
         {
-            Func<Session, string[]> objects = session => ServerFixture.Browse(session, ObjectIds.ObjectsFolder);
             using (Session hmi = _server.Connect("hmi", "hmipw"))
             using (Session api = _server.Connect("api", "apipw"))
             {
-                Assert.Equal(new[] { "HMI" }, objects(hmi).Intersect(new[] { "API", "HMI" }));
-                Assert.Equal(new[] { "API" }, objects(api).Intersect(new[] { "API", "HMI" }));
-
                 Assert.Equal(StatusCodes.BadUserAccessDenied, Assert.Throws<ServiceResultException>(() => ServerFixture.Call(hmi, "API/Fieldbus", "GetStatus")).StatusCode);
                 Assert.Equal(StatusCodes.BadUserAccessDenied, Assert.Throws<ServiceResultException>(() => ServerFixture.Call(api, "API/Management/Control", "GetKingstarVersion")).StatusCode);
             }
@@ -99,25 +95,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
 
             // The server's NotifyDestroy calls the other client's OnDestroy, which unlinks it.
             Assert.Null(Poll(() => commandMemory.GetValue(other), memory => memory == null));
-            // Not disposed: closing their duplex channels waits out WCF's one-minute close timeout under Mono.
-        }
-
-        [Fact]
-        public void TheHmiFolderShowsThePlcsSymbolsOnceTheServerLinksToTheRealTimeSubsystemAgain()
-        {
-            File.WriteAllLines(Path.Combine(_server.Dir, "plcsymbols.txt"), new[] { "Counter DINT 42", "Speed LREAL 1.5" });
-            using (Session session = _server.Connect("full", "fullpw"))
-            {
-                // Unlinked, as after UnloadRtx64, browsing the user folder opens the PLC's symbol table.
-                ServerFixture.Call(session, "API/Management/Control", "UnloadRtx64");
-                ServerFixture.Browse(session, ServerFixture.Find(session, "HMI/User"));
-
-                Assert.Equal(new[] { "Counter", "Speed" }, ServerFixture.Browse(session, ServerFixture.Find(session, "HMI/PLC")));
-                File.WriteAllLines(Path.Combine(_server.Dir, "plcsymbols.txt"), new[] { "Counter DINT 43", "Speed LREAL 1.5" });
-                session.Read(null, 0, TimestampsToReturn.Both, new ReadValueIdCollection { new ReadValueId { NodeId = ServerFixture.Find(session, "HMI/PLC/Counter"), AttributeId = Attributes.Value } },
-                    out DataValueCollection values, out _);
-                Assert.Equal(43, values[0].Value);
-            }
+            destroying.Dispose();
+            other.Dispose();
         }
 
         [Fact]

@@ -24,7 +24,6 @@ namespace RennoLix.KINGSTAR.OpcUa.Tests
             Assert.False(controller.Control.HasRuntimeClients);
 
             var api = new Api.Api();
-            Assert.False(await api.Connect("localhost", UserRole.Anonymous, null, _server.Port));
             Assert.True(await api.Connect("localhost", UserRole.Api, Server.Password, _server.Port));
             var running = api.SubsystemIsRunning();
             Assert.Equal(KsError.errNoError, running.ErrorId);

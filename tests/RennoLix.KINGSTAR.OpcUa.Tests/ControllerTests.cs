@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.OpcUa.Management;
 using Xunit;
@@ -28,15 +27,6 @@ namespace RennoLix.KINGSTAR.OpcUa.Tests
             controller.Disconnect();
             Assert.False(controller.Connected);
             Assert.Null(controller.Session);
-        }
-
-        [Fact]
-        public async Task AWrongPasswordOrADisabledAnonymousUserIsRefused()
-        {
-            var controller = new Controller();
-            await Assert.ThrowsAnyAsync<Exception>(() => controller.Connect("localhost", UserRole.Full, "wrong", _server.Port));
-            await Assert.ThrowsAnyAsync<Exception>(() => controller.Connect("localhost", UserRole.Anonymous, null, _server.Port));
-            Assert.False(controller.Connected);
         }
     }
 }

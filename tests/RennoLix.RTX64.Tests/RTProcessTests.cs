@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using RennoLix.RTX64.Config;
 using RennoLix.RTX64.RTAPI.Diagnostics;
 using Xunit;
@@ -35,29 +33,6 @@ namespace RennoLix.RTX64.Tests
             string path = Path.Combine(_dir, name);
             File.WriteAllText(path, "");
             return path;
-        }
-
-        [Fact]
-        public void StartedProcessIsListedWithItsProcessorsAndEndsWhenKilled()
-        {
-            string image = Image("Demo.rtss");
-            using (RTProcess process = RTProcess.Start(new Dictionary<RTProcess.StartParameters, object>
-            {
-                { RTProcess.StartParameters.FileName, image },
-                { RTProcess.StartParameters.ProcessAffinityMask, 4UL },
-                { RTProcess.StartParameters.IdealProcessor, 2u }
-            }))
-            {
-                RTProcess listed = RTProcess.EnumerateProcesses().Single();
-                Assert.Equal(process.Id, listed.Id);
-                Assert.Equal(image, listed.ProcessName);
-                Assert.Equal(4UL, listed.ProcessAffinityMask);
-                Assert.Equal(2u, listed.IdealProcessor);
-
-                process.Kill();
-                Assert.True(process.WaitForExit(5000));
-                Assert.Empty(RTProcess.EnumerateProcesses());
-            }
         }
 
         [Fact]

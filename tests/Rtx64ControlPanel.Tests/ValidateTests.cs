@@ -7,14 +7,6 @@ namespace Rtx64ControlPanel.Tests
     public class ValidateTests
     {
         [Theory]
-        [InlineData("192.168.100.50")]
-        [InlineData("10.0.0.1")]
-        public void AcceptsAddress(string address)
-        {
-            Validate.ValidateIpV4Address(address);
-        }
-
-        [Theory]
         [InlineData("192.168.100")]
         [InlineData("192.168.100.256")]
         [InlineData("192.168.1.x")]

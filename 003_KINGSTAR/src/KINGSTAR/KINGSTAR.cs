@@ -370,7 +370,20 @@ namespace KINGSTAR
 
 		private static bool IsOpcUaExists()
 		{
-			return System.Diagnostics.Process.GetProcesses().Any((System.Diagnostics.Process s) => s.ProcessName.Contains("AlOPCUAServer"));
+			return System.Diagnostics.Process.GetProcesses().Any((System.Diagnostics.Process s) => HasName(s, "AlOPCUAServer"));
+		}
+
+		/// <summary>A process that ends while the list is read has no name any more, and is not the one looked for.</summary>
+		private static bool HasName(System.Diagnostics.Process process, string name)
+		{
+			try
+			{
+				return process.ProcessName.Contains(name);
+			}
+			catch (InvalidOperationException)
+			{
+				return false;
+			}
 		}
 
 		internal static (ExitCode, bool?) CheckStarted()

@@ -1,4 +1,3 @@
-// Moved from 013's src/KINGSTAR.generated.cs into the Base namespace, where callers name these types.
 namespace RennoLix.KINGSTAR.Base
 {
     /// <summary>

@@ -1,4 +1,3 @@
-// Moved from 013's src/McProfileSettings.cs into the Base library, where callers name it.
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 

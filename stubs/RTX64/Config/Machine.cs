@@ -1,4 +1,5 @@
-// Stands in for the real-time subsystem's side: its view of the machine (the host's logical processors).
+// Stands in for the real-time subsystem's side: its view of the machine (the host's logical processors: LogicalCores=
+// in subsystem.txt, else the machine's).
 using System;
 
 namespace RennoLix.RTX64.Config
@@ -9,6 +10,13 @@ namespace RennoLix.RTX64.Config
         {
         }
 
-        public uint NumberLogicalCores => (uint)Environment.ProcessorCount;
+        public uint NumberLogicalCores
+        {
+            get
+            {
+                uint cores = StandIn.Get("LogicalCores", 0u);
+                return cores > 0 ? cores : (uint)Environment.ProcessorCount;
+            }
+        }
     }
 }

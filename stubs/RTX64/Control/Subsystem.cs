@@ -1,9 +1,11 @@
 // Stands in for the real-time subsystem's side: its control service (start, stop and state of the subsystem,
 // its NAL and TCP/IP stack). The state lives in subsystem.txt of the stand-in's state folder (see StandIn.cs),
-// so a start in one process is seen by the next.
+// so a start in one process is seen by the next; each change is posted to the message bus as the subsystem's event.
+using System.Diagnostics;
 using System.Linq;
 using RennoLix.RTX64.Config;
 using RennoLix.RTX64.RTFW;
+using RTX64MessageBusManaged;
 
 namespace RennoLix.RTX64.Control
 {
@@ -31,6 +33,7 @@ namespace RennoLix.RTX64.Control
             StandIn.Set("RtssProcessorsActual", StandIn.Get("RtssProcessorsRequested", 1u));
             StandIn.Set("RestartRequired", RTFW_RESTART_TYPE.RTRT_NONE);
             StandIn.State = SubsystemState.STARTED;
+            StandIn.Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_STARTED, Process.GetCurrentProcess().Id);
             Config.Subsystem.StartScheduledProcesses();
         }
 
@@ -41,9 +44,11 @@ namespace RennoLix.RTX64.Control
                 throw Error(RTX64ErrorCode.RT_ERROR_SUBSYSTEM_NOT_STARTED);
             if (StandIn.Processes().Any(p => p.Running))
                 throw Error(RTX64ErrorCode.RT_ERROR_RTSS_PROCESSES_RUNNING);
+            StandIn.Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_STOPPING, Process.GetCurrentProcess().Id);
             StandIn.Set("NAL", ComponentStatus.Stopped);
             StandIn.Set("TCPIP", ComponentStatus.Stopped);
             StandIn.State = SubsystemState.STOPPED;
+            StandIn.Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_STOPPED, Process.GetCurrentProcess().Id);
         }
 
         /// <summary>Ends every RTSS process, then stops the subsystem.</summary>
@@ -65,10 +70,8 @@ namespace RennoLix.RTX64.Control
             return componentStatus;
         }
 
-        /// <summary>Lets this process go of the subsystem's API so that the subsystem can stop; a stand-in process holds no such link.</summary>
-        public void UnloadRtapi()
-        {
-        }
+        /// <summary>Lets this process go of the subsystem's API, so that it no longer holds the subsystem's objects.</summary>
+        public void UnloadRtapi() => StandIn.ReleaseObjects();
 
         public void StartNAL() => SetComponent("NAL", ComponentStatus.Started, RTX64ErrorCode.RT_ERROR_NAL_STARTED);
 

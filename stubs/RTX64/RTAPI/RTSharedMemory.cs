@@ -1,5 +1,5 @@
 // Stands in for the real-time subsystem's named RT shared memory (RtCreateSharedMemory/RtOpenSharedMemory), shared
-// between processes: Mono has no named memory across processes, so each one is a memory-mapped file in the
+// between processes: each one is a memory-mapped file in the
 // stand-in's state folder (rtobjects/<name>.shm), mapped by every process that opens it. Like the real object
 // it is a stream over the memory; it lasts while its file does.
 using System;
@@ -24,6 +24,7 @@ namespace RennoLix.RTX64.RTAPI.IO
             long capacity = File.Exists(path) ? Math.Max(size, new FileInfo(path).Length) : size;
             if (capacity <= 0)
                 throw new FileNotFoundException("The RT shared memory does not exist.", path);
+            StandIn.HoldObjects();
             _map = MemoryMappedFile.CreateFromFile(path, FileMode.OpenOrCreate, null, capacity);
             _view = _map.CreateViewStream(0, capacity);
         }

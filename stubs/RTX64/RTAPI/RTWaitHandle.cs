@@ -1,6 +1,6 @@
 // Stands in for the real-time subsystem's named RT objects: its mutexes and events (RtCreateMutex/RtOpenMutex,
-// RtCreateEvent/RtOpenEvent and the waits on them), shared between processes. Mono has no named kernel objects
-// across processes, so each object is a small file in the stand-in's state folder (rtobjects/<name>.mutex or
+// RtCreateEvent/RtOpenEvent and the waits on them), shared between processes. Each object
+// is a small file in the stand-in's state folder (rtobjects/<name>.mutex or
 // .event): a mutex is owned by the process that holds a record lock on the file's first byte (the system frees
 // it when that process ends, as an abandoned mutex), an event's state is the file's first byte, mapped into every
 // process that opens it. Waits poll.
@@ -56,6 +56,7 @@ namespace RennoLix.RTX64.RTAPI.Threading
         internal static RTObjectFile Open(string name, string kind)
         {
             string path = PathOf(name, kind);
+            StandIn.HoldObjects();
             lock (Opened)
             {
                 if (!Opened.TryGetValue(path, out RTObjectFile file))

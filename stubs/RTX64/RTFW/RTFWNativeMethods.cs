@@ -296,10 +296,14 @@ namespace RennoLix.RTX64.RTFW
             return Rtapi.RtIsDebuggerPresent(processId, out debuggerPresent);
         }
 
-        /// <summary>Proxy processes are Windows processes linked to RTSS; the stand-in has none.</summary>
+        /// <summary>The proxy processes: the other Windows processes that hold the subsystem's objects, as their ids.</summary>
         internal static bool TrampRtEnumProxyProcesses(IntPtr buffer, int size, out int bytesReturned)
         {
-            bytesReturned = 0;
+            int[] proxies = StandIn.Proxies();
+            bytesReturned = proxies.Length * sizeof(int);
+            if (size < bytesReturned)
+                return StandIn.Fail(ERROR_INSUFFICIENT_BUFFER);
+            Marshal.Copy(proxies, 0, buffer, proxies.Length);
             return true;
         }
 

@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.ChartControls
+namespace RennoLix.KINGSTAR.ChartControls
 {
     public class AppConfigForCam
     {

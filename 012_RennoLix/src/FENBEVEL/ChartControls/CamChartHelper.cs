@@ -1,6 +1,6 @@
 using SciChart.Charting.Model.DataSeries;
 
-namespace RennoLix.FENBEVEL.ChartControls
+namespace RennoLix.KINGSTAR.ChartControls
 {
     public static class CamChartHelper
     {
@@ -8,7 +8,7 @@ namespace RennoLix.FENBEVEL.ChartControls
         /// 가끔 찌그러져 보이는 경우가 있는데 이를 방지. 
         /// 첫 Point를 한 번 더 넣었다가 다시 빼면 강제로 Update 된다.
         /// </summary>
-        public static void ForceUpdateSeriesOnChart(IDataSeries series)
+        public static void ForceUpdateSeriesOnChart(this IDataSeries series)
         {
             var lineSeries = series as XyDataSeries<double, double>;
             var point = new

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace RennoLix.FENBEVEL.CurveEquation
+namespace RennoLix.KINGSTAR.CurveEquation
 {
     public static class Poly5EquationCalculator
     {

@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.VersionInternal
+namespace RennoLix.KINGSTAR.VersionInternal
 {
     /// <summary>
     /// This is a generated file.  Do not edit.

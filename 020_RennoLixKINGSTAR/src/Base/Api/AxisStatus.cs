@@ -1,4 +1,3 @@
-// Moved from 013's src/API/AxisStatus.cs into the Base library, where callers name it.
 using System;
 
 namespace RennoLix.KINGSTAR.Base.Api

@@ -1,4 +1,3 @@
-// Moved from 013's src/API/IApi.cs into the Base library, where callers name it.
 namespace RennoLix.KINGSTAR.Base.Api
 {
     using System;

@@ -1,4 +1,3 @@
-// Moved from 013's src/API/MailboxCallback.cs into the Base library, where callers name it.
 namespace RennoLix.KINGSTAR.Base.Api
 {
     /// <summary>

@@ -1,4 +1,3 @@
-// Moved from 013's src/API/MemoryOffset.cs into the Base library, where callers name it.
 namespace RennoLix.KINGSTAR.Base.Api {
    #region Helper classes
 

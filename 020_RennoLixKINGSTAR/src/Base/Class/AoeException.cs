@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/AoeException.cs into the Base library, where callers name it.
 using System;
 using System.Runtime.Serialization;
 

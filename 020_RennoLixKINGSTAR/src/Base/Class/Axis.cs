@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/Axis.cs into the Base library, where BaseSubsystem creates the axes.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -212,7 +212,7 @@ namespace RennoLix.KINGSTAR.Base.Class
         }
 
         /// <summary>
-        /// Every update interval: refresh the commands in progress, the state and the slaves, and
+        /// Every update interval: refresh the state, the slaves and the commands in progress, and
         /// read the mailbox, until cancelTickAction is cancelled. The first tick runs before the
         /// constructor returns, so Started, Slaves, Axes and GalvoDor already show a bus that is up.
         /// </summary>
@@ -244,13 +244,11 @@ namespace RennoLix.KINGSTAR.Base.Class
         {
             lock (tickLock)
             {
-                foreach (KsCommand command in commands.ToArray())
-                {
-                    bool remove = false;
-                    command.Refresh(ref remove);
-                    if (remove)
-                        commands.Remove(command);
-                }
+                // The commands' statuses are read before the state and published after it, so that a command
+                // seen done finds the state it brought about.
+                KsCommand[] polled = commands.ToArray();
+                foreach (KsCommand command in polled)
+                    command._status = aPI.GetCommandStatus(command._status);
                 SubsystemStatus status = new SubsystemStatus();
                 if (aPI.GetStatus(status, new SubsystemDiagnostics()) == KsError.errNoError)
                 {
@@ -278,6 +276,13 @@ namespace RennoLix.KINGSTAR.Base.Class
                         ((Axis)axes[i]).UpdateStatus(axesStatus.Value[i]);
                     if (wasStarted != Started)
                         OnPropertyChanged(nameof(Started));
+                }
+                foreach (KsCommand command in polled)
+                {
+                    bool remove = false;
+                    command.UpdateProperties(ref remove);
+                    if (remove)
+                        commands.Remove(command);
                 }
             }
             CheckMailbox();

@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/CamCommand.cs into the Base library, with the Axis that creates it.
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;

@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/ControlStatus.cs into the Base library, with the Axis that creates it.
 using System;
 using System.ComponentModel;
 using RennoLix.KINGSTAR.Base;

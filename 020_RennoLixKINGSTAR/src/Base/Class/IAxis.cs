@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/IAxis.cs into the Base library, where callers name it.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/IControlStatus.cs into the Base library, where callers name it.
 using System.ComponentModel;
 
 namespace RennoLix.KINGSTAR.Base.Class

@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/IGroup.cs into the Base library, where callers name it.
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using RennoLix.KINGSTAR.Base.Api;

@@ -8,7 +8,7 @@ using RennoLix.KINGSTAR.Base.Api;
 namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
-    /// A command the runtime runs asynchronously. While it is busy the subsystem's tick refreshes
+    /// A command the runtime runs asynchronously. While it is busy the subsystem's tick reads
     /// its status (with the raw reply bytes) from the runtime; each changed flag raises
     /// PropertyChanged, and the command leaves the subsystem's list once it is no longer busy.
     /// </summary>
@@ -45,13 +45,6 @@ namespace RennoLix.KINGSTAR.Base.Class
         protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
-
-        /// <summary>Asks the runtime for the command's current status (one tick of the subsystem).</summary>
-        internal void Refresh(ref bool remove)
-        {
-            _status = _subsystem.aPI.GetCommandStatus(_status);
-            UpdateProperties(ref remove);
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/LogChannel.cs into the Base library, where callers name it.
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/MoveVelocityCommand.cs into the Base library, with the Axis that creates it.
 using System.ComponentModel;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.Base;

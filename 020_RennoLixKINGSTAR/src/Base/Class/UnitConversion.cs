@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/UnitConversion.cs into Base.Class, where callers name it.
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

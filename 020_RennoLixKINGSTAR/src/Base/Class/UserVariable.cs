@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/UserVariable.cs into the Base library, where callers name it.
 using RennoLix.KINGSTAR.Base.Api;
 using System;
 

@@ -1,4 +1,3 @@
-// Moved from 013's src/Class/VirtualAxis.cs into the Base library, where callers name it.
 using RennoLix.KINGSTAR.Base.Api;
 
 namespace RennoLix.KINGSTAR.Base.Class

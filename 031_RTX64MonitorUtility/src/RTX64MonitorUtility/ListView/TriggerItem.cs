@@ -32,7 +32,7 @@ namespace RTX64MonitorUtility.ListView
 		/// </summary>
 		public ObservableCollection<TriggerItem> ParentListViewCollection { get; set; }
 
-		// Kept as int, so the class loads without PresentationCore (Mono, which runs the tests, has none).
+		// Kept as int, so the class loads where PresentationCore is missing.
 		private int showWarning = (int)Visibility.Hidden;
 
 		/// <summary>

@@ -1,19 +1,19 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Media;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using SciChart.Charting.Model.ChartSeries;
 using SciChart.Charting.Model.DataSeries;
 using SciChart.Charting.Visuals.PointMarkers;
 using SciChart.Core.Framework;
 
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     /// <summary>
     /// View model for the cam chart: it owns every renderable series shown, the period-copy lines
     /// and curves, and the visible ranges reported by the chart.
     /// </summary>
-    public class ChartControlVM : PropertyChangedBase, IChartControlVM
+    public class ChartControlVM : PropertyChangedBase, IChartControlVM, IXVisibleRangeChangeNotifier, ICurvePointsOwner, IPrePostProfileLinesOwner
     {
         public static readonly string DATA_POINT_SERIES = "DATA_POINT_SERIES";
         public static readonly string PREVIOUS_DATA_POINT_SERIES = "PREVIOUS_DATA_POINT_SERIES";
@@ -22,8 +22,8 @@ namespace RennoLix.FENBEVEL.ChartControls.CamChart
         public static readonly string PREVIOUS_POLY5_CURVE_SERIES = "PREVIOUS_POLY5_CURVE_SERIES";
         public static readonly string NEXT_POLY5_CURVE_SERIES = "NEXT_POLY5_CURVE_SERIES";
 
-        public static readonly Color POINT_COLOR = AppConstants.FENBEVEL_BLUE;
-        public static readonly Color SELECTED_POINT_COLOR = AppConstants.FENBEVEL_BLUE;
+        public static readonly Color POINT_COLOR = AppConstants.KINGSTAR_BLUE;
+        public static readonly Color SELECTED_POINT_COLOR = AppConstants.KINGSTAR_BLUE;
         public static readonly Color DATA_LINE_COLOR = Colors.Gray;
         public static readonly Color PRE_NEXT_PERIOD_LINE_COLOR = Colors.LightBlue;
 
@@ -381,5 +381,10 @@ namespace RennoLix.FENBEVEL.ChartControls.CamChart
                 RaisePropertyChanged(nameof(MaxVisibleY));
             }
         }
+
+        /// <summary>
+        /// True once the chart has reported a visible range of some width and height.
+        /// </summary>
+        public bool HasRangeData => MaxVisibleX > MinVisibleX && MaxVisibleY > MinVisibleY;
     }
 }

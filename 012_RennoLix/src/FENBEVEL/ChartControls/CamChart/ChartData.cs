@@ -1,7 +1,7 @@
 using SciChart.Charting.Model.ChartSeries;
 using SciChart.Charting.Model.DataSeries;
 
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     /// <summary>
     /// Default chart data: one sorted XY series named DATA_POINT_SERIES and a line view model bound

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using log4net;
 using SciChart.Charting.Model.ChartSeries;
 using SciChart.Charting.Model.DataSeries;
 
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     /// <summary>
     /// Keeps the table points and the chart data series in step: index i in TablePoints always
@@ -224,6 +224,25 @@ namespace RennoLix.FENBEVEL.ChartControls.CamChart
             CamChartHelper.ForceUpdateSeriesOnChart(_dataSeries);
             RaisePointEdited(pointIndex);
             RaisePointsChanged();
+        }
+
+        /// <summary>
+        /// Moves the point at index to the given chart coordinates; a null coordinate stays as it
+        /// is. The chart series and later relative points follow as after a typed edit.
+        /// </summary>
+        public void EditPoint(int index, double? newX, double? newY)
+        {
+            if (newX.HasValue)
+            {
+                TablePoints[index].SetX(newX.Value);
+            }
+
+            if (newY.HasValue)
+            {
+                TablePoints[index].SetY(newY.Value);
+            }
+
+            HandleMasterSlaveValueChange(index);
         }
 
         public IPointEditingLimitationInfo PointEditingLimitationInfo { get; }

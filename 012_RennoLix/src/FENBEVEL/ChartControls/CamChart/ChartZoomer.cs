@@ -1,6 +1,6 @@
 using SciChart.Charting.Visuals;
 
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     /// <summary>
     /// Lets the view model request zoom-to-fit without referencing the SciChart surface directly.

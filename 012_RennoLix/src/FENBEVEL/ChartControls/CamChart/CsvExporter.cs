@@ -4,10 +4,10 @@ using System.Threading.Tasks;
 using log4net;
 using System.Reflection;
 using System.Collections.Generic;
-using RennoLix.FENBEVEL.ChartControls;
+using RennoLix.KINGSTAR.ChartControls;
 using KsLanguage;
 
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     public class CsvExporter : ICsvExporter
     {

@@ -1,14 +1,14 @@
 using System;
 using System.Reflection;
 using GalaSoft.MvvmLight.Command;
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.ChartControls;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.ChartControls;
 using KsLanguage;
 using log4net;
 using Microsoft.Win32;
 using System.IO;
 
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     public class ExportTableDataVM : IExportTableDataVM
     {

@@ -1,9 +1,9 @@
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
-    using RennoLix.FENBEVEL.CurveEquation;
+    using RennoLix.KINGSTAR.CurveEquation;
 
     /// <summary>
     /// Single point of access to the table: editing, inserting, resetting, and the change events

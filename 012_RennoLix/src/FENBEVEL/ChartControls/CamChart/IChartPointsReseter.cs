@@ -1,6 +1,6 @@
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
-    using RennoLix.FENBEVEL.CurveEquation;
+    using RennoLix.KINGSTAR.CurveEquation;
 
     public interface IChartPointsReseter
     {

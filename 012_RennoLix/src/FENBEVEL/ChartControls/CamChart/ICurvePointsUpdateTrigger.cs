@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     public interface ICurvePointsUpdateTrigger
     {

@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     /// <summary>
     /// Gathers the view models and data owners that the position editor binds to.

@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     using SciChart.Core.Framework;
 

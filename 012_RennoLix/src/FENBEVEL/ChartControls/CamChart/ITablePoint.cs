@@ -1,7 +1,7 @@
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     using System.ComponentModel;
-    using RennoLix.FENBEVEL.CurveEquation;
+    using RennoLix.KINGSTAR.CurveEquation;
 
     public interface ITablePoint : IPointXYInfo, INotifyPropertyChanged
     {

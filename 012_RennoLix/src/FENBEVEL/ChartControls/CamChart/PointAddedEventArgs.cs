@@ -1,6 +1,6 @@
 using System;
 
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     /// <summary>
     /// Carries the index at which a point was inserted.

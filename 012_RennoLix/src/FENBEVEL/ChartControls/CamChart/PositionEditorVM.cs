@@ -1,6 +1,6 @@
 using SciChart.Charting.Model.DataSeries;
 
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     /// <summary>
     /// A plain holder of the services the PositionEditor view binds to. The view reads

@@ -1,7 +1,7 @@
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     using System;
-    using RennoLix.FENBEVEL.AppCore;
+    using RennoLix.KINGSTAR.AppCore;
     using SciChart.Charting.Model.DataSeries;
 
     /// <summary>

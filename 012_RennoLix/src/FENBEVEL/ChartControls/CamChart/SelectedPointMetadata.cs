@@ -1,7 +1,7 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using SciChart.Charting.Model.DataSeries;
 
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     /// <summary>
     /// Per-point chart metadata that carries the selection flag, notifying only when the value

@@ -1,11 +1,11 @@
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
     using System;
     using System.Collections;
     using System.ComponentModel;
     using System.Runtime.CompilerServices;
-    using RennoLix.FENBEVEL.AppCore;
-    using RennoLix.FENBEVEL.CurveEquation;
+    using RennoLix.KINGSTAR.AppCore;
+    using RennoLix.KINGSTAR.CurveEquation;
     using MvvmValidation;
 
     /// <summary>
@@ -27,6 +27,8 @@ namespace RennoLix.FENBEVEL.ChartControls.CamChart
         private int _index;
         private double _x;
         private double _y;
+        private double _masterValue;
+        private double _slaveValue;
         private string _masterInput;
         private string _slaveInput;
         private bool _isSelected;
@@ -47,8 +49,8 @@ namespace RennoLix.FENBEVEL.ChartControls.CamChart
             _camTablePositionMode = camTablePositionMode;
             _masterSlaveValueChangeHandler = masterSlaveValueChangeHandler;
             _chartPoints = chartPoints;
-            // Only the entered values are set here; X and Y stay 0 until they are set or
-            // recomputed relatively.
+            // In absolute mode X and Y follow the entered values; in relative mode they stay 0
+            // until they are recomputed from the previous point.
             MasterValue = masterValue;
             SlaveValue = slaveValue;
         }
@@ -112,9 +114,39 @@ namespace RennoLix.FENBEVEL.ChartControls.CamChart
             Y = getRelativeY();
         }
 
-        public double MasterValue { get; private set; }
+        /// <summary>
+        /// In master-absolute mode X is the master value itself.
+        /// </summary>
+        public double MasterValue
+        {
+            get => _masterValue;
+            private set
+            {
+                _masterValue = value;
+                if (_camTablePositionMode.IsMasterAbsolute)
+                {
+                    X = value;
+                }
+                RaisePropertyChanged(nameof(MasterValue));
+            }
+        }
 
-        public double SlaveValue { get; private set; }
+        /// <summary>
+        /// In slave-absolute mode Y is the slave value itself.
+        /// </summary>
+        public double SlaveValue
+        {
+            get => _slaveValue;
+            private set
+            {
+                _slaveValue = value;
+                if (_camTablePositionMode.IsSlaveAbsolute)
+                {
+                    Y = value;
+                }
+                RaisePropertyChanged(nameof(SlaveValue));
+            }
+        }
 
         /// <summary>
         /// MasterInput is the master value entered by user. It depends on PositionMode.IsMasterAbsolute
@@ -137,7 +169,7 @@ namespace RennoLix.FENBEVEL.ChartControls.CamChart
                 var result = MasterInputVal.AssertBetween_andNotNull(
                     _limitInfo.MasterValueEditMin != double.MinValue ? _limitInfo.MasterValueEditMin : (double?)null,
                     _limitInfo.MasterValueEditMax != double.MaxValue ? _limitInfo.MasterValueEditMax : (double?)null,
-                    _limitInfo.IsMasterValueEditMinAllowed ? IncludeLimit.On : IncludeLimit.Off);
+                    _limitInfo.IsMasterValueEditMinAllowed ? IncludeLimit.Min : IncludeLimit.None);
                 
                 _masterInputError = result.FirstErrorOrNull();
 

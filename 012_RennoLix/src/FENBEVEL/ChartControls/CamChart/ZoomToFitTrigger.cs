@@ -1,6 +1,6 @@
-namespace RennoLix.FENBEVEL.ChartControls.CamChart
+namespace RennoLix.KINGSTAR.ChartControls.CamChart
 {
-    using RennoLix.FENBEVEL.AppCore;
+    using RennoLix.KINGSTAR.AppCore;
 
     public class ZoomToFitTrigger : IZoomToFitTrigger
     {

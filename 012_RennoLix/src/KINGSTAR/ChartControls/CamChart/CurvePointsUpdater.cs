@@ -134,7 +134,7 @@ namespace RennoLix.KINGSTAR.ChartControls.CamChart
         private void updatePointsToSeries()
         {
             // Suspend update temporary
-            using (_curvePointsOwner.Suspendable.SuspendUpdates())
+            using (_curvePointsOwner.Suspendable?.SuspendUpdates())
             {
                 clearCurvePoints();
 

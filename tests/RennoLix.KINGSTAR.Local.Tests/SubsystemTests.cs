@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.Local.Class;
+using RennoLix.RTX64.RTAPI.Diagnostics;
+using Xunit;
+
+namespace RennoLix.KINGSTAR.Local.Tests
+{
+    /// <summary>
+    /// The local object model (Class.Subsystem on the Base library's BaseSubsystem) against the EtherCAT runtime's
+    /// stand-in, started by Create through the real-time subsystem's stand-in; a state folder and bus per test.
+    /// </summary>
+    [Collection("RTX64 stand-in")]
+    public class SubsystemTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "kssub-tests-" + Guid.NewGuid().ToString("N"));
+        private Subsystem _subsystem;
+
+        public SubsystemTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
+            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
+            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
+            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
+            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
+            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
+            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[]
+            {
+                "io EL1008 vendor=0x2 in=1",
+                "io EL2008 vendor=0x2 out=1",
+                "axis DriveA vendor=0x539 product=0x1",
+                "axis DriveB vendor=0x539 product=0x2",
+            });
+        }
+
+        public void Dispose()
+        {
+            _subsystem?.Dispose();
+            foreach (RTProcess process in RTProcess.EnumerateProcesses())
+                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
+            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
+            Environment.SetEnvironmentVariable("KINGSTARDir", null);
+            Directory.Delete(_dir, true);
+        }
+
+        [Fact]
+        public async Task ProjectFileConfiguresTheAxesAndIoModulesThatTheStartFinds()
+        {
+            string project = Path.Combine(_dir, "Project.xml");
+            File.WriteAllText(project, @"<?xml version=""1.0"" encoding=""utf-8""?>
+<SubsystemData>
+  <Version>4.5.5.5326</Version>
+  <Cycle>0.001</Cycle>
+  <RequestedAxisCount>2</RequestedAxisCount>
+  <RequestedIoCount>1</RequestedIoCount>
+  <Axes>
+    <AxisData Index=""0"" VendorId=""1337"" ProductCode=""2""><Resolution>4096</Resolution></AxisData>
+    <AxisData Index=""1"" VendorId=""99"" />
+  </Axes>
+  <GalvoDor>
+    <IoModuleData Index=""0""><InputLength>0</InputLength><OutputLength>1</OutputLength></IoModuleData>
+  </GalvoDor>
+</SubsystemData>");
+            _subsystem = new Subsystem(project, 0, 0, 10);
+
+            await _subsystem.Start().WaitAsync(5000, false);
+
+            Assert.Equal(EthercatState.ecatOP, _subsystem.State);
+            Assert.Equal(2, _subsystem.Axes.Count);
+            Assert.Equal(new object[] { "DriveB", 4096u, false }, new object[] { _subsystem.Axes[0].Name, _subsystem.Axes[0].Resolution, _subsystem.Axes[0].Simulation });
+            Assert.True(_subsystem.Axes[1].Simulation);
+            Assert.Equal("EL2008", Assert.Single(_subsystem.GalvoDor).Name);
+        }
+
+        [Fact]
+        public async Task VelocityMoveRunsUntilTheAxisIsHalted()
+        {
+            _subsystem = new Subsystem(0, 0, 10);
+            await _subsystem.Start().WaitAsync(5000, false);
+            IAxis axis = _subsystem.Axes[0];
+            await axis.Power(true, true, true).WaitAsync(5000, false);
+
+            IMoveVelocityCommand move = axis.MoveVelocity(100, 1000, 1000, 0, McDirection.mcNegativeDirection, McBufferMode.mcAborting);
+            await move.WaitAsync(5000, false);
+            for (int i = 0; i < 250 && axis.ControlStatus.ActualPosition > -15; i++)
+                await Task.Delay(20);
+
+            Assert.True(move.InVelocity && move.Busy);
+            Assert.Equal(AxisState.axisContinuousMotion, axis.State);
+            Assert.Equal(-100, axis.ControlStatus.ActualVelocity, 6);
+            Assert.True(axis.ControlStatus.ActualPosition <= -15);
+            await axis.Halt(1000, 0, McBufferMode.mcAborting).WaitAsync(5000, false);
+            Assert.True(move.CommandAborted);
+            double halted = axis.ControlStatus.ActualPosition;
+            await Task.Delay(50);
+            Assert.Equal(halted, axis.ControlStatus.ActualPosition);
+        }
+
+        [Fact]
+        public async Task LogOfAMoveHoldsThePositionsTheAxisPassed()
+        {
+            _subsystem = new Subsystem(0, 0, 10);
+            await _subsystem.Start().WaitAsync(5000, false);
+            IAxis axis = _subsystem.Axes[0];
+            await axis.Power(true, true, true).WaitAsync(5000, false);
+            var position = new KsLogChannel { Source = KsLogSource.logAxis, Index = 0, Variable = KsLogVariable.logActualPosition, DataType = KsLogDataType.logDouble };
+
+            ILogCommand log = _subsystem.Log(new[] { position }, 0, 0, KsLogTriggerType.logImmediately, 0.3);
+            axis.MoveAbsolute(100, 2000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting);
+            await log.WaitAsync(5000, false);
+
+            double[] points = log.Channels[0].PointsData.Select(p => BitConverter.ToDouble(p, 0)).ToArray();
+            Assert.Equal(300, points.Length);
+            Assert.Equal(100, points.Last());
+            Assert.True(points.Zip(points.Skip(1), (a, b) => a <= b).All(up => up));
+            Assert.InRange(points.Count(p => p > 0 && p < 100), 40, 60);
+        }
+    }
+}

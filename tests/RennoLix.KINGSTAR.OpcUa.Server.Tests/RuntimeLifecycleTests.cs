@@ -1,0 +1,53 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using Opc.Ua.Client;
+using RennoLix.KINGSTAR.Base;
+using Xunit;
+
+namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
+{
+    [Collection("OPC UA server")]
+    public class RuntimeLifecycleTests
+    {
+        private readonly ServerFixture _server;
+
+        public RuntimeLifecycleTests(ServerFixture server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public void TheServerFollowsTheSubsystemAndTheRuntimeThroughTheirEvents()
+        {
+            var rtx = new RennoLix.RTX64.Control.Subsystem();
+            using (Session full = _server.Connect("full", "fullpw"))
+            using (Session api = _server.Connect("api", "apipw"))
+            {
+                rtx.StopForce();
+                bool rtxStarted = true;
+                for (int i = 0; i < 100 && rtxStarted; i++, Thread.Sleep(100))
+                    rtxStarted = (bool)ServerFixture.Call(full, "API/Management/Control", "GetStatus", "RtxStarted", 0)[0];
+                Assert.False(rtxStarted);
+
+                // Create answers once the server has seen the subsystem start; Destroy once it has seen the runtime end.
+                rtx.Start();
+                Assert.Equal((int)KsError.errNoError, ServerFixture.Call(api, "API/Fieldbus", "Create", 0, 1)[0]);
+                Assert.True((bool)ServerFixture.Call(full, "API/Management/Control", "GetStatus", "KingstarStarted", 0)[0]);
+                Assert.Equal((int)KsError.errNoError, ServerFixture.Call(api, "API/Fieldbus", "Destroy")[0]);
+                Assert.False((bool)ServerFixture.Call(full, "API/Management/Control", "GetStatus", "KingstarStarted", 0)[0]);
+            }
+        }
+
+        [Fact]
+        public void AClosingApiSessionLetsGoOfItsRuntimeLinkAtOnce()
+        {
+            Session api = _server.Connect("api", "apipw");
+            Assert.Equal((int)KsError.errNoError, ServerFixture.Call(api, "API/Fieldbus", "Create", 0, 1)[0]);
+
+            Stopwatch closing = Stopwatch.StartNew();
+            api.Close();
+            Assert.InRange(closing.Elapsed.TotalSeconds, 0, 10);
+        }
+    }
+}
