@@ -1,5 +1,5 @@
 using ESIParser43;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;

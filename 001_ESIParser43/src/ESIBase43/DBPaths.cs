@@ -1,3 +1,4 @@
+using ESIBase;
 using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.IO;
@@ -41,7 +42,7 @@ namespace ESIBase43
         /// </summary>
         public static string GetDBDirPath(DBType type, string esidbDir)
         {
-            string str = type == DBType.RennoLixDevices_Signed ? DBConstants.DB_DIR_IZ_DEVICES : DBConstants.DB_DIR_USER_DEVICES;
+            string str = type == DBType.IZDevices ? DBConstants.DB_DIR_IZ_DEVICES : DBConstants.DB_DIR_USER_DEVICES;
             return esidbDir + "\\" + str + "\\";
         }
 

@@ -1,5 +1,6 @@
 using System.IO;
-using ESIParser43;
+using ESIParser;
+using ESIBase;
 using Newtonsoft.Json;
 
 namespace ESIBase43
@@ -8,10 +9,10 @@ namespace ESIBase43
     {
         public static KSDataHeader ReadFullDB(string esidbFilePath)
         {
-            // AutoConfig.dat sits next to the esidb file. Every device is marked compressed until
-            // UncompressDevices fills it in from the esidb file.
+            // AutoConfig.dat sits next to the esidb file. Every device is marked as without aux data
+            // until RestoreDeviceAuxData fills it in from the aux files.
             KSDataHeader header = ReadDBWithoutAux(esidbFilePath);
-            Compressor.UncompressDevices(header.EtherCatInfoList, esidbFilePath);
+            AuxDataRemover.RestoreDeviceAuxData(header.EtherCatInfoList, esidbFilePath);
             return header;
         }
 
@@ -21,7 +22,7 @@ namespace ESIBase43
             foreach (EtherCATInfo etherCatInfo in header.EtherCatInfoList)
             {
                 foreach (DeviceType device in etherCatInfo.Devices)
-                    device.IsCompressed = true;
+                    device.IsAuxDataRemoved = true;
             }
             return header;
         }

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using ESIParser43;
+using ESIParser;
+using ESIBase;
 using RennoLix.KINGSTAR.AppCore;
 using Newtonsoft.Json;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIBase43
 {
@@ -89,7 +91,7 @@ namespace ESIBase43
 
             resultInfos.
                 SelectMany(info => info.Devices).
-                ForEach(dev => Compressor.CompressDevice(dev));
+                ForEach(dev => AuxDataRemover.RemoveAuxData(dev));
 
         }
     }

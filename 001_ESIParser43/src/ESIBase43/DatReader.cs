@@ -1,10 +1,11 @@
-using ESIParser43;
+using ESIParser;
+using ESIBase;
 
 namespace ESIBase43
 {
     public static class DatReader
     {
-        public static object ToClass(byte[] bytes)
+        public static object ToClass(this byte[] bytes)
         {
             // The result is returned untyped; callers cast it to the header type.
             return ESIDataReader.BytesToClass(bytes, ESIDataDefinitions.DataType.dataKSHeader, ESIDataReader.ReadKSDataHeader);

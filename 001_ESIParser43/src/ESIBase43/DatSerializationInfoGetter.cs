@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Reflection;
 using System.Linq;
-using ESIParser43;
+using ESIParser;
+using ESIBase;
 
 namespace ESIBase43
 {

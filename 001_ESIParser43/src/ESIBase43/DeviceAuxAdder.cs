@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using ESIParser43;
+using ESIParser;
+using ESIBase;
 using RennoLix.KINGSTAR.AppCore;
 
 namespace ESIBase43

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using ESIParser43;
+using ESIParser;
+using ESIBase;
 using RennoLix.KINGSTAR.AppCore;
 
 namespace ESIBase43
@@ -39,7 +40,7 @@ namespace ESIBase43
         {
             foreach (EtherCATInfo info in ecatInfos)
             {
-                foreach (DeviceType dev in info.Devices.Where(b => b.IsCompressed == false))
+                foreach (var dev in info.Devices.Where(b => b.IsAuxDataRemoved == false))
                 {
                     if (dev.Type == null)
                     {

@@ -1,4 +1,4 @@
-using ESIParser43;
+using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
 using Newtonsoft.Json;
 using System;
@@ -7,8 +7,9 @@ using System.Collections.ObjectModel;
 using System.IO.Packaging;
 using System.Linq;
 using System.Runtime.InteropServices;
+using DeviceType = ESIParser.DeviceType;
 
-namespace ESIBase43
+namespace ESIBase
 {
     /// <summary>
     /// Defines standard data types for data file reader and writer.
@@ -281,6 +282,12 @@ namespace ESIBase43
             dataKSModuleInfo,
             dataKSPdo,
             dataKSPdoArray,
+            dataKSMdpSettings,
+            dataModuleSettingsOverride,
+            dataModuleSettingsOverrideArray,
+            dataFixedSlot,
+            dataFixedSlotArray,
+            dataKSHexList,
             /// <summary>
             /// This value jumps to 5000, which starts a separate range; the next two members are
             /// 5001 and 5002. Members added before this line keep counting up from the previous
@@ -418,11 +425,11 @@ namespace ESIBase43
                 { typeof(ModuleClass), DataType.dataModuleClass },
                 { typeof(ObservableCollection<ModuleClass>), DataType.dataModuleClassArray },
                 { typeof(ModuleIdent), DataType.dataModuleIdent },
-                { typeof(ObservableCollection<ModuleIdent>), DataType.dataModuleIdentArray },
+                { typeof(SmartCollection<ModuleIdent>), DataType.dataModuleIdentArray },
                 { typeof(ModuleMailboxCoE), DataType.dataModuleMailboxCoE },
                 { typeof(ObservableCollection<ModuleMailboxCoE>), DataType.dataModuleMailboxCoEArray },
                 { typeof(ModuleMailboxCoEInitCmd), DataType.dataModuleMailboxCoEInitCmd },
-                { typeof(ObservableCollection<ModuleMailboxCoEInitCmd>), DataType.dataModuleMailboxCoEInitCmdArray },
+                { typeof(SmartCollection<ModuleMailboxCoEInitCmd>), DataType.dataModuleMailboxCoEInitCmdArray },
                 { typeof(ModuleMailboxCoEInitCmdIndex), DataType.dataModuleMailboxCoEInitCmdIndex },
                 { typeof(ObservableCollection<ModuleMailboxCoEInitCmdIndex>), DataType.dataModuleMailboxCoEInitCmdIndexArray },
                 { typeof(Modules), DataType.dataModules },
@@ -532,6 +539,12 @@ namespace ESIBase43
                 { typeof(KSModuleInfo), DataType.dataKSModuleInfo },
                 { typeof(KSPdo), DataType.dataKSPdo },
                 { typeof(SmartCollection<KSPdo>), DataType.dataKSPdoArray },
+                { typeof(KSMdpSettings), DataType.dataKSMdpSettings },
+                { typeof(ModuleSettingsOverride), DataType.dataModuleSettingsOverride },
+                { typeof(SmartCollection<ModuleSettingsOverride>), DataType.dataModuleSettingsOverrideArray },
+                { typeof(FixedSlot), DataType.dataFixedSlot },
+                { typeof(SmartCollection<FixedSlot>), DataType.dataFixedSlotArray },
+                { typeof(KSHexList), DataType.dataKSHexList },
                 { typeof(AuxData), DataType.dbAuxInfo },
                 { typeof(DeviceAux), DataType.dbDeviceAux },
                 { typeof(ObservableCollection<DeviceAux>), DataType.dbDeviceAuxArray },

@@ -1,4 +1,5 @@
-using ESIParser43;
+using ESIParser;
+using ESIBase;
 using System.IO;
 
 namespace ESIBase43

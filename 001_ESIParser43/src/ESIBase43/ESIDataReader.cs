@@ -1,4 +1,5 @@
-using ESIParser43;
+using ESIParser;
+using ESIBase;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using static ESIBase43.ESIDataDefinitions;
+using static ESIBase.ESIDataDefinitions;
 
-namespace ESIBase43
+namespace ESIBase
 {
     /// <summary>
     /// Maps one decoded record of the binary device description format onto the object tree. Each
@@ -20,7 +20,7 @@ namespace ESIBase43
         /// indexed by level and holds the object that deeper records will treat as their parent.
         /// length is the record size including its header.
         /// </summary>
-        public static void Read(DataType classType, object baseObject, object curObject, object[] objectStack, BinaryReader reader, uint length, ushort level)
+        public static void Read(DataType classType, object baseObject, object curObject, object[] objectStack, BinaryReader reader, uint length, ushort level, uint dbVersion = 0)
         {
             // Any record type without a case falls through with nothing read and nothing attached,
             // so the caller has to position the stream past it.
@@ -35,14 +35,14 @@ namespace ESIBase43
                     // to whatever that slot already holds.
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ShiftTimeSync1Class obj = new ESIParser43.ShiftTimeSync1Class();
+                        ESIParser.ShiftTimeSync1Class obj = new ESIParser.ShiftTimeSync1Class();
                         obj.Factor = reader.ReadInt32();
                         obj.Input = reader.ReadBoolean();
                         obj.InputDelayTime = reader.ReadInt32();
                         obj.OutputDelayTime = reader.ReadInt32();
                         obj.ShiftTimeSync1 = reader.ReadInt32();
 
-                        ((ESIParser43.OpMode)baseObject).ShiftTimeSync1 = obj;
+                        ((ESIParser.OpMode)baseObject).ShiftTimeSync1 = obj;
                         // Storing the object at its own level makes it the parent for records one
                         // level deeper.
                         objectStack[(int)level] = obj;
@@ -56,8 +56,8 @@ namespace ESIBase43
                 // exception.
                 case DataType.dataOpModeSmArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.OpModeSm> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.OpModeSm>();
-                    ((ESIParser43.OpMode)curObject).Sm = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.OpModeSm> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.OpModeSm>();
+                    ((ESIParser.OpMode)curObject).Sm = obj;
                     break;
                 }
 
@@ -65,11 +65,11 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.OpModeSm obj = new ESIParser43.OpModeSm();
+                        ESIParser.OpModeSm obj = new ESIParser.OpModeSm();
                         obj.No = reader.ReadInt32();
                         obj.SyncType = reader.ReadInt32();
 
-                        ((ESIParser43.OpMode)baseObject).Sm.Add(obj);
+                        ((ESIParser.OpMode)baseObject).Sm.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -79,11 +79,11 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.OpModeSmCycleTime obj = new ESIParser43.OpModeSmCycleTime();
+                        ESIParser.OpModeSmCycleTime obj = new ESIParser.OpModeSmCycleTime();
                         obj.Factor = reader.ReadInt32();
                         obj.CycleTime = reader.ReadInt32();
 
-                        ((ESIParser43.OpModeSm)baseObject).CycleTime = obj;
+                        ((ESIParser.OpModeSm)baseObject).CycleTime = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -93,10 +93,10 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.OpModeSmPdo obj = new ESIParser43.OpModeSmPdo();
+                        ESIParser.OpModeSmPdo obj = new ESIParser.OpModeSmPdo();
                         obj.Pdo = reader.ReadUInt32();
 
-                        ((ESIParser43.OpModeSm)baseObject).Pdo = obj;
+                        ((ESIParser.OpModeSm)baseObject).Pdo = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -106,11 +106,11 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.OpModeSmShiftTime obj = new ESIParser43.OpModeSmShiftTime();
+                        ESIParser.OpModeSmShiftTime obj = new ESIParser.OpModeSmShiftTime();
                         obj.MinAfterSync = reader.ReadInt32();
                         obj.ShiftTime = reader.ReadInt32();
 
-                        ((ESIParser43.OpModeSm)baseObject).ShiftTime = obj;
+                        ((ESIParser.OpModeSm)baseObject).ShiftTime = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -120,7 +120,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.EepromType obj = new ESIParser43.EepromType();
+                        ESIParser.EepromType obj = new ESIParser.EepromType();
 
                         // Each byte block is a signed 32-bit count followed by that many bytes. A
                         // count of zero or less reads no bytes and yields an empty collection,
@@ -149,7 +149,7 @@ namespace ESIBase43
                         }
                         else obj.Data = new System.Collections.ObjectModel.ObservableCollection<byte>();
 
-                        ((ESIParser43.DeviceType)baseObject).Eeprom = obj;
+                        ((ESIParser.DeviceType)baseObject).Eeprom = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -157,8 +157,8 @@ namespace ESIBase43
 
                 case DataType.dataEepromTypeCategoryArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.EepromTypeCategory> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.EepromTypeCategory>();
-                    ((ESIParser43.EepromType)curObject).Category = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.EepromTypeCategory> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.EepromTypeCategory>();
+                    ((ESIParser.EepromType)curObject).Category = obj;
                     break;
                 }
 
@@ -166,7 +166,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.EepromTypeCategory obj = new ESIParser43.EepromTypeCategory();
+                        ESIParser.EepromTypeCategory obj = new ESIParser.EepromTypeCategory();
                         obj.CatNo = reader.ReadInt32();
                         int dataLength = reader.ReadInt32();
                         if (dataLength > 0)
@@ -182,7 +182,7 @@ namespace ESIBase43
                         obj.DataUDINT = reader.ReadInt32();
                         obj.DataUINT = reader.ReadInt32();
 
-                        ((ESIParser43.EepromType)baseObject).Category.Add(obj);
+                        ((ESIParser.EepromType)baseObject).Category.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -192,27 +192,27 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.VendorSpecificType obj = new ESIParser43.VendorSpecificType();
+                        ESIParser.VendorSpecificType obj = new ESIParser.VendorSpecificType();
 
                         obj.VendorSpecific = ESIDataReader.ReadLongString(reader);
 
                         // The same VendorSpecific record can hang under several parent types. A
                         // parent not in this list silently drops the object, although it is still
                         // pushed on objectStack.
-                        if (baseObject is ESIParser43.DeviceTypeESC)
-                            ((ESIParser43.DeviceTypeESC)baseObject).VendorSpecific = obj;
-                        else if (baseObject is ESIParser43.DeviceTypeMailbox)
-                            ((ESIParser43.DeviceTypeMailbox)baseObject).VendorSpecific = obj;
-                        else if (baseObject is ESIParser43.DeviceTypeProfileType)
-                            ((ESIParser43.DeviceTypeProfileType)baseObject).VendorSpecific = obj;
-                        else if (baseObject is ESIParser43.EepromType)
-                            ((ESIParser43.EepromType)baseObject).VendorSpecific = obj;
-                        else if (baseObject is ESIParser43.GroupType)
-                            ((ESIParser43.GroupType)baseObject).VendorSpecific = obj;
-                        else if (baseObject is ESIParser43.InfoType)
-                            ((ESIParser43.InfoType)baseObject).VendorSpecific = obj;
-                        else if (baseObject is ESIParser43.ProfileType)
-                            ((ESIParser43.ProfileType)baseObject).VendorSpecific = obj;
+                        if (baseObject is ESIParser.DeviceTypeESC)
+                            ((ESIParser.DeviceTypeESC)baseObject).VendorSpecific = obj;
+                        else if (baseObject is ESIParser.DeviceTypeMailbox)
+                            ((ESIParser.DeviceTypeMailbox)baseObject).VendorSpecific = obj;
+                        else if (baseObject is ESIParser.DeviceTypeProfileType)
+                            ((ESIParser.DeviceTypeProfileType)baseObject).VendorSpecific = obj;
+                        else if (baseObject is ESIParser.EepromType)
+                            ((ESIParser.EepromType)baseObject).VendorSpecific = obj;
+                        else if (baseObject is ESIParser.GroupType)
+                            ((ESIParser.GroupType)baseObject).VendorSpecific = obj;
+                        else if (baseObject is ESIParser.InfoType)
+                            ((ESIParser.InfoType)baseObject).VendorSpecific = obj;
+                        else if (baseObject is ESIParser.ProfileType)
+                            ((ESIParser.ProfileType)baseObject).VendorSpecific = obj;
 
                         objectStack[(int)level] = obj;
                     }
@@ -223,14 +223,14 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceTypeESC obj = new ESIParser43.DeviceTypeESC();
+                        ESIParser.DeviceTypeESC obj = new ESIParser.DeviceTypeESC();
 
                         obj.Reg0108 = reader.ReadUInt32();
                         obj.Reg0400 = reader.ReadUInt32();
                         obj.Reg0410 = reader.ReadUInt32();
                         obj.Reg0420 = reader.ReadUInt32();
 
-                        ((ESIParser43.DeviceType)baseObject).ESC = obj;
+                        ((ESIParser.DeviceType)baseObject).ESC = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -238,8 +238,8 @@ namespace ESIBase43
 
                 case DataType.dataDeviceTypeFmmuArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.DeviceTypeFmmu> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.DeviceTypeFmmu>();
-                    ((ESIParser43.DeviceType)curObject).Fmmu = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.DeviceTypeFmmu> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.DeviceTypeFmmu>();
+                    ((ESIParser.DeviceType)curObject).Fmmu = obj;
                     break;
                 }
 
@@ -247,14 +247,14 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceTypeFmmu obj = new ESIParser43.DeviceTypeFmmu();
+                        ESIParser.DeviceTypeFmmu obj = new ESIParser.DeviceTypeFmmu();
 
                         obj.OpOnly = reader.ReadBoolean();
                         obj.Sm = reader.ReadInt32();
                         obj.Su = reader.ReadInt32();
                         obj.Fmmu = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceType)baseObject).Fmmu.Add(obj);
+                        ((ESIParser.DeviceType)baseObject).Fmmu.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -264,14 +264,14 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceTypeHideType obj = new ESIParser43.DeviceTypeHideType();
+                        ESIParser.DeviceTypeHideType obj = new ESIParser.DeviceTypeHideType();
 
                         obj.ProductCode = reader.ReadUInt32();
                         obj.ProductRevision = ESIDataReader.ReadLongString(reader);
                         obj.RevisionNo = reader.ReadUInt32();
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceType)baseObject).HideType = obj;
+                        ((ESIParser.DeviceType)baseObject).HideType = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -281,13 +281,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.InfoType obj = new ESIParser43.InfoType();
+                        ESIParser.InfoType obj = new ESIParser.InfoType();
 
                         obj.IdentificationAdo = reader.ReadUInt32();
                         obj.IdentificationReg134 = reader.ReadBoolean();
                         obj.StationAliasSupported = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceType)baseObject).Info = obj;
+                        ((ESIParser.DeviceType)baseObject).Info = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -297,13 +297,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceFeature obj = new ESIParser43.DeviceFeature();
+                        ESIParser.DeviceFeature obj = new ESIParser.DeviceFeature();
 
                         obj.Description = ESIDataReader.ReadLongString(reader);
                         obj.Name = ESIDataReader.ReadLongString(reader);
                         obj.Value = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.InfoType)baseObject).DeviceFeature = obj;
+                        ((ESIParser.InfoType)baseObject).DeviceFeature = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -313,13 +313,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceFeatureRegister obj = new ESIParser43.DeviceFeatureRegister();
+                        ESIParser.DeviceFeatureRegister obj = new ESIParser.DeviceFeatureRegister();
 
                         obj.BitMask = reader.ReadUInt32();
                         obj.Length = reader.ReadInt32();
                         obj.StartAddress = reader.ReadInt32();
 
-                        ((ESIParser43.DeviceFeature)baseObject).Register = obj;
+                        ((ESIParser.DeviceFeature)baseObject).Register = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -329,11 +329,11 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.Electrical obj = new ESIParser43.Electrical();
+                        ESIParser.Electrical obj = new ESIParser.Electrical();
 
                         obj.EBusCurrent = reader.ReadInt32();
 
-                        ((ESIParser43.InfoType)baseObject).Electrical = obj;
+                        ((ESIParser.InfoType)baseObject).Electrical = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -343,13 +343,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.EtherCATController obj = new ESIParser43.EtherCATController();
+                        ESIParser.EtherCATController obj = new ESIParser.EtherCATController();
 
                         obj.DpramSize = reader.ReadInt32();
                         obj.FmmuCount = reader.ReadInt32();
                         obj.SmCount = reader.ReadInt32();
 
-                        ((ESIParser43.InfoType)baseObject).EtherCATController = obj;
+                        ((ESIParser.InfoType)baseObject).EtherCATController = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -357,8 +357,8 @@ namespace ESIBase43
 
                 case DataType.dataExecutionUnitArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.ExecutionUnit> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.ExecutionUnit>();
-                    ((ESIParser43.InfoType)curObject).ExecutionUnit = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.ExecutionUnit> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.ExecutionUnit>();
+                    ((ESIParser.InfoType)curObject).ExecutionUnit = obj;
                     break;
                 }
 
@@ -366,13 +366,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ExecutionUnit obj = new ESIParser43.ExecutionUnit();
+                        ESIParser.ExecutionUnit obj = new ESIParser.ExecutionUnit();
 
                         obj.RxDelay = reader.ReadInt32();
                         obj.TxDelay = reader.ReadInt32();
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.InfoType)baseObject).ExecutionUnit.Add(obj);
+                        ((ESIParser.InfoType)baseObject).ExecutionUnit.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -382,9 +382,9 @@ namespace ESIBase43
                 // own. It exists so its child records have a parent to attach to.
                 case DataType.dataInfoTypeMailbox:
                 {
-                    ESIParser43.InfoTypeMailbox obj = new ESIParser43.InfoTypeMailbox();
+                    ESIParser.InfoTypeMailbox obj = new ESIParser.InfoTypeMailbox();
 
-                    ((ESIParser43.InfoType)baseObject).Mailbox = obj;
+                    ((ESIParser.InfoType)baseObject).Mailbox = obj;
                     objectStack[(int)level] = obj;
                     break;
                 }
@@ -393,12 +393,12 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.InfoTypeMailboxTimeout obj = new ESIParser43.InfoTypeMailboxTimeout();
+                        ESIParser.InfoTypeMailboxTimeout obj = new ESIParser.InfoTypeMailboxTimeout();
 
                         obj.RequestTimeout = reader.ReadInt32();
                         obj.ResponseTimeout = reader.ReadInt32();
 
-                        ((ESIParser43.InfoTypeMailbox)baseObject).Timeout = obj;
+                        ((ESIParser.InfoTypeMailbox)baseObject).Timeout = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -406,8 +406,8 @@ namespace ESIBase43
 
                 case DataType.dataPortArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.Port> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.Port>();
-                    ((ESIParser43.InfoType)curObject).Port = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.Port> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.Port>();
+                    ((ESIParser.InfoType)curObject).Port = obj;
                     break;
                 }
 
@@ -415,7 +415,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.Port obj = new ESIParser43.Port();
+                        ESIParser.Port obj = new ESIParser.Port();
 
                         obj.Connector = ESIDataReader.ReadLongString(reader);
                         obj.Label = ESIDataReader.ReadLongString(reader);
@@ -424,7 +424,7 @@ namespace ESIBase43
                         obj.TxDelay = reader.ReadInt32();
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.InfoType)baseObject).Port.Add(obj);
+                        ((ESIParser.InfoType)baseObject).Port.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -434,9 +434,9 @@ namespace ESIBase43
                 // Behavior and Timeout records have a parent.
                 case DataType.dataInfoTypeStateMachine:
                 {
-                    ESIParser43.InfoTypeStateMachine obj = new ESIParser43.InfoTypeStateMachine();
+                    ESIParser.InfoTypeStateMachine obj = new ESIParser.InfoTypeStateMachine();
 
-                    ((ESIParser43.InfoType)baseObject).StateMachine = obj;
+                    ((ESIParser.InfoType)baseObject).StateMachine = obj;
                     objectStack[(int)level] = obj;
                     break;
                 }
@@ -445,14 +445,14 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.InfoTypeStateMachineBehavior obj = new ESIParser43.InfoTypeStateMachineBehavior();
+                        ESIParser.InfoTypeStateMachineBehavior obj = new ESIParser.InfoTypeStateMachineBehavior();
 
                         obj.StartToInit = reader.ReadBoolean();
                         obj.StartToPreop = reader.ReadBoolean();
                         obj.StartToSafeop = reader.ReadBoolean();
                         obj.StartToSafeopNoSync = reader.ReadBoolean();
 
-                        ((ESIParser43.InfoTypeStateMachine)baseObject).Behavior = obj;
+                        ((ESIParser.InfoTypeStateMachine)baseObject).Behavior = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -462,14 +462,14 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.StateMachineTimeout obj = new ESIParser43.StateMachineTimeout();
+                        ESIParser.StateMachineTimeout obj = new ESIParser.StateMachineTimeout();
 
                         obj.BackToInitTimeout = reader.ReadInt32();
                         obj.BackToSafeopTimeout = reader.ReadInt32();
                         obj.PreopTimeout = reader.ReadInt32();
                         obj.SafeopOpTimout = reader.ReadInt32();
 
-                        ((ESIParser43.InfoTypeStateMachine)baseObject).Timeout = obj;
+                        ((ESIParser.InfoTypeStateMachine)baseObject).Timeout = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -479,11 +479,11 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceTypeMailbox obj = new ESIParser43.DeviceTypeMailbox();
+                        ESIParser.DeviceTypeMailbox obj = new ESIParser.DeviceTypeMailbox();
 
                         obj.DataLinkLayer = reader.ReadBoolean();
 
-                        ((ESIParser43.DeviceType)baseObject).Mailbox = obj;
+                        ((ESIParser.DeviceType)baseObject).Mailbox = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -493,13 +493,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.AoE obj = new ESIParser43.AoE();
+                        ESIParser.AoE obj = new ESIParser.AoE();
 
                         obj.AdsRouter = reader.ReadBoolean();
                         obj.GenerateOwnNetId = reader.ReadBoolean();
                         obj.InitializeOwnNetId = reader.ReadBoolean();
 
-                        ((ESIParser43.DeviceTypeMailbox)baseObject).AoE = obj;
+                        ((ESIParser.DeviceTypeMailbox)baseObject).AoE = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -507,8 +507,8 @@ namespace ESIBase43
 
                 case DataType.dataAoEInitCmdArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.AoEInitCmd> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.AoEInitCmd>();
-                    ((ESIParser43.AoE)curObject).InitCmd = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.AoEInitCmd> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.AoEInitCmd>();
+                    ((ESIParser.AoE)curObject).InitCmd = obj;
                     break;
                 }
 
@@ -516,7 +516,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.AoEInitCmd obj = new ESIParser43.AoEInitCmd();
+                        ESIParser.AoEInitCmd obj = new ESIParser.AoEInitCmd();
 
                         obj.Comment = ESIDataReader.ReadLongString(reader);
                         int dataLength = reader.ReadInt32();
@@ -528,7 +528,7 @@ namespace ESIBase43
                         else obj.Data = new System.Collections.ObjectModel.ObservableCollection<byte>();
                         obj.Transition = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.AoE)baseObject).InitCmd.Add(obj);
+                        ((ESIParser.AoE)baseObject).InitCmd.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -538,7 +538,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.CoE obj = new ESIParser43.CoE();
+                        ESIParser.CoE obj = new ESIParser.CoE();
 
                         obj.CompleteAccess = reader.ReadBoolean();
                         obj.DiagHistory = reader.ReadBoolean();
@@ -550,7 +550,7 @@ namespace ESIBase43
                         obj.SdoInfo = reader.ReadBoolean();
                         obj.SegmentedSdo = reader.ReadBoolean();
 
-                        ((ESIParser43.DeviceTypeMailbox)baseObject).CoE = obj;
+                        ((ESIParser.DeviceTypeMailbox)baseObject).CoE = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -562,18 +562,18 @@ namespace ESIBase43
                 // order in which they arrive. A third occurrence is ignored. Any other curObject
                 // type throws on the cast.
                 case DataType.dataKSCoEInitCmdArray:
-                    if (curObject is ESIParser43.CoE)
-                        ((ESIParser43.CoE)curObject).InitCmd = new RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser43.KSCoEInitCommand>();
-                    else if (((ESIParser43.KSDeviceInfo)curObject).DefaultAndUserInitCmds == null)
-                        ((ESIParser43.KSDeviceInfo)curObject).DefaultAndUserInitCmds = new RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser43.KSCoEInitCommand>();
-                    else if (((ESIParser43.KSDeviceInfo)curObject).ProcessDataInitCmds == null)
-                        ((ESIParser43.KSDeviceInfo)curObject).ProcessDataInitCmds = new RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser43.KSCoEInitCommand>();
+                    if (curObject is ESIParser.CoE)
+                        ((ESIParser.CoE)curObject).InitCmd = new RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser.KSCoEInitCommand>();
+                    else if (((ESIParser.KSDeviceInfo)curObject).DefaultAndUserInitCmds == null)
+                        ((ESIParser.KSDeviceInfo)curObject).DefaultAndUserInitCmds = new RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser.KSCoEInitCommand>();
+                    else if (((ESIParser.KSDeviceInfo)curObject).ProcessDataInitCmds == null)
+                        ((ESIParser.KSDeviceInfo)curObject).ProcessDataInitCmds = new RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser.KSCoEInitCommand>();
                     break;
                 case DataType.dataKSCoEInitCmd:
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.KSCoEInitCommand obj = new ESIParser43.KSCoEInitCommand();
+                        ESIParser.KSCoEInitCommand obj = new ESIParser.KSCoEInitCommand();
 
                         obj.AccessMode = reader.ReadInt32();
                         obj.CompleteAccess = reader.ReadBoolean();
@@ -586,11 +586,11 @@ namespace ESIBase43
                         // This mirrors the array case above. While ProcessDataInitCmds is still
                         // null, commands go to DefaultAndUserInitCmds. Once the second array
                         // record has been seen, every later command goes to ProcessDataInitCmds.
-                        if (baseObject is ESIParser43.CoE)
-                            ((ESIParser43.CoE)baseObject).InitCmd.Add(obj);
-                        else if (((ESIParser43.KSDeviceInfo)baseObject).ProcessDataInitCmds == null)
-                            ((ESIParser43.KSDeviceInfo)baseObject).DefaultAndUserInitCmds.Add(obj);
-                        else ((ESIParser43.KSDeviceInfo)baseObject).ProcessDataInitCmds.Add(obj);
+                        if (baseObject is ESIParser.CoE)
+                            ((ESIParser.CoE)baseObject).InitCmd.Add(obj);
+                        else if (((ESIParser.KSDeviceInfo)baseObject).ProcessDataInitCmds == null)
+                            ((ESIParser.KSDeviceInfo)baseObject).DefaultAndUserInitCmds.Add(obj);
+                        else ((ESIParser.KSDeviceInfo)baseObject).ProcessDataInitCmds.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -600,7 +600,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.CoEInitCmdData obj = new ESIParser43.CoEInitCmdData();
+                        ESIParser.CoEInitCmdData obj = new ESIParser.CoEInitCmdData();
 
                         obj.AdaptAutomatically = reader.ReadBoolean();
                         int dataLength = reader.ReadInt32();
@@ -611,10 +611,10 @@ namespace ESIBase43
                         }
                         else obj.Data = new System.Collections.ObjectModel.ObservableCollection<byte>();
 
-                        if (baseObject is ESIParser43.KSCoEInitCommand)
-                            ((ESIParser43.KSCoEInitCommand)baseObject).Data = obj;
-                        else if (baseObject is ESIParser43.ModuleMailboxCoEInitCmd)
-                            ((ESIParser43.ModuleMailboxCoEInitCmd)baseObject).Data = obj;
+                        if (baseObject is ESIParser.KSCoEInitCommand)
+                            ((ESIParser.KSCoEInitCommand)baseObject).Data = obj;
+                        else if (baseObject is ESIParser.ModuleMailboxCoEInitCmd)
+                            ((ESIParser.ModuleMailboxCoEInitCmd)baseObject).Data = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -625,9 +625,9 @@ namespace ESIBase43
                 // cast or on a null list.
                 case DataType.dataCoEObjectArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.CoEObject> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.CoEObject>();
-                    if (curObject is ESIParser43.CoE)
-                        ((ESIParser43.CoE)curObject).Object = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.CoEObject> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.CoEObject>();
+                    if (curObject is ESIParser.CoE)
+                        ((ESIParser.CoE)curObject).Object = obj;
                     break;
                 }
 
@@ -635,7 +635,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.CoEObject obj = new ESIParser43.CoEObject();
+                        ESIParser.CoEObject obj = new ESIParser.CoEObject();
 
                         obj.Comment = ESIDataReader.ReadLongString(reader);
                         int dataLength = reader.ReadInt32();
@@ -648,7 +648,7 @@ namespace ESIBase43
                         obj.Index = reader.ReadInt32();
                         obj.SubIndex = reader.ReadInt32();
 
-                        ((ESIParser43.CoE)baseObject).Object.Add(obj);
+                        ((ESIParser.CoE)baseObject).Object.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -658,13 +658,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.EoE obj = new ESIParser43.EoE();
+                        ESIParser.EoE obj = new ESIParser.EoE();
 
                         obj.IP = reader.ReadBoolean();
                         obj.MAC = reader.ReadBoolean();
                         obj.TimeStamp = reader.ReadBoolean();
 
-                        ((ESIParser43.DeviceTypeMailbox)baseObject).EoE = obj;
+                        ((ESIParser.DeviceTypeMailbox)baseObject).EoE = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -672,8 +672,8 @@ namespace ESIBase43
 
                 case DataType.dataEoEInitCmdArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.EoEInitCmd> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.EoEInitCmd>();
-                    ((ESIParser43.EoE)curObject).InitCmd = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.EoEInitCmd> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.EoEInitCmd>();
+                    ((ESIParser.EoE)curObject).InitCmd = obj;
                     break;
                 }
 
@@ -681,7 +681,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.EoEInitCmd obj = new ESIParser43.EoEInitCmd();
+                        ESIParser.EoEInitCmd obj = new ESIParser.EoEInitCmd();
 
                         obj.Comment = ESIDataReader.ReadLongString(reader);
                         int dataLength = reader.ReadInt32();
@@ -694,7 +694,7 @@ namespace ESIBase43
                         obj.Transition = ESIDataReader.ReadLongString(reader);
                         obj.Type = reader.ReadInt32();
 
-                        ((ESIParser43.EoE)baseObject).InitCmd.Add(obj);
+                        ((ESIParser.EoE)baseObject).InitCmd.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -704,11 +704,11 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.FoE obj = new ESIParser43.FoE();
+                        ESIParser.FoE obj = new ESIParser.FoE();
 
                         obj.FoEData = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceTypeMailbox)baseObject).FoE = obj;
+                        ((ESIParser.DeviceTypeMailbox)baseObject).FoE = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -720,11 +720,11 @@ namespace ESIBase43
                 case DataType.dataStringArray:
                 {
                     System.Collections.ObjectModel.ObservableCollection<string> obj = new System.Collections.ObjectModel.ObservableCollection<string>();
-                    if (curObject is ESIParser43.SoE)
-                        ((ESIParser43.SoE)curObject).DiagFile = obj;
+                    if (curObject is ESIParser.SoE)
+                        ((ESIParser.SoE)curObject).DiagFile = obj;
                     else 
-                    if (curObject is ESIParser43.DeviceTypeProfileType)
-                        ((ESIParser43.DeviceTypeProfileType)curObject).DictionaryFile = obj;
+                    if (curObject is ESIParser.DeviceTypeProfileType)
+                        ((ESIParser.DeviceTypeProfileType)curObject).DictionaryFile = obj;
                     break;
                 }
 
@@ -732,12 +732,12 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.SoE obj = new ESIParser43.SoE();
+                        ESIParser.SoE obj = new ESIParser.SoE();
 
                         obj.ChannelCount = reader.ReadInt32();
                         obj.DriveFollowsBit3Support = reader.ReadBoolean();
 
-                        ((ESIParser43.DeviceTypeMailbox)baseObject).SoE = obj;
+                        ((ESIParser.DeviceTypeMailbox)baseObject).SoE = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -745,21 +745,21 @@ namespace ESIBase43
 
                 case DataType.dataEnumInfoTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.EnumInfoType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.EnumInfoType>();
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.EnumInfoType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.EnumInfoType>();
                     // A DiagnosticsType receives up to three enum lists in a fixed order:
                     // DiagReaction first, then DiagReset, then DiagType. Which list a record
                     // becomes depends only on how many came before it.
-                    if (curObject is ESIParser43.DiagnosticsType)
+                    if (curObject is ESIParser.DiagnosticsType)
                     {
-                        if (((ESIParser43.DiagnosticsType)curObject).DiagReaction == null)
-                        ((ESIParser43.DiagnosticsType)curObject).DiagReaction = obj;
-                        else if (((ESIParser43.DiagnosticsType)curObject).DiagReset == null)
-                            ((ESIParser43.DiagnosticsType)curObject).DiagReset = obj;
-                        else if (((ESIParser43.DiagnosticsType)curObject).DiagType == null)
-                            ((ESIParser43.DiagnosticsType)curObject).DiagType = obj;
+                        if (((ESIParser.DiagnosticsType)curObject).DiagReaction == null)
+                        ((ESIParser.DiagnosticsType)curObject).DiagReaction = obj;
+                        else if (((ESIParser.DiagnosticsType)curObject).DiagReset == null)
+                            ((ESIParser.DiagnosticsType)curObject).DiagReset = obj;
+                        else if (((ESIParser.DiagnosticsType)curObject).DiagType == null)
+                            ((ESIParser.DiagnosticsType)curObject).DiagType = obj;
                     }
-                    else if (curObject is ESIParser43.DataTypeType)
-                        ((ESIParser43.DataTypeType)curObject).EnumInfo = obj;
+                    else if (curObject is ESIParser.DataTypeType)
+                        ((ESIParser.DataTypeType)curObject).EnumInfo = obj;
                     break;
                 }
 
@@ -767,11 +767,11 @@ namespace ESIBase43
                 // stays on objectStack as the parent for DiagMessage and enum records.
                 case DataType.dataDiagnosticsType:
                 {
-                    ESIParser43.DiagnosticsType obj = new ESIParser43.DiagnosticsType();
-                    if (baseObject is ESIParser43.SoE)
-                        ((ESIParser43.SoE)baseObject).DiagMessages = obj;
-                    else if (baseObject is ESIParser43.DeviceTypeProfileType)
-                        ((ESIParser43.DeviceTypeProfileType)baseObject).DiagMessages = obj;
+                    ESIParser.DiagnosticsType obj = new ESIParser.DiagnosticsType();
+                    if (baseObject is ESIParser.SoE)
+                        ((ESIParser.SoE)baseObject).DiagMessages = obj;
+                    else if (baseObject is ESIParser.DeviceTypeProfileType)
+                        ((ESIParser.DeviceTypeProfileType)baseObject).DiagMessages = obj;
                     objectStack[(int)level] = obj;
                     break;
                 }
@@ -782,7 +782,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DiagMessage obj = new ESIParser43.DiagMessage();
+                        ESIParser.DiagMessage obj = new ESIParser.DiagMessage();
 
                         obj.Description = ESIDataReader.ReadLongString(reader);
                         obj.Hint = ESIDataReader.ReadLongString(reader);
@@ -790,7 +790,7 @@ namespace ESIBase43
                         obj.MessageText = ESIDataReader.ReadLongString(reader);
                         obj.TextId = reader.ReadUInt32();
 
-                        ((ESIParser43.DiagnosticsType)baseObject).DiagMessage = obj;
+                        ((ESIParser.DiagnosticsType)baseObject).DiagMessage = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -798,8 +798,8 @@ namespace ESIBase43
 
                 case DataType.dataCauseRemedyArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.CauseRemedy> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.CauseRemedy>();
-                    ((ESIParser43.DiagMessage)curObject).CauseRemedy = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.CauseRemedy> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.CauseRemedy>();
+                    ((ESIParser.DiagMessage)curObject).CauseRemedy = obj;
                     break;
                 }
 
@@ -807,13 +807,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.CauseRemedy obj = new ESIParser43.CauseRemedy();
+                        ESIParser.CauseRemedy obj = new ESIParser.CauseRemedy();
 
                         obj.Idx = ESIDataReader.ReadLongString(reader);
                         obj.Cause = ESIDataReader.ReadLongString(reader);
                         obj.Remedy = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DiagMessage)baseObject).CauseRemedy.Add(obj);
+                        ((ESIParser.DiagMessage)baseObject).CauseRemedy.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -823,14 +823,14 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DiagMessageFlags obj = new ESIParser43.DiagMessageFlags();
+                        ESIParser.DiagMessageFlags obj = new ESIParser.DiagMessageFlags();
 
                         obj.DiagClass = ESIDataReader.ReadLongString(reader);
                         obj.DiagReaction = reader.ReadInt32();
                         obj.DiagReset = reader.ReadInt32();
                         obj.DiagType = reader.ReadInt32();
 
-                        ((ESIParser43.DiagMessage)baseObject).Flags = obj;
+                        ((ESIParser.DiagMessage)baseObject).Flags = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -840,7 +840,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.EnumInfoType obj = new ESIParser43.EnumInfoType();
+                        ESIParser.EnumInfoType obj = new ESIParser.EnumInfoType();
 
                         obj.Comment = ESIDataReader.ReadLongString(reader);
                         obj.Enum = reader.ReadInt32();
@@ -849,10 +849,10 @@ namespace ESIBase43
                         // Enum entries under a DiagnosticsType always go into DiagReaction,
                         // whichever of the three lists was created last. This depends on
                         // DiagReaction having been set by the first array record.
-                        if (baseObject is ESIParser43.DiagnosticsType)
-                            ((ESIParser43.DiagnosticsType)baseObject).DiagReaction.Add(obj);
-                        else if (baseObject is ESIParser43.DataTypeType)
-                            ((ESIParser43.DataTypeType)baseObject).EnumInfo.Add(obj);
+                        if (baseObject is ESIParser.DiagnosticsType)
+                            ((ESIParser.DiagnosticsType)baseObject).DiagReaction.Add(obj);
+                        else if (baseObject is ESIParser.DataTypeType)
+                            ((ESIParser.DataTypeType)baseObject).EnumInfo.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -860,8 +860,8 @@ namespace ESIBase43
 
                 case DataType.dataSoEInitCmdArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.SoEInitCmd> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.SoEInitCmd>();
-                    ((ESIParser43.SoE)curObject).InitCmd = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.SoEInitCmd> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.SoEInitCmd>();
+                    ((ESIParser.SoE)curObject).InitCmd = obj;
                     break;
                 }
 
@@ -871,7 +871,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.SoEInitCmd obj = new ESIParser43.SoEInitCmd();
+                        ESIParser.SoEInitCmd obj = new ESIParser.SoEInitCmd();
 
                         obj.Comment = ESIDataReader.ReadLongString(reader);
                         int dataLength = reader.ReadInt32();
@@ -884,7 +884,7 @@ namespace ESIBase43
                         obj.IDN = reader.ReadInt32();
                         obj.Transition = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.SoE)baseObject).InitCmd.Add(obj);
+                        ((ESIParser.SoE)baseObject).InitCmd.Add(obj);
                     }
                     break;
                 }
@@ -893,11 +893,11 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.VoE obj = new ESIParser43.VoE();
+                        ESIParser.VoE obj = new ESIParser.VoE();
 
                         obj.VoEData = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceTypeMailbox)baseObject).VoE = obj;
+                        ((ESIParser.DeviceTypeMailbox)baseObject).VoE = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -908,9 +908,9 @@ namespace ESIBase43
                 // both must agree on the parent.
                 case DataType.dataDeviceTypeProfileTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.DeviceTypeProfileType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.DeviceTypeProfileType>();
-                    if (curObject is ESIParser43.DeviceType)
-                        ((ESIParser43.DeviceType)curObject).Profile = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.DeviceTypeProfileType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.DeviceTypeProfileType>();
+                    if (curObject is ESIParser.DeviceType)
+                        ((ESIParser.DeviceType)curObject).Profile = obj;
                     else if (curObject is DeviceAux)
                         ((DeviceAux)curObject).DeviceProfiles = obj;
                     break;
@@ -920,7 +920,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceTypeProfileType obj = new ESIParser43.DeviceTypeProfileType();
+                        ESIParser.DeviceTypeProfileType obj = new ESIParser.DeviceTypeProfileType();
 
                         obj.ProfileNo = reader.ReadInt32();
                         obj.Channel = reader.ReadInt32();
@@ -929,8 +929,8 @@ namespace ESIBase43
                         obj.ChannelCount = reader.ReadInt32();
                         obj.DiagFile = ESIDataReader.ReadLongString(reader);
 
-                        if (baseObject is ESIParser43.DeviceType)
-                            ((ESIParser43.DeviceType)baseObject).Profile.Add(obj);
+                        if (baseObject is ESIParser.DeviceType)
+                            ((ESIParser.DeviceType)baseObject).Profile.Add(obj);
                         else if (baseObject is DeviceAux)
                             ((DeviceAux)baseObject).DeviceProfiles.Add(obj);
                         objectStack[(int)level] = obj;
@@ -940,8 +940,8 @@ namespace ESIBase43
 
                 case DataType.dataChannelInfoArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.ChannelInfo> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.ChannelInfo>();
-                    ((ESIParser43.DeviceTypeProfileType)curObject).ChannelInfo = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.ChannelInfo> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.ChannelInfo>();
+                    ((ESIParser.DeviceTypeProfileType)curObject).ChannelInfo = obj;
                     break;
                 }
 
@@ -949,14 +949,14 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ChannelInfo obj = new ESIParser43.ChannelInfo();
+                        ESIParser.ChannelInfo obj = new ESIParser.ChannelInfo();
 
                         obj.OverwrittenByModule = reader.ReadBoolean();
                         obj.ProfileNo = reader.ReadInt32();
                         obj.AddInfo = reader.ReadInt32();
                         obj.DisplayName = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceTypeProfileType)baseObject).ChannelInfo.Add(obj);
+                        ((ESIParser.DeviceTypeProfileType)baseObject).ChannelInfo.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -966,29 +966,29 @@ namespace ESIBase43
                 // and UnitTypes records have a parent.
                 case DataType.dataDictionaryType:
                 {
-                    ESIParser43.DictionaryType obj = new ESIParser43.DictionaryType();
+                    ESIParser.DictionaryType obj = new ESIParser.DictionaryType();
 
-                    if (baseObject is ESIParser43.DeviceTypeProfileType)
-                        ((ESIParser43.DeviceTypeProfileType)baseObject).Dictionary = obj;
-                    else if (baseObject is ESIParser43.ProfileType)
-                        ((ESIParser43.ProfileType)baseObject).Dictionary = obj;
+                    if (baseObject is ESIParser.DeviceTypeProfileType)
+                        ((ESIParser.DeviceTypeProfileType)baseObject).Dictionary = obj;
+                    else if (baseObject is ESIParser.ProfileType)
+                        ((ESIParser.ProfileType)baseObject).Dictionary = obj;
                     objectStack[(int)level] = obj;
                     break;
                 }
 
                 case DataType.dataDictionaryTypeDataTypes:
                 {
-                    ESIParser43.DictionaryTypeDataTypes obj = new ESIParser43.DictionaryTypeDataTypes();
+                    ESIParser.DictionaryTypeDataTypes obj = new ESIParser.DictionaryTypeDataTypes();
 
-                    ((ESIParser43.DictionaryType)baseObject).DataTypes = obj;
+                    ((ESIParser.DictionaryType)baseObject).DataTypes = obj;
                     objectStack[(int)level] = obj;
                     break;
                 }
 
                 case DataType.dataDataTypeTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.DataTypeType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.DataTypeType>();
-                    ((ESIParser43.DictionaryTypeDataTypes)curObject).DataType = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.DataTypeType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.DataTypeType>();
+                    ((ESIParser.DictionaryTypeDataTypes)curObject).DataType = obj;
                     break;
                 }
 
@@ -996,15 +996,15 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DataTypeType obj = new ESIParser43.DataTypeType();
+                        ESIParser.DataTypeType obj = new ESIParser.DataTypeType();
 
-                        obj.BaseType = ESIDataReader.ReadLongString(reader);
-                        obj.BitSize = reader.ReadInt32();
-                        obj.Comment = ESIDataReader.ReadLongString(reader);
                         obj.Index = reader.ReadUInt32();
                         obj.Name = ESIDataReader.ReadLongString(reader);
+                        obj.BitSize = reader.ReadInt32();
+                        obj.Comment = ESIDataReader.ReadLongString(reader);
+                        obj.BaseType = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DictionaryTypeDataTypes)baseObject).DataType.Add(obj);
+                        ((ESIParser.DictionaryTypeDataTypes)baseObject).DataType.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1014,12 +1014,12 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ArrayInfoType obj = new ESIParser43.ArrayInfoType();
+                        ESIParser.ArrayInfoType obj = new ESIParser.ArrayInfoType();
 
                         obj.Elements = reader.ReadInt32();
                         obj.LBound = reader.ReadInt32();
 
-                        ((ESIParser43.DataTypeType)baseObject).ArrayInfo = obj;
+                        ((ESIParser.DataTypeType)baseObject).ArrayInfo = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1030,20 +1030,20 @@ namespace ESIBase43
                 // property instead.
                 case DataType.dataProperties:
                 {
-                    ESIParser43.Properties obj = new ESIParser43.Properties();
+                    ESIParser.Properties obj = new ESIParser.Properties();
 
-                    if (baseObject is ESIParser43.DataTypeType)
-                        ((ESIParser43.DataTypeType)baseObject).Properties = obj;
-                    else if (baseObject is ESIParser43.ObjectType)
-                        ((ESIParser43.ObjectType)baseObject).Properties = obj;
+                    if (baseObject is ESIParser.DataTypeType)
+                        ((ESIParser.DataTypeType)baseObject).Properties = obj;
+                    else if (baseObject is ESIParser.ObjectType)
+                        ((ESIParser.ObjectType)baseObject).Properties = obj;
                     objectStack[(int)level] = obj;
                     break;
                 }
 
                 case DataType.dataPropertyTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.PropertyType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.PropertyType>();
-                    ((ESIParser43.Properties)curObject).Property = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.PropertyType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.PropertyType>();
+                    ((ESIParser.Properties)curObject).Property = obj;
                     break;
                 }
 
@@ -1051,16 +1051,16 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.PropertyType obj = new ESIParser43.PropertyType();
+                        ESIParser.PropertyType obj = new ESIParser.PropertyType();
 
                         obj.Desc = ESIDataReader.ReadLongString(reader);
                         obj.Name = ESIDataReader.ReadLongString(reader);
                         obj.Value = ESIDataReader.ReadLongString(reader);
 
-                        if (baseObject is ESIParser43.Properties)
-                            ((ESIParser43.Properties)baseObject).Property.Add(obj);
-                        else if (baseObject is ESIParser43.SubItemType)
-                            ((ESIParser43.SubItemType)baseObject).Property = obj;
+                        if (baseObject is ESIParser.Properties)
+                            ((ESIParser.Properties)baseObject).Property.Add(obj);
+                        else if (baseObject is ESIParser.SubItemType)
+                            ((ESIParser.SubItemType)baseObject).Property = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1068,8 +1068,8 @@ namespace ESIBase43
 
                 case DataType.dataSubItemTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.SubItemType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.SubItemType>();
-                    ((ESIParser43.DataTypeType)curObject).SubItem = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.SubItemType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.SubItemType>();
+                    ((ESIParser.DataTypeType)curObject).SubItem = obj;
                     break;
                 }
 
@@ -1077,7 +1077,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.SubItemType obj = new ESIParser43.SubItemType();
+                        ESIParser.SubItemType obj = new ESIParser.SubItemType();
 
                         obj.BitOffs = reader.ReadInt32();
                         obj.BitSize = reader.ReadInt32();
@@ -1098,7 +1098,7 @@ namespace ESIBase43
                         obj.SubIdx = reader.ReadUInt32();
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DataTypeType)baseObject).SubItem.Add(obj);
+                        ((ESIParser.DataTypeType)baseObject).SubItem.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1108,7 +1108,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.SubItemTypeFlags obj = new ESIParser43.SubItemTypeFlags();
+                        ESIParser.SubItemTypeFlags obj = new ESIParser.SubItemTypeFlags();
 
                         obj.Attribute = reader.ReadUInt32();
                         obj.Backup = reader.ReadInt32();
@@ -1117,7 +1117,7 @@ namespace ESIBase43
                         obj.SafetyMapping = ESIDataReader.ReadLongString(reader);
                         obj.Setting = reader.ReadInt32();
 
-                        ((ESIParser43.SubItemType)baseObject).Flags = obj;
+                        ((ESIParser.SubItemType)baseObject).Flags = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1127,7 +1127,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.AccessType obj = new ESIParser43.AccessType();
+                        ESIParser.AccessType obj = new ESIParser.AccessType();
 
                         obj.ReadRestrictions = ESIDataReader.ReadLongString(reader);
                         obj.WriteRestrictions = ESIDataReader.ReadLongString(reader);
@@ -1135,10 +1135,10 @@ namespace ESIBase43
 
                         // The access record is shared by sub-item flags and object flags. Under
                         // any other parent it is built but not attached.
-                        if (baseObject is ESIParser43.SubItemTypeFlags)
-                            ((ESIParser43.SubItemTypeFlags)baseObject).Access = obj;
-                        else if (baseObject is ESIParser43.ObjectTypeFlags)
-                            ((ESIParser43.ObjectTypeFlags)baseObject).Access = obj;
+                        if (baseObject is ESIParser.SubItemTypeFlags)
+                            ((ESIParser.SubItemTypeFlags)baseObject).Access = obj;
+                        else if (baseObject is ESIParser.ObjectTypeFlags)
+                            ((ESIParser.ObjectTypeFlags)baseObject).Access = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1148,18 +1148,18 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.XmlType obj = new ESIParser43.XmlType();
+                        ESIParser.XmlType obj = new ESIParser.XmlType();
 
                         obj.Xml = ESIDataReader.ReadLongString(reader);
 
                         // Xml payloads can belong to a sub-item, a data type or an object
                         // definition. The first type that matches wins.
-                        if (baseObject is ESIParser43.SubItemType)
-                            ((ESIParser43.SubItemType)baseObject).Xml = obj;
-                        else if (baseObject is ESIParser43.DataTypeType)
-                            ((ESIParser43.DataTypeType)baseObject).Xml = obj;
-                        else if (baseObject is ESIParser43.ObjectType)
-                            ((ESIParser43.ObjectType)baseObject).Xml = obj;
+                        if (baseObject is ESIParser.SubItemType)
+                            ((ESIParser.SubItemType)baseObject).Xml = obj;
+                        else if (baseObject is ESIParser.DataTypeType)
+                            ((ESIParser.DataTypeType)baseObject).Xml = obj;
+                        else if (baseObject is ESIParser.ObjectType)
+                            ((ESIParser.ObjectType)baseObject).Xml = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1167,17 +1167,17 @@ namespace ESIBase43
 
                 case DataType.dataDictionaryTypeObjects:
                 {
-                    ESIParser43.DictionaryTypeObjects obj = new ESIParser43.DictionaryTypeObjects();
+                    ESIParser.DictionaryTypeObjects obj = new ESIParser.DictionaryTypeObjects();
 
-                    ((ESIParser43.DictionaryType)baseObject).Objects = obj;
+                    ((ESIParser.DictionaryType)baseObject).Objects = obj;
                     objectStack[(int)level] = obj;
                     break;
                 }
 
                 case DataType.dataObjectTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.ObjectType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.ObjectType>();
-                    ((ESIParser43.DictionaryTypeObjects)curObject).Object = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.ObjectType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.ObjectType>();
+                    ((ESIParser.DictionaryTypeObjects)curObject).Object = obj;
                     break;
                 }
 
@@ -1185,14 +1185,14 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ObjectType obj = new ESIParser43.ObjectType();
+                        ESIParser.ObjectType obj = new ESIParser.ObjectType();
 
                         obj.BitSize = reader.ReadInt32();
                         obj.Comment = ESIDataReader.ReadLongString(reader);
                         obj.Name = ESIDataReader.ReadLongString(reader);
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DictionaryTypeObjects)baseObject).Object.Add(obj);
+                        ((ESIParser.DictionaryTypeObjects)baseObject).Object.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1202,7 +1202,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ObjectTypeFlags obj = new ESIParser43.ObjectTypeFlags();
+                        ESIParser.ObjectTypeFlags obj = new ESIParser.ObjectTypeFlags();
 
                         obj.Attribute = reader.ReadUInt32();
                         obj.Backup = reader.ReadInt32();
@@ -1213,7 +1213,7 @@ namespace ESIBase43
                         obj.Setting = reader.ReadInt32();
                         obj.Transition = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.ObjectType)baseObject).Flags = obj;
+                        ((ESIParser.ObjectType)baseObject).Flags = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1223,14 +1223,14 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ObjectTypeIndex obj = new ESIParser43.ObjectTypeIndex();
+                        ESIParser.ObjectTypeIndex obj = new ESIParser.ObjectTypeIndex();
 
                         obj.DependOnSlot = reader.ReadBoolean();
                         obj.DependOnSlotGroup = reader.ReadBoolean();
                         obj.OverwrittenByModule = reader.ReadBoolean();
                         obj.Index = reader.ReadUInt32();
 
-                        ((ESIParser43.ObjectType)baseObject).Index = obj;
+                        ((ESIParser.ObjectType)baseObject).Index = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1240,7 +1240,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ObjectInfoType obj = new ESIParser43.ObjectInfoType();
+                        ESIParser.ObjectInfoType obj = new ESIParser.ObjectInfoType();
 
                         // DefaultData, MaxData and MinData each carry their own count prefix and
                         // are interleaved with the string and integer fields in this exact order.
@@ -1274,10 +1274,10 @@ namespace ESIBase43
 
                         // Object info attaches to either an ObjectType or an
                         // ObjectInfoTypeSubItem, so sub-items can nest their own info records.
-                        if (baseObject is ESIParser43.ObjectType)
-                            ((ESIParser43.ObjectType)baseObject).Info = obj;
-                        else if (baseObject is ESIParser43.ObjectInfoTypeSubItem)
-                            ((ESIParser43.ObjectInfoTypeSubItem)baseObject).Info = obj;
+                        if (baseObject is ESIParser.ObjectType)
+                            ((ESIParser.ObjectType)baseObject).Info = obj;
+                        else if (baseObject is ESIParser.ObjectInfoTypeSubItem)
+                            ((ESIParser.ObjectInfoTypeSubItem)baseObject).Info = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1285,8 +1285,8 @@ namespace ESIBase43
 
                 case DataType.dataObjectInfoTypeSubItemArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.ObjectInfoTypeSubItem> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.ObjectInfoTypeSubItem>();
-                    ((ESIParser43.ObjectInfoType)curObject).SubItem = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.ObjectInfoTypeSubItem> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.ObjectInfoTypeSubItem>();
+                    ((ESIParser.ObjectInfoType)curObject).SubItem = obj;
                     break;
                 }
 
@@ -1294,11 +1294,11 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ObjectInfoTypeSubItem obj = new ESIParser43.ObjectInfoTypeSubItem();
+                        ESIParser.ObjectInfoTypeSubItem obj = new ESIParser.ObjectInfoTypeSubItem();
 
                         obj.Name = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.ObjectInfoType)baseObject).SubItem.Add(obj);
+                        ((ESIParser.ObjectInfoType)baseObject).SubItem.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1306,17 +1306,17 @@ namespace ESIBase43
 
                 case DataType.dataDictionaryTypeUnitTypes:
                 {
-                    ESIParser43.DictionaryTypeUnitTypes obj = new ESIParser43.DictionaryTypeUnitTypes();
+                    ESIParser.DictionaryTypeUnitTypes obj = new ESIParser.DictionaryTypeUnitTypes();
 
-                    ((ESIParser43.DictionaryType)baseObject).UnitTypes = obj;
+                    ((ESIParser.DictionaryType)baseObject).UnitTypes = obj;
                     objectStack[(int)level] = obj;
                     break;
                 }
 
                 case DataType.dataUnitTypeTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.UnitTypeType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.UnitTypeType>();
-                    ((ESIParser43.DictionaryTypeUnitTypes)curObject).UnitType = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.UnitTypeType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.UnitTypeType>();
+                    ((ESIParser.DictionaryTypeUnitTypes)curObject).UnitType = obj;
                     break;
                 }
 
@@ -1324,14 +1324,14 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.UnitTypeType obj = new ESIParser43.UnitTypeType();
+                        ESIParser.UnitTypeType obj = new ESIParser.UnitTypeType();
 
                         obj.Index = reader.ReadUInt32();
                         obj.Name = ESIDataReader.ReadLongString(reader);
                         obj.NotationIndex = reader.ReadUInt32();
                         obj.Symbol = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DictionaryTypeUnitTypes)baseObject).UnitType.Add(obj);
+                        ((ESIParser.DictionaryTypeUnitTypes)baseObject).UnitType.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1342,22 +1342,22 @@ namespace ESIBase43
                 // stream has to emit them in exactly that order.
                 case DataType.dataPdoTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.PdoType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.PdoType>();
-                    if (curObject is ESIParser43.DeviceType)
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.PdoType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.PdoType>();
+                    if (curObject is ESIParser.DeviceType)
                     {
-                        if (((ESIParser43.DeviceType)curObject).RxPdo == null)
-                            ((ESIParser43.DeviceType)curObject).RxPdo = obj;
-                        else if (((ESIParser43.DeviceType)curObject).TxPdo == null)
-                            ((ESIParser43.DeviceType)curObject).TxPdo = obj;
+                        if (((ESIParser.DeviceType)curObject).RxPdo == null)
+                            ((ESIParser.DeviceType)curObject).RxPdo = obj;
+                        else if (((ESIParser.DeviceType)curObject).TxPdo == null)
+                            ((ESIParser.DeviceType)curObject).TxPdo = obj;
                     }
-                    else if (curObject is ESIParser43.ModuleType)
+                    else if (curObject is ESIParser.ModuleType)
                     {
-                        if (((ESIParser43.ModuleType)curObject).RxPdo == null)
-                            ((ESIParser43.ModuleType)curObject).RxPdo = obj;
-                        else if (((ESIParser43.ModuleType)curObject).SafetyParaMapping == null)
-                            ((ESIParser43.ModuleType)curObject).SafetyParaMapping = obj;
-                        else if (((ESIParser43.ModuleType)curObject).TxPdo == null)
-                            ((ESIParser43.ModuleType)curObject).TxPdo = obj;
+                        if (((ESIParser.ModuleType)curObject).RxPdo == null)
+                            ((ESIParser.ModuleType)curObject).RxPdo = obj;
+                        else if (((ESIParser.ModuleType)curObject).SafetyParaMapping == null)
+                            ((ESIParser.ModuleType)curObject).SafetyParaMapping = obj;
+                        else if (((ESIParser.ModuleType)curObject).TxPdo == null)
+                            ((ESIParser.ModuleType)curObject).TxPdo = obj;
                     }
                     break;
                 }
@@ -1366,7 +1366,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.PdoType obj = new ESIParser43.PdoType();
+                        ESIParser.PdoType obj = new ESIParser.PdoType();
 
                         obj.Sm = reader.ReadInt32();
                         obj.Name = ESIDataReader.ReadLongString(reader);
@@ -1374,21 +1374,27 @@ namespace ESIBase43
                         obj.Mandatory = reader.ReadBoolean();
                         obj.ExcludedSm = reader.ReadInt32();
                         obj.Virtual = reader.ReadBoolean();
+                        // Version 3 files also hold the module merge fields.
+                        if (dbVersion >= 3)
+                        {
+                            obj.OverwrittenByModule = reader.ReadBoolean();
+                            obj.KSFromSlotIndex = reader.ReadInt32();
+                        }
 
                         // Elements go to RxPdo until TxPdo exists, and then to TxPdo. For a
                         // module, PDOs that arrive after SafetyParaMapping is created but before
                         // TxPdo still land in RxPdo, never in SafetyParaMapping.
-                        if (baseObject is ESIParser43.DeviceType)
+                        if (baseObject is ESIParser.DeviceType)
                         {
-                            if (((ESIParser43.DeviceType)baseObject).TxPdo == null)
-                                ((ESIParser43.DeviceType)baseObject).RxPdo.Add(obj);
-                            else ((ESIParser43.DeviceType)baseObject).TxPdo.Add(obj);
+                            if (((ESIParser.DeviceType)baseObject).TxPdo == null)
+                                ((ESIParser.DeviceType)baseObject).RxPdo.Add(obj);
+                            else ((ESIParser.DeviceType)baseObject).TxPdo.Add(obj);
                         }
-                        else if (baseObject is ESIParser43.ModuleType)
+                        else if (baseObject is ESIParser.ModuleType)
                         {
-                            if (((ESIParser43.ModuleType)baseObject).TxPdo == null)
-                                ((ESIParser43.ModuleType)baseObject).RxPdo.Add(obj);
-                            else ((ESIParser43.ModuleType)baseObject).TxPdo.Add(obj);
+                            if (((ESIParser.ModuleType)baseObject).TxPdo == null)
+                                ((ESIParser.ModuleType)baseObject).RxPdo.Add(obj);
+                            else ((ESIParser.ModuleType)baseObject).TxPdo.Add(obj);
                         }
                         objectStack[(int)level] = obj;
                     }
@@ -1397,8 +1403,8 @@ namespace ESIBase43
 
                 case DataType.dataPdoTypeEntryArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.PdoTypeEntry> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.PdoTypeEntry>();
-                    ((ESIParser43.PdoType)curObject).Entry = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.PdoTypeEntry> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.PdoTypeEntry>();
+                    ((ESIParser.PdoType)curObject).Entry = obj;
                     break;
                 }
 
@@ -1406,14 +1412,14 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.PdoTypeEntry obj = new ESIParser43.PdoTypeEntry();
+                        ESIParser.PdoTypeEntry obj = new ESIParser.PdoTypeEntry();
 
                         obj.BitLen = reader.ReadInt32();
                         obj.Comment = ESIDataReader.ReadLongString(reader);
-                        obj.Name = ESIDataReader.ReadLongString(reader);
                         obj.SubIndex = reader.ReadUInt32();
+                        obj.Name = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.PdoType)baseObject).Entry.Add(obj);
+                        ((ESIParser.PdoType)baseObject).Entry.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1423,13 +1429,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.PdoTypeEntryDataType obj = new ESIParser43.PdoTypeEntryDataType();
+                        ESIParser.PdoTypeEntryDataType obj = new ESIParser.PdoTypeEntryDataType();
 
                         obj.DScale = ESIDataReader.ReadLongString(reader);
                         obj.SwapData = ESIDataReader.ReadLongString(reader);
                         obj.DataType = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.PdoTypeEntry)baseObject).DataType = obj;
+                        ((ESIParser.PdoTypeEntry)baseObject).DataType = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1439,7 +1445,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.PdoTypeIndex obj = new ESIParser43.PdoTypeIndex();
+                        ESIParser.PdoTypeIndex obj = new ESIParser.PdoTypeIndex();
 
                         obj.DependOnSlot = reader.ReadBoolean();
                         obj.DependOnSlotGroup = reader.ReadBoolean();
@@ -1447,10 +1453,10 @@ namespace ESIBase43
 
                         // The same index record serves both a PDO and a single PDO entry, and the
                         // parent type decides which Index property is set.
-                        if (baseObject is ESIParser43.PdoTypeEntry)
-                            ((ESIParser43.PdoTypeEntry)baseObject).Index = obj;
-                        else if (baseObject is ESIParser43.PdoType)
-                            ((ESIParser43.PdoType)baseObject).Index = obj;
+                        if (baseObject is ESIParser.PdoTypeEntry)
+                            ((ESIParser.PdoTypeEntry)baseObject).Index = obj;
+                        else if (baseObject is ESIParser.PdoType)
+                            ((ESIParser.PdoType)baseObject).Index = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1458,8 +1464,8 @@ namespace ESIBase43
 
                 case DataType.dataPdoTypeExcludeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.PdoTypeExclude> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.PdoTypeExclude>();
-                    ((ESIParser43.PdoType)curObject).Exclude = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.PdoTypeExclude> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.PdoTypeExclude>();
+                    ((ESIParser.PdoType)curObject).Exclude = obj;
                     break;
                 }
 
@@ -1467,13 +1473,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.PdoTypeExclude obj = new ESIParser43.PdoTypeExclude();
+                        ESIParser.PdoTypeExclude obj = new ESIParser.PdoTypeExclude();
 
                         obj.DependOnSlot = reader.ReadBoolean();
                         obj.DependOnSlotGroup = reader.ReadBoolean();
                         obj.Exclude = reader.ReadUInt32();
 
-                        ((ESIParser43.PdoType)baseObject).Exclude.Add(obj);
+                        ((ESIParser.PdoType)baseObject).Exclude.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1483,7 +1489,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceTypeSlots obj = new ESIParser43.DeviceTypeSlots();
+                        ESIParser.DeviceTypeSlots obj = new ESIParser.DeviceTypeSlots();
 
                         obj.DownloadModuleAddressList = reader.ReadBoolean();
                         obj.DownloadModuleIdentList = reader.ReadBoolean();
@@ -1491,11 +1497,11 @@ namespace ESIBase43
                         obj.IdentifyModuleBy = ESIDataReader.ReadLongString(reader);
                         obj.MaxSlotCount = reader.ReadUInt32();
                         obj.MaxSlotGroupCount = reader.ReadUInt32();
-                        obj.SlotGroupIndexIncrement = reader.ReadUInt32();
-                        obj.SlotIndexIncrement = reader.ReadUInt32();
-                        obj.SlotPdoIncrement = reader.ReadUInt32();
+                        obj.SlotGroupIndexIncrement = reader.ReadInt32();
+                        obj.SlotIndexIncrement = reader.ReadInt32();
+                        obj.SlotPdoIncrement = reader.ReadInt32();
 
-                        ((ESIParser43.DeviceType)baseObject).Slots = obj;
+                        ((ESIParser.DeviceType)baseObject).Slots = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1503,8 +1509,8 @@ namespace ESIBase43
 
                 case DataType.dataSlotTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.SlotType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.SlotType>();
-                    ((ESIParser43.DeviceTypeSlots)curObject).Slot = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.SlotType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.SlotType>();
+                    ((ESIParser.DeviceTypeSlots)curObject).Slot = obj;
                     break;
                 }
 
@@ -1512,22 +1518,24 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.SlotType obj = new ESIParser43.SlotType();
+                        ESIParser.SlotType obj = new ESIParser.SlotType();
 
                         obj.MaxInstances = reader.ReadUInt32();
                         obj.MinInstances = reader.ReadUInt32();
-                        obj.SlotGroup = reader.ReadUInt32();
-                        obj.SlotGroupIndexIncrement = reader.ReadUInt32();
-                        obj.SlotGroupPdoIncrement = reader.ReadUInt32();
-                        obj.SlotIndexIncrement = reader.ReadUInt32();
-                        obj.SlotPdoIncrement = reader.ReadUInt32();
+                        obj.SlotGroup = reader.ReadInt32();
+                        obj.SlotGroupIndexIncrement = reader.ReadInt32();
+                        obj.SlotGroupPdoIncrement = reader.ReadInt32();
+                        obj.SlotIndexIncrement = reader.ReadInt32();
+                        obj.SlotPdoIncrement = reader.ReadInt32();
                         obj.TreeView = ESIDataReader.ReadLongString(reader);
                         
                         obj.Image16x14 = ESIDataReader.ReadLongString(reader);
                         obj.ImageData16x14 = ESIDataReader.ReadLongString(reader);
                         obj.ImageFile16x14 = ESIDataReader.ReadLongString(reader);
+                        if (dbVersion >= 3)
+                            obj.Name = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceTypeSlots)baseObject).Slot.Add(obj);
+                        ((ESIParser.DeviceTypeSlots)baseObject).Slot.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1537,7 +1545,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ModuleClass obj = new ESIParser43.ModuleClass();
+                        ESIParser.ModuleClass obj = new ESIParser.ModuleClass();
 
                         obj.Class = ESIDataReader.ReadLongString(reader);
                         
@@ -1548,7 +1556,7 @@ namespace ESIBase43
                         obj.Name = ESIDataReader.ReadLongString(reader);
                         obj.VendorId = reader.ReadUInt32();
 
-                        ((ESIParser43.SlotType)baseObject).ModuleClass = obj;
+                        ((ESIParser.SlotType)baseObject).ModuleClass = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1558,12 +1566,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ModuleIdent obj = new ESIParser43.ModuleIdent();
+                        ESIParser.ModuleIdent obj = new ESIParser.ModuleIdent();
 
                         obj.Default = reader.ReadUInt32();
                         obj.Ident = reader.ReadUInt32();
 
-                        ((ESIParser43.SlotType)baseObject).ModuleIdent = obj;
+                        ((ESIParser.SlotType)baseObject).ModuleIdent = obj;
+                        ((ESIParser.SlotType)baseObject).ModuleIdentList.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1571,8 +1580,8 @@ namespace ESIBase43
 
                 case DataType.dataSlotGroupDataArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.SlotGroupData> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.SlotGroupData>();
-                    ((ESIParser43.DeviceTypeSlots)curObject).SlotGroupData = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.SlotGroupData> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.SlotGroupData>();
+                    ((ESIParser.DeviceTypeSlots)curObject).SlotGroupData = obj;
                     break;
                 }
 
@@ -1580,7 +1589,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.SlotGroupData obj = new ESIParser43.SlotGroupData();
+                        ESIParser.SlotGroupData obj = new ESIParser.SlotGroupData();
 
                         obj.SlotGroup = reader.ReadUInt32();
                         
@@ -1589,7 +1598,7 @@ namespace ESIBase43
 
                         obj.Name = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceTypeSlots)baseObject).SlotGroupData.Add(obj);
+                        ((ESIParser.DeviceTypeSlots)baseObject).SlotGroupData.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1597,8 +1606,8 @@ namespace ESIBase43
 
                 case DataType.dataSlotSelectionsArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.SlotSelections> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.SlotSelections>();
-                    ((ESIParser43.DeviceTypeSlots)curObject).SlotSelections = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.SlotSelections> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.SlotSelections>();
+                    ((ESIParser.DeviceTypeSlots)curObject).SlotSelections = obj;
                     break;
                 }
 
@@ -1606,12 +1615,12 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.SlotSelections obj = new ESIParser43.SlotSelections();
+                        ESIParser.SlotSelections obj = new ESIParser.SlotSelections();
 
                         obj.ModuleIdent = reader.ReadUInt32();
                         obj.Name = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceTypeSlots)baseObject).SlotSelections.Add(obj);
+                        ((ESIParser.DeviceTypeSlots)baseObject).SlotSelections.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1621,8 +1630,8 @@ namespace ESIBase43
                 // ObservableCollection, so code consuming DeviceType.Sm sees that type.
                 case DataType.dataDeviceTypeSmArray:
                 {
-                    RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser43.DeviceTypeSm> obj = new RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser43.DeviceTypeSm>();
-                    ((ESIParser43.DeviceType)curObject).Sm = obj;
+                    RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser.DeviceTypeSm> obj = new RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser.DeviceTypeSm>();
+                    ((ESIParser.DeviceType)curObject).Sm = obj;
                     break;
                 }
 
@@ -1630,7 +1639,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceTypeSm obj = new ESIParser43.DeviceTypeSm();
+                        ESIParser.DeviceTypeSm obj = new ESIParser.DeviceTypeSm();
 
                         obj.ControlByte = reader.ReadUInt32();
                         obj.DefaultSize = reader.ReadUInt32();
@@ -1649,7 +1658,7 @@ namespace ESIBase43
                         obj.Watchdog = reader.ReadBoolean();
                         obj.Sm = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceType)baseObject).Sm.Add(obj);
+                        ((ESIParser.DeviceType)baseObject).Sm.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1657,8 +1666,8 @@ namespace ESIBase43
 
                 case DataType.dataDeviceTypeSuArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.DeviceTypeSu> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.DeviceTypeSu>();
-                    ((ESIParser43.DeviceType)curObject).Su = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.DeviceTypeSu> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.DeviceTypeSu>();
+                    ((ESIParser.DeviceType)curObject).Su = obj;
                     break;
                 }
 
@@ -1666,7 +1675,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceTypeSu obj = new ESIParser43.DeviceTypeSu();
+                        ESIParser.DeviceTypeSu obj = new ESIParser.DeviceTypeSu();
 
                         obj.DependOnInputState = reader.ReadBoolean();
                         obj.FrameRepeatSupport = reader.ReadBoolean();
@@ -1674,7 +1683,7 @@ namespace ESIBase43
                         obj.SeparateSu = reader.ReadBoolean();
                         obj.Su = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceType)baseObject).Su.Add(obj);
+                        ((ESIParser.DeviceType)baseObject).Su.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1684,7 +1693,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceTypeSubDevice obj = new ESIParser43.DeviceTypeSubDevice();
+                        ESIParser.DeviceTypeSubDevice obj = new ESIParser.DeviceTypeSubDevice();
 
                         obj.PreviousDevice = reader.ReadInt32();
                         obj.PreviousPortNo = reader.ReadInt32();
@@ -1692,7 +1701,7 @@ namespace ESIBase43
                         obj.RevisionNo = reader.ReadUInt32();
                         obj.SubDevice = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceType)baseObject).SubDevice = obj;
+                        ((ESIParser.DeviceType)baseObject).SubDevice = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1702,7 +1711,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.DeviceTypeType obj = new ESIParser43.DeviceTypeType();
+                        ESIParser.DeviceTypeType obj = new ESIParser.DeviceTypeType();
 
                         obj.CheckProductCode = ESIDataReader.ReadLongString(reader);
                         obj.CheckRevisionNo = ESIDataReader.ReadLongString(reader);
@@ -1717,7 +1726,7 @@ namespace ESIBase43
                         obj.UseLrdLwr = reader.ReadBoolean();
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.DeviceType)baseObject).Type = obj;
+                        ((ESIParser.DeviceType)baseObject).Type = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1727,17 +1736,17 @@ namespace ESIBase43
                 // without a body check, so their lists can be attached to them.
                 case DataType.dataGroups:
                 {
-                    ESIParser43.Groups obj = new ESIParser43.Groups();
+                    ESIParser.Groups obj = new ESIParser.Groups();
 
-                    ((ESIParser43.Description)baseObject).Groups = obj;
+                    ((ESIParser.Description)baseObject).Groups = obj;
                     objectStack[(int)level] = obj;
                     break;
                 }
 
                 case DataType.dataGroupTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.GroupType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.GroupType>();
-                    ((ESIParser43.Groups)curObject).Group = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.GroupType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.GroupType>();
+                    ((ESIParser.Groups)curObject).Group = obj;
                     break;
                 }
 
@@ -1745,7 +1754,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.GroupType obj = new ESIParser43.GroupType();
+                        ESIParser.GroupType obj = new ESIParser.GroupType();
 
                         obj.SortOrder = reader.ReadInt32();
                         obj.Comment = ESIDataReader.ReadLongString(reader);
@@ -1755,7 +1764,7 @@ namespace ESIBase43
                         obj.Name = ESIDataReader.ReadLongString(reader);
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.Groups)baseObject).Group.Add(obj);
+                        ((ESIParser.Groups)baseObject).Group.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1765,11 +1774,11 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ParentGroupType obj = new ESIParser43.ParentGroupType();
+                        ESIParser.ParentGroupType obj = new ESIParser.ParentGroupType();
 
                         obj.ParentGroup = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.GroupType)baseObject).ParentGroup = obj;
+                        ((ESIParser.GroupType)baseObject).ParentGroup = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1777,17 +1786,17 @@ namespace ESIBase43
 
                 case DataType.dataModules:
                 {
-                    ESIParser43.Modules obj = new ESIParser43.Modules();
+                    ESIParser.Modules obj = new ESIParser.Modules();
 
-                    ((ESIParser43.Description)baseObject).Modules = obj;
+                    ((ESIParser.Description)baseObject).Modules = obj;
                     objectStack[(int)level] = obj;
                     break;
                 }
 
                 case DataType.dataModuleTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.ModuleType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.ModuleType>();
-                    ((ESIParser43.Modules)curObject).Module = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.ModuleType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.ModuleType>();
+                    ((ESIParser.Modules)curObject).Module = obj;
                     break;
                 }
 
@@ -1795,18 +1804,9 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ModuleType obj = new ESIParser43.ModuleType();
+                        ESIParser.ModuleType obj = ReadModuleTypeCore(reader);
 
-                        obj.SRA_ParameterSupported = reader.ReadBoolean();
-                        
-                        obj.DcOpModeName = ESIDataReader.ReadLongString(reader);
-                        
-                        obj.Image16x14 = ESIDataReader.ReadLongString(reader);
-                        obj.ImageData16x14 = ESIDataReader.ReadLongString(reader);
-                        obj.ImageFile16x14 = ESIDataReader.ReadLongString(reader);
-                        obj.Name = ESIDataReader.ReadLongString(reader);
-
-                        ((ESIParser43.Modules)baseObject).Module.Add(obj);
+                        ((ESIParser.Modules)baseObject).Module.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1814,17 +1814,17 @@ namespace ESIBase43
 
                 case DataType.dataModuleTypeMailbox:
                 {
-                    ESIParser43.ModuleTypeMailbox obj = new ESIParser43.ModuleTypeMailbox();
+                    ESIParser.ModuleTypeMailbox obj = new ESIParser.ModuleTypeMailbox();
 
-                    ((ESIParser43.ModuleType)baseObject).Mailbox = obj;
+                    ((ESIParser.ModuleType)baseObject).Mailbox = obj;
                     objectStack[(int)level] = obj;
                     break;
                 }
 
                 case DataType.dataModuleMailboxCoEArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.ModuleMailboxCoE> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.ModuleMailboxCoE>();
-                    ((ESIParser43.ModuleTypeMailbox)curObject).CoE = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.ModuleMailboxCoE> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.ModuleMailboxCoE>();
+                    ((ESIParser.ModuleTypeMailbox)curObject).CoE = obj;
                     break;
                 }
 
@@ -1832,18 +1832,18 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ModuleMailboxCoE obj = new ESIParser43.ModuleMailboxCoE();
+                        ESIParser.ModuleMailboxCoE obj = new ESIParser.ModuleMailboxCoE();
 
-                        obj.CompleteAccess = reader.ReadBoolean();
                         obj.EdsFile = ESIDataReader.ReadLongString(reader);
-                        obj.ModuleOD = reader.ReadBoolean();
-                        obj.PdoAssign = reader.ReadBoolean();
+                        obj.CompleteAccess = reader.ReadBoolean();
                         obj.PdoConfig = reader.ReadBoolean();
                         obj.PdoUpload = reader.ReadBoolean();
                         obj.SdoInfo = reader.ReadBoolean();
+                        obj.PdoAssign = reader.ReadBoolean();
                         obj.SegmentedSdo = reader.ReadBoolean();
+                        obj.ModuleOD = reader.ReadBoolean();
 
-                        ((ESIParser43.ModuleTypeMailbox)baseObject).CoE.Add(obj);
+                        ((ESIParser.ModuleTypeMailbox)baseObject).CoE.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1851,8 +1851,8 @@ namespace ESIBase43
 
                 case DataType.dataModuleMailboxCoEInitCmdArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.ModuleMailboxCoEInitCmd> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.ModuleMailboxCoEInitCmd>();
-                    ((ESIParser43.ModuleMailboxCoE)curObject).InitCmd = obj;
+                    RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser.ModuleMailboxCoEInitCmd> obj = new RennoLix.KINGSTAR.AppCore.SmartCollection<ESIParser.ModuleMailboxCoEInitCmd>();
+                    ((ESIParser.ModuleMailboxCoE)curObject).InitCmd = obj;
                     break;
                 }
 
@@ -1860,13 +1860,18 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ModuleMailboxCoEInitCmd obj = new ESIParser43.ModuleMailboxCoEInitCmd();
+                        ESIParser.ModuleMailboxCoEInitCmd obj = new ESIParser.ModuleMailboxCoEInitCmd();
 
                         obj.CompleteAccess = reader.ReadBoolean();
                         obj.Fixed = reader.ReadBoolean();
                         obj.SubIndex = reader.ReadUInt32();
+                        if (dbVersion >= 3)
+                        {
+                            obj.Transition = ESIDataReader.ReadLongString(reader);
+                            obj.Comment = ESIDataReader.ReadLongString(reader);
+                        }
 
-                        ((ESIParser43.ModuleMailboxCoE)baseObject).InitCmd.Add(obj);
+                        ((ESIParser.ModuleMailboxCoE)baseObject).InitCmd.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1876,13 +1881,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ModuleMailboxCoEInitCmdIndex obj = new ESIParser43.ModuleMailboxCoEInitCmdIndex();
+                        ESIParser.ModuleMailboxCoEInitCmdIndex obj = new ESIParser.ModuleMailboxCoEInitCmdIndex();
 
                         obj.DependOnSlot = reader.ReadBoolean();
                         obj.DependOnSlotGroup = reader.ReadBoolean();
                         obj.Index = reader.ReadUInt32();
 
-                        ((ESIParser43.ModuleMailboxCoEInitCmd)baseObject).Index = obj;
+                        ((ESIParser.ModuleMailboxCoEInitCmd)baseObject).Index = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1892,7 +1897,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ProfileType obj = new ESIParser43.ProfileType();
+                        ESIParser.ProfileType obj = new ESIParser.ProfileType();
 
                         obj.ProfileNo = reader.ReadInt32();
                         
@@ -1903,7 +1908,7 @@ namespace ESIBase43
 
                         obj.DictionaryFile = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.ModuleType)baseObject).Profile = obj;
+                        ((ESIParser.ModuleType)baseObject).Profile = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1913,7 +1918,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ProfileTypeChannelInfo obj = new ESIParser43.ProfileTypeChannelInfo();
+                        ESIParser.ProfileTypeChannelInfo obj = new ESIParser.ProfileTypeChannelInfo();
 
                         obj.OverwrittenByModule = reader.ReadBoolean();
                         obj.AddInfo = reader.ReadInt32();
@@ -1921,7 +1926,7 @@ namespace ESIBase43
                         obj.DisplayName = ESIDataReader.ReadLongString(reader);
                         obj.ProfileNo = reader.ReadInt32();
 
-                        ((ESIParser43.ProfileType)baseObject).ChannelInfo = obj;
+                        ((ESIParser.ProfileType)baseObject).ChannelInfo = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1932,8 +1937,8 @@ namespace ESIBase43
                 // ProfileType it never adds to this list.
                 case DataType.dataDiagnosticsTypeArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.DiagnosticsType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.DiagnosticsType>();
-                    ((ESIParser43.ProfileType)curObject).DiagMessages = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.DiagnosticsType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.DiagnosticsType>();
+                    ((ESIParser.ProfileType)curObject).DiagMessages = obj;
                     break;
                 }
 
@@ -1941,13 +1946,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ModuleTypeType obj = new ESIParser43.ModuleTypeType();
+                        ESIParser.ModuleTypeType obj = new ESIParser.ModuleTypeType();
 
                         obj.Type = ESIDataReader.ReadLongString(reader);
                         obj.ModuleClass = ESIDataReader.ReadLongString(reader);
                         obj.ModuleIdent = reader.ReadUInt32();
                         obj.ModulePdoGroup = reader.ReadInt32();
-                        ((ESIParser43.ModuleType)baseObject).Type = obj;
+                        ((ESIParser.ModuleType)baseObject).Type = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1957,7 +1962,7 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.VendorType obj = new ESIParser43.VendorType();
+                        ESIParser.VendorType obj = new ESIParser.VendorType();
 
                         obj.FileVersion = reader.ReadInt32();
                         obj.UniqueName = ESIDataReader.ReadLongString(reader);
@@ -1972,7 +1977,7 @@ namespace ESIBase43
                         obj.Name = ESIDataReader.ReadLongString(reader);
                         obj.URL = ESIDataReader.ReadLongString(reader);
 
-                        ((ESIParser43.EtherCATInfo)baseObject).Vendor = obj;
+                        ((ESIParser.EtherCATInfo)baseObject).Vendor = obj;
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -1982,7 +1987,7 @@ namespace ESIBase43
                 // DictionaryFile of a device profile. It depends on the preceding string-array
                 // record having created that list on the same profile.
                 case DataType.dataString:
-                    ((ESIParser43.DeviceTypeProfileType)baseObject).DictionaryFile.Add(ESIDataReader.ReadLongString(reader));
+                    ((ESIParser.DeviceTypeProfileType)baseObject).DictionaryFile.Add(ESIDataReader.ReadLongString(reader));
                     break;
 
                 // Pdo groups Add into DeviceTypeSlots.ModulePdoGroup, so the ModulePdoGroupArray
@@ -1991,13 +1996,13 @@ namespace ESIBase43
                 {
                     if (length > HEADER_SIZE) //not empty class
                     {
-                        ESIParser43.ModulePdoGroup obj = new ESIParser43.ModulePdoGroup();
+                        ESIParser.ModulePdoGroup obj = new ESIParser.ModulePdoGroup();
 
                         obj.Alignment = reader.ReadInt32();
                         obj.TxPdo = reader.ReadInt32();
                         obj.RxPdo = reader.ReadInt32();
 
-                        ((ESIParser43.DeviceTypeSlots)baseObject).ModulePdoGroup.Add(obj);
+                        ((ESIParser.DeviceTypeSlots)baseObject).ModulePdoGroup.Add(obj);
                         objectStack[(int)level] = obj;
                     }
                     break;
@@ -2008,11 +2013,30 @@ namespace ESIBase43
                 // ModulePdoGroup element.
                 case DataType.dataModulePdoGroupArray:
                 {
-                    System.Collections.ObjectModel.ObservableCollection<ESIParser43.ModulePdoGroup> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser43.ModulePdoGroup>();
-                    ((ESIParser43.DeviceTypeSlots)curObject).ModulePdoGroup = obj;
+                    System.Collections.ObjectModel.ObservableCollection<ESIParser.ModulePdoGroup> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.ModulePdoGroup>();
+                    ((ESIParser.DeviceTypeSlots)curObject).ModulePdoGroup = obj;
                     break;
                 }
             }
+        }
+
+        /// <summary>
+        /// Reads the body of a module type record (its own values, not its children) into a new
+        /// module type; also the root reader when a single module is read back.
+        /// </summary>
+        public static ESIParser.ModuleType ReadModuleTypeCore(BinaryReader reader)
+        {
+            ESIParser.ModuleType obj = new ESIParser.ModuleType();
+
+            obj.SRA_ParameterSupported = reader.ReadBoolean();
+            
+            obj.DcOpModeName = ESIDataReader.ReadLongString(reader);
+            
+            obj.Image16x14 = ESIDataReader.ReadLongString(reader);
+            obj.ImageData16x14 = ESIDataReader.ReadLongString(reader);
+            obj.ImageFile16x14 = ESIDataReader.ReadLongString(reader);
+            obj.Name = ESIDataReader.ReadLongString(reader);
+            return obj;
         }
         #endregion
     }

@@ -1,8 +1,9 @@
 using ESIBase43;
-using ESIParser43;
+using ESIParser;
+using ESIBase;
 using System.Collections.Generic;
 using System.Linq;
-using static ESIBase43.Utils;
+using static ESIBase.Utils;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System;
@@ -130,7 +131,7 @@ namespace ESIBase43
             }
 
             var basicsHeader = new ESIDataDefinitions.Header(level, type);
-            if (basicsHeader.Type == ESIDataDefinitions.DataType.Null)
+            if (basicsHeader.Type == (ushort)ESIDataDefinitions.DataType.dataNone)
                 return;
 
             // The header length grows by the size of the payload that follows. Here that means
@@ -148,7 +149,7 @@ namespace ESIBase43
         {
             foreach (var info in allProperties.Where(p => p.GetterTakesNoParameters()))
             {
-                if (CompareIgnoreCase(info.Name, "devices"))
+                if (info.Name.CompareIgnoreCase("devices"))
                 {
                     var devices = info.GetValue(propertyClass) as Devices;
                     if (devices?.Device?.Count > 0)
@@ -162,7 +163,7 @@ namespace ESIBase43
                     }
                 }
 
-                if (CompareIgnoreCase(info.Name, "groups"))
+                if (info.Name.CompareIgnoreCase("groups"))
                 {
                     var groups = info.GetValue(propertyClass) as Groups;
                     if (groups?.Group?.Count > 0)
@@ -175,7 +176,7 @@ namespace ESIBase43
                     }
                 }
 
-                if (CompareIgnoreCase(info.Name, "modules"))
+                if (info.Name.CompareIgnoreCase("modules"))
                 {
                     var modules = info.GetValue(propertyClass) as Modules;
                     if (modules?.Module?.Count > 0)
@@ -265,7 +266,7 @@ namespace ESIBase43
 
             //to prevent double addition, first check length then type
             byte[] byteArr = BitConverter.GetBytes(header.Length);
-            byte[] dataTypes = BitConverter.GetBytes((uint)header.Type);
+            byte[] dataTypes = BitConverter.GetBytes(header.Type);
             byte[] levelBytes = BitConverter.GetBytes(header.Level);
 
             byteList.InsertRange(0, byteArr);

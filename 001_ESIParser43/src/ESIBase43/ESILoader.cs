@@ -5,16 +5,16 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
-using ESIParser43;
+using ESIParser;
 using KsLanguage;
 
-namespace ESIBase43
+namespace ESIBase
 {
     /// <summary>
     /// Loads device description files in plain or pre-marked (KESI) form and merges them into one
     /// list without duplicates.
     /// </summary>
-    public class ESILoader
+    public class ESILoader : IESILoader
     {
         /// <summary>
         /// Files are split by form first so each group goes through its own loader; the progress

@@ -1,9 +1,9 @@
-using ESIParser43;
+using ESIParser;
 using System;
 using System.IO;
 using System.Xml.Serialization;
 
-namespace ESIBase43
+namespace ESIBase
 {
     public static class KESIDeserializer
     {
@@ -24,6 +24,16 @@ namespace ESIBase43
                 // inner exception.
                 throw new Exception("Failed to deserialize " + filePath, ex);
             }
+            return esiInfo;
+        }
+
+        /// <summary>
+        /// Reads a KESI file and brings it to the current data model, as a database read does.
+        /// </summary>
+        public static EtherCATInfo DeserializeAndPostProcessKesi(string filePath)
+        {
+            var esiInfo = DeserializeXml(filePath);
+            DatKesiPostProcess.PostProcessDatKesi(new[] { esiInfo });
             return esiInfo;
         }
     }

@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using System;
 
-namespace ESIBase43
+namespace ESIBase
 {
     /// <summary>
     /// Hex string JSON converter.

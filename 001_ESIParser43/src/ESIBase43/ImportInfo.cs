@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace ESIBase43
+namespace ESIBase
 {
     public class ImportInfo
     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
-using ESIParser43;
+using ESIParser;
+using ESIBase;
 
 namespace ESIBase43
 {
@@ -25,7 +26,7 @@ namespace ESIBase43
                 {
                     // Entries not recognised still take up their bits, using the placeholder for
                     // their direction.
-                    yield return resultCreator.Invoke(new EntryInfo((dir == PdoDir.Input) ? KSSupportedEntry.InputPlaceholderPdo : KSSupportedEntry.OutputPlaceHolderPdo, esiEntry.Index, esiEntry.SubIndex, esiEntry.BitLen, esiEntryOffset));
+                    yield return resultCreator.Invoke(new EntryInfo((dir == PdoDir.Tx) ? KSSupportedEntry.I_NotSupported : KSSupportedEntry.O_NotSupported, esiEntry.Index, esiEntry.SubIndex, esiEntry.BitLen, esiEntryOffset));
                 }
                 // The running offset is the sum of earlier bit lengths. For example, 16 then 32
                 // gives offsets 0 and 16.

@@ -1,9 +1,9 @@
-using ESIParser43;
+using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace ESIBase43
+namespace ESIBase
 {
     /// <summary>
     /// Builds the CoE startup commands that write a device's PDO assignment and mapping.

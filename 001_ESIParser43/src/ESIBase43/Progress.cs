@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Controls;
 
-namespace ESIBase43
+namespace ESIBase
 {
 	public partial class Progress : System.Windows.Window
 	{

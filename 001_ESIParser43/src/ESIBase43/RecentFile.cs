@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace ESIBase43
+namespace ESIBase
 {
     public class RecentFile
     {

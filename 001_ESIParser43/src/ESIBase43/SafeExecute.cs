@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 
-namespace ESIBase43
+namespace ESIBase
 {
     public class SafeExecute
     {

@@ -1,10 +1,10 @@
-using ESIParser43;
+using ESIParser;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace ESIBase43
+namespace ESIBase
 {
-    public static class SmDefaultSizeUpdator
+    public static class SmDefaultSizeUpdater
     {
         /// <summary>
         /// Recomputes the default size of input and output sync managers as the sum of
@@ -32,6 +32,17 @@ namespace ESIBase43
                 if (index >= 0 && index < sms.Count && IsIOSm(sms[index]))
                     sms[index].DefaultSize += (uint)pdo.AppliedBitLen;
             }
+        }
+
+        /// <summary>
+        /// As UpdateSmDefaultSize, then enables an input or output sync manager that got data and
+        /// disables one that got none.
+        /// </summary>
+        public static void UpdateSmDefaultSizeAndEnableStatus(IList<DeviceTypeSm> sms, IEnumerable<KSPdo> pdos, PdoConfigType type)
+        {
+            UpdateSmDefaultSize(sms, pdos, type);
+            foreach (var sm in sms.Where(sm => sm.Type == SmType.Inputs || sm.Type == SmType.Outputs))
+                sm.Enable = sm.DefaultSize > 0 ? 1u : 0u;
         }
     }
 }

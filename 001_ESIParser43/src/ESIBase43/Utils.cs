@@ -1,9 +1,9 @@
-using ESIParser43;
+using ESIParser;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace ESIBase43
+namespace ESIBase
 {
     public static class Utils
     {
@@ -13,7 +13,7 @@ namespace ESIBase43
         /// <typeparam name="T"></typeparam>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static IEnumerable<T> Get<T>(IEnumerable<T> list)
+        public static IEnumerable<T> Get<T>(this IEnumerable<T> list)
         {
             return list ?? Enumerable.Empty<T>();
         }

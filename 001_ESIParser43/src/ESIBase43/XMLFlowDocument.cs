@@ -10,7 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-namespace ESIBase43
+namespace ESIBase
 {
     /// <summary>
     /// Class that help to convert a text to color by different Type

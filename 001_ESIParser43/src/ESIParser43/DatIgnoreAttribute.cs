@@ -1,6 +1,6 @@
 using System;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// Marks a property the converter skips when writing data objects.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-namespace ESIParser43
+namespace ESIParser
 {
 	/// <summary>
 	/// Data type entry of an ESI file. Every setter returns early when the value is unchanged, so
@@ -178,6 +178,14 @@ namespace ESIParser43
 		private Properties                        _properties;
 		private string                            _baseType;
 		private XmlType                           _xml;
+
+		/// <summary>
+		/// The slot whose module the data type was merged from; -1 for the device's own types.
+		/// Neither written to the XML nor to the data file.
+		/// </summary>
+		[DatIgnore]
+		[XmlIgnore]
+		public int KSFromSlotIndex { get; set; } = -1;
 
 		#region INotifyPropertyChanged pattern
 

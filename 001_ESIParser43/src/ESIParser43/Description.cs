@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-namespace ESIParser43
+namespace ESIParser
 {
 	/// <summary>
 	/// Groups the devices, groups and modules of a description file. Each setter notifies only when

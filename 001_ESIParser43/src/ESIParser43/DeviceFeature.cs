@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-namespace ESIParser43
+namespace ESIParser
 {
 	/// <summary>
 	/// A named device feature with a text value and an optional register location. Names and values

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-namespace ESIParser43
+namespace ESIParser
 {
 	/// <summary>
 	/// Register location of a device feature. All three values start at zero, and setting the same

@@ -5,9 +5,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-using ESIBase43;
+using ESIBase;
 using RennoLix.KINGSTAR.AppCore;
-namespace ESIParser43
+namespace ESIParser
 {
 	/// <summary>
 	/// Full ESI device entry. Sm, Su, Fmmu and VendorSpecific start non-null. Profile, RxPdo, TxPdo
@@ -464,11 +464,50 @@ namespace ESIParser43
 		public IEnumerable<PdoType> PDOs => RxPdo.Get().Union(TxPdo.Get());
 
 		/// <summary>
-		/// Neither serialized nor notified, so bindings are not refreshed when it changes.
+		/// Neither serialized nor notified, so bindings are not refreshed when it changes. Set while
+		/// the profiles' auxiliary data (dictionary, diagnostics) is kept in the aux files instead.
 		/// </summary>
 		[DatIgnore]
 		[XmlIgnore]
-		public bool IsCompressed { get => _IsCompressed; set { if (_IsCompressed == value) return; _IsCompressed = value; } }
+		public bool IsAuxDataRemoved { get => _isAuxDataRemoved; set { if (_isAuxDataRemoved == value) return; _isAuxDataRemoved = value; } }
+
+		/// <summary>
+		/// The slots of the device, empty when it has none.
+		/// </summary>
+		[XmlIgnore]
+		public IReadOnlyList<SlotType> SlotList => (IReadOnlyList<SlotType>)Slots?.Slot ?? new List<SlotType>();
+
+		/// <summary>
+		/// The CoE init commands of the device's mailbox, empty when it has none.
+		/// </summary>
+		[XmlIgnore]
+		public IEnumerable<KSCoEInitCommand> InitCmds => (Mailbox?.CoE?.InitCmd).Get();
+
+		/// <summary>
+		/// The dictionary of the first profile that has one; null when none has.
+		/// </summary>
+		[XmlIgnore]
+		public DictionaryType FirstDictionary => Dictionaries.FirstOrDefault();
+
+		/// <summary>
+		/// Adds an init command to the device's mailbox CoE, creating the mailbox, CoE and command
+		/// list when missing.
+		/// </summary>
+		public void AddInitCmd(KSCoEInitCommand cmd)
+		{
+			this.CreateMailboxCoeIfNull();
+			if (Mailbox.CoE.InitCmd == null)
+				Mailbox.CoE.InitCmd = new SmartCollection<KSCoEInitCommand>();
+			Mailbox.CoE.InitCmd.Add(cmd);
+		}
+
+		/// <summary>
+		/// Name, product code and revision of the device, for messages.
+		/// </summary>
+		public string GetIdentityInformation()
+		{
+			return $"{Name}, ProductCode: {Type?.ProductCodeText}, RevisionNo: {Type?.RevisionNoText}";
+		}
 
 		private RennoLix.KINGSTAR.AppCore.SmartCollection<DeviceTypeSm> _sm = new RennoLix.KINGSTAR.AppCore.SmartCollection<DeviceTypeSm>();
 		private System.Collections.ObjectModel.ObservableCollection<DeviceTypeSu> _su = new System.Collections.ObjectModel.ObservableCollection<DeviceTypeSu>();
@@ -477,7 +516,7 @@ namespace ESIParser43
 		/// <summary>
 		/// Non-null from construction so that KS and KSDeviceInfo work on a new device.
 		/// </summary>
-		private KSVendorSpecificType _vendorSpecific = new KSVendorSpecificType();
+		private KSVendorSpecificType _vendorSpecific = new KSVendorSpecificType { KSDeviceInfo = new KSDeviceInfo() };
 		private uint _crc32;
 		private bool _invisible;
 		private PhysicsTypeClass _physics;
@@ -500,7 +539,7 @@ namespace ESIParser43
 		private System.Collections.ObjectModel.ObservableCollection<PdoType> _txPdo;
 		private DeviceTypeSubDevice _subDevice;
 		private string _uRL;
-		private bool _IsCompressed;
+		private bool _isAuxDataRemoved;
 
 		#region INotifyPropertyChanged pattern
 

@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
-namespace ESIParser43
+namespace ESIParser
 {
     [Serializable]
     public class DeviceTypeDc : INotifyPropertyChanged

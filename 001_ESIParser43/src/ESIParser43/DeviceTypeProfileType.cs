@@ -6,9 +6,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-using ESIBase43;
+using ESIBase;
 
-namespace ESIParser43
+namespace ESIParser
 {
     [Serializable]
     public class DeviceTypeProfileType : INotifyPropertyChanged, IDictionaryOwner
@@ -178,7 +178,7 @@ namespace ESIParser43
                 if (Equals(_dictionaryFile, value))
                     return;
                 _dictionaryFile = value;
-                OnPropertyChanged(new PropertyChangedEventArgs("ESIParser43.IDictionaryOwner.DictionaryFile"));
+                OnPropertyChanged(new PropertyChangedEventArgs("ESIParser.IDictionaryOwner.DictionaryFile"));
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(DictionaryFile)));
                 OnNotifyPropertyChanged();
             }

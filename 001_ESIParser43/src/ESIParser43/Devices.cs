@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
-namespace ESIParser43
+namespace ESIParser
 {
 	[Serializable]
 	public class Devices :

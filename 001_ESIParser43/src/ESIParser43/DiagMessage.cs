@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// One diagnostic message. Every setter returns early on an unchanged value, so PropertyChanged

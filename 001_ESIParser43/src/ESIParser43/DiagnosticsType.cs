@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// Groups a diagnostic message with three value lists. Each list is its own collection with its
@@ -17,6 +17,7 @@ namespace ESIParser43
         private ObservableCollection<EnumInfoType> _diagReaction;
         private ObservableCollection<EnumInfoType> _diagReset;
         private ObservableCollection<EnumInfoType> _diagType;
+        private ObservableCollection<EnumInfoType> _diagClass;
 
         public DiagMessage DiagMessage
         {
@@ -68,6 +69,22 @@ namespace ESIParser43
             {
                 if (Equals(_diagType, value)) return;
                 _diagType = value;
+                OnNotifyPropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// Read from the description and kept in the XML form; the data file has no record for it.
+        /// </summary>
+        [DatIgnore]
+        [XmlElement(IsNullable = true)]
+        public ObservableCollection<EnumInfoType> DiagClass
+        {
+            get { return _diagClass; }
+            set
+            {
+                if (Equals(_diagClass, value)) return;
+                _diagClass = value;
                 OnNotifyPropertyChanged();
             }
         }

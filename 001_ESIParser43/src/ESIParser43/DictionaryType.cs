@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// The object dictionary. Its three sections each sit in a holder class, which gives one
@@ -49,6 +49,12 @@ namespace ESIParser43
                 OnNotifyPropertyChanged();
             }
         }
+
+        /// <summary>
+        /// The data types of the dictionary; null when it has none.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public System.Collections.ObjectModel.ObservableCollection<DataTypeType> DataTypeList => DataTypes?.DataType;
 
         public event PropertyChangedEventHandler PropertyChanged;
 

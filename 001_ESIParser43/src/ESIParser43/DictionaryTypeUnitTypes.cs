@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// Container for unit type entries. Its only content is the UnitType list.

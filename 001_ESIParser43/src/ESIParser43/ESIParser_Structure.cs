@@ -7,7 +7,7 @@ using System.Xml.Serialization;
 using System.Windows;
 using System.ComponentModel.Design;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// One module type. Class, ident and PDO group are attributes of its element, and every setter
@@ -407,6 +407,28 @@ namespace ESIParser43
             }
         }
 
+        /// <summary>
+        /// Read from the description and kept in the XML form; the data file does not hold it.
+        /// </summary>
+        [DatIgnore]
+        public string Name
+        {
+            get
+            {
+                return this._name;
+            }
+            set
+            {
+                if (string.Equals(this._name, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+                this._name = value;
+                OnNotifyPropertyChanged("Name");
+            }
+        }
+        private string _name;
+
         protected virtual void OnNotifyPropertyChanged([CallerMemberName] string propertyName = null)
         {
             var propertyChanged = PropertyChanged;
@@ -502,6 +524,17 @@ namespace ESIParser43
                 return this.Index.Index;
             }
         }
+
+        /// <summary>
+        /// The slot whose module the object was merged from; -1 for the device's own objects.
+        /// Neither written to the XML nor to the data file.
+        /// </summary>
+        [DatIgnore]
+        [XmlIgnore]
+        public int KSFromSlotIndex { get; set; } = -1;
+
+        public bool IndexDependOnSlot => Index?.DependOnSlot ?? false;
+        public bool IndexDependOnSlotGroup => Index?.DependOnSlotGroup ?? false;
 
         public int BitSize
         {

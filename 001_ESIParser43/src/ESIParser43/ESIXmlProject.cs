@@ -1,4 +1,4 @@
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// This holds the slot layout of a device type: flags, counts and increments as attributes, and
@@ -20,11 +20,11 @@ namespace ESIParser43
         
         private uint _maxSlotGroupCount;
         
-        private uint _slotGroupIndexIncrement;
+        private int _slotGroupIndexIncrement;
         
-        private uint _slotIndexIncrement;
+        private int _slotIndexIncrement;
         
-        private uint _slotPdoIncrement;
+        private int _slotPdoIncrement;
         
         private System.Collections.ObjectModel.ObservableCollection<SlotType> _slot;
         
@@ -138,7 +138,7 @@ namespace ESIParser43
             }
         }
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public uint SlotGroupIndexIncrement
+        public int SlotGroupIndexIncrement
         {
             get
             {
@@ -154,7 +154,7 @@ namespace ESIParser43
             }
         }
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public uint SlotIndexIncrement
+        public int SlotIndexIncrement
         {
             get
             {
@@ -170,7 +170,7 @@ namespace ESIParser43
             }
         }
         [System.Xml.Serialization.XmlAttributeAttribute()]
-        public uint SlotPdoIncrement
+        public int SlotPdoIncrement
         {
             get
             {
@@ -185,6 +185,29 @@ namespace ESIParser43
                 OnNotifyPropertyChanged();
             }
         }
+
+        /// <summary>
+        /// The PDO index increment per slot group, for slots that give none of their own. The data
+        /// file does not hold it.
+        /// </summary>
+        [DatIgnore]
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public int SlotGroupPdoIncrement
+        {
+            get
+            {
+                return _slotGroupPdoIncrement;
+            }
+            set
+            {
+                if (_slotGroupPdoIncrement == value)
+                    return;
+
+                _slotGroupPdoIncrement = value;
+                OnNotifyPropertyChanged();
+            }
+        }
+        private int _slotGroupPdoIncrement;
 
         /// <summary>
         /// XmlElement without XmlArray writes each item as a sibling "Slot" element directly under

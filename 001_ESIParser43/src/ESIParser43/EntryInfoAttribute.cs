@@ -1,7 +1,7 @@
 using System;
-using ESIBase43;
+using ESIBase;
 
-namespace ESIParser43
+namespace ESIParser
 {
 	/// <summary>
 	/// A attribute to provide basic <see cref="EntryInfo" /> to <see cref="KSSupportedEntry" />.
@@ -19,7 +19,7 @@ namespace ESIParser43
 	/// <seealso cref="AttributeTargets.Field" />
 	///
 	/// <seealso cref="Enum" />
-	/// <seealso cref="ESIBase43.EntryInfo" />
+	/// <seealso cref="ESIBase.EntryInfo" />
 	/// <seealso cref="KSSupportedEntry" />
 	public class EntryInfoAttribute : Attribute
 	{
@@ -60,6 +60,34 @@ namespace ESIParser43
 			this.Index = index;
 			this.SubIndex = subIndex;
 			this.bitLen = bitLen;
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="EntryInfoAttribute" /> class with the
+		/// entry's number kind.
+		/// </summary>
+		public EntryInfoAttribute(bool isInput, uint index, uint subIndex, NumericType numericType)
+			: this(isInput, index, subIndex)
+		{
+			this.NumericType = numericType;
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="EntryInfoAttribute" /> class with the
+		/// entry's bit length and number kind.
+		/// </summary>
+		public EntryInfoAttribute(bool isInput, uint index, uint subIndex, int bitLen, NumericType numericType)
+			: this(isInput, index, subIndex, bitLen)
+		{
+			this.NumericType = numericType;
+		}
+
+		/// <summary>
+		/// Gets whether the entry's value is signed or unsigned; Unkown when not given.
+		/// </summary>
+		public NumericType NumericType
+		{
+			get;
 		}
 
 		/// <summary>

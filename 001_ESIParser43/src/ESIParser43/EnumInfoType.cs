@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// One value-list entry: the number in Enum, with its Text and a Comment.

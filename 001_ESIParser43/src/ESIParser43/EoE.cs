@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// Ethernet tunnelling settings. Two flags are attributes, TimeStamp is a child element, and

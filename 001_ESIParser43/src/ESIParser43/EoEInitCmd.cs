@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// One Ethernet-over-fieldbus init command: transition name, numeric type, comment and a raw

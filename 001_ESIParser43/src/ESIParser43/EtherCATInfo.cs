@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using ESIParser43;
+using ESIParser;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// Root of a description file: version, vendor, descriptions and reference. IsKESI and FilePath
@@ -37,16 +37,33 @@ namespace ESIParser43
         }
 
         /// <summary>
-        /// The ?. chain hands null to ESIBase43.Utils.Get when Descriptions, Devices or Device is
+        /// The ?. chain hands null to ESIBase.Utils.Get when Descriptions, Devices or Device is
         /// missing, instead of throwing.
         /// </summary>
         public IEnumerable<DeviceType> Devices
         {
             get
             {
-                return ESIBase43.Utils.Get(Descriptions?.Devices?.Device);
+                return ESIBase.Utils.Get(Descriptions?.Devices?.Device);
             }
         }
+
+        /// <summary>
+        /// The database format version the description was read from; a freshly parsed one has the
+        /// current version. Set by the data file reader, read by the migration.
+        /// </summary>
+        [DatIgnore]
+        [XmlIgnore]
+        public uint DBVersion { get; set; } = ESIBase.ESIDBIndex.DB_VERSION;
+
+        [XmlIgnore]
+        public string VendorName => Vendor?.Name ?? string.Empty;
+
+        /// <summary>
+        /// Throws when the description has no vendor.
+        /// </summary>
+        [XmlIgnore]
+        public uint VendorId => Vendor.Id;
 
         /// <summary>
         /// Same null handling as Devices, over the module list.
@@ -55,7 +72,7 @@ namespace ESIParser43
         {
             get
             {
-                return ESIBase43.Utils.Get(Descriptions?.Modules?.Module);
+                return ESIBase.Utils.Get(Descriptions?.Modules?.Module);
             }
         }
 

@@ -1,4 +1,4 @@
-namespace ESIParser43
+namespace ESIParser
 {
 	using System.CodeDom.Compiler;
 	using System.ComponentModel;
@@ -13,7 +13,7 @@ namespace ESIParser43
 	using System.Xml;
 	using System.Xml.Schema;
 	using System.Xml.Serialization;
-	using ESIBase43;
+	using ESIBase;
 	using RennoLix.KINGSTAR.AppCore;
 	
 	/// <summary>
@@ -952,6 +952,8 @@ namespace ESIParser43
 				propertyChanged(this, new PropertyChangedEventArgs(propertyName));
 			}
 		}
+
+		protected void OnPropertyChanged(string propertyName) => OnNotifyPropertyChanged(propertyName);
 	}
 	
 	/// <summary>

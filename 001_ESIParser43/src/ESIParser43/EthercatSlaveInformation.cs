@@ -10,7 +10,7 @@ using System.Xml;
 using System.Xml.Linq;
 using RennoLix.KINGSTAR.AppCore;
 
-namespace ESIParser43
+namespace ESIParser
 {
 	/// <summary>
 	/// Builds the in-memory model of one ESI file while the constructor runs. All state sits in
@@ -1708,17 +1708,17 @@ namespace ESIParser43
 										}
 										else
 										{
-											deviceTypeSlots.SlotPdoIncrement = attribute.ReadHexDecValue();
+											deviceTypeSlots.SlotPdoIncrement = (int)attribute.ReadHexDecValue();
 										}
 									}
 									else
 									{
-										deviceTypeSlots.SlotIndexIncrement = attribute.ReadHexDecValue();
+										deviceTypeSlots.SlotIndexIncrement = (int)attribute.ReadHexDecValue();
 									}
 								}
 								else
 								{
-									deviceTypeSlots.SlotGroupIndexIncrement = attribute.ReadHexDecValue();
+									deviceTypeSlots.SlotGroupIndexIncrement = (int)attribute.ReadHexDecValue();
 								}
 							}
 							else
@@ -3332,7 +3332,7 @@ namespace ESIParser43
 					ReadModuleMailboxCoEInitCmd(childNode, moduleMailboxCoEInitCmd);
 					if (moduleMailboxCoE.InitCmd == null)
 					{
-						moduleMailboxCoE.InitCmd = new ObservableCollection<ModuleMailboxCoEInitCmd>();
+						moduleMailboxCoE.InitCmd = new SmartCollection<ModuleMailboxCoEInitCmd>();
 					}
 					moduleMailboxCoE.InitCmd.Add(moduleMailboxCoEInitCmd);
 				}
@@ -4903,27 +4903,27 @@ namespace ESIParser43
 												}
 												else
 												{
-													slotType.SlotGroupPdoIncrement = attribute.ReadHexDecValue();
+													slotType.SlotGroupPdoIncrement = (int)attribute.ReadHexDecValue();
 												}
 											}
 											else
 											{
-												slotType.SlotPdoIncrement = attribute.ReadHexDecValue();
+												slotType.SlotPdoIncrement = (int)attribute.ReadHexDecValue();
 											}
 										}
 										else
 										{
-											slotType.SlotIndexIncrement = attribute.ReadHexDecValue();
+											slotType.SlotIndexIncrement = (int)attribute.ReadHexDecValue();
 										}
 									}
 									else
 									{
-										slotType.SlotGroupIndexIncrement = attribute.ReadHexDecValue();
+										slotType.SlotGroupIndexIncrement = (int)attribute.ReadHexDecValue();
 									}
 								}
 								else
 								{
-									slotType.SlotGroup = attribute.ReadHexDecValue();
+									slotType.SlotGroup = (int)attribute.ReadHexDecValue();
 								}
 							}
 							else
@@ -4972,6 +4972,7 @@ namespace ESIParser43
 							var moduleIdent = new ModuleIdent();
 							ReadModuleIdent(childNode, moduleIdent);
 							slotType.ModuleIdent = moduleIdent;
+							slotType.ModuleIdentList.Add(moduleIdent);
 						}
 					}
 					else

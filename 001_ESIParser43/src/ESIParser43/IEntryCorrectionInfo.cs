@@ -1,6 +1,6 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 
-namespace ESIParser43
+namespace ESIParser
 {
     public interface IEntryCorrectionInfo
     {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// Info section of a device: features, electrical data, controller sizes, execution units,

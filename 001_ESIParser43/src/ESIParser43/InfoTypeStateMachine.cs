@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// State machine section: behavior flags plus timeouts. Either part may be null when absent

@@ -1,6 +1,6 @@
 using System;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// CoE init command that also carries an access mode. Every other field is copied from an
@@ -30,13 +30,21 @@ namespace ESIParser43
         /// </summary>
         private int _accessMode = -1;
 
+        /// <summary>
+        /// The slot whose module the command was merged from; -1 for the device's own commands.
+        /// Neither written to the XML nor to the data file.
+        /// </summary>
+        [DatIgnore]
+        [System.Xml.Serialization.XmlIgnore]
+        public int KSFromSlotIndex { get; set; } = -1;
+
         public KSCoEInitCommand() { }
 
         /// <summary>
         /// Makes a shallow copy of cmd's fields. Data keeps whatever reference cmd holds, and a
         /// null cmd throws on the first member read.
         /// </summary>
-        public KSCoEInitCommand(CoEInitCmd cmd, int accessMode)
+        public KSCoEInitCommand(CoEInitCmd cmd, int accessMode = -1)
         {
             // Raises both change events, unless accessMode equals the starting -1.
             AccessMode = accessMode;

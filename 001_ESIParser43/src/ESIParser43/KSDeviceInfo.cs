@@ -1,16 +1,17 @@
 using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Xml.Serialization;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// Device-level settings for drives and modular I/O. Properties marked XmlAttribute are written
     /// as XML attributes, and the rest as child elements.
     /// </summary>
     [Serializable]
-    public class KSDeviceInfo : KSType
+    public class KSDeviceInfo : KSType, IAdditionalSettingsOwner
     {
         [XmlAttribute]
         public bool IsDrive
@@ -554,6 +555,75 @@ namespace ESIParser43
                 OnNotifyPropertyChanged(nameof(AdditionalSettings));
             }
         }
-        private SmartCollection<KSSetting> _additionalSettings;
+        private SmartCollection<KSSetting> _additionalSettings = new SmartCollection<KSSetting>();
+
+        /// <summary>
+        /// Slot options of a modular device; null when the device has none.
+        /// </summary>
+        public KSMdpSettings MdpSettings
+        {
+            get => _mdpSettings;
+            set
+            {
+                if (Equals(_mdpSettings, value))
+                {
+                    return;
+                }
+
+                _mdpSettings = value;
+                OnNotifyPropertyChanged(nameof(MdpSettings));
+            }
+        }
+        private KSMdpSettings _mdpSettings;
+
+        /// <summary>
+        /// The safety settings live in AdditionalSettings ("Safety" is "1" on a safety device, PDO
+        /// indexes are hex text, offsets decimal bit counts), so these are not stored on their own.
+        /// </summary>
+        [DatIgnore]
+        [XmlIgnore]
+        public bool Safety => GetSetting("Safety") == "1";
+
+        [DatIgnore]
+        [XmlIgnore]
+        public uint? SafetyInputPdoIndex => GetHexSetting("SafetyInputPdoIndex");
+
+        [DatIgnore]
+        [XmlIgnore]
+        public uint? SafetyOutputPdoIndex => GetHexSetting("SafetyOutputPdoIndex");
+
+        [DatIgnore]
+        [XmlIgnore]
+        public int SafetyInputOffset
+        {
+            get => int.TryParse(GetSetting("SafetyInputOffset"), out var offset) ? offset : 0;
+            set => SetSetting("SafetyInputOffset", value.ToString());
+        }
+
+        [DatIgnore]
+        [XmlIgnore]
+        public int SafetyOutputOffset
+        {
+            get => int.TryParse(GetSetting("SafetyOutputOffset"), out var offset) ? offset : 0;
+            set => SetSetting("SafetyOutputOffset", value.ToString());
+        }
+
+        private string GetSetting(string key) => AdditionalSettings?.FirstOrDefault(setting => setting.Key == key)?.Value;
+
+        private uint? GetHexSetting(string key)
+        {
+            return uint.TryParse(GetSetting(key), System.Globalization.NumberStyles.HexNumber, null, out var value) ? value : (uint?)null;
+        }
+
+        private void SetSetting(string key, string value)
+        {
+            if (AdditionalSettings == null)
+                AdditionalSettings = new SmartCollection<KSSetting>();
+            var setting = AdditionalSettings.FirstOrDefault(s => s.Key == key);
+            if (setting == null)
+                AdditionalSettings.Add(new KSSetting { Key = key, Value = value });
+            else
+                setting.Value = value;
+        }
     }
 }

@@ -1,4 +1,4 @@
-namespace ESIParser43 {
+namespace ESIParser {
     using System.Collections.ObjectModel;
     using System;
     using System.CodeDom.Compiler;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RennoLix.KINGSTAR.AppCore;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// Process data settings of one device: the Rx and Tx PDO lists and the runtime
@@ -20,6 +20,12 @@ namespace ESIParser43
         private SmartCollection<KSSupportedEntryInfo> _availableKsEntries;
         private uint _txPdoForApiType;
         private uint _rxPdoForApiType;
+        private SmartCollection<KSSupportedEntryInfo> _availableKsEntriesForAllAxes = new SmartCollection<KSSupportedEntryInfo>();
+        private int _inputSmForApiType = -1;
+        private int _outputSmForApiType = -1;
+        private int _pdoEntryAlignmentInBit = 8;
+        private bool _pdoFixed8Bytes;
+        private int _pdoMaximumBytes;
 
         public KSProcessData()
         {
@@ -29,24 +35,24 @@ namespace ESIParser43
             {
                 if (RxPdo == null)
                     return;
-                RxPdo.ForEach<KSPdo>(b => b.Dir = ESIBase43.PdoDir.Rx);
+                RxPdo.ForEach<KSPdo>(b => b.Dir = ESIBase.PdoDir.Rx);
                 RxPdo.ItemAddedRemoved += (s, e) =>
                 {
                     // The handler stays on a replaced collection, so the sender is checked against
                     // the current RxPdo before anything is changed.
                     if (s == RxPdo)
-                        e.NewItems.ForEach(b => b.Dir = ESIBase43.PdoDir.Rx);
+                        e.NewItems.ForEach(b => b.Dir = ESIBase.PdoDir.Rx);
                 };
             }, "RxPdo");
             this.DoWhenPropertyChanged(() =>
             {
                 if (TxPdo == null)
                     return;
-                TxPdo.ForEach<KSPdo>(b => b.Dir = ESIBase43.PdoDir.Tx);
+                TxPdo.ForEach<KSPdo>(b => b.Dir = ESIBase.PdoDir.Tx);
                 TxPdo.ItemAddedRemoved += (s, e) =>
                 {
                     if (s == TxPdo)
-                        e.NewItems.ForEach(b => b.Dir = ESIBase43.PdoDir.Tx);
+                        e.NewItems.ForEach(b => b.Dir = ESIBase.PdoDir.Tx);
                 };
             }, "TxPdo");
         }
@@ -55,7 +61,7 @@ namespace ESIParser43
         /// Union also drops a PDO instance that sits in both lists. Utils.Get is applied to each
         /// list before the union.
         /// </summary>
-        public IEnumerable<KSPdo> PDOs => ESIBase43.Utils.Get<KSPdo>(this.RxPdo).Union<KSPdo>((IEnumerable<KSPdo>)ESIBase43.Utils.Get<KSPdo>(this.TxPdo));
+        public IEnumerable<KSPdo> PDOs => ESIBase.Utils.Get<KSPdo>(this.RxPdo).Union<KSPdo>((IEnumerable<KSPdo>)ESIBase.Utils.Get<KSPdo>(this.TxPdo));
 
         [System.Xml.Serialization.XmlAttribute]
         public PdoConfigType Type
@@ -139,6 +145,31 @@ namespace ESIParser43
             }
         }
 
+        /// <summary>
+        /// The available entries with the entries of every further axis channel added (their
+        /// object indexes moved by the channel's increment).
+        /// </summary>
+        [System.Xml.Serialization.XmlArrayItem]
+        public SmartCollection<KSSupportedEntryInfo> AvailableKSEntriesForAllAxes
+        {
+            get => this._availableKsEntriesForAllAxes;
+            set
+            {
+                if (object.Equals((object)this._availableKsEntriesForAllAxes, (object)value))
+                    return;
+                this._availableKsEntriesForAllAxes = value;
+                this.OnPropertyChanged(nameof(AvailableKSEntriesForAllAxes));
+            }
+        }
+
+        /// <summary>
+        /// Set by the data file reader once the first available-entry list is read, so that the
+        /// entries of the second list go to AvailableKSEntriesForAllAxes.
+        /// </summary>
+        [DatIgnore]
+        [System.Xml.Serialization.XmlIgnore]
+        public bool IsReadingAvailableKSEntriesForAllAxesStarted { get; set; }
+
         [System.Xml.Serialization.XmlIgnore]
         public uint TxPdoForApiType
         {
@@ -193,6 +224,108 @@ namespace ESIParser43
                 this.RxPdoForApiType = value.FromESIHexText();
                 this.OnPropertyChanged(nameof(RxPdoForApiTypeText));
             }
+        }
+
+        /// <summary>
+        /// The sync manager that holds the input (output) data the API uses; -1 when none is set.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttribute]
+        public int InputSmForApiType
+        {
+            get => this._inputSmForApiType;
+            set
+            {
+                if (this._inputSmForApiType == value)
+                    return;
+                this._inputSmForApiType = value;
+                this.OnPropertyChanged(nameof(InputSmForApiType));
+            }
+        }
+
+        [System.Xml.Serialization.XmlAttribute]
+        public int OutputSmForApiType
+        {
+            get => this._outputSmForApiType;
+            set
+            {
+                if (this._outputSmForApiType == value)
+                    return;
+                this._outputSmForApiType = value;
+                this.OnPropertyChanged(nameof(OutputSmForApiType));
+            }
+        }
+
+        /// <summary>
+        /// The bit boundary PDO entries are aligned on; byte alignment unless a device needs more.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttribute]
+        public int PdoEntryAlignmentInBit
+        {
+            get => this._pdoEntryAlignmentInBit;
+            set
+            {
+                if (this._pdoEntryAlignmentInBit == value)
+                    return;
+                this._pdoEntryAlignmentInBit = value;
+                this.OnPropertyChanged(nameof(PdoEntryAlignmentInBit));
+            }
+        }
+
+        /// <summary>
+        /// Every PDO takes 8 bytes, whatever its entries; no maximum size applies then.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttribute]
+        public bool PdoFixed8Bytes
+        {
+            get => this._pdoFixed8Bytes;
+            set
+            {
+                if (this._pdoFixed8Bytes == value)
+                    return;
+                this._pdoFixed8Bytes = value;
+                this.OnPropertyChanged(nameof(PdoFixed8Bytes));
+            }
+        }
+
+        /// <summary>
+        /// The most bytes a PDO may take; 0 sets no limit.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttribute]
+        public int PdoMaximumBytes
+        {
+            get => this._pdoMaximumBytes;
+            set
+            {
+                if (this._pdoMaximumBytes == value)
+                    return;
+                this._pdoMaximumBytes = value;
+                this.OnPropertyChanged(nameof(PdoMaximumBytes));
+            }
+        }
+
+        /// <summary>
+        /// Default and Manual always; API on a drive whose PDOs can be configured, AccessMode on a
+        /// drive whose PDOs can be assigned.
+        /// </summary>
+        public static IEnumerable<PdoConfigType> GetSupportedPdoConfigTypes(bool isPdoAssignmentSupported, bool isPdoConfigSupported, bool isDrive)
+        {
+            yield return PdoConfigType.Default;
+            yield return PdoConfigType.Manual;
+            if (isDrive && isPdoConfigSupported)
+                yield return PdoConfigType.API;
+            if (isDrive && isPdoAssignmentSupported)
+                yield return PdoConfigType.AccessMode;
+        }
+
+        /// <summary>
+        /// As below, but the runtime configures PDOs only on a device that supports it, and assigns
+        /// those of an MDP I/O device only where assignment is supported.
+        /// </summary>
+        public void UpdateRuntimePdoConfigAndAssign(bool isPdoAssignmentSupported, bool isPdoConfigSupported, bool isMdpIO, bool isMdpPdoAssignmentSupported)
+        {
+            UpdateRuntimePdoConfigAndAssign(isPdoAssignmentSupported, isMdpIO && isMdpPdoAssignmentSupported);
+            if (!isPdoConfigSupported)
+                this.PdoConfigByRuntime = false;
         }
 
         /// <summary>

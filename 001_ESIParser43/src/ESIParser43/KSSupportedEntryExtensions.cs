@@ -1,10 +1,10 @@
 using System;
-using ESIBase43;
+using ESIBase;
 using RennoLix.KINGSTAR;
 using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 
-namespace ESIParser43
+namespace ESIParser
 {
 	/// <summary>
 	/// Extension methods of type KSSupportedEntry
@@ -16,7 +16,7 @@ namespace ESIParser43
 		/// </summary>
 		/// <param name="entry">The entry.</param>
 		/// <returns>The supported entry information.</returns>
-		public static SupportedEntryInfo GetInfo(this KSSupportedEntry entry)
+		public static SupportedEntryInfo GetHardCodedInfo(this KSSupportedEntry entry)
 		{
 			// Throws KeyNotFoundException for a value with no entry in the table, for example an
 			// undefined enum value cast from an integer.

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ESIBase43;
+using ESIBase;
 using RennoLix.KINGSTAR.AppCore;
 
-namespace ESIParser43
+namespace ESIParser
 {
 	/// <summary>
 	/// Hard-coded information about the supported entries.
@@ -46,6 +46,7 @@ namespace ESIParser43
 						SubIndex = entryInfoAttribute.SubIndex,
 						BitLen = entryInfoAttribute.BitLen,
 						IsInput = entryInfoAttribute.IsInput,
+						NumericType = entryInfoAttribute.NumericType,
 						Name = entry.ToEsiObjectName()
 					};
 
@@ -208,5 +209,15 @@ namespace ESIParser43
 		{
 			get; set;
 		}
+
+		public NumericType NumericType
+		{
+			get; set;
+		}
+
+		/// <summary>
+		/// An input entry is sent by the slave (Tx), an output entry by the master (Rx).
+		/// </summary>
+		public PdoDir Dir => IsInput ? PdoDir.Tx : PdoDir.Rx;
 	}
 }

@@ -1,8 +1,8 @@
 using System;
 using System.Xml.Serialization;
-using ESIBase43;
+using ESIBase;
 
-namespace ESIParser43
+namespace ESIParser
 {
 	/// <summary>
 	/// KSSupportedEntryInfo.
@@ -54,8 +54,8 @@ namespace ESIParser43
 				this._entry = value;
 				OnPropertyChanged(PropertyNames.Entry);
 				// Direction follows the entry's hard-coded info: input maps to the value 0 and
-				// output to 1. GetInfo throws for an entry missing from the table.
-				this.Dir = (PdoDir)(this._entry.GetInfo().IsInput ? 0 : 1);
+				// output to 1. GetHardCodedInfo throws for an entry missing from the table.
+				this.Dir = (PdoDir)(this._entry.GetHardCodedInfo().IsInput ? 0 : 1);
 			}
 		}
 
@@ -153,6 +153,20 @@ namespace ESIParser43
 				this.bitLen = value;
 				OnPropertyChanged(PropertyNames.BitLen);
 			}
+		}
+
+		/// <summary>
+		/// A new entry info with the same entry, index, subindex and bit length.
+		/// </summary>
+		public static KSSupportedEntryInfo Copy(KSSupportedEntryInfo source)
+		{
+			return new KSSupportedEntryInfo
+			{
+				Entry = source.Entry,
+				Index = source.Index,
+				SubIndex = source.SubIndex,
+				BitLen = source.BitLen
+			};
 		}
 
 		/// <summary>

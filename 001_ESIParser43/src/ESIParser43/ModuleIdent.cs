@@ -1,4 +1,4 @@
-namespace ESIParser43 {
+namespace ESIParser {
     using System;
     using System.CodeDom.Compiler;
     using System.ComponentModel;

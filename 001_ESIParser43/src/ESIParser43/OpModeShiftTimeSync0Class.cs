@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// Holds one XML element. Its number is the element text and its four settings are attributes.

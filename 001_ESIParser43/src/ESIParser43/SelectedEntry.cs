@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Xml.Serialization;
 
-namespace ESIParser43
+namespace ESIParser
 {
 	/// <summary>
 	/// Modeling Remapped entries as SelectedEntry.

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 using System.Runtime.CompilerServices;
 
-namespace ESIParser43
+namespace ESIParser
 {
     /// <summary>
     /// ChannelCount and DriveFollowsBit3Support are XML attributes; the other properties are child

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
 // ReSharper disable RedundantNameQualifier
-namespace ESIParser43 {
+namespace ESIParser {
 	/// <summary>
 	/// Setters ignore a value equal to the stored one, so PropertyChanged fires only on a real
 	/// change.

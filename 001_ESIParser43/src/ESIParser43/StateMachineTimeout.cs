@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
 // ReSharper disable RedundantNameQualifier
-namespace ESIParser43 {
+namespace ESIParser {
 	/// <summary>
 	/// Each setter ignores an assignment equal to the stored value, so no PropertyChanged is raised
 	/// for it. All four timeouts start at 0 and accept any int, including negatives.

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
 // ReSharper disable RedundantNameQualifier
-namespace ESIParser43 {
+namespace ESIParser {
 	[Serializable]
 	public class SubItemType : System.ComponentModel.INotifyPropertyChanged
 	{

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
 // ReSharper disable RedundantNameQualifier
-namespace ESIParser43 {
+namespace ESIParser {
 	/// <summary>
 	/// Setters skip equal values. Access goes through Equals, which is reference equality unless
 	/// AccessType overrides it.

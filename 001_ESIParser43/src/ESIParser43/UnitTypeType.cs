@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
 // ReSharper disable RedundantNameQualifier
-namespace ESIParser43 {
+namespace ESIParser {
 	/// <summary>
 	/// Index and NotationIndex are unsigned, so negative numbers cannot be held. A setter called
 	/// with the stored value raises no PropertyChanged.

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
 // ReSharper disable RedundantNameQualifier
-namespace ESIParser43 {
+namespace ESIParser {
 	[Serializable]
 	public class VendorType : System.ComponentModel.INotifyPropertyChanged
 	{

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
 // ReSharper disable RedundantNameQualifier
-namespace ESIParser43 {
+namespace ESIParser {
 	[Serializable]
 	public class VoE : System.ComponentModel.INotifyPropertyChanged
 	{

@@ -1,4 +1,4 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.IO;
 using System.Xml.Serialization;
@@ -82,8 +82,8 @@ namespace ESIBase
 
         public static string GetDBName(DBType type)
         {
-            // Any DBType other than RennoLix maps to the user devices folder.
-            return type == DBType.RennoLix ? DB_DIR_IZ_DEVICES : DB_DIR_USER_DEVICES;
+            // Any DBType other than IZDevices maps to the user devices folder.
+            return type == DBType.IZDevices ? DB_DIR_IZ_DEVICES : DB_DIR_USER_DEVICES;
         }
 
         public static string DEFAULT_ESI_DATABASES_DIR
@@ -99,12 +99,12 @@ namespace ESIBase
         {
             var defaultDir = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
-            if (!EnvironmentVariablesGetter.IsFENBEVELDirEnvVarExists())
+            if (!EnvironmentVariablesGetter.IsKINGSTARDirEnvVarExists())
                 return defaultDir;
 
             try
             {
-                var fenbeVelBinDirPath = Path.Combine(EnvironmentVariablesGetter.GetFENBEVELDir(), "bin");
+                var fenbeVelBinDirPath = Path.Combine(EnvironmentVariablesGetter.GetKINGSTARDir(), "bin");
                 var foundDir = (innerFolderName == null) ? fenbeVelBinDirPath : Path.Combine(fenbeVelBinDirPath, innerFolderName);
                 
                 return Directory.Exists(foundDir) ? foundDir : defaultDir;

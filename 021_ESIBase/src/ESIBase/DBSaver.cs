@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIBase
 {

@@ -1,5 +1,5 @@
 using System.Linq;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using ESIParser;
 
 namespace ESIBase

@@ -1,8 +1,9 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ESIParser;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIBase
 {

@@ -1,4 +1,3 @@
-using ESIDataDefinitions;
 using ESIParser;
 
 namespace ESIBase

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using ESIDataDefinitions;
+using static ESIBase.ESIDataDefinitions;
 using ESIParser;
 
 namespace ESIBase

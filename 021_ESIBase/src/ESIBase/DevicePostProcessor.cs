@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using ESIParser;
-using ESIParser.Extension;
 using RennoLix.KINGSTAR.AppCore;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIBase
 {
@@ -44,8 +44,8 @@ namespace ESIBase
             device.KS.DownloadModuleAddressList = device.Slots?.DownloadModuleAddressList ?? false;
             device.KS.DownloadModuleIdentList = device.Slots?.DownloadModuleIdentList ?? false;
             device.KS.DownloadModuleIdentListUsingCompleteAccess = device.Mailbox?.CoE?.CompleteAccess == true;
-            device.KS.MotionProtocol = isDrive ? MotionProtocol.Motion : MotionProtocol.Standard;
-            device.KS.ModularDeviceProfileType = device.KS.IsModularDeviceProfileType ? ModularDeviceProfileType.ModularDevice : ModularDeviceProfileType.NonModularDevice;
+            device.KS.MotionProtocol = isDrive ? MotionProtocol.CANopenDS402 : MotionProtocol.None;
+            device.KS.ModularDeviceProfileType = device.KS.IsModularDeviceProfileType ? ModularDeviceProfileType.Standard : ModularDeviceProfileType.None;
             // Sync manager PDO assignment commands are dropped from the user list because
             // ProcessDataInitCmds regenerates them from the chosen process data; keeping both
             // would write the assignment twice.

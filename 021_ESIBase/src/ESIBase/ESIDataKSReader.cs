@@ -1,6 +1,7 @@
 using System.IO;
 using RennoLix.KINGSTAR.AppCore;
 using ESIParser;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIBase
 {

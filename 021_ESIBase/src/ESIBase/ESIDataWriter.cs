@@ -8,7 +8,7 @@ namespace ESIBase
     using System.Runtime.InteropServices;
     using System.Text;
     using static ESIDataDefinitions;
-    using RennoLix.FENBEVEL.AppCore;
+    using RennoLix.KINGSTAR.AppCore;
     using ESIParser;
 
     public static class ESIDataWriter

@@ -3,6 +3,7 @@ using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIBase
 {

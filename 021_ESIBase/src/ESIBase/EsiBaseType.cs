@@ -8,7 +8,8 @@ namespace ESIBase {
 		SINT,
 		USINT,
 		DINT,
-		UDINT
+		UDINT,
+		None
 	}
 	
 	/// <summary>

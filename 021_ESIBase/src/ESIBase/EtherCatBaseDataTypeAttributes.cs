@@ -53,4 +53,19 @@ namespace ESIBase
 
         public NumberType NumberType { get; }
     }
+
+    /// <summary>
+    /// The bit size and number kind of an EtherCAT base data type.
+    /// </summary>
+    public sealed class NumericTypeInfoAttribute : Attribute
+    {
+        public NumericTypeInfoAttribute(int bitLength, NumberType numberType)
+        {
+            BitLength = bitLength;
+            NumberType = numberType;
+        }
+
+        public int BitLength { get; }
+        public NumberType NumberType { get; }
+    }
 }

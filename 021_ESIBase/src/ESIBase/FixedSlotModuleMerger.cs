@@ -1,7 +1,8 @@
 using ESIParser;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using System.Collections.Generic;
 using System.Linq;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIBase
 {

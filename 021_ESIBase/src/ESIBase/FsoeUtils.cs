@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ESIParser;
-using ESIParser.Extension;
 using RennoLix.KINGSTAR.AppCore;
 
 namespace ESIBase

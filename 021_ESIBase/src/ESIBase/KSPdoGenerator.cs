@@ -50,7 +50,7 @@ namespace ESIBase
 				availableEntryMappings.KeyToAllAxesAvailableEntries.TryGetValue(new EntryKey(dir, esiEntry.IndexValue, esiEntry.SubIndex), out KSSupportedEntryInfo info);
 				yield return new AppliedEntry()
 				{
-					Entry = info?.Entry ?? (dir == PdoDir.RxPDO ? KSSupportedEntry.I_NotSupported : KSSupportedEntry.O_NotSupported),
+					Entry = info?.Entry ?? (dir == PdoDir.Tx ? KSSupportedEntry.I_NotSupported : KSSupportedEntry.O_NotSupported),
 					Index = esiEntry.IndexValue,
 					SubIndex = esiEntry.SubIndex,
 					BitLen = esiEntry.BitLen,

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIBase
 {

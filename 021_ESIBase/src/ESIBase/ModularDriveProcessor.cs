@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ESIParser;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIBase
 {

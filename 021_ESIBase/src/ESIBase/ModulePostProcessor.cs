@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using ESIParser;
-using ESIParser.Extension;
 using RennoLix.KINGSTAR.AppCore;
 
 

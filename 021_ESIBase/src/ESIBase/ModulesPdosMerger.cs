@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RennoLix.KINGSTAR.AppCore;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIBase
 {

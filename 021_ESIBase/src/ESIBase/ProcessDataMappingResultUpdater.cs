@@ -2,6 +2,7 @@ using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.Linq;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIBase
 {

@@ -104,7 +104,7 @@ namespace ESIParser
             get { return Index?.Index ?? 0; }
             set
             {
-                if (Index == value) return;
+                if (Index?.Index == value) return;
                 // Creates the Index wrapper so the number has somewhere to live. Its other flags
                 // keep their defaults.
                 if(Index == null) Index = new ModuleMailboxCoEInitCmdIndex();

@@ -278,9 +278,11 @@ namespace ESIParser
         }
 
         /// <summary>
-        /// IsCompatibleTo reads ModuleIdentList, not this single ident.
+        /// IsCompatibleTo reads ModuleIdentList, not this single ident. The data file holds the
+        /// idents once, in ModuleIdentList.
         /// </summary>
         [System.Obsolete()]
+        [DatIgnore]
         public ModuleIdent ModuleIdent
         {
             get

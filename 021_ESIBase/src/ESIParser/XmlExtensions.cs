@@ -246,7 +246,7 @@ namespace ESIParser
         /// digit or an invalid pair becomes 0: "0A1" gives {0x0A, 0x00} and "ZZ0B" gives {0x00,
         /// 0x0B}.
         /// </summary>
-        public static ObservableCollection<byte> ReadHexBinary(string hex)
+        public static ObservableCollection<byte> ReadHexBinary(this string hex)
         {
             int length = hex.Length;
             var result = new ObservableCollection<byte>();
@@ -302,7 +302,7 @@ namespace ESIParser
         /// <summary>
         /// Uppercase, two digits per byte with no separator: {0x0A, 0xFF} gives "0AFF".
         /// </summary>
-        public static string WriteHexBinary(IEnumerable<byte> bytes)
+        public static string WriteHexBinary(this IEnumerable<byte> bytes)
         {
             var stringBuilder = new StringBuilder();
             foreach (var value in bytes.Get())
@@ -316,7 +316,7 @@ namespace ESIParser
         /// <summary>
         /// No zero padding: 26 gives "#x1A" and 0 gives "#x0".
         /// </summary>
-        public static string ToESIHexText(uint value)
+        public static string ToESIHexText(this uint value)
         {
             return "#x" + value.ToString("X");
         }
@@ -325,7 +325,7 @@ namespace ESIParser
         /// Inverse of ToESIHexText. Unlike the Read methods, invalid text throws here instead of
         /// giving 0.
         /// </summary>
-        public static uint FromESIHexText(string hex)
+        public static uint FromESIHexText(this string hex)
         {
             return Convert.ToUInt32(hex.Replace("#x", ""), 16);
         }
