@@ -3,11 +3,11 @@
 // KsTraceBuffer[_N] (each API command it serves), KsUserBuffer[_N] (DebugMessage) and KsCategoryBuffer (the user
 // categories' names, SetCategoryName/GetCategoryName: 64 names of 128 bytes, UTF-16). A log memory is a 64-byte
 // header (the reader's selection: a message type or category bit map at 0, a source or severity bit map at 4, the
-// slave, module, axis, group and cam index bit maps from 8, 8 bytes each; the write index at 52, the read index at
-// 56) and a ring of 10,000 slots of 416 bytes from 64: a used flag, then the message type, a format id, the time
-// (100 ns ticks since 1601), the source (severity) and its index (category), the text (256 bytes, UTF-16) and 128
-// bytes of data. An entry is written only when the reader's selection takes it, into the slot at the write index
-// while the reader has freed it.
+// slave, module, axis, group and cam index filters from 8, four 16-bit indexes each (-1 first: every index); the
+// write index at 52, the read index at 56) and a ring of 10,000 slots of 416 bytes from 64: a used flag, then the
+// message type, a format id, the time (100 ns ticks since 1601), the source (severity) and its index (category), the
+// text (256 bytes, UTF-16) and 128 bytes of data. An entry is written only when the reader's selection takes it,
+// into the slot at the write index while the reader has freed it.
 using System;
 using System.IO;
 using System.Text;
@@ -50,7 +50,7 @@ namespace RennoLix.KINGSTAR.Runtime
 
         /// <summary>
         /// True when the reader selects the entry: its message type (a user entry's category) and its source (a user
-        /// entry's severity) in the bit maps, and its index in the source's index bit map.
+        /// entry's severity) in the bit maps, and its index in the source's index filter.
         /// </summary>
         private static bool Selected(Stream memory, int type, int source, int index, bool user)
         {
@@ -61,12 +61,18 @@ namespace RennoLix.KINGSTAR.Runtime
                 return true;
             int filter = source == (int)KsLogSource.logSlave ? 8 : source == (int)KsLogSource.logModule ? 16 : source == (int)KsLogSource.logAxis ? 24
                 : source == (int)KsLogSource.logGroup ? 32 : source == (int)KsLogSource.logCam ? 40 : 0;
-            if (filter == 0 || index < 0 || index >= 64)
+            if (filter == 0)
                 return true;
+            // Four index slots of 16 bits: -1 in the first takes every index, else the index must stand in one.
             byte[] bytes = new byte[8];
             memory.Seek(filter, SeekOrigin.Begin);
             memory.Read(bytes, 0, 8);
-            return (BitConverter.ToUInt64(bytes, 0) & 1UL << index) != 0;
+            if (BitConverter.ToInt16(bytes, 0) == -1)
+                return true;
+            for (int i = 0; i < 8; i += 2)
+                if (BitConverter.ToInt16(bytes, i) >= 0 && BitConverter.ToInt16(bytes, i) == index)
+                    return true;
+            return false;
         }
 
         /// <summary>Writes an entry into the slot at the write index, when the reader selects it and has freed the slot.</summary>

@@ -1,3 +1,5 @@
+// Stands in for the RegistryMonitor library (a registry-change watcher that is not served here): the class the
+// real-time subsystem's control panel and the runtime settings watch their keys with.
 using System;
 using System.IO;
 using System.Linq;

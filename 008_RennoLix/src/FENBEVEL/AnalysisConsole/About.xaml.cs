@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Navigation;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     public partial class About : Window
     {

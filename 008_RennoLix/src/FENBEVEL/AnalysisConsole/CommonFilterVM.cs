@@ -1,9 +1,9 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Edits the type, source and index parts of a log filter. Changes stay in the editors until

@@ -1,8 +1,8 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Interaction logic for CommonFilterView.xaml

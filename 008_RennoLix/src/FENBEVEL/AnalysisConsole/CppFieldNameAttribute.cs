@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Specify a member that does not match the corresponding field name.

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Interaction logic for DebugParsingErrorDialog.xaml
@@ -50,7 +50,7 @@ namespace RennoLix.FENBEVEL.AnalysisConsole
                 stream.Write(buffer, 0, entryLength);
 
                 EntryParser entryParser = new EntryParser(stream, false, null);
-                return entryParser.ParseEntry(entryIndex: 0, isFromDebugTool: true);
+                return entryParser.ParseEntry(index: 0, readFromDbgMessageDirectly: true);
             }
 
             byte[] StringToByteArray(string hex)

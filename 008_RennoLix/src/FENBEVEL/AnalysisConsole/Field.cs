@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Represents a struct member associated with a struct stored in a log entry.
@@ -8,19 +8,19 @@ namespace RennoLix.FENBEVEL.AnalysisConsole
         /// <summary>
         /// Describes a struct member's type, position and display rules inside a record's bytes.
         /// </summary>
-        public Field(string name, CppLogDataType dataType, int arrayElementCount,
+        public Field(string name, CppLogDataType dataType, uint arrayElementCount,
             string format,
-            int byteLength, int byteOffset,
+            uint byteLength, uint byteOffset,
             FieldType fieldType,
             string valueFormatPrefix,
             bool isHidden)
         {
             DataType = dataType;
-            ArrayElementCount = arrayElementCount;
+            ArrayElementCount = (int)arrayElementCount;
             Name = name;
             Format = format;
-            ByteLength = byteLength;
-            ByteOffset = byteOffset;
+            ByteLength = (int)byteLength;
+            ByteOffset = (int)byteOffset;
             FieldType = fieldType;
             ValueFormatPrefix = valueFormatPrefix;
             IsHidden = isHidden;

@@ -1,9 +1,9 @@
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
 using System;
 using System.Text;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Turns one field of a binary log record into text. Fields that set lengths, data type or
@@ -59,7 +59,7 @@ namespace RennoLix.FENBEVEL.AnalysisConsole
                     return string.Empty;
 
                 case FieldType.Error:
-                    return TranslationHelper.ToTranslation((KsError)BitConverter.ToInt32(info.Data, info.Field.ByteOffset));
+                    return AppCore.TranslationHelper.ToTranslation((KsError)BitConverter.ToInt32(info.Data, info.Field.ByteOffset));
 
                 case FieldType.AoeError:
                     AoeError aoeError = (AoeError)BitConverter.ToInt32(info.Data, info.Field.ByteOffset);
@@ -191,11 +191,11 @@ namespace RennoLix.FENBEVEL.AnalysisConsole
                 case CppLogDataType.t_McCoordSystem:
                     return TranslationHelper.ToTranslation((McCoordSystem)GetInt32(info));
                 case CppLogDataType.t_EthercatState:
-                    return TranslationHelper.ToTranslation((EthercatState)GetInt32(info));
+                    return AppCore.TranslationHelper.ToTranslation((EthercatState)GetInt32(info));
                 case CppLogDataType.t_AxisState:
-                    return TranslationHelper.ToTranslation((AxisState)GetInt32(info));
+                    return AppCore.TranslationHelper.ToTranslation((AxisState)GetInt32(info));
                 case CppLogDataType.t_McControlMode:
-                    return TranslationHelper.ToTranslation((McControlMode)GetInt32(info));
+                    return AppCore.TranslationHelper.ToTranslation((McControlMode)GetInt32(info));
                 case CppLogDataType.t_GroupState:
                     return EnumMessageGetter.GetMessage((GroupState)GetInt32(info));
                 case CppLogDataType.t_McKinType:

@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Information required for parsing a field from binary data.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// The set of struct members associated with a struct stored in a log entry.

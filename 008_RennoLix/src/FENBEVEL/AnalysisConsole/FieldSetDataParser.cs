@@ -1,6 +1,6 @@
 using System.Text;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// This is the parser for formatted log fieldsets that have been previously

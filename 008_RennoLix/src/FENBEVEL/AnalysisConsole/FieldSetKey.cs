@@ -1,6 +1,6 @@
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.Base;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Unique identifier for a FieldSet.
@@ -18,6 +18,10 @@ namespace RennoLix.FENBEVEL.AnalysisConsole
         {
             Value = ((uint)dbgMsgType) << MESSAGE_TYPE_SHIFT;
             Value += (uint)formatId;
+        }
+
+        public FieldSetKey(DbgMsgType dbgMsgType, uint formatId) : this(dbgMsgType, (int)formatId)
+        {
         }
 
         public DbgMsgType MessageType => (DbgMsgType)(Value >> MESSAGE_TYPE_SHIFT);

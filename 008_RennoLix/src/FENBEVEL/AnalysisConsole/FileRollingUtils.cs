@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     public static class FileRollingUtils
     {

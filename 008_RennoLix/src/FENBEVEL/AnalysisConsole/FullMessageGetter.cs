@@ -1,8 +1,8 @@
 using System;
 using System.Text;
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.Base;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Builds the text for one entry, either as a CSV row or as a padded line for the screen.

@@ -1,6 +1,6 @@
 using System.Collections.Concurrent;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Each queue is created once per instance and never replaced, so producers and the saver

@@ -1,6 +1,6 @@
 using System;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Marks a member as holding metadata or not, according to the flag passed in.

@@ -1,9 +1,9 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 using System.Threading.Tasks;
 using System.Windows;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     public class LogController : PropertyChangedBase, ILogController
     {

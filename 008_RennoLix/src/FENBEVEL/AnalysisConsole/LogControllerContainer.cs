@@ -1,7 +1,7 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using GalaSoft.MvvmLight.Ioc;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     public class LogControllerContainer : ILogControllerContainer
     {

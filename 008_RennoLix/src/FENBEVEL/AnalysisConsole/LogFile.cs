@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Writes lines to a log file that is renamed to a unique name once it passes the size limit.

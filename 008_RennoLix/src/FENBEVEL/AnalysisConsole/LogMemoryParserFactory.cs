@@ -1,9 +1,9 @@
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.Base;
 using GalaSoft.MvvmLight.Ioc;
 using System.Collections.Generic;
 using System.IO;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     public class LogMemoryParserFactory : ILogMemoryParserFactory
     {

@@ -1,10 +1,10 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     public class LogSelection : PropertyChangedBase, ILogSelectionManager
     {
@@ -145,31 +145,31 @@ namespace RennoLix.FENBEVEL.AnalysisConsole
             SourceMap = v;
         }
 
-        public (bool unlimited, List<short> indexes) GetSlaveIndexes()
+        public (bool allSelected, List<short> indexes) GetSlaveIndexes()
         {
             var indexes = GetIndexes(SlaveIndexes);
             return indexes;
         }
 
-        public (bool unlimited, List<short> indexes) GetModuleIndexes()
+        public (bool allSelected, List<short> indexes) GetModuleIndexes()
         {
             var indexes = GetIndexes(ModuleIndexes);
             return indexes;
         }
 
-        public (bool unlimited, List<short> indexes) GetAxisIndexes()
+        public (bool allSelected, List<short> indexes) GetAxisIndexes()
         {
             var indexes = GetIndexes(AxisIndexes);
             return indexes;
         }
 
-        public (bool unlimited, List<short> indexes) GetGroupIndexes()
+        public (bool allSelected, List<short> indexes) GetGroupIndexes()
         {
             var indexes = GetIndexes(GroupIndexes);
             return indexes;
         }
 
-        public (bool unlimited, List<short> indexes) GetCamIndexes()
+        public (bool allSelected, List<short> indexes) GetCamIndexes()
         {
             var indexes = GetIndexes(CamIndexes);
             return indexes;

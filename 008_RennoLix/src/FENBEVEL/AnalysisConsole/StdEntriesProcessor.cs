@@ -1,9 +1,9 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.Base;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Merges status and user entries in time order and sends them to the file queue and the screen

@@ -1,8 +1,8 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.Base;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Counts runtime errors, user fatal and error entries by UTC time, and buffer-full events,
@@ -57,7 +57,7 @@ namespace RennoLix.FENBEVEL.AnalysisConsole
                 case DbgMsgType.dbgBufferFull:
                     lock (_bufferErrorCounters.StandardBufferFullErrorCounter.AccessLock)
                     {
-                        _bufferErrorCounters.StandardBufferFullErrorCounter.BufferFullErrors.Add(new BufferFullInfo(entry.LocalTime, entry.Source == KsLogSource.logUser ? LogMemoryType.StdUser : LogMemoryType.StdAnalysis));
+                        _bufferErrorCounters.StandardBufferFullErrorCounter.BufferFullErrors.Add(new BufferFullInfo(entry.LocalTime, entry.Source == KsLogSource.logUser ? LogMemoryType.User : LogMemoryType.Status));
                     }
 
                     break;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     public static class TimeFormatCreator
     {
@@ -19,7 +19,7 @@ namespace RennoLix.FENBEVEL.AnalysisConsole
             var minute = info.ShowMinute ? "mm" : "";
             var second = info.ShowSecond ? "ss" : "";
             var subSecond = info.SubSecondFormat == SubSecondFormat.None ? "" : 
-                info.SubSecondFormat == SubSecondFormat.Ms ? "fff" : "ffffff";
+                info.SubSecondFormat == SubSecondFormat.Millisecond ? "fff" : "ffffff";
 
             var yearMonthDay = string.Empty;
             switch(info.YearMonthDay)

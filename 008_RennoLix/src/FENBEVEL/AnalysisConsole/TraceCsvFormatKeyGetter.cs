@@ -1,6 +1,6 @@
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.Base;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Maps interpolation format ids 0 to 10 and PID format id 1 to their own CSV layouts. Every

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.Base;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Records each buffer-full trace entry with its local time under the counter's lock.

@@ -1,9 +1,9 @@
 using GalaSoft.MvvmLight.Command;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.Collections.Generic;
 
-namespace RennoLix.FENBEVEL.AnalysisConsole
+namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Filter dialog without user-log filtering: only type, source, index and text conditions.

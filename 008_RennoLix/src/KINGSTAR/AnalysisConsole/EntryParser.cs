@@ -135,7 +135,7 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             _logMemory.Seek(dbgMsgTypeOffset, SeekOrigin.Begin);
             _logMemory.Read(dbgMsgBuff, 0, DEBUG_MESSAGE_SIZE);
 
-            return ToHexString(dbgMsgBuff);
+            return dbgMsgBuff.ToHexString();
         }
 
         public static LogEntry GetEntry(Queue<LogEntry> buffer)

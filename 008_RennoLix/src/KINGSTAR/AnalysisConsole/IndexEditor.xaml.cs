@@ -1,4 +1,5 @@
 using MvvmValidation;
+using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;

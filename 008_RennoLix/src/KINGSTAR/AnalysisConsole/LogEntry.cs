@@ -116,7 +116,7 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
     /// Indicate the whole byte length of this property.
     /// Useful for dealing with untyped structures in shared memory (eg. Data, which can be converted to MsgItemModels)
     /// </summary>
-    [AttributeUsage(AttributeTargets.Property, Inherited = false, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, Inherited = false, AllowMultiple = false)]
     public sealed class ByteLengthAttribute : Attribute
     {
         public ByteLengthAttribute(int byteLength)

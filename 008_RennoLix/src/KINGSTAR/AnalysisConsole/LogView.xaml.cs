@@ -217,6 +217,28 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
         }
 
         /// <summary>
+        /// A scroll that moved the view without new content is the user's: at the bottom it turns
+        /// auto-scroll on, elsewhere off, except just after a reset, whose scroll changes are not
+        /// the user's.
+        /// </summary>
+        private void UpdateIsAutoScrollEnabled(object sender, ScrollChangedEventArgs e)
+        {
+            if (e.ExtentHeightChange != 0)
+            {
+                return;
+            }
+
+            if (_scrollViewer.VerticalOffset >= _scrollViewer.ScrollableHeight - 1)
+            {
+                _isAutoScrollEnabled = true;
+            }
+            else if (DateTime.Now - _collectionResetTime > PREVENT_DISABLE_AUTO_SCROLL_PERIOD_AFTER_RESET)
+            {
+                _isAutoScrollEnabled = false;
+            }
+        }
+
+        /// <summary>
         /// Auto-scroll state is saved before the filter changes. A filter rebuilds the view, and
         /// the scroll events that follow could otherwise switch auto-scroll off.
         /// </summary>
@@ -318,6 +340,14 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             {
                 titlePanel.Visibility = Visibility.Visible;
             }
+        }
+
+        /// <summary>
+        /// The column is narrower than the counters by more than 1 pixel.
+        /// </summary>
+        private bool NoRoomForMiddle()
+        {
+            return middlePanel.DesiredSize.Width - columnError.ActualWidth > 1;
         }
 
         private bool NotEnoughSizeForMiddle()

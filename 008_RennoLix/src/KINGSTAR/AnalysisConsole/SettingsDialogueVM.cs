@@ -46,7 +46,8 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 () => RuleResultHelper.AssertBetween_andNotNull(
                     DecimalPlacesInputVal,
                     min: 0,
-                    max: 10));
+                    max: 10,
+                    IncludeLimit.MinAndMax));
 
             // An empty location fails the not-empty check. A location that does not exist is
             // reported as invalid. An existing directory must also allow writing files.
@@ -66,7 +67,8 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 () => RuleResultHelper.AssertBetween_andNotNull(
                     FileSizeLimitInMbInputVal,
                     min: 0.2,
-                    max: 100));
+                    max: 100,
+                    IncludeLimit.MinAndMax));
 
             // Any integer passes. The value 0 means no limit: it is stored as null in ApplyChange.
             Validator.AddRule(

@@ -21,7 +21,6 @@ using System.ComponentModel;
 using GalaSoft.MvvmLight.CommandWpf;
 using MvvmValidation;
 using GalaSoft.MvvmLight.Threading;
-using GalaSoft.MvvmLight.Extras;
 
 namespace RennoLix.KINGSTAR.AnalysisConsole
 {

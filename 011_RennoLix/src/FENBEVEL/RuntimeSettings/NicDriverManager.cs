@@ -1,4 +1,4 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using log4net;
 using System;
 using System.Collections.Generic;
@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 
-namespace RennoLix.FENBEVEL.RuntimeSettings
+namespace RennoLix.KINGSTAR.RuntimeSettings
 {
     /// <summary>
     /// Keeps the list of adapters that use Windows drivers, as a cached copy of an XML file merged
@@ -146,7 +146,7 @@ namespace RennoLix.FENBEVEL.RuntimeSettings
         /// </summary>
         private static string getXmlPath()
         {
-            var dir = Directories.GetFenbevelCommonApplicationDataFolder();
+            var dir = Directories.GetKingstarCommonApplicationDataFolder();
             if (!Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
@@ -156,7 +156,7 @@ namespace RennoLix.FENBEVEL.RuntimeSettings
 
         private static void mergeWindowsDriverDataFromInstaller(NicDriverDataContainer result)
         {
-            var driverfile = Path.Combine(Directories.GetFenbevelCommonApplicationDataFolder(), @"RuntimeInstallerFiles\driverfile.txt");
+            var driverfile = Path.Combine(Directories.GetKingstarCommonApplicationDataFolder(), @"RuntimeInstallerFiles\driverfile.txt");
             if (File.Exists(driverfile))
             {
                 var contents = File.ReadAllText(driverfile);

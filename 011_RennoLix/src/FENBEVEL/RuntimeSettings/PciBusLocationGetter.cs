@@ -1,7 +1,7 @@
 using System.Management;
 using System.Text.RegularExpressions;
 
-namespace RennoLix.FENBEVEL.RuntimeSettings
+namespace RennoLix.KINGSTAR.RuntimeSettings
 {
     public static class PciBusLocationGetter
     {

@@ -7,9 +7,9 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Xml.Linq;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 
-namespace RennoLix.FENBEVEL.RuntimeSettings
+namespace RennoLix.KINGSTAR.RuntimeSettings
 {
     /// <summary>
     /// Lists adapters supported by the RTX64 drivers, read from the .inf files and keyed by

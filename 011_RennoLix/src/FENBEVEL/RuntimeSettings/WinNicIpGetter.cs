@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-namespace RennoLix.FENBEVEL.RuntimeSettings
+namespace RennoLix.KINGSTAR.RuntimeSettings
 {
     public static class WinNicIpGetter
     {

@@ -3,7 +3,7 @@ using log4net;
 using System.Management;
 using System.Reflection;
 
-namespace RennoLix.FENBEVEL.RuntimeSettings
+namespace RennoLix.KINGSTAR.RuntimeSettings
 {
     public static class WinNicIpSetter
     {

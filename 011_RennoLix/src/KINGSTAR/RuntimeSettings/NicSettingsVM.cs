@@ -30,7 +30,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
         private readonly IToKsNicDialogueService _toKsNicDialogueService;
         private readonly IMultipleToKsNicDialogueService _multipleToKsNicDialogueService;
         private readonly IMultipleToWindowsNicDialogueService _multipleToWindowsNicDialogueService;
-        private readonly RegistryMonitor _monitor;
+        private readonly RegistryMonitor.RegistryMonitor _monitor;
         private bool _isRuntimeDataAddedOrRemoved = false;
         private readonly IDispatcherInvoker _dispatcherInvoker;
         private readonly Network _network;
@@ -131,7 +131,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
 
             // Any change under this key sets a flag so the next ScanSupportedNicsIfNecessary
             // rescans instead of reusing the cached list.
-            _monitor = new RegistryMonitor(RegistryHive.LocalMachine, "Software\\RennoLix\\KINGSTAR");
+            _monitor = new RegistryMonitor.RegistryMonitor(RegistryHive.LocalMachine, "Software\\RennoLix\\KINGSTAR");
             _monitor.RegChanged += (s, e) =>
             {
                 _isRuntimeDataAddedOrRemoved = true;

@@ -9,14 +9,14 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
     /// </summary>
     public class StartupVM : PropertyChangedBase
     {
-        private readonly RegistryMonitor _monitor;
+        private readonly RegistryMonitor.RegistryMonitor _monitor;
 
         public StartupVM()
         {
             IsLegayPlcOpcUaVisible = RegistryHelper.IsLegayPlcOpcUaVisibleOnUI();
             // Watches the Run key so outside edits reach the UI; only ControlPanelAutoStart is
             // refreshed from it.
-            _monitor = new RegistryMonitor(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+            _monitor = new RegistryMonitor.RegistryMonitor(RegistryHive.LocalMachine, "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             _monitor.RegChanged += (s, e) =>
             {
                 RaisePropertyChanged(nameof(ControlPanelAutoStart));

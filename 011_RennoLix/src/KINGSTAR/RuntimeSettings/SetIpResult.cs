@@ -1,0 +1,9 @@
+namespace RennoLix.KINGSTAR.RuntimeSettings
+{
+    public enum SetIpResult
+    {
+        Success,
+        Fail,
+        TargetNicNotFound
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using GalaSoft.MvvmLight.Ioc;
+using RennoLix.KINGSTAR.AnalysisConsole;
+using Xunit;
+
+namespace ksm64analysis.Tests
+{
+    /// <summary>
+    /// The savers' log files, in the console's log settings pointed at a folder of the test's own. (The savers'
+    /// loops and the export start with WPF dialogs at hand, so their files are driven here.)
+    /// </summary>
+    [Collection("console")]
+    public class SavingTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ksm64analysis-save-" + Guid.NewGuid().ToString("N"));
+        private readonly LogSettings _settings = SimpleIoc.Default.GetInstance<LogSettings>();
+        private readonly string _previousFolder;
+
+        public SavingTests()
+        {
+            _previousFolder = _settings.Directory;
+            _settings.Directory = _folder;
+        }
+
+        public void Dispose()
+        {
+            _settings.Directory = _previousFolder;
+            _settings.FileSizeLimitInMB = Constants.DEFAULT_LOG_FILE_SIZE_LIMIT_IN_MB;
+            _settings.FileCountLimit = Constants.DEFAULT_FILE_COUNT_LIMIT;
+            if (Directory.Exists(_folder))
+                Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void AFileThatPassesTheSizeLimitIsRolledAndOnlyTheNewestFilesAreKept()
+        {
+            // 1 KB a file; each line counts 100 bytes, so a file takes 11 lines before it rolls.
+            _settings.FileSizeLimitInMB = 1.0 / 1024;
+            _settings.FileCountLimit = 2;
+            // The standard saver's file, as StdSaveWorker makes it.
+            var file = new LogFile(_settings, ".txt", "Standard");
+
+            for (int i = 0; i < 30; i++)
+                file.CreateAndWriteLine(i.ToString("D2").PadRight(50, '.'));
+            file.Flush();
+            file.Close();
+
+            string[] files = Directory.GetFiles(_folder).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+            Assert.Equal(2, files.Length);
+            Assert.Equal("Standard.txt", files[1]);
+            Assert.Matches(@"^Standard-\d{4}-\d\d-\d\d-\d{4}(\.1)?\.txt$", files[0]);
+            Assert.Equal(new[] { "11", "22" }, files.Select(f => File.ReadAllLines(Path.Combine(_folder, f)).First().Substring(0, 2)));
+            Assert.Equal("29", File.ReadAllLines(Path.Combine(_folder, "Standard.txt")).Last().Substring(0, 2));
+        }
+    }
+}
