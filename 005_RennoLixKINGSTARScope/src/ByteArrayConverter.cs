@@ -18,28 +18,28 @@ namespace RennoLix.KINGSTAR.Scope
         {
             switch (actualType)
             {
-                case NumericDataType.Real:
+                case NumericDataType.Double:
                     return BitConverter.ToDouble(data, startIndex);
                 case NumericDataType.Float:
                     return BitConverter.ToSingle(data, startIndex);
-                case NumericDataType.Int:
+                case NumericDataType.Int16:
                     return BitConverter.ToInt16(data, startIndex);
-                case NumericDataType.Dint:
+                case NumericDataType.Int32:
                     return BitConverter.ToInt32(data, startIndex);
                 // Integers beyond 2^53 in magnitude lose precision as doubles.
-                case NumericDataType.Lint:
+                case NumericDataType.Int64:
                     return BitConverter.ToInt64(data, startIndex);
-                case NumericDataType.Uint:
+                case NumericDataType.UInt16:
                     return BitConverter.ToUInt16(data, startIndex);
-                case NumericDataType.Udint:
+                case NumericDataType.UInt32:
                     return BitConverter.ToUInt32(data, startIndex);
-                case NumericDataType.Ulint:
+                case NumericDataType.UInt64:
                     return BitConverter.ToUInt64(data, startIndex);
-                // The cast keeps the sign: byte 0xFF gives -1 here but 255 as Usint.
-                case NumericDataType.Sint:
+                // The cast keeps the sign: byte 0xFF gives -1 here but 255 as UInt8.
+                case NumericDataType.Int8:
                     return (sbyte)data[startIndex];
-                case NumericDataType.Usint:
-                case NumericDataType.Byte:
+                case NumericDataType.UInt8:
+                case NumericDataType.Bool:
                     return data[startIndex];
                 default:
                     throw new NotSupportedException();
@@ -56,22 +56,22 @@ namespace RennoLix.KINGSTAR.Scope
             {
                 case NumericDataType.Float:
                     return BitConverter.ToSingle(data, startIndex);
-                case NumericDataType.Int:
+                case NumericDataType.Int16:
                     return BitConverter.ToInt16(data, startIndex);
-                case NumericDataType.Dint:
+                case NumericDataType.Int32:
                     return BitConverter.ToInt32(data, startIndex);
-                case NumericDataType.Lint:
+                case NumericDataType.Int64:
                     return BitConverter.ToInt64(data, startIndex);
-                case NumericDataType.Uint:
+                case NumericDataType.UInt16:
                     return BitConverter.ToUInt16(data, startIndex);
-                case NumericDataType.Udint:
+                case NumericDataType.UInt32:
                     return BitConverter.ToUInt32(data, startIndex);
-                case NumericDataType.Ulint:
+                case NumericDataType.UInt64:
                     return BitConverter.ToUInt64(data, startIndex);
-                case NumericDataType.Sint:
+                case NumericDataType.Int8:
                     return (sbyte)data[startIndex];
-                case NumericDataType.Usint:
-                case NumericDataType.Byte:
+                case NumericDataType.UInt8:
+                case NumericDataType.Bool:
                     return data[startIndex];
                 default:
                     throw new NotSupportedException();
@@ -85,16 +85,16 @@ namespace RennoLix.KINGSTAR.Scope
         {
             switch (actualType)
             {
-                case NumericDataType.Int:
+                case NumericDataType.Int16:
                     return BitConverter.ToInt16(data, startIndex);
-                case NumericDataType.Dint:
+                case NumericDataType.Int32:
                     return BitConverter.ToInt32(data, startIndex);
-                case NumericDataType.Uint:
+                case NumericDataType.UInt16:
                     return BitConverter.ToUInt16(data, startIndex);
-                case NumericDataType.Sint:
+                case NumericDataType.Int8:
                     return (sbyte)data[startIndex];
-                case NumericDataType.Usint:
-                case NumericDataType.Byte:
+                case NumericDataType.UInt8:
+                case NumericDataType.Bool:
                     return data[startIndex];
                 default:
                     throw new NotSupportedException();
@@ -108,20 +108,20 @@ namespace RennoLix.KINGSTAR.Scope
         {
             switch (actualType)
             {
-                case NumericDataType.Int:
+                case NumericDataType.Int16:
                     return BitConverter.ToInt16(data, startIndex);
-                case NumericDataType.Dint:
+                case NumericDataType.Int32:
                     return BitConverter.ToInt32(data, startIndex);
-                case NumericDataType.Lint:
+                case NumericDataType.Int64:
                     return BitConverter.ToInt64(data, startIndex);
-                case NumericDataType.Uint:
+                case NumericDataType.UInt16:
                     return BitConverter.ToUInt16(data, startIndex);
-                case NumericDataType.Udint:
+                case NumericDataType.UInt32:
                     return BitConverter.ToUInt32(data, startIndex);
-                case NumericDataType.Sint:
+                case NumericDataType.Int8:
                     return (sbyte)data[startIndex];
-                case NumericDataType.Usint:
-                case NumericDataType.Byte:
+                case NumericDataType.UInt8:
+                case NumericDataType.Bool:
                     return data[startIndex];
                 default:
                     throw new NotSupportedException();
@@ -135,14 +135,14 @@ namespace RennoLix.KINGSTAR.Scope
         {
             switch (actualType)
             {
-                case NumericDataType.Uint:
+                case NumericDataType.UInt16:
                     return BitConverter.ToUInt16(data, startIndex);
-                case NumericDataType.Udint:
+                case NumericDataType.UInt32:
                     return BitConverter.ToUInt32(data, startIndex);
-                case NumericDataType.Ulint:
+                case NumericDataType.UInt64:
                     return BitConverter.ToUInt64(data, startIndex);
-                case NumericDataType.Usint:
-                case NumericDataType.Byte:
+                case NumericDataType.UInt8:
+                case NumericDataType.Bool:
                     return data[startIndex];
                 default:
                     throw new NotSupportedException();

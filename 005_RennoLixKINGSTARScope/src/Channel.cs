@@ -203,9 +203,9 @@ namespace RennoLix.KINGSTAR.Scope
             {
                 // User variables have no second section.
                 if (LogType == LogType.UserVariable) return null;
-                if (Variable == KsLogVariable.AIO_INPUT || Variable == KsLogVariable.AIO_OUTPUT)
+                if (Variable == KsLogVariable.logDigitalInputs || Variable == KsLogVariable.logDigitalOutputs)
                 {
-                    var ioDisplayName = Variable ==KsLogVariable.AIO_INPUT ?
+                    var ioDisplayName = Variable ==KsLogVariable.logDigitalInputs ?
                         KsLanguage.LAN.INPUT_FIRST_CHAR_CAPITAL : KsLanguage.LAN.OUTPUT_FIRST_CHAR_CAPITAL;
                     // IoOffset 4 gives "<Input> <offset> 4".
                     return $"{ioDisplayName} {KsLanguage.LAN.OFFSET_LOWER_CASE} {IoOffset}";
@@ -222,7 +222,7 @@ namespace RennoLix.KINGSTAR.Scope
         public string Section2Tooltip =>
             LogType == LogType.UserVariable
             ? null
-            : Variable == KsLogVariable.AIO_INPUT || Variable == KsLogVariable.AIO_OUTPUT
+            : Variable == KsLogVariable.logDigitalInputs || Variable == KsLogVariable.logDigitalOutputs
             ? $"{Section2Display} ({LogDataType.ToDataType()})" : Section2Display;
 
         /// <summary>

@@ -1,7 +1,6 @@
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using System;
-using RennoLix.KINGSTAR.OpcUa.Client;
 
 namespace RennoLix.KINGSTAR.Scope
 {
@@ -78,7 +77,7 @@ namespace RennoLix.KINGSTAR.Scope
             switch (_typeSelection.LogTypeSelected)
             {
                 case LogType.Axis:
-                    return KsLogDataType.AXIS;
+                    return KsLogDataType.logDouble;
 
                 case LogType.IO:
                     return _deviceLogSelection.DataTypeSelected;

@@ -52,7 +52,7 @@ namespace RennoLix.KINGSTAR.Scope
             };
 
             // User variables are addressed by handle, all other sources by index.
-            if (result.Source == KsLogSource.ksLogUserVariable)
+            if (result.Source == KsLogSource.logUser)
                 result.SourceHandle = channel.UserVariableId;
             else
                 result.Index = channel.Index;
@@ -65,24 +65,24 @@ namespace RennoLix.KINGSTAR.Scope
             switch (channel.LogType)
             {
                 case LogType.Axis:
-                    return KsLogSource.ksLogAxis;
+                    return KsLogSource.logAxis;
                 case LogType.IO:
                     // An IO channel must be an actual input or an actual output; any other
                     // variable throws.
-                    if (channel.Variable == KsLogVariable.ksLogActualInput)
+                    if (channel.Variable == KsLogVariable.logDigitalInputs)
                     {
-                        return KsLogSource.ksLogInput;
+                        return KsLogSource.logInput;
                     }
-                    else if (channel.Variable == KsLogVariable.ksLogActualOutput)
+                    else if (channel.Variable == KsLogVariable.logDigitalOutputs)
                     {
-                        return KsLogSource.ksLogOutput;
+                        return KsLogSource.logOutput;
                     }
                     else
                     {
                         throw new NotSupportedException();
                     }
                 case LogType.UserVariable:
-                    return KsLogSource.ksLogUserVariable;
+                    return KsLogSource.logUser;
                 default:
                     throw new NotSupportedException();
             }

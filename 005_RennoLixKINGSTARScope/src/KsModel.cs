@@ -216,7 +216,7 @@ namespace RennoLix.KINGSTAR.Scope
             {
                 if (_opcUaConnection.IsConnected)
                 {
-                    var result = _api.GetStatus(_subsystemStatus);
+                    var result = _api.GetStatus(_subsystemStatus, null);
                     IsEcatLinkStarted = result == KsError.errNoError && _subsystemStatus.State == EthercatState.ecatOP;
                 }
                 else

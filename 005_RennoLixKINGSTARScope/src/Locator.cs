@@ -3,6 +3,7 @@ using GalaSoft.MvvmLight.Ioc;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.TuningCore;
 using RennoLix.KINGSTAR.OpcUa.Api;
 using RennoLix.KINGSTAR.OpcUa.Management;
 using NSubstitute;
@@ -90,11 +91,8 @@ namespace RennoLix.KINGSTAR.Scope
                     // Arg.Do writes Op into the caller's status on every call, so the bus always
                     // appears operational.
                     fakeApi.GetStatus(Arg.Do<SubsystemStatus>(status => status.State = EthercatState.ecatOP), default).ReturnsForAnyArgs(KsError.errNoError);
-                    // Only the default feature value gets 0.001; the two TSC features below are
-                    // set to 1.
+                    // Only the default feature value (the cycle time) gets 0.001.
                     fakeApi.GetFeatureStatus(default).Returns(ApiReflectionBuilder.ReflectionCreateKsReturn(0.001));
-                    fakeApi.GetFeatureStatus(KsFeature.RtirqTscAverage).Returns(ApiReflectionBuilder.ReflectionCreateKsReturn(1d));
-                    fakeApi.GetFeatureStatus(KsFeature.RtirqTscCurrent).Returns(ApiReflectionBuilder.ReflectionCreateKsReturn(1d));
                     var logStatus = ApiReflectionBuilder.ReflectionCreateKsCommandStatus(0);
                     // The status is filled in through reflection; the same object is returned for
                     // every Log call, so any change made to it is seen by all callers.

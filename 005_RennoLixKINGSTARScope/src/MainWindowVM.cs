@@ -2,6 +2,7 @@ using System.Windows;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.TuningCore;
 
 namespace RennoLix.KINGSTAR.Scope
 {

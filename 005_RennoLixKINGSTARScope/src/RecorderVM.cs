@@ -63,7 +63,8 @@ namespace RennoLix.KINGSTAR.Scope {
                                       return RuleResultHelper.AssertBetween_andNotNull(
                                           XAxisSecondsInputVal,
                                           1,
-                                          DURATION_LIMIT_FOR_ABOVE_125_CYCLE_TIME);
+                                          DURATION_LIMIT_FOR_ABOVE_125_CYCLE_TIME,
+                                          IncludeLimit.MinAndMax);
 
                                   }
                                   if (_ksModel.CycleTime <= 125)
@@ -71,13 +72,15 @@ namespace RennoLix.KINGSTAR.Scope {
                                       return RuleResultHelper.AssertBetween_andNotNull(
                                           XAxisSecondsInputVal,
                                           1,
-                                          DURATION_LIMIT_FOR_UNDER_125_CYCLE_TIME);
+                                          DURATION_LIMIT_FOR_UNDER_125_CYCLE_TIME,
+                                          IncludeLimit.MinAndMax);
                                   }
             
                                   return RuleResultHelper.AssertBetween_andNotNull(
                                       XAxisSecondsInputVal,
                                       1,
-                                      DURATION_LIMIT_FOR_ABOVE_125_CYCLE_TIME);
+                                      DURATION_LIMIT_FOR_ABOVE_125_CYCLE_TIME,
+                                      IncludeLimit.MinAndMax);
                               });
 
             // Only emptiness is checked here, not whether the text is a number.

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Security.AccessControl;
 using System.Windows;
 using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.TuningCore;
 using KsLanguage;
 using static RennoLix.KINGSTAR.AppCore.StringExtensions;
 

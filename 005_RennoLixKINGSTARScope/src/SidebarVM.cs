@@ -2,6 +2,7 @@ using System.Linq;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.TuningCore;
 using KsLanguage;
 using System;
 using System.Threading.Tasks;

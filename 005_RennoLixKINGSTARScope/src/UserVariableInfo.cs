@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RennoLix.KINGSTAR.Scope.Properties;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.AppCore;
@@ -66,7 +65,7 @@ namespace RennoLix.KINGSTAR.Scope
             {
                 // UserMemory entries show only the name. Other types append the data type as "Name
                 // (type)".
-                return Type == KsLogDataType.UserMemory? 
+                return Type == KsLogDataType.logDirectory? 
                     Name: string.Format("{0} ({1})", Name, Type.ToDataType());
             }
         }

@@ -1,9 +1,9 @@
 using System.ComponentModel;
 using System.Windows.Data;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 
-namespace RennoLix.FENBEVEL.Scope
+namespace RennoLix.KINGSTAR.Scope
 {
     /// <summary>
     /// View model for showing current channels from KS.

@@ -4,12 +4,12 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using log4net;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 using System.Windows;
-using RennoLix.FENBEVEL.Scope;
+using RennoLix.KINGSTAR.Scope;
 
-namespace RennoLix.FENBEVEL.Scope
+namespace RennoLix.KINGSTAR.Scope
 {
     /// <summary>
     /// Provide export control.

@@ -3,13 +3,13 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using SciChart.Charting;
 using SciChart.Charting.Visuals;
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Api;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
 using KsLanguage;
 using GalaSoft.MvvmLight;
 
-namespace RennoLix.FENBEVEL.Scope
+namespace RennoLix.KINGSTAR.Scope
 {
     // Drawing.
     // Collect parameters from FENBEVEL.
@@ -104,7 +104,7 @@ namespace RennoLix.FENBEVEL.Scope
             {
                 var channel = Locator.ChannelsOwner.Channels[i];
                 channel.LogType = LogType.Axis;
-                channel.Variable = KsLogVariable.AxisVcmdSetOut;
+                channel.Variable = KsLogVariable.logInterpolationVelocity;
                 channel.LogDataType = KsLogDataType.logDouble;
                 channel.IoOffset = 0;
                 // The overall channel index i is passed, not a per-type counter, so the value is
@@ -126,7 +126,7 @@ namespace RennoLix.FENBEVEL.Scope
             {
                 var channel = Locator.ChannelsOwner.Channels[i];
                 channel.LogType = LogType.IO;
-                channel.Variable = KsLogVariable.Touchpanel;
+                channel.Variable = KsLogVariable.logDigitalInputs;
                 channel.LogDataType = KsLogDataType.logDInt;
                 channel.IoOffset = 0;
                 channel.SlaveInfo = new SlaveInfo(i, true, new SlaveStatus()
@@ -144,7 +144,7 @@ namespace RennoLix.FENBEVEL.Scope
             {
                 var channel = Locator.ChannelsOwner.Channels[i];
                 channel.LogType = LogType.IO;
-                channel.Variable = KsLogVariable.Touchpanel;
+                channel.Variable = KsLogVariable.logDigitalInputs;
                 channel.LogDataType = KsLogDataType.logByte;
                 channel.IoOffset = 0;
                 channel.SlaveInfo = new SlaveInfo(i, true, new SlaveStatus()
@@ -162,7 +162,7 @@ namespace RennoLix.FENBEVEL.Scope
             {
                 var channel = Locator.ChannelsOwner.Channels[i];
                 channel.LogType = LogType.IO;
-                channel.Variable = KsLogVariable.Touchpanel;
+                channel.Variable = KsLogVariable.logDigitalInputs;
                 channel.LogDataType = KsLogDataType.logBool;
                 channel.IoOffset = 0;
                 channel.SlaveInfo = new SlaveInfo(i, true, new SlaveStatus()

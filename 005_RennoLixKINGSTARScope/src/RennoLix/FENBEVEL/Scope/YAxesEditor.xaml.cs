@@ -1,10 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using GongSolutions.Wpf.DragDrop;
 using SciChart.Charting.Visuals.Axes;
 
-namespace RennoLix.FENBEVEL.Scope
+namespace RennoLix.KINGSTAR.Scope
 {
     public partial class YAxesEditor : Window
     {

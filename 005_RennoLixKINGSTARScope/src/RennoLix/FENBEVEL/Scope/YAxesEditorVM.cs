@@ -6,10 +6,10 @@ using System.Windows;
 using System.Windows.Media;
 using GalaSoft.MvvmLight.Command;
 using GongSolutions.Wpf.DragDrop;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using SciChart.Charting.Visuals.Axes;
 
-namespace RennoLix.FENBEVEL.Scope
+namespace RennoLix.KINGSTAR.Scope
 {
     /// <summary>
     /// ViewModel for editing the Y axes of the chart
