@@ -181,6 +181,13 @@ namespace ESI42 {
         protected virtual void OnNotifyPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) {
             this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
         }
+
+        /// <summary>
+        /// Raises PropertyChanged with shared event arguments (see cq).
+        /// </summary>
+        protected void abg(System.ComponentModel.PropertyChangedEventArgs e) {
+            this.PropertyChanged?.Invoke(this, e);
+        }
     }
     
     /// <summary>

@@ -4,8 +4,9 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Xml.Serialization;
-using ESIBase43;
-using Utils = ESIBase43.Utils;
+using ESIBase;
+using ESIParser;
+using Utils = ESIBase.Utils;
 
 namespace ESI42
 {

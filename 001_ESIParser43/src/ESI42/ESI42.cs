@@ -1226,6 +1226,14 @@ namespace ESI42
                 this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
+
+        /// <summary>
+        /// Raises PropertyChanged with shared event arguments (see cq).
+        /// </summary>
+        protected void xa(PropertyChangedEventArgs e)
+        {
+            this.PropertyChanged?.Invoke(this, e);
+        }
     }
 
     /// <summary>

@@ -1,9 +1,8 @@
-using ESIParser43;
+using ESIParser;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using KS.San.ESIData;
 using System.Collections.ObjectModel;
 
 namespace ESI42
@@ -232,8 +231,8 @@ namespace ESI42
             { typeof(ObservableCollection<ProfileType>), DataType.dataProfileTypeArray },
             { typeof(ProfileTypeChannelInfo), DataType.dataProfileTypeChannelInfo },
             { typeof(ObservableCollection<ProfileTypeChannelInfo>), DataType.dataProfileTypeChannelInfoArray },
-            { typeof(ESIParser43.Properties), DataType.dataProperties },
-            { typeof(ObservableCollection<ESIParser43.Properties>), DataType.dataPropertiesArray },
+            { typeof(ESIParser.Properties), DataType.dataProperties },
+            { typeof(ObservableCollection<ESIParser.Properties>), DataType.dataPropertiesArray },
             { typeof(PropertyType), DataType.dataPropertyType },
             { typeof(ObservableCollection<PropertyType>), DataType.dataPropertyTypeArray },
             { typeof(ShiftTimeSync1Class), DataType.dataShiftTimeSync1Class },

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
-using ESIBase43;
+using ESIBase;
 
 namespace ESI42
 {

@@ -239,6 +239,14 @@ namespace ESI42 {
 		}
 
 		/// <summary>
+		/// Raises PropertyChanged with shared event arguments (see cq).
+		/// </summary>
+		protected void aaq(System.ComponentModel.PropertyChangedEventArgs e)
+		{
+			this.PropertyChanged?.Invoke(this, e);
+		}
+
+		/// <summary>
 		/// Never returns null. List controls and string joins that rely on ToString get an empty
 		/// string for an unnamed module.
 		/// </summary>

@@ -147,9 +147,9 @@ namespace ESI42 {
         /// </summary>
         public bool DictionarySpecified {
             get {
-                return (ESIBase43.Utils.Get<DataTypeType>(Dictionary?.DataTypes?.DataType).Any() ||
-                        ESIBase43.Utils.Get<ObjectType>(Dictionary?.Objects?.Object).Any() ||
-                        ESIBase43.Utils.Get<UnitTypeType>(Dictionary?.UnitTypes?.UnitType).Any());
+                return (ESIBase.Utils.Get<DataTypeType>(Dictionary?.DataTypes?.DataType).Any() ||
+                        ESIBase.Utils.Get<ObjectType>(Dictionary?.Objects?.Object).Any() ||
+                        ESIBase.Utils.Get<UnitTypeType>(Dictionary?.UnitTypes?.UnitType).Any());
             }
         }
 

@@ -9,7 +9,7 @@ namespace ESI42
         /// <summary>
         /// A null sequence is treated as empty so callers can enumerate it without a check.
         /// </summary>
-        public static IEnumerable<T> Get<T>(IEnumerable<T> list)
+        internal static IEnumerable<T> Get<T>(this IEnumerable<T> list)
         {
             return list ?? Enumerable.Empty<T>();
         }

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using ESIBase43;
+using ESIBase;
 
 namespace ESI42
 {
@@ -222,7 +222,7 @@ namespace ESI42
         /// Two hex digits per byte, so "0A1" gives 0x0A then 0x00: an odd trailing digit and any
         /// invalid pair each become a 0 byte, keeping the byte count at ceil(length/2).
         /// </summary>
-        public static ObservableCollection<byte> ReadHexBinary(string hex)
+        public static ObservableCollection<byte> ReadHexBinary(this string hex)
         {
             var len = hex.Length;
             var data = new ObservableCollection<byte>();
@@ -275,7 +275,7 @@ namespace ESI42
         /// Writes two uppercase hex digits per byte with no separator, the inverse of
         /// ReadHexBinary.
         /// </summary>
-        public static string WriteHexBinary(IEnumerable<byte> bytes)
+        public static string WriteHexBinary(this IEnumerable<byte> bytes)
         {
             var sb = new StringBuilder();
             foreach (var b in bytes.Get())
@@ -289,7 +289,7 @@ namespace ESI42
         /// <summary>
         ///     convert decimal value to hex string
         /// </summary>
-        public static string ToHexText(uint value)
+        public static string ToHexText(this uint value)
         {
             // Uppercase with no padding, so 255 gives "#xFF".
             return string.Concat("#x", value.ToString("X"));
@@ -298,7 +298,7 @@ namespace ESI42
         /// <summary>
         ///     convert hex string to decimal value
         /// </summary>
-        public static uint FromHexText(string hex)
+        public static uint FromHexText(this string hex)
         {
             // The "#x" prefix is optional; unlike ReadHexDecValue this throws on invalid or
             // overflowing text.
@@ -308,7 +308,7 @@ namespace ESI42
         /// <summary>
         ///     convert decimal value to hex string
         /// </summary>
-        public static string ToESIHexText(uint value)
+        public static string ToESIHexText(this uint value)
         {
             return string.Concat("#x", value.ToString("X"));
         }
@@ -316,7 +316,7 @@ namespace ESI42
         /// <summary>
         ///     convert hex string to decimal value
         /// </summary>
-        public static uint FromESIHexText(string hex)
+        public static uint FromESIHexText(this string hex)
         {
             return Convert.ToUInt32(hex.Replace("#x", ""), 16);
         }

@@ -67,7 +67,7 @@ namespace ESI42
             get
             {
                 ObservableCollection<byte> tmp = this._data;
-                return (ESIBase43.Utils.Get(tmp).Any());
+                return (ESIBase.Utils.Get(tmp).Any());
             }
         }
         

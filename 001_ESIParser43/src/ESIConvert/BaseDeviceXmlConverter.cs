@@ -42,13 +42,13 @@ namespace ESIConvert
         {
             var eci = new ESI42.ESIReader().ReadESIsAndPostProcess(new[] { oldXmlFilePath }).First();
             var tempFileName = $"{Guid.NewGuid()}.xml";
-            ESIParser43.EtherCATInfo convert;
+            ESIParser.EtherCATInfo convert;
             try
             {
                 ESI42.KESISerializer.SerializeToXmls(new List<ESI42.EtherCATInfo> { eci }, tempFileName);
             
                 // 转成内存对象
-                convert = ESIBase43.KESIDeserializer.DeserializeXml(tempFileName);
+                convert = ESIBase.KESIDeserializer.DeserializeXml(tempFileName);
             }
             finally
             {
@@ -57,8 +57,8 @@ namespace ESIConvert
             }
        
 
-            KSDataHeaderConverter.ConvertDevicesAndModules(new List<ESI42.EtherCATInfo>() {eci},new List<ESIParser43.EtherCATInfo>() {convert});
-            ESIBase43.KESISerializer.SerializeECATInfoToXml(convert, newXmlFilePath);
+            KSDataHeaderConverter.ConvertDevicesAndModules(new List<ESI42.EtherCATInfo>() {eci},new List<ESIParser.EtherCATInfo>() {convert});
+            ESIBase.KESISerializer.SerializeECATInfoToXml(convert, newXmlFilePath);
         }
     }
 }

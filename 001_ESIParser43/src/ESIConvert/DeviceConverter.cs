@@ -2,8 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ESI42;
-using ESIParser43;
+using ESIParser;
 using ESIBase43;
+using ESIBase;
+using DeviceType = ESIParser.DeviceType;
+using ModuleType = ESIParser.ModuleType;
+using KSCoEInitCommand = ESIParser.KSCoEInitCommand;
+using DeviceTypeSm = ESIParser.DeviceTypeSm;
+using PdoTypeEntry = ESI42.PdoTypeEntry;
+using OpMode = ESIParser.OpMode;
 using RennoLix.KINGSTAR.AppCore;
 
 namespace ESIConvert
@@ -63,8 +70,10 @@ namespace ESIConvert
             // Runs after IsDrive and the modular fields are set because both branches read them;
             // drives reuse their old process data, while other devices have theirs rebuilt from
             // the dictionaries.
+            var objectMappings = new DictionaryObjectMappings(device.Dictionaries);
             device.KS.ProcessData = device.KS.IsDrive ? ProcessDataConverter.GetProcessData(oldDevice, device, device.KS.IsMdpIO) :
-                KSProcessDataGenerator.GenerateFromEsiDevice(device.KS.IsDrive, device, new DictionaryObjectMappings(device.Dictionaries), device.KS.IsMdpIO);
+                KSProcessDataGenerator.GenerateFromEsiDevice(device.KS.IsDrive, device, objectMappings, device.KS.IsMdpIO,
+                    AvailableEntriesGeneratorBase.GetAvailableEntryMappings(objectMappings, device.PDOs, device.KS.DriveChannelCount, device.KS.SlotObjectIndexIncrement));
             // Sync-manager PDO assignment commands are dropped here because ProcessDataInitCmds on
             // the next line regenerates them from the process data.
             device.KS.DefaultAndUserInitCmds = FilterPdoAssignmentCommands((device.Mailbox?.CoE?.InitCmd).Get(), device.Sm).ToSmartCollection();

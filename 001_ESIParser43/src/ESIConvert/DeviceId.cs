@@ -9,7 +9,7 @@ namespace ESIConvert
     public class DeviceId : System.IEquatable<DeviceId>
     {
         public DeviceId(uint vendor, DeviceTypeType type) : this(vendor, type.ProductCode, type.RevisionNo, type.SerialNo) { }
-        public DeviceId(uint vendor, ESIParser43.DeviceTypeType type) : this(vendor, type.ProductCode, type.RevisionNo, type.SerialNo) { }
+        public DeviceId(uint vendor, ESIParser.DeviceTypeType type) : this(vendor, type.ProductCode, type.RevisionNo, type.SerialNo) { }
 
         private DeviceId(uint vendor, uint product, uint revision, uint serial)
         {

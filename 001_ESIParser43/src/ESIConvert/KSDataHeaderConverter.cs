@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ESI42;
-using ESIBase43;
-using ESIParser43;
+using ESIBase;
+using ESIParser;
 
 namespace ESIConvert
 {
@@ -17,7 +17,7 @@ namespace ESIConvert
         /// 去除老版本ESI所有数据，
         /// 转为新版本幻象数据
         /// </summary>
-        public static ESIParser43.KSDataHeader ToNewHeader(ESI42.KSDataHeader oldHeader)
+        public static ESIParser.KSDataHeader ToNewHeader(ESI42.KSDataHeader oldHeader)
         {
             // Works in a uniquely named folder under the working directory, deleted with its
             // contents on both success and failure.
@@ -28,11 +28,11 @@ namespace ESIConvert
                 ESI42.KESISerializer.SerializeToXmls(oldHeader.EtherCatInfoList, folder + "/old.xml");
 
                 // Picks up every file SerializeToXmls wrote, "old.xml", "old.xml1" and so on.
-                var allNewInfos = System.IO.Directory.GetFiles(folder).Select(file => ESIBase43.KESIDeserializer.DeserializeXml(file)).ToList();
+                var allNewInfos = System.IO.Directory.GetFiles(folder).Select(file => ESIBase.KESIDeserializer.DeserializeXml(file)).ToList();
 
                 ConvertDevicesAndModules(oldHeader.EtherCatInfoList, allNewInfos);
 
-                return new ESIParser43.KSDataHeader
+                return new ESIParser.KSDataHeader
                 {
                     EtherCatInfoList = allNewInfos,
                     NumDevices = oldHeader.NumDevices,
@@ -52,7 +52,7 @@ namespace ESIConvert
         /// <summary>
         /// 将原先数据头中的有额外信息的设备的信息拷贝到新数据头
         /// </summary>
-        public static void ConvertDevicesAndModules(List<ESI42.EtherCATInfo> etherCatInfoList, List<ESIParser43.EtherCATInfo> newEcatInfos)
+        public static void ConvertDevicesAndModules(List<ESI42.EtherCATInfo> etherCatInfoList, List<ESIParser.EtherCATInfo> newEcatInfos)
         {
             // 构建字典便于拷贝
             var devDic = GetIdToDevice(newEcatInfos);
@@ -85,9 +85,9 @@ namespace ESIConvert
         /// Throws ArgumentException when two devices share vendor, product code, revision and
         /// serial.
         /// </summary>
-        static Dictionary<DeviceId, ESIParser43.DeviceType> GetIdToDevice(IEnumerable<ESIParser43.EtherCATInfo> infos)
+        static Dictionary<DeviceId, ESIParser.DeviceType> GetIdToDevice(IEnumerable<ESIParser.EtherCATInfo> infos)
         {
-            var by = new Dictionary<DeviceId, ESIParser43.DeviceType>();
+            var by = new Dictionary<DeviceId, ESIParser.DeviceType>();
                     
             foreach (var eci in infos)
             {
@@ -103,9 +103,9 @@ namespace ESIConvert
         /// <summary>
         /// Throws when two modules share vendor and module ident.
         /// </summary>
-        static Dictionary<ModuleId, ESIParser43.ModuleType> GetIdToModule(IEnumerable<ESIParser43.EtherCATInfo> infos)
+        static Dictionary<ModuleId, ESIParser.ModuleType> GetIdToModule(IEnumerable<ESIParser.EtherCATInfo> infos)
         {
-            var by = new Dictionary<ModuleId, ESIParser43.ModuleType>();
+            var by = new Dictionary<ModuleId, ESIParser.ModuleType>();
 
             foreach (var eci in infos)
             {

@@ -5,7 +5,7 @@ namespace ESIConvert
     /// </summary>
     public class ModuleId : System.IEquatable<ModuleId>
     {
-        public ModuleId(uint vendor, ESIParser43.ModuleTypeType type)
+        public ModuleId(uint vendor, ESIParser.ModuleTypeType type)
         {
             Vendor = vendor;
             Ident = type.ModuleIdent;

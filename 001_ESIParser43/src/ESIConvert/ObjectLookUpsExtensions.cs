@@ -1,4 +1,4 @@
-using ESIParser43;
+using ESIParser;
 using System;
 
 namespace ESIConvert

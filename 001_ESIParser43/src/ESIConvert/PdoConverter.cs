@@ -1,6 +1,8 @@
 using ESI42;
 using ESIBase43;
-using ESIParser43;
+using ESIBase;
+using DeviceTypeSm = ESI42.DeviceTypeSm;
+using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.Collections.Generic;
@@ -24,7 +26,7 @@ namespace ESIConvert
             var pdos = isInput ? oldDevice.TxPdo : oldDevice.RxPdo;
             foreach (var oldPdo in pdos)
             {
-                var pdo = new KSPdo(isInput ? PdoDir.TxPDO : PdoDir.RxPDO)
+                var pdo = new KSPdo(isInput ? PdoDir.Tx : PdoDir.Rx)
                 {
                     Index = oldPdo.Index.Index,
                     Fixed = oldPdo.Fixed,
@@ -34,7 +36,7 @@ namespace ESIConvert
                     MaxEntryCount = KSPdoGenerator.GetMaxEntryCount(oldPdo.Index.Index, objectMappings.IndexToDictionaryObjects, objectMappings.TypeNameToDataType),
                     CorrectedBitLen = oldPdo.BitLen
                 };
-                pdo.EntriesCorrection = PdoEntriesProcessor<CorrectedEntry>.CreateEntries(oldPdo.Entry, isInput ? PdoDir.TxPDO : PdoDir.RxPDO,
+                pdo.EntriesCorrection = PdoEntriesProcessor<CorrectedEntry>.CreateEntries(oldPdo.Entry, isInput ? PdoDir.Tx : PdoDir.Rx,
                     (info) => {
                         return new CorrectedEntry
                         {
@@ -48,7 +50,7 @@ namespace ESIConvert
                 // Must run before the selection entries and UpdateAppliedEntriesAndBitLen, because
                 // it adjusts the corrected offsets and bit lengths they depend on.
                 UpdateOffsetAndBitLenByAssignmentEntries(pdo.EntriesCorrection, oldPdo.AssignmentEntry);
-                pdo.EntriesSelection = PdoEntriesProcessor<SelectedEntry>.CreateEntries(oldPdo.Entry, isInput ? PdoDir.TxPDO : PdoDir.RxPDO,
+                pdo.EntriesSelection = PdoEntriesProcessor<SelectedEntry>.CreateEntries(oldPdo.Entry, isInput ? PdoDir.Tx : PdoDir.Rx,
                     (info) => {
                         return new SelectedEntry
                         {

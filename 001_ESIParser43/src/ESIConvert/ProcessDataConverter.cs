@@ -1,10 +1,14 @@
 using ESI42;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using ESIBase43;
-using ESIParser43;
+using ESIBase;
+using DeviceType = ESIParser.DeviceType;
+using CoE = ESI42.CoE;
+using PdoTypeEntry = ESI42.PdoTypeEntry;
+using ESIParser;
 
 namespace ESIConvert
 {

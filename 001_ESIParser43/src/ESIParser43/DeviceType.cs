@@ -502,6 +502,15 @@ namespace ESIParser
 		}
 
 		/// <summary>
+		/// Copies by writing this device to bytes and reading a new object back, so the clone does
+		/// not share object references with this instance.
+		/// </summary>
+		public DeviceType Clone()
+		{
+			return (DeviceType)ESIDataReader.BytesToClass(ESIDataWriter.ClassToBytes(this, 0).ToArray(), ESIDataDefinitions.DataType.dataDeviceType, ESIDataReader.ReadDeviceTypeCore, ESIDBIndex.DB_VERSION);
+		}
+
+		/// <summary>
 		/// Name, product code and revision of the device, for messages.
 		/// </summary>
 		public string GetIdentityInformation()

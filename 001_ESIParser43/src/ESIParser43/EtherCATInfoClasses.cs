@@ -725,8 +725,28 @@ namespace ESIParser
 	/// CommandData is a flat view of those bytes for binding.
 	/// </summary>
 	[Serializable]
-	public class CoEInitCmd : INotifyPropertyChanged
+	public class CoEInitCmd : INotifyPropertyChanged, ICoEInitCmd
 	{
+		/// <summary>
+		/// Reads and writes Data.AdaptAutomatically; only true creates a missing Data.
+		/// </summary>
+		bool ICoEInitCmd.Adapt
+		{
+			get { return Data?.AdaptAutomatically ?? false; }
+			set
+			{
+				if (value)
+				{
+					if (Data == null) Data = new CoEInitCmdData();
+					Data.AdaptAutomatically = true;
+				}
+				else if (Data != null)
+				{
+					Data.AdaptAutomatically = false;
+				}
+			}
+		}
+
 		private bool _completeAccess;
 		private bool _fixed;
 		private bool _overwrittenByModule;

@@ -318,6 +318,14 @@ namespace ESIParser
         }
 
         /// <summary>
+        /// True when the type is among those GetSupportedPdoConfigTypes offers for the same flags.
+        /// </summary>
+        public static bool IsValidType(PdoConfigType type, bool isPdoAssignmentSupported, bool isPdoConfigSupported, bool isDrive)
+        {
+            return GetSupportedPdoConfigTypes(isPdoAssignmentSupported, isPdoConfigSupported, isDrive).Contains(type);
+        }
+
+        /// <summary>
         /// As below, but the runtime configures PDOs only on a device that supports it, and assigns
         /// those of an MDP I/O device only where assignment is supported.
         /// </summary>

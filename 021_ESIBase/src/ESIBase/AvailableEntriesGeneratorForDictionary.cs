@@ -22,6 +22,21 @@ namespace ESIBase
             return availableEntries;
         }
 
+        /// <summary>
+        /// Mappings of entries already chosen, such as a device's stored available entries. Throws
+        /// when an entry or its key appears twice.
+        /// </summary>
+        public static DefaultAvailableEntryMappings GetAvailableEntryMappings(RennoLix.KINGSTAR.AppCore.SmartCollection<KSSupportedEntryInfo> availableKSEntries)
+        {
+            var mappings = new DefaultAvailableEntryMappings();
+            foreach (var info in availableKSEntries)
+            {
+                AvailableEntriesGeneratorBase.AddWithCheck(mappings.KeyToAvailableEntries, new EntryKey(info), info);
+                mappings.EntryToAvailableEntry.Add(info.Entry, info);
+            }
+            return mappings;
+        }
+
         private static void AddToAvailableEntriesIfMatched(DefaultAvailableEntryMappings mappings, ObjectType dicObject, DictionaryObjectMappings objectMappings)
         {
             // An index match may replace an earlier name match. A name match only fills gaps.

@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 namespace ESIParser
 {
     [Serializable]
-    public class KSPdo : KSType
+    public class KSPdo : KSType, IEntryCorrectionInfo
     {
         private bool isAppliedEntriesRead;
         private bool isManualEntriesRead;
@@ -86,6 +86,12 @@ namespace ESIParser
         }
 
         public KSPdo() { }
+
+        /// <summary>
+        /// The ESI PDO with the same index, linked after loading; runtime state only.
+        /// </summary>
+        [DatIgnore, XmlIgnore]
+        public PdoType EsiPdo { get; set; }
 
         /// <summary>
         /// Searches only the applied set and returns the first entry with that index, ignoring
