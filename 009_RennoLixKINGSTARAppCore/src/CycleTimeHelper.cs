@@ -54,7 +54,7 @@ namespace RennoLix.KINGSTAR.AppCore
             return string.Format(cycleTimeMicroseconds == 1000? KsLanguage.LAN.MILLISECOND_PER_CYCLE: KsLanguage.LAN.MILLISECONDS_PER_CYCLE, cycleTimeMicroseconds / 1000);
         }
 
-        public static bool IsHighSpeedLicenseRequired(double cycle)
+        public static bool IsHighSpeedLicenseRequired(this double cycle)
         {
             // A cycle under 1 ms requires the high-speed license.
             return cycle < 0.001;

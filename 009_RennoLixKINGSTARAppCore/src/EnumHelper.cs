@@ -12,7 +12,15 @@ namespace RennoLix.KINGSTAR.AppCore
     /// </summary>
     public static class EnumHelper
     {
-        public static TAttribute GetEnumAttribute<TAttribute>(Enum enumVal)
+        /// <summary>
+        /// Every value of the enum, in the order Enum.GetValues gives them.
+        /// </summary>
+        public static IEnumerable<T> GetEnumValues<T>() where T : Enum
+        {
+            return Enum.GetValues(typeof(T)).Cast<T>();
+        }
+
+        public static TAttribute GetEnumAttribute<TAttribute>(this Enum enumVal)
             where TAttribute : Attribute
         {
             // GetMember takes the first member named by ToString, so a combined flags value with

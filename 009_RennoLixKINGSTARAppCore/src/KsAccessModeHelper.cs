@@ -7,7 +7,7 @@ namespace RennoLix.KINGSTAR.AppCore
         /// <summary>
         /// Same three modes as KsExtensions.IsTorqueModeSupported, so keep the lists in step.
         /// </summary>
-        public static bool IsTorqueEnabled(KsAccessMode accessMode)
+        public static bool IsTorqueEnabled(this KsAccessMode accessMode)
         {
             return accessMode == KsAccessMode.accessPosVelTor
                 || accessMode == KsAccessMode.accessTor

@@ -5,6 +5,7 @@ namespace RennoLix.KINGSTAR.AppCore
 	/// </summary>
 	public enum MessageDuration
 	{
+		HalfSecond = 500,
 		Short = 1500,
 		Medium = 3000,
 		Long = 8000,

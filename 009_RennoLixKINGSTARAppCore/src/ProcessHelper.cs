@@ -45,6 +45,22 @@ namespace RennoLix.KINGSTAR.AppCore
         }
 
         /// <summary>
+        /// Run the fileName without arguments and return its standard output.
+        /// </summary>
+        public static string RunProcess(string fileName)
+        {
+            return RunProcess(fileName, "").StandardOutput;
+        }
+
+        /// <summary>
+        /// Run the fileName without arguments and return its standard output once it has ended.
+        /// </summary>
+        public static Task<string> RunProcessAsync(string fileName)
+        {
+            return RunProcessAsync(fileName, "");
+        }
+
+        /// <summary>
         /// Run the fileName. And return the output as async.
         /// This function will not wait for the process terminates.
         /// </summary>

@@ -28,6 +28,14 @@ namespace RennoLix.KINGSTAR.AppCore
         }
 
         /// <summary>
+        /// Notifies subscribers of the change of the property the expression names (() => Property).
+        /// </summary>
+        protected void RaisePropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression)
+        {
+            RaisePropertyChanged(((System.Linq.Expressions.MemberExpression)propertyExpression.Body).Member.Name);
+        }
+
+        /// <summary>
         /// Stores the value and notifies subscribers when it differs from the field.
         /// </summary>
         /// <returns>True when the value changed.</returns>

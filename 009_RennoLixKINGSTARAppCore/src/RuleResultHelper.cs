@@ -40,7 +40,7 @@ namespace RennoLix.KINGSTAR.AppCore
             return result;
         }
 
-        public static RuleResult AssertNotNullOrEmpty(string value)
+        public static RuleResult AssertNotNullOrEmpty(this string value)
         {
             var result = new RuleResult();
 
@@ -95,11 +95,11 @@ namespace RennoLix.KINGSTAR.AppCore
         /// <summary>
         /// Null gets the empty-value message. Otherwise each bound is checked only if given, and is
         /// inclusive only on the sides includeLimit names. Example: min 0, max 10 with
-        /// IncludeLimit.Min accepts 0 and rejects 10. Any failure reports one message describing
-        /// the whole range.
+        /// IncludeLimit.Min accepts 0 and rejects 10; without includeLimit both bounds are inclusive.
+        /// Any failure reports one message describing the whole range.
         /// </summary>
-        public static RuleResult AssertBetween_andNotNull(this double? value, double? min, double? max,
-            IncludeLimit includeLimit)
+        public static RuleResult AssertBetween_andNotNull(this double? value, double? min = null, double? max = null,
+            IncludeLimit includeLimit = IncludeLimit.MinAndMax)
         {
             if (!value.HasValue)
                 return AssertNotNull(value);

@@ -157,6 +157,11 @@ namespace RennoLix.KINGSTAR.AppCore
                             }
                             break;
                         case nameof(setting.TextInputError):
+                            // The error changes before the setting raises its new text, and the
+                            // validation below raises the UI text property, whose handler copies
+                            // the UI text into the setting; so the UI text is brought up to the
+                            // setting's first, or a revert would be undone by the old UI text.
+                            inputTxtProperty.SetValue(_target, setting.TextInput);
                             // Re-run the rule so the UI shows or clears the error when the
                             // setting's error text changes.
                             _target.Validator.Validate(inputTextPropertyName);  

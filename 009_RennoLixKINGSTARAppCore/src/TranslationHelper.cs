@@ -343,6 +343,18 @@ namespace RennoLix.KINGSTAR.AppCore
             }
         }
 
+        public static string ToTranslation(this ModuleType value)
+        {
+            switch (value)
+            {
+                case ModuleType.Axis: return LAN.AXIS;
+                case ModuleType.IO: return LAN.IO;
+                default:
+                    KDebugger.ThrowExceptionIfDebugOrUnitTest();
+                    return value.ToString();
+            }
+        }
+
         public static string ToTranslation(this KsLogSeverity value)
         {
             switch (value)

@@ -88,8 +88,8 @@ namespace ESIBase
                 return null;
             }
 
-            // Only the first profile's dictionary is returned.
-            return deviceAux.DeviceProfiles.FirstOrDefault().Dictionary;
+            // Only the first profile's dictionary is returned; a device without profiles has none.
+            return deviceAux.DeviceProfiles.FirstOrDefault()?.Dictionary;
         }
     }
 }

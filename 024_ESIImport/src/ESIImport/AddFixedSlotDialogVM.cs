@@ -31,7 +31,7 @@ namespace ESIImport
                     SlotInputVal,
                     0,
                     1000,
-                    IncludeLimit.Both));
+                    IncludeLimit.MinAndMax));
             // Duplicate check runs only when the text parses; range and parse errors come from the
             // rule above.
             Validator.AddRule(

@@ -15,7 +15,7 @@ namespace ESIImport
 
             // Alignment accepts whole numbers from 1 to 2000 bits; zero is rejected, so a value
             // edited here is at least 1.
-            this.Alignment = Setting<int>.CreateIntSetting("Alignment", input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), 1, 2000));
+            this.Alignment = Setting<int>.CreateIntSetting("Alignment", input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), 1, 2000, IncludeLimit.MinAndMax));
             this.Alignment.SetConfigAndInput(KSProcessData.PdoEntryAlignmentInBit);
             // Edits are written back to KSProcessData through the binding, so the view model holds
             // no separate copy of the committed value.
@@ -23,7 +23,7 @@ namespace ESIImport
 
             // Zero is allowed for the maximum size, unlike alignment; fixed 8-byte mode relies on
             // that when it forces the input to "0".
-            this.MaximumSize = Setting<int>.CreateIntSetting("MaximumSize", input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), 0, 200000));
+            this.MaximumSize = Setting<int>.CreateIntSetting("MaximumSize", input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), 0, 200000, IncludeLimit.MinAndMax));
             this.MaximumSize.SetConfigAndInput(KSProcessData.PdoMaximumBytes);
             this.BindSetting(MaximumSize, "MaximumSizeInput", newValue => KSProcessData.PdoMaximumBytes = newValue);
 
@@ -56,7 +56,7 @@ namespace ESIImport
         {
             get
             {
-                return KSProcessData.Type == ESIParser.PdoConfigType.跳线寄存器模式 || KSProcessData.Type == ESIParser.PdoConfigType.API匹配;
+                return KSProcessData.Type == ESIParser.PdoConfigType.Manual || KSProcessData.Type == ESIParser.PdoConfigType.API;
             }
         }
 

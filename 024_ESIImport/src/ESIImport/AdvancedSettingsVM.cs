@@ -8,6 +8,7 @@ using RennoLix.KINGSTAR.AppCore;
 using ESIParser;
 using ESIBase;
 using KsLanguage;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIImport
 {
@@ -72,12 +73,14 @@ namespace ESIImport
 
             // New FMMU rows take the item's current position in the ESI list. After a removal, the
             // remaining rows keep their old indexes until SortFmmusByEditVMs runs.
-            esiDevice.Fmmu.ItemAddedRemoved += (s, e) =>
+            esiDevice.Fmmu.CollectionChanged += (s, e) =>
             {
-                foreach (var fmmu in e.NewItems)
+                if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Move)
+                    return;
+                foreach (var fmmu in e.NewItems?.Cast<DeviceTypeFmmu>() ?? Enumerable.Empty<DeviceTypeFmmu>())
                     Fmmus.Add(new FmmuEditVM(_esiDevice.Fmmu.IndexOf(fmmu), fmmu, Fmmus));
 
-                var r = Fmmus.Where(f => e.OldItems.Contains(f.EsiFmmu)).ToList();
+                var r = Fmmus.Where(f => e.OldItems?.Contains(f.EsiFmmu) == true).ToList();
                 Fmmus.RemoveRange(r);
             };
         }
@@ -167,9 +170,9 @@ namespace ESIImport
 
         public void AddSm()
         {
-            // A new sync manager starts as an enabled PDI_IN. Its edit row appears through the
+            // A new sync manager starts as enabled Inputs. Its edit row appears through the
             // owner's ItemAddedRemoved handler, not here.
-            _esiDevice.Sm.Add(new DeviceTypeSm { Sm = SmType.PDI_IN.ToString(), Enable = 1 });
+            _esiDevice.Sm.Add(new DeviceTypeSm { Sm = SmType.Inputs.ToString(), Enable = 1 });
         }
 
         RelayCommand<object> _removeSmCommand;
@@ -206,9 +209,9 @@ namespace ESIImport
 
         public void AddFmmu()
         {
-            // New FMMUs start as InputToMaster. The row is added by the Fmmu list's
+            // New FMMUs start as Inputs. The row is added by the Fmmu list's
             // ItemAddedRemoved handler.
-            _esiDevice.Fmmu.Add(new DeviceTypeFmmu { Fmmu = FmmuType.InputToMaster.ToString() });
+            _esiDevice.Fmmu.Add(new DeviceTypeFmmu { Fmmu = FmmuType.Inputs.ToString() });
         }
 
         RelayCommand<object> _removeFmmuCommand;

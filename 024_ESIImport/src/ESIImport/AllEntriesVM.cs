@@ -116,7 +116,7 @@ namespace ESIImport
             // explicit true commits.
             if (result != true)
             {
-                return CancelAction.Cancel;
+                return CancelAction.True;
             }
 
             if (existingEntryEditVM == null)
@@ -143,7 +143,7 @@ namespace ESIImport
                 UpdateOffset();
             }
 
-            return CancelAction.CommitAndContinue;
+            return CancelAction.False;
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using ESIImport.ViewModel.ProcessData.EntriesEdit;
 using RennoLix.KINGSTAR.AppCore;
 using System.Windows;
 using System.Windows.Controls;
@@ -26,9 +25,9 @@ namespace ESIImport
     /// </summary>
     private void addBtn_Click(object sender, RoutedEventArgs e)
     {
-      // The new row is added only when AddEntry reports DoNotCancel, so a cancelled add leaves the
+      // The new row is added only when AddEntry reports False (not cancelled), so a cancelled add leaves the
       // grid unchanged.
-      DataGridHelper.AddItemToGridBottom(intCmdGrid, delegate { return VM.AddEntry() == CancelAction.DoNotCancel; });
+      DataGridHelper.AddItemToGridBottom(intCmdGrid, delegate { return VM.AddEntry() == CancelAction.False; });
     }
 
     /// <summary>

@@ -22,9 +22,9 @@ namespace ESIImport
 
         public SetAvailableEntryVM CreateSetAvailableVM()
         {
-            // A new EntryVmOwner is built on every call, so entry edit state is not carried over
+            // A new repository is built on every call, so entry edit state is not carried over
             // between dialogs.
-            return new SetAvailableEntryVM(PdoDir, new EntryVmOwner<SupportedEntryEditVM>(PdoDir, d => new SupportedEntryEditVM(d)), _availableKSEntries);
+            return new SetAvailableEntryVM(PdoDir, new EntryDisplayInfoProviderRepository<SupportedEntryEditVM>(PdoDir, d => new SupportedEntryEditVM(d)), _availableKSEntries);
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ESIParser;
-using ESIParser.KSDev.KSMOD;
 using GalaSoft.MvvmLight;
 using RennoLix.KINGSTAR.AppCore;
 

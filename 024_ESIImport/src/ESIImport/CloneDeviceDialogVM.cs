@@ -3,6 +3,7 @@ using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 using log4net;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIImport
 {

@@ -5,6 +5,7 @@ using ESIBase;
 using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIImport
 {
@@ -240,7 +241,7 @@ namespace ESIImport
 
         public bool IsPdoEntriesSelectionByUserAllowed => IsPdoConfigurationSupported
                                                           && SelectedPdoConfigType ==
-                                                          PdoConfigType.PdoEntriesSelectionByUser;
+                                                          PdoConfigType.API;
         
 
 
@@ -272,10 +273,10 @@ namespace ESIImport
 
             RaisePropertyChanged(nameof(AvailablePdoConfigTypes));
 
-            // A selection that is no longer allowed falls back to CompleteAccess.
+            // A selection that is no longer allowed falls back to Default, which is always allowed.
             if (!IsValid(SelectedPdoConfigType))
             {
-                SelectedPdoConfigType = PdoConfigType.CompleteAccess;
+                SelectedPdoConfigType = PdoConfigType.Default;
             }
         }
     }

@@ -34,7 +34,7 @@ namespace ESIImport
 		public bool NoSaveFileName => string.IsNullOrEmpty(SaveFileName);
 		public bool IsDBOpened => !NoSaveFileName;
 
-		public bool IsUserDBOpened => SaveFileName == ESIBase.DBPaths.GetRuntimeESIDBFilePath(ESIBase.DBType.User);
+		public bool IsUserDBOpened => SaveFileName == ESIBase.DBPaths.GetRuntimeESIDBFilePath(ESIBase.DBType.UserDevices);
 
 		/// <summary>
 		/// Can be false while IsDBOpened is true: for the temporary name, or for a path not on

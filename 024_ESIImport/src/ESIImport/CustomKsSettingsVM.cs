@@ -4,11 +4,9 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
-using RennoLix.KINGSTAR.AppCore.KtConfigs;
 using KsLanguage;
 using MvvmValidation;
 using Action = System.Action;
-using RennoLix.KINGSTAR.AppCore.Ana;
 using System.Collections.Concurrent;
 using ClrDoubleType = System.Double;
 using ClrBoolType = System.Boolean;
@@ -44,8 +42,8 @@ namespace ESIImport
             DisplayName = Setting<KString>.CreateStringSetting("DisplayName", input => RuleResultHelper.AssertStringIsNotEmptyAndNotExceedMaxLength(input, 64));
             // A null input becomes a null int through ?. and goes to the not-null assertion
             // instead of throwing. Both cycle times accept 1 to 10000.
-            MinimumCycleTime = Setting<int>.CreateIntSetting("MinimumCycleTime", input => RuleResultHelper.AssertBetween_andNotNull(input?.ToInt(), 1, 10000));
-            CycleTimeInterval = Setting<int>.CreateIntSetting("CycleTimeInterval", input => RuleResultHelper.AssertBetween_andNotNull(input?.ToInt(), 1, 10000));
+            MinimumCycleTime = Setting<int>.CreateIntSetting("MinimumCycleTime", input => RuleResultHelper.AssertBetween_andNotNull(input?.ToInt(), 1, 10000, IncludeLimit.MinAndMax));
+            CycleTimeInterval = Setting<int>.CreateIntSetting("CycleTimeInterval", input => RuleResultHelper.AssertBetween_andNotNull(input?.ToInt(), 1, 10000, IncludeLimit.MinAndMax));
             DefaultResolution = Setting<int>.CreateIntSetting("DefaultResolution", input =>
             {
                 // Non-drive devices get an empty RuleResult, which MvvmValidation treats as valid,
@@ -75,7 +73,7 @@ namespace ESIImport
 
                 // The length is checked from 0 to 10000 and is stored on the device as
                 // ResolutionObjectBitLen.
-                return RuleResultHelper.AssertBetween_andNotNull(input?.ToInt(), 0, 10000);
+                return RuleResultHelper.AssertBetween_andNotNull(input?.ToInt(), 0, 10000, IncludeLimit.MinAndMax);
             });
 
             PotOffset = Setting<int>.CreateIntSetting("PotOffset", input =>
@@ -85,7 +83,7 @@ namespace ESIImport
                     return new RuleResult();
                 }
 
-                return RuleResultHelper.AssertBetween_andNotNull(input?.ToInt(), 0, 10000);
+                return RuleResultHelper.AssertBetween_andNotNull(input?.ToInt(), 0, 10000, IncludeLimit.MinAndMax);
             });
 
             NotOffset = Setting<int>.CreateIntSetting("NotOffset", input =>
@@ -95,7 +93,7 @@ namespace ESIImport
                     return new RuleResult();
                 }
 
-                return RuleResultHelper.AssertBetween_andNotNull(input?.ToInt(), 0, 10000);
+                return RuleResultHelper.AssertBetween_andNotNull(input?.ToInt(), 0, 10000, IncludeLimit.MinAndMax);
             });
 
             // Every setting is seeded from the device before BindSetting attaches the write-back

@@ -12,6 +12,7 @@ using GalaSoft.MvvmLight.Command;
 using System.Windows;
 using Ookii.Dialogs.Wpf;
 using KsLanguage;
+using Progress = ESIBase.Progress;
 
 namespace ESIImport
 {
@@ -129,20 +130,20 @@ namespace ESIImport
 		{
 			// If the user database is already open, nothing is reopened and the caller continues.
 			if (_currentDBInfo.IsUserDBOpened)
-				return CancelAction.Continue;
+				return CancelAction.False;
 
 			if (!AskIfWantToCloseAndOpenAnotherDB(LAN.USER_DB))
-				return CancelAction.Cancel;
+				return CancelAction.True;
 
-			await OpenDB(DBType.User, showImportItemsSelectionDialog);
-			return CancelAction.Continue;
+			await OpenDB(DBType.UserDevices, showImportItemsSelectionDialog);
+			return CancelAction.False;
 		}
 
 		GalaSoft.MvvmLight.Command.RelayCommand _openIZDevicesCommand;
 		public RelayCommand OpenIZDevicesCommand => _openIZDevicesCommand ?? (_openIZDevicesCommand = new GalaSoft.MvvmLight.Command.RelayCommand(async () => {
 			if (!AskIfWantToCloseAndOpenAnotherDB(LAN.IZ_DB))
 				return;
-			await OpenDB(DBType.InstantlyZeroOriginal, true);
+			await OpenDB(DBType.IZDevices, true);
 		}));
 
 		/// <summary>
@@ -154,7 +155,7 @@ namespace ESIImport
 				var dbPath = DBPaths.GetRuntimeESIDBFilePath(dbType);
 				if (!File.Exists(dbPath)) {
 					if (MessageBox.Show(
-						dbType == DBType.User ? LAN.CREATE_USER_DB_QUESTION : LAN.CREATE_IZ_DB_QUESTION, LAN.ESI_IMPORT_TOOL, MessageBoxButton.OKCancel)
+						dbType == DBType.UserDevices ? LAN.CREATE_USER_DB_QUESTION : LAN.CREATE_IZ_DB_QUESTION, LAN.ESI_IMPORT_TOOL, MessageBoxButton.OKCancel)
 							== MessageBoxResult.Cancel)
 						return;
 

@@ -49,7 +49,7 @@ namespace ESIImport
 			try {
 				var dbFile = DBLoader.GetDBFileNameWithDialog();
 				if (string.IsNullOrEmpty(dbFile)) return;
-				if (await OpenUserDBIfNoDBOpenedAndRequested() == CancelAction.Cancel) return;
+				if (await OpenUserDBIfNoDBOpenedAndRequested() == CancelAction.True) return;
 				await _dBLoader.AddDevicesFromDB(dbFile, true, true);
 			} catch (Exception e) {
 				_logger.Error(e);
@@ -64,7 +64,7 @@ namespace ESIImport
 				// which returns here.
 				fileNames = fileNames ?? GetXmlFileNamesWithDialog();
 				if (fileNames.IsEmpty()) return;
-				if (await OpenUserDBIfNoDBOpenedAndRequested() == CancelAction.Cancel) return;
+				if (await OpenUserDBIfNoDBOpenedAndRequested() == CancelAction.True) return;
 				var loadResult = await _ESIFileLoader.LoadESIorKESI(fileNames);
 				var importInfo = await _importWorker.ImportWithDialog(loadResult.Item1, loadResult.Item2, true);
 				// The configuration dialog only follows when at least one device was actually
@@ -86,19 +86,19 @@ namespace ESIImport
 		async Task<CancelAction> OpenUserDBIfNoDBOpenedAndRequested()
 		{
 			if (_currentDBInfo.IsDBOpened)
-				return CancelAction.Continue;
+				return CancelAction.False;
 			switch (_addDeviceDestinationDialogService.AskAddDeviceDestination()) {
 				case AddDeviceDestination.Cancel:
-					return CancelAction.Cancel;
+					return CancelAction.True;
 				case AddDeviceDestination.NewDB:
-					return CancelAction.Continue;
+					return CancelAction.False;
 				case AddDeviceDestination.UserDB:
 					return await _dBLoader.OpenUserDB(false);
 				default:
 					// An unexpected answer throws in debug or unit-test runs. Otherwise it is
 					// treated as Continue.
 					KDebugger.ThrowExceptionIfDebugOrUnitTest();
-					return CancelAction.Continue;
+					return CancelAction.False;
 			}
 		}
 		

@@ -5,6 +5,7 @@ using System.Linq;
 using ESIBase;
 using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIImport
 {

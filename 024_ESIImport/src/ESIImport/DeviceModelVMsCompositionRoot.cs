@@ -3,6 +3,7 @@ using ESIBase;
 using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIImport
 {
@@ -50,7 +51,7 @@ namespace ESIImport
             CreateModels(device, ProcessData);
 
             PdoCommonVM = new PdoCommonVM(CoeModel);
-            ProcessDataVM = new ProcessDataVM(DeviceModel, SlotsModel, PdoCommonVM, CreateIoMappings(PdoDir.TxPdo), CreateIoMappings(PdoDir.RxPdo));
+            ProcessDataVM = new ProcessDataVM(DeviceModel, SlotsModel, PdoCommonVM, CreateIoMappings(PdoDir.Tx), CreateIoMappings(PdoDir.Rx));
 
             var xmlIoxMdpSettingsVM = new MdpSettingsVM(kSDeviceInfo, SlotsModel, DeviceModel);
 

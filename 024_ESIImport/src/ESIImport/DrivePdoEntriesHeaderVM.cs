@@ -51,7 +51,7 @@ namespace ESIImport
         {
             // When no PDO is selected, the header is empty and no format string is used.
             PdoEntriesHeader = _pdoSelection.SelectedPdo == null ? string.Empty:
-                    string.Format(PdoDir == PdoDir.Input ? LAN.INPUT_ITEMS_USED_BY_KS : LAN.OUTPUT_ITEMS_USED_BY_KS, _pdoSelection.SelectedPdo.Index.ToUiHexText());
+                    string.Format(PdoDir == PdoDir.Tx ? LAN.INPUT_ITEMS_USED_BY_KS : LAN.OUTPUT_ITEMS_USED_BY_KS, _pdoSelection.SelectedPdo.Index.ToUiHexText());
         }
 
         public ICoeModel CoeModel { get; }
@@ -83,13 +83,13 @@ namespace ESIImport
 
         /// <summary>
         /// The correct button is shown when PDO configuration is not supported at all, or when a
-        /// fixed PDO is selected and the config type is not DataChecked.
+        /// fixed PDO is selected and the config type is not API.
         /// </summary>
         public bool IsCorrectButtonVisible
         {
             get
             {
-                return (CoeModel.SelectedPdoConfigType != PdoConfigType.DataChecked
+                return (CoeModel.SelectedPdoConfigType != PdoConfigType.API
                     && _pdoSelection.IsSelectedPdoFixed)
                     || CoeModel.IsPdoConfigurationSupported == false;
             }

@@ -23,7 +23,7 @@ namespace ESIImport
         {
             _correctionInfo = entryCorrection;
 
-            Title = string.Format(dir == PdoDir.Input ? KsLanguage.LAN.CORRECT_FOR_INPUT_PDO : KsLanguage.LAN.CORRECT_FOR_OUTPUT_PDO, index.ToUiHexText());
+            Title = string.Format(dir == PdoDir.Tx ? KsLanguage.LAN.CORRECT_FOR_INPUT_PDO : KsLanguage.LAN.CORRECT_FOR_OUTPUT_PDO, index.ToUiHexText());
 
             EntryVmOwner = entryVmOwner;
 
@@ -52,7 +52,7 @@ namespace ESIImport
 
             // The corrected length must be a number from 0 to 15000000 bits, limits included.
             // Empty or non-numeric input gives null and fails the rule.
-            Validator.AddRule(nameof(CorrectedBitLengthInput), () => RuleResultHelper.AssertBetween_andNotNull(CorrectedBitLengthInputVal, 0, 15000000, IncludeLimit.Both));
+            Validator.AddRule(nameof(CorrectedBitLengthInput), () => RuleResultHelper.AssertBetween_andNotNull(CorrectedBitLengthInputVal, 0, 15000000, IncludeLimit.MinAndMax));
         }
 
         public string Title { get;  }

@@ -8,13 +8,13 @@ using System.Linq;
 
 namespace ESIImport
 {
-    public class EntryCorrectionEditVM : ValidatableViewModelBase, IEntryHeaderInfoGetter
+    public class EntryCorrectionEditVM : ValidatableViewModelBase, IEntryDisplayInfoProvider
     {
         bool _isChecked;
         string _bitLen;
         string _offset;
 
-        public EntryCorrectionEditVM(EntryHeaderInfo info)
+        public EntryCorrectionEditVM(EntryDisplayInfo info)
         {
             Info = info;
            EntryHeaderVM = new EntryHeaderVM(Info);
@@ -26,7 +26,7 @@ namespace ESIImport
             {
                 if (IsChecked)
                 {
-                    return RuleResultHelper.AssertBetween_andNotNull(BitLenInputVal, 0, 128, IncludeLimit.MinMax);
+                    return RuleResultHelper.AssertBetween_andNotNull(BitLenInputVal, 0, 128, IncludeLimit.MinAndMax);
                 }
                 return new MvvmValidation.RuleResult();
             });
@@ -37,13 +37,13 @@ namespace ESIImport
             {
                 if (IsChecked)
                 {
-                    return RuleResultHelper.AssertBetween_andNotNull(OffsetInputVal, 0, 10000000, IncludeLimit.MinMax);
+                    return RuleResultHelper.AssertBetween_andNotNull(OffsetInputVal, 0, 10000000, IncludeLimit.MinAndMax);
                 }
                 return new MvvmValidation.RuleResult();
             });
         }
 
-        public EntryHeaderInfo Info { get; }
+        public EntryDisplayInfo Info { get; }
         public EntryHeaderVM EntryHeaderVM { get; }
 
         public bool IsChecked
@@ -100,7 +100,7 @@ namespace ESIImport
     }
 
     public class EntryVmOwner<T> : PropertyChangedBase
-        where T : IEntryHeaderInfoGetter
+        where T : IEntryDisplayInfoProvider
     {
         #region Static
         /// <summary>
@@ -108,36 +108,36 @@ namespace ESIImport
         /// instances, so a VM that edits Info (for example its Name) changes it for all owners of
         /// that T.
         /// </summary>
-        static readonly EntryHeaderInfo _I_ActualCurrent = new EntryHeaderInfo(KSSupportedEntry._I_ActualCurrent, null, null);
-        static readonly EntryHeaderInfo _I_ActualPosition = new EntryHeaderInfo(KSSupportedEntry._I_ActualPosition, null, null);
-        static readonly EntryHeaderInfo _I_ActualTorque = new EntryHeaderInfo(KSSupportedEntry._I_ActualTorque, null, null);
-        static readonly EntryHeaderInfo _I_ActualVelocity = new EntryHeaderInfo(KSSupportedEntry._I_ActualVelocity, null, null);
-        static readonly EntryHeaderInfo _I_MopDisplay = new EntryHeaderInfo(KSSupportedEntry._I_MopDisplay, null, null);
-        static readonly EntryHeaderInfo _I_ProbePositiveEdge = new EntryHeaderInfo(KSSupportedEntry._I_ProbePositiveEdge, null, null);
-        static readonly EntryHeaderInfo _I_ProbeNegativeEdge = new EntryHeaderInfo(KSSupportedEntry._I_ProbeNegativeEdge, null, null);
-        static readonly EntryHeaderInfo _I_DriveDigitalInputs = new EntryHeaderInfo(KSSupportedEntry._I_DriveDigitalInputs, null, null);
-        static readonly EntryHeaderInfo _I_SecondEncode = new EntryHeaderInfo(KSSupportedEntry._I_SecondEncode, null, null);
-        static readonly EntryHeaderInfo _I_StatusWord = new EntryHeaderInfo(KSSupportedEntry._I_StatusWord, null, null);
-        static readonly EntryHeaderInfo _I_TouchProbe = new EntryHeaderInfo(KSSupportedEntry._I_TouchProbe, null, null);
-        static readonly EntryHeaderInfo _I_FollowingError = new EntryHeaderInfo(KSSupportedEntry._I_FollowingError, null, null);
-        static readonly EntryHeaderInfo _I_CustomInput1 = new EntryHeaderInfo(KSSupportedEntry._I_CustomInput1, null, null);
-        static readonly EntryHeaderInfo _I_CustomInput2 = new EntryHeaderInfo(KSSupportedEntry._I_CustomInput2, null, null);
-        static readonly EntryHeaderInfo _O_TargetPosition = new EntryHeaderInfo(KSSupportedEntry._O_TargetPosition, null, null);
-        static readonly EntryHeaderInfo _O_TargetTorque = new EntryHeaderInfo(KSSupportedEntry._O_TargetTorque, null, null);
-        static readonly EntryHeaderInfo _O_TargetVelocity = new EntryHeaderInfo(KSSupportedEntry._O_TargetVelocity, null, null);
-        static readonly EntryHeaderInfo _O_Mop = new EntryHeaderInfo(KSSupportedEntry._O_Mop, null, null);
-        static readonly EntryHeaderInfo _O_ControlWord = new EntryHeaderInfo(KSSupportedEntry._O_ControlWord, null, null);
-        static readonly EntryHeaderInfo _O_DriveDigitalOutputs = new EntryHeaderInfo(KSSupportedEntry._O_DriveDigitalOutputs, null, null);
-        static readonly EntryHeaderInfo _O_TouchProbe = new EntryHeaderInfo(KSSupportedEntry._O_TouchProbe, null, null);
-        static readonly EntryHeaderInfo _O_MaxTorque = new EntryHeaderInfo(KSSupportedEntry._O_MaxTorque, null, null);
-        static readonly EntryHeaderInfo _O_ProfileVelocity = new EntryHeaderInfo(KSSupportedEntry._O_ProfileVelocity, null, null);
-        static readonly EntryHeaderInfo _O_ProfileAcceleration = new EntryHeaderInfo(KSSupportedEntry._O_ProfileAcceleration, null, null);
-        static readonly EntryHeaderInfo _O_ProfileDeceleration = new EntryHeaderInfo(KSSupportedEntry._O_ProfileDeceleration, null, null);
-        static readonly EntryHeaderInfo _O_TorqueOffset = new EntryHeaderInfo(KSSupportedEntry._O_TorqueOffset, null, null);
-        static readonly EntryHeaderInfo _O_MaxCurrent = new EntryHeaderInfo(KSSupportedEntry._O_MaxCurrent, null, null);
-        static readonly EntryHeaderInfo _O_HomingMethod = new EntryHeaderInfo(KSSupportedEntry._O_HomingMethod, null, null);
-        static readonly EntryHeaderInfo _O_CustomOutput1 = new EntryHeaderInfo(KSSupportedEntry._O_CustomOutput1, null, null);
-        static readonly EntryHeaderInfo _O_CustomOutput2 = new EntryHeaderInfo(KSSupportedEntry._O_CustomOutput2, null, null);
+        static readonly EntryDisplayInfo _I_ActualCurrent = new EntryDisplayInfo(KSSupportedEntry.I_ActualCurrent, null, null);
+        static readonly EntryDisplayInfo _I_ActualPosition = new EntryDisplayInfo(KSSupportedEntry.I_ActualPosition, null, null);
+        static readonly EntryDisplayInfo _I_ActualTorque = new EntryDisplayInfo(KSSupportedEntry.I_ActualTorque, null, null);
+        static readonly EntryDisplayInfo _I_ActualVelocity = new EntryDisplayInfo(KSSupportedEntry.I_ActualVelocity, null, null);
+        static readonly EntryDisplayInfo _I_MopDisplay = new EntryDisplayInfo(KSSupportedEntry.I_MopDisplay, null, null);
+        static readonly EntryDisplayInfo _I_ProbePositiveEdge = new EntryDisplayInfo(KSSupportedEntry.I_ProbePositiveEdge, null, null);
+        static readonly EntryDisplayInfo _I_ProbeNegativeEdge = new EntryDisplayInfo(KSSupportedEntry.I_ProbeNegativeEdge, null, null);
+        static readonly EntryDisplayInfo _I_DriveDigitalInputs = new EntryDisplayInfo(KSSupportedEntry.I_DriveDigitalInputs, null, null);
+        static readonly EntryDisplayInfo _I_SecondEncode = new EntryDisplayInfo(KSSupportedEntry.I_SecondEncode, null, null);
+        static readonly EntryDisplayInfo _I_StatusWord = new EntryDisplayInfo(KSSupportedEntry.I_StatusWord, null, null);
+        static readonly EntryDisplayInfo _I_TouchProbe = new EntryDisplayInfo(KSSupportedEntry.I_TouchProbe, null, null);
+        static readonly EntryDisplayInfo _I_FollowingError = new EntryDisplayInfo(KSSupportedEntry.I_FollowingError, null, null);
+        static readonly EntryDisplayInfo _I_CustomInput1 = new EntryDisplayInfo(KSSupportedEntry.I_CustomInput1, null, null);
+        static readonly EntryDisplayInfo _I_CustomInput2 = new EntryDisplayInfo(KSSupportedEntry.I_CustomInput2, null, null);
+        static readonly EntryDisplayInfo _O_TargetPosition = new EntryDisplayInfo(KSSupportedEntry.O_TargetPosition, null, null);
+        static readonly EntryDisplayInfo _O_TargetTorque = new EntryDisplayInfo(KSSupportedEntry.O_TargetTorque, null, null);
+        static readonly EntryDisplayInfo _O_TargetVelocity = new EntryDisplayInfo(KSSupportedEntry.O_TargetVelocity, null, null);
+        static readonly EntryDisplayInfo _O_Mop = new EntryDisplayInfo(KSSupportedEntry.O_Mop, null, null);
+        static readonly EntryDisplayInfo _O_ControlWord = new EntryDisplayInfo(KSSupportedEntry.O_ControlWord, null, null);
+        static readonly EntryDisplayInfo _O_DriveDigitalOutputs = new EntryDisplayInfo(KSSupportedEntry.O_DriveDigitalOutputs, null, null);
+        static readonly EntryDisplayInfo _O_TouchProbe = new EntryDisplayInfo(KSSupportedEntry.O_TouchProbe, null, null);
+        static readonly EntryDisplayInfo _O_MaxTorque = new EntryDisplayInfo(KSSupportedEntry.O_MaxTorque, null, null);
+        static readonly EntryDisplayInfo _O_ProfileVelocity = new EntryDisplayInfo(KSSupportedEntry.O_ProfileVelocity, null, null);
+        static readonly EntryDisplayInfo _O_ProfileAcceleration = new EntryDisplayInfo(KSSupportedEntry.O_ProfileAcceleration, null, null);
+        static readonly EntryDisplayInfo _O_ProfileDeceleration = new EntryDisplayInfo(KSSupportedEntry.O_ProfileDeceleration, null, null);
+        static readonly EntryDisplayInfo _O_TorqueOffset = new EntryDisplayInfo(KSSupportedEntry.O_TorqueOffset, null, null);
+        static readonly EntryDisplayInfo _O_MaxCurrent = new EntryDisplayInfo(KSSupportedEntry.O_MaxCurrent, null, null);
+        static readonly EntryDisplayInfo _O_HomingMethod = new EntryDisplayInfo(KSSupportedEntry.O_HomingMethod, null, null);
+        static readonly EntryDisplayInfo _O_CustomOutput1 = new EntryDisplayInfo(KSSupportedEntry.O_CustomOutput1, null, null);
+        static readonly EntryDisplayInfo _O_CustomOutput2 = new EntryDisplayInfo(KSSupportedEntry.O_CustomOutput2, null, null);
 
         #endregion
 
@@ -149,12 +149,12 @@ namespace ESIImport
 
         #endregion
 
-        public EntryVmOwner(PdoDir dir, Func<EntryHeaderInfo, T> createVM)
+        public EntryVmOwner(PdoDir dir, Func<EntryDisplayInfo, T> createVM)
         {
             // Only the properties of the requested direction are filled; the other direction's
             // properties stay default(T), which is why the reflection loop below filters by prefix
             // instead of taking all properties.
-            if (dir == PdoDir.PdoIn)
+            if (dir == PdoDir.Tx)
             {
                 I_ActualCurrent = createVM(_I_ActualCurrent);
                 I_ActualPosition = createVM(_I_ActualPosition);
@@ -195,7 +195,7 @@ namespace ESIImport
             // prefix of the chosen direction ("I_" or "O_"), so a new entry property must follow
             // that prefix or it never reaches EntryToVM. Any other public property starting with
             // the same prefix would also be cast to T here and fail.
-            foreach (var i in GetType().GetProperties().Where(p => p.Name.StartsWith((dir == PdoDir.PdoIn ? "I_StatusWord" : "O_ControlWord").Substring(0, 2))))
+            foreach (var i in GetType().GetProperties().Where(p => p.Name.StartsWith((dir == PdoDir.Tx ? "I_StatusWord" : "O_ControlWord").Substring(0, 2))))
             {
                 var vm = (T)i.GetValue(this);
                 // Dictionary.Add throws on a duplicate key, so two properties built from the same
@@ -372,7 +372,7 @@ namespace ESIImport
             // Subscribes only to the PDOs that exist at construction; PDOs returned later by
             // GetPdos are not observed.
             foreach (var pdoEntries in _pdoOwner.GetPdos(_dir).Select(pdo => pdo.KSPdo.AppliedEntries))
-                pdoEntries.DoWhenItemsChanged(() => UpdateSummary());
+                pdoEntries.DoWhenItemsChanged(_ => UpdateSummary(), true);
             _coeModel.DoWhenPropertyChanged(() => UpdateSummary(), nameof(ICoeModel.SelectedPdoConfigType));
             _pdoAssignNotifier.PdoAssigned += (dir, type) =>
             {
@@ -380,7 +380,7 @@ namespace ESIImport
                     UpdateSummary();
             };
             this.DoWhenPropertyChanged(() => UpdateSummary(), nameof(SelectedAccessModeVal));
-            _availableKSEntries.AvailableKSEntries.DoWhenItemsChanged(() => UpdateSummary());
+            _availableKSEntries.AvailableKSEntries.DoWhenItemsChanged(_ => UpdateSummary(), true);
         }
 
         /// <summary>
@@ -401,14 +401,14 @@ namespace ESIImport
         }
 
         /// <summary>
-        /// In custom configuration the available entry list decides the result and PDO assignment
+        /// In API configuration the available entry list decides the result and PDO assignment
         /// is ignored; otherwise only entries applied in PDOs assigned for the current
         /// configuration count. Duplicates are harmless because they only set IsEnabled to true
         /// again.
         /// </summary>
         IEnumerable<KSSupportedEntry> GetSummaryEntries()
         {
-            if (_coeModel.SelectedPdoConfigType == PdoConfigType.CustomConfig)
+            if (_coeModel.SelectedPdoConfigType == PdoConfigType.API)
                 return _availableKSEntries.AvailableKSEntries.Select(d => d.Entry);
 
             return _pdoOwner.GetPdos(_dir)
@@ -429,15 +429,15 @@ namespace ESIImport
             switch (_coeModel.SelectedPdoConfigType)
             {
                 case PdoConfigType.Default:
-                    ret = pdo.Sm.GetSmIndex(PdoAssignmentType.Default);
+                    ret = pdo.KSPdoSm.GetSm(PdoAssignmentType.Default);
                     break;
                 case PdoConfigType.Manual:
-                    ret = pdo.Sm.GetSmIndex(PdoAssignmentType.Manual);
+                    ret = pdo.KSPdoSm.GetSm(PdoAssignmentType.Manual);
                     break;
-                case PdoConfigType.APOAssigned:
+                case PdoConfigType.AccessMode:
                     // In this mode the assignment follows the selected access mode, which is why a
                     // change of SelectedAccessModeVal triggers a new summary.
-                    ret = pdo.Sm.GetSmIndex(SelectedAccessModeVal);
+                    ret = pdo.KSPdoSm.GetSm(SelectedAccessModeVal);
                     break;
             }
 

@@ -136,7 +136,7 @@ namespace ESIImport
             )
         {
             // Only the In direction sets IsInput; every other PdoDir value counts as output.
-            IsInput = dir == PdoDir.In;
+            IsInput = dir == PdoDir.Tx;
             DefaultVariablesVM = defaultVariablesVM;
 
             IsSelectedPdoFixedCache = pdoSelection.IsSelectedPdoFixed;
@@ -248,7 +248,7 @@ namespace ESIImport
                 {
                     return false;
                 }
-                return pdo.Dir == PdoDir.In;
+                return pdo.Dir == PdoDir.Tx;
             }
         }
 
@@ -271,8 +271,8 @@ namespace ESIImport
         {
             switch (selection)
             {
-                case ViewSelection.VariablesMapped: return new BindingItem<ViewSelection>(KsLanguage.LAN.VAR_MAPPED, ViewSelection.VariablesMapped);
-                case ViewSelection.All: return new BindingItem<ViewSelection>( KsLanguage.LAN.ALL, ViewSelection.All);
+                case ViewSelection.VariablesMapped: return new BindingItem<ViewSelection>(KsLanguage.LAN.VAR_MAPPED, ViewSelection.VariablesMapped, null);
+                case ViewSelection.All: return new BindingItem<ViewSelection>( KsLanguage.LAN.ALL, ViewSelection.All, null);
                 default:
                     // Covers enum values that have no display text.
                     throw new ArgumentOutOfRangeException(nameof(selection), selection, null);

@@ -8,7 +8,7 @@ namespace ESIImport
     /// </summary>
     public class EntryDisplayInfo
     {
-        public EntryDisplayInfo(KSSupportedEntry entry, string description, string docPath)
+        public EntryDisplayInfo(KSSupportedEntry entry, string description = null, string docPath = null)
         {
             this.Entry       = entry;
             this.Name        = entry.ToTranslation();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using ESIBase;
+using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 
@@ -19,7 +20,7 @@ namespace ESIImport {
 		/// stay at their default.
 		/// </summary>
 		public EntryDisplayInfoProviderRepository(PdoDir dir, Func<EntryDisplayInfo, VM> createVM) {
-			if(dir == PdoDir.Input) {
+			if(dir == PdoDir.Tx) {
 				I_ActualCurrent = createVM(_I_ActualCurrent);
 				I_ActualPosition = createVM(_I_ActualPosition);
 				I_ActualTorque = createVM(_I_ActualTorque);
@@ -57,7 +58,7 @@ namespace ESIImport {
 			// name, "I_" for input and "O_" for output. Every public property of this type whose
 			// name starts with that prefix is read here, so a new one with that prefix must hold a
 			// view model of this direction.
-			foreach (var p in GetType().GetProperties().Where(p => p.Name.StartsWith(dir == PdoDir.Input ? nameof(I_StatusWord).Substring(0, 2) : nameof(O_ControlWord).Substring(0, 2)))) {
+			foreach (var p in GetType().GetProperties().Where(p => p.Name.StartsWith(dir == PdoDir.Tx ? nameof(I_StatusWord).Substring(0, 2) : nameof(O_ControlWord).Substring(0, 2)))) {
 				// The cast throws if a matching property does not hold a VM.
 				var vm = (VM)p.GetValue(this);
 				// Keyed by the entry the view model reports. Two view models reporting the same

@@ -83,7 +83,8 @@ namespace ESIImport
                     return RuleResultHelper.AssertBetween_andNotNull(
                         input.ToInt(),
                         0,
-                        10000000
+                        10000000,
+                        IncludeLimit.MinAndMax
                     );
                 }
             );
@@ -118,7 +119,7 @@ namespace ESIImport
                 .OrderBy(a => a)
                 .Select(
                     e =>
-                        new BindingItem<KSSupportedEntry>(e.IsSupported() ? e.ToTranslation() : LAN.NONE, e)
+                        new BindingItem<KSSupportedEntry>(e.IsSupported() ? e.ToTranslation() : LAN.NONE, e, null)
                 );
 
         private BindingItem<KSSupportedEntry> _selectedVariableMapping;

@@ -23,5 +23,15 @@ namespace ESIImport {
 				RaisePropertyChanged(nameof(IsEnabled));
 			}
 		}
+
+		private bool isChecked;
+		public bool IsChecked {
+			get { return isChecked; }
+			set {
+				if(isChecked == value) return;
+				isChecked = value;
+				RaisePropertyChanged(nameof(IsChecked));
+			}
+		}
 	}
 }

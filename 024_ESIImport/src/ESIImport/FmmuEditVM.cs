@@ -8,7 +8,6 @@ using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 using MvvmValidation;
 using Action = System.Action;
-using RennoLix.KINGSTAR.AppCore.Ana;
 using System.Collections.Concurrent;
 using ClrDoubleType = System.Double;
 using ClrBoolType = System.Boolean;

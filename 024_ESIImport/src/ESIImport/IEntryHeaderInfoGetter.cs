@@ -1,6 +1,5 @@
 using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
-using RennoLix.KINGSTAR.Base.Storage;
 using log4net;
 using MvvmValidation;
 

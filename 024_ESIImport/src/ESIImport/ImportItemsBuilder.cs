@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using ESIParser;
 using System.Globalization;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIImport
 {

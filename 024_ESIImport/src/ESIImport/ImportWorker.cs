@@ -10,6 +10,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using DeviceType = ESIParser.DeviceType;
+using Progress = ESIBase.Progress;
 
 namespace ESIImport {
     public class ImportWorker : IImportWorker {

@@ -38,10 +38,10 @@ namespace ESIImport
 			// PDO selected it is empty.
 			IoPdoEntriesHeader = pdoTableVM.SelectedPdo == null
 				? String.Empty
-				: String.Format(pdoDir == ESIBase.PdoDir.Input ? LAN.INPUT_ITEMS : LAN.OUTPUT_ITEMS, pdoTableVM.SelectedPdo.Index.ToUiHexText());
+				: String.Format(pdoDir == ESIBase.PdoDir.Tx ? LAN.INPUT_ITEMS : LAN.OUTPUT_ITEMS, pdoTableVM.SelectedPdo.Index.ToUiHexText());
 			PdoTableVM.DoWhenPropertyChanged(() => IoPdoEntriesHeader = pdoTableVM.SelectedPdo == null
 				? String.Empty
-				: String.Format(pdoDir == ESIBase.PdoDir.Input ? LAN.INPUT_ITEMS : LAN.OUTPUT_ITEMS, pdoTableVM.SelectedPdo.Index.ToUiHexText()), "SelectedPdo");
+				: String.Format(pdoDir == ESIBase.PdoDir.Tx ? LAN.INPUT_ITEMS : LAN.OUTPUT_ITEMS, pdoTableVM.SelectedPdo.Index.ToUiHexText()), "SelectedPdo");
 
 			// These three flags read SelectedPdo directly, so they must be raised here.
 			// IsDriveCache changes do not cover them.
@@ -55,10 +55,10 @@ namespace ESIImport
 			PdoIndex = Setting<uint>.CreateHexUintSetting("PdoIndex", input => RuleResultHelper.AssertUintHex(input));
 			// Input uses the Tx PDO value and output uses the Rx PDO value. The write-back in
 			// BindSetting must keep the same pairing.
-			PdoIndex.SetConfigAndInput(PdoDir == ESIBase.PdoDir.Input ? kSProcessData.TxPdoForApiType : kSProcessData.RxPdoForApiType);
+			PdoIndex.SetConfigAndInput(PdoDir == ESIBase.PdoDir.Tx ? kSProcessData.TxPdoForApiType : kSProcessData.RxPdoForApiType);
 			BindSetting(PdoIndex, "PdoIndexInput", (val) =>
 			{
-				if (PdoDir == ESIBase.PdoDir.Input)
+				if (PdoDir == ESIBase.PdoDir.Tx)
 				{
 					kSProcessData.TxPdoForApiType = val;
 				}
@@ -70,11 +70,11 @@ namespace ESIImport
 
             SmForApi = Setting<uint>.CreateIntSetting(
 				"SmForApi",
-				input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), -1, 1000, IncludeLimit.Both));
-			SmForApi.SetConfigAndInput(PdoDir == ESIBase.PdoDir.Input ? kSProcessData.InputSmForApiType : kSProcessData.OutputSmForApiType);
+				input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), -1, 1000, IncludeLimit.MinAndMax));
+			SmForApi.SetConfigAndInput(PdoDir == ESIBase.PdoDir.Tx ? kSProcessData.InputSmForApiType : kSProcessData.OutputSmForApiType);
 			BindSetting(SmForApi, "SmForApiInput", (val) =>
 			{
-				if (PdoDir == ESIBase.PdoDir.Input)
+				if (PdoDir == ESIBase.PdoDir.Tx)
 				{
 					kSProcessData.InputSmForApiType = val;
 				}
@@ -148,8 +148,8 @@ namespace ESIImport
 		}
 
 		public bool IsDriveControlsVisible { get { return IsDriveCache; } }
-		public bool IsDriveInputSummaryVisible { get { return IsDriveControlsVisible && PdoDir == PdoDir.Input; } }
-		public bool IsDriveOutputSummaryVisible { get { return IsDriveControlsVisible && PdoDir == PdoDir.Output; } }
+		public bool IsDriveInputSummaryVisible { get { return IsDriveControlsVisible && PdoDir == PdoDir.Tx; } }
+		public bool IsDriveOutputSummaryVisible { get { return IsDriveControlsVisible && PdoDir == PdoDir.Rx; } }
 		public bool IsDriveSelectedPdoControlsVisible { get { return IsDriveControlsVisible && PdoTableVM.SelectedPdo != null; } }
 		public bool IsDriveInputEntriesVisible { get { return IsDriveInputSummaryVisible && PdoTableVM.SelectedPdo != null; } }
 		public bool IsDriveOutputEntriesVisible { get { return IsDriveOutputSummaryVisible && PdoTableVM.SelectedPdo != null; } }
@@ -158,7 +158,7 @@ namespace ESIImport
 		/// instead.
 		/// </summary>
 		public bool IsIoPdoEntriesVisible { get { return !IsDriveCache && PdoTableVM.SelectedPdo != null; } }
-		public bool IsApiMappingTypeSelected { get { return SelectedPdoConfigTypeCache == PdoConfigType.Api; } }
+		public bool IsApiMappingTypeSelected { get { return SelectedPdoConfigTypeCache == PdoConfigType.API; } }
 		public bool IsAccessModeMappingTypeSelected { get { return SelectedPdoConfigTypeCache == PdoConfigType.AccessMode; } }
 
 
@@ -181,11 +181,11 @@ namespace ESIImport
 			{
 				switch (SelectedPdoConfigTypeCache)
 				{
-					case PdoConfigType.Api:
-						return PdoDir == ESIBase.PdoDir.Input ? LAN.INPUT_VARIABLES_CAN_BE_SENT : LAN.OUTPUT_VARIABLES_CAN_BE_SENT;
+					case PdoConfigType.API:
+						return PdoDir == ESIBase.PdoDir.Tx ? LAN.INPUT_VARIABLES_CAN_BE_SENT : LAN.OUTPUT_VARIABLES_CAN_BE_SENT;
 					default:
 						// Every config type other than Api gets the sent-variables header.
-						return PdoDir == ESIBase.PdoDir.Input ? LAN.INPUT_VARIABLES_SENT_TO_KINGSTAR_FROM_ETHERCAT_SLAVE_DEVICES : LAN.OUTPUT_VARIABLES_SENT_TO_ETHERCAT_SLAVE_DEVICES_FROM_KINGSTAR;
+						return PdoDir == ESIBase.PdoDir.Tx ? LAN.INPUT_VARIABLES_SENT_TO_KINGSTAR_FROM_ETHERCAT_SLAVE_DEVICES : LAN.OUTPUT_VARIABLES_SENT_TO_ETHERCAT_SLAVE_DEVICES_FROM_KINGSTAR;
 				}
 			}
 		}
@@ -248,7 +248,7 @@ namespace ESIImport
 
 		public bool IsSetAvailableButtonVisible
 		{
-			get { return SelectedPdoConfigTypeCache == PdoConfigType.Api; }
+			get { return SelectedPdoConfigTypeCache == PdoConfigType.API; }
 		}
 
 		public AvailableEntriesVMCreator AvailableEntriesVMCreator { get; }

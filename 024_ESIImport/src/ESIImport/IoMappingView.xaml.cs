@@ -30,7 +30,7 @@ namespace ESIImport
             Window mappingWindow;
             // TxPdo gets the output window; every other direction, including RxPdo, falls through
             // to the input window.
-            if (vmCreator.PdoDir == ESIBase.PdoDir.TxPdo)
+            if (vmCreator.PdoDir == ESIBase.PdoDir.Tx)
             {
                 mappingWindow = new OutputAvailableEntriesWindow();
             }

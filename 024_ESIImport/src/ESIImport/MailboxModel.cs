@@ -1,5 +1,6 @@
 using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIImport
 {

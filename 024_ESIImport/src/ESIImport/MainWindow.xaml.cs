@@ -1,3 +1,4 @@
+using ESIBase;
 using ESIParser;
 using Microsoft.Win32;
 using System;

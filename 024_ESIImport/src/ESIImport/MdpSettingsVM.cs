@@ -50,7 +50,7 @@ namespace ESIImport
                 if (_slotsModel.IsModularDeviceProfile != value)
                 {
                     _slotsModel.IsModularDeviceProfile = value;
-                    SetSelectedMdp(value ? ModularDeviceProfileType.Type_301 : ModularDeviceProfileType.None);
+                    SetSelectedMdp(value ? ModularDeviceProfileType.Standard : ModularDeviceProfileType.None);
                 }
 
                 // Raised even when the value did not change, so the list is always refreshed.

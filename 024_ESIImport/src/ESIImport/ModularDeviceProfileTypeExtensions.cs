@@ -18,13 +18,13 @@ namespace ESIImport
                     return LAN.NONE;
                 case ModularDeviceProfileType.Standard:
                     return LAN.STANDARD;
-                case ModularDeviceProfileType.IOLink:
+                case ModularDeviceProfileType.IoLink:
                     return LAN.IO_LINK;
-                case ModularDeviceProfileType.CanOpenDS402:
+                case ModularDeviceProfileType.CANopen:
                     return LAN.CANOPEN_DS402;
-                case ModularDeviceProfileType.EL6695_SECONDARY_SIDE:
+                case ModularDeviceProfileType.EL6695SecondarySide:
                     return LAN.EL6695_SECONDARY_SIDE;
-                case ModularDeviceProfileType.EL6695_PRIMARY_SIDE:
+                case ModularDeviceProfileType.EL6695PrimarySide:
                     return LAN.EL6695_PRIMARY_SIDE;
                 case ModularDeviceProfileType.Profibus:
                     return LAN.PROFIBUS;

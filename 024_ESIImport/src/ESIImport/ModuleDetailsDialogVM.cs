@@ -2,6 +2,7 @@ using System.Windows;
 using RennoLix.KINGSTAR.AppCore;
 using ESIParser;
 using KsLanguage;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIImport
 {
@@ -18,9 +19,9 @@ namespace ESIImport
 
             if (IsDevice)
             {
-                Product = device.ProductCodeValue.ToUiHexTextWithSpaceSeparation();
-                Revision = device.RevisionValue.ToUiHexTextWithSpaceSeparation();
-                Serial = device.SerialValue.ToUiHexTextWithSpaceSeparation();
+                Product = device.Type.ProductCode.ToUiHexTextWithSpaceSeparation();
+                Revision = device.Type.RevisionNo.ToUiHexTextWithSpaceSeparation();
+                Serial = device.Type.SerialNo.ToUiHexTextWithSpaceSeparation();
             }
             else
             {

@@ -12,13 +12,13 @@ namespace ESIImport {
 			_module = module;
 			// Accepts whole numbers from 0 to 10000, both limits included; text that does not
 			// parse as an integer fails the rule.
-			InputLength = Setting<int>.CreateIntSetting(nameof(InputLength), input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), 0, 10000, IncludeLimit.Both));
+			InputLength = Setting<int>.CreateIntSetting(nameof(InputLength), input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), 0, 10000, IncludeLimit.MinAndMax));
 			// Seeds the setting from the module before binding, so the input text starts at the
 			// stored value.
 			InputLength.SetConfigAndInput(_module.InputLength);
 			BindSetting<int>(InputLength, nameof(InputLengthInput), newValue => _module.InputLength = newValue);
 
-			OutputLength = Setting<int>.CreateIntSetting(nameof(OutputLength), input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), 0, 10000, IncludeLimit.Both));
+			OutputLength = Setting<int>.CreateIntSetting(nameof(OutputLength), input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), 0, 10000, IncludeLimit.MinAndMax));
 			OutputLength.SetConfigAndInput(_module.OutputLength);
 			BindSetting<int>(OutputLength, nameof(OutputLengthInput), newValue => _module.OutputLength = newValue);
 

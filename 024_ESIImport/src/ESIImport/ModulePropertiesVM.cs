@@ -8,7 +8,7 @@ namespace ESIImport {
 			_module = module;
 			_basicInfo = basicInfo;
 			// Rejects an empty name and any name longer than 64 characters.
-			DisplayName = Setting<KString>.CreateStringSetting(nameof(DisplayName), input => input.AssertStringIsNotEmptyAndNotExceedMaxLength(64));
+			DisplayName = Setting<KString>.CreateStringSetting(nameof(DisplayName), input => RuleResultHelper.AssertStringIsNotEmptyAndNotExceedMaxLength(input, 64));
 			DisplayName.SetConfigAndInput(new KString() { Value = _module.DisplayName });
 			// Only the string value is written back; the module does not hold the wrapper.
 			BindSetting<KString>(DisplayName, nameof(DisplayNameInput), newValue => _module.DisplayName = newValue.Value);

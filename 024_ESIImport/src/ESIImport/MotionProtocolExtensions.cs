@@ -18,11 +18,11 @@ namespace ESIImport
                     return LAN.NONE;
                 case MotionProtocol.MDP741:
                     return LAN.MDP_741;
-                case MotionProtocol.CANopen_DS402:
+                case MotionProtocol.CANopenDS402:
                     return LAN.CANOPEN_DS402;
                 case MotionProtocol.SercosOverEtherCAT:
                     return LAN.SERCOS_OVER_ETHERCAT;
-                case MotionProtocol.BeckHoffKBus:
+                case MotionProtocol.BeckhoffKBus:
                     return LAN.BECKHOFF_KBUS;
                 default:
                     KDebugger.ThrowExceptionIfDebugOrUnitTest();

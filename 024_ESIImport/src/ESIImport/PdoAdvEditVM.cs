@@ -10,7 +10,7 @@ namespace ESIImport
 
             // Zero is a valid limit; the status view shows the count with no maximum when
             // MaxEntryCount is 0.
-            this.MaxEntryCount = Setting<int>.CreateIntSetting("MaxEntryCount", input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), 0, 2000));
+            this.MaxEntryCount = Setting<int>.CreateIntSetting("MaxEntryCount", input => RuleResultHelper.AssertBetween_andNotNull(input.ToInt(), 0, 2000, IncludeLimit.MinAndMax));
             this.MaxEntryCount.SetConfigAndInput(KSPdo.MaxEntryCount);
             // Edits go straight into the wrapped KSPdo, so every view of the same PDO sees the new
             // limit.

@@ -124,7 +124,7 @@ namespace ESIImport
                 {
                     case PdoConfigType.AccessMode:
                         return KsLanguage.LAN.ACCESS_MODE_PDO_TYPE_DESC;
-                    case PdoConfigType.KsmApi:
+                    case PdoConfigType.API:
                         return KsLanguage.LAN.ETHERCAT_API_PDO_TYPE_DESC;
                     case PdoConfigType.Default:
                         return KsLanguage.LAN.DEFAULT_PDO_TYPE_DESC;
@@ -167,7 +167,7 @@ namespace ESIImport
                 case PdoConfigType.Manual:
                     translation = KsLanguage.LAN.PDO_TYPE_MANUAL;
                     break;
-                case PdoConfigType.KsmApi:
+                case PdoConfigType.API:
                     translation = KsLanguage.LAN.PDO_TYPE_API;
                     break;
                 case PdoConfigType.AccessMode:

@@ -1,4 +1,3 @@
-using ESIImport.ViewModel.ProcessData.EntriesEdit.EntryDialog;
 using RennoLix.KINGSTAR.AppCore;
 using System.Windows;
 using System.Windows.Controls;

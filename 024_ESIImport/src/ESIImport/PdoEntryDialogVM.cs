@@ -33,18 +33,19 @@ namespace ESIImport
             this.IsDriveInfo = isDriveInfo;
             // A null entry means a new entry is being added; this also picks the dialog title.
             this._isAddingNewEntry = entryEditVM == null;
-            // A new entry starts as Padding for Rx and as the cycle counter for Tx. An existing
-            // entry is copied, so cancelling the dialog leaves the original as it was.
+            // A new entry starts as the not-supported output entry for Rx and the not-supported
+            // input entry for Tx. An existing entry is copied, so cancelling the dialog leaves the
+            // original as it was.
             this.EntryEditVM = entryEditVM == null
                 ? new EntryEditVM(
                     dir: dir,
                     new AppliedEntry()
                     {
                         Entry = dir == ESIBase.PdoDir.Rx
-                            ? KSSupportedEntry.Padding
-                            : KSSupportedEntry.AZOTEthercatCycleCounter
+                            ? KSSupportedEntry.O_NotSupported
+                            : KSSupportedEntry.I_NotSupported
                     },
-                    existingEditVMs: new System.Collections.Generic.List<EntryEditVM>())
+                    allEntries: new System.Collections.Generic.List<EntryEditVM>())
                 : entryEditVM.Copy();
 
             this._dir = dir;
@@ -63,8 +64,8 @@ namespace ESIImport
                 };
                 // The name shown for a supported entry is its variable mapping.
                 pdoEntryVM.Name = pdoEntryVM.VariableMapping;
-                // The data type comes from signedness and bit length, for example Signed with 16
-                // bits gives "INT".
+                // The data type comes from signedness and bit length, for example SINT (signed)
+                // with 16 bits gives "INT".
                 pdoEntryVM.DataType = GetDataType(pdoEntryVM.Entry.GetHardCodedInfo().NumericType, info.BitLen);
                 AvailableEntries.Add(pdoEntryVM);
             }
@@ -86,7 +87,7 @@ namespace ESIImport
         {
             switch (numericType)
             {
-                case NumericType.Signed:
+                case NumericType.SINT:
                     switch (bitLen)
                     {
                         // A single bit is "BIT" whether signed or not.
@@ -108,7 +109,7 @@ namespace ESIImport
                             KDebugger.ThrowExceptionIfDebugOrUnitTest();
                             return "";
                     }
-                case NumericType.Unsigned:
+                case NumericType.UINT:
                     switch (bitLen)
                     {
                         case 1:
@@ -239,8 +240,8 @@ namespace ESIImport
                 return info.Entry;
 
             if (_dir == ESIBase.PdoDir.Rx)
-                return KSSupportedEntry.Padding;
-            return KSSupportedEntry.AZOTEthercatCycleCounter;
+                return KSSupportedEntry.O_NotSupported;
+            return KSSupportedEntry.I_NotSupported;
         }
 
         public IIsDriveInfo IsDriveInfo { get; }

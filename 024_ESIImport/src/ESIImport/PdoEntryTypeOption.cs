@@ -14,59 +14,59 @@ namespace ESIImport
         /// <summary>
         /// Each attribute gives the bit size and number kind, so BOOL is taken as one unsigned bit.
         /// </summary>
-        [NumericTypeInfo(1, NumberType.Unsigned)]
+        [NumericTypeInfo(1, NumberType.UnsignedInt)]
         BOOL,
         [NumericTypeInfo(32, NumberType.Floating)]
         REAL,
         [NumericTypeInfo(64, NumberType.Floating)]
         LREAL,
-        [NumericTypeInfo(8, NumberType.Signed)]
+        [NumericTypeInfo(8, NumberType.SignedInt)]
         SINT,
-        [NumericTypeInfo(16, NumberType.Signed)]
+        [NumericTypeInfo(16, NumberType.SignedInt)]
         INT,
         /// <summary>
         /// INT24 and UINT24 take three bytes, which is not a size of any built-in integer type.
         /// </summary>
-        [NumericTypeInfo(24, NumberType.Signed)]
+        [NumericTypeInfo(24, NumberType.SignedInt)]
         INT24,
-        [NumericTypeInfo(32, NumberType.Signed)]
+        [NumericTypeInfo(32, NumberType.SignedInt)]
         DINT,
-        [NumericTypeInfo(64, NumberType.Signed)]
+        [NumericTypeInfo(64, NumberType.SignedInt)]
         LINT,
-        [NumericTypeInfo(8, NumberType.Unsigned)]
+        [NumericTypeInfo(8, NumberType.UnsignedInt)]
         USINT,
-        [NumericTypeInfo(16, NumberType.Unsigned)]
+        [NumericTypeInfo(16, NumberType.UnsignedInt)]
         UINT,
-        [NumericTypeInfo(24, NumberType.Unsigned)]
+        [NumericTypeInfo(24, NumberType.UnsignedInt)]
         UINT24,
-        [NumericTypeInfo(32, NumberType.Unsigned)]
+        [NumericTypeInfo(32, NumberType.UnsignedInt)]
         UDINT,
-        [NumericTypeInfo(64, NumberType.Unsigned)]
+        [NumericTypeInfo(64, NumberType.UnsignedInt)]
         ULINT,
         /// <summary>
         /// BIT, BIT1 and BOOL share the same one-bit unsigned size and differ only in name.
         /// </summary>
-        [NumericTypeInfo(1, NumberType.Unsigned)]
+        [NumericTypeInfo(1, NumberType.UnsignedInt)]
         BIT,
-        [NumericTypeInfo(1, NumberType.Unsigned)]
+        [NumericTypeInfo(1, NumberType.UnsignedInt)]
         BIT1,
-        [NumericTypeInfo(8, NumberType.Unsigned)]
+        [NumericTypeInfo(8, NumberType.UnsignedInt)]
         BIT8,
         /// <summary>
         /// BITARR8 has the same size as USINT and BIT8; these bit-array options keep unsigned
         /// layouts of 8, 16 and 32 bits.
         /// </summary>
-        [NumericTypeInfo(8, NumberType.Unsigned)]
+        [NumericTypeInfo(8, NumberType.UnsignedInt)]
         BITARR8,
-        [NumericTypeInfo(16, NumberType.Unsigned)]
+        [NumericTypeInfo(16, NumberType.UnsignedInt)]
         BITARR16,
-        [NumericTypeInfo(32, NumberType.Unsigned)]
+        [NumericTypeInfo(32, NumberType.UnsignedInt)]
         BITARR32,
         /// <summary>
         /// Other has size zero, so it has no fixed width and must not be used to compute bit
         /// lengths.
         /// </summary>
-        [NumericTypeInfo(0, NumberType.Signed)]
+        [NumericTypeInfo(0, NumberType.SignedInt)]
         Other
     }
 }

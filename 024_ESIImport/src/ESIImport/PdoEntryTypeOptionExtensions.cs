@@ -9,6 +9,6 @@ namespace ESIImport
         /// Null when the type has no numeric type info attribute; a null never equals an entered
         /// length, so such a type rejects every length.
         /// </summary>
-        public static int? GetBitLength(this PdoEntryTypeOption type) => type.GetEnumAttribute<NumericTypeInfoAttribute>()?.BitLength;
+        public static int? GetBitLength(this PdoEntryTypeOption type) => EnumHelper.GetEnumAttribute<NumericTypeInfoAttribute>(type)?.BitLength;
     }
 }

@@ -19,12 +19,12 @@ namespace ESIImport
 
         public PdoOwner(KSProcessData processData, ISmExcluded smAssignable, ICoeModel coeModel, IAvailableKSEntriesModel availableKSEntriesModel, ISmAssignChangeNotifier smAssignChangeNotifier)
         {
-            TxPdos = processData.TxPdo.Select(pdo => CreatePdoModel(PdoDir.TX, pdo)).ToSmartCollection();
-            RxPdos = processData.RxPdo.Select(pdo => CreatePdoModel(PdoDir.RX, pdo)).ToSmartCollection();
+            TxPdos = processData.TxPdo.Select(pdo => CreatePdoModel(PdoDir.Tx, pdo)).ToSmartCollection();
+            RxPdos = processData.RxPdo.Select(pdo => CreatePdoModel(PdoDir.Rx, pdo)).ToSmartCollection();
             RedirectAssignRequestedEvents();
 
 
-            IPdoModel CreatePdoModel(PdoDir pdoDir, KSPdo pdo) => new PdoModel(pdoDir, pdo, new KSPdoSmAccess(pdo), smAssignable, coeModel, availableKSEntriesModel, smAssignChangeNotifier);
+            IPdoModel CreatePdoModel(PdoDir pdoDir, KSPdo pdo) => new PdoModel(pdoDir, pdo, new PdoSmIndexAccess(pdo), smAssignable, coeModel, availableKSEntriesModel, smAssignChangeNotifier);
         }
 
         private void RedirectAssignRequestedEvents()
@@ -59,7 +59,7 @@ namespace ESIImport
         /// <summary>
         /// Any direction other than RX yields the TX list.
         /// </summary>
-        public SmartCollection<IPdoModel> GetPdos(PdoDir type) => type != PdoDir.RX ? TxPdos : RxPdos;
+        public SmartCollection<IPdoModel> GetPdos(PdoDir type) => type != PdoDir.Rx ? TxPdos : RxPdos;
         public IEnumerable<IPdoModel> GetPdos() => RxPdos.Union(TxPdos);
     }
 }

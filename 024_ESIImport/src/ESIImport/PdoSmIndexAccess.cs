@@ -7,7 +7,7 @@ namespace ESIImport
     /// Presents a KSPdo's sync manager indices as one value per PdoAssignmentType. GetSmIndex and
     /// SetSmIndex must cover the same cases as the event mapping in the constructor.
     /// </summary>
-    public class PdoSmIndexAccess : IPdoSmIndexAccess
+    public class PdoSmIndexAccess : IPdoSmIndexAccess, IKSPdoSmAccess
     {
         private readonly KSPdo _pdo;
 
@@ -121,6 +121,16 @@ namespace ESIImport
         }
 
         public event EventHandler<PdoAssignmentType> SmIndexChanged;
+
+        int IKSPdoSmAccess.GetSm(PdoAssignmentType assignmentType) => GetSmIndex(assignmentType);
+
+        void IKSPdoSmAccess.SetSm(PdoAssignmentType assignmentType, int value) => SetSmIndex(assignmentType, value);
+
+        event EventHandler<PdoAssignmentType> IKSPdoSmAccess.KSPdoSmChanged
+        {
+            add { SmIndexChanged += value; }
+            remove { SmIndexChanged -= value; }
+        }
 
         private void RaiseSmIndexChanged(PdoAssignmentType type)
         {

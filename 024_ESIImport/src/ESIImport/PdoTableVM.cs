@@ -97,7 +97,7 @@ namespace ESIImport
             // Update when user toggles of PDOs and IO SMs.
             smAssignChangeNotifier.SmAssignmentChanged += (dir, type) =>
             {
-                if (type == PdoAssignmentType.Pdo)
+                if (type == PdoAssignmentType.Default)
                     UpdateVisiblePdos();
             };
             smAssignChangeNotifier.SmIndexChanged += () => UpdateVisiblePdos();

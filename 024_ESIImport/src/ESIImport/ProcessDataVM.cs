@@ -43,14 +43,14 @@ namespace ESIImport
             Func<string, RuleResult> assertDriveChannelCountIsBetween0and1000 = input =>
             {
                 var value = input.ToInt();
-                return ((double?)value).AssertBetween_andNotNull(0, 1000, IncludeLimit.Both);
+                return ((double?)value).AssertBetween_andNotNull(0, 1000, IncludeLimit.MinAndMax);
             };
             DriveChannelCount = Setting<int>.CreateIntSetting("DriveChannelCount", assertDriveChannelCountIsBetween0and1000);
 
             // The increments are only validated as hex when they apply, so stale text in hidden
             // fields does not block the form for single-channel drives or plain IO.
             Func<string, RuleResult> assertInputHex = input => IsMultiChannelDriveOrMdpIO
-                ? input.AssertUintHex()
+                ? RuleResultHelper.AssertUintHex(input)
                 : new RuleResult();
 
             IndexIncrement = Setting<uint>.CreateHexUintSetting("IndexIncrement", assertInputHex);

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
-using RennoLix.KINGSTAR.AppCore.Ana;
 using KsLanguage;
 using Action = System.Action;
 using System.Collections.Concurrent;

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIImport
 {

@@ -22,7 +22,7 @@ namespace ESIImport
 			EntryDisplayInfoProviderRepository<SupportedEntryEditVM> entryVmRepository,
 			SmartCollection<KSSupportedEntryInfo> availableKSEntries)
 		{
-			_isInput = dir == PdoDir.Input;
+			_isInput = dir == PdoDir.Tx;
 			_availableKSEntries = availableKSEntries;
 
 			Title = _isInput ? LAN.SET_AVAILABLE_INPUT_VARIABLE : LAN.SET_AVAILABLE_OUTPUT_VARIABLE;

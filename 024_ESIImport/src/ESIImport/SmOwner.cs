@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using ESIBase;
 using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
 
@@ -31,7 +32,7 @@ namespace ESIImport
             }
         }
 
-        public bool IsMultipleIoSm => Sms.Count(sm => sm.Type == SmType.TX) > 1 || Sms.Count(sm => sm.Type == SmType.RX) > 1;
+        public bool IsMultipleIoSm => Sms.Count(sm => sm.Type == SmType.Inputs) > 1 || Sms.Count(sm => sm.Type == SmType.Outputs) > 1;
         
         public IEnumerable<ISmModel> GetSms(PdoDir dir) => Sms.Where(sm => sm.Type == dir.GetSmType());
 

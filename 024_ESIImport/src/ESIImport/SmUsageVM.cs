@@ -28,8 +28,8 @@ namespace ESIImport
 
             // Assignment state must be known before the usage texts are first built, which is why
             // the updates run before the item subscriptions.
-            _smOwner.RaiseNotificationWhenValueChanged(this, "IsMultipleIoSm", "IsSingleSmAssignableByUser");
-            _smOwner.RaiseNotificationWhenValueChanged(this, "IsMultipleIoSm", "IsMultipleSmAssignableByUser");
+            this.RaiseNotificationWhenValueChanged(_smOwner, "IsMultipleIoSm", "IsSingleSmAssignableByUser");
+            this.RaiseNotificationWhenValueChanged(_smOwner, "IsMultipleIoSm", "IsMultipleSmAssignableByUser");
 
             UpdateTargetAssignmentType();
             UpdateTargetSms();
@@ -69,11 +69,11 @@ namespace ESIImport
             // only manual configuration SM provides with possibility to select SM for a PDO
             void UpdateIsPdosAssignable()
             {
-                // Only optional PDO configurations allow the user to pick the SM, and only when
+                // Only the manual and access mode configurations let the user pick the SM, and only when
                 // the device supports PDO assignment.
                 IsPdosAssignableByUser = _coeModel.IsPdoAssignmentSupported
-                    && (_coeModel.SelectedPdoConfigType == ESIParser.PdoConfigType.FixedWithOptional
-                        || _coeModel.SelectedPdoConfigType == ESIParser.PdoConfigType.Optional);
+                    && (_coeModel.SelectedPdoConfigType == ESIParser.PdoConfigType.Manual
+                        || _coeModel.SelectedPdoConfigType == ESIParser.PdoConfigType.AccessMode);
             }
 
             UpdateIsPdosAssignable();
@@ -84,9 +84,9 @@ namespace ESIImport
         {
             void UpdateAssignmentType()
             {
-                // FixedWithOptional forces manual assignment; every other config type follows the
+                // Manual configuration forces manual assignment; every other config type follows the
                 // mouse-over access mode, which may be null.
-                TargetAssignmentType = _coeModel.SelectedPdoConfigType == ESIParser.PdoConfigType.FixedWithOptional
+                TargetAssignmentType = _coeModel.SelectedPdoConfigType == ESIParser.PdoConfigType.Manual
                     ? PdoAssignmentType.Manual
                     : _mouseOverType.MouseOverAccessModeAssignType;
             }
@@ -277,7 +277,7 @@ namespace ESIImport
                 // Any direction other than Out gets the input heading.
                 switch (_pdoDir)
                 {
-                    case ESIBase.PdoDir.Out:
+                    case ESIBase.PdoDir.Rx:
                         return LAN.OUTPUT_PROCESS_DATA_OBJECTS;
                     default:
                         return LAN.INPUT_PROCESS_DATA_OBJECTS;

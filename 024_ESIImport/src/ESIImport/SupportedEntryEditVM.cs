@@ -21,7 +21,7 @@ namespace ESIImport {
 			Validator.AddRule(nameof(IndexInput), () => !IsChecked ? new RuleResult() : RuleResultHelper.AssertUintHex(IndexInput));
 			Validator.AddRule(nameof(SubIndexInput), () => !IsChecked ? new RuleResult() : RuleResultHelper.AssertUintHex(SubIndexInput));
 			// Bit length must parse as an integer from 0 to 10000000, limits included.
-			Validator.AddRule(nameof(BitLenInput), () => IsChecked ? RuleResultHelper.AssertBetween_andNotNull(BitLenInputVal, 0, 10000000, IncludeLimit.Both) : new RuleResult());
+			Validator.AddRule(nameof(BitLenInput), () => IsChecked ? RuleResultHelper.AssertBetween_andNotNull(BitLenInputVal, 0, 10000000, IncludeLimit.MinAndMax) : new RuleResult());
 		}
 
 		public EntryDisplayInfo Info { get; }

@@ -83,7 +83,7 @@ namespace ESIImport
             UpdateSummary();
             // Subscribes only to the PDOs present now; PDOs added later are not observed here.
             foreach (var pdo in _pdoOwner.GetPdos(_dir).Select(pdo => pdo.KSPdo.AppliedEntries))
-                pdo.DoWhenItemsChanged(_ => UpdateSummary());
+                pdo.DoWhenItemsChanged(_ => UpdateSummary(), true);
 
             _coeModel.DoWhenPropertyChanged(UpdateSummary, nameof(ICoeModel.SelectedPdoConfigType));
 
@@ -93,7 +93,7 @@ namespace ESIImport
 
             this.DoWhenPropertyChanged(UpdateSummary, nameof(SelectedAccessModeVal));
 
-            _availableKSEntries.AvailableKSEntries.DoWhenItemsChanged(_ => UpdateSummary());
+            _availableKSEntries.AvailableKSEntries.DoWhenItemsChanged(_ => UpdateSummary(), true);
         }
 
         /// <summary>
@@ -115,11 +115,11 @@ namespace ESIImport
         }
 
         /// <summary>
-        /// With MasterCode every available entry counts, regardless of PDO assignment.
+        /// With API configuration every available entry counts, regardless of PDO assignment.
         /// </summary>
         private IEnumerable<KSSupportedEntry> GetSummaryEntries()
         {
-            if(_coeModel.SelectedPdoConfigType == PdoConfigType.MasterCode)
+            if(_coeModel.SelectedPdoConfigType == PdoConfigType.API)
             {
                 return _availableKSEntries.AvailableKSEntries.Select(a => a.Entry);
             }
@@ -139,8 +139,8 @@ namespace ESIImport
                 case PdoConfigType.Manual:
                     sm = pdo.KSPdoSm.GetSm(PdoAssignmentType.Manual);
                     break;
-                case PdoConfigType.Special:
-                    // Special configuration resolves the sync manager by the chosen access mode,
+                case PdoConfigType.AccessMode:
+                    // Access mode configuration resolves the sync manager by the chosen access mode,
                     // so changing the mode can change which PDOs are assigned.
                     sm = pdo.KSPdoSm.GetSm(SelectedAccessModeVal);
                     break;

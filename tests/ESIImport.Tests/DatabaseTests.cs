@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using ESIBase;
+using ESIParser;
+using Xunit;
+
+namespace ESIImport.Tests
+{
+    /// <summary>
+    /// The database jobs through the tool's own state: the open database (CurrentDBInfo), the
+    /// imported devices (ImportListOwner), the removed ones (DeviceRemover) and the dictionary cache
+    /// the CoE editors read.
+    /// </summary>
+    public class DatabaseTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "esiimport-" + Guid.NewGuid().ToString("N"));
+
+        public DatabaseTests()
+        {
+            Directory.CreateDirectory(_dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_dir, true);
+        }
+
+        [Fact]
+        public async Task ImportedDevicesSavedToANewDatabaseReopenWithTheDriveDictionaryReadFromTheDatabase()
+        {
+            var esiPath = Path.Combine(_dir, "Test.xml");
+            File.WriteAllText(esiPath, EsiSample.Xml);
+            var currentDBInfo = new CurrentDBInfo();
+            var importListOwner = new ImportListOwner();
+            var deviceRemover = new DeviceRemover(importListOwner, null, new Selection());
+
+            importListOwner.ImportList.Add(EsiSample.Load(esiPath));
+            currentDBInfo.SaveFileName = CurrentDBInfo.TMP_SAVE_FILE_NAME;
+            Assert.True(currentDBInfo.IsDBOpened);
+            Assert.False(currentDBInfo.ValidSaveFileName);
+
+            var dbFile = Path.Combine(_dir, "Line1", "Database.esidb");
+            DBSaver.SaveDBAndRemoveDeviceAuxData(importListOwner.ImportList, DBPaths.GetDBDir(dbFile), deviceRemover.RemovedDevices, null);
+            currentDBInfo.SaveFileName = dbFile;
+            Assert.True(currentDBInfo.ValidSaveFileName);
+
+            var reopened = DBReader.ReadDBWithoutAux(dbFile).EtherCatInfoList.Single();
+            Assert.Equal(new[] { "Test Drive 100", "Test IO 8" }, reopened.Devices.Select(d => d.Name));
+            var drive = reopened.Devices.First();
+            Assert.True(drive.IsAuxDataRemoved);
+
+            var dictionaryCache = new DictionaryCache(currentDBInfo);
+            var dictionary = await new DeviceDictionaryGetter(dictionaryCache, drive, reopened.Vendor.Id).GetDictionaryData();
+            Assert.Equal(new uint[] { 0x6040, 0x6041, 0x607A, 0x6064 }, dictionary.Objects.Select(o => o.IndexValue));
+            Assert.Equal(16, dictionary.TypeMappings["UINT"].BitSize);
+            Assert.Empty((await dictionaryCache.GetDictionaryData(reopened.Devices.Last(), reopened.Vendor.Id)).Objects);
+        }
+    }
+}
