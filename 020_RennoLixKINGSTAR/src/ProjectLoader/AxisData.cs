@@ -41,7 +41,7 @@ namespace RennoLix.KINGSTAR.ProjectLoader
         /// <summary>
         /// Specifies initial control mode of the axis
         /// </summary>
-        public McControlMode InitialControlMode { get; set; }
+        public McControlMode InitialControlMode { get; set; } = McControlMode.modeDirectPos;
         
         /// <summary>
         /// Enable modulo mode
@@ -117,5 +117,15 @@ namespace RennoLix.KINGSTAR.ProjectLoader
         /// EoE attribute
         /// </summary>
         public double SlaveHomeOffset { get; set; }
+
+        /// <summary>
+        /// Save the actual position offset on disconnect and restore it on connect
+        /// </summary>
+        public bool SaveAndRestoreActualPositionOffset { get; set; }
+
+        /// <summary>
+        /// Actual position offset to restore
+        /// </summary>
+        public double ActualPositionOffsetForRestore { get; set; }
     }
 }

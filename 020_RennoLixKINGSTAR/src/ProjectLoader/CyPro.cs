@@ -54,8 +54,8 @@ namespace RennoLix.KINGSTAR.ProjectLoader {
     /// </summary>
     public enum SdoDataType {
         /// <summary>
-        /// String is the only variable-length entry. The others have fixed widths from 1 to 4
-        /// bytes.
+        /// String and ByteArray are the variable-length entries. The others have fixed widths from 1
+        /// to 4 bytes.
         /// </summary>
         Byte = 0,
         SByte = 1,
@@ -64,7 +64,22 @@ namespace RennoLix.KINGSTAR.ProjectLoader {
         UInt32 = 4,
         Int32 = 5,
         Single = 6,
-        String = 7
+        String = 7,
+        ByteArray = 8
+    }
+
+    /// <summary>
+    /// Element type of an SDO array object.
+    /// </summary>
+    public enum SdoArrayElementType {
+        BYTE,
+        INT,
+        UINT,
+        SINT,
+        USINT,
+        DINT,
+        UDINT,
+        None
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.TuningCore;
 
 namespace RennoLix.KINGSTAR.ProjectLoader
 {
@@ -12,5 +13,23 @@ namespace RennoLix.KINGSTAR.ProjectLoader
         public IoDataType Type { get; set; }
         public int Offset { get; set; }
         public NumberFormat Format { get; set; }
+
+        public ValueConversionData ConversionInfo { get; set; }
+    }
+
+    /// <summary>
+    /// How a variable's raw value converts to the value shown: A*x+B, or the raw range mapped to Min..Max
+    /// </summary>
+    public class ValueConversionData
+    {
+        public double A { get; set; }
+
+        public double B { get; set; }
+
+        public double Min { get; set; }
+
+        public double Max { get; set; }
+
+        public ValueConversionType Type { get; set; }
     }
 }

@@ -1,11 +1,12 @@
 using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.TuningCore;
 
 namespace RennoLix.KINGSTAR.ProjectLoader
 {
     /// <summary>
     /// Represents an IO module
     /// </summary>
-    public class IoModuleData : ModuleData
+    public class IoModuleData : ModuleData, IIoModuleComparisonInfo
     {
         /// <summary>
         /// Length of the input on EtherCAT driver shared memory interface

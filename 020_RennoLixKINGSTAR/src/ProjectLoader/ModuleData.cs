@@ -1,4 +1,5 @@
 using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.TuningCore;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
@@ -7,7 +8,7 @@ namespace RennoLix.KINGSTAR.ProjectLoader
     /// <summary>
     /// Represents a module
     /// </summary>
-    public class ModuleData
+    public class ModuleData : IModuleComparisonInfo
     {
         /// <summary>
         /// Index of a module. It is defined by hardware
@@ -106,6 +107,12 @@ namespace RennoLix.KINGSTAR.ProjectLoader
         public bool Prohibited { get; set; }
 
         /// <summary>
+        /// The module's object dictionary was read from the slave's SDO information
+        /// </summary>
+        [XmlAttribute]
+        public bool DictionaryFromSdoInfo { get; set; }
+
+        /// <summary>
         /// This module's input PDO-variables
         /// </summary>
         public List<InputOutputVarData> InputVariables { get; set; }
@@ -119,5 +126,14 @@ namespace RennoLix.KINGSTAR.ProjectLoader
         /// Initial SDO commands
         /// </summary>
         public List<SdoInitCommandData> SdoInitCommands { get; set; }
+
+        public void CopyModuleComparisonInfo(IModuleComparisonInfo source)
+        {
+            Index = source.Index;
+            VendorId = source.VendorId;
+            ProductCode = source.ProductCode;
+            AliasAddress = source.AliasAddress;
+            ExplicitId = source.ExplicitId;
+        }
     }
 }

@@ -7,6 +7,10 @@ namespace RennoLix.KINGSTAR.ProjectLoader
     /// </summary>
     public class SdoInitCommandData
     {
+        public const string IP = "IP";
+        public const string PS = "PS";
+        public const string SO = "SO";
+
         /// <summary>
         /// Name of the SDO command, which can be set by the user
         /// </summary>
@@ -16,6 +20,16 @@ namespace RennoLix.KINGSTAR.ProjectLoader
         /// If set, status of the sdo transition will be read and sent to listeners
         /// </summary>
         public SdoDataType Type { get; set; }
+
+        /// <summary>
+        /// Element type of an array object
+        /// </summary>
+        public SdoArrayElementType? ArrayElementType { get; set; }
+
+        /// <summary>
+        /// Size of the object, in bits
+        /// </summary>
+        public int BitSize { get; set; }
 
         /// <summary>
         /// Main index of the SDO command
@@ -38,6 +52,11 @@ namespace RennoLix.KINGSTAR.ProjectLoader
         /// Data of the SDO command
         /// </summary>
         public string InitialValue { get; set; }
+
+        /// <summary>
+        /// The value as the user entered it
+        /// </summary>
+        public string InitialValueText { get; set; }
 
         /// <summary>
         /// When and how this command should be sent to the module

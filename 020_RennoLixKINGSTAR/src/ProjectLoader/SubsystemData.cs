@@ -144,6 +144,26 @@ namespace RennoLix.KINGSTAR.ProjectLoader
         public int RequestedIoCount { get; set; }
 
         /// <summary>
+        /// Sort the modules by their alias addresses
+        /// </summary>
+        public bool IsSortByAlias { get; set; }
+
+        /// <summary>
+        /// Identify the slaves by their alias addresses
+        /// </summary>
+        public bool Alias { get; set; }
+
+        /// <summary>
+        /// Save the axes' position offsets on disconnect and restore them on connect
+        /// </summary>
+        public bool SaveAndRestorePositionOffset { get; set; }
+
+        /// <summary>
+        /// File that holds the saved position offsets
+        /// </summary>
+        public string PositionOffsetSavePath { get; set; }
+
+        /// <summary>
         /// Axes
         /// </summary>
         public List<AxisData> Axes { get; set; }

@@ -1,3 +1,5 @@
+using RennoLix.KINGSTAR.Base;
+
 namespace RennoLix.KINGSTAR.LogicLabx64LibsWrapper
 {
     /// <summary>

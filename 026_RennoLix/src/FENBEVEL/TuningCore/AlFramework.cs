@@ -1,9 +1,8 @@
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     using System;
     using System.Collections.Generic;
-    using RennoLix.FENBEVEL.AppCore;
-    using AppCore.ModelPagesUI.MessageChecker;
+    using RennoLix.KINGSTAR.AppCore;
     using System.Windows;
     using System.Windows.Threading;
 
@@ -108,7 +107,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             return System.IO.Directory.GetParent(GetProjectPath()).ToString();
         }
 
-        public string GetFenbeVelFilesFolder()
+        public string GetKingStarFilesFolder()
         {
             // KS_Data is a subfolder of the project folder, for example C:\p\KS_Data.
             return System.IO.Path.Combine(GetProjectFolder(), @"KS_Data");

@@ -4,13 +4,13 @@ using System.Collections.Generic;
 using System.Linq;
 using log4net;
 using System.ComponentModel;
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Class;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
 using System.Reflection;
 using GalaSoft.MvvmLight.Messaging;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public class AxisConfig : ModuleConfig, IAxisConfig
     {
@@ -51,7 +51,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             Unit = new UnitConfig(axis, nameof(Unit), _validator);
             SecondEncoder = new UnitConfig(axis, nameof(SecondEncoder), _validator);
             PosToVelRatio = new Setting<double>(disableDiffWhenOfflineOrManual, disableErrorWhenManual, nameof(PosToVelRatio),
-                nullableValue: KNullableHelper.ToNullableDouble(), validator: _validator.Validate_PosToVelRatio);
+                textToValue: KNullableHelper.ToNullableDouble(), textInputValidator: _validator.Validate_PosToVelRatio);
             TorqueReverse = new Setting<bool>(disableDiffWhenOfflineOrManual, disableErrorWhenManual, nameof(TorqueReverse));
             EnableModulo = new Setting<bool>(disableDiffWhenOfflineOrManual, disableErrorWhenManual, nameof(EnableModulo));
             ModuloValue = new Setting<double>(disableDiffWhenOfflineOrManual, disableErrorWhenManual, nameof(ModuloValue),
@@ -174,8 +174,14 @@ namespace RennoLix.FENBEVEL.TuningCore
                 if (axisModeConfigActualDiff == value) return;
                 axisModeConfigActualDiff = value;
                 RaisePropertyChanged(nameof(AxisModeConfigActualDiff));
+                RaisePropertyChanged(nameof(IsConfigMotionButActualManual));
             }
         }
+
+        /// <summary>
+        /// The project sets the axis to motion while the drive is in manual mode.
+        /// </summary>
+        public bool IsConfigMotionButActualManual => AxisModeConfigActualDiff && AxisMode_ConfigValue == AxisMode.Motion;
 
         private void UpdateAxisModeConfigActualDiff()
         {

@@ -1,7 +1,7 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Each Validate_ method returns an error text for the UI, or null when the value passes. Most
@@ -24,7 +24,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         {
             return
                 RuleResultHelper.FirstErrorOrNull(
-                    RuleResultHelper.AssertBetween_andNotNull(ToNullableUInt(_axisConfig.Resolution.TextInputValue), 0, int.MaxValue, IncludeLimit.OnlyMax));
+                    RuleResultHelper.AssertBetween_andNotNull(ToNullableUInt(_axisConfig.Resolution.TextInputValue), 0, int.MaxValue, IncludeLimit.Max));
         }
 
         public string Validate_UnitNumerator(string textInput)
@@ -45,7 +45,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         {
             return
                 RuleResultHelper.FirstErrorOrNull(
-                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.PosToVelRatio.TextInputValue), 0, null, IncludeLimit.BothMinAndMax));
+                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.PosToVelRatio.TextInputValue), 0, null, IncludeLimit.MinAndMax));
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         {
             return
                 RuleResultHelper.FirstErrorOrNull(
-                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.ModuloValue.TextInputValue), 0, double.MaxValue, IncludeLimit.OnlyMax));
+                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.ModuloValue.TextInputValue), 0, double.MaxValue, IncludeLimit.Max));
         }
 
         public string Validate_Homing_SlaveHomingMode(string textInput)
@@ -142,7 +142,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 ToNullableDouble(_axisConfig.MotionProfileMaximumVelocity.TextInputValue),
                 ToNullableDouble(_axisConfig.VelocityPidMinimumOutput.TextInputValue));
 
-            return RuleResultHelper.FirstErrorOrNull(RuleResultHelper.AssertBetween_andNotNull(inputDouble, max, null, IncludeLimit.OnlyMin));
+            return RuleResultHelper.FirstErrorOrNull(RuleResultHelper.AssertBetween_andNotNull(inputDouble, max, null, IncludeLimit.Min));
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                     RuleResultHelper.AssertBetween_andNotNull(inputDouble,
                         ToNullableDouble(_axisConfig.VelocityPidMinimumOutput.TextInputValue),
                         ToNullableDouble(_axisConfig.VelocityPidMaximumOutput.TextInputValue),
-                        IncludeLimit.BothMinAndMax));
+                        IncludeLimit.MinAndMax));
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 ToNullableDouble(_axisConfig.MotionProfileMaximumVelocity.TextInputValue),
                 ToNullableDouble(_axisConfig.VelocityPidMaximumOutput.TextInputValue));
 
-            return RuleResultHelper.FirstErrorOrNull(RuleResultHelper.AssertBetween_andNotNull(inputDouble, 0, min, IncludeLimit.BothMinAndMax));
+            return RuleResultHelper.FirstErrorOrNull(RuleResultHelper.AssertBetween_andNotNull(inputDouble, 0, min, IncludeLimit.MinAndMax));
         }
 
         /// <summary>
@@ -186,14 +186,14 @@ namespace RennoLix.FENBEVEL.TuningCore
         public string Validate_MaxTorquePid(string textInput)
         {
             string message = RuleResultHelper.FirstErrorOrNull(
-                RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.TorquePidMaximumOutput.TextInputValue), 0, 100, IncludeLimit.OnlyMax));
+                RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.TorquePidMaximumOutput.TextInputValue), 0, 100, IncludeLimit.Max));
             if (!string.IsNullOrEmpty(message))
                 return message;
 
             return
                 RuleResultHelper.FirstErrorOrNull(
                     RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.TorquePidMaximumOutput.TextInputValue),
-                        ToNullableDouble(_axisConfig.TorquePidMinimumOutput.TextInputValue), null, IncludeLimit.OnlyMin));
+                        ToNullableDouble(_axisConfig.TorquePidMinimumOutput.TextInputValue), null, IncludeLimit.Min));
         }
 
         /// <summary>
@@ -203,62 +203,62 @@ namespace RennoLix.FENBEVEL.TuningCore
         public string Validate_MinTorquePid(string textInput)
         {
             string message = RuleResultHelper.FirstErrorOrNull(
-                RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.TorquePidMinimumOutput.TextInputValue), 0, 100, IncludeLimit.OnlyMin));
+                RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.TorquePidMinimumOutput.TextInputValue), 0, 100, IncludeLimit.Min));
             if (!string.IsNullOrEmpty(message))
                 return message;
 
             return RuleResultHelper.FirstErrorOrNull(
                     RuleResultHelper.AssertBetween_andNotNull(
-                        ToNullableDouble(_axisConfig.TorquePidMinimumOutput.TextInputValue), 0, ToNullableDouble(_axisConfig.TorquePidMaximumOutput.TextInputValue), IncludeLimit.BothMinAndMax));
+                        ToNullableDouble(_axisConfig.TorquePidMinimumOutput.TextInputValue), 0, ToNullableDouble(_axisConfig.TorquePidMaximumOutput.TextInputValue), IncludeLimit.MinAndMax));
         }
 
         public string Validate_MaxAcceleration(string textInput)
         {
             return
                 RuleResultHelper.FirstErrorOrNull(
-                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileAcceleration.TextInputValue), 0, null, IncludeLimit.OnlyMin));
+                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileAcceleration.TextInputValue), 0, null, IncludeLimit.Min));
         }
 
         public string Validate_MaxDeceleration(string textInput)
         {
             return
                 RuleResultHelper.FirstErrorOrNull(
-                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileDeceleration.TextInputValue), 0, null, IncludeLimit.OnlyMin));
+                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileDeceleration.TextInputValue), 0, null, IncludeLimit.Min));
         }
 
         public string Validate_MaxJerk(string textInput)
         {
             return
                 RuleResultHelper.FirstErrorOrNull(
-                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileJerk.TextInputValue), 0, null, IncludeLimit.OnlyMin));
+                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileJerk.TextInputValue), 0, null, IncludeLimit.Min));
         }
 
         public string Validate_MaxJolt(string textInput)
         {
             return
                 RuleResultHelper.FirstErrorOrNull(
-                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileJolt.TextInputValue), 0, null, IncludeLimit.OnlyMin));
+                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileJolt.TextInputValue), 0, null, IncludeLimit.Min));
         }
 
         public string Validate_MaxPositionLag(string textInput)
         {
             return
                 RuleResultHelper.FirstErrorOrNull(
-                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileMaximumFollowingError.TextInputValue), 0, null, IncludeLimit.OnlyMin));
+                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileMaximumFollowingError.TextInputValue), 0, null, IncludeLimit.Min));
         }
 
         public string Validate_IntargetRange(string textInput)
         {
             return
                 RuleResultHelper.FirstErrorOrNull(
-                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileMinimumFollowingError.TextInputValue), 0, null, IncludeLimit.OnlyMin));
+                    RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.MotionProfileMinimumFollowingError.TextInputValue), 0, null, IncludeLimit.Min));
         }
 
         public string Validate_FeedbackDelay(string textInput)
         {
             return
                     RuleResultHelper.FirstErrorOrNull(
-                        RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.FeedbackDelay.TextInputValue), 0, null, IncludeLimit.OnlyMin));
+                        RuleResultHelper.AssertBetween_andNotNull(ToNullableDouble(_axisConfig.FeedbackDelay.TextInputValue), 0, null, IncludeLimit.Min));
         }
 
         /// <summary>

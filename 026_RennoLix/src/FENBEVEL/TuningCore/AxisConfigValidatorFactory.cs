@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.TuningCore {
+namespace RennoLix.KINGSTAR.TuningCore {
     public class AxisConfigValidatorFactory {
 		/// <summary>
 		/// Only the first config passed is used; later calls return the same cached validator.

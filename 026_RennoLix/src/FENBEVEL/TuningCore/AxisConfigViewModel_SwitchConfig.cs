@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Snapshot of a limit-switch assignment taken from the config values of a SwitchConfig.

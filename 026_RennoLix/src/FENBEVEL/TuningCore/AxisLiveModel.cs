@@ -1,8 +1,8 @@
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base.Class;
 using System.ComponentModel;
 
-namespace RennoLix.FENBEVEL.TuningCore {
+namespace RennoLix.KINGSTAR.TuningCore {
 	/// <summary>
 	/// Wraps a control status and renames its set-point notifications to the Target property names
 	/// that bindings use.

@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     using AppCore;
     using Base;
@@ -15,7 +15,7 @@ namespace RennoLix.FENBEVEL.TuningCore
 
     public class AxisModel : ModuleModel, IAxisModel
     {
-        public AxisModel(IAxis axis, Api.IApi api)
+        public AxisModel(IAxis axis, Base.Api.IApi api)
         {
             _api = api;
             Inject(axis);
@@ -208,7 +208,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             {
                 // An alarm counts only in motion mode. Errorstop and Stopping in manual or unset
                 // mode are not reported as alarming.
-                return IsInMotionMode && (StateCache == AxisState.Errorstop || StateCache == AxisState.Stopping);
+                return IsInMotionMode && (StateCache == AxisState.axisMotionError || StateCache == AxisState.axisLocked);
             }
         }
 
@@ -239,7 +239,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         {
             get
             {
-                return IsInMotionMode && (StateCache == AxisState.Moving || StateCache == AxisState.Paused || StateCache == AxisState.Homing || StateCache == AxisState.ContinuousMotion);
+                return IsInMotionMode && (StateCache == AxisState.axisDiscreteMotion || StateCache == AxisState.axisLocked || StateCache == AxisState.axisHoming || StateCache == AxisState.axisContinuousMotion);
             }
         }
 
@@ -248,7 +248,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             // In torque mode, any nonzero set torque counts as running even when the state is not
             // a motion state. SetTorque changes raise this flag through
             // ControlStatusPropertyChanged.
-            get { return IsRunning || (ControlModeCache == McControlMode.Torque && System.Math.Abs(ControlStatus.SetTorque) > 0); }
+            get { return IsRunning || (ControlModeCache == McControlMode.modeDirectTor && System.Math.Abs(ControlStatus.SetTorque) > 0); }
         }
 
         public string DistanceUnit
@@ -265,17 +265,17 @@ namespace RennoLix.FENBEVEL.TuningCore
         {
             // Only trapezoidal and S-curve profiles use rate units. Other profile types express
             // acceleration, jerk and jolt as times in seconds.
-            get { return MotionProfile.ProfileType == McProfileType.TrapezoidalAndSCurve ? (UnitConversion ? LAN.USER_UNIT_SECOND_SQUARE : LAN.COUNT_SECOND_SQUARE) : LAN.SECONDS; }
+            get { return MotionProfile.ProfileType == McProfileType.profileUnitPerSecond ? (UnitConversion ? LAN.USER_UNIT_SECOND_SQUARE : LAN.COUNT_SECOND_SQUARE) : LAN.SECONDS; }
         }
 
         public string JerkUnit
         {
-            get { return MotionProfile.ProfileType == McProfileType.TrapezoidalAndSCurve ? (UnitConversion ? LAN.USER_UNIT_SECOND_CUBE : LAN.COUNT_SECOND_CUBE) : LAN.SECONDS; }
+            get { return MotionProfile.ProfileType == McProfileType.profileUnitPerSecond ? (UnitConversion ? LAN.USER_UNIT_SECOND_CUBE : LAN.COUNT_SECOND_CUBE) : LAN.SECONDS; }
         }
 
         public string JoltUnit
         {
-            get { return MotionProfile.ProfileType == McProfileType.TrapezoidalAndSCurve ? (UnitConversion ? LAN.USER_UNIT_SECOND_QUAD : LAN.COUNT_SECOND_QUAD) : LAN.SECONDS; }
+            get { return MotionProfile.ProfileType == McProfileType.profileUnitPerSecond ? (UnitConversion ? LAN.USER_UNIT_SECOND_QUAD : LAN.COUNT_SECOND_QUAD) : LAN.SECONDS; }
         }
 
         public IAxisLive Live
@@ -395,7 +395,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             string error = "";
             // The summary reads as the state text when stopped or stopping, then the code, then
             // its description. Any code without a named case is reported as vendor specific.
-            if (State == AxisState.Errorstop || State == AxisState.Stopping)
+            if (State == AxisState.axisMotionError || State == AxisState.axisLocked)
                 error = State.ToTranslation() + ". ";
             error += string.Format(LAN.ERROR_CODE + " ", Error);
             switch ((AxisError)Error)
@@ -714,24 +714,24 @@ namespace RennoLix.FENBEVEL.TuningCore
 
         public bool EnableModulo
         {
-            get { return _axis.EnableModulo; }
+            get { return (_axis as IAxisFull)?.EnableModulo ?? false; }
             set
             {
                 if (EnableModulo == value) return;
                 _logger.Debug($"{Index}Axis.EnableModulo value:{value}");
-                _axis.EnableModulo = value;
+                if (_axis is IAxisFull full) full.EnableModulo = value;
                 RaisePropertyChanged(nameof(EnableModulo));
             }
         }
 
         public double ModuloValue
         {
-            get { return _axis.ModuloValue; }
+            get { return (_axis as IAxisFull)?.ModuloValue ?? 0; }
             set
             {
                 if (ModuloValue == value) return;
                 _logger.Debug($"{Index}Axis.ModuloValue value:{value}");
-                _axis.ModuloValue = value;
+                if (_axis is IAxisFull full) full.ModuloValue = value;
                 RaisePropertyChanged(nameof(ModuloValue));
             }
         }
@@ -1017,7 +1017,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         private static readonly log4net.ILog _logger = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private readonly AxisLiveModel _live = new AxisLiveModel();
         private IAxis _axis;
-        private readonly Api.IApi _api;
+        private readonly Base.Api.IApi _api;
         private AxisState _stateCache;
         private McControlMode _currentControlModeCache;
 

@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Message carrying the axis whose motion or manual mode changed, so receivers can tell which

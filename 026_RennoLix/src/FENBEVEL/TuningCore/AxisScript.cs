@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using KsLanguage;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public class AxisScript : IAxisScript
     {
@@ -146,7 +146,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             if (_alframework.GetGlobalVariable(name) == null)
             {
                 _alframework.AddGlobalVariable(name, "KS_AXIS_CONF", "", 
-                                                    "FENBEVEL_Internal", new PlcArrayInfo(), "", PlcVarAttribute.None, LAN.AUTO_GEN_VAR_DO_NOT_MODIFY);
+                                                    "KINGSTAR_Internal", new PlcArrayInfo(), "", PlcVarAttribute.None, LAN.AUTO_GEN_VAR_DO_NOT_MODIFY);
             }
         }
 
@@ -203,7 +203,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                     // The stored code is an McControlMode as written by
                     // getMasterInterpolationControlMode, and configureAxis maps it back to a
                     // simple mode.
-                    _axes[subscript].ControlMode = (FENBEVEL.Base.McControlMode)Convert.ToInt32(varValue);
+                    _axes[subscript].ControlMode = (KINGSTAR.Base.McControlMode)Convert.ToInt32(varValue);
                     break;
                 case "VelocityMaximumOutput":
                     _axes[subscript].VelocityMaximumOutput = Convert.ToDouble(varValue);
@@ -326,7 +326,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 case "MotionProfileType":
                     // int.Parse is used here where the other fields use Convert, so a null or
                     // empty value throws rather than reading as 0.
-                    _axes[subscript].MotionProfileType = (FENBEVEL.Base.McProfileType)(int.Parse(varValue));
+                    _axes[subscript].MotionProfileType = (KINGSTAR.Base.McProfileType)(int.Parse(varValue));
                     break;
                 case "VelocityKP":
                     _axes[subscript].VelocityKP = Convert.ToDouble(varValue);
@@ -434,7 +434,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             // writeAxis omits ModuleType and ModuleIndex when no setting exists, so a missing
             // index loads back as the default and the round trip keeps the flag.
             axis.NegativeLimit.IsModuleSettingExist.SetConfigAndInput(axisInfo.NegativeLimitSwitchModuleIndex != SwitchConfig.DEFAULT_MODULE_INDEX);
-            axis.NegativeLimit.ModuleType.SetConfigAndInput(new ModuleTypeWrapper(axisInfo.NegativeLimitSwitchModuleType ? FENBEVEL.Base.ModuleType.Di : FENBEVEL.Base.ModuleType.Do));
+            axis.NegativeLimit.ModuleType.SetConfigAndInput(new ModuleTypeWrapper(axisInfo.NegativeLimitSwitchModuleType ? KINGSTAR.Base.ModuleType.IO : KINGSTAR.Base.ModuleType.Axis));
             axis.NegativeLimit.Index.SetConfigAndInput(axisInfo.NegativeLimitSwitchModuleIndex);
 
             //Limit Switch - Positive
@@ -442,14 +442,14 @@ namespace RennoLix.FENBEVEL.TuningCore
             axis.PositiveLimit.Invert.SetConfigAndInput(axisInfo.PositiveLimitSwitchInvert);
             axis.PositiveLimit.Enabled.SetConfigAndInput(axisInfo.EnablePositiveLimitSwitch);
             axis.PositiveLimit.IsModuleSettingExist.SetConfigAndInput(axisInfo.PositiveLimitSwitchModuleIndex != SwitchConfig.DEFAULT_MODULE_INDEX);
-            axis.PositiveLimit.ModuleType.SetConfigAndInput(new ModuleTypeWrapper(axisInfo.PositiveLimitSwitchModuleType ? FENBEVEL.Base.ModuleType.Di : FENBEVEL.Base.ModuleType.Do));
+            axis.PositiveLimit.ModuleType.SetConfigAndInput(new ModuleTypeWrapper(axisInfo.PositiveLimitSwitchModuleType ? KINGSTAR.Base.ModuleType.IO : KINGSTAR.Base.ModuleType.Axis));
             axis.PositiveLimit.Index.SetConfigAndInput(axisInfo.PositiveLimitSwitchModuleIndex);
 
             //Home Switch
             axis.HomeSwitch.BitOffset.SetConfigAndInput(axisInfo.HomeSensorOffset);
             axis.HomeSwitch.Invert.SetConfigAndInput(axisInfo.HomeSwitchInvert);
             axis.HomeSwitch.IsModuleSettingExist.SetConfigAndInput(axisInfo.HomeSwitchModuleIndex != SwitchConfig.DEFAULT_MODULE_INDEX);
-            axis.HomeSwitch.ModuleType.SetConfigAndInput(new ModuleTypeWrapper(axisInfo.HomeSwitchModuleType ? FENBEVEL.Base.ModuleType.Di : FENBEVEL.Base.ModuleType.Do));
+            axis.HomeSwitch.ModuleType.SetConfigAndInput(new ModuleTypeWrapper(axisInfo.HomeSwitchModuleType ? KINGSTAR.Base.ModuleType.IO : KINGSTAR.Base.ModuleType.Axis));
             axis.HomeSwitch.Index.SetConfigAndInput(axisInfo.HomeSwitchModuleIndex);
             axis.SlaveHomingMode.SetConfigAndInput(axisInfo.SlaveHomingMode);
 
@@ -527,7 +527,7 @@ namespace RennoLix.FENBEVEL.TuningCore
 
             // The interpolation time comes from the subsystem cycle, not the axis, so changing the
             // cycle changes every axis's generated code on the next save.
-            uint cycleTime = CycleTimeHelper.GetCycleTimeInMicroSecond(_subsystemConfig.Cycle.ConfigValue);
+            uint cycleTime = (uint)CycleTimeHelper.GetCycleTimeInMicroSecond(_subsystemConfig.Cycle.ConfigValue);
 
             sb.Append(getAssignmentCode(sequenceNumber, "InterpolationTime", cycleTime));
 			// The UI's simple mode is always stored as the matching interpolate mode; any other
@@ -563,19 +563,19 @@ namespace RennoLix.FENBEVEL.TuningCore
 			{
 				// The module type is stored as a boolean that is true for a digital input module,
 				// the encoding readAxes and configureAxis expect.
-				sb.Append(getAssignmentCode(sequenceNumber, "NegativeLimitSwitchModuleType", axis.NegativeLimit.ModuleType.ConfigValue.Value == FENBEVEL.Base.ModuleType.Di));
+				sb.Append(getAssignmentCode(sequenceNumber, "NegativeLimitSwitchModuleType", axis.NegativeLimit.ModuleType.ConfigValue.Value == KINGSTAR.Base.ModuleType.IO));
 				sb.Append(getAssignmentCode(sequenceNumber, "NegativeLimitSwitchModuleIndex", axis.NegativeLimit.Index.ConfigValue));
 			}
 
 			if (axis.PositiveLimit.IsModuleSettingExist.ConfigValue)
 			{
-				sb.Append(getAssignmentCode(sequenceNumber, "PositiveLimitSwitchModuleType", axis.PositiveLimit.ModuleType.ConfigValue.Value == FENBEVEL.Base.ModuleType.Di));
+				sb.Append(getAssignmentCode(sequenceNumber, "PositiveLimitSwitchModuleType", axis.PositiveLimit.ModuleType.ConfigValue.Value == KINGSTAR.Base.ModuleType.IO));
 				sb.Append(getAssignmentCode(sequenceNumber, "PositiveLimitSwitchModuleIndex", axis.PositiveLimit.Index.ConfigValue));
 			}
 
 			if (axis.HomeSwitch.IsModuleSettingExist.ConfigValue)
 			{
-				sb.Append(getAssignmentCode(sequenceNumber, "HomeSwitchModuleType", axis.HomeSwitch.ModuleType.ConfigValue.Value == FENBEVEL.Base.ModuleType.Di));
+				sb.Append(getAssignmentCode(sequenceNumber, "HomeSwitchModuleType", axis.HomeSwitch.ModuleType.ConfigValue.Value == KINGSTAR.Base.ModuleType.IO));
 				sb.Append(getAssignmentCode(sequenceNumber, "HomeSwitchModuleIndex", axis.HomeSwitch.Index.ConfigValue));
 			}
 
@@ -651,16 +651,16 @@ namespace RennoLix.FENBEVEL.TuningCore
         /// Maps each simple UI mode to its interpolate control mode. Only Position, Velocity and
         /// Torque are handled.
         /// </summary>
-        private FENBEVEL.Base.McControlMode getMasterInterpolationControlMode(SimpleControlMode simpleMode)
+        private KINGSTAR.Base.McControlMode getMasterInterpolationControlMode(SimpleControlMode simpleMode)
         {
             switch(simpleMode)
             {
                 case SimpleControlMode.Position:
-                    return FENBEVEL.Base.McControlMode.InterpolatePosition;
+                    return KINGSTAR.Base.McControlMode.modeMasterIntPos;
                 case SimpleControlMode.Velocity:
-                    return FENBEVEL.Base.McControlMode.InterpolateVelocity;
+                    return KINGSTAR.Base.McControlMode.modeMasterIntVel;
                 case SimpleControlMode.Torque:
-                    return FENBEVEL.Base.McControlMode.InterpolateTorque;
+                    return KINGSTAR.Base.McControlMode.modeMasterIntTor;
                 default:
                     throw new NotSupportedException();
             }
@@ -701,7 +701,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             public bool HomeSwitchInvert { get; set; }
             public int SlaveHomingMode { get; set; }
 
-            public FENBEVEL.Base.McProfileType MotionProfileType { get; set; }
+            public KINGSTAR.Base.McProfileType MotionProfileType { get; set; }
             public double VelocityMaximumOutput { get; set; }
             public double VelocityMinimumOutput { get; set; }
             public double TorMaximumOutput { get; set; }
@@ -730,7 +730,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             public uint RevisionNumber { get; set; }
             public uint SerialNumber { get; set; }
             public ushort AliasAddress { get; set; }
-            public FENBEVEL.Base.McControlMode ControlMode { get; set; }
+            public KINGSTAR.Base.McControlMode ControlMode { get; set; }
 
             public double FeedbackDelay { get; set; }
 

@@ -1,10 +1,11 @@
+using RennoLix.KINGSTAR.Base;
 using System;
 using GalaSoft.MvvmLight.Command;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using log4net;
 using System.Reflection;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// View-model for one motor axis: mirrors the axis model and its configuration and offers
@@ -71,7 +72,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 if (_isOnline == value)
                     return;
                 _isOnline = value;
-                RaisePropertyChanged(NameOf(() => IsOnline));
+                RaisePropertyChanged(nameof(IsOnline));
             }
         }
 
@@ -83,7 +84,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 if (_isOffline == value)
                     return;
                 _isOffline = value;
-                RaisePropertyChanged(NameOf(() => IsOffline));
+                RaisePropertyChanged(nameof(IsOffline));
             }
         }
 
@@ -95,7 +96,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 if (_index == value)
                     return;
                 _index = value;
-                RaisePropertyChanged(NameOf(() => Index));
+                RaisePropertyChanged(nameof(Index));
             }
         }
 
@@ -107,7 +108,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 if (_aliasActual == value)
                     return;
                 _aliasActual = value;
-                RaisePropertyChanged(NameOf(() => AliasActual));
+                RaisePropertyChanged(nameof(AliasActual));
             }
         }
 
@@ -119,7 +120,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 if (_aliasConfig == value)
                     return;
                 _aliasConfig = value;
-                RaisePropertyChanged(NameOf(() => AliasConfig));
+                RaisePropertyChanged(nameof(AliasConfig));
             }
         }
 
@@ -131,7 +132,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 if (string.Equals(_customName, value))
                     return;
                 _customName = value;
-                RaisePropertyChanged(NameOf(() => CustomName));
+                RaisePropertyChanged(nameof(CustomName));
             }
         }
 
@@ -143,7 +144,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 if (_isDevicePanelVisible == value)
                     return;
                 _isDevicePanelVisible = value;
-                RaisePropertyChanged(NameOf(() => IsDevicePanelVisible));
+                RaisePropertyChanged(nameof(IsDevicePanelVisible));
             }
         }
 
@@ -237,7 +238,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             {
                 // Position reset is offered only without an alarm and only in Error or Homed
                 // state.
-                return !_axis.IsAlarming && (_axis.State == AxisState.Error || _axis.State == AxisState.Homed);
+                return !_axis.IsAlarming && (_axis.State == AxisState.axisMotionError || _axis.State == AxisState.axisStandStill);
             }
         }
 

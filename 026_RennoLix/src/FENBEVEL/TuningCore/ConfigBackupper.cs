@@ -1,4 +1,5 @@
-namespace RennoLix.FENBEVEL.TuningCore
+using RennoLix.KINGSTAR.ProjectLoader;
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Captures the current subsystem data and dirty flag so a failed or cancelled load can be

@@ -1,9 +1,9 @@
 using System.Threading.Tasks;
 
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Restores configuration and the dirty flag from a backup.

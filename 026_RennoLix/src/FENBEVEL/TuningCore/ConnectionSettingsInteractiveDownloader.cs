@@ -2,10 +2,10 @@ using System.Threading.Tasks;
 
 using log4net;
 
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Downloads connection settings when they differ from the controller, asking before
@@ -44,24 +44,24 @@ namespace RennoLix.FENBEVEL.TuningCore
             // With no differences nothing is downloaded and loading goes on.
             if (!_subsystemUI.IsDiff)
             {
-                return CancelAction.DoNotCancel;
+                return CancelAction.False;
             }
 
             // A stopped subsystem takes the download directly without a prompt.
             if (!_subsystem.Started)
             {
                 _subsystemDonwloader.DownloadConnectionSettings();
-                return CancelAction.DoNotCancel;
+                return CancelAction.False;
             }
 
             if (_connectionStatusDownloadDialogueService.ShowDialogue())
             {
                 await disconnectAndDownloadConnectionSettings();
-                return CancelAction.DoNotCancel;
+                return CancelAction.False;
             }
 
             // Declining the prompt cancels the whole load.
-            return CancelAction.Cancel;
+            return CancelAction.True;
         }
 
         private async Task disconnectAndDownloadConnectionSettings()
@@ -74,7 +74,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                     // by the configured timeout.
                     if (axis.PowerOn)
                     {
-                        await axis.Power(false, false, false).WaitAsync(AppConfig.PowerAxisTimeoutInMillisecond);
+                        await axis.Power(false, false, false).WaitAsync(AppConfig.PowerAxisTimeoutInMillisecond, false);
                     }
                 }
                 try

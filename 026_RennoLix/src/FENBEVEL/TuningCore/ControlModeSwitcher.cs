@@ -1,13 +1,13 @@
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 using KsLanguage;
 using log4net;
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
 
-namespace RennoLix.FENBEVEL.TuningCore {
+namespace RennoLix.KINGSTAR.TuningCore {
 	/// <summary>
 	/// Checks an axis's control mode against the one wanted for the selected simple mode and, if
 	/// they differ, asks the user and switches it, falling back to power cycling and a retry

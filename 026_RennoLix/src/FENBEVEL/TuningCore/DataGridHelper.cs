@@ -2,7 +2,7 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Linq;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public static class DataGridHelper
     {

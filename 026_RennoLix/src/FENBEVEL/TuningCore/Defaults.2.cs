@@ -1,22 +1,24 @@
+using RennoLix.KINGSTAR.ProjectLoader;
+using IoDataType = ESIBase.IoDataType;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.ChartControls;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.ChartControls;
 
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System.ComponentModel;
-using RennoLix.FENBEVEL.Base.Class;
-using RennoLix.FENBEVEL.ChartControls.CamChart;
+using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.ChartControls.CamChart;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using ESIBase;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     // ----------------------------------------
     // Interfaces
@@ -306,19 +308,13 @@ namespace RennoLix.FENBEVEL.TuningCore
         /// <summary>
         /// Both the input and the result are dynamic, so type errors show up only at run time.
         /// </summary>
-        dynamic GetConvertedValue(VariableType targetType, dynamic originalValue);
+        dynamic GetConvertedValue(IEC_Type targetType, dynamic originalValue);
     }
 
     public interface IInitCommandExecutor
     {
         Task<String> ExecuteInitCommands();
     }
-
-    /// <summary>
-    /// This tells how Offset is counted: in words, bits or bytes, or as a bit size.
-    /// </summary>
-    public enum IoVarOffsetUnit { Wordoffset, Bitoffset, Byteoffset, Bitsize }
-    public enum NumberFormat { Decimal, Hex }
 
     public interface IInputOutputVarBase : IEditableObject, IDisposable
     {

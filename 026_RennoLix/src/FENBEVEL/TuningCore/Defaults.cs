@@ -5,11 +5,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
 using ESIBase;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public enum DeviceFunction
     {

@@ -1,6 +1,6 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 
-namespace RennoLix.FENBEVEL.TuningCore {
+namespace RennoLix.KINGSTAR.TuningCore {
 	public class DevicesUI : UiNode {
 		/// <summary>
 		/// No parent node; this node only groups the axes and IO nodes.

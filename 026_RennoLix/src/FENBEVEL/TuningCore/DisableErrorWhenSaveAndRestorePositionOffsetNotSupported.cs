@@ -1,6 +1,6 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Suppresses error display for position-offset settings when the save-and-restore feature is

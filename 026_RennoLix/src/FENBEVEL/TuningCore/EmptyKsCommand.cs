@@ -1,9 +1,9 @@
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 using System.Threading.Tasks;
 
-namespace RennoLix.FENBEVEL.TuningCore {
+namespace RennoLix.KINGSTAR.TuningCore {
 	/// <summary>
 	/// Command that completes immediately, for code that needs an IKsCommand when there is nothing
 	/// to run.

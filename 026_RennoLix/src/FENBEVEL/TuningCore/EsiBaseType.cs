@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Each numeric member carries its bit length and signedness as attributes, so adding a member

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ESIParser;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public static class EsiHelper
     {
@@ -13,7 +13,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             IO
         }
 
-        public static IEnumerable<KSDeviceType> FilterByDeviceType(IEnumerable<KSDeviceType> devices, DeviceType type)
+        public static IEnumerable<ESIParser.DeviceType> FilterByDeviceType(IEnumerable<ESIParser.DeviceType> devices, DeviceType type)
         {
             // A GroupType containing "drive", in any case, counts as an axis; everything else
             // counts as I/O.

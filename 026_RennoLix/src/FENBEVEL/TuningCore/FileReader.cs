@@ -1,12 +1,13 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using System;
 using System.IO;
 
 using log4net;
 
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Reads a project file, showing the error to the user and returning null on any failure.

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Implementers raise PropertyChanged for IsDiff so bound views refresh difference markers.

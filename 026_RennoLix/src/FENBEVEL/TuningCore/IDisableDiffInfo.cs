@@ -1,7 +1,7 @@
 using System.ComponentModel;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Setting listens to PropertyChanged on these flags and re-evaluates its diff and error

@@ -1,6 +1,7 @@
+using ESIBase;
 using System.Collections.Generic;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public interface ITuningEsiParser
     {

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public interface IUiValuesUpdator
     {

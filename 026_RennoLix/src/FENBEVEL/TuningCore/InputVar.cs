@@ -1,13 +1,12 @@
-using RennoLix.FENBEVEL.Base.Model;
-using RennoLix.FENBEVEL.TuningCore.variables.enums;
+using RennoLix.KINGSTAR.ProjectLoader;
+using IoDataType = ESIBase.IoDataType;
 using ESIBase;
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base.Class;
-using KScope.ViewModel;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base.Class;
 using log4net;
 using System;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// 입력 변수
@@ -57,7 +56,7 @@ namespace RennoLix.FENBEVEL.TuningCore
 
                 switch (Type)
                 {
-                    case IoDataType.BOOL:
+                    case IoDataType.Boolean:
                         {
                             // A bool is shown as "1" or "0", ignoring both Format and any
                             // conversion.
@@ -68,7 +67,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.FLOAT:
+                    case IoDataType.Single:
                         {
                             // Floating-point values always go through the conversion formatter,
                             // whatever the conversion type or Format. No hex view is offered for
@@ -80,7 +79,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.DOUBLE:
+                    case IoDataType.Double:
                         {
                             double value = _io.ReadInputDouble(Offset);
 
@@ -89,11 +88,11 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.INT8:
+                    case IoDataType.Int8:
                         {
                             SByte value = _io.ReadInputSByte(Offset);
 
-                            if (ConversionInfo.Type == ConversionType.None)
+                            if (ConversionInfo.Type == ValueConversionType.None)
                             {
                                 // Hex text is two's complement in the value's own width, so -1
                                 // shows as "FF" here and as "FFFF" for INT16.
@@ -107,11 +106,11 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.INT16:
+                    case IoDataType.Int16:
                         {
                             Int16 value = _io.ReadInputInt16(Offset);
 
-                            if (ConversionInfo.Type == ConversionType.None)
+                            if (ConversionInfo.Type == ValueConversionType.None)
                             {
                                 CurrentValue = (Format == NumberFormat.Decimal) ? value.ToString() : value.ToString("X");
                             }
@@ -123,13 +122,13 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.INT24:
+                    case IoDataType.Int24:
                         {
                             // A 24-bit value has no native read, so its three raw bytes are
                             // widened to Int64 by the helper.
                             Int64 value = BytesToInteger.ToLong(_io.ReadInput3Bytes(Offset));
 
-                            if (ConversionInfo.Type == ConversionType.None)
+                            if (ConversionInfo.Type == ValueConversionType.None)
                             {
                                 // Int64.ToString("X") would print a negative value as 16 hex
                                 // digits of the widened type, so hex text for 24-bit values goes
@@ -144,11 +143,11 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.INT32:
+                    case IoDataType.Int32:
                         {
                             Int32 value = _io.ReadInputInt32(Offset);
 
-                            if (ConversionInfo.Type == ConversionType.None)
+                            if (ConversionInfo.Type == ValueConversionType.None)
                             {
                                 CurrentValue = (Format == NumberFormat.Decimal) ? value.ToString() : value.ToString("X");
                             }
@@ -160,11 +159,11 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.INT64:
+                    case IoDataType.Int64:
                         {
                             Int64 value = _io.ReadInputInt64(Offset);
 
-                            if (ConversionInfo.Type == ConversionType.None)
+                            if (ConversionInfo.Type == ValueConversionType.None)
                             {
                                 CurrentValue = (Format == NumberFormat.Decimal) ? value.ToString() : value.ToString("X");
                             }
@@ -176,11 +175,11 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.UINT8:
+                    case IoDataType.UInt8:
                         {
                             Byte value = _io.ReadInputByte(Offset);
 
-                            if (ConversionInfo.Type == ConversionType.None)
+                            if (ConversionInfo.Type == ValueConversionType.None)
                             {
                                 CurrentValue = (Format == NumberFormat.Decimal) ? value.ToString() : value.ToString("X");
                             }
@@ -192,11 +191,11 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.UINT16:
+                    case IoDataType.UInt16:
                         {
                             UInt16 value = _io.ReadInputUInt16(Offset);
 
-                            if (ConversionInfo.Type == ConversionType.None)
+                            if (ConversionInfo.Type == ValueConversionType.None)
                             {
                                 CurrentValue = (Format == NumberFormat.Decimal) ? value.ToString() : value.ToString("X");
                             }
@@ -208,11 +207,11 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.UINT24:
+                    case IoDataType.UInt24:
                         {
                             UInt64 value = BytesToInteger.ToULong(_io.ReadInput3Bytes(Offset));
 
-                            if (ConversionInfo.Type == ConversionType.None)
+                            if (ConversionInfo.Type == ValueConversionType.None)
                             {
                                 CurrentValue = (Format == NumberFormat.Decimal) ? value.ToString() : HexDecConverter.DecimalToHex(value.ToString(), 3);
                             }
@@ -224,11 +223,11 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.UINT32:
+                    case IoDataType.UInt32:
                         {
                             UInt32 value = _io.ReadInputUInt32(Offset);
 
-                            if (ConversionInfo.Type == ConversionType.None)
+                            if (ConversionInfo.Type == ValueConversionType.None)
                             {
                                 CurrentValue = (Format == NumberFormat.Decimal) ? value.ToString() : value.ToString("X");
                             }
@@ -240,11 +239,11 @@ namespace RennoLix.FENBEVEL.TuningCore
                             break;
                         }
 
-                    case IoDataType.UINT64:
+                    case IoDataType.UInt64:
                         {
                             UInt64 value = _io.ReadInputUInt64(Offset);
 
-                            if (ConversionInfo.Type == ConversionType.None)
+                            if (ConversionInfo.Type == ValueConversionType.None)
                             {
                                 CurrentValue = (Format == NumberFormat.Decimal) ? value.ToString() : value.ToString("X");
                             }

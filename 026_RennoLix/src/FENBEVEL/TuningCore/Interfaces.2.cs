@@ -1,8 +1,9 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using GalaSoft.MvvmLight.Command;
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Class;
-using RennoLix.FENBEVEL.ChartControls.CamChart;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.ChartControls.CamChart;
 using ESIBase;
 using MvvmValidation;
 using System;
@@ -10,7 +11,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public interface IAxesConnectedHelper
     {
@@ -156,6 +157,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         /// True when the configured axis mode differs from the one read from the axis.
         /// </summary>
         bool AxisModeConfigActualDiff { get; }
+        bool IsConfigMotionButActualManual { get; }
 
         #endregion
 
@@ -220,7 +222,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         bool IsRunningOrDirectTorque { get; }
     }
 
-    public interface IAxisModel : IModuleModel, IModule, INotifyPropertyChanged, IEtherCatState, IOnlineInfo, IAxis, IAxisErrorInfo, IAxisRunningStatus, ITunable
+    public interface IAxisModel : IModuleModel, IModule, INotifyPropertyChanged, IEtherCatState, IOnlineInfo, IAxisFull, IAxisErrorInfo, IAxisRunningStatus, ITunable
     {
         /// <summary>
         /// Covers both manual mode and a mode that has not been set yet.

@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// State the screen needs to mark a setting as changed or invalid and to revert bad input.

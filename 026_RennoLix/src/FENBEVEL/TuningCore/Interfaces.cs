@@ -1,10 +1,10 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Class;
-using RennoLix.FENBEVEL.ChartControls;
-using RennoLix.FENBEVEL.ChartControls.CamChart;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.ChartControls;
+using RennoLix.KINGSTAR.ChartControls.CamChart;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -14,7 +14,7 @@ using System.Windows;
 
 using ESIBase;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     // ----------------------------------------
     // Interfaces for others
@@ -149,7 +149,7 @@ namespace RennoLix.FENBEVEL.TuningCore
     }
     public interface IDisconnector
     {
-        Task DisconnectFromFenbeVel();
+        Task DisconnectFromKingStar();
     }
 
     // ----------------------------------------
@@ -189,7 +189,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         /// <summary>
         /// The progress value pairs a number with a message; passing null reports no progress.
         /// </summary>
-        System.Threading.Tasks.Task<List<List<SdoObjectInfo>>> GetDeviceDictionaryObjectListsFromSdoInfo(int slaveId, uint vendor, uint product, uint revision, IProgress<(int, string)> progress = null);
+        System.Threading.Tasks.Task<List<List<SdoObjectInfo>>> GetDeviceDictionaryObjectListsFromSdoInfo(int slaveId, uint vendor, uint product, uint revision, IProgress<(int progress, string message)> progress = null);
         PdoEntries GetPdoEntriesForDevice(uint vendor, uint product, uint revision);
         /// <summary>
         /// A module is identified by vendor and module ident only, without product or revision.

@@ -1,6 +1,6 @@
-using ks = RennoLix.FENBEVEL.Base.Class;
+using ks = RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Wraps an I/O module and relays every property change of the underlying module under the same
@@ -37,7 +37,7 @@ namespace RennoLix.FENBEVEL.TuningCore
 
 
 
-        public override RennoLix.FENBEVEL.Base.ModuleType Type
+        public override RennoLix.KINGSTAR.Base.ModuleType Type
         {
             get { return _io.Type; }
         }

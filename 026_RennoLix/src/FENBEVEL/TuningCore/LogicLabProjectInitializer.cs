@@ -1,7 +1,7 @@
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.TuningCore.LogicLab;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.TuningCore.LogicLab;
 
-namespace RennoLix.FENBEVEL.TuningCore {
+namespace RennoLix.KINGSTAR.TuningCore {
 	public class LogicLabProjectInitializer : ILogicLabProjectInitializer {
 
 		public LogicLabProjectInitializer(

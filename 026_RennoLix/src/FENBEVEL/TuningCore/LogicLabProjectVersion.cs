@@ -1,6 +1,6 @@
 using System;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public class LogicLabProjectVersion : ILogicLabProjectVersion
     {

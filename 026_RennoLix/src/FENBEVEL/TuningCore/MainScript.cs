@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
 using KsLanguage;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public class MainScript : IMainScript
     {

@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.TuningCore {
+namespace RennoLix.KINGSTAR.TuningCore {
     public class ModuleConfigValidatorFactory {
 		public ModuleConfigValidatorFactory(IModules modules) {
 			_modules = modules;

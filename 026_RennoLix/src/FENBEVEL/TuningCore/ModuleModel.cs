@@ -1,12 +1,12 @@
 using System;
 using System.ComponentModel;
 using System.Text;
-using RennoLix.FENBEVEL.AppCore;
-using ks = RennoLix.FENBEVEL.Base;
-using tb = RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using ks = RennoLix.KINGSTAR.Base;
+using tb = RennoLix.KINGSTAR.Base.Class;
 
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
 /// <summary>
 /// Base model over one fieldbus module: forwards identity, SDO access and process image calls to

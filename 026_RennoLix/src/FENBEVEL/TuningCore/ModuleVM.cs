@@ -1,14 +1,10 @@
 using System;
 using System.Windows;
 using GalaSoft.MvvmLight.Command;
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base.Class;
-using RennoLix.FENBEVEL.TuningCore.Easy.Dialog;
-using RennoLix.FENBEVEL.TuningCore.Language;
-using RennoLix.FENBEVEL.TuningCore.Setting;
-using ValidatableViewModel = RennoLix.FENBEVEL.TuningCore.Validation.ValidatableViewModel;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// 模块视图模型

@@ -1,8 +1,8 @@
 using System.Threading.Tasks;
 
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Loads module data, matching it against real devices and downloading it when the subsystem is

@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public enum NumberType
     {

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     [SuppressMessage("ReSharper", "InconsistentNaming")]
     [SuppressMessage("ReSharper", "MemberCanBePrivate.Global")]
@@ -20,7 +20,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         public IIoStatus IoStatus { get; } = new OfflineIoStatus();
 
         private bool _unitConversion;
-        public bool UnitConversion { get => _unitConversion; set => SetProperty(ref _unitConversion, value); }
+        public bool UnitConversion { get => _unitConversion; set => Set(ref _unitConversion, value); }
 
         /// <summary>
         /// The power flags and actual values below have private setters that are never assigned
@@ -40,7 +40,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         /// </summary>
         private readonly List<McControlMode> _availableControlModeList = new List<McControlMode>
         {
-            McControlMode.NONE, McControlMode.CYCLIC_POSITION, McControlMode.CYCLIC_VELOCITY, McControlMode.CYCLIC_TORQUE
+            McControlMode.modeManual, McControlMode.modeDirectPos, McControlMode.modeDirectVel, McControlMode.modeDirectTor
         };
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         /// An offline axis always reports OFFLINE and never communication-ready, so code that waits
         /// for readiness will not try to send commands.
         /// </summary>
-        public AxisState State { get; } = AxisState.OFFLINE;
+        public AxisState State { get; } = AxisState.axisOffline;
         
         public bool CommunicationReady { get; } = false;
 
@@ -60,23 +60,23 @@ namespace RennoLix.FENBEVEL.TuningCore
         /// The field starts as CYCLIC_POSITION, and the constructor sets it again. Both must be
         /// changed together for a different default.
         /// </summary>
-        private McControlMode _controlMode = McControlMode.CYCLIC_POSITION;
-        public McControlMode ControlMode { get => _controlMode; private set => SetProperty(ref _controlMode, value); }
+        private McControlMode _controlMode = McControlMode.modeDirectPos;
+        public McControlMode ControlMode { get => _controlMode; private set => Set(ref _controlMode, value); }
 
         public McDirection Direction { get; }
 
         private bool _enableNegativeSoftLimit;
-        public bool EnableNegativeSoftLimit { get => _enableNegativeSoftLimit; set => SetProperty(ref _enableNegativeSoftLimit, value); }
+        public bool EnableNegativeSoftLimit { get => _enableNegativeSoftLimit; set => Set(ref _enableNegativeSoftLimit, value); }
 
         private bool _enablePositiveSoftLimit;
-        public bool EnablePositiveSoftLimit { get => _enablePositiveSoftLimit; set => SetProperty(ref _enablePositiveSoftLimit, value); }
+        public bool EnablePositiveSoftLimit { get => _enablePositiveSoftLimit; set => Set(ref _enablePositiveSoftLimit, value); }
 
         public ushort Error { get; }
 
         public bool HomeAbsSwitch { get; } = false;
 
         private UnitConversion _secondEncoder;
-        public UnitConversion SecondEncoder { get => _secondEncoder; set => SetProperty(ref _secondEncoder, value); }
+        public UnitConversion SecondEncoder { get => _secondEncoder; set => Set(ref _secondEncoder, value); }
 
         public bool IsHomed { get; }
 
@@ -85,100 +85,100 @@ namespace RennoLix.FENBEVEL.TuningCore
         public bool LimitSwitchPositive { get; }
 
         private McProfileSettings _motionProfile;
-        public McProfileSettings MotionProfile { get => _motionProfile; set => SetProperty(ref _motionProfile, value); }
+        public McProfileSettings MotionProfile { get => _motionProfile; set => Set(ref _motionProfile, value); }
 
         public McMotionState MotionState { get; }
 
         private double _negativeSoftLimit;
-        public double NegativeSoftLimit { get => _negativeSoftLimit; set => SetProperty(ref _negativeSoftLimit, value); }
+        public double NegativeSoftLimit { get => _negativeSoftLimit; set => Set(ref _negativeSoftLimit, value); }
 
         private McOverride _override;
-        public McOverride Override { get => _override; set => SetProperty(ref _override, value); }
+        public McOverride Override { get => _override; set => Set(ref _override, value); }
 
         private double _positiveSoftLimit;
-        public double PositiveSoftLimit { get => _positiveSoftLimit; set => SetProperty(ref _positiveSoftLimit, value); }
+        public double PositiveSoftLimit { get => _positiveSoftLimit; set => Set(ref _positiveSoftLimit, value); }
 
         private double _posToVelRatio;
-        public double PosToVelRatio { get => _posToVelRatio; set => SetProperty(ref _posToVelRatio, value); }
+        public double PosToVelRatio { get => _posToVelRatio; set => Set(ref _posToVelRatio, value); }
         
         private bool _powerOn;
-        public bool PowerOn { get => _powerOn; set => SetProperty(ref _powerOn, value); }
+        public bool PowerOn { get => _powerOn; set => Set(ref _powerOn, value); }
 
         public bool ReadyForPowerOn { get; private set; }
 
         public uint Resolution { get; }
 
         private bool _slaveControlLimit;
-        public bool SlaveControlLimit { get => _slaveControlLimit; set => SetProperty(ref _slaveControlLimit, value); }
+        public bool SlaveControlLimit { get => _slaveControlLimit; set => Set(ref _slaveControlLimit, value); }
 
         private double _slaveHomeOffset;
         /// <summary>
         /// The slave homing values can only be changed through SetSlaveHomeOffset and
         /// SetSlaveHomingMode, not by setting the property directly.
         /// </summary>
-        public double SlaveHomeOffset { get => _slaveHomeOffset; private set => SetProperty(ref _slaveHomeOffset, value); }
+        public double SlaveHomeOffset { get => _slaveHomeOffset; private set => Set(ref _slaveHomeOffset, value); }
 
         private int _slaveHomingMode;
-        public int SlaveHomingMode { get => _slaveHomingMode; private set => SetProperty(ref _slaveHomingMode, value); }
+        public int SlaveHomingMode { get => _slaveHomingMode; private set => Set(ref _slaveHomingMode, value); }
 
         private double _targetPosition;
-        public double TargetPosition { get => _targetPosition; set => SetProperty(ref _targetPosition, value); }
+        public double TargetPosition { get => _targetPosition; set => Set(ref _targetPosition, value); }
 
         private double _targetTorque;
-        public double TargetTorque { get => _targetTorque; set => SetProperty(ref _targetTorque, value); }
+        public double TargetTorque { get => _targetTorque; set => Set(ref _targetTorque, value); }
 
         private double _targetVelocity;
-        public double TargetVelocity { get => _targetVelocity; set => SetProperty(ref _targetVelocity, value); }
+        public double TargetVelocity { get => _targetVelocity; set => Set(ref _targetVelocity, value); }
 
         private double _torqueOffset;
-        public double TorqueOffset { get => _torqueOffset; set => SetProperty(ref _torqueOffset, value); }
+        public double TorqueOffset { get => _torqueOffset; set => Set(ref _torqueOffset, value); }
 
         private McPidSettings _torquePid;
-        public McPidSettings TorquePid { get => _torquePid; set => SetProperty(ref _torquePid, value); }
+        public McPidSettings TorquePid { get => _torquePid; set => Set(ref _torquePid, value); }
 
         private UnitConversion _unit;
-        public UnitConversion Unit { get => _unit; set => SetProperty(ref _unit, value); }
+        public UnitConversion Unit { get => _unit; set => Set(ref _unit, value); }
 
         private double _feedbackDelay;
-        public double FeedbackDelay { get => _feedbackDelay; set => SetProperty(ref _feedbackDelay, value); }
+        public double FeedbackDelay { get => _feedbackDelay; set => Set(ref _feedbackDelay, value); }
 
         private McPidSettings _velocityPid;
-        public McPidSettings VelocityPid { get => _velocityPid; set => SetProperty(ref _velocityPid, value); }
+        public McPidSettings VelocityPid { get => _velocityPid; set => Set(ref _velocityPid, value); }
 
         public bool Warning { get; }
 
         private Switch _homeSwitch;
-        public Switch HomeSwitch { get => _homeSwitch; set => SetProperty(ref _homeSwitch, value); }
+        public Switch HomeSwitch { get => _homeSwitch; set => Set(ref _homeSwitch, value); }
 
         private Switch _negativeLimit;
-        public Switch NegativeLimit { get => _negativeLimit; set => SetProperty(ref _negativeLimit, value); }
+        public Switch NegativeLimit { get => _negativeLimit; set => Set(ref _negativeLimit, value); }
 
         private Switch _positiveLimit;
-        public Switch PositiveLimit { get => _positiveLimit; set => SetProperty(ref _positiveLimit, value); }
+        public Switch PositiveLimit { get => _positiveLimit; set => Set(ref _positiveLimit, value); }
 
         private short _maxTorque;
-        public short MaxTorque { get => _maxTorque; set => SetProperty(ref _maxTorque, value); }
+        public short MaxTorque { get => _maxTorque; set => Set(ref _maxTorque, value); }
 
         private short _maxCurrent;
-        public short MaxCurrent { get => _maxCurrent; set => SetProperty(ref _maxCurrent, value); }
+        public short MaxCurrent { get => _maxCurrent; set => Set(ref _maxCurrent, value); }
 
         private McPolarity _torqueReverse;
-        public McPolarity TorqueReverse { get => _torqueReverse; set => SetProperty(ref _torqueReverse, value); }
+        public McPolarity TorqueReverse { get => _torqueReverse; set => Set(ref _torqueReverse, value); }
 
         private McEncoder _encoder;
-        public McEncoder Encoder { get => _encoder; set => SetProperty(ref _encoder, value); }
+        public McEncoder Encoder { get => _encoder; set => Set(ref _encoder, value); }
 
         private double _interpolation;
-        public double Interpolation { get => _interpolation; set => SetProperty(ref _interpolation, value); }
+        public double Interpolation { get => _interpolation; set => Set(ref _interpolation, value); }
         
         private bool _enablePositionLagMonitoring;
-        public bool EnablePositionLagMonitoring { get => _enablePositionLagMonitoring; set => SetProperty(ref _enablePositionLagMonitoring, value); }
+        public bool EnablePositionLagMonitoring { get => _enablePositionLagMonitoring; set => Set(ref _enablePositionLagMonitoring, value); }
 
         private bool _enableModulo;
-        public bool EnableModulo { get => _enableModulo; set => SetProperty(ref _enableModulo, value); }
+        public bool EnableModulo { get => _enableModulo; set => Set(ref _enableModulo, value); }
         
         private double _moduloValue;
-        public double ModuloValue { get => _moduloValue; set => SetProperty(ref _moduloValue, value); }
+        public double ModuloValue { get => _moduloValue; set => Set(ref _moduloValue, value); }
 
         /// <summary>
         /// Copies the module identity and fills every configuration object, so bindings never see
@@ -202,7 +202,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             // A ratio of 1 leaves positions and velocities unscaled until it is configured.
             PosToVelRatio = 1;
             Unit = new UnitConversion();
-            ControlMode = McControlMode.CYCLIC_POSITION;
+            ControlMode = McControlMode.modeDirectPos;
             Direction = McDirection.mcPositiveDirection;
             SecondEncoder = new UnitConversion();
             MotionProfile = McProfileSettings.Default(131072);
@@ -215,7 +215,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             HomeSwitch = new Switch();
             // The module type marks this as a motion module, in contrast to the Dio type set by
             // OfflineIO.
-            Type = ModuleType.Motion;
+            Type = ModuleType.Axis;
         }
 
         /// <summary>

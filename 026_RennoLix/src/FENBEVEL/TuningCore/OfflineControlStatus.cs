@@ -1,8 +1,8 @@
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Control status for an offline axis. Only the set values can be written, each with a change
@@ -13,17 +13,17 @@ namespace RennoLix.FENBEVEL.TuningCore
         public double ActualPosition { get; private set; }
 
         private double _setPosition;
-        public double SetPosition { get => _setPosition; set => SetProperty(ref _setPosition, value); }
+        public double SetPosition { get => _setPosition; set => Set(ref _setPosition, value); }
 
         public double ActualVelocity { get; private set; }
 
         private double _setVelocity;
-        public double SetVelocity { get => _setVelocity; set => SetProperty(ref _setVelocity, value); }
+        public double SetVelocity { get => _setVelocity; set => Set(ref _setVelocity, value); }
 
         public double ActualTorque { get; private set; }
 
         private double _setTorque;
-        public double SetTorque { get => _setTorque; set => SetProperty(ref _setTorque, value); }
+        public double SetTorque { get => _setTorque; set => Set(ref _setTorque, value); }
 
         public short ActualCurrent { get; private set; }
         public double SecondPosition { get; }

@@ -1,19 +1,19 @@
 using System.Diagnostics.CodeAnalysis;
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     [SuppressMessage("ReSharper", "InconsistentNaming")]
     [SuppressMessage("ReSharper", "MemberCanBePrivate.Global")]
     public class OfflineIO : OfflineModule, IIoModule
     {
         private uint _inputLength;
-        public uint InputLength { get => _inputLength; set => SetProperty(ref _inputLength, value); }
+        public uint InputLength { get => _inputLength; set => Set(ref _inputLength, value); }
 
         private uint _outputLength;
-        public uint OutputLength { get => _outputLength; set => SetProperty(ref _outputLength, value); }
+        public uint OutputLength { get => _outputLength; set => Set(ref _outputLength, value); }
 
         /// <summary>
         /// The lengths are not set here, so they start at zero until they are assigned.
@@ -28,7 +28,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             ProductCode = productCode;
             RevisionNumber = revision;
             SerialNumber = serialNumber;
-            Type = ModuleType.Dio;
+            Type = ModuleType.IO;
             Simulation = simulation;
         }
     }

@@ -1,7 +1,7 @@
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Digital input and output bits for an offline module. They are plain stored values that raise
@@ -10,9 +10,9 @@ namespace RennoLix.FENBEVEL.TuningCore
     public class OfflineIoStatus : PropertyChangedBase, IIoStatus
     {
         private uint _digitalInputs;
-        public uint DigitalInputs { get => _digitalInputs; set => SetProperty(ref _digitalInputs, value); }
+        public uint DigitalInputs { get => _digitalInputs; set => Set(ref _digitalInputs, value); }
 
         private uint _digitalOutputs;
-        public uint DigitalOutputs { get => _digitalOutputs; set => SetProperty(ref _digitalOutputs, value); }
+        public uint DigitalOutputs { get => _digitalOutputs; set => Set(ref _digitalOutputs, value); }
     }
 }

@@ -1,11 +1,11 @@
 using System;
 using System.ComponentModel;
 
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Holds a device's identity and state without a live connection; every bus command and

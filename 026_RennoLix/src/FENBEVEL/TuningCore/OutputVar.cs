@@ -1,12 +1,13 @@
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.ProjectLoader;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base.Class;
 using KsLanguage;
 using log4net;
 using System;
 using System.Reflection;
-using TypeLengthAttribute = RennoLix.FENBEVEL.ESIBase.TypeLengthAttribute;
+using TypeLengthAttribute = global::ESIBase.TypeLengthAttribute;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     public class OutputVar : InputOutputVarBase, IOutputVar
     {
@@ -78,7 +79,7 @@ namespace RennoLix.FENBEVEL.TuningCore
 
                 string value;
 
-                if (Type== ESIBase.IoDataType.BOOL)
+                if (Type== global::ESIBase.IoDataType.Boolean)
                 {
                     // BOOL also accepts "1" and "0", which bool.Parse does not, so they are mapped
                     // to "true" and "false" first.
@@ -102,12 +103,12 @@ namespace RennoLix.FENBEVEL.TuningCore
 
                 switch (Type)
                 {
-                    case ESIBase.IoDataType.BOOL: _io.WriteOutput(Offset, bool.Parse(value)); break;
-                    case ESIBase.IoDataType.REAL32: _io.WriteOutput(Offset, float.Parse(value)); break;
-                    case ESIBase.IoDataType.DOUBLE: _io.WriteOutput(Offset, double.Parse(value)); break;
-                    case ESIBase.IoDataType.SINT8: _io.WriteOutput(Offset, sbyte.Parse(value)); break;
-                    case ESIBase.IoDataType.INT16: _io.WriteOutput(Offset, short.Parse(value)); break;
-                    case ESIBase.IoDataType.INT24:
+                    case global::ESIBase.IoDataType.Boolean: _io.WriteOutput(Offset, bool.Parse(value)); break;
+                    case global::ESIBase.IoDataType.Single: _io.WriteOutput(Offset, float.Parse(value)); break;
+                    case global::ESIBase.IoDataType.Double: _io.WriteOutput(Offset, double.Parse(value)); break;
+                    case global::ESIBase.IoDataType.Int8: _io.WriteOutput(Offset, sbyte.Parse(value)); break;
+                    case global::ESIBase.IoDataType.Int16: _io.WriteOutput(Offset, short.Parse(value)); break;
+                    case global::ESIBase.IoDataType.Int24:
                         {
                             // BitConverter follows the host byte order, and on a little-endian
                             // host bytes[0..2] are the low three bytes. For -2 that is FE FF FF.
@@ -115,18 +116,18 @@ namespace RennoLix.FENBEVEL.TuningCore
                             _io.WriteOutput3Bytes(Offset, bytes[0], bytes[1], bytes[2]);
                             break;
                         }
-                    case ESIBase.IoDataType.INT32: _io.WriteOutput(Offset, int.Parse(value)); break;
-                    case ESIBase.IoDataType.INT64: _io.WriteOutput(Offset, long.Parse(value)); break;
-                    case ESIBase.IoDataType.UINT8: _io.WriteOutput(Offset, byte.Parse(value)); break;
-                    case ESIBase.IoDataType.UINT16: _io.WriteOutput(Offset, ushort.Parse(value)); break;
-                    case ESIBase.IoDataType.UINT24:
+                    case global::ESIBase.IoDataType.Int32: _io.WriteOutput(Offset, int.Parse(value)); break;
+                    case global::ESIBase.IoDataType.Int64: _io.WriteOutput(Offset, long.Parse(value)); break;
+                    case global::ESIBase.IoDataType.UInt8: _io.WriteOutput(Offset, byte.Parse(value)); break;
+                    case global::ESIBase.IoDataType.UInt16: _io.WriteOutput(Offset, ushort.Parse(value)); break;
+                    case global::ESIBase.IoDataType.UInt24:
                         {
                             byte[] bytes = BitConverter.GetBytes(uint.Parse(value));
                             _io.WriteOutput3Bytes(Offset, bytes[0], bytes[1], bytes[2]);
                             break;
                         }
-                    case ESIBase.IoDataType.UINT32: _io.WriteOutput(Offset, uint.Parse(value)); break;
-                    case ESIBase.IoDataType.UINT64: _io.WriteOutput(Offset, ulong.Parse(value)); break;
+                    case global::ESIBase.IoDataType.UInt32: _io.WriteOutput(Offset, uint.Parse(value)); break;
+                    case global::ESIBase.IoDataType.UInt64: _io.WriteOutput(Offset, ulong.Parse(value)); break;
                 }
             }
             catch (KsException e)
@@ -146,7 +147,7 @@ namespace RennoLix.FENBEVEL.TuningCore
             // Offset counts bits for BOOL and bytes for every other type, so it is scaled to bits
             // before the type's bit length is added. An INT16 at offset 3 needs 3*8+16 = 40 bits
             // of output area.
-            if (Offset * (Type == ESIBase.IoDataType.BOOL ? 1 : 8) + Type.GetEnumAttribute<TypeLengthAttribute>().BitLength > _io.OutputLength)
+            if (Offset * (Type == global::ESIBase.IoDataType.Boolean ? 1 : 8) + Type.GetEnumAttribute<TypeLengthAttribute>().BitLength > _io.OutputLength)
             {
                 MessageBoxService.ShowDialogue(LAN.EXCEED_OUTPUT_LENGTH);
                 return false;
@@ -159,7 +160,7 @@ namespace RennoLix.FENBEVEL.TuningCore
         {
             try
             {
-                if (Type == ESIBase.IoDataType.BOOL)
+                if (Type == global::ESIBase.IoDataType.Boolean)
                 {
                     if (WriteInput == "1" || WriteInput == "0")
                         return true;
@@ -177,7 +178,7 @@ namespace RennoLix.FENBEVEL.TuningCore
                 {
                     // With no conversion the raw value is the entry itself, so only the plain type
                     // error is shown.
-                    if (ConversionInfo.Type == ConversionInfoOption.None)
+                    if (ConversionInfo.Type == ValueConversionType.None)
                         MessageBoxService.ShowDialogue(string.Format(LAN.CANNOT_CONVERT_TO_TYPE, Type));
                     else if (inRange && !integerCheckPassed)
                     {
@@ -213,71 +214,71 @@ namespace RennoLix.FENBEVEL.TuningCore
 
                 switch (Type)
                 {
-                    case ESIBase.IoDataType.BOOL:
+                    case global::ESIBase.IoDataType.Boolean:
                         var c_bool = _io.ReadOutputBool(Offset);
                         // BOOL is shown as 1 or 0, the same form Write accepts.
                         CurrentValue = Convert.ToInt16(c_bool).ToString();
                         break;
                     // Floating types always go through the conversion display. Format only affects
                     // integer types, and only when no conversion is configured.
-                    case ESIBase.IoDataType.REAL32:
+                    case global::ESIBase.IoDataType.Single:
                         var c_single = _io.ReadOutputSingle(Offset);
                         CurrentValue = ConvertedValueDecimalString(c_single);
                         break;
-                    case ESIBase.IoDataType.DOUBLE:
+                    case global::ESIBase.IoDataType.Double:
                         var c_double = _io.ReadOutputDouble(Offset);
                         CurrentValue = ConvertedValueDecimalString(c_double);
                         break;
-                    case ESIBase.IoDataType.SINT8:
+                    case global::ESIBase.IoDataType.Int8:
                         var c_int8 = _io.ReadOutputSByte(Offset);
-                        CurrentValue = (ConversionInfo.Type != ConversionInfoOption.None) ? ConvertedValueDecimalString(c_int8) :
+                        CurrentValue = (ConversionInfo.Type != ValueConversionType.None) ? ConvertedValueDecimalString(c_int8) :
                             ((Format == NumberFormat.Decimal) ? c_int8.ToString() : c_int8.ToString("X"));
                         break;
-                    case ESIBase.IoDataType.INT16:
+                    case global::ESIBase.IoDataType.Int16:
                         var c_int16 = _io.ReadOutputInt16(Offset);
-                        CurrentValue = (ConversionInfo.Type != ConversionInfoOption.None) ? ConvertedValueDecimalString(c_int16) :
+                        CurrentValue = (ConversionInfo.Type != ValueConversionType.None) ? ConvertedValueDecimalString(c_int16) :
                             ((Format == NumberFormat.Decimal) ? c_int16.ToString() : c_int16.ToString("X"));
                         break;
-                    case ESIBase.IoDataType.INT24:
+                    case global::ESIBase.IoDataType.Int24:
                         // There is no native 24-bit type, so three bytes are widened here and hex
                         // is formatted with a width of 3 bytes.
                         long c_int24 = BytesToInteger.ToLong(_io.ReadOutput3Bytes(Offset));
-                        CurrentValue = (ConversionInfo.Type != ConversionInfoOption.None) ? ConvertedValueDecimalString(c_int24) :
+                        CurrentValue = (ConversionInfo.Type != ValueConversionType.None) ? ConvertedValueDecimalString(c_int24) :
                             ((Format == NumberFormat.Decimal) ? c_int24.ToString() : HexDecConverter.DecimalToHex(c_int24.ToString(), 3));
                         break;
-                    case ESIBase.IoDataType.INT32:
+                    case global::ESIBase.IoDataType.Int32:
                         var c_int = _io.ReadOutputInt32(Offset);
-                        CurrentValue = (ConversionInfo.Type != ConversionInfoOption.None) ? ConvertedValueDecimalString(c_int) :
+                        CurrentValue = (ConversionInfo.Type != ValueConversionType.None) ? ConvertedValueDecimalString(c_int) :
                             ((Format == NumberFormat.Decimal) ? c_int.ToString() : c_int.ToString("X"));
                         break;
-                    case ESIBase.IoDataType.INT64:
+                    case global::ESIBase.IoDataType.Int64:
                         var c_int64 = _io.ReadOutputInt64(Offset);
-                        CurrentValue = (ConversionInfo.Type != ConversionInfoOption.None) ? ConvertedValueDecimalString(c_int64) :
+                        CurrentValue = (ConversionInfo.Type != ValueConversionType.None) ? ConvertedValueDecimalString(c_int64) :
                             ((Format == NumberFormat.Decimal) ? c_int64.ToString() : c_int64.ToString("X"));
                         break;
-                    case ESIBase.IoDataType.UINT8:
+                    case global::ESIBase.IoDataType.UInt8:
                         var c_uint8 = _io.ReadOutputByte(Offset);
-                        CurrentValue = (ConversionInfo.Type != ConversionInfoOption.None) ? ConvertedValueDecimalString(c_uint8) :
+                        CurrentValue = (ConversionInfo.Type != ValueConversionType.None) ? ConvertedValueDecimalString(c_uint8) :
                             ((Format == NumberFormat.Decimal) ? c_uint8.ToString() : c_uint8.ToString("X"));
                         break;
-                    case ESIBase.IoDataType.UINT16:
+                    case global::ESIBase.IoDataType.UInt16:
                         var c_uint16 = _io.ReadOutputUInt16(Offset);
-                        CurrentValue = (ConversionInfo.Type != ConversionInfoOption.None) ? ConvertedValueDecimalString(c_uint16) :
+                        CurrentValue = (ConversionInfo.Type != ValueConversionType.None) ? ConvertedValueDecimalString(c_uint16) :
                             ((Format == NumberFormat.Decimal) ? c_uint16.ToString() : c_uint16.ToString("X"));
                         break;
-                    case ESIBase.IoDataType.UINT24:
+                    case global::ESIBase.IoDataType.UInt24:
                         ulong c_uint24 = BytesToInteger.ToULong(_io.ReadOutput3Bytes(Offset));
-                        CurrentValue = (ConversionInfo.Type != ConversionInfoOption.None) ? ConvertedValueDecimalString(c_uint24) :
+                        CurrentValue = (ConversionInfo.Type != ValueConversionType.None) ? ConvertedValueDecimalString(c_uint24) :
                             ((Format == NumberFormat.Decimal) ? c_uint24.ToString() : HexDecConverter.DecimalToHex(c_uint24.ToString(), 3));
                         break;
-                    case ESIBase.IoDataType.UINT32:
+                    case global::ESIBase.IoDataType.UInt32:
                         var c_uint = _io.ReadOutputUInt32(Offset);
-                        CurrentValue = (ConversionInfo.Type != ConversionInfoOption.None) ? ConvertedValueDecimalString(c_uint) :
+                        CurrentValue = (ConversionInfo.Type != ValueConversionType.None) ? ConvertedValueDecimalString(c_uint) :
                             ((Format == NumberFormat.Decimal) ? c_uint.ToString() : c_uint.ToString("X"));
                         break;
-                    case ESIBase.IoDataType.UINT64:
+                    case global::ESIBase.IoDataType.UInt64:
                         var c_uint64 = _io.ReadOutputUInt64(Offset);
-                        CurrentValue = (ConversionInfo.Type != ConversionInfoOption.None) ? ConvertedValueDecimalString(c_uint64) :
+                        CurrentValue = (ConversionInfo.Type != ValueConversionType.None) ? ConvertedValueDecimalString(c_uint64) :
                             ((Format == NumberFormat.Decimal) ? c_uint64.ToString() : c_uint64.ToString("X"));
                         break;
                 }

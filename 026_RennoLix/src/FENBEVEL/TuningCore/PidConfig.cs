@@ -1,7 +1,7 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Gain settings for one named PID set. Each setting's name is built from this set's name, so

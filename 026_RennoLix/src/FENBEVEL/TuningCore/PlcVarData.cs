@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Copies every field of another IPlcVar so this instance holds its own values; the original

@@ -1,12 +1,12 @@
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Saves and restores per-axis position offsets through a comma-separated file, and refuses to

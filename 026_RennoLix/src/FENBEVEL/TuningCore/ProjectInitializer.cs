@@ -1,8 +1,8 @@
 using GalaSoft.MvvmLight;
 
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Prepares the application state for a newly opened or created project.

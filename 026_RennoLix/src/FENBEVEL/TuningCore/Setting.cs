@@ -1,10 +1,10 @@
 using System;
 using System.Reflection;
 using log4net;
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Tracks a configured value, an actual value and typed text, so the screen can flag

@@ -1,13 +1,14 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using System;
 using System.Threading.Tasks;
 
 using log4net;
 using GalaSoft.MvvmLight.Messaging;
 
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base.Class;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Loads a project's data into the configuration and downloads it to the controller, reverting
@@ -62,19 +63,19 @@ namespace RennoLix.FENBEVEL.TuningCore
             // for download.
             _dataLoader.LoadNonModuleDataToConfig(data);
 
-            if (await _connectionSettingsInteractiveDownloader.DownloadIfDifferent() == CancelAction.Cancel)
+            if (await _connectionSettingsInteractiveDownloader.DownloadIfDifferent() == CancelAction.True)
             {
                 // Modules have not been touched yet, so only non-module data and the dirty flag
                 // are reverted.
                 _configReverter.RevertNonModulesAndDirtyChanges(backup);
-                return CancelAction.Cancel;
+                return CancelAction.True;
             }
 
             var result = await _modulesDataInteractiveLoadingAndDownloading.LoadAndDownloadIfStarted(new ModulesData(data), autoDownload: false);
             if (result.EndedBy == DeviceMatchingEndedBy.UserCanceled)
             {
                 _configReverter.RevertNonModulesAndDirtyChanges(backup);
-                return CancelAction.Cancel;
+                return CancelAction.True;
             }
 
             // When matching was skipped, online axes are left as they are; otherwise axes missing
@@ -86,7 +87,7 @@ namespace RennoLix.FENBEVEL.TuningCore
 
             // Asks listeners to refresh motion parameters once loading succeeds.
             Messenger.Default.Send(new RequestForUpdatingMotionParameters());
-            return CancelAction.DoNotCancel;
+            return CancelAction.False;
         }
 
         private static readonly ILog _logger = LogManager.GetLogger(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType);

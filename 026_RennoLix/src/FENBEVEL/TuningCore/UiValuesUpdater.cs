@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using log4net;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
 
     /// <summary>

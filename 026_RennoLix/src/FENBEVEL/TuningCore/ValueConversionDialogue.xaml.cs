@@ -1,7 +1,7 @@
 using System.Windows;
-using RennoLix.FENBEVEL.Base;
+using RennoLix.KINGSTAR.Base;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
 	/// <summary>
 	/// Interaction logic for ValueConversionDialogue.xaml
@@ -14,7 +14,8 @@ namespace RennoLix.FENBEVEL.TuningCore
 		}
 
 		/// <summary>
-		/// Shared by both OK and Cancel, so either button just closes the dialog without a result.
+		/// Shared by both OK and Cancel: either button closes the dialog; OK's command has already
+		/// marked the entries as accepted.
 		/// </summary>
 		private void Button_Click(object sender, RoutedEventArgs e)
 		{

@@ -1,10 +1,10 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 using MvvmValidation;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace RennoLix.FENBEVEL.TuningCore
+namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
     /// Checks a user-given name in this order: length, identifier form, uniqueness,

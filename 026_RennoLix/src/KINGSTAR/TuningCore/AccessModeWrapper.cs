@@ -1,7 +1,7 @@
 using RennoLix.KINGSTAR.Base;
 using System;
 using RennoLix.KINGSTAR.AppCore;
-using RennoLix.KINGSTAR.ESIBase;
+using ESIBase;
 using KsLanguage;
 
 namespace RennoLix.KINGSTAR.TuningCore
@@ -13,9 +13,9 @@ namespace RennoLix.KINGSTAR.TuningCore
     public class AccessModeWrapper : IEquatable<AccessModeWrapper>
     {
         /// <summary>
-        /// The parameterless constructor defaults to NotSet.
+        /// The parameterless constructor defaults to accessPos.
         /// </summary>
-        public AccessModeWrapper() : this(KsAccessMode.NotSet) { }
+        public AccessModeWrapper() : this(KsAccessMode.accessPos) { }
         public AccessModeWrapper(KsAccessMode value) { Value = value; }
 
         public KsAccessMode Value { get; }

@@ -21,6 +21,18 @@ namespace RennoLix.KINGSTAR.TuningCore
             AxisStatusTopRightValuesFormat = $"F{AxisStatusTopRightValuesDecimalPlaceCount}";
         }
 
+        /// <summary>
+        /// The KINGSTAR runtime instance the program works with; the start sets it from its
+        /// command line.
+        /// </summary>
+        public static int KingStarInstance { get; set; } = KsRuntimeConstants.KS_DEFAULT_INSTANCE;
+
+        /// <summary>
+        /// More than one instance may run only under a debugger and with the key set to true.
+        /// </summary>
+        public static bool AllowMultipleInstance =>
+            System.Diagnostics.Debugger.IsAttached && AppConfigUtils.GetBool("AllowMultipleInstance", false);
+
         public static bool IsUnitTesting
         {
             get => KDebugger.IsUnitTesting;

@@ -1,4 +1,4 @@
-using RennoLix.KINGSTAR.ESIBase;
+using ESIBase;
 using System.Configuration;
 
 namespace RennoLix.KINGSTAR.TuningCore

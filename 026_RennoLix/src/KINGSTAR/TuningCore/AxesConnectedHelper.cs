@@ -22,7 +22,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             _selectAxesForMotionDialogueService = selectAxesForMotionDialogueService;
         }
 
-        public (bool isOk, IEnumerable<AxisCamp> selected) SelectAxesForMotion(IEnumerable<AxisCamp> axes, int licensedAxes)
+        public (bool isSelected, IEnumerable<AxisCamp> selectedAxes) SelectAxesForMotion(IEnumerable<AxisCamp> axes, int licensedAxes)
         {
             var (isOk, selection) = _selectAxesForMotionDialogueService.ShowDialogue(axes, licensedAxes);
 

@@ -17,7 +17,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             watchAxes();
             // New axes must be subscribed too; the flag itself is recomputed only on a property
             // change.
-            _modules.Axes.CollectionChanged += (s, e) =>
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.Axes).CollectionChanged += (s, e) =>
             {
                 watchAxes();
             };

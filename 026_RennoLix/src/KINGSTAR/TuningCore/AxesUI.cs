@@ -16,7 +16,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             watchAxes();
             // The whole watch list is rebuilt on any collection change, so added, removed or
             // replaced axes are all covered.
-            _modules.Axes.CollectionChanged += (s, e) =>
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.Axes).CollectionChanged += (s, e) =>
             {
                 watchAxes();
             };

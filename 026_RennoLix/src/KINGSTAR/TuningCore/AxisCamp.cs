@@ -4,7 +4,6 @@ namespace RennoLix.KINGSTAR.TuningCore
     using AppCore;
     using RennoLix.KINGSTAR.Base;
     using RennoLix.KINGSTAR.Base.Class;
-    using RennoLix.KINGSTAR.Base.Structure;
 
     /// <summary>
     /// Bundles everything one drive axis needs: model, settings, view-model, view and download

@@ -7,7 +7,7 @@ namespace RennoLix.KINGSTAR.TuningCore {
             _modules = modules;
             watchAxes();
 
-            _modules.Axes.CollectionChanged += (s, e) => {
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.Axes).CollectionChanged += (s, e) => {
                 watchAxes();
             };
         }

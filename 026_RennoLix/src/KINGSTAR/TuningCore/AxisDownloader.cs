@@ -158,7 +158,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             // Callers switch to motion mode first, so manual mode here is treated as a caller
             // error.
-            if (_axis.ControlMode == McControlMode.Manual)
+            if (_axis.ControlMode == McControlMode.modeManual)
                 throw new NotSupportedException("Mode manual is not supported");
 
             // Blocks mouse input on the main window during the write; the finally block always
@@ -224,7 +224,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // re-enabled only at the end, after all other values are set.
             _axis.PosToVelRatio = _config.PosToVelRatio.ConfigValue;
 
-            _axis.TorqueReverse = _config.TorqueReverse.ConfigValue ? McPolarity.Invert : McPolarity.Normal;
+            _axis.TorqueReverse = _config.TorqueReverse.ConfigValue ? McPolarity.mcNegative : McPolarity.mcPositive;
 
             _axis.Unit.Numerator = _config.Unit.Numerator.ConfigValue;
             _axis.Unit.Denominator = _config.Unit.Denominator.ConfigValue;
@@ -387,7 +387,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             if (config.IsModuleSettingExist.ConfigValue)
             {
-                var modules = config.ModuleType.ConfigValue.Value == ModuleType.AxisModule ? (_modules.Axes as IEnumerable<IModuleCamp>) : _modules.GalvoDor;
+                var modules = config.ModuleType.ConfigValue.Value == ModuleType.Axis ? (_modules.Axes as IEnumerable<IModuleCamp>) : _modules.GalvoDor;
                 // SingleOrDefault throws if two modules share the same index.
                 switchValue.Module = modules.SingleOrDefault(m => m.Index == config.Index.ConfigValue)?.Module;
             }

@@ -12,16 +12,16 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// Returns true when a live axis state is compatible with the selected AxisMode.
         /// </summary>
-        public static bool IsMatch(AxisMode axisMode, McControlMode controlMode)
+        public static bool IsMatch(this AxisMode axisMode, McControlMode controlMode)
         {
             // Manual matches only an axis whose live mode is ModeNotSet; every other AxisMode
             // matches any mode except ModeNotSet.
             if (axisMode == AxisMode.Manual)
             {
-                return controlMode == McControlMode.ModeNotSet;
+                return controlMode == McControlMode.modeManual;
             }
 
-            return controlMode != McControlMode.ModeNotSet;
+            return controlMode != McControlMode.modeManual;
         }
 
         /// <summary>
@@ -32,9 +32,9 @@ namespace RennoLix.KINGSTAR.TuningCore
             // Every AxisMode other than Motion maps to ModeNotSet, so only Motion gets
             // ProfilePosition as its default.
             if (axisMode != AxisMode.Motion)
-                return McControlMode.ModeNotSet;
+                return McControlMode.modeManual;
 
-            return McControlMode.ProfilePosition;
+            return McControlMode.modeDirectPos;
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         public static McControlMode? GetControlModeForAxisMode(this AxisMode axisMode, IEnumerable<McControlMode> availableControlModes)
         {
             if (axisMode == AxisMode.Manual)
-                return McControlMode.ModeNotSet;
+                return McControlMode.modeManual;
 
             return GetSingleMotionControlMode(availableControlModes);
         }
@@ -55,14 +55,14 @@ namespace RennoLix.KINGSTAR.TuningCore
             // ProfileTorque gets Velocity. The list order is the priority.
             var payloadOrder = new List<McControlMode>
             {
-                McControlMode.ProfilePosition,
-                McControlMode.Velocity,
-                McControlMode.CyclicSynchronousPosition,
-                McControlMode.ProfileTorque,
-                McControlMode.ProfileVelocity,
-                McControlMode.HomeMode,
-                McControlMode.InterpolatedPosition,
-                McControlMode.CyclicSynchronousVelocity,
+                McControlMode.modeDirectPos,
+                McControlMode.modeDirectVel,
+                McControlMode.modeMasterIntPos,
+                McControlMode.modeDirectTor,
+                McControlMode.modePidVel,
+                McControlMode.modePidTor,
+                McControlMode.modeMasterIntPos,
+                McControlMode.modeMasterIntVel,
             };
 
             foreach (var mode in payloadOrder)
@@ -93,7 +93,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// Is the InM gui in motion mode or not?
         /// Any value beside ModeNotSet is an indicator for motion mode.
         /// </summary>
-        public static bool IsMotionMode(McControlMode mode)
+        public static bool IsMotionMode(this McControlMode mode)
         {
             return !IsManualOrNotSet(mode);
         }
@@ -104,7 +104,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         public static bool IsManualOrNotSet(McControlMode mode)
         {
             // A raw value of -1 also counts as no mode, so -1 must never be taken as motion.
-            return mode == McControlMode.ModeNotSet || (int)mode == -1;
+            return mode == McControlMode.modeManual || (int)mode == -1;
         }
     }
 }

@@ -163,7 +163,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             // The revert runs on the UI thread because this code can resume after an await on
             // another thread.
-            await Application.Current.Dispatcher.InvokeAsync(() => SelectAxisMode(SelectedAxisModeVal == AxisMode.Profiled ? AxisMode.Core : AxisMode.Profiled));
+            await Application.Current.Dispatcher.InvokeAsync(() => SelectAxisMode(SelectedAxisModeVal == AxisMode.Motion ? AxisMode.Manual : AxisMode.Motion));
         }
 
         private void SyncConfigToAxisModeUiSelection()
@@ -250,8 +250,8 @@ namespace RennoLix.KINGSTAR.TuningCore
         private void updateAvailableControlModes()
         {
             var list = new List<SimpleControlMode>();
-            // An offline axis derives its modes from the subsystem access mode. For example, Both
-            // with torque enabled gives Torque and Position.
+            // An offline axis derives its modes from the subsystem access mode: each mode that the
+            // access mode maps, e.g. accessPosVelTor gives Torque, Position and Velocity.
             if(_axis.IsOffline)
             {
                 if (_subsystemInfo.Access.IsTorqueEnabled())
@@ -259,12 +259,12 @@ namespace RennoLix.KINGSTAR.TuningCore
                     list.Add(SimpleControlMode.Torque);
                 }
 
-                if (_subsystemInfo.Access == KsAccessMode.Both || _subsystemInfo.Access == KsAccessMode.Slave)
+                if (_subsystemInfo.Access != KsAccessMode.accessVel && _subsystemInfo.Access != KsAccessMode.accessTor)
                 {
                     list.Add(SimpleControlMode.Position);
                 }
 
-                if (_subsystemInfo.Access == KsAccessMode.Master || _subsystemInfo.Access == KsAccessMode.Shared)
+                if (_subsystemInfo.Access != KsAccessMode.accessPos && _subsystemInfo.Access != KsAccessMode.accessTor)
                 {
                     list.Add(SimpleControlMode.Velocity);
                 }

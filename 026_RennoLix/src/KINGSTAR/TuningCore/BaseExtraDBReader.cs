@@ -11,26 +11,26 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         public static BaseExtraDBData ReadBaseExraDBs(string esiDatabasesDir = null)
         {
-            esiDatabasesDir = esiDatabasesDir ?? ESIBase.DBPaths.DefaultESIDBDir;
+            esiDatabasesDir = esiDatabasesDir ?? global::ESIBase.DBPaths.DEFAULT_ESI_DATABASES_DIR;
 
             var data = new BaseExtraDBData();
             // Extra is read before Base, so for a vendor present in both, the name from Extra is
             // kept.
-            ReadDevicesAndModulesFromDB(ESIBase.DBType.Extra, data, esiDatabasesDir);
-            ReadDevicesAndModulesFromDB(ESIBase.DBType.Base, data, esiDatabasesDir);
+            ReadDevicesAndModulesFromDB(global::ESIBase.DBType.UserDevices, data, esiDatabasesDir);
+            ReadDevicesAndModulesFromDB(global::ESIBase.DBType.IZDevices, data, esiDatabasesDir);
             data.Vendors.OrderBy(v => v.Name);
             return data;
         }
 
-        private static void ReadDevicesAndModulesFromDB(ESIBase.DBType type, BaseExtraDBData dbData, string esiDatabasesDir)
+        private static void ReadDevicesAndModulesFromDB(global::ESIBase.DBType type, BaseExtraDBData dbData, string esiDatabasesDir)
         {
-            var esiDbPath = ESIBase.DBPaths.GetESIDBFilePath(type, esiDatabasesDir);
+            var esiDbPath = global::ESIBase.DBPaths.GetESIDBFilePath(type, esiDatabasesDir);
             // A missing database file is skipped silently, leaving the data from the other one.
             if (!File.Exists(esiDbPath)) { return; }
 
-            var esisasterDB = ESIBase.DBReader.ReadDBWithoutAux(esiDbPath);
-            var auxIndex = ESIBase.DBReader.ReadOrCreateAuxIndex(ESIBase.DBPaths.GetDBDirPath(type, esiDatabasesDir));
-            var auxDataDir = ESIBase.DBPaths.GetAuxDataDirPath(type, esiDatabasesDir);
+            var esisasterDB = global::ESIBase.DBReader.ReadDBWithoutAux(esiDbPath);
+            var auxIndex = global::ESIBase.DBReader.ReadOrCreateAuxIndex(global::ESIBase.DBPaths.GetDBDir(type, esiDatabasesDir));
+            var auxDataDir = global::ESIBase.DBPaths.GetAuxDataDir(global::ESIBase.DBPaths.GetDBDir(type, esiDatabasesDir));
 
             foreach (var ecatInfo in esisasterDB.EtherCatInfoList)
             {

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using System.Linq;
 
 namespace RennoLix.KINGSTAR.TuningCore

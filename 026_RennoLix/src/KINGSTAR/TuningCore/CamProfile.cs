@@ -14,7 +14,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 		private int _index;
 		private string _indexInput;
 		private bool _isIndexInputValid = true;
-		private McCamInterpolationType _interpolationType = McCamInterpolationType.McCamIntr_opLin;
+		private McCamInterpolationType _interpolationType = McCamInterpolationType.camLinear;
 		private bool _isPeriodic;
 
 		private readonly IRenameCamDialogueService _renameCamDialogueService;
@@ -36,7 +36,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 			// another table; keeping the profile's own index is allowed.
 			Validator.AddRule(nameof(IndexInput), () =>
 			{
-				var result = RuleResultHelper.AssertBetween_andNotNull(IndexInputVal, 0, 150, IncludeLimit.Both);
+				var result = RuleResultHelper.AssertBetween_andNotNull(IndexInputVal, 0, 150, IncludeLimit.MinAndMax);
 
 				if (result.HasError()) {
 					// IsIndexInputValid is updated inside the rule so the view can show the state
@@ -156,13 +156,13 @@ namespace RennoLix.KINGSTAR.TuningCore
 		/// </summary>
 		public bool IsStraightLine
 		{
-			get => InterpolationType == McCamInterpolationType.McCamIntr_opLin;
+			get => InterpolationType == McCamInterpolationType.camLinear;
 			set
 			{
 				if (IsStraightLine == value)
 					return;
 
-				InterpolationType = value ? McCamInterpolationType.McCamIntr_opLin : McCamInterpolationType.McCamIntr_poLys5;
+				InterpolationType = value ? McCamInterpolationType.camLinear : McCamInterpolationType.camPoly5;
 
 				RaisePropertyChanged();
 			}

@@ -62,7 +62,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             // Replace, Move and Reset all fall into the last branch and are reported as a reset,
             // not as single changes.
-            _camObjectRepository.CamObjects.CollectionChanged += (s, e) =>
+            ((System.Collections.Specialized.INotifyCollectionChanged)_camObjectRepository.CamObjects).CollectionChanged += (s, e) =>
             {
                 if (e.Action == NotifyCollectionChangedAction.Add)
                 {

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.ChartControls.CamChart;
 using System;
 using System.IO;
@@ -18,13 +19,13 @@ namespace RennoLix.KINGSTAR.TuningCore
             return string.Format(TABLE_BIN_FILE_NAME, data.Index);
         }
 
-        public static bool IsCamTableBinFile(string filePath)
+        public static bool IsCamTableBinFile(this string filePath)
         {
             var fileName = Path.GetFileName(filePath);
             return fileName.StartsWith("KS_CamPositions_[") && fileName.EndsWith("].dat");
         }
 
-        public static int GetCamTableIndex(string binFileName)
+        public static int GetCamTableIndex(this string binFileName)
         {
             // Expects a bare file name; a directory part left in the string makes int.Parse throw.
             return int.Parse(binFileName.Replace("KS_CamPositions_[", "").Replace("].dat", ""));
@@ -76,7 +77,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             }
         }
 
-        public static CamTableData Create(ICamProfile camProfile)
+        public static CamTableData Create(this ICamProfile camProfile)
         {
             var data = CreateWithoutPoints(camProfile);
             data.XValues = camProfile.ChartPointRepository.TablePoints.Select(a => a.MasterValue).ToArray();
@@ -87,7 +88,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// Length holds the point count even though no points are copied.
         /// </summary>
-        public static CamTableData CreateWithoutPoints(ICamProfile camProfile)
+        public static CamTableData CreateWithoutPoints(this ICamProfile camProfile)
         {
             var data = new CamTableData
             {

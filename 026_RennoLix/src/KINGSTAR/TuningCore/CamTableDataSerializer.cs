@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -28,7 +28,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             // This handler stays on the collection present at start; a swapped-in CamObjects
             // collection is not followed here.
-            _camObjectRepository.CamObjects.CollectionChanged += (s, e) =>
+            ((System.Collections.Specialized.INotifyCollectionChanged)_camObjectRepository.CamObjects).CollectionChanged += (s, e) =>
             {
                 RaiseCamTablePointsChanged();
                 // Hooks the chart point repositories of newly added cam objects after any

@@ -1,6 +1,8 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using System.Collections.Generic;
 using System.Linq;
 using RennoLix.KINGSTAR.Class;
+using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.TuningCore
@@ -220,12 +222,12 @@ namespace RennoLix.KINGSTAR.TuningCore
 			return new SdoInitCommandData
 			{
 				Title = cmd.Title,
-				Type = cmd.Type,
+				Type = cmd.Type.ByName<global::RennoLix.KINGSTAR.ProjectLoader.SdoDataType>(),
 				ObjectIndex = cmd.ObjectIndex,
 				SubIndex = cmd.SubIndex,
 				Format = cmd.Format,
 				Encoding = cmd.Encoding,
-				InitialValue = cmd.InitialValue
+				InitialValue = cmd.GetInitialValueForData()
 			};
 		}
 
@@ -237,7 +239,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 			return new InputOutputVarData
 			{
 				Name = inputOutputVar.Name,
-				Type = inputOutputVar.Type,
+				Type = inputOutputVar.Type.ByName<global::RennoLix.KINGSTAR.ProjectLoader.IoDataType>(),
 				Offset = inputOutputVar.Offset,
 				Format = inputOutputVar.Format,
 				ConversionInfo = new ValueConversionData

@@ -57,7 +57,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 await _withProjectModulesConnectedHandler.ConfigureModulesByData(backup) :
                 await _noProjectModulesConnectedHandler.SelectAxesForMotionAndDownloadDefaultSettings();
 
-            if (resultAction == CancelAction.Cancel)
+            if (resultAction == CancelAction.True)
             {
                 // On cancel the subsystem is stopped and config plus dirty state go back to the
                 // backup, and alias, init commands and hardware info are skipped.

@@ -71,7 +71,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             // Only reached when the start or state request succeeded. The flag lets the handler
             // tell a fresh start apart from an already running master.
-            await _connectedHandler.OnConnected(backup, isStartEtherCat: connectionType == MasterEcatConnectionType.StartEtherCAT);
+            await _connectedHandler.OnConnected(backup, executeSdoInitCommands: connectionType == MasterEcatConnectionType.StartEtherCAT);
         }
 
         private async Task<bool> StartEcat(int connectionTimeoutSecond)
@@ -102,8 +102,8 @@ namespace RennoLix.KINGSTAR.TuningCore
 
                 // Only these two configuration errors can lead to the retry dialogue; any other
                 // KsException falls through to the generic failure messages.
-                var shouldReconnectWithSimulatedHardware = ksException.Error == ErrorCode.KSERR_ES_INVALID_CONFIGURATION ||
-                    ksException.Error == ErrorCode.KSERR_ES_ZOMBIE_CONFIGURATION;
+                var shouldReconnectWithSimulatedHardware = ksException.Error == KsError.errConfigurationMismatch ||
+                    ksException.Error == KsError.errWrongDeviceCount;
                 if (shouldReconnectWithSimulatedHardware)
                 {
                     // The retry is offered only when no axes and no I/O were requested. With any

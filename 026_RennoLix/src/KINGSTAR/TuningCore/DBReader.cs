@@ -1,6 +1,7 @@
 using ESIBase;
 using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
+using DeviceType = ESIParser.DeviceType;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.Base;
 using System.Collections.Generic;
 using System.Linq;
@@ -236,8 +237,8 @@ namespace RennoLix.KINGSTAR.TuningCore
             return new SdoInitCommandData()
             {
                 Title = cmd.Title,
-                Type = cmd.Type,
-                ArrayElementType = cmd.ArrayElementType,
+                Type = cmd.Type.ByName<global::RennoLix.KINGSTAR.ProjectLoader.SdoDataType>(),
+                ArrayElementType = cmd.ArrayElementType?.ByName<global::RennoLix.KINGSTAR.ProjectLoader.SdoArrayElementType>(),
                 BitSize = cmd.BitSize,
                 ObjectIndex  = cmd.ObjectIndex,
                 SubIndex = cmd.SubIndex,
@@ -258,7 +259,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             return new InputOutputVarData()
             {
                 Name = inputOutputVar.Name,
-                Type = inputOutputVar.Type,
+                Type = inputOutputVar.Type.ByName<global::RennoLix.KINGSTAR.ProjectLoader.IoDataType>(),
                 Offset = inputOutputVar.Offset,
                 Format = inputOutputVar.Format,
                 ConversionInfo = new ValueConversionData()

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using System.Linq;
@@ -41,7 +42,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             config.InputVariables = new ObservableCollection<IInputVar>(data.InputVariables.Select(a => new InputVar(io, config, _varNameValidator, _messageBoxService)
             {
                 Name = a.Name,
-                Type = a.Type,
+                Type = a.Type.ByName<global::ESIBase.IoDataType>(),
                 Offset = a.Offset,
                 Format = a.Format,
                 ConversionInfo = new ValueConversionInfo(a.ConversionInfo)
@@ -49,13 +50,65 @@ namespace RennoLix.KINGSTAR.TuningCore
             config.OutputVariables = new ObservableCollection<IOutputVar>(data.OutputVariables.Select(a => new OutputVar(io, config, _varNameValidator, _messageBoxService)
             {
                 Name = a.Name,
-                Type = a.Type,
+                Type = a.Type.ByName<global::ESIBase.IoDataType>(),
                 Offset = a.Offset,
                 Format = a.Format,
                 ConversionInfo = new ValueConversionInfo(a.ConversionInfo)
             }));
 
         }
+        /// <summary>
+        /// The module fields first, then the axis settings; the PID gains come last, after their
+        /// output limits.
+        /// </summary>
+        public void LoadAxisDataToConfig(IAxisConfig config, IAxisModel axis, AxisData data)
+        {
+            LoadModuleData(config, axis, data);
+
+            config.InitialControlMode.SetConfigAndInput(new McControlModeWrapper(data.InitialControlMode));
+            config.Resolution.SetConfigAndInput(data.Resolution);
+
+            LoadUnitData(config.Unit, data.Unit);
+            LoadUnitData(config.SecondEncoder, data.SecondEncoder);
+
+            config.PosToVelRatio.SetConfigAndInput(data.PosToVelRatio);
+            config.TorqueReverse.SetConfigAndInput(data.TorqueReverse);
+            config.UnitConversion.SetConfigAndInput(data.UnitConversion);
+
+            config.EnablePositiveSoftLimit.SetConfigAndInput(data.EnablePositiveSoftLimit);
+            config.EnableNegativeSoftLimit.SetConfigAndInput(data.EnableNegativeSoftLimit);
+            config.PositiveSoftLimit.SetConfigAndInput(data.PositiveSoftLimit);
+            config.NegativeSoftLimit.SetConfigAndInput(data.NegativeSoftLimit);
+
+            LoadSwitchData(config.NegativeLimit, data.NegativeLimit);
+            LoadSwitchData(config.PositiveLimit, data.PositiveLimit);
+            LoadSwitchData(config.HomeSwitch, data.HomeSwitch);
+
+            config.SlaveHomingMode.SetConfigAndInput(data.SlaveHomingMode);
+            config.SlaveHomeOffset.SetConfigAndInput(data.SlaveHomeOffset);
+            config.FeedbackDelay.SetConfigAndInput(data.FeedbackDelay);
+
+            config.MotionProfileType.SetConfigAndInput(new MotionProfileTypeWrapper(data.MotionProfile.ProfileType));
+            config.MotionProfileMaximumVelocity.SetConfigAndInput(data.MotionProfile.MaximumVelocity);
+            config.MotionProfileAcceleration.SetConfigAndInput(data.MotionProfile.Acceleration);
+            config.MotionProfileDeceleration.SetConfigAndInput(data.MotionProfile.Deceleration);
+            config.MotionProfileJerk.SetConfigAndInput(data.MotionProfile.Jerk);
+            config.MotionProfileJolt.SetConfigAndInput(data.MotionProfile.Jolt);
+            config.MotionProfileMaximumFollowingError.SetConfigAndInput(data.MotionProfile.MaximumFollowingError);
+            config.MotionProfileMinimumFollowingError.SetConfigAndInput(data.MotionProfile.MinimumFollowingError);
+
+            config.VelocityPidMaximumOutput.SetConfigAndInput(data.VelocityPid.MaximumOutput);
+            config.VelocityPidMinimumOutput.SetConfigAndInput(data.VelocityPid.MinimumOutput);
+            config.TorquePidMaximumOutput.SetConfigAndInput(data.TorquePid.MaximumOutput);
+            config.TorquePidMinimumOutput.SetConfigAndInput(data.TorquePid.MinimumOutput);
+
+            config.SaveAndRestoreActualPositionOffset.SetConfigAndInput(data.SaveAndRestoreActualPositionOffset);
+            config.ActualPositionOffsetForRestore.SetConfigAndInput(data.ActualPositionOffsetForRestore);
+
+            LoadPidData(config.VelocityPid, data.VelocityPid);
+            LoadPidData(config.TorquePid, data.TorquePid);
+        }
+
         /// <summary>
         /// IsLoadingConfig stays true while values are written and goes back to false only at the
         /// end; an exception partway through would leave it set.
@@ -145,7 +198,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 config.IsModuleSettingExist.SetConfigAndInput(true);
                 config.Index.SetConfigAndInput(sensorData.Module.Index);
-                config.ModuleType.SetConfigAndInput(sensorData.Module.ModuleType == ModuleType.IO ? new ModuleTypeWrapper(ModuleType.IO) : new ModuleTypeWrapper(ModuleType.Servo));
+                config.ModuleType.SetConfigAndInput(sensorData.Module.ModuleType == ModuleType.IO ? new ModuleTypeWrapper(ModuleType.IO) : new ModuleTypeWrapper(ModuleType.Axis));
             }
             else
             {
@@ -190,8 +243,8 @@ namespace RennoLix.KINGSTAR.TuningCore
                     Title = cmdData.Title,
                     ObjectIndex = cmdData.ObjectIndex,
                     SubIndex = cmdData.SubIndex,
-                    Type = cmdData.Type,
-                    ArrayElementType = cmdData.ArrayElementType,
+                    Type = cmdData.Type.ByName<global::ESIBase.SdoDataType>(),
+                    ArrayElementType = cmdData.ArrayElementType?.ByName<global::ESIBase.SdoArrayElementType>(),
                     BitSize = cmdData.BitSize,
                     Format = cmdData.Format,
                     Transition = cmdData.Transition ?? "SO",

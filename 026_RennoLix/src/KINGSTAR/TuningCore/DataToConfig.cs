@@ -1,6 +1,8 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using System.Collections.ObjectModel;
 using System.Linq;
 using RennoLix.KINGSTAR.Class;
+using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base.Class;
 using IKMessageBoxService = RennoLix.KINGSTAR.AppCore.IKMessageBoxService;
@@ -47,7 +49,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 			config.InputVariables = new ObservableCollection<IInputVar>(data.InputVariables.Select(a => new InputVar(io, config, _varNameValidator, _messageBoxService)
 			{
 				Name = a.Name,
-				Type = a.Type,
+				Type = a.Type.ByName<global::ESIBase.IoDataType>(),
 				Offset = a.Offset,
 				Format = a.Format,
 				ConversionInfo = new ValueConversionInfo(a.ConversionInfo)
@@ -55,7 +57,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 			config.OutputVariables = new ObservableCollection<IOutputVar>(data.OutputVariables.Select(a => new OutputVar(io, config, _varNameValidator, _messageBoxService)
 			{
 				Name = a.Name,
-				Type = a.Type,
+				Type = a.Type.ByName<global::ESIBase.IoDataType>(),
 				Offset = a.Offset,
 				Format = a.Format,
 				ConversionInfo = new ValueConversionInfo(a.ConversionInfo)
@@ -196,7 +198,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 				config.IsModuleSettingExist.SetConfigAndInput(true);
 				config.Index.SetConfigAndInput(sensorData.Module.Index);
 				// Any module type other than Io is loaded as Axis.
-				config.ModuleType.SetConfigAndInput(sensorData.Module.ModuleType == ModuleType.Io ? new ModuleTypeWrapper(ModuleType.Io) : new ModuleTypeWrapper(ModuleType.Axis));
+				config.ModuleType.SetConfigAndInput(sensorData.Module.ModuleType == ModuleType.IO ? new ModuleTypeWrapper(ModuleType.IO) : new ModuleTypeWrapper(ModuleType.Axis));
 			}
 			else
 			{
@@ -235,10 +237,10 @@ namespace RennoLix.KINGSTAR.TuningCore
 					Title = a.Title,
 					ObjectIndex = a.ObjectIndex,
 					SubIndex = a.SubIndex,
-					Type = a.Type,
+					Type = a.Type.ByName<global::ESIBase.SdoDataType>(),
 					Format = a.Format,
 					Encoding = a.Encoding,
-					InitialValue = a.InitialValue,
+					InitialValueText = a.InitialValue,
 				}));
 		}
 	}

@@ -1,4 +1,3 @@
-using RennoLix.KINGSTAR.AppCore.SubsystemConfiguration;
 using RennoLix.KINGSTAR.Base;
 
 namespace RennoLix.KINGSTAR.TuningCore
@@ -27,26 +26,26 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// get a fixed 0.1.
         /// </summary>
         public static double GetDefaultAcceleration(this IAxisConfig axis, double? velocity = null)
-            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.Trapezoidal) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1);
+            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1);
 
         public static double GetDefaultAcceleration(this IAxisModel axis, double? velocity = null)
-            => ((axis.MotionProfile.ProfileType == McProfileType.Trapezoidal) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1);
+            => ((axis.MotionProfile.ProfileType == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1);
 
         public static double GetDefaultDeceleration(this IAxisConfig axis, double? velocity = null)
-            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.Trapezoidal) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1);
+            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1);
 
         public static double GetDefaultDeceleration(this IAxisModel axis, double? velocity = null)
-            => (((axis.MotionProfile.ProfileType == McProfileType.Trapezoidal) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1));
+            => (((axis.MotionProfile.ProfileType == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1));
 
         /// <summary>
         /// Trapezoidal jerk is velocity × 1000, e.g. 1000 gives 1,000,000; other profiles get a
         /// fixed 0.01.
         /// </summary>
         public static double GetDefaultJerk(this IAxisConfig axis, double? velocity = null)
-            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.Trapezoidal) ? (velocity ?? axis.GetDefaultVelocity()) * 1000.0 : 0.01);
+            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 1000.0 : 0.01);
 
         public static double GetDefaultJerk(this IAxisModel axis, double? velocity = null)
-            => ((axis.MotionProfile.ProfileType == McProfileType.Trapezoidal) ? (velocity ?? axis.GetDefaultVelocity()) * 1000.0 : 0.01);
+            => ((axis.MotionProfile.ProfileType == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 1000.0 : 0.01);
 
         // Default distance of a single move: 1 time of user unit or user resolution (same value)
         public static double GetDefaultDistance(this IAxisConfig axis)
@@ -68,13 +67,13 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// Based on the suggested max velocity unless one is passed, e.g. 10000 gives 100000.
         /// </summary>
         public static double GetSuggestedMaxAcceleration(this IAxisConfig axis, double? velocity = null)
-            => axis.MotionProfileType.ConfigValue.Value == McProfileType.Trapezoidal ? ((velocity ?? axis.GetSuggestedMaxVelocity()) * 10.0) : 0.1;
+            => axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond ? ((velocity ?? axis.GetSuggestedMaxVelocity()) * 10.0) : 0.1;
 
         public static double GetSuggestedMaxDeceleration(this IAxisConfig axis, double? velocity = null)
-            => axis.MotionProfileType.ConfigValue.Value == McProfileType.Trapezoidal ? ((velocity ?? axis.GetSuggestedMaxVelocity()) * 10.0) : 0.1;
+            => axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond ? ((velocity ?? axis.GetSuggestedMaxVelocity()) * 10.0) : 0.1;
 
         public static double GetSuggestedMaxJerk(this IAxisConfig axis, double? velocity = null)
-            => axis.MotionProfileType.ConfigValue.Value == McProfileType.Trapezoidal ? ((velocity ?? axis.GetSuggestedMaxVelocity()) * 1000.0) : 0.01;
+            => axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond ? ((velocity ?? axis.GetSuggestedMaxVelocity()) * 1000.0) : 0.01;
 
         public static double GetSuggestedMaxJolt(this IAxisConfig axis)
             => 0;

@@ -35,7 +35,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             }
 
             var deviceAuxs = DatReader.AuxDatToClass(File.ReadAllBytes(
-                Path.Combine(dbDevice.AuxDataDir, location.AuxFileName)));
+                DBPaths.GetAuxDataFilePath(dbDevice.DBDir, location.AuxFileName)));
             var deviceAux = deviceAuxs.DeviceAuxes
                 .FirstOrDefault(a => a.Vendor == dbDevice.Vendor &&
                                      a.ProductCode == dbDevice.Product &&

@@ -1,4 +1,3 @@
-using AppCore;
 using RennoLix.KINGSTAR.Base.Class;
 using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
@@ -50,7 +49,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                         // the others are left as they are.
                         if (axis.PowerOn && axis.ControlMode.IsMotionMode())
                         {
-                            await axis.Power(enable: false, disableMotionQueue: false, rapidStop: false).WaitAsync(AppConfig.PowerAxisTimeoutInMillisecond, throwError: true);
+                            await axis.Power(false, false, false).WaitAsync(AppConfig.PowerAxisTimeoutInMillisecond, false);
                         }
                     }
                 }

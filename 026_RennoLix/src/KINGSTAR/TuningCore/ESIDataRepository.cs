@@ -1,6 +1,4 @@
-using KScope.Properties;
 using ESIBase;
-using RennoLix.KINGSTAR.Scope.Properties;
 using System;
 using System.Reflection;
 
@@ -18,7 +16,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             var DBs = dbGetter.GetLastUsedDBs();
             
             // Indexing throws if the getter does not return both database types.
-            InitializeWithDownloadedDBs(DBs[DBType.IzDB], DBs[DBType.UserDB]);
+            InitializeWithDownloadedDBs(DBs[DBType.IZDevices], DBs[DBType.UserDevices]);
         }
         public DefaultAndUserDBData ESI { get; private set; }
 

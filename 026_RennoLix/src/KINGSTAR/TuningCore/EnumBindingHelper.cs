@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using ESIBase;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
@@ -16,73 +17,73 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// The shown text is always the IoDataType name, and only the tooltip is localized. REAL32
         /// and REAL64 reuse the SINGLE and DOUBLE tooltip keys.
         /// </summary>
-        public static BindingItem ToBindingItem(this ESIBase.IoDataType value)
+        public static BindingItem ToBindingItem(this global::ESIBase.IoDataType value)
         {
             string text;
             string tip;
             switch (value)
             {
-                case ESIBase.IoDataType.BOOL:
+                case global::ESIBase.IoDataType.Boolean:
                     text = value.ToString();
                     tip = LAN.BOOL_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.BYTE:
+                case global::ESIBase.IoDataType.UInt8:
                     text = value.ToString();
                     tip = LAN.BYTE_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.INT16:
+                case global::ESIBase.IoDataType.Int16:
                     text = value.ToString();
                     tip = LAN.INT16_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.INT24:
+                case global::ESIBase.IoDataType.Int24:
                     text = value.ToString();
                     tip = LAN.INT24_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.INT32:
+                case global::ESIBase.IoDataType.Int32:
                     text = value.ToString();
                     tip = LAN.INT32_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.INT64:
+                case global::ESIBase.IoDataType.Int64:
                     text = value.ToString();
                     tip = LAN.INT64_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.REAL32:
+                case global::ESIBase.IoDataType.Single:
                     text = value.ToString();
                     tip = LAN.SINGLE_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.REAL64:
+                case global::ESIBase.IoDataType.Double:
                     text = value.ToString();
                     tip = LAN.DOUBLE_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.SBYTE:
+                case global::ESIBase.IoDataType.Int8:
                     text = value.ToString();
                     tip = LAN.SBYTE_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.UINT16:
+                case global::ESIBase.IoDataType.UInt16:
                     text = value.ToString();
                     tip = LAN.UINT16_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.UINT24:
+                case global::ESIBase.IoDataType.UInt24:
                     text = value.ToString();
                     tip = LAN.UINT24_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.UINT32:
+                case global::ESIBase.IoDataType.UInt32:
                     text = value.ToString();
                     tip = LAN.UINT32_TOOLTIP;
                     break;
 
-                case ESIBase.IoDataType.UINT64:
+                case global::ESIBase.IoDataType.UInt64:
                     text = value.ToString();
                     tip = LAN.UINT64_TOOLTIP;
                     break;
@@ -160,55 +161,55 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// The SdoDataType tooltips share their LAN keys with the IoDataType overload, so the same
         /// type carries the same tooltip in both lists.
         /// </summary>
-        public static BindingItem ToBindingItem(this ESIBase.SdoDataType value)
+        public static BindingItem ToBindingItem(this global::ESIBase.SdoDataType value)
         {
             string text;
             string tip;
             switch (value)
             {
-                case ESIBase.SdoDataType.BYTE:
+                case global::ESIBase.SdoDataType.Byte:
                     text = value.ToString();
                     tip = LAN.BYTE_TOOLTIP;
                     break;
 
-                case ESIBase.SdoDataType.INT16:
+                case global::ESIBase.SdoDataType.Int16:
                     text = value.ToString();
                     tip = LAN.INT16_TOOLTIP;
                     break;
 
-                case ESIBase.SdoDataType.INT32:
+                case global::ESIBase.SdoDataType.Int32:
                     text = value.ToString();
                     tip = LAN.INT32_TOOLTIP;
                     break;
 
-                case ESIBase.SdoDataType.SBYTE:
+                case global::ESIBase.SdoDataType.SByte:
                     text = value.ToString();
                     tip = LAN.SBYTE_TOOLTIP;
                     break;
 
-                case ESIBase.SdoDataType.SINGLE:
+                case global::ESIBase.SdoDataType.Single:
                     text = value.ToString();
                     tip = LAN.SINGLE_TOOLTIP;
                     break;
 
-                case ESIBase.SdoDataType.STRING:
+                case global::ESIBase.SdoDataType.String:
                     text = value.ToString();
                     tip = LAN.STRING_TOOLTIP;
                     break;
 
-                case ESIBase.SdoDataType.UINT16:
+                case global::ESIBase.SdoDataType.UInt16:
                     text = value.ToString();
                     tip = LAN.UINT16_TOOLTIP;
                     break;
 
-                case ESIBase.SdoDataType.UINT32:
+                case global::ESIBase.SdoDataType.UInt32:
                     text = value.ToString();
                     tip = LAN.UINT32_TOOLTIP;
                     break;
 
                 // BYTE_ARRAY uses one fixed, untranslated string for both text and tooltip instead
                 // of the enum name.
-                case ESIBase.SdoDataType.BYTE_ARRAY:
+                case global::ESIBase.SdoDataType.ByteArray:
                     text = "Byte array";
                     tip = "Byte array";
                     break;

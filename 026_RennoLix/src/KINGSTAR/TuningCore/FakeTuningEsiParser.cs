@@ -1,3 +1,4 @@
+using ESIBase;
 using System.Collections.Generic;
 
 namespace RennoLix.KINGSTAR.TuningCore

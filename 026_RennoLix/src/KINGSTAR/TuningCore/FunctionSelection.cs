@@ -54,7 +54,8 @@ namespace RennoLix.KINGSTAR.TuningCore
 		public void InitFunctionSelection(bool isEcatConnectionExists)
 		{
 			SelectedDeviceFunction = DeviceFunction.Config;
-			SelectedMainFunction = isEcatConnectionExists ? MainFuntion.ConnectionSettings : MainFuntion.Devices;
+			SelectedMainFunction = MainFuntion.ProjectConfig;
+			SelectedProjectConfigFunction = isEcatConnectionExists ? ProjectConfigFunction.ConnectionSettings : ProjectConfigFunction.Devices;
 		}
 
 		/// <summary>
@@ -78,9 +79,9 @@ namespace RennoLix.KINGSTAR.TuningCore
 			// I/O.
 			var licenseMode = _modules.IsAxisSelected
 				? _modules.SelectedAxis.Axis.IsInMotionMode
-					? AxisLicenseMode.InMotion
-					: AxisLicenseMode.OutOfMotion
-				: AxisLicenseMode.Io;
+					? AxisLicenseMode.Motion
+					: AxisLicenseMode.Manual
+				: AxisLicenseMode.NA;
 
 			// The selected module is cast directly; a module that does not implement
 			// IEtherCatState throws here.

@@ -1,5 +1,4 @@
-using RennoLix.KINGSTAR.ESIBase;
-using KScope.Base;
+using ESIBase;
 
 namespace RennoLix.KINGSTAR.TuningCore
 {

@@ -13,7 +13,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // Children are rebuilt from the whole collection on every change instead of patched
             // per item.
             watchGalvoDor();
-            this._modules.GalvoDor.CollectionChanged +=
+            ((System.Collections.Specialized.INotifyCollectionChanged)this._modules.GalvoDor).CollectionChanged +=
                 (object s, NotifyCollectionChangedEventArgs e) =>
                 { watchGalvoDor(); };
         }

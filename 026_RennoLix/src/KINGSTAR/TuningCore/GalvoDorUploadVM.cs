@@ -67,7 +67,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 // Only ticked modules are updated; each reads its settings back from its own
                 // module.
                 foreach (var ioConfig in galvodorUploadCandidates.Where(io => io.IsSelected).Select(io => io.IO.IoConfig))
-                    ioConfig.UpdateSettingValuesByIO();
+                    ioConfig.UpdateSettingValuesByIO(UpdateTarget.ConfigInputAndActual);
             }
         }));
 

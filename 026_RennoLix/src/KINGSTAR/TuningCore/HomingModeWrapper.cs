@@ -13,7 +13,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// The parameterless constructor defaults to CurrentPositionWithoutMoving.
         /// </summary>
-        public HomingModeWrapper() : this(McHomingMode.CurrentPositionWithoutMoving) { }
+        public HomingModeWrapper() : this(McHomingMode.homingOnPosition) { }
         public HomingModeWrapper(McHomingMode value) { Value = value; }
 
         public McHomingMode Value { get; }

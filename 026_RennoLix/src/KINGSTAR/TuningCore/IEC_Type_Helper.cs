@@ -30,7 +30,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// bit位数量
         /// </summary>
-        public static int? GetBitSize(IEC_Type type)
+        public static int? GetBitSize(this IEC_Type type)
         {
             switch (type)
             {

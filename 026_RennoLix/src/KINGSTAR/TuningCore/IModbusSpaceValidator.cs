@@ -5,6 +5,6 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// Returns an error message string for the requested bits at the given address.
         /// </summary>
-        string Validate(ModbusBlock block, int address, int bitsNeeded, ModbusSpace? alwaysAvailableSpace);
+        string Validate(ModbusBlock block, int address, int bitsNeeded, ModbusSpace? alwaysAvailableSpace = null);
     }
 }

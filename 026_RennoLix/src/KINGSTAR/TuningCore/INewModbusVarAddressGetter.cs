@@ -1,11 +1,11 @@
 namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
-    /// The tuple reports the block, the address and whether an empty slot exists.
+    /// The tuple reports the block, the address and whether every block is full.
     /// </summary>
     public interface INewModbusVarAddressGetter
     {
-        (ModbusBlock Block, int Address, bool HasEmpty) GetAddressForNewVar();
+        (ModbusBlock block, int bestAddress, bool allBlocksFull) GetAddressForNewVar();
         /// <summary>
         /// Returns null when the block has no free address.
         /// </summary>

@@ -59,7 +59,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // any other answer leaves them untouched.
             if (_messageBoxService.ShowDialogue(KsLanguage.LAN.READ_PARAM_FROM_KS_TO_IO_QUESTION, System.Windows.MessageBoxButton.YesNo) ==
                 System.Windows.MessageBoxResult.Yes)
-                _ioConfig.UpdateSettingValuesByIO();
+                _ioConfig.UpdateSettingValuesByIO(UpdateTarget.ConfigInputAndActual);
 
         }));
 

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.AppCore;
 using System.Threading.Tasks;
 
@@ -28,8 +29,8 @@ namespace RennoLix.KINGSTAR.TuningCore
         byte SubIndex { get; set; }
         string SubIndexInput { get; set; }
 
-        ESIBase.SdoDataType Type { get; set; }
-        ESIBase.SdoArrayElementType? ArrayElementType { get; set; }
+        global::ESIBase.SdoDataType Type { get; set; }
+        global::ESIBase.SdoArrayElementType? ArrayElementType { get; set; }
         int BitSize { get; set; }
         /// <summary>
         /// Type is set either directly or through its binding item.

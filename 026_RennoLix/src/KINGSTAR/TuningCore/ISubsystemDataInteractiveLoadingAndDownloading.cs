@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.AppCore;
 using System.Threading.Tasks;
 

@@ -1,9 +1,12 @@
+using MvvmValidation;
+using RennoLix.KINGSTAR.ProjectLoader;
+using IoDataType = ESIBase.IoDataType;
 using System;
 using System.Linq;
 using System.ComponentModel;
 using RennoLix.KINGSTAR.AppCore;
 using static System.Environment;
-using RennoLix.KINGSTAR.ESIBase;
+using ESIBase;
 using System.Collections;
 using System.Collections.Generic;
 using LAN = KsLanguage.LAN;
@@ -192,7 +195,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 // Changing the number format is allowed only in OP, for integer or bit types
                 // without value conversion, since conversion forces Decimal.
                 return IsOp &&
-                    Type != IoDataType.Float &&
+                    Type != IoDataType.Single &&
                     Type != IoDataType.Double &&
                     ConversionInfo.Type == ValueConversionType.None;
             }
@@ -264,11 +267,11 @@ namespace RennoLix.KINGSTAR.TuningCore
                 RaisePropertyChanged(nameof(Type));
                 // Float and Double are forced to Decimal. Bit drops any value conversion, because
                 // conversion applies only to numeric types.
-                if (_type == IoDataType.Float || _type == IoDataType.Double)
+                if (_type == IoDataType.Single || _type == IoDataType.Double)
                 {
                     Format = NumberFormat.Decimal;
                 }
-                else if (Type == IoDataType.Bit)
+                else if (Type == IoDataType.Boolean)
                 {
                     // Assigning ConversionInfo raises its own change notifications and forces
                     // Decimal only when the type is not None.
@@ -283,7 +286,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             get
             {
-                return Type != IoDataType.Bit;
+                return Type != IoDataType.Boolean;
             }
         }
 
@@ -315,7 +318,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 switch (Type)
                 {
-                    case IoDataType.Bit:
+                    case IoDataType.Boolean:
                         return 0;
                     case IoDataType.Double:
                         return 1;
@@ -329,7 +332,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                         return 5;
                     case IoDataType.Int16:
                         return 6;
-                    case IoDataType.Float:
+                    case IoDataType.Single:
                         return 7;
                     case IoDataType.Int64:
                         return 8;
@@ -337,9 +340,9 @@ namespace RennoLix.KINGSTAR.TuningCore
                         return 9;
                     case IoDataType.Int32:
                         return 10;
-                    case IoDataType.Char:
+                    case IoDataType.Int24:
                         return 11;
-                    case IoDataType.Float16:
+                    case IoDataType.UInt24:
                         return 12;
                     default:
                         MessageBoxService.ShowDialogue("Do not support selected type");
@@ -404,7 +407,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             get
             {
-                if (Type == IoDataType.Bit)
+                if (Type == IoDataType.Boolean)
                 {
                     return IoVarOffsetUnit.Bit;
                 }

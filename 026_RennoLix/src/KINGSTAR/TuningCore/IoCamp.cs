@@ -4,7 +4,6 @@ namespace RennoLix.KINGSTAR.TuningCore
     using AppCore;
     using RennoLix.KINGSTAR.Base;
     using RennoLix.KINGSTAR.Base.Class;
-    using RennoLix.KINGSTAR.Base.Structure;
 
     /// <summary>
     /// The I/O module counterpart of the axis bundle, adding a variable manager. It keeps the same

@@ -8,7 +8,7 @@ namespace RennoLix.KINGSTAR.TuningCore {
             _modules = modules;
             watchGalvoDor();
 
-            _modules.GalvoDor.CollectionChanged += (s, e) => {
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.GalvoDor).CollectionChanged += (s, e) => {
                 watchGalvoDor();
             };
         }

@@ -1,3 +1,5 @@
+using RennoLix.KINGSTAR.AppCore;
+using ESIBase;
 using System.Collections.Generic;
 
 namespace RennoLix.KINGSTAR.TuningCore

@@ -1,4 +1,3 @@
-using AppCore;
 using RennoLix.KINGSTAR.Base.Class;
 using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
@@ -47,7 +46,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             var report = new DownloadReport();
             writeToIO(report);
 
-            if (report.Errors.Count > 0 && option == DialogueOption.ShowDialogueIfError)
+            if (report.Errors.Count > 0 && option == DialogueOption.PopupErrors)
             {
                 // With any other option the errors are not shown, but they still make the result
                 // false.

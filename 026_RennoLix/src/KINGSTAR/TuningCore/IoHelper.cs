@@ -1,5 +1,4 @@
 using RennoLix.KINGSTAR.AppCore;
-using RennoLix.KINGSTAR.KScope;
 using KsLanguage;
 using System;
 using System.Linq;

@@ -487,7 +487,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                (_selectIoVarTypeCommandCommand = new GalaSoft.MvvmLight.Command.RelayCommand(() =>
                {
                    // An empty or cancelled selection leaves the type input unchanged.
-                   var selected = _ioVarTypeSelectorService.ShowDialogue();
+                   var selected = _ioVarTypeSelectorService.ShowDialogue(null);
                    if (!string.IsNullOrEmpty(selected))
                    {
                        VarTypeInput = selected;
@@ -651,10 +651,10 @@ namespace RennoLix.KINGSTAR.TuningCore
                 // global variable; Cancel reverts the input.
                 var result = _messageBoxService.ShowDialogue(
                     message: LAN.DO_U_WANT_TO_REFACTOR_VAR_NAME,
-                    btn: MessageBoxButton.YesNoCancel,
-                    yesTxt: LAN.REFACTOR_AND_SAVE,
-                    noTxt: LAN.ONLY_VAR_RENAMED,
-                    cancelTxt: LAN.CANCEL_RENAME);
+                    buttons: MessageBoxButton.YesNoCancel,
+                    yesDesc: LAN.REFACTOR_AND_SAVE,
+                    noDesc: LAN.ONLY_VAR_RENAMED,
+                    cancelDesc: LAN.CANCEL_RENAME);
 
                 if (result == MessageBoxResult.Yes)
                 {

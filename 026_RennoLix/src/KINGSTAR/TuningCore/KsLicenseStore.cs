@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using RennoLix.KINGSTAR.AppCore;
 
 namespace RennoLix.KINGSTAR.TuningCore
@@ -21,6 +22,15 @@ namespace RennoLix.KINGSTAR.TuningCore
                 _currentLicenses = value;
                 RaisePropertyChanged(nameof(CurrentLicenses));
             }
+        }
+
+        /// <summary>
+        /// Reads the licences once; they change only when the runtime restarts.
+        /// </summary>
+        public Task StartLicenseAutoUpdate()
+        {
+            UpdateCurrentLicenses();
+            return Task.CompletedTask;
         }
 
         public void UpdateCurrentLicenses()

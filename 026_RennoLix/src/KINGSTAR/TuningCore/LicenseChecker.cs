@@ -1,5 +1,5 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.AppCore;
-using RennoLix.KINGSTAR.AppCore.SubsystemConfiguration;
 using KsLanguage;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using RennoLix.KINGSTAR.AppCore;
 
 namespace RennoLix.KINGSTAR.TuningCore
@@ -23,9 +24,18 @@ namespace RennoLix.KINGSTAR.TuningCore
             }
         }
 
+        /// <summary>
+        /// Reads the licences once; they change only when the runtime restarts.
+        /// </summary>
+        public Task StartLicenseAutoUpdate()
+        {
+            UpdateCurrentLicenses();
+            return Task.CompletedTask;
+        }
+
         public void UpdateCurrentLicenses()
         {
-            CurrentLicenses = LicenseGetter.GetValidLicenseInfo();
+            CurrentLicenses = RtLicenseGetter.GetValidLicenseInfo();
         }
     }
 }

@@ -13,7 +13,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// The parameterless constructor defaults to None.
         /// </summary>
-        public MC_DirectionWrapper() : this(McDirection.None) { }
+        public MC_DirectionWrapper() : this(McDirection.mcPositiveDirection) { }
         public MC_DirectionWrapper(McDirection value) { Value = value; }
 
         public McDirection Value { get; }

@@ -12,7 +12,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// The parameterless constructor defaults to None.
         /// </summary>
-        public McControlModeWrapper() : this(McControlMode.None) { }
+        public McControlModeWrapper() : this(McControlMode.modeManual) { }
         public McControlModeWrapper(McControlMode value) { Value = value; }
 
         public McControlMode Value { get; }

@@ -9,7 +9,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         public static bool GetTorqueReverse(this McPolarity polarity)
         {
-            return polarity == McPolarity.Reverse;
+            return polarity == McPolarity.mcNegative;
         }
     }
 }

@@ -65,11 +65,11 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         public static bool IsMoving(this AxisState state)
         {
-            return state == AxisState.Homing
-                || state == AxisState.Stopping
-                || state == AxisState.DiscreteMotion
-                || state == AxisState.SynchronizedMotion
-                || state == AxisState.ContinuousMotion;
+            return state == AxisState.axisHoming
+                || state == AxisState.axisLocked
+                || state == AxisState.axisDiscreteMotion
+                || state == AxisState.axisSynchronizedMotion
+                || state == AxisState.axisContinuousMotion;
         }
 
         /// <summary>

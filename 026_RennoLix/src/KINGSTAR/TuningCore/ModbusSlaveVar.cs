@@ -76,7 +76,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 // The range check runs first, so the space check below only ever sees a parsed,
                 // in-range address.
-                var result = RuleResultHelper.AssertBetween_andNotNull(ModbusAddressInputVal, MODBUS_ADDRESS_MIN, MODBUS_ADDRESS_MAX, IncludeLimit.Both);
+                var result = RuleResultHelper.AssertBetween_andNotNull(ModbusAddressInputVal, MODBUS_ADDRESS_MIN, MODBUS_ADDRESS_MAX, IncludeLimit.MinAndMax);
                 if (result.HasError())
                     return result;
 

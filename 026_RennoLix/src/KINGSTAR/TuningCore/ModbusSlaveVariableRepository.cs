@@ -111,7 +111,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         public void Add(PlcVar plcVar)
         {
             var modbusSlaveVar = new ModbusSlaveVar(plcVar.Name, ModbusSlaveVarAddressHelper.GetBlock(plcVar.DataBlock), ModbusSlaveVarAddressHelper.GetModbusAddress(plcVar.DataBlock), _variableNameValidator, _spaceGetter, _spaceValidator, _dispatcherInvoker, _modbusSlaveVarDialogueServices);
-            modbusSlaveVar.Type = (PlcCallVariableType)plcVar.GetIecType();
+            modbusSlaveVar.Type = (IEC_Type)plcVar.GetIecType();
             modbusSlaveVar.ArrayInfo = new PlcArrayInfo(plcVar.Dims);
             _variables.Add(modbusSlaveVar);
         }

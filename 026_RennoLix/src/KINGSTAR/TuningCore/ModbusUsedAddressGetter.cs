@@ -56,7 +56,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 // Bit blocks may hold only BOOL variables. Each array element takes its own
                 // address.
-                if (variable.Type != PlcCallVariableType.BOOL)
+                if (variable.Type != IEC_Type.BOOL)
                     throw new Exception();
                 for (int i = 0; i < variable.ArrayInfo.ElementCount; i++)
                     usedAddresses.Add(variable.ModbusAddress + i);

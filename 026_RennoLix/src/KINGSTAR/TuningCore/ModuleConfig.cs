@@ -129,22 +129,22 @@ namespace RennoLix.KINGSTAR.TuningCore {
             // A changed index triggers validation of all indexes, so that duplicates across
             // modules are flagged again.
             Index = new Setting<int>(disableDiffWhenOffline, enableError, nameof(Index), KNullableHelper.ToNullableInt(),
-                validateFunc: _validator.Validate_Index,
-                onSetConfig: _validator.TriggerValidation_AllIndexes);
+                textInputValidator: _validator.Validate_Index,
+                triggerRelatedValidations: _validator.TriggerValidation_AllIndexes);
 
 
             // Both lengths default to 32 until a module value is loaded.
             InputLength = new Setting<uint>(disableDiffWhenOffline, enableError, nameof(InputLength), KNullableHelper.ToNullableUInt(),
-                validateFunc: _validator.Validate_InputLenght) { ConfigValue = 32 };
+                textInputValidator: _validator.Validate_InputLenght) { ConfigValue = 32 };
             OutputLength = new Setting<uint>(disableDiffWhenOffline, enableError, nameof(OutputLength), KNullableHelper.ToNullableUInt(),
-                validateFunc: _validator.Validate_OutputLenght) { ConfigValue = 32 };
+                textInputValidator: _validator.Validate_OutputLenght) { ConfigValue = 32 };
             IsIncludedForExport = new Setting<bool>(disableDiffWhenOffline, enableError, nameof(IsIncludedForExport)) { ConfigValue = true };
 
             // Alias has its own diff and error rules, which depend on whether alias support is
             // enabled.
             Alias = new Setting<int>(disableDiffWhenOfflineOrAliasNotSupported, new DisableErrorWhenAliasNotSupported(configToolSettings), nameof(Alias), KNullableHelper.ToNullableInt(),
-                validateFunc: _validator.Validate_Alias,
-                onSetConfig: _validator.TriggerValidation_AllAliases);
+                textInputValidator: _validator.Validate_Alias,
+                triggerRelatedValidations: _validator.TriggerValidation_AllAliases);
 
             Name = new Setting<string>(disableDiffWhenOffline, enableError, nameof(Name));
             ProductCode = new Setting<uint>(disableDiffWhenOffline, enableError, nameof(ProductCode));

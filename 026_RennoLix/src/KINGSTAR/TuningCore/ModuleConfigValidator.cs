@@ -2,8 +2,7 @@ using System.Linq;
 using GalaSoft.MvvmLight.Messaging;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
-using RennoLix.KINGSTAR.ESIBase;
-using RennoLix.KINGSTAR.OpcUa.Client;
+using ESIBase;
 using KsLanguage;
 using static RennoLix.KINGSTAR.AppCore.RuleResultHelper;
 
@@ -28,7 +27,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             // The range check runs first, so blank, non-numeric or out-of-range input is rejected
             // before any duplicate search.
-            var msg = textInput.ToInt().AssertBetween_andNotNull(0, 255).FirstErrorOrNull();
+            var msg = ((double?)textInput.ToInt()).AssertBetween_andNotNull(0, 255).FirstErrorOrNull();
             if (!string.IsNullOrEmpty(msg))
                 return msg;
 
@@ -45,7 +44,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         }
         public string Validate_Alias(string textInput)
         {
-            var msg = textInput.ToInt().AssertBetween_andNotNull(0, 255).FirstErrorOrNull();
+            var msg = ((double?)textInput.ToInt()).AssertBetween_andNotNull(0, 255).FirstErrorOrNull();
             if (!string.IsNullOrEmpty(msg))
                 return msg;
 

@@ -48,8 +48,8 @@ namespace RennoLix.KINGSTAR.TuningCore
                 _orderedGalvoDor.Add(vm);
             }
 
-            _modules.Axes.CollectionChanged += Axes_CollectionChanged;
-            _modules.GalvoDor.CollectionChanged += GalvoDor_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.Axes).CollectionChanged += Axes_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.GalvoDor).CollectionChanged += GalvoDor_CollectionChanged;
 
             // Nested batches are counted. Only the End that brings the count back to zero sorts,
             // and only when an index actually changed inside the batch.

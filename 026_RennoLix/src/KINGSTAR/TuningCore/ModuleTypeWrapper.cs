@@ -1,6 +1,6 @@
 using RennoLix.KINGSTAR.Base;
 using System;
-using RennoLix.KINGSTAR.ESIBase;
+using ESIBase;
 using KsLanguage;
 
 namespace RennoLix.KINGSTAR.TuningCore

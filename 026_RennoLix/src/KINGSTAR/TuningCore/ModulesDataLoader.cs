@@ -55,9 +55,9 @@ namespace RennoLix.KINGSTAR.TuningCore
 
                 // Runs after loading so the mode check sees the value just loaded; offline axes in
                 // manual mode get their control mode cleared to none.
-                if (axisCamp.Axis.IsOffline && axisCamp.AxisConfig.AxisMode_ConfigValue == KMotion.Manual)
+                if (axisCamp.Axis.IsOffline && axisCamp.AxisConfig.AxisMode_ConfigValue == AxisMode.Manual)
                 {
-                    await axisCamp.Axis.SetControlMode(Base.McControlMode.mcCM_None).WaitAsync();
+                    await axisCamp.Axis.SetControlMode(Base.McControlMode.modeManual).WaitAsync();
                 }
             }
            

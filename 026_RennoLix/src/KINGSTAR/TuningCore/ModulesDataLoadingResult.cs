@@ -1,11 +1,7 @@
+using RennoLix.KINGSTAR.AppCore;
+
 namespace RennoLix.KINGSTAR.TuningCore
 {
-    public enum CancelAction
-    {
-        False,
-        True,
-    }
-
     /// <summary>
     /// Result of loading module data: whether the load was cancelled, and the device matching
     /// outcome.

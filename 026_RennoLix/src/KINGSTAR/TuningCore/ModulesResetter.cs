@@ -157,7 +157,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                         var candidateNames = GetNameListWithPrefixOfDefaultRule(name, axisList.Count);
                         // A prefix is accepted only when every name built from it passes
                         // validation, so no renamed axis in the group clashes with another name.
-                        return candidateNames.All(axisName => variableNameValidator.ValidateNewName(axisName).IsValid);
+                        return candidateNames.All(axisName => variableNameValidator.ValidateNewName(axisName, null).IsValid);
                     });
                 var names = GetNameListWithPrefixOfDefaultRule(defaultPrefix, axisList.Count);
                 for (int i = 0; i < axisList.Count; i++)

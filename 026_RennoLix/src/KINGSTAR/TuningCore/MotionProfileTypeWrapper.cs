@@ -13,7 +13,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// The parameterless constructor defaults to Trapezoidal.
         /// </summary>
-        public MotionProfileTypeWrapper() : this(McProfileType.Trapezoidal) { }
+        public MotionProfileTypeWrapper() : this(McProfileType.profileUnitPerSecond) { }
         public MotionProfileTypeWrapper(McProfileType value) { Value = value; }
 
         public McProfileType Value { get; }

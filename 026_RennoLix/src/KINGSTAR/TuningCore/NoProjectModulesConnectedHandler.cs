@@ -23,7 +23,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // With no axes or no motion license, nothing is configured and connecting goes on.
             if (_modules.Axes.Count == 0 || !_licenseStore.CurrentLicenses.IsMotionAxisLicensed)
             {
-                return CancelAction.Continue;
+                return CancelAction.False;
             }
 
             var axes = default(IEnumerable<AxisCamp>);
@@ -32,11 +32,11 @@ namespace RennoLix.KINGSTAR.TuningCore
             if (_modules.Axes.Count(a => a.Axis.IsOnline) > _licenseStore.CurrentLicenses.MaxMotionAxisCount)
             {
                 var result = _axesConnectedHelper.SelectAxesForMotion(_modules.Axes, _licenseStore.CurrentLicenses.MaxMotionAxisCount);
-                if (!result.isOk)
+                if (!result.isSelected)
                 {
-                    return CancelAction.Cancel;
+                    return CancelAction.True;
                 }
-                axes = result.selected;
+                axes = result.selectedAxes;
             }
             else
             {
@@ -46,7 +46,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             await _axesConnectedHelper.SetToDefaultMotionSettingsAndDownload(axes);
 
-            return CancelAction.Continue;
+            return CancelAction.False;
         }
     }
 }

@@ -1,19 +1,14 @@
 using System;
 
 namespace RennoLix.KINGSTAR.TuningCore {
-	public enum NumberFormat {
-		Decimal = 0,
-		Hexadecimal = 1,
-	}
-
 	public enum IoVarOffsetUnit {
 		/// <summary>
 		/// Each member carries its length in bits through TypeLength, so a Bit offset counts single
 		/// bits and a Byte offset counts eight.
 		/// </summary>
-		[ESIBase.TypeLength(1)]
+		[global::ESIBase.TypeLength(1)]
 		Bit = 0,
-		[ESIBase.TypeLength(8)]
+		[global::ESIBase.TypeLength(8)]
 		Byte = 1
 	}
 

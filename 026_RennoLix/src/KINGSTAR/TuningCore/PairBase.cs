@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using KsLanguage;
-using ValidationErrorType = RennoLix.KINGSTAR.AppCore.ValidationErrorType;
 
 namespace RennoLix.KINGSTAR.TuningCore
 {

@@ -88,32 +88,32 @@ namespace RennoLix.KINGSTAR.TuningCore
                     //flatten, split into smaller variables
                     if (entry.BitLen <= 32)
                     {
-                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.BitTypeEsiBaseType, 1));
+                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.BOOL, 1));
                     }
                     else if (entry.BitLen % 64 == 0) //64-bit primitive type
                     {
-                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.UDInt64TypeEsiBaseType, 64));
+                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.ULINT, 64));
                     }
                     else if (entry.BitLen % 32 == 0) //32-bit primitive type
                     {
-                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.UDInt32TypeEsiBaseType, 32));
+                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.UDINT, 32));
                     }
                     else if (entry.BitLen % 24 == 0) //24-bit primitive type
                     {
-                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.UDInt24TypeEsiBaseType, 24));
+                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.UINT24, 24));
                     }
                     else if (entry.BitLen % 16 == 0) //16-bit primitive type
                     {
-                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.UInt16TypeEsiBaseType, 16));
+                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.UINT, 16));
                     }
                     else if (entry.BitLen % 8 == 0) //8-bit primitive type
                     {
-                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.UInt8TypeEsiBaseType, 8));
+                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.USINT, 8));
                     }
                     else //non-predefined
                     {
                         // A length no size divides, such as 33 bits, becomes 33 one-bit entries.
-                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.BitTypeEsiBaseType, 1));
+                        results.AddRange(SplitToMultipleEntries(entry, EsiBaseType.BOOL, 1));
                     }
                 }
                 else
@@ -161,22 +161,22 @@ namespace RennoLix.KINGSTAR.TuningCore
             switch (entry.BitLen)
             {
                 case 1:
-                    entry.DataType = EsiBaseType.BitTypeEsiBaseType.ToString();
+                    entry.DataType = EsiBaseType.BOOL.ToString();
                     break;
                 case 8:
-                    entry.DataType = EsiBaseType.UInt8TypeEsiBaseType.ToString();
+                    entry.DataType = EsiBaseType.USINT.ToString();
                     break;
                 case 16:
-                    entry.DataType = EsiBaseType.UInt16TypeEsiBaseType.ToString();
+                    entry.DataType = EsiBaseType.UINT.ToString();
                     break;
                 case 24:
-                    entry.DataType = EsiBaseType.UDInt24TypeEsiBaseType.ToString();
+                    entry.DataType = EsiBaseType.UINT24.ToString();
                     break;
                 case 32:
-                    entry.DataType = EsiBaseType.UDInt32TypeEsiBaseType.ToString();
+                    entry.DataType = EsiBaseType.UDINT.ToString();
                     break;
                 case 64:
-                    entry.DataType = EsiBaseType.UDInt64TypeEsiBaseType.ToString();
+                    entry.DataType = EsiBaseType.ULINT.ToString();
                     break;
             }
         }
@@ -199,7 +199,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 return default(T);
             }
 
-            var compatibleIoType = entry.DataType.GetCompatibleIoDataType();
+            var compatibleIoType = EsiBaseTypeHelper.GetCompatibleIoDataType(entry.DataType);
             if (!compatibleIoType.HasValue)
             {
                 return default(T);
@@ -209,7 +209,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             // Bit variables keep a bit offset, and all others get a byte offset. A bit offset of
             // 20 gives byte 2; the remainder is dropped.
-            var Offset = compatibleIoType.Value == IoDataType.IoDataTypeBit ? bitOffset : bitOffset / 8;
+            var Offset = compatibleIoType.Value == IoDataType.Boolean ? bitOffset : bitOffset / 8;
             variable.Offset = Offset;
             var entryName = string.IsNullOrEmpty(entry.Name) ? DEFAULT_ENTRY_NANE : entry.Name;
             variable.Name = getVariableName(entryName, ioConfig.CustomName.ConfigValue, variableNameValidator);

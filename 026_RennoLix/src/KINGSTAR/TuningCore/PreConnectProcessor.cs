@@ -33,7 +33,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             _runtimeConnectionInstanceInfo = runtimeConnectionInstanceInfo;
         }
 
-        public (MasterEcatConnectionType connectionType, ConfigStateBackup backup) CheckConnectableAndBackup()
+        public (MasterEcatConnectionType, ConfigStateBackup) CheckConnectableAndBackup()
         {
             // With no EtherCAT state at all there is nothing to connect to, so the error is shown
             // before a backup is made or licences are checked.

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 using Microsoft.Win32;
@@ -106,7 +107,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
                 // On cancel the previous project is already closed, so hardware info and project
                 // state are not updated here.
-                if (result == CancelAction.Cancel)
+                if (result == CancelAction.True)
                 {
                     _toastMessageShower.ShowToastMessage(LAN.OPEN_FILE_CANCELED, MessageDuration.Short);
 

@@ -99,8 +99,8 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// there are unsaved changes; If there's, prompt a dialogue
         /// to ask if user wants to save unsaved changes.
         /// </summary>
-        /// <returns>CancelAction.Cancel means user cancel the operation
-        ///          CancelAction.Continue means continue the following operations
+        /// <returns>CancelAction.True means user cancel the operation
+        ///          CancelAction.False means continue the following operations
         /// </returns>
         public CancelAction AskToSaveUnsavedChanges()
         {
@@ -122,13 +122,13 @@ namespace RennoLix.KINGSTAR.TuningCore
                 else
                 {
                     // no changes
-                    return CancelAction.Continue;
+                    return CancelAction.False;
                 }
             }
             else
             {
                 // A project that is neither new nor saved before needs no prompt.
-                return CancelAction.Continue;
+                return CancelAction.False;
             }
         }
 
@@ -163,8 +163,8 @@ namespace RennoLix.KINGSTAR.TuningCore
             }
 
             return userWant == MessageBoxResult.Cancel
-                ? CancelAction.Cancel
-                : CancelAction.Continue;
+                ? CancelAction.True
+                : CancelAction.False;
         }
 
         // 保存当前项目配置到指定的 kst 文件

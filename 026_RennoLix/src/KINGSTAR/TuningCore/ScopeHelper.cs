@@ -12,13 +12,13 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         private static readonly List<KsLogVariable> _logVariables = new List<KsLogVariable>
         {
-            KsLogVariable.MasterState,
+            KsLogVariable.logFollowingError,
             KsLogVariable.logActualPosition,
-            KsLogVariable.MotorCurrent,
-            KsLogVariable.TargetPosition,
-            KsLogVariable.ErrorCode,
-            KsLogVariable.Velocity,
-            KsLogVariable.Torque,
+            KsLogVariable.logActualCurrent,
+            KsLogVariable.logInterpolationPosition,
+            KsLogVariable.logSecondEncoder,
+            KsLogVariable.logActualVelocity,
+            KsLogVariable.logActualTorque,
         };
 
         public static List<KsLogVariable> LogVariables => _logVariables;

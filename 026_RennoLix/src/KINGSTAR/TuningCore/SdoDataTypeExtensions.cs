@@ -1,3 +1,5 @@
+using RennoLix.KINGSTAR.AppCore;
+using ESIBase;
 namespace RennoLix.KINGSTAR.TuningCore
 {
     public static class SdoDataTypeExtensions

@@ -1,7 +1,9 @@
+using RennoLix.KINGSTAR.ProjectLoader;
+using SdoDataType = ESIBase.SdoDataType;
+using SdoArrayElementType = ESIBase.SdoArrayElementType;
 using ESIBase;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base.Class;
-using KScope.Base;
 using log4net;
 using System;
 using System.Reflection;
@@ -149,7 +151,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 case SdoDataType.UInt32:
                     await module.WriteSdoObject(objectIndex, subIndex, false, uint.Parse(valueString)).WaitAsync();
                     break;
-                case SdoDataType.Float:
+                case SdoDataType.Single:
                     await module.WriteSdoObject(objectIndex, subIndex, false, float.Parse(valueString)).WaitAsync();
                     break;
                 // Types not listed here throw, and Write reports that as a failed write.

@@ -38,7 +38,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             progress?.Report((5, KsLanguage.LAN.STARTING_DICTIONARY_READ));
 
             // Read SDO OD List sizes
-            var sizeRequestAsync = api.CoeReadSdoODList(slaveId, listType: 0);
+            var sizeRequestAsync = api.CoeReadSdoODList(slaveId, ListType: 0);
             // The blocking wait runs on a pool thread so a caller on the UI thread stays
             // responsive.
             var sizeResponseAsync = await Task.Run(() => api.WaitForCommand(5, true, sizeRequestAsync)); //KsException
@@ -50,7 +50,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             _logger.Info($"SDO List sizes retrieved: {string.Join(", ", sizes)}");
 
             // Read SDO OD List
-            var ODListAsync = api.CoeReadSdoODList(slaveId, listType: 1);
+            var ODListAsync = api.CoeReadSdoODList(slaveId, ListType: 1);
             var ODListResponseAsync = await Task.Run(() => api.WaitForCommand(5, true, ODListAsync));
             if (ODListResponseAsync.Error || ODListResponseAsync.Value == null)
             {
@@ -193,21 +193,21 @@ namespace RennoLix.KINGSTAR.TuningCore
                     // Contains compares whole enum values, so this holds unless a single enum
                     // member equals that combined mask; the access text is then filled with the
                     // matching flag names.
-                    if (sdoInfo.Access == CoeAccessType.ReadOnly
-                        && !accessFlags.Contains(EtherCATAccess.PreOperationalRead | EtherCATAccess.SafeOperationalRead | EtherCATAccess.OperationalRead))
+                    if (sdoInfo.Access == CoeAccessType.RO
+                        && !accessFlags.Contains(EtherCATAccess.ReadPreOp | EtherCATAccess.ReadSafeOp | EtherCATAccess.ReadOp))
                     {
                         extendedInfo = true;
                     }
 
-                    if (sdoInfo.Access == CoeAccessType.WriteOnly
-                        && !accessFlags.Contains(EtherCATAccess.PreOperationalWrite | EtherCATAccess.SafeOperationalWrite | EtherCATAccess.OperationalWrite))
+                    if (sdoInfo.Access == CoeAccessType.WO
+                        && !accessFlags.Contains(EtherCATAccess.WritePreOp | EtherCATAccess.WriteSafeOp | EtherCATAccess.WriteOp))
                     {
                         extendedInfo = true;
                     }
 
-                    if (sdoInfo.Access == CoeAccessType.ReadWrite
-                        && !accessFlags.Contains(EtherCATAccess.PreOperationalRead | EtherCATAccess.SafeOperationalRead | EtherCATAccess.OperationalRead
-                                                 | EtherCATAccess.PreOperationalWrite | EtherCATAccess.SafeOperationalWrite | EtherCATAccess.OperationalWrite))
+                    if (sdoInfo.Access == CoeAccessType.RW
+                        && !accessFlags.Contains(EtherCATAccess.ReadPreOp | EtherCATAccess.ReadSafeOp | EtherCATAccess.ReadOp
+                                                 | EtherCATAccess.WritePreOp | EtherCATAccess.WriteSafeOp | EtherCATAccess.WriteOp))
                     {
                         extendedInfo = true;
                     }
@@ -235,8 +235,8 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             var value = objectAccess;
 
-            bool r = (value & (ushort)(EtherCATAccess.PreOperationalRead | EtherCATAccess.SafeOperationalRead | EtherCATAccess.OperationalRead)) != 0;
-            bool w = (value & (ushort)(EtherCATAccess.PreOperationalWrite | EtherCATAccess.SafeOperationalWrite | EtherCATAccess.OperationalWrite)) != 0;
+            bool r = (value & (ushort)(EtherCATAccess.ReadPreOp | EtherCATAccess.ReadSafeOp | EtherCATAccess.ReadOp)) != 0;
+            bool w = (value & (ushort)(EtherCATAccess.WritePreOp | EtherCATAccess.WriteSafeOp | EtherCATAccess.WriteOp)) != 0;
 
             if (r && w)
                 return "rw";

@@ -1,3 +1,6 @@
+using RennoLix.KINGSTAR.ProjectLoader;
+using SdoDataType = ESIBase.SdoDataType;
+using SdoArrayElementType = ESIBase.SdoArrayElementType;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -130,7 +133,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 case SdoDataType.String:
                     return valueInput.AssertNotNullOrEmpty();
-                case SdoDataType.BufferArray:
+                case SdoDataType.ByteArray:
                     if (string.IsNullOrEmpty(valueInput))
                     {
                         return RuleResultHelper.CreateResult(LAN.VALUE_EMPTY_OR_UNACCEPTABLE);
@@ -187,7 +190,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         #endregion
         #region Type
-        SdoDataType _type = SdoDataType.SInteger16;
+        SdoDataType _type = SdoDataType.Int16;
 
         /// <summary>
         /// See interface documentation
@@ -215,7 +218,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 // forced to Text. Other types keep Decimal or Hexadecimal, and anything else is
                 // reset to Decimal. For example, changing from String to UInteger8 turns Text into
                 // Decimal.
-                if (_type == SdoDataType.SingleFloat)
+                if (_type == SdoDataType.Single)
                 {
                     Format = SdoDataFormat.Decimal;
                 }
@@ -269,7 +272,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// See the interface documentation
         /// </summary>
-        public bool IsByteArrayTypeSelected { get { return Type == SdoDataType.BufferArray; } }
+        public bool IsByteArrayTypeSelected { get { return Type == SdoDataType.ByteArray; } }
 
         /// <summary>
         /// User friendly display of <see cref="Type"/> that is ready to be binded for 
@@ -611,7 +614,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// See the interface documentation
         /// </summary>
-        public bool IsUserAllowedToChangeDataFormat { get { return Type != SdoDataType.SingleFloat && Type != SdoDataType.String; } }
+        public bool IsUserAllowedToChangeDataFormat { get { return Type != SdoDataType.Single && Type != SdoDataType.String; } }
         #endregion
         #region CurrentValue
 
@@ -688,48 +691,48 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 switch (Type)
                 {
-                    case SdoDataType.UInteger8:
+                    case SdoDataType.Byte:
                         {
-                            var v = await module.ReadSdoByte(ObjectIndex, SubIndex).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
+                            var v = await module.ReadSdoByte(ObjectIndex, SubIndex, false).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                             this.CurrentValue = Format == SdoDataFormat.Decimal ? v.ToString() : v.ToString("X");
                         }
                         break;
-                    case SdoDataType.SInteger8:
+                    case SdoDataType.SByte:
                         {
                             // Each branch formats the value in the chosen Format. Decimal gives
                             // the plain number, and any other format gives uppercase hex without a
                             // prefix.
-                            var v = Convert.ToSByte(await module.ReadSdoSByte(ObjectIndex, SubIndex).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true));
+                            var v = Convert.ToSByte(await module.ReadSdoSByte(ObjectIndex, SubIndex, false).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true));
                             this.CurrentValue = Format == SdoDataFormat.Decimal ? v.ToString() : v.ToString("X");
                         }
                         break;
-                    case SdoDataType.SInteger16:
+                    case SdoDataType.Int16:
                         {
-                            var v = await module.ReadSdoInt16(ObjectIndex, SubIndex).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
+                            var v = await module.ReadSdoInt16(ObjectIndex, SubIndex, false).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                             this.CurrentValue = Format == SdoDataFormat.Decimal ? v.ToString() : v.ToString("X");
                         }
                         break;
-                    case SdoDataType.SInteger32:
+                    case SdoDataType.Int32:
                         {
-                            var v = await module.ReadSdoInt32(ObjectIndex, SubIndex).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
+                            var v = await module.ReadSdoInt32(ObjectIndex, SubIndex, false).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                             this.CurrentValue = Format == SdoDataFormat.Decimal ? v.ToString() : v.ToString("X");
                         }
                         break;
-                    case SdoDataType.UInteger16:
+                    case SdoDataType.UInt16:
                         {
-                            var v = await module.ReadSdoUInt16(ObjectIndex, SubIndex).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
+                            var v = await module.ReadSdoUInt16(ObjectIndex, SubIndex, false).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                             this.CurrentValue = Format == SdoDataFormat.Decimal ? v.ToString() : v.ToString("X");
                         }
                         break;
-                    case SdoDataType.UInteger32:
+                    case SdoDataType.UInt32:
                         {
-                            var v = await module.ReadSdoUInt32(ObjectIndex, SubIndex).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
+                            var v = await module.ReadSdoUInt32(ObjectIndex, SubIndex, false).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                             this.CurrentValue = Format == SdoDataFormat.Decimal ? v.ToString() : v.ToString("X");
                         }
                         break;
-                    case SdoDataType.SingleFloat:
+                    case SdoDataType.Single:
                         {
-                            var v = await module.ReadSdoSingle(ObjectIndex, SubIndex).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
+                            var v = await module.ReadSdoSingle(ObjectIndex, SubIndex, false).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                             // Floats always use the default number format, which is why the Type
                             // setter locks SingleFloat to Decimal.
                             this.CurrentValue = v.ToString();
@@ -743,7 +746,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                             this.CurrentValue = v;
                         }
                         break;
-                    case SdoDataType.BufferArray:
+                    case SdoDataType.ByteArray:
                         {
                             // A BitSize of 0 means the size is not stored, and 64 bytes are read
                             // instead. Otherwise bits are converted to bytes, so 128 gives 16.
@@ -929,7 +932,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <returns></returns>
         public string GetInitialValueForData()
         {
-            if (Type == SdoDataType.BufferArray)
+            if (Type == SdoDataType.ByteArray)
             {
                 try
                 {

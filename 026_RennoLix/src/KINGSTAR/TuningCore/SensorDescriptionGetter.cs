@@ -1,7 +1,6 @@
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
-using RennoLix.KINGSTAR.ESI.BaseClass;
 using KsLanguage;
 using log4net;
 using System;

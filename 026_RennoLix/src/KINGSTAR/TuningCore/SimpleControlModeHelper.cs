@@ -9,20 +9,20 @@ namespace RennoLix.KINGSTAR.TuningCore
     {
         public static SimpleControlMode? ToSimpleControlMode(this McControlMode mode)
         {
-            if (mode == McControlMode.Position || mode == McControlMode.VirtualMaster)
+            if (mode == McControlMode.modeDirectPos || mode == McControlMode.modeMasterIntPos)
                 return SimpleControlMode.Position;
             
             if (
-                mode == McControlMode.Velocity
-                || mode == McControlMode.PhaseSync
-                || mode == McControlMode.VirtualSlave
+                mode == McControlMode.modeDirectVel
+                || mode == McControlMode.modePidVel
+                || mode == McControlMode.modeMasterIntVel
             )
                 return SimpleControlMode.Velocity;
             
             if (
-                mode == McControlMode.Torque
-                || mode == McControlMode.Fade
-                || mode == McControlMode.VirtualSlaveRelative
+                mode == McControlMode.modeDirectTor
+                || mode == McControlMode.modePidTor
+                || mode == McControlMode.modeMasterIntTor
             )
                 return SimpleControlMode.Torque;
 

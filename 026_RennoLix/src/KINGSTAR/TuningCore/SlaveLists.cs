@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
-using ksMovDLL;
 using log4net;
 
 namespace RennoLix.KINGSTAR.TuningCore

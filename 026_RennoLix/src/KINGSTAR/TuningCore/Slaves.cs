@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.Base;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -6,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Class;
-using ksMovDLL;
 using log4net;
 
 namespace RennoLix.KINGSTAR.TuningCore

@@ -39,7 +39,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 return;
             _isStarted = true;
 
-            _modules.Axes.CollectionChanged += (s, e) =>
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.Axes).CollectionChanged += (s, e) =>
             {
                 // Only Add and Remove carry an item; Replace, Move and Reset are all reported as
                 // AxesReset.
@@ -59,7 +59,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             };
 
             // The I/O collection follows the same rules as the axis collection above.
-            _modules.GalvoDor.CollectionChanged += (s, e) =>
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.GalvoDor).CollectionChanged += (s, e) =>
             {
                 if (e.Action == NotifyCollectionChangedAction.Add)
                 {

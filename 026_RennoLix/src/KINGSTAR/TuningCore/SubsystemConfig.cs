@@ -205,7 +205,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             
             // Access is stored wrapped, so the raw mode is wrapped here and in
             // UpdateValuesBySubsystem.
-            Access.SetConfigAndInput(new AccessModeWrapper(KINGSTAR.Base.KsAccessMode.Bypass));
+            Access.SetConfigAndInput(new AccessModeWrapper(KINGSTAR.Base.KsAccessMode.accessPosVel));
             SynchronizedControlMode.SetConfigAndInput(false);
             AxisInput.SetConfigAndInput(true);
             AxisOutput.SetConfigAndInput(true);

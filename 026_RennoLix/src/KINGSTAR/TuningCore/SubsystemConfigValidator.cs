@@ -15,13 +15,13 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             Nullable<int> axisCountValue = textInput.ToInt();
             return RuleResultHelper.FirstErrorOrNull(
-                RuleResultHelper.AssertBetween_andNotNull(axisCountValue, 0.0, 256.0, IncludeLimit.Both));
+                RuleResultHelper.AssertBetween_andNotNull(axisCountValue, 0.0, 256.0, IncludeLimit.MinAndMax));
         }
         public string Validate_RequestedIoCount(string textInput)
         {
             Nullable<int> ioCountValue = textInput.ToInt();
             return RuleResultHelper.FirstErrorOrNull(
-                RuleResultHelper.AssertBetween_andNotNull(ioCountValue, 0.0, 256.0, IncludeLimit.Both));
+                RuleResultHelper.AssertBetween_andNotNull(ioCountValue, 0.0, 256.0, IncludeLimit.MinAndMax));
         }
         /// <summary>
         /// Only checks that the text parses to an int. It sets no bounds, so zero or negative

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.Base;
 using System.Collections.Generic;
 using System.IO;
@@ -50,7 +51,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         private static void deleteCamTableBinFiles( string camDirPath )
         {
-            var files = Directory.GetFiles( camDirPath ).Where( a => a.IsCamTableBinFile() ).ToList();
+            var files = Directory.GetFiles( camDirPath ).Where( a => Path.GetFileName( a ).IsCamTableBinFile() ).ToList();
             files.ForEach( filePath => File.Delete( filePath ) );
         }
 

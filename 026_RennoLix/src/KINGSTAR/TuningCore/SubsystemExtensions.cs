@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 namespace RennoLix.KINGSTAR.TuningCore
 {
     public static class SubsystemExtensions

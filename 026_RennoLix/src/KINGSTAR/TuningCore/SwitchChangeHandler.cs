@@ -31,8 +31,8 @@ namespace RennoLix.KINGSTAR.TuningCore
             _slavesConfigChangeDetector.StartDetecting();
             _slavesConfigChangeDetector.AxisModified += ModuleModified;
             _slavesConfigChangeDetector.IoModified += ModuleModified;
-            _slavesConfigChangeDetector.AxisRemoved += (s, e) => ModuleRemoved(e.OldAxis, Base.ModuleType.axis);
-            _slavesConfigChangeDetector.IoRemoved += (s, e) => ModuleRemoved(e.OldIo, Base.ModuleType.io);
+            _slavesConfigChangeDetector.AxisRemoved += (s, e) => ModuleRemoved(e.OldAxis, Base.ModuleType.Axis);
+            _slavesConfigChangeDetector.IoRemoved += (s, e) => ModuleRemoved(e.OldIo, Base.ModuleType.IO);
         }
 
         private void ModuleModified(object sender, ModuleConfigChangedEventArgs e)

@@ -101,7 +101,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // for an entry whose index and subindex are both 0.
             return pdos.Where(pdo => IsPdoAssigned(pdo, type))
                     .SelectMany(pdo => pdo.AppliedEntries)
-                    .Select(a => new EntryInfo(a.Name, (byte)a.BitLen, (ESIBase.IoDataType)a.DataType, a.Index == 0u && a.SubIndex == 0u))
+                    .Select(a => new EntryInfo(a.Name, (byte)a.BitLen, a.DataType, a.Index == 0u && a.SubIndex == 0u))
                     .ToList();
         }
 
@@ -111,7 +111,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         private static bool IsPdoAssigned(ESIParser.KSPdo pdo, ESIParser.PdoConfigType type)
         {
-            if (type == ESIParser.PdoConfigType.MANUAL)
+            if (type == ESIParser.PdoConfigType.Manual)
             {
                 return pdo.ManualSm != -1;
             }

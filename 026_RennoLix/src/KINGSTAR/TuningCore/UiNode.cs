@@ -11,7 +11,7 @@ namespace RennoLix.KINGSTAR.TuningCore
     /// Base for settings groups: it tracks whether any watched child differs from the actual value
     /// or has an input error, and passes the children's ConfigChanged events on.
     /// </summary>
-    public class UiNode : PropertyChangedBase, IUiNode
+    public class UiNode : PropertyChangedBase, IUiNode, ISettingState
     {
         public UiNode(IUiNode parent)
         {

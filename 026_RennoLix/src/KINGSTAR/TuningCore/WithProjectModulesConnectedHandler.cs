@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.AppCore;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +26,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // A user cancel ends connecting and triggers the revert.
             if (result.EndedBy == DeviceMatchingEndedBy.UserCanceled)
             {
-                return CancelAction.Cancel;
+                return CancelAction.True;
             }
 
             if (result.EndedBy == DeviceMatchingEndedBy.Skipped)
@@ -38,7 +39,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 await SetOnlineAxesNotInDataToDefault(result.ModulesData.Axes, _modules.Axes);
             }
 
-            return CancelAction.Continue;
+            return CancelAction.False;
         }
 
         public static async Task SetOnlineAxesNotInDataToDefault(List<AxisData> axesData, IEnumerable<AxisCamp> axes)

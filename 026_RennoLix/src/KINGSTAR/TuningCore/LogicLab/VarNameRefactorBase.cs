@@ -72,7 +72,7 @@ namespace RennoLix.KINGSTAR.TuningCore.LogicLab
             if (!string.IsNullOrEmpty(curWindowName) && !string.IsNullOrEmpty(currentSelItemCaption))
             {
                 // Skipped when either captured value is empty.
-                _alframework.OpenWindowAsync(curWindowName, currentSelItemCaption);
+                _alframework.OpenWindowAsync(curWindowName, currentSelItemCaption, "");
             }
 
             return true;

@@ -1,0 +1,438 @@
+// Stand-in for the automation object of LogicLab, the PLC IDE that hosts the KINGSTAR plug-in: the
+// object the host hands to AlFramework.Initialize and that AlFramework drives late-bound through
+// CallFunction("logiclab.*" | "KScript.*" | "GDBFileTransfer.*") and its HMI, data and window
+// members. It holds one project: its global variables, application data blocks, POU and auxiliary
+// sources, the project tree, the project's XML data and the files on the device, and answers each
+// call from them. It has no user interface: a call that would open a dialog answers as if it was
+// dismissed, and windows are only recorded by name.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace LogicLab
+{
+    public class Automation
+    {
+        private const int OperationSucceeded = 2;
+        private const int NoOccurrencesFound = 1;
+        private const int InvalidObjectSpecified = 4;
+        private const int HideDialogFlag = 1 << 3;
+
+        private readonly List<Variable> _globals = new List<Variable>();
+        private readonly Dictionary<string, string> _sources = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, string> _auxSources = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, DataBlock> _dataBlocks = new Dictionary<string, DataBlock>();
+        private readonly Dictionary<string, string> _data = new Dictionary<string, string>();
+        private readonly Dictionary<string, TreeNode> _trees = new Dictionary<string, TreeNode>();
+        private readonly Dictionary<string, string> _currentElements = new Dictionary<string, string>();
+
+        /// <param name="projectPath">The project file; its folder holds the project's KS_Data.</param>
+        /// <param name="deviceDirectory">The folder that stands for the target device's file system.</param>
+        public Automation(string projectPath, string deviceDirectory)
+        {
+            ProjectPath = projectPath;
+            DeviceDirectory = deviceDirectory;
+        }
+
+        public string ProjectPath { get; }
+        public string DeviceDirectory { get; }
+        public string Language { get; set; } = "en";
+        public bool DarkTheme { get; set; }
+        public bool IsModified { get; private set; }
+        public bool IsConnected { get; private set; }
+        public bool IsClosed { get; private set; }
+        public string CurrentWindow { get; private set; } = "";
+        public IReadOnlyList<Variable> GlobalVariables => _globals;
+        public IReadOnlyDictionary<string, string> Sources => _sources;
+        public IReadOnlyDictionary<string, DataBlock> DataBlocks => _dataBlocks;
+
+        public object CallFunction(string function, params object[] args)
+        {
+            switch (function)
+            {
+                case "logiclab.ProjectPath": return ProjectPath;
+                case "logiclab.ObjectSource":
+                    if (args.Length == 1)
+                        return _sources.TryGetValue((string)args[0], out var source) ? source : "";
+                    _sources[(string)args[0]] = (string)args[1];
+                    IsModified = true;
+                    return null;
+                case "logiclab.Save": IsModified = false; return 0;
+                case "logiclab.Close": IsClosed = true; return 0;
+                case "logiclab.Connect": IsConnected = Convert.ToBoolean(args[0]); return 0;
+                case "logiclab.UnlockComm": return null;
+                case "logiclab.GetDeviceLink": return IsConnected ? DeviceDirectory : null;
+                case "logiclab.AddApplicationDB": return AddDataBlock(Convert.ToInt32(args[0]), (string)args[1], (string)args[2], Convert.ToInt32(args[3]), Convert.ToInt32(args[4]));
+                case "logiclab.RemoveApplicationDB": IsModified = true; return _dataBlocks.Remove((string)args[1] + Convert.ToInt32(args[0]));
+                case "logiclab.AddAuxSource": _auxSources[(string)args[0]] = (string)args[1]; IsModified = true; return 0;
+                case "logiclab.GetAuxSrcVariables":
+                    return new VariableList(_auxSources.TryGetValue((string)args[0], out var aux) ? ParseDeclarations(aux) : new List<Variable>());
+                case "logiclab.GetPOUAddress":
+                    return _sources.ContainsKey((string)args[0]) ? (uint)(_sources.Keys.ToList().IndexOf((string)args[0]) + 1) * 0x100u : 0u;
+                case "logiclab.GetProjectVariables": return new VariableList(_globals);
+                case "logiclab.GetTargetVariables": return new VariableList(new List<Variable>());
+                case "logiclab.GetStructMembers": return new VariableList(new List<Variable>());
+                case "logiclab.GetGlobalVariable": return Find((string)args[0]);
+                case "logiclab.DeleteGlobalObject":
+                    var removed = _globals.RemoveAll(v => v.Name == (string)args[0]) > 0;
+                    IsModified |= removed;
+                    return removed;
+                case "logiclab.AddGlobalVariable":
+                    return Add((string)args[0], (string)args[1], (string)args[2], (string)args[3], new int[0], args[5], Convert.ToInt32(args[6]), (string)args[7]);
+                case "KScript.AddGlobalArrayVariable":
+                    var dims = new[] { Convert.ToInt32(args[4]), Convert.ToInt32(args[5]), Convert.ToInt32(args[6]) }.Where(d => d > 0).ToArray();
+                    return Add((string)args[0], (string)args[1], (string)args[2], (string)args[3], dims, args[7], Convert.ToInt32(args[8]), (string)args[9]);
+                case "logiclab.RefreshGlobalVariables": return true;
+                case "logiclab.Refactor": return Refactor(args[0] as Variable, (string)args[1]);
+                case "KScript.GetGlobalVariableNamesFromGroup":
+                    return string.Join(",", _globals.Where(v => v.Group == (string)args[0]).Select(v => v.Name));
+                case "KScript.GetIoVariableNames":
+                    return string.Join(",", _globals.Where(v => v.VarIO).Select(v => v.Name));
+                case "KScript.KAssignPLCVar_raw":
+                    // Without a dialog only the variable already assigned can be chosen.
+                    var previous = Find((string)args[2]);
+                    if (previous != null)
+                        return previous;
+                    return (Convert.ToInt32(args[3]) & HideDialogFlag) != 0 ? null : (object)false;
+                case "GDBFileTransfer.GDBCopyFileToDevice":
+                    return CopyFile((string)args[1], Path.Combine(DeviceDirectory, ((string)args[2]).TrimStart('/', '\\')), args[0]);
+                case "GDBFileTransfer.GDBCopyFileFromDevice":
+                    return CopyFile(Path.Combine(DeviceDirectory, ((string)args[1]).TrimStart('/', '\\')), (string)args[2], args[0]);
+                default:
+                    throw new MissingMethodException("LogicLab automation", function);
+            }
+        }
+
+        public string CurrentLanguage() => Language;
+        public bool IsDarkTheme() => DarkTheme;
+
+        /// <summary>
+        /// There is nobody to answer a message box: it reports the first button (OK or Yes).
+        /// </summary>
+        public long MessageBox(string text, string caption, long flags) => flags == 4 || flags == 3 ? 6 : 1;
+
+        public bool OpenWindow(string name, string title, string data)
+        {
+            CurrentWindow = name;
+            return true;
+        }
+
+        public string GetCurrentWindowName() => CurrentWindow;
+
+        public string DataGet(string path, int index) => _data.TryGetValue(path + "#" + index, out var value) ? value : null;
+
+        public bool DataSet(string path, int index, object value)
+        {
+            _data[path + "#" + index] = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+            IsModified = true;
+            return true;
+        }
+
+        public bool DataDelete(string path, int index)
+        {
+            IsModified = true;
+            return _data.Remove(path + "#" + index);
+        }
+
+        public string AddTemplateData(string templateName, string destPath, long opType, bool addTemplateAttr)
+        {
+            var prefix = destPath + "/" + templateName + "[";
+            var count = _data.Keys.Select(k => k.Split('#')[0]).Where(k => k.StartsWith(prefix)).Select(k => k.Substring(prefix.Length).Split(']')[0]).Distinct().Count();
+            var path = prefix + (count + 1) + "]";
+            DataSet(path, 0, templateName);
+            return path;
+        }
+
+        public bool HMIAddElement(string id, string element, string path, string caption, string xmlDataPath, long opType)
+        {
+            var parent = Node(id, path, true);
+            parent.Children.Add(new TreeNode(element, caption, xmlDataPath));
+            return true;
+        }
+
+        public bool HMIRemoveElement(string id, string path)
+        {
+            var node = Node(id, path, false);
+            var parent = node == null ? null : Node(id, path.Substring(0, path.LastIndexOf('/')), false);
+            return parent != null && parent.Children.Remove(node);
+        }
+
+        public string HMIGetCaption(string id, string path) => Node(id, path, false)?.Caption;
+
+        public void HMISetCaption(string id, string path, string caption)
+        {
+            var node = Node(id, path, false);
+            if (node != null)
+                node.Caption = caption;
+        }
+
+        public bool HMISetCurElement(string id, string path)
+        {
+            if (Node(id, path, false) == null)
+                return false;
+            _currentElements[id] = path;
+            return true;
+        }
+
+        public string HMIGetCurElementPath(string id) => _currentElements.TryGetValue(id, out var path) ? path : "";
+
+        public string HMIGetElementData(string id, string path)
+        {
+            return Node(id, string.IsNullOrEmpty(path) ? HMIGetCurElementPath(id) : path, false)?.Data;
+        }
+
+        /// <summary>
+        /// The path of the first element that carries the given data.
+        /// </summary>
+        public string HMIGetElementPath(string id, string data)
+        {
+            return _trees.TryGetValue(id, out var root) ? FindPath(root, "", data) : null;
+        }
+
+        public bool HMIEditElement(string windowId, string path) => Node(windowId, path, false) != null;
+
+        public string HMIGetLinkedWindow(string id, string path) => Node(id, path, false)?.Element;
+
+        /// <summary>
+        /// Captions of an element's children, in order.
+        /// </summary>
+        public IList<string> GetChildCaptions(string id, string path) => Node(id, path, false)?.Children.Select(c => c.Caption).ToList() ?? new List<string>();
+
+        private bool AddDataBlock(int index, string type, string elementType, int size, int mode)
+        {
+            var key = type + index;
+            if (_dataBlocks.ContainsKey(key))
+                return false;
+            _dataBlocks[key] = new DataBlock(index, type, elementType, size, mode);
+            IsModified = true;
+            return true;
+        }
+
+        private Variable Find(string name) => _globals.FirstOrDefault(v => v.Name == name);
+
+        private Variable Add(string name, string type, string dataBlock, string group, int[] dims, object initValue, int attribute, string description)
+        {
+            if (string.IsNullOrEmpty(name) || Find(name) != null || !Regex.IsMatch(name, "^[A-Za-z_][A-Za-z0-9_]*$"))
+                return null;
+            var address = _globals.Aggregate(0u, (sum, v) => sum + (uint)((v.NumBits * Math.Max(1, v.ElementCount) + 7) / 8));
+            var variable = new Variable(this, name, type, dataBlock, group, dims, initValue, attribute, description, address);
+            _globals.Add(variable);
+            IsModified = true;
+            return variable;
+        }
+
+        internal void MarkModified() => IsModified = true;
+
+        /// <summary>
+        /// Renames the variable and every whole-word use of its name in the POU sources; a project
+        /// with unsaved changes is refused first.
+        /// </summary>
+        private int Refactor(Variable variable, string newName)
+        {
+            if (variable == null || Find(newName) != null)
+                return InvalidObjectSpecified;
+            if (IsModified)
+                return 3;
+            var pattern = @"\b" + Regex.Escape(variable.Name) + @"\b";
+            var names = _sources.Keys.Where(k => Regex.IsMatch(_sources[k], pattern)).ToList();
+            if (names.Count == 0)
+                return NoOccurrencesFound;
+            foreach (var key in names)
+                _sources[key] = Regex.Replace(_sources[key], pattern, newName);
+            variable.Name = newName;
+            return OperationSucceeded;
+        }
+
+        private static List<Variable> ParseDeclarations(string source)
+        {
+            return Regex.Matches(source, @"^\s*([A-Za-z_][A-Za-z0-9_]*)\s*:\s*([A-Za-z_][A-Za-z0-9_]*)", RegexOptions.Multiline)
+                .Cast<Match>()
+                .Select(m => new Variable(null, m.Groups[1].Value, m.Groups[2].Value, "Auto", "", new int[0], null, 0, "", 0))
+                .ToList();
+        }
+
+        private static bool CopyFile(string source, string destination, object deviceLink)
+        {
+            if (deviceLink == null || !File.Exists(source))
+                return false;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(destination)));
+            File.Copy(source, destination, true);
+            return true;
+        }
+
+        /// <summary>
+        /// Paths name each step as element[n], n counting the parent's children of that element
+        /// from 1, e.g. /ROOT[1]/node_Axes[1]/node_Axis[2]. The steps of a path to add under are
+        /// created when missing.
+        /// </summary>
+        private TreeNode Node(string id, string path, bool create)
+        {
+            if (!_trees.TryGetValue(id, out var node))
+            {
+                if (!create)
+                    return null;
+                _trees[id] = node = new TreeNode("", "", "");
+            }
+            foreach (var step in (path ?? "").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var m = Regex.Match(step, @"^(.*)\[(\d+)\]$");
+                var element = m.Success ? m.Groups[1].Value : step;
+                var position = m.Success ? int.Parse(m.Groups[2].Value) : 1;
+                var matching = node.Children.Where(c => c.Element == element).ToList();
+                while (create && matching.Count < position)
+                {
+                    var added = new TreeNode(element, element, "");
+                    node.Children.Add(added);
+                    matching.Add(added);
+                }
+                if (matching.Count < position)
+                    return null;
+                node = matching[position - 1];
+            }
+            return node;
+        }
+
+        private static string FindPath(TreeNode node, string path, string data)
+        {
+            foreach (var group in node.Children.GroupBy(c => c.Element))
+            {
+                var position = 0;
+                foreach (var child in group)
+                {
+                    position++;
+                    var childPath = path + "/" + child.Element + "[" + position + "]";
+                    if (child.Data == data)
+                        return childPath;
+                    var found = FindPath(child, childPath, data);
+                    if (found != null)
+                        return found;
+                }
+            }
+            return null;
+        }
+
+        private class TreeNode
+        {
+            public TreeNode(string element, string caption, string data)
+            {
+                Element = element;
+                Caption = caption;
+                Data = data;
+            }
+
+            public string Element { get; }
+            public string Caption { get; set; }
+            public string Data { get; }
+            public List<TreeNode> Children { get; } = new List<TreeNode>();
+        }
+    }
+
+    /// <summary>
+    /// An application data block (%I, %Q or %M area) with its element type and size.
+    /// </summary>
+    public class DataBlock
+    {
+        public DataBlock(int index, string type, string elementType, int size, int mode)
+        {
+            Index = index;
+            Type = type;
+            ElementType = elementType;
+            Size = size;
+            Mode = mode;
+        }
+
+        public int Index { get; }
+        public string Type { get; }
+        public string ElementType { get; }
+        public int Size { get; }
+        public int Mode { get; }
+    }
+
+    /// <summary>
+    /// The automation's variable collections: Length and Item(index).
+    /// </summary>
+    public class VariableList
+    {
+        private readonly IList<Variable> _items;
+
+        public VariableList(IList<Variable> items)
+        {
+            _items = items;
+        }
+
+        public int Length => _items.Count;
+
+        public Variable Item(int index) => _items[index];
+    }
+
+    /// <summary>
+    /// A global variable of the project. Its value while connected starts at the initial value.
+    /// </summary>
+    public class Variable
+    {
+        private static readonly Dictionary<string, int> Bits = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "BOOL", 1 }, { "SINT", 8 }, { "USINT", 8 }, { "BYTE", 8 }, { "INT", 16 }, { "UINT", 16 }, { "WORD", 16 },
+            { "DINT", 32 }, { "UDINT", 32 }, { "DWORD", 32 }, { "REAL", 32 }, { "LINT", 64 }, { "ULINT", 64 }, { "LWORD", 64 },
+            { "LREAL", 64 }, { "STRING", 8 * 256 }
+        };
+
+        private readonly Automation _owner;
+        private string _name;
+        private string _type;
+        private string _dataBlock;
+        private string _description;
+        private object _initValue;
+        private object _value;
+
+        internal Variable(Automation owner, string name, string type, string dataBlock, string group, int[] dims, object initValue, int attribute, string description, uint address)
+        {
+            _owner = owner;
+            _name = name;
+            _type = type;
+            _dataBlock = string.IsNullOrEmpty(dataBlock) ? "Auto" : dataBlock;
+            Group = group;
+            Dims = dims.Cast<object>().ToArray();
+            _initValue = initValue;
+            _value = initValue;
+            Attribute = attribute;
+            _description = description;
+            Address = address;
+        }
+
+        public string Name { get => _name; set { _name = value; _owner?.MarkModified(); } }
+        public string Type { get => _type; set { _type = value; _owner?.MarkModified(); } }
+        public string DataBlock { get => _dataBlock; set { _dataBlock = value; _owner?.MarkModified(); } }
+        public string Description { get => _description; set { _description = value; _owner?.MarkModified(); } }
+        public object InitValue { get => _initValue; set { _initValue = value; _owner?.MarkModified(); } }
+        public string Group { get; }
+        public object Dims { get; }
+        public int Attribute { get; }
+        public uint Address { get; }
+        public int NumBits => Bits.TryGetValue(Type ?? "", out var bits) ? bits : 0;
+        public bool IsDataBlock => DataBlock != "Auto";
+
+        /// <summary>
+        /// Allocated on an input or output area (%I..., %Q...).
+        /// </summary>
+        public bool VarIO => DataBlock.StartsWith("%I", StringComparison.OrdinalIgnoreCase) || DataBlock.StartsWith("%Q", StringComparison.OrdinalIgnoreCase);
+
+        internal int ElementCount => ((object[])Dims).Aggregate(1, (n, d) => n * (int)d);
+
+        public bool AllocateOnDataBlock(string dataBlock)
+        {
+            DataBlock = dataBlock;
+            return true;
+        }
+
+        public object ReadValue() => _value;
+
+        public bool WriteValue(object value)
+        {
+            _value = value;
+            return true;
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.Local.Class;
+using RennoLix.RTX64.RTAPI.Diagnostics;
+using Xunit;
+
+namespace RennoLix.KINGSTAR.LogicLabx64LibsWrapper.Tests
+{
+    /// <summary>
+    /// AutoTunerAnyCpu tuning an axis of the local API's object model, which the EtherCAT
+    /// runtime's stand-in moves.
+    /// </summary>
+    public class AutoTunerAnyCpuTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "autotuner-tests-" + Guid.NewGuid().ToString("N"));
+        private Subsystem _subsystem;
+
+        public AutoTunerAnyCpuTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
+            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
+            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
+            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
+            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
+            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
+            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[] { "axis Drive1 vendor=0x539 product=0x2200001" });
+        }
+
+        public void Dispose()
+        {
+            _subsystem?.Dispose();
+            foreach (RTProcess process in RTProcess.EnumerateProcesses())
+                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
+            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
+            Environment.SetEnvironmentVariable("KINGSTARDir", null);
+            Directory.Delete(_dir, true);
+        }
+
+        private static AutoTuningParameters Parameters(double targetTime) =>
+            new AutoTuningParameters(singleDirection: false, tCurveDistance: 20, tCurveReversed: false, tCurveVelocity: 200,
+                tCurveAcceleration: 4000, tCurveDeceleration: 4000, targetTime: targetTime, targetOvershoot: 0.05);
+
+        [Fact]
+        public async Task ATestMoveOnAPoweredAxisIsJudgedFromItsPositions()
+        {
+            _subsystem = new Subsystem(0, 0, 10);
+            await _subsystem.Start().WaitAsync(5000, false);
+            IAxis axis = _subsystem.Axes[0];
+            await axis.Power(true, true, true).WaitAsync(5000, false);
+            var tuner = new AutoTunerAnyCpu(axis, AutoTunerLoopType.Vel, 0.001, 0, 1);
+
+            tuner.SetParameters(Parameters(targetTime: 5));
+            var first = tuner.RunTest(new AutoTunerResult());
+            tuner.SetParameters(Parameters(targetTime: 0.001));
+            var second = tuner.RunTest(first);
+
+            Assert.Equal(KsError.errNoError, first.Error);
+            Assert.Equal(AutoTunerError.NoError, first.TError);
+            Assert.True(first.StepOK && first.TCurveOK);
+            Assert.True(first.loggedCycles > 2);
+            Assert.False(second.TCurveOK);
+            Assert.True(second.loggedCycles > first.loggedCycles);
+            Assert.Equal(0, axis.ControlStatus.ActualPosition, 6);
+        }
+
+        [Fact]
+        public async Task AMoveTheUnpoweredAxisRefusesIsReportedAsItsError()
+        {
+            _subsystem = new Subsystem(0, 0, 10);
+            await _subsystem.Start().WaitAsync(5000, false);
+            var tuner = new AutoTunerAnyCpu(_subsystem.Axes[0], AutoTunerLoopType.Tor, 0.001, 0, 1);
+            tuner.SetParameters(Parameters(targetTime: 5));
+
+            var result = tuner.RunTest(new AutoTunerResult());
+
+            Assert.Equal(KsError.errWrongAxisState, result.Error);
+        }
+    }
+}
