@@ -227,7 +227,7 @@ namespace KsTuning
                             this.SelectedOutputTypeVal,
                             this.InputLengthInputVal.Value,
                             this.OutputLengthInputVal.Value,
-                            this.VariableNameInput, ioCamp.ModuleConfig.IndexConfigVal, ioCamp.IoVarManager, IoType.INPUTS,
+                            this.VariableNameInput, ioCamp.ModuleConfig.IndexConfigVal, ioCamp.IoVarManager, IoType.Input,
                             RennoToLocator.IoVarFactory
                             );
                     }
@@ -238,7 +238,7 @@ namespace KsTuning
                             this.SelectedOutputTypeVal,
                             this.InputLengthInputVal.Value,
                             this.OutputLengthInputVal.Value,
-                            this.VariableNameInput, ioCamp.ModuleConfig.IndexConfigVal, ioCamp.IoVarManager, IoType.OUTPUTS,
+                            this.VariableNameInput, ioCamp.ModuleConfig.IndexConfigVal, ioCamp.IoVarManager, IoType.Output,
                             RennoToLocator.IoVarFactory
                             );
                     }

@@ -4,7 +4,7 @@ namespace KsTuning
 {
     public class AskForDownloadForActionService : IAskForDownloadForActionService
     {
-        public (bool isOkClicked, bool isAutoDownloadChecked) ShowDialogue(bool isAutoDownloadChecked)
+        public (bool isDownloadRequired, bool setAutoForEther) ShowDialogue(bool isAutoDownloadChecked)
         {
             AskForDownloadForAction dialogue = new AskForDownloadForAction();
             // Pre-checks the box so the dialog shows the caller's current auto-download setting.
@@ -14,7 +14,7 @@ namespace KsTuning
 
             // Checkbox state is returned even when cancelled, so callers decide whether to keep
             // it.
-            return (dialogue.ShowDialog().ToBool(), dialogue.IsAutoDownloadEnabled);
+            return (dialogue.ShowDialog() == true, dialogue.IsAutoDownloadEnabled);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace KsTuning
             // isAxis is passed to the dialog, which chooses axis or I/O wording from it.
             AskToDownloadMultipleDevicesDialogue dlg = new AskToDownloadMultipleDevicesDialogue(isAxis);
             Locator.MainWindow.OwnWindow(dlg);
-            return dlg.ShowDialog().ToBool();
+            return dlg.ShowDialog() == true;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.LogicLabx64LibsWrapper;
 using RennoLix.KINGSTAR.TuningCore;
 using ITunable = RennoLix.KINGSTAR.Base.Class.ITunable;
 
@@ -119,35 +120,5 @@ namespace KsTuning
         {
             _tuningCmd = null;
         }
-    }
-
-    /// <summary>
-    /// Immutable settings for one tuning run, handed to the controller as they stand when the run
-    /// starts.
-    /// </summary>
-    public class AutoTuningParameters
-    {
-        public AutoTuningParameters(bool singleDirection, double tCurveDistance, bool tCurveReversed, 
-            double tCurveVelocity, double tCurveAcceleration, double tCurveDeceleration, 
-            double targetTime, double targetOvershoot)
-        {
-            TargetTime = targetTime;
-            TargetOvershoot = targetOvershoot;
-            TCurveDeceleration = tCurveDeceleration;
-            TCurveAcceleration = tCurveAcceleration;
-            TCurveVelocity = tCurveVelocity;
-            TCurveDistance = tCurveDistance;
-            TCurveReversed = tCurveReversed;
-            SingleDirection = singleDirection;
-        }
-
-        public double TargetTime { get; }
-        public double TargetOvershoot { get; }
-        public double TCurveDeceleration { get; }
-        public double TCurveAcceleration { get; }
-        public double TCurveVelocity { get; }
-        public double TCurveDistance { get; }
-        public bool TCurveReversed { get; }
-        public bool SingleDirection { get; }
     }
 }

@@ -1,6 +1,6 @@
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.TuningCore;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.TuningCore;
 using log4net;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;

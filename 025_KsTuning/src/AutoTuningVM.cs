@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight.Command;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.LogicLabx64LibsWrapper;
 using RennoLix.KINGSTAR.TuningCore;
 using KScope;
 using KsLanguage;
@@ -33,12 +34,12 @@ namespace KsTuning {
 
 		private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 		private static readonly IEnumerable<KsLogVariable> LOG_VARS_USED_BY_AUTO_TUNER = new List<KsLogVariable>() {
-			KsLogVariable.PosCommand,
-			KsLogVariable.TorqueCommand,
-			KsLogVariable.TargetPosition,
-			KsLogVariable.PosErr,
-			KsLogVariable.SpeedFeedback,
-			KsLogVariable.TorqueFeedback
+			KsLogVariable.logInterpolationVelocity,
+			KsLogVariable.logInterpolationTorque,
+			KsLogVariable.logInterpolationPosition,
+			KsLogVariable.logFollowingError,
+			KsLogVariable.logActualVelocity,
+			KsLogVariable.logActualTorque
 		};
 
 		#region Settings
@@ -55,14 +56,14 @@ namespace KsTuning {
 
 		#region initial value
 		private readonly List<KsLogVariable> _stepDefaultVisibleLogVars = new List<KsLogVariable>() {
-			KsLogVariable.PosCommand,
-			KsLogVariable.SpeedFeedback,
-			KsLogVariable.PosErr
+			KsLogVariable.logInterpolationVelocity,
+			KsLogVariable.logActualVelocity,
+			KsLogVariable.logFollowingError
 		};
 		public List<KsLogVariable> _curveDefaultVisibleLogVars = new List<KsLogVariable>() {
-			KsLogVariable.TorqueCommand,
-			KsLogVariable.TorqueFeedback,
-			KsLogVariable.PosErr
+			KsLogVariable.logInterpolationTorque,
+			KsLogVariable.logActualTorque,
+			KsLogVariable.logFollowingError
 		};
 		#endregion
 
@@ -114,8 +115,8 @@ namespace KsTuning {
 			Validator.AddRule("AutoTuneAccelerationInput", () => RuleResultHelper.AssertEqualOrLarger0(AutoTuneAccelerationInputVal));
 			Validator.AddRule("AutoTuneDecelerationInput", () => RuleResultHelper.AssertEqualOrLarger0(AutoTuneDecelerationInputVal));
 			Validator.AddRule("AutoTuneVelocityInput", () => RuleResultHelper.AssertEqualOrLarger0(AutoTuneVelocityInputVal));
-			Validator.AddRule("TargetOvershootInput", () => RuleResultHelper.AssertBetween_andNotNull(TargetOvershootInputVal, 0, 50, IncludeLimit.Both));
-			Validator.AddRule("TargetTimeMillisecondInput", () => RuleResultHelper.AssertBetween_andNotNull(TargetTimeMillisecondInputVal, 10, 500, IncludeLimit.Both));
+			Validator.AddRule("TargetOvershootInput", () => RuleResultHelper.AssertBetween_andNotNull(TargetOvershootInputVal, 0, 50, IncludeLimit.MinAndMax));
+			Validator.AddRule("TargetTimeMillisecondInput", () => RuleResultHelper.AssertBetween_andNotNull(TargetTimeMillisecondInputVal, 10, 500, IncludeLimit.MinAndMax));
 		}
 
 		public override void RaiseValidationDepedentPropertiesChanged() {
@@ -292,7 +293,7 @@ namespace KsTuning {
 					// If there is change in axis settings
 					if (_axisDownloader.IsDiff
 						&& AxisDownloader.AskForDownload(ref _isAutoDownloadEnabled, _askForDownloadForActionService)) {
-						await _axisDownloader.DownloadSettings(DialogueOption.NoDialogue);
+						await _axisDownloader.DownloadSettings(DialogueOption.DoNotPopupErrors);
 					}
 
 					//Check input and show dialog if wrong input
@@ -320,14 +321,14 @@ namespace KsTuning {
 			};
 
 			// Acceleration
-			string acceleration = AxisConfig.MotionProfileType.ActualValue.Value == McProfileType.Trapezoidal ? RuleResultHelper.AssertBetween_andNotNull(accelerationInputVal, 0, AxisConfig.MotionProfileAcceleration.ActualValue).Errors.FirstOrDefault()
+			string acceleration = AxisConfig.MotionProfileType.ActualValue.Value == McProfileType.profileUnitPerSecond ? RuleResultHelper.AssertBetween_andNotNull(accelerationInputVal, 0, AxisConfig.MotionProfileAcceleration.ActualValue).Errors.FirstOrDefault()
 										: RuleResultHelper.AssertBetween_andNotNull(accelerationInputVal, AxisConfig.MotionProfileAcceleration.ActualValue, null).Errors.FirstOrDefault();
 			if (!string.IsNullOrEmpty(acceleration)) {
 				sb.AppendLine(LAN.ACCELERATION + " " + acceleration);
 			}
 
 			// Deceleration
-			string deceleration = AxisConfig.MotionProfileType.ActualValue.Value == McProfileType.Trapezoidal ? RuleResultHelper.AssertBetween_andNotNull(decelerationInputVal, 0, AxisConfig.MotionProfileDeceleration.ActualValue).Errors.FirstOrDefault()
+			string deceleration = AxisConfig.MotionProfileType.ActualValue.Value == McProfileType.profileUnitPerSecond ? RuleResultHelper.AssertBetween_andNotNull(decelerationInputVal, 0, AxisConfig.MotionProfileDeceleration.ActualValue).Errors.FirstOrDefault()
 										: RuleResultHelper.AssertBetween_andNotNull(decelerationInputVal, AxisConfig.MotionProfileDeceleration.ActualValue, null).Errors.FirstOrDefault();
 			if (!string.IsNullOrEmpty(deceleration)) {
 				sb.AppendLine(LAN.DECELERATION + " " + deceleration);
@@ -385,15 +386,15 @@ namespace KsTuning {
 				if (Axis.ControlMode != controlModeBackup) {
 					await Axis.PowerOffandInvoke(
 						async () => await Axis.SetControlMode(controlModeBackup).WaitAsync(AppConfig.SwitchControlModeTimeoutInMillisecond, true)
-						, restoreControlMode: true
-						, updateging: true
+						, restorePowerStatus: true
+						, bockUIWhenInvoking: true
 						, _mainWindow);
 				}
 
 				// An axis still moving or reported unstable is powered off to stop it.
 				if (Axis.IsRunning || error == AutoTunerError.Unstable) {
 					_logger.Info("PowerOff to stop unstable axis");
-					await Axis.PowerOffandInvoke(() => { }, restoreControlMode: true, updateging: true, _mainWindow);
+					await Axis.PowerOffandInvoke(() => { }, restorePowerStatus: true, bockUIWhenInvoking: true, _mainWindow);
 				}
 				// Errors in the list, such as an aborted operation, are not shown as failures.
 				return true;
@@ -486,7 +487,8 @@ namespace KsTuning {
 			Axis.UpdateConfiguration();
 			AxisConfig.UpdatePidSettings(
 				_controlMode == AutoTuneControlMode.Velocity,
-				(_controlMode == AutoTuneControlMode.Velocity) ? Axis.VelocityPid : Axis.TorquePid);
+				(_controlMode == AutoTuneControlMode.Velocity) ? Axis.VelocityPid : Axis.TorquePid,
+				UpdateTarget.ConfigInputAndActual);
 
 			// On cancel the scope capture is skipped, since the axis may be stopping.
 			if (_isCancelingAutoTune) {
@@ -496,11 +498,11 @@ namespace KsTuning {
 			_scopeVM.LogAxis(
 				Axis.Index, LOG_VARS_USED_BY_AUTO_TUNER,
 				wasStepOK ? _stepDefaultVisibleLogVars : _curveDefaultVisibleLogVars,
-				durationMilliseconds: 0,
+				logMilliseconds: 0,
 				KsLogTriggerType.logImmediately, StatisticsValues.None,
 				null, null, null, true,
 				result.loggedCycles,
-				_controlMode == AutoTuneControlMode.Velocity ? new[] { KsLogVariable.TargetPosition } : null
+				_controlMode == AutoTuneControlMode.Velocity ? new[] { KsLogVariable.logInterpolationPosition } : null
 				);
 		}
 
@@ -515,7 +517,7 @@ namespace KsTuning {
 				// Created on a worker thread so the factory call does not block the UI thread.
 				_tuner = _autoTunerFactory.Create(
 						   Axis,
-						   _controlMode == AutoTuneControlMode.Velocity ? AutoTunerLoopType.Velocity : AutoTunerLoopType.Torque);
+						   _controlMode == AutoTuneControlMode.Velocity ? AutoTunerLoopType.Vel : AutoTunerLoopType.Tor);
 			});
 		}
 		#endregion

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.TuningCore;
 using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.Class;
 using KScope;

@@ -1,6 +1,5 @@
-using RennoLix.FENBEVEL.Base.Api;
-using RennoLix.FENBEVEL.OpcUa.Client;
-using RennoLix.FENBEVEL.TuningCore;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.TuningCore;
 using SimpleInjector;
 using SimpleInjector.Lifestyles;
 

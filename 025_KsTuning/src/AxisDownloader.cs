@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.Class;
 using log4net;
-using RennoLix.KINGSTAR.Class.Low;
 using System.Windows;
 namespace KsTuning
 {

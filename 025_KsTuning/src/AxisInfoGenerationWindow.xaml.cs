@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.TuningCore;
 using System;
 using System.Windows;
 using System.Windows.Threading;
@@ -5,7 +6,6 @@ using KsLanguage;
 using MvvmValidation;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
-using GalaSoft.MvvmLight.DataValidation;
 using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.Class;
 using RennoLix.KINGSTAR.AppCore;

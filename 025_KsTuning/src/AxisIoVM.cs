@@ -3,7 +3,6 @@ using System.Collections;
 using System.Threading;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base.Class;
-using RennoLix.KINGSTAR.OpcUa.Client;
 using RennoLix.KINGSTAR.TuningCore;
 using System.Linq;
 using KsLanguage;

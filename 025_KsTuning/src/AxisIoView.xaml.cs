@@ -1,3 +1,4 @@
+using KsTuning.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using RennoLix.KINGSTAR.AppCore;

@@ -69,7 +69,7 @@ namespace KsTuning
         {
             // A missing axis config counts as not motion.
             IsActualMotionMode = (_axisConfig != null)
-                                    && (_axisConfig.AxisMode_ActualValue == AxisMode.MOTION);
+                                    && (_axisConfig.AxisMode_ActualValue == AxisMode.Motion);
         }
 
         public string ModeMismatchWarning
@@ -102,7 +102,7 @@ namespace KsTuning
                     // Asks for the mode opposite to the actual one: MOTION when the actual mode is
                     // not motion, otherwise MANUAL. _axis is still null if no selection message
                     // has arrived.
-                    await _controlModeSwitcher.AskToSwitchControlModeIfNecessary(_axis, AxisModeHelper.GetDefaultControlMode(IsActualMotionMode == false ? AxisMode.MOTION : AxisMode.MANUAL));
+                    await _controlModeSwitcher.AskToSwitchControlModeIfNecessary(_axis, AxisModeHelper.GetDefaultControlMode(IsActualMotionMode == false ? AxisMode.Motion : AxisMode.Manual));
                 }));
             }
         }

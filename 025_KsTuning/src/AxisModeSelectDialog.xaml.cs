@@ -41,7 +41,7 @@ namespace KsTuning
             // In motion mode the resolution must parse and lie in 0..int.MaxValue inclusive; null
             // from a failed parse fails the rule. In offline mode any text passes.
             Validator.AddRule(nameof(ResolutionInput), () => IsMotionModeSelected
-                ? ((double?) ResolutionInputVal).AssertBetween_andNotNull(0, (double) int.MaxValue, IncludeLimit.Both)
+                ? ((double?) ResolutionInputVal).AssertBetween_andNotNull(0, (double) int.MaxValue, IncludeLimit.MinAndMax)
                 : new RuleResult());
             // IsOkButtonEnabled is derived from HasErrors, so the view needs its own change
             // notification.
@@ -74,9 +74,9 @@ namespace KsTuning
             get
             {
                 if (!IsMotionModeSelected)
-                    return AxisMode.OfflineMode;
+                    return AxisMode.Manual;
 
-                return AxisMode.MotionMode;
+                return AxisMode.Motion;
             }
         }
 

@@ -1,3 +1,4 @@
+using KsTuning.Controls;
 using System.Windows;
 
 namespace KsTuning

@@ -51,15 +51,14 @@ namespace KsTuning
             // even when no error is present.
             _errorState = new DevicePropState(KsLanguage.LAN.ERR, () => Axis.HasError(), PropStateType.Error, _ => Axis.GetErrorSummary());
             _warningState = new DevicePropState(KsLanguage.LAN.WRN, () => Axis.Warning, PropStateType.Warning, GetToolTip(KsLanguage.LAN.WARNING_NO_SYMBOL));
-            // Acceleration and deceleration are read from the motion state alone; Start counts as
-            // accelerating and Close as decelerating.
-            _accState = new DevicePropState(KsLanguage.LAN.ACC, () => Axis.MotionState == McMotionState.Start, PropStateType.OnOff, GetToolTip(KsLanguage.LAN.ACCELERATING));
-            _decState = new DevicePropState(KsLanguage.LAN.DEC, () => Axis.MotionState == McMotionState.Close, PropStateType.OnOff,
+            // Acceleration and deceleration are read from the motion state alone.
+            _accState = new DevicePropState(KsLanguage.LAN.ACC, () => Axis.MotionState == McMotionState.mcAccelerating, PropStateType.OnOff, GetToolTip(KsLanguage.LAN.ACCELERATING));
+            _decState = new DevicePropState(KsLanguage.LAN.DEC, () => Axis.MotionState == McMotionState.mcDecelerating, PropStateType.OnOff,
                 GetToolTip(KsLanguage.LAN.DECELERATING));
             _directionState = new DirectionState(Axis);
-            // In-position is lit only while the axis state is Stop, whatever the distance to the
+            // In-position is lit only while the axis stands still, whatever the distance to the
             // target.
-            _inPositionState = new DevicePropState(KsLanguage.LAN.IPOS, () => Axis.State == AxisState.Stop, PropStateType.OnOff,
+            _inPositionState = new DevicePropState(KsLanguage.LAN.IPOS, () => Axis.State == AxisState.axisStandStill, PropStateType.OnOff,
                 GetToolTip(KsLanguage.LAN.IN_POSITION));
             _homeSwitchState = new DevicePropState(KsLanguage.LAN.HOM, () => Axis.HomeAbsSwitch, PropStateType.OnOff, _ => GetHomeSwitchDescription());
             _positiveSwitchState = new DevicePropState(KsLanguage.LAN.LMT_P, () => Axis.LimitSwitchPositive, PropStateType.OnOff,

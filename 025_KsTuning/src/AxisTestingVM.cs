@@ -4,15 +4,12 @@ using RennoLix.KINGSTAR.TuningCore;
 using GalaSoft.MvvmLight.Command;
 using RennoLix.KINGSTAR.Base;
 using GalaSoft.MvvmLight.Messaging;
-using KsTuning.Messages;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base.Class;
 using MvvmValidation;
 using KsLanguage;
 using Ookii.Dialogs.Wpf;
 using log4net;
-using RennoLix.KINGSTAR.TuningCore.Generated;
-using RennoLix.KINGSTAR.TuningCore.MsgBox;
 
 namespace KsTuning
 {
@@ -371,7 +368,7 @@ namespace KsTuning
 
         bool IsStandStill
         {
-            get { return AxisState == AxisState.STANDSTILL; }
+            get { return AxisState == AxisState.axisStandStill; }
         }
 
         /// <summary>
@@ -382,8 +379,8 @@ namespace KsTuning
         {
             get
             {
-                return AxisState == AxisState.DISABLED || AxisState == AxisState.DISCRETE_MOTION || AxisState == AxisState.ERRORSTOP
-                    || AxisState == AxisState.STANDSTILL || AxisState == AxisState.STOPPING;
+                return AxisState == AxisState.axisDisabled || AxisState == AxisState.axisDiscreteMotion || AxisState == AxisState.axisMotionError
+                    || AxisState == AxisState.axisStandStill || AxisState == AxisState.axisLocked;
             }
         }
 
@@ -404,9 +401,9 @@ namespace KsTuning
         /// The constants are passed to the switcher, which picks the one that matches the selected
         /// simple control mode.
         /// </summary>
-        const McControlMode MODE_FOR_POS_TESTING = McControlMode.CIA402_POS;
-        const McControlMode MODE_FOR_VEL_TESTING = McControlMode.CIA402_VEL;
-        const McControlMode MODE_FOR_TOR_TESTING = McControlMode.CIA402_TQ;
+        const McControlMode MODE_FOR_POS_TESTING = McControlMode.modeDirectPos;
+        const McControlMode MODE_FOR_VEL_TESTING = McControlMode.modeDirectVel;
+        const McControlMode MODE_FOR_TOR_TESTING = McControlMode.modeDirectTor;
 
         readonly IWindow _mainWindow;
         readonly IControlModeSwitcher _controlModeSwitcher;
@@ -615,7 +612,7 @@ namespace KsTuning
 
             // The mode is checked only after CurrentAction is set to Home, so it is reset to None
             // here before returning to release the Home button.
-            if (this.HomingVM.SelectedHomingModeVal == McHomingMode.ACTUAL_POSITION)
+            if (this.HomingVM.SelectedHomingModeVal == McHomingMode.homingLatch)
             {
                 KMessageBox.Show(Locator.MainWindow, LAN.HOMING_LATCH_IS_NOT_SUPPORTED);
                 CurrentAction = Action.None;
@@ -1021,7 +1018,7 @@ namespace KsTuning
                         AxisState = Axis.State;
 
                         // 이전 동작이 완료된 후에는 IsHomeBtnChecked, IsAbsMoveBtnChecked, IsBackwardRelativeBtnChecked, IsForwardRelativeBtnChecked 등이 false로 돌아와야 한다.
-                        // 축이 AxisState.STANDSTILL 상태인 후에는 축 상태가 원래대로 돌아오지 않는다.
+                        // 축이 AxisState.axisStandStill 상태인 후에는 축 상태가 원래대로 돌아오지 않는다.
                         // 그래서, IsInNonActionState 가 true됐을 때 IsHomeBtnChecked, IsAbsMoveBtnChecked, IsBackwardRelativeBtnChecked, IsForwardRelativeBtnChecked를 false로 돌려준다.
                         if (IsInNonActionState && !BackAndForthLooping)
                         {

@@ -1,5 +1,5 @@
+using KsTuning.Controls;
 using RennoLix.KINGSTAR.AppCore;
-using KScope.ViewModel;
 using KsLanguage;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,5 @@
-using RennoLix.FENBEVEL.AppCore;
-using RennoLix.FENBEVEL.TuningCore;
+using RennoLix.KINGSTAR.AppCore;
+using RennoLix.KINGSTAR.TuningCore;
 using System;
 
 namespace KsTuning

@@ -6,8 +6,6 @@ using GalaSoft.MvvmLight;
 using log4net;
 using SimpleInjector;
 using System.Reflection;
-using ChartControls;
-using RennoLix.KINGSTAR.OpcUa.Client;
 
 namespace KsTuning
 {

@@ -58,8 +58,8 @@ namespace KsTuning
 
         public ConnectionNotFoundVM(SubsystemUI subsystemUI)
         {
-            this.BindSetting(subsystemUI.DeviceSettingsUI.RequestedAxisCount, nameof(NumberOfSimulatedAxis), null);
-            this.BindSetting(subsystemUI.DeviceSettingsUI.RequestedIoCount, nameof(NumberOfSimulatedIO), null);
+            this.BindSetting(subsystemUI.DeviceSettingsUI.RequestedAxisCount, nameof(NumberOfSimulatedAxis));
+            this.BindSetting(subsystemUI.DeviceSettingsUI.RequestedIoCount, nameof(NumberOfSimulatedIO));
 
             // The backups are read after both BindSetting calls, so they hold whatever values the
             // bindings set.

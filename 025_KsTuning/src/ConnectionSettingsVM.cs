@@ -118,7 +118,7 @@ namespace KsTuning
             // ceiling is 2000 µs and both limits are inclusive. The floor is chosen once here, so
             // a later change to IsAxelOffline does not move it.
             var minCycleTime = _configuration.IsAxelOffline ? 250 : 100;
-            Validator.AddRule(nameof(CycleTimeInput), () => ((double?)CycleTimeInputVal).AssertBetween_andNotNull(minCycleTime, 2000, IncludeLimit.All));
+            Validator.AddRule(nameof(CycleTimeInput), () => ((double?)CycleTimeInputVal).AssertBetween_andNotNull(minCycleTime, 2000, IncludeLimit.MinAndMax));
 
             SubsystemUI.PropertyChanged += (s, e) =>
             {

@@ -55,8 +55,8 @@ namespace KsTuning
                               CurveAndJogVisibleVariables,
                               _params.SpeedRunTimeInputValue,
                               logTriggerType,
-                              StatisticsValues.TorInner,
-                              KsLogVariable.Vel_ActualVelocity,
+                              StatisticsValues.RMS_Torque,
+                              KsLogVariable.logInterpolationPosition,
                               _axis.ControlStatus.SetPosition + offset);
 
             await ConstantSpeedMoveCore(token);

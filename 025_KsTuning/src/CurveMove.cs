@@ -66,8 +66,8 @@ namespace KsTuning
                               CurveAndJogVisibleVariables,
                                GetEstimatedCurveTime(_params.DistanceInputValue, _params.VelocityInputValue) + _params.CurveDwellInputValue,
                               startingCurvedirection,
-                              StatisticsValues.TorInner,
-                              KsLogVariable.Vel_ActualVelocity,
+                              StatisticsValues.RMS_Torque,
+                              KsLogVariable.logInterpolationPosition,
                               _axis.ControlStatus.SetPosition + offset);
 
                 var curveCompletion = await CurveMoveCore(token);

@@ -1,5 +1,4 @@
 using RennoLix.KINGSTAR.Class;
-using KsTuning.Entities;
 using System.Collections.ObjectModel;
 using System.Linq;
 using UnitConversion = RennoLix.KINGSTAR.Base.Class.UnitConversion;

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using System;
 using System.Linq;
 using RennoLix.KINGSTAR.Base.Class;

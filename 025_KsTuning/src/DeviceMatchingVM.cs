@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,9 +36,9 @@ namespace KsTuning
             _modulesData = modulesData;
             AxisPairs = axisPairs;
             IoPairs = ioPairs;
-            UserMatchingAxesVM = new UserMatchingVM(isAxesTabSelected: true, parent: this);
-            UserMatchingGalvoDorVM = new UserMatchingVM(isAxesTabSelected: false, parent: this);
-            StartMatchingVM = new StartMatchingVM(parent: this);
+            UserMatchingAxesVM = new UserMatchingVM(forAxes: true, deviceMatchingVM: this);
+            UserMatchingGalvoDorVM = new UserMatchingVM(forAxes: false, deviceMatchingVM: this);
+            StartMatchingVM = new StartMatchingVM(deviceMatchingVM: this);
             CurrentPage = DeviceMatchingWizardPage.Start;
         }
 

@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
-using KsTuning.Core.KMessages;
 using System.ComponentModel;
 using System.Windows;
 

@@ -1,4 +1,4 @@
-using RennoLix.FENBEVEL.TuningCore;
+using RennoLix.KINGSTAR.TuningCore;
 
 namespace KsTuning
 {

@@ -47,7 +47,7 @@ namespace KsTuning
             IsAliasEnabled = _subsystemConfig.Alias.ActualValue;
             _subsystemConfig.Alias.PropertyChanged += (s, e) =>
             {
-                if (e.PropertyName == nameof(IGlobalEnableConfig.ActualValue))
+                if (e.PropertyName == nameof(_subsystemConfig.Alias.ActualValue))
                     IsAliasEnabled = _subsystemConfig.Alias.ActualValue;
             };
         }

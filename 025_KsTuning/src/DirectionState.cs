@@ -38,11 +38,11 @@ namespace KsTuning
         {
             // These states mean the axis is not moving, so no direction is shown even if the last
             // direction is still set.
-            IsNone = _axis.State == AxisState.BootUp
-                || _axis.State == AxisState.Error
-                || _axis.State == AxisState.ErrorStop
-                || _axis.State == AxisState.Disabled
-                || _axis.State == AxisState.Stop;
+            IsNone = _axis.State == AxisState.axisOffline
+                || _axis.State == AxisState.axisCommunicationError
+                || _axis.State == AxisState.axisMotionError
+                || _axis.State == AxisState.axisDisabled
+                || _axis.State == AxisState.axisStandStill;
             // Backward and forward can both be true together with IsNone; the view must give
             // IsNone priority.
             IsBackwarding = _axis.Direction == McDirection.mcNegativeDirection;

@@ -12,7 +12,7 @@ namespace KsTuning
             // Text is set before showing so the dialog opens with the caller's explanation.
             dialogue.tbChangeControlMode.Text = changeControlModeText;
             Locator.MainWindow.OwnWindow(dialogue);
-            return dialogue.ShowDialog().ToBool();
+            return dialogue.ShowDialog() == true;
         }
     }
 }

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.TuningCore;
 using System;
 using System.IO;

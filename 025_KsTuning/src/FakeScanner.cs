@@ -1,7 +1,7 @@
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.Base.Api;
-using RennoLix.FENBEVEL.Base.Class;
-using RennoLix.FENBEVEL.TuningCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.TuningCore;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -179,7 +179,7 @@ namespace KsTuning
             Validator.AddRule(nameof(VelocityInput), () => RuleResultHelper.AssertNotNull(VelocityInputVal));
 
             Validator.AddRule(nameof(TorqueInput),
-                () => RuleResultHelper.AssertBetween_andNotNull(TorqueInputVal, -100, 100, IncludeLimit.Both));
+                () => RuleResultHelper.AssertBetween_andNotNull(TorqueInputVal, -100, 100, IncludeLimit.MinAndMax));
 
             // Increments must be strictly positive, with no upper bound for velocity and at most
             // 100 for torque. A zero or negative step would make the buttons do nothing or work in
@@ -792,15 +792,15 @@ namespace KsTuning
             {
                 if (AxisDownloader.AskForDownload(ref _isAutoDownloadEnabled, _askForDownloadForActionService))
                 {
-                    await _axisDownloader.DownloadSettings();
+                    await _axisDownloader.DownloadSettings(DialogueOption.PopupErrors);
                 }
             }
             // The move is cancelled if the operator declines the control-mode switch. In that case
             // the axis is never powered.
             if (
                 !await
-                    _controlModeSwitcher.AskToSwitchControlModeIfNecessary(McControlMode.Jog, McControlMode.Torque,
-                        McControlMode.SyncMotion, AxisUiControlModeManager.SelectedSimpleControlModeVal, Axis))
+                    _controlModeSwitcher.AskToSwitchControlModeIfNecessary(McControlMode.modeDirectPos, McControlMode.modeDirectVel,
+                        McControlMode.modeDirectTor, AxisUiControlModeManager.SelectedSimpleControlModeVal, Axis))
             {
                 return;
             }
@@ -838,8 +838,8 @@ namespace KsTuning
 
             if (
                 !await
-                    _controlModeSwitcher.AskToSwitchControlModeIfNecessary(McControlMode.Jog, McControlMode.Torque,
-                        McControlMode.SyncMotion, AxisUiControlModeManager.SelectedSimpleControlModeVal, Axis))
+                    _controlModeSwitcher.AskToSwitchControlModeIfNecessary(McControlMode.modeDirectPos, McControlMode.modeDirectVel,
+                        McControlMode.modeDirectTor, AxisUiControlModeManager.SelectedSimpleControlModeVal, Axis))
             {
                 return;
             }
@@ -918,7 +918,23 @@ namespace KsTuning
             // both Position and Velocity modes, so a position jog is stopped the same way as a
             // velocity jog.
             Axis.Halt(DefaultMotionParameters.GetDefaultDeceleration(Axis, defaultVelocity),
-                DefaultMotionParameters.GetDefaultJerk(Axis, defaultVelocity));
+                DefaultMotionParameters.GetDefaultJerk(Axis, defaultVelocity), McBufferMode.mcAborting);
+        }
+
+        private void RunJog()
+        {
+            // The sign of the velocity gives the direction, e.g. -3 jogs backward at 3, and a
+            // velocity of 0 stops the jog. The ramps are the axis defaults at that velocity.
+            var velocity = Math.Abs(VelocityInputVal.Value);
+            if (velocity == 0)
+            {
+                StopJog();
+                return;
+            }
+
+            Axis.Jog(velocity, DefaultMotionParameters.GetDefaultAcceleration(Axis, velocity),
+                DefaultMotionParameters.GetDefaultDeceleration(Axis, velocity), DefaultMotionParameters.GetDefaultJerk(Axis, velocity),
+                VelocityInputVal.Value > 0 ? McDirection.mcPositiveDirection : McDirection.mcNegativeDirection);
         }
 
         private void RunTorque()

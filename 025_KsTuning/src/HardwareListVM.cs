@@ -174,9 +174,9 @@ namespace KsTuning
                       return;
                   }
 
-                  // includeDiscrete offers the discrete mode as a choice too; a canceled selection
+                  // The dialog also asks for the resolution; a canceled selection
                   // adds nothing.
-                  var info = _axisModeSelectDialogService.ShowDialog(includeDiscrete: true);
+                  var info = _axisModeSelectDialogService.ShowDialog(askForResolutionInput: true);
                   if (!info.IsSelectionCanceled)
                   {
                       // An offline axis is added with all four numeric arguments at zero and the
@@ -189,8 +189,8 @@ namespace KsTuning
                           0,
                           0,
                           DEFAULT_AXIS_DEVICE_NAME,
-                          isMotoringAxis: false,
-                          userIdentifier: null,
+                          simulation: false,
+                          customName: null,
                           info.Resolution);
                   }
               }));
@@ -212,8 +212,8 @@ namespace KsTuning
                           0,
                           0,
                           DEFAULT_IO_DEVICE_NAME,
-                          isMotoringAxis: false,
-                          userIdentifier: null);
+                          simulation: false,
+                          customName: null);
 
               }));
         private RelayCommand _deleteAxisCommand;
@@ -281,7 +281,7 @@ namespace KsTuning
             var fullMessage = mainMessage
                 + (axisSwitchUsage.IsUsed ? Environment.NewLine + Environment.NewLine + axisSwitchUsage.GetUsageMessage() : "");
 
-            var result = KMessageBox.Show(Locator.MainWindow, fullMessage, MessageBoxButton.YesNo, showIcon: true);
+            var result = KMessageBox.Show(Locator.MainWindow, fullMessage, MessageBoxButton.YesNo);
             return result;
         }
 
@@ -312,7 +312,7 @@ namespace KsTuning
                   // Here the confirmation comes before the selection is read, so a null selection
                   // is only detected after the user has agreed and is then reported as a failure.
                   if (KMessageBox.Show(Locator.MainWindow, LAN.ARE_U_SURE_TO_DELETE_CAM,
-                          MessageBoxButton.YesNo, showIcon: true) != MessageBoxResult.Yes)
+                          MessageBoxButton.YesNo) != MessageBoxResult.Yes)
                   {
                       return;
                   }

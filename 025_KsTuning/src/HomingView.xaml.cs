@@ -1,3 +1,5 @@
+using KsTuning.ViewModel;
+using KsTuning.Controls;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.TuningCore;
 
@@ -73,14 +75,14 @@ namespace KsTuning
             // ShowDialog returns false or null on cancel; only true applies the selection.
             if (result == true)
             {
-                // Distance and invert are always enabled here, and the existing invert value is
-                // kept rather than taken from the dialog.
+                // The module setting and the switch are always enabled here, and the existing
+                // invert value is kept rather than taken from the dialog.
                 VM.HomingUI.HomeSwitch.UpdateConfigValues(
-                    moduleType: selectDIVM.SelectedConfig.ModuleType,
-                    diIndex: selectDIVM.SelectedConfig.Index.ConfigValue,
-                    distanceEnable: true,
-                    offset: selectDIVM.OffsetInputVal.Value,
-                    invertEnable: true,
+                    type: selectDIVM.SelectedConfig.ModuleType,
+                    index: selectDIVM.SelectedConfig.Index.ConfigValue,
+                    isModuleSettingExist: true,
+                    bitOffset: selectDIVM.OffsetInputVal.Value,
+                    enabled: true,
                     invert: VM.HomingUI.HomeSwitch.Invert.ConfigValue);
             }
             #endregion

@@ -1,5 +1,5 @@
-using RennoLix.FENBEVEL.Base;
-using RennoLix.FENBEVEL.TuningCore;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.TuningCore;
 
 namespace KsTuning
 {

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.TuningCore;
 using System.Linq;
 
 namespace KsTuning

@@ -1,3 +1,4 @@
+using KsTuning.Controls;
 using RennoLix.KINGSTAR.AppCore;
 using System.Windows;
 using System.Windows.Controls;

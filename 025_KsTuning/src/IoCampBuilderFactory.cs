@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.TuningCore;
 namespace KsTuning
 {
     /// <summary>

@@ -1,4 +1,4 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 
 namespace KsTuning
 {

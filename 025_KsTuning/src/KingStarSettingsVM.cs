@@ -85,7 +85,7 @@ namespace KsTuning
             // check stops this from looping with the handler above.
             SubsystemUI.EtherCatUI.Cycle.PropertyChanged += (s, e) =>
             {
-                if (e.PropertyName == nameof(RennoLix.KINGSTAR.TuningCore.ESIParser.Cycle.ConfigValue))
+                if (e.PropertyName == nameof(SubsystemUI.EtherCatUI.Cycle.ConfigValue))
                 {
                     CycleTimeInput = (SubsystemUI.EtherCatUI.Cycle.ConfigValue * 1000000).ToPureDigits();
                 }

@@ -1,3 +1,4 @@
+using KsTuning.Controls;
 using RennoLix.KINGSTAR;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.TuningCore;
@@ -32,16 +33,16 @@ namespace KsTuning
         {
             if (!GalaSoft.MvvmLight.ViewModelBase.IsInDesignModeStatic)
             {
-                DataContext = Locator.KingStarSettingsVM;
+                DataContext = Locator.ConnectionSettingsVM;
                 // The property handler is attached only while the control is visible, so a hidden
                 // view raises no confirmation box.
                 IsVisibleChanged += HandleIsVisibleChanged;
             }
         }
 
-        public KingStarSettingsVM VM
+        public ConnectionSettingsVM VM
         {
-            get { return DataContext as KingStarSettingsVM; }
+            get { return DataContext as ConnectionSettingsVM; }
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)

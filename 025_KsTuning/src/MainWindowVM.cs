@@ -179,7 +179,7 @@ namespace KsTuning
                 _runtimeConnectionInfo.SaveTo(new ConnectionUserSettings(App.SettingsManager.Settings));
 
                 App.SettingsManager.SaveUserSettings();
-                if (_projectSaver.AskToSaveUnsavedChanges() == CancelAction.Cancel)
+                if (_projectSaver.AskToSaveUnsavedChanges() == CancelAction.True)
                 {
                     return false;
                 }

@@ -7,7 +7,7 @@ namespace KsTuning
     public static class MatchSummarizer
     {
         /// <summary>
-        /// The text says "same" only when neither list holds a Different or Ok pair. Ok on either
+        /// The text says "same" only when neither list holds a Different or None pair. None on either
         /// side still produces the "different" text.
         /// </summary>
         public static string GenerateScanResultSummary<T>(int foundAxisCount, int foundIoCount, IEnumerable<PairBase<T>> axisPairs, IEnumerable<PairBase<T>> ioPairs) where T : PairSlave
@@ -18,19 +18,19 @@ namespace KsTuning
             var ioResult = GetMatchResult(ioPairs);
 
             MatchResult allResult;
-            // With no Different, any Ok gives Ok, and Ok falls into the "different" message below.
+            // With no Different, any None gives None, and None falls into the "different" message below.
             if (axisResult == MatchResult.Different || ioResult == MatchResult.Different) allResult = MatchResult.Different;
-            else if (axisResult == MatchResult.Same && ioResult == MatchResult.Same) allResult = MatchResult.Same;
-            else allResult = MatchResult.Ok;
-            if (allResult == MatchResult.Same) msg += " " + LAN.SAME_AS_PROJECT_SETTINGS;
+            else if (axisResult == MatchResult.Identical && ioResult == MatchResult.Identical) allResult = MatchResult.Identical;
+            else allResult = MatchResult.None;
+            if (allResult == MatchResult.Identical) msg += " " + LAN.SAME_AS_PROJECT_SETTINGS;
             else msg += " " + LAN.DIFFERENT_FROM_PROJECT_SETTINGS;
 
             return msg;
         }
 
         /// <summary>
-        /// Ok pairs are counted in sameCount. A list with no Different and no Ok pairs, including
-        /// an empty list, gives Same. For example, [Ok, Same] gives Ok and [] gives Same.
+        /// None pairs are counted in sameCount. A list with no Different and no None pairs, including
+        /// an empty list, gives Identical. For example, [None, Identical] gives None and [] gives Identical.
         /// </summary>
         static MatchResult GetMatchResult<T>(IEnumerable<PairBase<T>> pairs) where T : PairSlave
         {
@@ -43,7 +43,7 @@ namespace KsTuning
                     case MatchResult.Different:
                         differentCount++;
                         break;
-                    case MatchResult.Ok:
+                    case MatchResult.None:
                         sameCount++;
                         break;
                     default:
@@ -52,8 +52,8 @@ namespace KsTuning
             }
 
             if (differentCount > 0) result = MatchResult.Different;
-            else if (sameCount > 0) result = MatchResult.Ok;
-            else result = MatchResult.Same;
+            else if (sameCount > 0) result = MatchResult.None;
+            else result = MatchResult.Identical;
             return result;
         }
     }

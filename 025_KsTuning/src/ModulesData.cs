@@ -1,4 +1,3 @@
-using KsTuning.Entities;
 using System.Collections.Generic;
 
 namespace KsTuning

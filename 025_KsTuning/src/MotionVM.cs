@@ -131,7 +131,7 @@ namespace KsTuning
         /// A null selection counts as delay-in-seconds, so the unit labels show seconds before any
         /// profile type is chosen.
         /// </summary>
-        public bool IsDelayInSecondSelected => SelectedProfileType.Value == null ? true : (McProfileType)SelectedProfileType.Value == McProfileType.DelayInSecond;
+        public bool IsDelayInSecondSelected => SelectedProfileType.Value == null ? true : (McProfileType)SelectedProfileType.Value == McProfileType.profileDelayInSecond;
 
         /// <summary>
         /// With delay-in-seconds, acceleration and deceleration are entered as times, so the unit

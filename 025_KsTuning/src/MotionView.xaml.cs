@@ -1,3 +1,4 @@
+using KsTuning.Controls;
 using RennoLix.KINGSTAR.AppCore;
 
 namespace KsTuning

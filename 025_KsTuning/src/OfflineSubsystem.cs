@@ -7,9 +7,10 @@ namespace KsTuning
     using RennoLix.KINGSTAR.Class;
     using RennoLix.KINGSTAR.AppCore;
     using RennoLix.KINGSTAR.API;
+    using RennoLix.KINGSTAR.Base;
     using RennoLix.KINGSTAR.Base.Class;
 
-    public partial class OfflineSubsystem : PropertyChangedBase, IClassSubsystemEx
+    public partial class OfflineSubsystem : PropertyChangedBase, ISubsystemModel
     {
         #region Subsystem
         /// <summary>
@@ -35,7 +36,7 @@ namespace KsTuning
         /// <summary>
         /// Gets the axis comparison infos.
         /// </summary>
-        public ReadOnlyCollection<IAxisFull> Axes
+        public ReadOnlyCollection<IAxis> Axes
         {
             get { return __axes; }
             // The setter is private, so only this class can replace the collection; callers get a
@@ -54,7 +55,7 @@ namespace KsTuning
         /// Starts as an empty collection rather than null, so bindings and enumeration work before
         /// anything is assigned.
         /// </summary>
-        private ReadOnlyCollection<IAxisFull> __axes = new ReadOnlyCollection<IAxisFull>(new List<IAxisFull>());
+        private ReadOnlyCollection<IAxis> __axes = new ReadOnlyCollection<IAxis>(new List<IAxis>());
 
         /// <summary>
         /// Gets the I/O comparison infos.
@@ -115,7 +116,7 @@ namespace KsTuning
         /// <summary>
         /// Defines whether observers can change subsystem properties that affect the subsystem responsiveness.
         /// </summary>
-        public AccessMode Access
+        public KsAccessMode Access
         {
             get { return __access; }
             set
@@ -128,7 +129,7 @@ namespace KsTuning
         /// <summary>
         /// With no initializer, access starts at the enum's zero value.
         /// </summary>
-        private AccessMode __access;
+        private KsAccessMode __access;
 
         /// <summary>
         /// Defines whether the subsystem is allowed to read or write the device alias.
@@ -208,24 +209,23 @@ namespace KsTuning
         /// <summary>
         /// Gets the or sets the subsystem cycle time.
         /// </summary>
-        public CycleTime Cycle
+        public double Cycle
         {
             get { return __cycleTime; }
             set
             {
-                // Unchanged values raise nothing; what counts as equal here depends on CycleTime's
-                // equality operator.
+                // Unchanged values raise nothing.
                 if (__cycleTime== value) return;
                 __cycleTime = value;
                 RaisePropertyChanged(() => Cycle);
             }
         }
-        private CycleTime __cycleTime;
+        private double __cycleTime;
 
         /// <summary>
         /// Gets the DC system time.
         /// </summary>
-        public ulong DCSystemTime { get; }
+        public ulong DcSystemTime { get; }
 
         /// <summary>
         /// Gets the subsystem groups.
@@ -370,7 +370,7 @@ namespace KsTuning
         /// <summary>
         /// Gets the state of the subsystem.
         /// </summary>
-        public KSM_State State { get; }
+        public EthercatState State { get; }
 
         /// <summary>
         /// Enables/Disables Synchronized Control Mode
@@ -430,16 +430,15 @@ namespace KsTuning
         #region ISubsystemOperatorEx
 
         /// <summary>
-        /// Get-only auto-properties can be assigned only in a constructor of this class, so these
-        /// values cannot change after construction.
+        /// Set by the app around its own start, stop and dispose requests.
         /// </summary>
-        public bool IsStoppingByCurrentApp { get; }
+        public bool IsStoppingByCurrentApp { get; set; }
 
-        public bool IsStartingByCurrentApp { get; }
+        public bool IsStartingByCurrentApp { get; set; }
 
         public bool IsRestartingByCurrentApp { get; }
 
-        public bool IsDisposingByCurrentApp { get; }
+        public bool IsDisposingByCurrentApp { get; set; }
 
         #endregion ISubsystemOperatorEx
     }

@@ -3,7 +3,6 @@ namespace KsTuning
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using RennoLix.KINGSTAR.OpcUa.Client;
     using RennoLix.KINGSTAR.TuningCore;
 
     /// <summary>

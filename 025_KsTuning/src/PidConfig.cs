@@ -1,7 +1,6 @@
 using KsLanguage;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Class;
-using RennoLix.KINGSTAR.MC2013;
 
 using static RennoLix.KINGSTAR.AppCore.KNullableHelper;
 

@@ -1,3 +1,5 @@
+using RennoLix.KINGSTAR.TuningCore;
+using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Class;
 
 namespace KsTuning

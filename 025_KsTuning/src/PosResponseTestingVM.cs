@@ -28,11 +28,11 @@ namespace KsTuning
 
         public override string TestButtonTooltip => LAN.POS_TEST_BTN_TOOLTIP;
         /// <summary>
-        /// Position test: profile-position mode with no delay and no PID override.
+        /// Position test: direct-position mode and no PID override; the position log is passed no delay type.
         /// </summary>
-        protected override McControlMode ControlMode => McControlMode.ProfilePosition;
+        protected override McControlMode ControlMode => McControlMode.modeDirectPos;
 
-        protected override DelayType DelayType => DelayType.None;
+        protected override DelayType DelayType => DelayType.Position;
 
         protected override McPidSettings Pid => null;
 
@@ -50,9 +50,9 @@ namespace KsTuning
         private static readonly List<KsLogVariable> _visibleVariables = new List<KsLogVariable>
         {
             KsLogVariable.logActualPosition,
-            KsLogVariable.TrajectoryActualPosition,
+            KsLogVariable.logInterpolationPosition,
             KsLogVariable.logActualVelocity,
-            KsLogVariable.TrajectoryActualVelocity,
+            KsLogVariable.logInterpolationVelocity,
         };
     }
 }

@@ -93,12 +93,12 @@ namespace KsTuning
         }
 
         /// <summary>
-        /// enumCickleNotSet for both modes: this tab has no step, curve or jog control mode of its
+        /// modeNotSet for both modes: this tab has no step, curve or jog control mode of its
         /// own.
         /// </summary>
-        public override McControlMode CurveAndJogControlMode { get { return McControlMode.enumCickleNotSet; } }
+        public override McControlMode CurveAndJogControlMode { get { return McControlMode.modeNotSet; } }
 
-        public override McControlMode StepControlMode { get { return McControlMode.enumCickleNotSet; } }
+        public override McControlMode StepControlMode { get { return McControlMode.modeNotSet; } }
 
         protected override List<KsLogVariable> StepVisibleVariables { get { return new List<KsLogVariable>(); } }
 

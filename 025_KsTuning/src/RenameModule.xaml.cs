@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Input;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.TuningCore;
-using RennoLix.KINGSTAR.XpcCommon;
 using KsLanguage;
 using KsTuning.RennoTo;
 using RennoLix.KINGSTAR.TuningCore.LogicLab;

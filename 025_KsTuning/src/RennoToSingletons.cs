@@ -1,8 +1,6 @@
-using ChartControls;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.OpcUa.Api;
-using RennoLix.KINGSTAR.Service.Base;
 using RennoLix.KINGSTAR.TuningCore;
 using KsTuning.RennoTo;
 using KsTuning.Test;

@@ -1,3 +1,6 @@
+using KsLanguage;
+using RennoLix.KINGSTAR.Base.Class;
+using MvvmValidation;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -131,7 +134,7 @@ namespace KsTuning
                     //Validator.GetResult(nameof(AmplitudeInput)).IsValid 供UI使用, 判断GetResult有效性之前要先验证
                     RaiseValidationDepedentPropertiesChanged();
                     // Losing power, or the axis becoming disabled, cancels a running test.
-                    if (!Axis.PowerOn || Axis.State == AxisState.Disabled)
+                    if (!Axis.PowerOn || Axis.State == AxisState.axisDisabled)
                     {
                         StopActions();
                     }
@@ -315,14 +318,14 @@ namespace KsTuning
             {
                 ScopeVM.LogOnCommandTorqueChanged(Axis.Index, LogVariables, VisibleVariables,
                     extention + TestExecutionTime,
-                    StatisticsValues.Average,
+                    StatisticsValues.RMS_Torque,
                     DelayType);
             }
             else if (this is VelResponseTestingVM)
             {
                 ScopeVM.LogOnCommandVelocityChanged(Axis.Index, LogVariables, VisibleVariables,
                     extention + TestExecutionTime,
-                    StatisticsValues.Average,
+                    StatisticsValues.RMS_Torque,
                     DelayType);
             }
             else
@@ -333,8 +336,8 @@ namespace KsTuning
                 ScopeVM.LogAxis(Axis.Index, LogVariables, VisibleVariables,
                     30000,
                     KsLogTriggerType.logAboveLimit,
-                    StatisticsValues.StandardDeviation,
-                    KsLogVariable.PosCmd,
+                    StatisticsValues.MaxFollowingError,
+                    KsLogVariable.logInterpolationPosition,
                     Axis.Live.TargetPosition + 0.0001);
             }
         }
@@ -366,7 +369,7 @@ namespace KsTuning
             try
             {
                 // 先Halt待测轴，然后安全特性会Halt从轴
-                if (Axis.State != AxisState.Disabled && Axis.ControlMode.IsMasterInterpolationMode())
+                if (Axis.State != AxisState.axisDisabled && Axis.ControlMode.IsMasterInterpolationMode())
                 {
                     await Axis.Halt(_mainWindow);
                 }
@@ -419,7 +422,7 @@ namespace KsTuning
             // automatic download was already chosen.
             if (_axisDownloader.IsDiff && AxisDownloader.AskForDownload(ref _isAutoDownloadEnabled, _askForDownloadForActionService))
             {
-                await _axisDownloader.DownloadSettings();
+                await _axisDownloader.DownloadSettings(DialogueOption.PopupErrors);
             }
 
             if (!await _controlModeSwitcher.AskToSwitchControlModeIfNecessary(Axis, mode))
@@ -489,8 +492,8 @@ namespace KsTuning
 
         public override string TestButtonTooltip => LAN.TOR_TEST_BTN_TOOLTIP;
 
-        protected override McControlMode ControlMode => McControlMode.Torque;
-        protected override DelayType DelayType => DelayType.TorqueDelay;
+        protected override McControlMode ControlMode => McControlMode.modeDirectTor;
+        protected override DelayType DelayType => DelayType.Torque;
 
         protected override McPidSettings Pid => Axis.TorquePid;
 
@@ -499,7 +502,7 @@ namespace KsTuning
         
         private static readonly List<KsLogVariable> _visibleVariables = new List<KsLogVariable>
         {
-            KsLogVariable.Torque, KsLogVariable.logActualTorque
+            KsLogVariable.logInterpolationTorque, KsLogVariable.logActualTorque
         };
 
         protected override List<KsLogVariable> VisibleVariables => _visibleVariables;
@@ -523,8 +526,8 @@ namespace KsTuning
 
         public override string TestButtonTooltip => LAN.VEL_TEST_BTN_TOOLTIP;
 
-        protected override McControlMode ControlMode => McControlMode.Velocity;
-        protected override DelayType DelayType => DelayType.VelocityDelay;
+        protected override McControlMode ControlMode => McControlMode.modeDirectVel;
+        protected override DelayType DelayType => DelayType.Velocity;
 
         protected override McPidSettings Pid => Axis.VelocityPid;
 
@@ -532,7 +535,7 @@ namespace KsTuning
 
         private static readonly List<KsLogVariable> _visibleVariables = new List<KsLogVariable>
         {
-            KsLogVariable.Velocity, KsLogVariable.logActualVelocity
+            KsLogVariable.logInterpolationVelocity, KsLogVariable.logActualVelocity
         };
 
         protected override List<KsLogVariable> VisibleVariables => _visibleVariables;

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.TuningCore;
+using KsTuning.ViewModel;
 using GalaSoft.MvvmLight.Command;
 
 namespace KsTuning

@@ -1,3 +1,4 @@
+using KsTuning.Controls;
 namespace KsTuning
 {
 	/// <summary>

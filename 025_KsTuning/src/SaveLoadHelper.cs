@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.TuningCore;
 using log4net;
 using System;
 using System.IO;

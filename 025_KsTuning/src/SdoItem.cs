@@ -6,6 +6,7 @@ using ESIBase;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base.Class;
 using RennoLix.KINGSTAR.TuningCore;
+using AppConfig = RennoLix.KINGSTAR.TuningCore.AppConfig;
 using KsLanguage;
 using log4net;
 
@@ -60,7 +61,7 @@ namespace KsTuning
         public static SdoItem Create(uint index, uint subIndex, bool hasChildren, SdoObjectInfo objectInfo)
         {
             return new SdoItem(index, subIndex, hasChildren, objectInfo.Name, objectInfo.Access, objectInfo.SdoType,
-                objectInfo.ArrayElementType, objectInfo.TypeText, objectInfo.BitSize);
+                EsiBaseTypeHelper.GetArrayElementType(objectInfo.EsiBaseType), objectInfo.TypeText, objectInfo.BitSize);
         }
 
         public uint Index
@@ -315,46 +316,46 @@ namespace KsTuning
                 switch (SdoType)
                 {
                     case SdoDataType.Byte:
-                        byte valByte = await module.ReadSdoByte((ushort)Index, (byte)SubIndex)
-                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond);
+                        byte valByte = await module.ReadSdoByte((ushort)Index, (byte)SubIndex, false)
+                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                         CurrentNumericValue = valByte;
                         // Hex then decimal: 200 shows as "0xC8 (200)". For signed types the hex is
                         // two's complement at the type's width, so sbyte -1 shows "0xFF (-1)".
                         CurrentValueDisplayText = string.Format("0x{0:X} ({1})", valByte, valByte);
                         break;
                     case SdoDataType.SByte:
-                        sbyte valSByte = Convert.ToSByte(await module.ReadSdoSByte((ushort)Index, (byte)SubIndex)
-                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond));
+                        sbyte valSByte = Convert.ToSByte(await module.ReadSdoSByte((ushort)Index, (byte)SubIndex, false)
+                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true));
                         CurrentNumericValue = valSByte;
                         CurrentValueDisplayText = string.Format("0x{0:X} ({1})", valSByte, valSByte);
                         break;
                     case SdoDataType.Int16:
-                        short valShort = await module.ReadSdoInt16((ushort)Index, (byte)SubIndex)
-                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond);
+                        short valShort = await module.ReadSdoInt16((ushort)Index, (byte)SubIndex, false)
+                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                         CurrentNumericValue = valShort;
                         CurrentValueDisplayText = string.Format("0x{0:X} ({1})", valShort, valShort);
                         break;
                     case SdoDataType.Int32:
-                        int valInt = await module.ReadSdoInt32((ushort)Index, (byte)SubIndex)
-                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond);
+                        int valInt = await module.ReadSdoInt32((ushort)Index, (byte)SubIndex, false)
+                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                         CurrentNumericValue = valInt;
                         CurrentValueDisplayText = string.Format("0x{0:X} ({1})", valInt, valInt);
                         break;
                     case SdoDataType.UInt16:
-                        ushort valUShort = await module.ReadSdoUInt16((ushort)Index, (byte)SubIndex)
-                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond);
+                        ushort valUShort = await module.ReadSdoUInt16((ushort)Index, (byte)SubIndex, false)
+                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                         CurrentNumericValue = valUShort;
                         CurrentValueDisplayText = string.Format("0x{0:X} ({1})", valUShort, valUShort);
                         break;
                     case SdoDataType.UInt32:
-                        uint valUInt = await module.ReadSdoUInt32((ushort)Index, (byte)SubIndex)
-                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond);
+                        uint valUInt = await module.ReadSdoUInt32((ushort)Index, (byte)SubIndex, false)
+                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                         CurrentNumericValue = valUInt;
                         CurrentValueDisplayText = string.Format("0x{0:X} ({1})", valUInt, valUInt);
                         break;
-                    case SdoDataType.Float:
-                        float valFloat = await module.ReadSdoSingle((ushort)Index, (byte)SubIndex)
-                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond);
+                    case SdoDataType.Single:
+                        float valFloat = await module.ReadSdoSingle((ushort)Index, (byte)SubIndex, false)
+                            .GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                         CurrentNumericValue = valFloat;
                         // Shown without hex, formatted with the current culture.
                         CurrentValueDisplayText = valFloat.ToString();
@@ -362,19 +363,19 @@ namespace KsTuning
                     case SdoDataType.String:
                         string valString = await module.ReadSdoString((ushort)Index, (byte)SubIndex, false,
                             SdoInitCommand.DEFAULT_STRING_SDO_ENCODING_2,
-                            64).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond);
+                            64).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                         CurrentStringValue = valString;
                         CurrentValueDisplayText = valString;
                         break;
-                    case SdoDataType.Complex:
+                    case SdoDataType.ByteArray:
                         // Integer division rounds down: 64 bits read 8 bytes, 12 bits read 1 byte,
                         // and under 8 bits read 0.
                         int byteSize = BitSize / 8;
                         byte[] valByteArray = await module.ReadSdoBuffer((ushort)Index, (byte)SubIndex,
-                            false, byteSize).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond);
+                            false, byteSize).GetValueAsync(AppConfig.GetSdoItemTimeoutInMillisecond, true);
                         CurrentByteArrayValue = valByteArray;
                         CurrentValueDisplayText = SdoInitCommand.ByteArrayToValueText(valByteArray,
-                            SdoDataFormat.Dec, byteSize);
+                            RennoLix.KINGSTAR.ProjectLoader.SdoDataFormat.Decimal, byteSize, false);
                         break;
                 }
 

@@ -1,3 +1,4 @@
+using ESIBase;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,27 +23,14 @@ namespace KsTuning
                 var sdoIndex = rootSdoObject.Index;
                 // The root always gets sub-index 0 and is marked as having children only when the
                 // list has more than one entry.
-                var sdoItem = new SdoItem
-                    (sdoIndex,
-                    0,
-                    sdoObjectList.Count > 1,
-                    rootSdoObject.Name,
-                    rootSdoObject.Access,
-                    rootSdoObject.SdoType,
-                    rootSdoObject.TypeText);
+                var sdoItem = SdoItem.Create(sdoIndex, 0, sdoObjectList.Count > 1, rootSdoObject);
 
                 // Starts at 1 because entry 0 is the root; children reuse the root's index with
                 // their own sub-index.
                 for (var count = 1; count < sdoObjectList.Count; count++)
                 {
                     var childSdoObject = sdoObjectList[count];
-                    sdoItem.Children.Add(new SdoItem(sdoIndex,
-                        childSdoObject.SubIndex,
-                        false,
-                        childSdoObject.Name,
-                        childSdoObject.Access,
-                        childSdoObject.SdoType,
-                        childSdoObject.TypeText));
+                    sdoItem.Children.Add(SdoItem.Create(sdoIndex, childSdoObject.SubIndex, false, childSdoObject));
                 }
 
                 targetList.Add(sdoItem);

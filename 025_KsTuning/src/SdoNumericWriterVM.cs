@@ -1,5 +1,7 @@
 namespace KsTuning
 {
+    using SdoDataFormat = RennoLix.KINGSTAR.ProjectLoader.SdoDataFormat;
+    using SdoStringEncoding = RennoLix.KINGSTAR.ProjectLoader.SdoStringEncoding;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -81,9 +83,9 @@ namespace KsTuning
                     return;
                 }
 
-                // OctetString is only accepted in Decimal format, and every other type only in
+                // ByteArray is only accepted in Decimal format, and every other type only in
                 // Decimal or Hexadecimal. Any other format, such as String, falls back to Decimal.
-                if (value == SdoDataType.OctetString)
+                if (value == SdoDataType.ByteArray)
                 {
                     this.Format = SdoDataFormat.Decimal;
                 }
@@ -132,9 +134,9 @@ namespace KsTuning
         {
             get
             {
-                // Void is never offered by SdoDataTypeValues, so it can only arrive through the
+                // String is never offered by SdoDataTypeValues, so it can only arrive through the
                 // constructor.
-                return this.Type != SdoDataType.OctetString && this.Type != SdoDataType.Void;
+                return this.Type != SdoDataType.ByteArray && this.Type != SdoDataType.String;
             }
         }
 
@@ -145,9 +147,9 @@ namespace KsTuning
         {
             get
             {
-                // Void is left out of the choices, so a user cannot select a type that has no
+                // String is left out of the choices, so a user cannot select a type that has no
                 // numeric range.
-                return Enum.GetValues(typeof(SdoDataType)).Cast<SdoDataType>().Where(a => a != SdoDataType.Void).Select(a => a.ToBindingItem());
+                return Enum.GetValues(typeof(SdoDataType)).Cast<SdoDataType>().Where(a => a != SdoDataType.String).Select(a => a.ToBindingItem());
             }
         }
 
@@ -155,15 +157,15 @@ namespace KsTuning
         {
             get
             {
-                // Time has no numeric range to show, so the text is empty.
-                if (Type == SdoDataType.Time)
+                // ByteArray has no numeric range to show, so the text is empty.
+                if (Type == SdoDataType.ByteArray)
                 {
                     return string.Empty;
                 }
 
                 var maxValue = Type.MaxValue().ToString();
                 var minValue = Type.MinValue().ToString();
-                // Hex bounds are padded to the type's byte length. Every non-Time type must report
+                // Hex bounds are padded to the type's byte length. Every other type must report
                 // a length, or reading .Value on the empty nullable throws.
                 if (this.Format == SdoDataFormat.Hexadecimal)
                 {
@@ -222,13 +224,13 @@ namespace KsTuning
             get
             {
                 var values = Enum.GetValues(typeof(SdoDataFormat)).Cast<SdoDataFormat>();
-                // Numeric types get every format except String. Void gets only String.
-                if (this.Type != SdoDataType.Void)
+                // Numeric types get every format except Text. String gets only Text.
+                if (this.Type != SdoDataType.String)
                 {
-                    return values.Where(a => a != SdoDataFormat.String).Select(a => a.ToBindingItem());
+                    return values.Where(a => a != SdoDataFormat.Text).Select(a => a.ToBindingItem());
                 }
 
-                return values.Where(a => a == SdoDataFormat.String).Select(a => a.ToBindingItem());
+                return values.Where(a => a == SdoDataFormat.Text).Select(a => a.ToBindingItem());
             }
         }
 
@@ -325,7 +327,7 @@ namespace KsTuning
                 // The command is created once and cached. It writes SdoValue, not the raw text box
                 // content.
                 return _writeSdoCommand ?? (_writeSdoCommand = new RelayCommand(async () =>
-                await SdoHelper.Write(SdoValue, this.SdoObjectIndex, this.SdoSubIndex, this.Type, this.Format, SdoStringEncoding.Ascii, _module, true, _messageBoxService)));
+                await SdoHelper.Write(SdoValue, this.SdoObjectIndex, this.SdoSubIndex, this.Type, this.Format, SdoStringEncoding.ASCII, _module, true, _messageBoxService)));
             }
         }
     }

@@ -5,12 +5,12 @@ namespace KsTuning
 {
     public class SelectMultipleAxesDownloadDialogueService : ISelectMultipleAxesDownloadDialogueService
     {
-        public (bool noCancel, IEnumerable<AxisSelectionCandidate> candidates) ShowDialogue(IEnumerable<AxisCamp> axes)
+        public (bool IsDialogueConfirmed, IEnumerable<AxisSelectionCandidate> Selections) ShowDialogue(IEnumerable<AxisCamp> axes)
         {
             SelectMultipleAxesDownloadDialogue dlg = new SelectMultipleAxesDownloadDialogue(axes);
             Locator.MainWindow.OwnWindow(dlg);
             // The tuple is evaluated left to right, so Candidates is read after the dialog closes.
-            return (dlg.ShowDialog().ToBool(), dlg.Candidates);
+            return (dlg.ShowDialog() == true, dlg.Candidates);
         }
     }
 }

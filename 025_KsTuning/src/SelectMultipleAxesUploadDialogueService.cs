@@ -5,13 +5,13 @@ namespace KsTuning
 {
     public class SelectMultipleAxesUploadDialogueService : ISelectMultipleAxesUploadDialogueService
     {
-        public (bool noCancel, IEnumerable<AxisUploadCandidate> candidates) ShowDialogue(IEnumerable<AxisCamp> axes)
+        public (bool IsDialogueConfirmed, IEnumerable<AxisUploadCandidate> Selections) ShowDialogue(IEnumerable<AxisCamp> axes)
         {
             SelectMultipleAxesUploadDialogue dlg = new SelectMultipleAxesUploadDialogue(axes);
             Locator.MainWindow.OwnWindow(dlg);
             // Candidates are read after ShowDialog returns and should be ignored when noCancel is
             // false.
-            return (dlg.ShowDialog().ToBool(), dlg.Candidates);
+            return (dlg.ShowDialog() == true, dlg.Candidates);
         }
     }
 }

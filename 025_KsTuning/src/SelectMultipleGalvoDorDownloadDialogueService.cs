@@ -5,13 +5,13 @@ namespace KsTuning
 {
     public class SelectMultipleGalvoDorDownloadDialogueService : ISelectMultipleGalvoDorDownloadDialogueService
     {
-        public (bool noCancel, IEnumerable<IoDownloadUploadCandidate> candidates) ShowDialogue(IEnumerable<IoCamp> galvodor)
+        public (bool IsDialogueConfirmed, IEnumerable<IoDownloadUploadCandidate> Selections) ShowDialogue(IEnumerable<IoCamp> galvodor)
         {
             SelectMultipleGalvoDorDownloadDialogue dlg = new SelectMultipleGalvoDorDownloadDialogue(galvodor);
             Locator.MainWindow.OwnWindow(dlg);
             // Candidates are read after the modal dialog closes; ignore them when noCancel is
             // false.
-            return (dlg.ShowDialog().ToBool(), dlg.Candidates);
+            return (dlg.ShowDialog() == true, dlg.Candidates);
         }
     }
 }

@@ -5,13 +5,13 @@ namespace KsTuning
 {
     public class SelectMultipleGalvoDorUploadDialogueService : ISelectMultipleGalvoDorUploadDialogueService
     {
-        public (bool noCancel, IEnumerable<IoDownloadUploadCandidate> candidates) ShowDialogue(IEnumerable<IoCamp> galvodor)
+        public (bool IsDialogueConfirmed, IEnumerable<IoDownloadUploadCandidate> Selections) ShowDialogue(IEnumerable<IoCamp> galvodor)
         {
             SelectMultipleGalvoDorUploadDialogue dlg = new SelectMultipleGalvoDorUploadDialogue(galvodor);
             Locator.MainWindow.OwnWindow(dlg);
             // ShowDialog completes before Candidates is read, so the returned list matches the
             // final choices.
-            return (dlg.ShowDialog().ToBool(), dlg.Candidates);
+            return (dlg.ShowDialog() == true, dlg.Candidates);
         }
     }
 }

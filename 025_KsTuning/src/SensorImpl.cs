@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.Base.Class;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Class;
 

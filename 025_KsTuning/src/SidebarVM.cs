@@ -138,7 +138,7 @@ namespace KsTuning
                   }
                   else
                   {
-                      var result = KMessageBox.Show(Locator.MainWindow, LAN.DISCONNECT_FROM_OPC_QUESTION, MessageBoxButton.YesNo, showIcon: true);
+                      var result = KMessageBox.Show(Locator.MainWindow, LAN.DISCONNECT_FROM_OPC_QUESTION, MessageBoxButton.YesNo);
                       if (result != MessageBoxResult.Yes)
                       {
                           return;

@@ -11,7 +11,7 @@ namespace KsTuning
             dlg.DeviceName = deviceName;
             Locator.MainWindow.OwnWindow(dlg);
             // Returns true only for a confirmed close.
-            return dlg.ShowDialog().ToBool();
+            return dlg.ShowDialog() == true;
         }
     }
 }

@@ -135,7 +135,7 @@ namespace KsTuning {
                         // Axis matching comes first when it is needed. Otherwise the wizard goes
                         // straight to I/O matching.
                         DeviceMatchingVM.CurrentPage = (DeviceMatchingVM.IsAxesMatchingNeeded)
-                            ? DeviceMatchingWizardPage.AxesMatching : DeviceMatchingWizardPage.IoMatching;
+                            ? DeviceMatchingWizardPage.AxesMatching : DeviceMatchingWizardPage.GalvoDorMatching;
                     }));
             }
         }

@@ -1,3 +1,4 @@
+using KsTuning.Controls;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -45,7 +46,7 @@ namespace KsTuning
 
             // Pending changes are settled before the path is checked, so a cancel leaves the
             // recent list untouched.
-            if (Locator.ProjectSaver.AskToSaveUnsavedChanges() == CancelAction.Cancel)
+            if (Locator.ProjectSaver.AskToSaveUnsavedChanges() == CancelAction.True)
             {
                 return;
             }

@@ -103,7 +103,7 @@ namespace KsTuning
             {
                 // The save prompt appears only when a project exists, and a cancel stops
                 // everything before the current project is closed.
-                if (ProjectState.IsProjectCreated && _projectSaver.AskToSaveUnsavedChanges() == CancelAction.Cancel)
+                if (ProjectState.IsProjectCreated && _projectSaver.AskToSaveUnsavedChanges() == CancelAction.True)
                 {
                     return;
                 }
@@ -135,7 +135,7 @@ namespace KsTuning
                     _externalConnect.OnAxesGalvoDorCreatedByOtherOrOpcua();
                 }
 
-                Locator.ToastMessageShower.ShowToastMessage(string.Format(LAN.TUNING_CREATED_SUCCESS, LAN.TUNING_CONFIGURATION_DEFAULT_PROJECT_NAME), MessageDuration.Middle);
+                Locator.ToastMessageShower.ShowToastMessage(string.Format(LAN.TUNING_CREATED_SUCCESS, LAN.TUNING_CONFIGURATION_DEFAULT_PROJECT_NAME), MessageDuration.Medium);
             }));
 
         private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);

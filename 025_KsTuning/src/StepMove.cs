@@ -56,8 +56,8 @@ namespace KsTuning
                           LogVariables,
                           StepVisibleVariables,
                           1200 + _params.StepDwellInputValue,
-                          KsLogTriggerType.Command,
-                          StatisticsValues.TorInner);
+                          KsLogTriggerType.logImmediately,
+                          StatisticsValues.RMS_Torque);
 
                 var stepCompletion = await StepMoveCore(token);
                 continueLoop = stepCompletion;

@@ -47,7 +47,7 @@ namespace KsTuning
 			Validator.AddRule(nameof(StepDwellInput), () =>
 			   RuleResultHelper.AssertBetween_andNotNull((double?)StepDwellInputVal,
 				0, 29000,
-				IncludeLimit.IncludeMin)
+				IncludeLimit.Min)
 			);
 		}
 

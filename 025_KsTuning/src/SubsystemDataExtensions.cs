@@ -1,4 +1,4 @@
-using KsTuning.Entities;
+using RennoLix.KINGSTAR.ProjectLoader;
 
 namespace KsTuning
 {

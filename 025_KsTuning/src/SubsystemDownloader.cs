@@ -1,5 +1,4 @@
 using RennoLix.KINGSTAR.Class;
-using RennoLix.KINGSTAR.Property;
 
 namespace KsTuning
 {

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.TuningCore;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using RennoLix.KINGSTAR.API;

@@ -1,5 +1,5 @@
+using RennoLix.KINGSTAR.TuningCore;
 using RennoLix.KINGSTAR.Class;
-using KsTuning.F3100Tuner.Logics;
 
 namespace KsTuning
 {

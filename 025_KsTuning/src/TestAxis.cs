@@ -28,9 +28,9 @@ namespace KsTuning
         public IIoStatus IoStatus => InnerIoStatus;
 
         /// <summary>
-        /// Starts in PowerOff, matching PowerOn's default of false.
+        /// Starts disabled, matching PowerOn's default of false.
         /// </summary>
-        private AxisState _state = AxisState.PowerOff;
+        private AxisState _state = AxisState.axisDisabled;
 
         public AxisState State
         {
@@ -48,9 +48,9 @@ namespace KsTuning
         }
 
         /// <summary>
-        /// Defaults to Velocity.
+        /// Defaults to direct velocity mode.
         /// </summary>
-        private McControlMode _controlMode = McControlMode.Velocity;
+        private McControlMode _controlMode = McControlMode.modeDirectVel;
 
         public McControlMode ControlMode
         {
@@ -73,14 +73,14 @@ namespace KsTuning
         /// </summary>
         private ReadOnlyCollection<McControlMode> _availableControlModes = new ReadOnlyCollection<McControlMode>(new Collection<McControlMode>
         {
-            McControlMode.Position,
-            McControlMode.CamPosition,
-            McControlMode.Velocity,
-            McControlMode.Gear,
-            McControlMode.Torque,
-            McControlMode.CamVelocity,
-            McControlMode.CAMId1,
-            McControlMode.CAMId2
+            McControlMode.modeDirectPos,
+            McControlMode.modeMasterIntPos,
+            McControlMode.modeDirectVel,
+            McControlMode.modeSlaveInt,
+            McControlMode.modeDirectTor,
+            McControlMode.modeMasterIntVel,
+            McControlMode.modePidVel,
+            McControlMode.modePidTor
         });
 
         public ReadOnlyCollection<McControlMode> AvailableControlModes
@@ -1106,9 +1106,9 @@ namespace KsTuning
             // PowerOn value. enablePositive and enableNegative are not applied, so PowerOnPositive
             // and PowerOnNegative keep their values.
             PowerOn = enable;
-            // Power on always lands in StandStill and power off in PowerOff. No readiness or error
+            // Power on always lands in StandStill and power off in Disabled. No readiness or error
             // checks are made.
-            State = enable ? AxisState.StandStill : AxisState.PowerOff;
+            State = enable ? AxisState.axisStandStill : AxisState.axisDisabled;
 
             return new TestKsCommand();
         }
@@ -1155,7 +1155,7 @@ namespace KsTuning
                     // even if a move task is still writing positions, because nothing here cancels
                     // those loops.
                     await Task.Delay(500);
-                    State = AxisState.StandStill;
+                    State = AxisState.axisStandStill;
                     taskCompletionSource.SetResult(true);
                 });
 
@@ -1174,7 +1174,7 @@ namespace KsTuning
             Task.Run(async () =>
                 {
                     await Task.Delay(500);
-                    State = AxisState.StandStill;
+                    State = AxisState.axisStandStill;
                     taskCompletionSource.SetResult(true);
                 });
 
@@ -1192,7 +1192,7 @@ namespace KsTuning
             // StandStill.
             Task.Run(async () =>
                 {
-                    State = AxisState.Homing;
+                    State = AxisState.axisHoming;
                     // Counts down 51 steps from 50 to 0 at 10 ms each, so homing always ends at
                     // position 0 after about half a second. The position argument is not used.
                     for(int i = 50; i >= 0; i--)
@@ -1200,7 +1200,7 @@ namespace KsTuning
                         InnerControlStatus.ActualPosition = i;
                         await Task.Delay(10);
                     }
-                    State = AxisState.StandStill;
+                    State = AxisState.axisStandStill;
                     taskCompletionSource.SetResult(true);
                 });
 
@@ -1218,7 +1218,7 @@ namespace KsTuning
             // then the jog stops by itself, whatever the velocity or direction.
             Task.Run(async () =>
             {
-                State = AxisState.DiscreteMotion;
+                State = AxisState.axisDiscreteMotion;
                 // Starts at 0 rather than the current position, so a jog after a move jumps back
                 // to 0 first. The last value written is 49, not 50.
                 for (int i = 0; i < 50; i++)
@@ -1226,7 +1226,7 @@ namespace KsTuning
                     InnerControlStatus.ActualPosition = i;
                     await Task.Delay(10);
                 }
-                State = AxisState.StandStill;
+                State = AxisState.axisStandStill;
                 taskCompletionSource.SetResult(true);
             });
 
@@ -1245,7 +1245,7 @@ namespace KsTuning
             Task.Run(async () =>
             {
                 // Like MoveRelative, this reports Homing during the move.
-                State = AxisState.Homing;
+                State = AxisState.axisHoming;
                 // Counts down 51 steps (i = 50..0), each 10 ms apart, so the move lasts about half
                 // a second. For position 100 the reported values run 150, 149, ... 100, ending
                 // exactly on the target whatever the start position was.
@@ -1256,7 +1256,7 @@ namespace KsTuning
                     InnerControlStatus.ActualPosition = position + i;
                     await Task.Delay(10);
                 }
-                State = AxisState.StandStill;
+                State = AxisState.axisStandStill;
                 taskCompletionSource.SetResult(true);
             });
 
@@ -1277,7 +1277,7 @@ namespace KsTuning
             {
                 // The simulated move reports the Homing state, not DiscreteMotion, while it runs.
                 // UI code keyed on State sees it as a homing pass.
-                State = AxisState.Homing;
+                State = AxisState.axisHoming;
                 // Moves one unit per 10 ms step. A distance of 3.4 takes four steps (i = 0..3,
                 // since 3 < 3.4), so the position ends 4 units away, not 3.4. A distance of 0, or
                 // one under 1 in magnitude but not 0, takes zero or one step respectively.
@@ -1302,7 +1302,7 @@ namespace KsTuning
 
                     await Task.Delay(10);
                 }
-                State = AxisState.StandStill;
+                State = AxisState.axisStandStill;
                 taskCompletionSource.SetResult(true);
             });
 

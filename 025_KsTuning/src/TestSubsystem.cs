@@ -957,14 +957,14 @@ namespace KsTuning
                 await FakeScanner.TuningScan(this);
 
                 // The comparison is strict. With a limit of 4, four axes keep their control modes,
-                // and five axes put all five into CM_NONE, not only the extra one.
+                // and five axes put all five into manual mode, not only the extra one.
                 if (Axes.Count > _licenseStore.CurrentLicenses.AxisCountInAxisPackage)
                 {
                     // Every axis is switched off, so no subset of the axes stays controllable when
                     // the licence is exceeded.
                     foreach (TestAxis axis in Axes)
                     {
-                        axis.ControlMode = McControlMode.CM_NONE;
+                        axis.ControlMode = McControlMode.modeManual;
                     }
                 }
 

@@ -59,9 +59,9 @@ namespace KsTuning
 
         protected override McPidSettings Pid { get { return Axis.TorquePid; } }
 
-        public override McControlMode CurveAndJogControlMode { get { return McControlMode.enumTorqueMode; } }
+        public override McControlMode CurveAndJogControlMode { get { return McControlMode.modeDirectTor; } }
 
-        public override McControlMode StepControlMode { get { return McControlMode.enumPosMode; } }
+        public override McControlMode StepControlMode { get { return McControlMode.modeDirectPos; } }
 
         protected override List<KsLogVariable> StepVisibleVariables { get { return _stepVisibleVariables; } }
 
@@ -87,17 +87,17 @@ namespace KsTuning
         /// </summary>
         private static readonly List<KsLogVariable> _stepVisibleVariables = new List<KsLogVariable>()
              {
-                        KsLogVariable.TorGroup_ActualTorque,
-                        KsLogVariable.Pos_SetPosition,
-                        KsLogVariable.TorGroup_SetTorque
+                        KsLogVariable.logActualTorque,
+                        KsLogVariable.logInterpolationPosition,
+                        KsLogVariable.logInterpolationTorque
              };
 
         private static readonly List<KsLogVariable> _curveAndJogVisibleVariables = new List<KsLogVariable>()
              {
-                 KsLogVariable.TorGroup_ActualTorque,
-                 KsLogVariable.Vel_ActualVelocity,
-                 KsLogVariable.Pos_ActualPosition,
-                 KsLogVariable.TorGroup_SetTorque
+                 KsLogVariable.logActualTorque,
+                 KsLogVariable.logActualVelocity,
+                 KsLogVariable.logActualPosition,
+                 KsLogVariable.logInterpolationTorque
              };
     }
 }

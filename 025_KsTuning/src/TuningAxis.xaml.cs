@@ -1,3 +1,4 @@
+using KsTuning.Controls;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -123,7 +123,7 @@ namespace KsTuning
 			// Asks for a download only when settings differ; the answer is kept in
 			// _isAutoDownloadEnabled so it can carry over to later runs of this executor.
 			if (_axisDownloader.IsDiff && AxisDownloader.AskForDownload(ref _isAutoDownloadEnabled, _askForDownloadForActionService))
-				await _axisDownloader.DownloadSettings();
+				await _axisDownloader.DownloadSettings(DialogueOption.PopupErrors);
 
 			await _axis.PowerAsyncWithHitTestDisabled(true, true, true, _mainWindow);
 			return true;

@@ -1,6 +1,5 @@
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.OpcUa.Api;
-using RennoLix.KINGSTAR.OpcUa.Client;
 using RennoLix.KINGSTAR.TuningCore;
 using log4net;
 using SimpleInjector;

@@ -8,15 +8,12 @@ using System.Threading.Tasks;
 using RennoLix.KINGSTAR;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Class;
-using RennoLix.KINGSTAR.Core;
 using RennoLix.KINGSTAR.TuningCore;
-using RennoLix.KINGSTAR.UICommon;
 using KScope;
 using log4net;
 using MvvmValidation;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using RennoLix.KINGSTAR.Class.Utils;
 using KsLanguage;
 using KsTuning.Properties;
 using RennoLix.KINGSTAR.Base;
@@ -161,7 +158,7 @@ namespace KsTuning
             // Step dwell is a whole number of milliseconds from 0 to 29000, with both ends
             // allowed.
             Validator.AddRule(nameof(StepDwellInput), () => RuleResultHelper.AssertBetween_andNotNull(StepDwellInputVal,
-                0, 29000, IncludeLimit.Yes));
+                0, 29000, IncludeLimit.MinAndMax));
 
             // Distance, velocity and curve dwell together decide the total curve time. That shared
             // limit is checked from each rule that depends on it.
@@ -209,7 +206,7 @@ namespace KsTuning
             // Run time must lie strictly between 0 and 30000 ms, so 0 and 30000 are both rejected.
             Validator.AddRule(nameof(SpeedRunTimeInput), () => RuleResultHelper.AssertBetween_andNotNull(SpeedRunTimeInputVal,
                 0, 30000,
-                IncludeLimit.No));
+                IncludeLimit.None));
         }
 
         /// BUG26903 KMessageBox pop out twice
@@ -262,7 +259,7 @@ namespace KsTuning
                 case nameof(Axis.State):
                     RaiseValidationDepedentPropertiesChanged();
 
-                    if (!Axis.PowerOn || Axis.State == AxisState.NotReferenced)
+                    if (!Axis.PowerOn || Axis.State == AxisState.axisOffline)
                     {
                         StopActions();
                     }
@@ -625,7 +622,8 @@ namespace KsTuning
 
                     // The recording length covers the 1000 ms step time plus the dwell, plus 200
                     // ms of margin. For example, a 100 ms dwell gives a 1300 ms recording.
-                    ScopeVM.LogAxis(Axis.Index, LogVariables, StepVisibleVariables, 1200 + StepDwellInputVal.Value);
+                    ScopeVM.LogAxis(Axis.Index, LogVariables, StepVisibleVariables, 1200 + StepDwellInputVal.Value,
+                        KsLogTriggerType.logImmediately, StatisticsValues.RMS_Torque);
                     try
                     {
                         _logger.Info("Wait for LOG_TO_RUN_DELAY (20 milliseconds)");
@@ -968,14 +966,14 @@ namespace KsTuning
                         // The scope triggers on the command position edge that matches the move's
                         // sign. The second trigger value sits 0.0001 past the current target in
                         // that same direction, so it is crossed just after the move starts.
-                        var dir = GetCurveDistance() > 0 ? KsLogTriggerType.CommandPosPosEdge: KsLogTriggerType.CommandPosNegEdge;
-                        var posTriggerOffset = dir == KsLogTriggerType.CommandPosPosEdge ? 0.0001 : -0.0001;
+                        var dir = GetCurveDistance() > 0 ? KsLogTriggerType.logAboveLimit: KsLogTriggerType.logBelowLimit;
+                        var posTriggerOffset = dir == KsLogTriggerType.logAboveLimit ? 0.0001 : -0.0001;
                         // The recording length is the estimated curve time plus the dwell.
                         // Validation caps this at 30000 ms.
                         ScopeVM.LogAxis(Axis.Index, LogVariables, CurveAndJogVisibleVariables,
                             GetEstimatedCurveTime(DistanceInputVal.Value, VelocityInputVal.Value) + CurveDwellInputVal.Value,
-                            dir, triggerType2: KsLogVariable.NO_SCOPE,
-                            triggerValue2: Axis.Live.TargetPosition + posTriggerOffset);
+                            dir, StatisticsValues.RMS_Torque, KsLogVariable.logInterpolationPosition,
+                            Axis.Live.TargetPosition + posTriggerOffset);
                        
                         _logger.Info("Wait for LOG_TO_RUN_DELAY (20 milliseconds)");
                         await Task.Delay(20, _cancelCurve.Token);
@@ -1033,7 +1031,7 @@ namespace KsTuning
             // No repeat, repeat is responsibility of command
             await ((IAxis)Axis).MoveRelative(GetCurveDistance(),
                 VelocityInputVal.Value, AccelerationInputVal.Value,
-                DecelerationInputVal.Value, IsTCurveSelected ? 0: JerkInputVal.Value).WaitUntilInactive(token);
+                DecelerationInputVal.Value, IsTCurveSelected ? 0: JerkInputVal.Value, McBufferMode.mcAborting).WaitUntilDoneErrorOrAborted(10 * 1000, token);
 
             // The direction flips after each completed curve when reciprocate is on.
             if (CurveReciprocate)
@@ -1172,12 +1170,12 @@ namespace KsTuning
                 }
 
                 // A velocity of zero or below picks the negative edge and a negative offset.
-                var dir = SpeedVelocityInputVal.Value > 0 ? KsLogTriggerType.CommandPosPosEdge: KsLogTriggerType.CommandPosNegEdge;
-                var posTriggerOffset = dir == KsLogTriggerType.CommandPosPosEdge ? 0.0001 : -0.0001;
+                var dir = SpeedVelocityInputVal.Value > 0 ? KsLogTriggerType.logAboveLimit: KsLogTriggerType.logBelowLimit;
+                var posTriggerOffset = dir == KsLogTriggerType.logAboveLimit ? 0.0001 : -0.0001;
                 // The recording length equals the run time in milliseconds.
                 ScopeVM.LogAxis(Axis.Index, LogVariables, CurveAndJogVisibleVariables,
-                    SpeedRunTimeInputVal.Value, dir, triggerType2: KsLogVariable.NO_SCOPE,
-                    triggerValue2: Axis.Live.TargetPosition + posTriggerOffset);
+                    SpeedRunTimeInputVal.Value, dir, StatisticsValues.RMS_Torque, KsLogVariable.logInterpolationPosition,
+                    Axis.Live.TargetPosition + posTriggerOffset);
 
                 try
                 {
@@ -1284,9 +1282,9 @@ namespace KsTuning
 
             // Settings are downloaded only when they differ from the axis and the download is
             // approved. The ref flag keeps the auto-download choice across calls.
-            if (_axisDownloader.IsDiff && TuningCore.AxisDownloader.AskForDownload(ref _isAutoDownloadEnabled, _askForDownloadForActionService))
+            if (_axisDownloader.IsDiff && AxisDownloader.AskForDownload(ref _isAutoDownloadEnabled, _askForDownloadForActionService))
             {
-                await _axisDownloader.DownloadSettings(DialogueOption.Download);
+                await _axisDownloader.DownloadSettings(DialogueOption.PopupErrors);
             }
 
             // When Wait for moment needed before actions on certain illegal statues, return. The commands will be missed and user would have to hit command again

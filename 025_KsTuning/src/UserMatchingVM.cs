@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using RennoLix.KINGSTAR.AppCore;
-using RennoLix.KINGSTAR.OpcUa.Client;
 using RennoLix.KINGSTAR.TuningCore;
 using KsLanguage;
 using MvvmValidation;
@@ -539,7 +538,7 @@ namespace KsTuning
             {
                 // The end index must be a number from 0 to 299 inclusive, which keeps
                 // ApplyIndexCommand inside its 300-slot loop.
-                var result = RuleResultHelper.AssertBetween_andNotNull(EndIndexInputVal, 0, 299, IncludeLimit.Both);
+                var result = RuleResultHelper.AssertBetween_andNotNull(EndIndexInputVal, 0, 299, IncludeLimit.MinAndMax);
                 result.HasError();
                 return result;
             });

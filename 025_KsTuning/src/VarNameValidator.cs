@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.TuningCore;
 using System.Collections.Generic;
 using System.Linq;
 using MvvmValidation;

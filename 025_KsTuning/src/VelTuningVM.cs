@@ -12,11 +12,11 @@ namespace KsTuning
 		/// Step moves run in Velocity mode, so the scope shows velocity against its command.
 		/// </summary>
 		private static readonly List<KsLogVariable> _stepVisibleVariables = new List<KsLogVariable> {
-				KsLogVariable.Velocity, VelocityCommand, PositionErrorEndPoint
+				logActualVelocity, logInterpolationVelocity, logFollowingError
 			};
 
 		private static readonly List<KsLogVariable> _curveAndJogVisibleVariables = new List<KsLogVariable> {
-				Position, TorqueCommand, PositionErrorEndPoint 
+				logActualPosition, logInterpolationTorque, logFollowingError 
 			};
 
 		public VelTuningVM(TuningUI tuningUI, AxisTuningVmDependencies dependencies)
@@ -49,11 +49,11 @@ namespace KsTuning
 
 		protected override McPidSettings Pid => Axis.VelocityPid;
 		/// <summary>
-		/// Curve and constant-speed moves are run in HomeCalibration mode for this loop, and
-		/// Position and TorqueCommand are logged.
+		/// Curve and constant-speed moves are run in PID velocity mode for this loop, and
+		/// the position and torque command are logged.
 		/// </summary>
-		public override McControlMode CurveAndJogControlMode => McControlMode.HomeCalibration;
-		public override McControlMode StepControlMode => McControlMode.Velocity;
+		public override McControlMode CurveAndJogControlMode => McControlMode.modePidVel;
+		public override McControlMode StepControlMode => McControlMode.modeDirectVel;
 		protected override List<KsLogVariable> StepVisibleVariables => _stepVisibleVariables;
 		protected override List<KsLogVariable> CurveAndJogVisibleVariables => _curveAndJogVisibleVariables;
 		public override AutoTuneControlMode? AutoTuneControlMode => KsTuning.AutoTuneControlMode.Velocity;

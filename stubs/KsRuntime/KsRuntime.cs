@@ -107,6 +107,7 @@ namespace RennoLix.KINGSTAR.Runtime
         private const int CommandSize = 70000;
         private readonly RTSharedMemory _memory;
         private readonly RTSharedMemory _ksMemory;
+        private readonly RTSharedMemory _license;
         private readonly RTEventWaitHandle _request;
         private readonly RTEventWaitHandle _acknowledge;
         private readonly Bus _bus;
@@ -120,6 +121,9 @@ namespace RennoLix.KINGSTAR.Runtime
             _messages = bus.Messages = new Messages(suffix);
             _memory = new RTSharedMemory(CommandSize, "KsCmdMemory" + suffix);
             _ksMemory = new RTSharedMemory(1048576, "KsMemory" + suffix);
+            // The licence the runtime found (customer id, fieldbus, cycle, redundancy, hot connect, multi-instance,
+            // motion, axes, PLC: nine 4-byte fields), all zero: nothing is licensed.
+            _license = new RTSharedMemory(36, "KsLicenseStatus" + suffix);
             new RTMutex(false, "KsCmdMutex" + suffix);
             _request = new RTEventWaitHandle(false, EventResetMode.AutoReset, "KsCmdReqEvt" + suffix);
             _acknowledge = new RTEventWaitHandle(false, EventResetMode.AutoReset, "KsCmdAckEvt" + suffix);

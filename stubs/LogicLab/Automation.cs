@@ -3,8 +3,10 @@
 // CallFunction("logiclab.*" | "KScript.*" | "GDBFileTransfer.*") and its HMI, data and window
 // members. It holds one project: its global variables, application data blocks, POU and auxiliary
 // sources, the project tree, the project's XML data and the files on the device, and answers each
-// call from them. It has no user interface: a call that would open a dialog answers as if it was
-// dismissed, and windows are only recorded by name.
+// call from them. Its device link is a GDBDEVLib.DeviceLink over the device folder: files go to and
+// from that folder through it, and its registers hold nothing, so the target reports no licences.
+// It has no user interface: a call that would open a dialog answers as if it was dismissed, and
+// windows are only recorded by name.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +29,7 @@ namespace LogicLab
         private readonly Dictionary<string, string> _data = new Dictionary<string, string>();
         private readonly Dictionary<string, TreeNode> _trees = new Dictionary<string, TreeNode>();
         private readonly Dictionary<string, string> _currentElements = new Dictionary<string, string>();
+        private GDBDEVLib.DeviceLink _deviceLink;
 
         /// <param name="projectPath">The project file; its folder holds the project's KS_Data.</param>
         /// <param name="deviceDirectory">The folder that stands for the target device's file system.</param>
@@ -63,7 +66,7 @@ namespace LogicLab
                 case "logiclab.Close": IsClosed = true; return 0;
                 case "logiclab.Connect": IsConnected = Convert.ToBoolean(args[0]); return 0;
                 case "logiclab.UnlockComm": return null;
-                case "logiclab.GetDeviceLink": return IsConnected ? DeviceDirectory : null;
+                case "logiclab.GetDeviceLink": return DeviceLink();
                 case "logiclab.AddApplicationDB": return AddDataBlock(Convert.ToInt32(args[0]), (string)args[1], (string)args[2], Convert.ToInt32(args[3]), Convert.ToInt32(args[4]));
                 case "logiclab.RemoveApplicationDB": IsModified = true; return _dataBlocks.Remove((string)args[1] + Convert.ToInt32(args[0]));
                 case "logiclab.AddAuxSource": _auxSources[(string)args[0]] = (string)args[1]; IsModified = true; return 0;
@@ -97,9 +100,9 @@ namespace LogicLab
                         return previous;
                     return (Convert.ToInt32(args[3]) & HideDialogFlag) != 0 ? null : (object)false;
                 case "GDBFileTransfer.GDBCopyFileToDevice":
-                    return CopyFile((string)args[1], Path.Combine(DeviceDirectory, ((string)args[2]).TrimStart('/', '\\')), args[0]);
+                    return IsOpen(args[0]) && CopyFile((string)args[1], Path.Combine(DeviceDirectory, ((string)args[2]).TrimStart('/', '\\')));
                 case "GDBFileTransfer.GDBCopyFileFromDevice":
-                    return CopyFile(Path.Combine(DeviceDirectory, ((string)args[1]).TrimStart('/', '\\')), (string)args[2], args[0]);
+                    return IsOpen(args[0]) && CopyFile(Path.Combine(DeviceDirectory, ((string)args[1]).TrimStart('/', '\\')), (string)args[2]);
                 default:
                     throw new MissingMethodException("LogicLab automation", function);
             }
@@ -253,9 +256,21 @@ namespace LogicLab
                 .ToList();
         }
 
-        private static bool CopyFile(string source, string destination, object deviceLink)
+        /// <summary>
+        /// The project's link to its device; one closed by the plug-in is replaced by a new one.
+        /// </summary>
+        private GDBDEVLib.DeviceLink DeviceLink()
         {
-            if (deviceLink == null || !File.Exists(source))
+            if (_deviceLink == null || _deviceLink.IsClosed)
+                _deviceLink = new GDBDEVLib.DeviceLink();
+            return _deviceLink;
+        }
+
+        private bool IsOpen(object deviceLink) => deviceLink is GDBDEVLib.DeviceLink link && link == _deviceLink && !link.IsClosed;
+
+        private static bool CopyFile(string source, string destination)
+        {
+            if (!File.Exists(source))
                 return false;
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(destination)));
             File.Copy(source, destination, true);

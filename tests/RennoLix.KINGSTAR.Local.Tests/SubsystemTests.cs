@@ -77,6 +77,48 @@ namespace RennoLix.KINGSTAR.Local.Tests
         }
 
         [Fact]
+        public async Task ThroughISubsystemTheStartedBusShowsItsAxesAndIoModulesUntilItStops()
+        {
+            ISubsystem subsystem = _subsystem = new Subsystem(0, 0, 10);
+
+            await subsystem.Start().WaitAsync(5000, false);
+
+            Assert.True(subsystem.Started);
+            Assert.Equal(new[] { "DriveA", "DriveB" }, subsystem.Axes.Select(a => a.Name));
+            Assert.Equal(new[] { "EL1008 1/0", "EL2008 0/1" }, subsystem.GalvoDor.Select(m => $"{m.Name} {m.InputLength}/{m.OutputLength}"));
+            await subsystem.Stop().WaitAsync(5000, false);
+            for (int i = 0; i < 100 && subsystem.Started; i++)
+                await Task.Delay(10);
+
+            Assert.False(subsystem.Started);
+            Assert.Empty(subsystem.Axes);
+            Assert.Empty(subsystem.GalvoDor);
+        }
+
+        [Fact]
+        public async Task AxisModuloIsKeptByTheRuntimeForTheNextClient()
+        {
+            _subsystem = new Subsystem(0, 0, 10);
+            await _subsystem.Start().WaitAsync(5000, false);
+            IAxis axis = _subsystem.Axes[1];
+
+            axis.ModuloValue = 360;
+            axis.EnableModulo = true;
+
+            Subsystem next = new Subsystem(0, 0, 10);
+            try
+            {
+                Assert.True(next.Axes[1].EnableModulo);
+                Assert.Equal(360, next.Axes[1].ModuloValue);
+                Assert.False(next.Axes[0].EnableModulo);
+            }
+            finally
+            {
+                next.Dispose();
+            }
+        }
+
+        [Fact]
         public async Task VelocityMoveRunsUntilTheAxisIsHalted()
         {
             _subsystem = new Subsystem(0, 0, 10);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.Base;
@@ -10,7 +11,8 @@ namespace RennoLix.KINGSTAR.Class
     /// <summary>
     /// The PLCopen function blocks that the MotionCommand classes call as container.aPI.MC, in the
     /// function-block form: called again and again with the same queue index, results in the ref outputs.
-    /// Each block runs the K4 motion command of the same name: the first call (queue index 0) issues it and
+    /// Each block runs the K4 motion command of the same name (a group block the group's: GroupJog runs JogGroup,
+    /// MoveLinearAbsoluteEx MoveLinearAbsolute): the first call (queue index 0) issues it and
     /// keeps its status under a new queue index; later calls read that command's status from the runtime,
     /// and with ContinuousUpdate send the block's current values to it. Error ids are the runtime's KsError.
     /// </summary>
@@ -190,7 +192,7 @@ namespace RennoLix.KINGSTAR.Class
             if (JogForward != JogBackward)
                 s = Run(ref QueueIndex, () => _motion.JogAxis(Index, Velocity, Acceleration, Deceleration, Jerk, JogForward ? McDirection.mcPositiveDirection : McDirection.mcNegativeDirection));
             else
-                s = Release(Index, ref QueueIndex, Deceleration, Jerk);
+                s = Release(ref QueueIndex, () => _motion.HaltAxis(Index, Deceleration, Jerk, McBufferMode.mcAborting));
             InVelocity = s.InVelocity && JogForward != JogBackward;
             Done = s.Done && JogForward == JogBackward;
             Outputs(s, ref Busy, ref CommandAborted, ref Error, ref ErrorID);
@@ -203,23 +205,130 @@ namespace RennoLix.KINGSTAR.Class
             if (InchForward != InchBackward)
                 s = Run(ref QueueIndex, () => _motion.InchAxis(Index, Distance, Velocity, Acceleration, Deceleration, Jerk, InchForward ? McDirection.mcPositiveDirection : McDirection.mcNegativeDirection));
             else
-                s = Release(Index, ref QueueIndex, Deceleration, Jerk);
+                s = Release(ref QueueIndex, () => _motion.HaltAxis(Index, Deceleration, Jerk, McBufferMode.mcAborting));
             InVelocity = s.InVelocity && InchForward != InchBackward;
             Done = s.Done && InchForward == InchBackward;
             Outputs(s, ref Busy, ref CommandAborted, ref Error, ref ErrorID);
         }
 
         /// <summary>The inputs of a jog or inch were released: a running jog is halted, the halt is followed from then on.</summary>
-        private KsCommandStatus Release(int Index, ref int QueueIndex, double Deceleration, double Jerk)
+        private KsCommandStatus Release(ref int QueueIndex, Func<KsCommandStatus> halt)
         {
             lock (_commands)
             {
                 if (!_commands.TryGetValue(QueueIndex, out KsCommandStatus s))
                     return new KsCommandStatus<byte[]>(0, 0, 0, true, false, false, false, false, false, false, KsError.errNoError, null);
                 if (s.Busy && _released.Add(QueueIndex))
-                    _commands[QueueIndex] = _motion.HaltAxis(Index, Deceleration, Jerk, McBufferMode.mcAborting);
+                    _commands[QueueIndex] = halt();
             }
             return Run(ref QueueIndex, null);
+        }
+
+        /// <summary>The first Length values, against their direction when backward.</summary>
+        private static double[] Directed(double[] values, int Length, bool backward = false)
+        {
+            return values?.Take(Length).Select(v => backward ? -v : v).ToArray();
+        }
+
+        public void GroupAbortCommand(int Index, int QueueIndex, ref bool Done, ref bool Error, ref ushort ErrorID)
+        {
+            AbortCommand(Index, QueueIndex, ref Done, ref Error, ref ErrorID);
+        }
+
+        /// <summary>Jogs the group along Velocity (against it backward) while exactly one of the inputs is set, like Jog.</summary>
+        public void GroupJog(int Index, ref int QueueIndex, bool JogForward, bool JogBackward, int Length, double[] Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, ref bool InVelocity, ref bool Done, ref bool Busy, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            KsCommandStatus s;
+            if (JogForward != JogBackward)
+                s = Run(ref QueueIndex, () => _motion.JogGroup(Index, Directed(Velocity, Length, JogBackward), Acceleration, Deceleration, Jerk, (McCoordSystem)CoordSystem));
+            else
+                s = Release(ref QueueIndex, () => _motion.HaltGroup(Index, Deceleration, Jerk, McBufferMode.mcAborting));
+            InVelocity = s.InVelocity && JogForward != JogBackward;
+            Done = s.Done && JogForward == JogBackward;
+            Outputs(s, ref Busy, ref CommandAborted, ref Error, ref ErrorID);
+        }
+
+        /// <summary>Steps the group by Distance while exactly one of the inputs is set, like GroupJog.</summary>
+        public void GroupInch(int Index, ref int QueueIndex, bool InchForward, bool InchBackward, int Length, double[] Distance, double[] Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, ref bool InVelocity, ref bool Done, ref bool Busy, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            KsCommandStatus s;
+            if (InchForward != InchBackward)
+                s = Run(ref QueueIndex, () => _motion.InchGroup(Index, Directed(Distance, Length, InchBackward), Velocity, Acceleration, Deceleration, Jerk, (McCoordSystem)CoordSystem));
+            else
+                s = Release(ref QueueIndex, () => _motion.HaltGroup(Index, Deceleration, Jerk, McBufferMode.mcAborting));
+            InVelocity = s.InVelocity && InchForward != InchBackward;
+            Done = s.Done && InchForward == InchBackward;
+            Outputs(s, ref Busy, ref CommandAborted, ref Error, ref ErrorID);
+        }
+
+        /// <summary>A path move of a group: issued once, then followed (and with ContinuousUpdate given the block's current dynamics).</summary>
+        private void PathMove(ref int QueueIndex, bool ContinuousUpdate, double Velocity, double Acceleration, double Deceleration, double Jerk, Func<KsCommandStatus> issue, ref bool Done, ref bool Busy, ref bool Active, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            KsCommandStatus s = Run(ref QueueIndex, issue,
+                ContinuousUpdate ? c => _motion.UpdateCommand(0, Velocity, 0, Acceleration, Deceleration, Jerk, c) : (Func<KsCommandStatus, KsCommandStatus>)null);
+            Done = s.Done;
+            Active = s.Active;
+            Outputs(s, ref Busy, ref CommandAborted, ref Error, ref ErrorID);
+        }
+
+        public void MoveLinearAbsoluteEx(int Index, ref int QueueIndex, bool ContinuousUpdate, int Length, double[] Position, double Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, MC_BufferMode BufferMode, MC_TransitionMode TransitionMode, double[] TransitionParameter, ref bool Done, ref bool Busy, ref bool Active, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            PathMove(ref QueueIndex, ContinuousUpdate, Velocity, Acceleration, Deceleration, Jerk, () => _motion.MoveLinearAbsolute(Index, Directed(Position, Length), Velocity, Acceleration, Deceleration, Jerk,
+                (McCoordSystem)CoordSystem, (McBufferMode)BufferMode, (McTransitionMode)TransitionMode, TransitionParameter), ref Done, ref Busy, ref Active, ref CommandAborted, ref Error, ref ErrorID);
+        }
+
+        public void MoveLinearRelativeEx(int Index, ref int QueueIndex, bool ContinuousUpdate, int Length, double[] Distance, double Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, MC_BufferMode BufferMode, MC_TransitionMode TransitionMode, double[] TransitionParameter, ref bool Done, ref bool Busy, ref bool Active, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            PathMove(ref QueueIndex, ContinuousUpdate, Velocity, Acceleration, Deceleration, Jerk, () => _motion.MoveLinearRelative(Index, Directed(Distance, Length), Velocity, Acceleration, Deceleration, Jerk,
+                (McCoordSystem)CoordSystem, (McBufferMode)BufferMode, (McTransitionMode)TransitionMode, TransitionParameter), ref Done, ref Busy, ref Active, ref CommandAborted, ref Error, ref ErrorID);
+        }
+
+        public void MoveLinearAdditive(int Index, ref int QueueIndex, bool ContinuousUpdate, int Length, double[] Distance, double Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, MC_BufferMode BufferMode, MC_TransitionMode TransitionMode, double[] TransitionParameter, ref bool Done, ref bool Busy, ref bool Active, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            PathMove(ref QueueIndex, ContinuousUpdate, Velocity, Acceleration, Deceleration, Jerk, () => _motion.MoveLinearAdditive(Index, Directed(Distance, Length), Velocity, Acceleration, Deceleration, Jerk,
+                (McCoordSystem)CoordSystem, (McBufferMode)BufferMode, (McTransitionMode)TransitionMode, TransitionParameter), ref Done, ref Busy, ref Active, ref CommandAborted, ref Error, ref ErrorID);
+        }
+
+        public void MoveCircularAbsolute(int Index, ref int QueueIndex, bool ContinuousUpdate, MC_CircMode CircMode, int Length, double[] AuxPoint, double[] EndPoint, MC_CircPathChoice PathChoice, double Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, MC_BufferMode BufferMode, MC_TransitionMode TransitionMode, double[] TransitionParameter, ref bool Done, ref bool Busy, ref bool Active, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            PathMove(ref QueueIndex, ContinuousUpdate, Velocity, Acceleration, Deceleration, Jerk, () => _motion.MoveCircularAbsolute(Index, (McCircMode)CircMode, Directed(AuxPoint, Length), Directed(EndPoint, Length),
+                (McCircPathChoice)PathChoice, Velocity, Acceleration, Deceleration, Jerk, (McCoordSystem)CoordSystem, (McBufferMode)BufferMode, (McTransitionMode)TransitionMode, TransitionParameter),
+                ref Done, ref Busy, ref Active, ref CommandAborted, ref Error, ref ErrorID);
+        }
+
+        public void MoveCircularRelative(int Index, ref int QueueIndex, bool ContinuousUpdate, MC_CircMode CircMode, int Length, double[] AuxPoint, double[] EndPoint, MC_CircPathChoice PathChoice, double Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, MC_BufferMode BufferMode, MC_TransitionMode TransitionMode, double[] TransitionParameter, ref bool Done, ref bool Busy, ref bool Active, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            PathMove(ref QueueIndex, ContinuousUpdate, Velocity, Acceleration, Deceleration, Jerk, () => _motion.MoveCircularRelative(Index, (McCircMode)CircMode, Directed(AuxPoint, Length), Directed(EndPoint, Length),
+                (McCircPathChoice)PathChoice, Velocity, Acceleration, Deceleration, Jerk, (McCoordSystem)CoordSystem, (McBufferMode)BufferMode, (McTransitionMode)TransitionMode, TransitionParameter),
+                ref Done, ref Busy, ref Active, ref CommandAborted, ref Error, ref ErrorID);
+        }
+
+        public void MoveCircularAdditive(int Index, ref int QueueIndex, bool ContinuousUpdate, MC_CircMode CircMode, int Length, double[] AuxPoint, double[] EndPoint, MC_CircPathChoice PathChoice, double Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, MC_BufferMode BufferMode, MC_TransitionMode TransitionMode, double[] TransitionParameter, ref bool Done, ref bool Busy, ref bool Active, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            PathMove(ref QueueIndex, ContinuousUpdate, Velocity, Acceleration, Deceleration, Jerk, () => _motion.MoveCircularAdditive(Index, (McCircMode)CircMode, Directed(AuxPoint, Length), Directed(EndPoint, Length),
+                (McCircPathChoice)PathChoice, Velocity, Acceleration, Deceleration, Jerk, (McCoordSystem)CoordSystem, (McBufferMode)BufferMode, (McTransitionMode)TransitionMode, TransitionParameter),
+                ref Done, ref Busy, ref Active, ref CommandAborted, ref Error, ref ErrorID);
+        }
+
+        public void MoveHelicalAbsolute(int Index, ref int QueueIndex, bool ContinuousUpdate, MC_CircMode CircMode, int Length, double[] AuxPoint, double[] EndPoint, MC_CircPathChoice PathChoice, double Depth, double Pitch, double Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, MC_BufferMode BufferMode, MC_TransitionMode TransitionMode, double[] TransitionParameter, ref bool Done, ref bool Busy, ref bool Active, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            PathMove(ref QueueIndex, ContinuousUpdate, Velocity, Acceleration, Deceleration, Jerk, () => _motion.MoveHelicalAbsolute(Index, (McCircMode)CircMode, Directed(AuxPoint, Length), Directed(EndPoint, Length),
+                (McCircPathChoice)PathChoice, Depth, Pitch, Velocity, Acceleration, Deceleration, Jerk, (McCoordSystem)CoordSystem, (McBufferMode)BufferMode, (McTransitionMode)TransitionMode, TransitionParameter),
+                ref Done, ref Busy, ref Active, ref CommandAborted, ref Error, ref ErrorID);
+        }
+
+        public void MoveHelicalRelative(int Index, ref int QueueIndex, bool ContinuousUpdate, MC_CircMode CircMode, int Length, double[] AuxPoint, double[] EndPoint, MC_CircPathChoice PathChoice, double Depth, double Pitch, double Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, MC_BufferMode BufferMode, MC_TransitionMode TransitionMode, double[] TransitionParameter, ref bool Done, ref bool Busy, ref bool Active, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            PathMove(ref QueueIndex, ContinuousUpdate, Velocity, Acceleration, Deceleration, Jerk, () => _motion.MoveHelicalRelative(Index, (McCircMode)CircMode, Directed(AuxPoint, Length), Directed(EndPoint, Length),
+                (McCircPathChoice)PathChoice, Depth, Pitch, Velocity, Acceleration, Deceleration, Jerk, (McCoordSystem)CoordSystem, (McBufferMode)BufferMode, (McTransitionMode)TransitionMode, TransitionParameter),
+                ref Done, ref Busy, ref Active, ref CommandAborted, ref Error, ref ErrorID);
+        }
+
+        public void MoveHelicalAdditive(int Index, ref int QueueIndex, bool ContinuousUpdate, MC_CircMode CircMode, int Length, double[] AuxPoint, double[] EndPoint, MC_CircPathChoice PathChoice, double Depth, double Pitch, double Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, MC_BufferMode BufferMode, MC_TransitionMode TransitionMode, double[] TransitionParameter, ref bool Done, ref bool Busy, ref bool Active, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
+        {
+            PathMove(ref QueueIndex, ContinuousUpdate, Velocity, Acceleration, Deceleration, Jerk, () => _motion.MoveHelicalAdditive(Index, (McCircMode)CircMode, Directed(AuxPoint, Length), Directed(EndPoint, Length),
+                (McCircPathChoice)PathChoice, Depth, Pitch, Velocity, Acceleration, Deceleration, Jerk, (McCoordSystem)CoordSystem, (McBufferMode)BufferMode, (McTransitionMode)TransitionMode, TransitionParameter),
+                ref Done, ref Busy, ref Active, ref CommandAborted, ref Error, ref ErrorID);
         }
 
         public void CommandTest(int Index, ref int QueueIndex, double Amplitude, ref bool Done, ref bool Busy, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using RennoLix.KINGSTAR.API;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {
@@ -181,8 +182,8 @@ namespace RennoLix.KINGSTAR.Class
                 if (Busy)
                     throw (new InvalidOperationException("This value cannot be updated when the motion is running"));
 
-                // Only the Command coordinate system is accepted; any other value throws.
-                if (value != MC_CoordSystem.Command)
+                // Only the axis coordinate system is accepted; any other value throws.
+                if (value != MC_CoordSystem.mcAxisCoordSystem)
                     throw (new ArgumentException("This system is not implemented yet"));
 
                 _coordSystem = value;
@@ -260,7 +261,7 @@ namespace RennoLix.KINGSTAR.Class
                                                     ref bool error,
                                                     ref ushort errorId)
         {
-            Group.container.aPI.MC.GroupAbortCommand(Group.index, queueIndex, out done, out error, out errorId);
+            Group.container.aPI.MC.GroupAbortCommand(Group.index, queueIndex, ref done, ref error, ref errorId);
         }
 
         /// <summary>
@@ -295,18 +296,18 @@ namespace RennoLix.KINGSTAR.Class
                                        ref queueIndex,
                                        JogForward,
                                        JogBackward,
-                                       (UInt32)Group.dimention,
+                                       Group.dimention,
                                        vector,
                                        Acceleration,
                                        Deceleration,
                                        Jerk,
                                        CoordSystem,
-                                       out inVelocity,
-                                       out done,
-                                       out busy,
-                                       out commandAborted,
-                                       out error,
-                                       out errorId);
+                                       ref inVelocity,
+                                       ref done,
+                                       ref busy,
+                                       ref commandAborted,
+                                       ref error,
+                                       ref errorId);
 
             // Both status flags are mirrored before the return so listeners see the final state.
             InVelocity = inVelocity;
@@ -491,8 +492,8 @@ namespace RennoLix.KINGSTAR.Class
                 if (Busy)
                     throw (new InvalidOperationException("This value cannot be updated when the motion is running"));
 
-                // Only the Command coordinate system is accepted; any other value throws.
-                if (value != MC_CoordSystem.Command)
+                // Only the axis coordinate system is accepted; any other value throws.
+                if (value != MC_CoordSystem.mcAxisCoordSystem)
                     throw (new ArgumentException("This system is not implemented yet"));
 
                 _coordSystem = value;
@@ -570,7 +571,7 @@ namespace RennoLix.KINGSTAR.Class
                                                     ref bool error,
                                                     ref ushort errorId)
         {
-            Group.container.aPI.MC.GroupAbortCommand(Group.index, queueIndex, out done, out error, out errorId);
+            Group.container.aPI.MC.GroupAbortCommand(Group.index, queueIndex, ref done, ref error, ref errorId);
         }
 
         /// <summary>
@@ -604,19 +605,19 @@ namespace RennoLix.KINGSTAR.Class
                                        ref queueIndex,
                                        InchForward,
                                        InchBackward,
-                                       (UInt32)Group.dimention,
+                                       Group.dimention,
                                        distance,
                                        Velocity,
                                        Acceleration,
                                        Deceleration,
                                        Jerk,
                                        CoordSystem,
-                                       out inVelocity,
-                                       out done,
-                                       out busy,
-                                       out commandAborted,
-                                       out error,
-                                       out errorId);
+                                       ref inVelocity,
+                                       ref done,
+                                       ref busy,
+                                       ref commandAborted,
+                                       ref error,
+                                       ref errorId);
 
             // Both status flags are mirrored before the return so listeners see the final state.
             InVelocity = inVelocity;

@@ -1,5 +1,6 @@
 using RennoLix.KINGSTAR.API;
 using System;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {
@@ -274,9 +275,9 @@ namespace RennoLix.KINGSTAR.Class
 					return;
 				if (this.Busy)
 					throw new InvalidOperationException("This value cannot be updated when the motion is running");
-				// Only MC_TM_NONE is accepted. Any other value throws, and the field keeps its
+				// Only mcNone is accepted. Any other value throws, and the field keeps its
 				// previous value.
-				if (value != MC_TransitionMode.MC_TM_NONE)
+				if (value != MC_TransitionMode.mcNone)
 					throw new System.ArgumentException("This mode is not implemented yet");
 				_transitionMode = value;
 				this.OnPropertyChanged("TransitionMode");
@@ -294,8 +295,8 @@ namespace RennoLix.KINGSTAR.Class
 					return;
 				if (this.Busy)
 					throw new InvalidOperationException("This value cannot be updated when the motion is running");
-				// Only MC_ACS_COORD is accepted, so values are always in axis coordinates.
-				if (value != MC_CoordSystem.MC_ACS_COORD)
+				// Only mcAxisCoordSystem is accepted, so values are always in axis coordinates.
+				if (value != MC_CoordSystem.mcAxisCoordSystem)
 					throw new System.ArgumentException("This system is not implemented yet");
 				_coordSystem = value;
 				this.OnPropertyChanged("CoordSystem");

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using RennoLix.KINGSTAR.API;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {
@@ -270,8 +271,8 @@ namespace RennoLix.KINGSTAR.Class
                 if (Busy)
                     throw (new InvalidOperationException("This value cannot be updated when the motion is running"));
 
-                // Only OptimizeCornerDistance is accepted; any other mode throws even while idle.
-                if (value != MC_TransitionMode.OptimizeCornerDistance)
+                // Only mcCornerDistance is accepted; any other mode throws even while idle.
+                if (value != MC_TransitionMode.mcCornerDistance)
                     throw (new ArgumentException("This mode is not implemented yet"));
 
                 _transitionMode = value;
@@ -294,8 +295,8 @@ namespace RennoLix.KINGSTAR.Class
                 if (Busy)
                     throw (new InvalidOperationException("This value cannot be updated when the motion is running"));
 
-                // Only the Command coordinate system is accepted; any other value throws.
-                if (value != MC_CoordSystem.Command)
+                // Only the axis coordinate system is accepted; any other value throws.
+                if (value != MC_CoordSystem.mcAxisCoordSystem)
                     throw (new ArgumentException("This system is not implemented yet"));
 
                 _coordSystem = value;
@@ -376,7 +377,7 @@ namespace RennoLix.KINGSTAR.Class
                                                     ref bool error,
                                                     ref ushort errorId)
         {
-            Group.container.aPI.MC.GroupAbortCommand(Group.index, queueIndex, out done, out error, out errorId);
+            Group.container.aPI.MC.GroupAbortCommand(Group.index, queueIndex, ref done, ref error, ref errorId);
         }
 
         /// <summary>
@@ -414,7 +415,7 @@ namespace RennoLix.KINGSTAR.Class
                                                        ref queueIndex,
                                                        ContinuousUpdate,
                                                        CircMode,
-                                                       (UInt32)Group.dimention,
+                                                       Group.dimention,
                                                        auxPoint,
                                                        endPoint,
                                                        CircPathChoice,
@@ -428,12 +429,12 @@ namespace RennoLix.KINGSTAR.Class
                                                        BufferMode,
                                                        TransitionMode,
                                                        null,
-                                                       out done,
-                                                       out busy,
-                                                       out active,
-                                                       out commandAborted,
-                                                       out error,
-                                                       out errorId);
+                                                       ref done,
+                                                       ref busy,
+                                                       ref active,
+                                                       ref commandAborted,
+                                                       ref error,
+                                                       ref errorId);
 
             // Done is mirrored before the return so listeners see completion even when the call
             // ends the command.

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Class
 {
@@ -146,8 +147,8 @@ namespace RennoLix.KINGSTAR.Class
             {
                 if (_coordSystem == value) return;
                 if (Busy) throw new InvalidOperationException("This value cannot be updated when the motion is running");
-                // Only mcACS is accepted. Other values throw before the field changes.
-                if (value != API.MC_CoordSystem.mcACS) throw new ArgumentException("This system is not implemented yet");
+                // Only mcAxisCoordSystem is accepted. Other values throw before the field changes.
+                if (value != API.MC_CoordSystem.mcAxisCoordSystem) throw new ArgumentException("This system is not implemented yet");
 
                 _coordSystem = value;
                 OnPropertyChanged("CoordSystem");

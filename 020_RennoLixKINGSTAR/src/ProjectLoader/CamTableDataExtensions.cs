@@ -3,7 +3,7 @@ using System.IO;
 
 namespace RennoLix.KINGSTAR.ProjectLoader
 {
-    internal static class CamTableDataExtensions
+    public static class CamTableDataExtensions
     {
         /// <summary>
         /// File names must match TABLE_BIN_FILE_NAME exactly, so the prefix, postfix and format
@@ -18,7 +18,7 @@ namespace RennoLix.KINGSTAR.ProjectLoader
             return string.Format(TABLE_BIN_FILE_NAME, data.Index);
         }
 
-        public static bool IsCamTableBinFile(string filePath)
+        public static bool IsCamTableBinFile(this string filePath)
         {
             var fileName = Path.GetFileName(filePath);
             // The match is ordinal and case-sensitive, so "ks_camPositions_[3].dat" is not treated
@@ -26,7 +26,7 @@ namespace RennoLix.KINGSTAR.ProjectLoader
             return fileName.StartsWith(TABLE_BIN_FILE_PREFIX) && fileName.EndsWith(TABLE_BIN_FILE_POSTFIX);
         }
 
-        public static int GetCamTableIndex(string binFileName)
+        public static int GetCamTableIndex(this string binFileName)
         {
             // Strips the prefix and postfix, so "KS_CamPositions_[10].dat" yields 10; any other
             // text left in the name makes int.Parse throw FormatException.

@@ -33,6 +33,11 @@ namespace ESIBase
         public double CurrentValue { get; set; }
 
         /// <summary>
+        /// The access flags by state (e.g. "ReadPreOp ,ReadOp") when they are not all set; empty otherwise.
+        /// </summary>
+        public string AcessDetails { get; set; }
+
+        /// <summary>
         /// A missing access is None; RO, RW and WO match in any case, anything else throws.
         /// </summary>
         private static CoeAccessType ToCoeAccessType(string text)

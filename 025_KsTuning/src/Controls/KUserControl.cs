@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
-using KsTuning.ViewModels;
-using KsTuning.ViewModels.Utils;
+using RennoLix.KINGSTAR.TuningCore;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -9,7 +8,7 @@ using System.Windows.Controls;
 namespace KsTuning.Controls
 {
     /// <summary>
-    /// Base control that tells its ValidatableViewModelBase view model when it is shown or hidden,
+    /// Base control that tells its ValidatableViewModel view model when it is shown or hidden,
     /// and hands over those calls when the DataContext is swapped while visible.
     /// </summary>
     public class KUserControl : UserControl
@@ -18,7 +17,7 @@ namespace KsTuning.Controls
         /// Last DataContext seen, kept so the outgoing view model can get OnHidden after a
         /// DataContext change.
         /// </summary>
-        private ValidatableViewModelBase preContext;
+        private ValidatableViewModel preContext;
 
         public KUserControl()
         {
@@ -28,11 +27,11 @@ namespace KsTuning.Controls
             Validation.SetErrorTemplate(this, new ControlTemplate());
         }
 
-        public ValidatableViewModelBase ViewModel
+        public ValidatableViewModel ViewModel
         {
             get
             {
-                return DataContext as ValidatableViewModelBase;
+                return DataContext as ValidatableViewModel;
             }
         }
 
@@ -82,7 +81,7 @@ namespace KsTuning.Controls
             }
 
             // Updated even in the hidden case so the next change hides the right view model.
-            this.preContext = this.DataContext as ValidatableViewModelBase;
+            this.preContext = this.DataContext as ValidatableViewModel;
         }
     }
 }

@@ -95,7 +95,7 @@ namespace KsTuning.RennoTo
                                                         _modules, _ioVarFactory);
 
                 // The success toast is shown only if the rebuild returns without throwing.
-                Locator.ToastMessageShower.ShowToastMessage(LAN.UPDATE_SUCCESS, MessageDuration.Normal);
+                Locator.ToastMessageShower.ShowToastMessage(LAN.UPDATE_SUCCESS, MessageDuration.Medium);
             }));
 
 

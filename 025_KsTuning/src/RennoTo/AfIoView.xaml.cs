@@ -1,3 +1,4 @@
+using KsTuning.Controls;
 using System.Windows.Controls;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;

@@ -57,7 +57,7 @@ namespace KsTuning.RennoTo
         {
             // Opens the picker for any variable type; a null result means nothing was chosen, and
             // the dialog asks to be closed.
-            _selected = alframework.KAssignPLCVar_raw("", "", "", PLCVARASSIGN_FLAG.ASSIGN_FLAG_NONE, PLCVARTYPES.VT_ALL, "");
+            _selected = alframework.KAssignPLCVar_raw("", "", "", PLCVARASSIGN_FLAG.NO_FLAG, PLCVARTYPES.ALL, "");
 
             if (_selected == null)
             {
@@ -297,7 +297,7 @@ namespace KsTuning.RennoTo
                     // asking.
                     if (previousIo != null && !ReferenceEquals(previousIo, _io))
                     {
-                        result = KMessageBox.Show(Locator.MainWindow, string.Format(KsLanguage.LAN.REASSIGN_IO_VAR_QUESTION, previousIo.ModuleVM.CustomName, ioType == IoType.INPUT? KsLanguage.LAN.INPUT : KsLanguage.LAN.OUTPUT), MessageBoxButton.OKCancel);
+                        result = KMessageBox.Show(Locator.MainWindow, string.Format(KsLanguage.LAN.REASSIGN_IO_VAR_QUESTION, previousIo.ModuleVM.CustomName, ioType == IoType.Input? KsLanguage.LAN.INPUT : KsLanguage.LAN.OUTPUT), MessageBoxButton.OKCancel);
                     }
                     else
                     {

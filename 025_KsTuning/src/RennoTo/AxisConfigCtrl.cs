@@ -76,9 +76,9 @@ namespace KsTuning.RennoTo
             }
             try
             {
-                // A new axis is always added as a virtual offline axis, with the four numeric
+                // A new axis is always added as a simulated motion axis, with the four numeric
                 // arguments 0 and the default device name.
-                ModulesAdder.AddOfflineAxis(AxisMode.Virtual, 0, 0, 0, 0, HardwareListVM.DEFAULT_AXIS_DEVICE_NAME);
+                ModulesAdder.AddOfflineAxis(AxisMode.Motion, 0, 0, 0, 0, HardwareListVM.DEFAULT_AXIS_DEVICE_NAME, true);
             }
             catch (Exception ex)
             {
@@ -105,7 +105,7 @@ namespace KsTuning.RennoTo
 
         private System.Windows.MessageBoxResult ConfirmDelete(string elementPath)
         {
-            AxisCamp axisCamp = Modules.Axes[ElementPath.GetItemModelIndex(elementPath)];
+            AxisCamp axisCamp = Modules.Axes[RennoLix.KINGSTAR.TuningCore.ElementPath.GetItemModelIndex(elementPath)];
             AxisSwitchUsage axisSwitchUsage = ModuleUsageChecker.GetAxisSwitchUsage(axisCamp.ModuleConfig);
             string msg = KsLanguage.LAN.ARE_U_SURE_TO_DELETE_AXIS + (axisSwitchUsage.IsUsed ? Environment.NewLine + Environment.NewLine + axisSwitchUsage.GetUsageMessage() : "");
             return KMessageBox.Show(Locator.MainWindow, msg, System.Windows.MessageBoxButton.YesNo);
@@ -125,7 +125,7 @@ namespace KsTuning.RennoTo
                 // The tree element is removed before the model lookup. The index comes from the
                 // path string, so the removal does not affect it.
                 alFramework.HMIRemoveElement(ElementDef.tree1, elementPath);
-                AxisCamp axis = modules.Axes[ElementPath.GetItemModelIndex(elementPath)];
+                AxisCamp axis = modules.Axes[RennoLix.KINGSTAR.TuningCore.ElementPath.GetItemModelIndex(elementPath)];
                 modulesRemover.DeleteAxis(axis);
             }
             catch (Exception ex)

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.TuningCore;
 using RennoLix.KINGSTAR.AppCore;
 using KScope;
 using KsLanguage;

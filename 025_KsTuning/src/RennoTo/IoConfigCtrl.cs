@@ -94,7 +94,7 @@ namespace KsTuning.RennoTo
 
         private System.Windows.MessageBoxResult ConfirmDelete(string elementPath)
         {
-            IoCamp ioCamp = Modules.GalvoDor[ElementPath.GetItemModelIndex(elementPath)];
+            IoCamp ioCamp = Modules.GalvoDor[RennoLix.KINGSTAR.TuningCore.ElementPath.GetItemModelIndex(elementPath)];
             AxisSwitchUsage axisSwitchUsage = ModuleUsageChecker.GetAxisSwitchUsage(ioCamp.ModuleConfig);
             // The usage message is appended after a blank line only when the usage check reports
             // the device as used.
@@ -120,18 +120,18 @@ namespace KsTuning.RennoTo
                 // The tree element is removed before the model lookup. The index still comes from
                 // the path string, not from the tree.
                 alFramework.HMIRemoveElement(ElementDef.tree1, elementPath);
-                IoCamp io = modules.GalvoDor[ElementPath.GetItemModelIndex(elementPath)];
+                IoCamp io = modules.GalvoDor[RennoLix.KINGSTAR.TuningCore.ElementPath.GetItemModelIndex(elementPath)];
                 if (deleteRelatedIoVariables)
                 {
                     // The loops iterate over copies, so DeleteIoVar can remove entries from the
                     // manager's lists without breaking the enumeration.
                     foreach (var diVar in io.IoVarManager.DiVariables.ToList())
                     {
-                        io.IoVarManager.DeleteIoVar(diVar, IoType.Di, false);
+                        io.IoVarManager.DeleteIoVar(diVar, IoType.Input, false);
                     }
                     foreach (var doVar in io.IoVarManager.DoVariables.ToList())
                     {
-                        io.IoVarManager.DeleteIoVar(doVar, IoType.Do, false);
+                        io.IoVarManager.DeleteIoVar(doVar, IoType.Output, false);
                     }
                     // Global variables are refreshed once, after both loops, rather than after
                     // each deletion.

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.TuningCore;
 using System.Reflection;
 using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;

@@ -1,3 +1,4 @@
+using KsTuning.Controls;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.TuningCore;
 using System.Windows;

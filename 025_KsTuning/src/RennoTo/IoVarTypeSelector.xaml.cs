@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight.CommandWpf;
 using RennoLix.KINGSTAR.TuningCore;
 using System.Windows.Input;
-using RennoLix.KINGSTAR.BaseCore;
 
 namespace KsTuning.RennoTo
 {

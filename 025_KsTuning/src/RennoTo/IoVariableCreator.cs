@@ -108,7 +108,7 @@ namespace KsTuning.RennoTo
                 {
                     // The bit address is advanced by the byte size. For example, with a 2-byte
                     // type the addresses go 0, 2, 4.
-                    int byteSize = iecType.GetByteSize().Value;
+                    int byteSize = IEC_Type_Helper.GetByteSize(iecType).Value;
                     bitAddress = bitAddress + byteSize;
                 }
             }
@@ -127,7 +127,8 @@ namespace KsTuning.RennoTo
                     name,
                     varCreationInfo.VarType,
                     varCreationInfo.DataBlock,
-                    "IO_Variables"
+                    "IO_Variables",
+                    new PlcArrayInfo(), "", PlcVarAttribute.None, ""
                 );
                 // The variable is recorded before assignment so a failure in AssignIoVar still
                 // lets the caller delete it.

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.AppCore;
 using System.IO;
 using System.Reflection;
 using System.Xml.Serialization;

@@ -1,11 +1,11 @@
-using RennoLix.FENBEVEL.AppCore;
+using RennoLix.KINGSTAR.AppCore;
 using log4net;
 using System;
 using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Forms.Integration;
 using System.Runtime.InteropServices;
-using RennoLix.FENBEVEL.TuningCore;
+using RennoLix.KINGSTAR.TuningCore;
 using SimpleInjector;
 using KsTuning.RennoTo;
 
@@ -115,13 +115,13 @@ namespace KsTuning.RennoTo
             // Takes a snapshot of the locator values. Later changes in the locators are not seen
             // until this runs again.
             AlFramework = RennoToLocator.AlFramework;
-            VariableNameValidator = KsTuning.RennoTo.Locator.VariableNameValidator;
-            Modules = KsTuning.RennoTo.Locator.Modules;
-            ModulesAdder = KsTuning.RennoTo.Locator.SlavesAdder;
-            ModulesRemover = KsTuning.RennoTo.Locator.SlavesRemover;
-            ModuleUsageChecker = KsTuning.RennoTo.Locator.SlaveUsageChecker;
-            CamObjectAdder = KsTuning.RennoTo.Locator.CamObjectAdder;
-            CamObjectRepository = KsTuning.RennoTo.Locator.CamObjectRepository;
+            VariableNameValidator = KsTuning.Locator.VariableNameValidator;
+            Modules = KsTuning.Locator.Modules;
+            ModulesAdder = KsTuning.Locator.SlavesAdder;
+            ModulesRemover = KsTuning.Locator.SlavesRemover;
+            ModuleUsageChecker = KsTuning.Locator.SlaveUsageChecker;
+            CamObjectAdder = KsTuning.Locator.CamObjectAdder;
+            CamObjectRepository = KsTuning.Locator.CamObjectRepository;
             StProcessor = KsTuning.RennoTo.RennoToLocator.StProcessor;
         }
 
@@ -150,7 +150,7 @@ namespace KsTuning.RennoTo
             try { 
             // ElementPath is static and shared by every instance, so the most recent SetData call
             // sets it for all of them.
-            ElementPath = AlFramework.HMIGetCurElementPath(RennoLix.FENBEVEL.TuningCore.ElementDef.tree1);
+            ElementPath = AlFramework.HMIGetCurElementPath(RennoLix.KINGSTAR.TuningCore.ElementDef.tree1);
             SetUserControl();
             }
             catch (Exception err)

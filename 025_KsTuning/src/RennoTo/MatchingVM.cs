@@ -640,10 +640,10 @@ namespace KsTuning.RennoTo
             // the entered start up to 299, with both limits included. An empty or non-numeric
             // input fails its rule.
             Validator.AddRule("StartIndexInput",
-                () => RuleResultHelper.AssertBetween_andNotNull(StartIndexInputVal, 0, EndIndexInputVal, IncludeLimit.Both));
+                () => RuleResultHelper.AssertBetween_andNotNull(StartIndexInputVal, 0, EndIndexInputVal, IncludeLimit.MinAndMax));
 
             Validator.AddRule("EndIndexInput",
-                () => RuleResultHelper.AssertBetween_andNotNull(EndIndexInputVal, StartIndexInputVal, 299, IncludeLimit.Both));
+                () => RuleResultHelper.AssertBetween_andNotNull(EndIndexInputVal, StartIndexInputVal, 299, IncludeLimit.MinAndMax));
 
             // The add-target rules check only that the input is not empty. A non-numeric value
             // instead turns off IsAddFoundEnabled or IsAddSavedEnabled.

@@ -94,7 +94,7 @@ namespace KsTuning.RennoTo
             if (pair.Saved.IsNewlyCreated)
             {
                 axis = forAxes ?
-                    _modulesAdder.AddOfflineAxis(AxisMode.AxisOffline, pair.Saved.VendorId, pair.Saved.ProductCode, pair.Saved.RevisionNumber, pair.Saved.SerialNumber, pair.Saved.Name, pair.Saved.Simulation, pair.Saved.CustomName, null) :
+                    _modulesAdder.AddOfflineAxis(AxisMode.Manual, pair.Saved.VendorId, pair.Saved.ProductCode, pair.Saved.RevisionNumber, pair.Saved.SerialNumber, pair.Saved.Name, pair.Saved.Simulation, pair.Saved.CustomName, null) :
                     _modulesAdder.AddOfflineIO(pair.Saved.VendorId, pair.Saved.ProductCode, pair.Saved.RevisionNumber, pair.Saved.SerialNumber, pair.Saved.Name, false, pair.Saved.CustomName);
 
                 // 在这里设置为临时的序号，是为了避免在批量添加时，中间序号暂时重复，在批量添加完成之后，重新设置每个轴的序号

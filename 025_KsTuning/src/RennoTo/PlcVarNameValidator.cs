@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.TuningCore;
 using RennoLix.KINGSTAR.AppCore;
 using KsLanguage;
 using MvvmValidation;
@@ -39,8 +40,8 @@ namespace KsTuning.RennoTo
             // modules can swap or reuse names; originalName is ignored.
             if (allowUsingCurrentSlavesNames)
             {
-                var currentSlavesNames = Locator.Slaves.Axes.Select(d => d.AxisVM.CustomName.ToUpper()).Union
-                                        (Locator.Slaves.GalvoDor.Select(d => d.IoVM.CustomName.ToUpper()));
+                var currentSlavesNames = Locator.Modules.Axes.Select(d => d.AxisVM.CustomName.ToUpper()).Union
+                                        (Locator.Modules.GalvoDor.Select(d => d.IoVM.CustomName.ToUpper()));
 
                 if (alframework.GetGlobalVariable(newName) != null && !currentSlavesNames.Contains(newName))
                 {

@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using log4net;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.TuningCore;
-using RennoLix.KINGSTAR.ESIBase;
 using KsLanguage;
 
 namespace KsTuning.RennoTo
@@ -135,10 +134,10 @@ namespace KsTuning.RennoTo
 
         public enuLogLevels CustomBuild(object device, COMPILATIONPHASE phase)
         {
-            if (phase == COMPILATIONPHASE.CODEGENERATION)
+            if (phase == COMPILATIONPHASE.ONSAVE)
             {
-                // Datablocks, Modbus sync and cam files are refreshed only in the code generation
-                // phase. The other phases just return LEV_OK.
+                // Datablocks, Modbus sync and cam files are refreshed only in the save phase that
+                // opens a build. The other phases just return LEV_OK.
                 onSavingProject();
             }
 
@@ -276,7 +275,7 @@ namespace KsTuning.RennoTo
         public void OnConnected()
         {
             RuntimeInfo.UpdateRuntimeInfo(ref _gdbDeviceLink, _alFramework);
-            LicenseChecker.CheckLicenses(_subSystemConfig, _modules, _camObjectRepository, RuntimeInfo.LicenseStore, _licenseErrorDialogueService, LAN.BELOW_LICENSES_REQURIED_ON_TARGET);
+            LicenseChecker.CheckLicenses(_subSystemConfig, _modules, _camObjectRepository, RuntimeInfo.LicenseStore, _licenseErrorDialogueService, LAN.BELOW_LICENSES_REQURIED_ON_TARGET, false, 0);
             warnLockedDevices(true, true);
         }
 
@@ -290,7 +289,7 @@ namespace KsTuning.RennoTo
         {
             _logger.Info("PreDownloadHandler start");
 
-            var proceed = LicenseChecker.CheckLicenses(_subSystemConfig, _modules, _camObjectRepository, RuntimeInfo.LicenseStore, _licenseErrorDialogueService, LAN.BELOW_LICENSES_REQURIED_ON_TARGET);
+            var proceed = LicenseChecker.CheckLicenses(_subSystemConfig, _modules, _camObjectRepository, RuntimeInfo.LicenseStore, _licenseErrorDialogueService, LAN.BELOW_LICENSES_REQURIED_ON_TARGET, false, 0);
             if (!proceed)
             {
                 KMessageBox.Show(Locator.MainWindow, LAN.DOWNLOAD_FAILED);

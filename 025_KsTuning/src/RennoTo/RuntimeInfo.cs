@@ -54,7 +54,7 @@ namespace KsTuning.RennoTo
         {
             try
             {
-                gdbDeviceLink = deviceLinkHelper.GetDeviceLink();
+                gdbDeviceLink = (IDeviceLink)deviceLinkHelper.GetDeviceLink();
                 // Refresh locked info
                 int lockedAxesCount = gdbDeviceLink[1000, 0];
                 int lockedGalvoDorCount = gdbDeviceLink[1001, 0];

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.AppCore;
 using GalaSoft.MvvmLight.Command;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using RennoLix.KINGSTAR.Base;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,6 +7,8 @@ using GalaSoft.MvvmLight;
 using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Class;
+using RennoLix.KINGSTAR.TuningCore;
+using RennoLix.KINGSTAR.Base.Class;
 
 namespace KsTuning.ViewModel
 {
@@ -15,12 +18,12 @@ namespace KsTuning.ViewModel
     /// </summary>
     public class SelectDigitalInputVM : ValidatableViewModelBase
     {
-        private ISlaves _slaves;
+        private IModules _slaves;
 
-        public SelectDigitalInputVM(ISlaves slaves, ISubsystemConfig subsystemConfig, SensorInfo? targetSensor)
+        public SelectDigitalInputVM(IModules slaves, ISubsystemConfig subsystemConfig, SensorInfo? targetSensor)
         {
             _slaves = slaves;
-            IsServoInputEnabled = subsystemConfig.ServoInput.ConfigValue;
+            IsServoInputEnabled = subsystemConfig.AxisInput.ConfigValue;
 
             // Servo axes are offered as input sources only when servo input is enabled in the
             // subsystem config.
@@ -101,7 +104,7 @@ namespace KsTuning.ViewModel
         {
             get
             {
-                return SelectedModule != null && SelectedModule.SlaveState == EcatState.Op;
+                return SelectedModule != null && SelectedModule.SlaveState == EthercatState.ecatOP;
             }
         }
 
@@ -132,7 +135,7 @@ namespace KsTuning.ViewModel
                 InputValue = "";
             else
             {
-                var val = await SelectedModule.ReadDigitalInput(OffsetInputVal.Value);
+                var val = SelectedModule.ReadDigitalInput(OffsetInputVal.Value);
                 InputValue = val;
             }
 
@@ -168,7 +171,7 @@ namespace KsTuning.ViewModel
             }
         }
 
-        public IModule SelectedModule
+        public IModuleModel SelectedModule
         {
             get
             {
@@ -176,7 +179,7 @@ namespace KsTuning.ViewModel
                     return null;
                 // Servo modules are looked up among the axes and every other type among the GalvoDor,
                 // by the same config index.
-                if (SelectedConfig.ModuleType == ModuleType.AxServo)
+                if (SelectedConfig.ModuleType == ModuleType.Axis)
                     return _slaves.GetAxis(SelectedConfig.Index.ConfigValue).Axis;
                 return _slaves.GetIO(SelectedConfig.Index.ConfigValue).IO;
             }

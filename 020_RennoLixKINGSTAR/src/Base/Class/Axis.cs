@@ -1016,6 +1016,46 @@ namespace RennoLix.KINGSTAR.Base.Class
         }
 
         /// <summary>
+        /// If true, the axis position wraps at ModuloValue.
+        /// </summary>
+        public Boolean EnableModulo
+        {
+            get { return _enableModulo; }
+            set
+            {
+                if (value == _enableModulo)
+                    return;
+
+                KsCommandStatus command = container.motion.SetAxisParameter(IndexAlias, McAxisParameter.mcEnableModuloAxis, value ? 1 : 0, McExecutionMode.mcImmediately);
+                if (command.Error)
+                    throw new KsException(MethodBase.GetCurrentMethod().Name, command.ErrorId);
+
+                _enableModulo = value;
+                OnPropertyChanged("EnableModulo");
+            }
+        }
+
+        /// <summary>
+        /// The modulo of the axis position (in user unit)
+        /// </summary>
+        public Double ModuloValue
+        {
+            get { return _moduloValue; }
+            set
+            {
+                if (value == _moduloValue)
+                    return;
+
+                KsCommandStatus command = container.motion.SetAxisParameter(IndexAlias, McAxisParameter.mcModuloAxisValue, value, McExecutionMode.mcImmediately);
+                if (command.Error)
+                    throw new KsException(MethodBase.GetCurrentMethod().Name, command.ErrorId);
+
+                _moduloValue = value;
+                OnPropertyChanged("ModuloValue");
+            }
+        }
+
+        /// <summary>
         /// Positive limit (in user unit)
         /// </summary>
         public Double PositiveSoftLimit 
@@ -1187,6 +1227,8 @@ namespace RennoLix.KINGSTAR.Base.Class
         private Double _negativeSoftLimit;
         private Boolean _enablePositiveSoftLimit;
         private Boolean _enableNegativeSoftLimit;
+        private Boolean _enableModulo;
+        private Double _moduloValue;
         #endregion
 
         #endregion
@@ -1540,6 +1582,19 @@ namespace RennoLix.KINGSTAR.Base.Class
             {
                 _posToVelRatio = params_double.Value;
                 OnPropertyChanged("PosToVelRatio");
+            }
+
+            params_double = container.motion.GetAxisParameter(IndexAlias, McAxisParameter.mcEnableModuloAxis);
+            if (params_double.ErrorId == KsError.errNoError && (params_double.Value == 1) != _enableModulo)
+            {
+                _enableModulo = (params_double.Value == 1);
+                OnPropertyChanged("EnableModulo");
+            }
+            params_double = container.motion.GetAxisParameter(IndexAlias, McAxisParameter.mcModuloAxisValue);
+            if (params_double.ErrorId == KsError.errNoError && params_double.Value != _moduloValue)
+            {
+                _moduloValue = params_double.Value;
+                OnPropertyChanged("ModuloValue");
             }
 
             params_double = container.motion.GetAxisParameter(IndexAlias, McAxisParameter.mcTorquePolarityReverse);

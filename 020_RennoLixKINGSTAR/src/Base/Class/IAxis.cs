@@ -221,6 +221,21 @@ namespace RennoLix.KINGSTAR.Base.Class
         }
 
         /// <summary>
+        /// While EnableModulo is set, the axis position wraps at ModuloValue.
+        /// </summary>
+        bool EnableModulo
+        {
+            get;
+            set;
+        }
+
+        double ModuloValue
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
         /// Homing values held by the drive; they change only through SetSlaveHomingMode and
         /// SetSlaveHomeOffset, and those return awaitable commands.
         /// </summary>

@@ -714,24 +714,24 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         public bool EnableModulo
         {
-            get { return (_axis as IAxisFull)?.EnableModulo ?? false; }
+            get { return _axis.EnableModulo; }
             set
             {
                 if (EnableModulo == value) return;
                 _logger.Debug($"{Index}Axis.EnableModulo value:{value}");
-                if (_axis is IAxisFull full) full.EnableModulo = value;
+                _axis.EnableModulo = value;
                 RaisePropertyChanged(nameof(EnableModulo));
             }
         }
 
         public double ModuloValue
         {
-            get { return (_axis as IAxisFull)?.ModuloValue ?? 0; }
+            get { return _axis.ModuloValue; }
             set
             {
                 if (ModuloValue == value) return;
                 _logger.Debug($"{Index}Axis.ModuloValue value:{value}");
-                if (_axis is IAxisFull full) full.ModuloValue = value;
+                _axis.ModuloValue = value;
                 RaisePropertyChanged(nameof(ModuloValue));
             }
         }

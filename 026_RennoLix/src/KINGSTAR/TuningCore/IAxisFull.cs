@@ -7,8 +7,5 @@ namespace RennoLix.KINGSTAR.TuningCore
     /// </summary>
     public interface IAxisFull : IAxis
     {
-        bool EnableModulo { get; set; }
-
-        double ModuloValue { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-namespace RennoLix.FENBEVEL.VersionInternal
+namespace RennoLix.KINGSTAR.VersionInternal
 {
     /// <summary>
     /// Class with constants, for program version etc. (holds single sourced versioning)

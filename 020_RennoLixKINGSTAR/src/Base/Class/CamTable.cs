@@ -5,7 +5,7 @@ using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
     /// One cam table of the runtime, by its Index: what Axis.Cam and MotionCam couple an axis through.

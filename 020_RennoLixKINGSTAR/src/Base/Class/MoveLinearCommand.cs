@@ -1,10 +1,9 @@
-using RennoLix.KINGSTAR.API;
 using System.ComponentModel;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
     /// Provides the result of an invocation of <see cref="Motion.LinearMove(double[], double, double, double, double, McCoordSystem, McBufferMode, McTransitionMode, double[])"/>.

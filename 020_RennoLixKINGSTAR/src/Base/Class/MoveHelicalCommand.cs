@@ -1,26 +1,25 @@
-using RennoLix.KINGSTAR.API;
 using System.ComponentModel;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
 
-namespace RennoLix.KINGSTAR.Class
+namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
-    /// Provides the result of an invocation of <see cref="Motion.CircularMove(McCircMode, double[], double[], McCircPathChoice, double, double, double, double, double, McCoordSystem, McBufferMode, McTransitionMode, double[])"/>.
+    /// Provides the result of an invocation of <see cref="Motion.HelicalMove(McCircMode, double[], double[], McCircPathChoice, double, double, double, double, double, double, double, McCoordSystem, McBufferMode, McTransitionMode, double[])"/>.
     /// </summary>
     /// <remarks>
     /// Note that a command maintains internally a reference to the underlying <see cref="Motion"/> object.
     /// This means that you must still call <see cref="Dispose"/> before disposing the <see cref="Motion"/> object.
     /// </remarks>
-    /// <seealso cref="Motion.CircularMove(McCircMode, double[], double[], McCircPathChoice, double, double, double, double, double, McCoordSystem, McBufferMode, McTransitionMode, double[])"/>
+    /// <seealso cref="Motion.HelicalMove(McCircMode, double[], double[], McCircPathChoice, double, double, double, double, double, double, double, McCoordSystem, McBufferMode, McTransitionMode, double[])"/>
     /// <seealso cref="View.MotionsForm"/>
     /// <seealso cref="CommandConverter"/>
     /// <seealso cref="MotionPropertyGrid"/>
-    internal class MoveCircularCommand : KsCommand, IMoveCircularCommand
+    internal class MoveHelicalCommand : KsCommand, IMoveHelicalCommand
     {
         /// <summary>
-        /// Backing fields for the four values that can change while the move runs. The constructor
+        /// Backing fields for the four values that can change while the helix runs. The constructor
         /// writes them directly, so building the command never calls Update.
         /// </summary>
         private double _velocity;
@@ -28,41 +27,49 @@ namespace RennoLix.KINGSTAR.Class
         private double _deceleration;
         private double _jerk;
 
-        /// <inheritdoc cref="IMoveCircularCommand.CircMode"/>
+        /// <inheritdoc cref="IMoveHelicalCommand.CircMode"/>
         [Description("Circular interpolation mode.")]
         public McCircMode CircMode { get; private set; }
-
-        /// <inheritdoc cref="IMoveCircularCommand.PathChoice"/>
+        
+        /// <inheritdoc cref="IMoveHelicalCommand.PathChoice"/>
         [Description("Circular interpolation mode.")]
         public McCircPathChoice PathChoice { get; private set; }
 
-        /// <inheritdoc cref="IMoveCircularCommand.CoordSystem"/>
+        /// <inheritdoc cref="IMoveHelicalCommand.CoordSystem"/>
         [Description("Planning coordinate system.")]
         public McCoordSystem CoordSystem { get; private set; }
 
-        /// <inheritdoc cref="IMoveCircularCommand.BufferMode"/>
+        /// <inheritdoc cref="IMoveHelicalCommand.BufferMode"/>
         [Description("Buffer mode.")]
         public McBufferMode BufferMode { get; private set; }
 
-        /// <inheritdoc cref="IMoveCircularCommand.TransitionMode"/>
+        /// <inheritdoc cref="IMoveHelicalCommand.TransitionMode"/>
         [Description("Blend mode.")]
         public McTransitionMode TransitionMode { get; private set; }
 
-        /// <inheritdoc cref="IMoveCircularCommand.TransitionParameter"/>
+        /// <inheritdoc cref="IMoveHelicalCommand.TransitionParameter"/>
         [Description("Blend parameters.")]
         public double[] TransitionParameter { get; private set; }
 
 
-        /// <inheritdoc cref="IMoveCircularCommand.AuxPoint"/>
+        /// <inheritdoc cref="IMoveHelicalCommand.AuxPoint"/>
         [Description("Auxiliary point.")]
         public double[] AuxPoint { get; private set; }
 
-        /// <inheritdoc cref="IMoveCircularCommand.EndPoint"/>
+        /// <inheritdoc cref="IMoveHelicalCommand.EndPoint"/>
         [Description("End point.")]
         public double[] EndPoint { get; private set; }
 
+        /// <inheritdoc cref="IMoveHelicalCommand.Depth"/>
+        [Description("Depth of radius vector.")]
+        public double Depth { get; private set; }
 
-        /// <inheritdoc cref="IMoveCircularCommand.Velocity"/>
+        /// <inheritdoc cref="IMoveHelicalCommand.Pitch"/>
+        [Description("Pitch of the spiral.")]
+        public double Pitch { get; private set; }
+
+
+        /// <inheritdoc cref="IMoveHelicalCommand.Velocity"/>
         [DisplayName("Velocity")]
         [Description("Target maximum speed.")]
         public double Velocity
@@ -77,7 +84,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        /// <inheritdoc cref="IMoveCircularCommand.Acceleration"/>
+        /// <inheritdoc cref="IMoveHelicalCommand.Acceleration"/>
         [DisplayName("Acceleration")]
         [Description("Acceleration of the move path.")]
         public double Acceleration
@@ -90,7 +97,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        /// <inheritdoc cref="IMoveCircularCommand.Deceleration"/>
+        /// <inheritdoc cref="IMoveHelicalCommand.Deceleration"/>
         [DisplayName("Deceleration")]
         [Description("Deceleration of the move path.")]
         public double Deceleration
@@ -103,7 +110,7 @@ namespace RennoLix.KINGSTAR.Class
             }
         }
 
-        /// <inheritdoc cref="IMoveCircularCommand.Jerk"/>
+        /// <inheritdoc cref="IMoveHelicalCommand.Jerk"/>
         [DisplayName("Jerk")]
         [Description("Jerk of the move profile.")]
         public double Jerk
@@ -118,24 +125,26 @@ namespace RennoLix.KINGSTAR.Class
 
 
         /// <summary>
-        /// Points, modes and transition parameters have no public setter, and the arrays are kept
-        /// by reference, not copied. Only the four profile values below can reach the controller
-        /// after construction.
+        /// Depth, pitch, the points and the transition settings have no public setter, and the
+        /// arrays are kept by reference. Update never sends them, so only the profile values can
+        /// change after construction.
         /// </summary>
-        internal MoveCircularCommand(BaseSubsystem subsystem,
-                                     KsCommandStatus status,
-                                     McCircMode circMode,
-                                     double[] auxPoint,
-                                     double[] endPoint,
-                                     McCircPathChoice pathChoice,
-                                     double velocity,
-                                     double acceleration,
-                                     double deceleration,
-                                     double jerk,
-                                     McCoordSystem coordSystem,
-                                     McBufferMode bufferMode,
-                                     McTransitionMode transitionMode,
-                                     double[] transitionParameter) : base(subsystem, status)
+        internal MoveHelicalCommand(BaseSubsystem subsystem,
+                                    KsCommandStatus status,
+                                    McCircMode circMode,
+                                    double[] auxPoint,
+                                    double[] endPoint,
+                                    McCircPathChoice pathChoice,
+                                    double depth,
+                                    double pitch,
+                                    double velocity,
+                                    double acceleration,
+                                    double deceleration,
+                                    double jerk,
+                                    McCoordSystem coordSystem,
+                                    McBufferMode bufferMode,
+                                    McTransitionMode transitionMode,
+                                    double[] transitionParameter) : base(subsystem, status)
         {
             this.CircMode = circMode;
             this.PathChoice = pathChoice;
@@ -149,6 +158,8 @@ namespace RennoLix.KINGSTAR.Class
             this.BufferMode = bufferMode;
             this.TransitionMode = transitionMode;
             this.TransitionParameter = transitionParameter;
+            this.Depth = depth;
+            this.Pitch = pitch;
         }
 
         /// <summary>
@@ -165,9 +176,8 @@ namespace RennoLix.KINGSTAR.Class
                     return;
                 }
 
-                // Position and end velocity are passed as 0 for this move. Only velocity,
-                // acceleration, deceleration and jerk are sent, and the returned status replaces
-                // the current one.
+                // Position and end velocity are passed as 0, as for the circular move. Depth and
+                // pitch are not part of the update.
                 this._status = new KsCommandStatus<byte[]>(this._subsystem.motion.UpdateCommand(0, this.Velocity, 0, this.Acceleration, this.Deceleration, this.Jerk, this._status));
 
                 var removeCommand = false;
