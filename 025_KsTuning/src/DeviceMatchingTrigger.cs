@@ -15,9 +15,10 @@ namespace KsTuning
         }
 
         /// <summary>
-        /// Returns Cancel without opening the dialog if axes or GalvoDor fail CheckIfDevicesMatch
-        /// against the project. Returns GoOnIfDifferent if the dialog gives no result. Otherwise
-        /// returns Match with the chosen modules and whether they differ from the project.
+        /// Returns Skipped without opening the dialog when the axes and GalvoDor pass
+        /// CheckIfDevicesMatch against the project. Returns UserCanceled if the dialog gives no
+        /// result. Otherwise returns Finished with the chosen modules and whether they differ from
+        /// the project.
         /// </summary>
         public MatchingResult MatchingDevices(ModulesData projectModules)
         {
@@ -27,16 +28,15 @@ namespace KsTuning
                 DeviceMatcher.CheckIfDevicesMatch(modules.GetAxisModels().Cast<IModuleComparisonInfo>().ToList(), projectModules.Axes.Cast<IModuleComparisonInfo>().ToList()) &&
                 DeviceMatcher.CheckIfDevicesMatch(modules.GetIoModels().Cast<IModuleComparisonInfo>().ToList(), projectModules.GalvoDor.Cast<IModuleComparisonInfo>().ToList());
 
-            if (!isSameModuleNum)
+            if (isSameModuleNum)
             {
-                return new MatchingResult(DeviceMatchingEndedBy.Cancel, projectModules, false);
+                return new MatchingResult(DeviceMatchingEndedBy.Skipped, projectModules, false);
             }
 
             ModulesData newModule = deviceMatchingCore(projectModules);
-            // A null dialog result keeps the project modules as they were and reports them as not
-            // different.
-            if(newModule == null) return new MatchingResult(DeviceMatchingEndedBy.GoOnIfDifferent, projectModules, false);
-            return new MatchingResult(DeviceMatchingEndedBy.Match, newModule, isProjectModulesMatchToDifferentOrNone(projectModules, newModule));
+            // A null dialog result means the wizard was closed without saving.
+            if(newModule == null) return new MatchingResult(DeviceMatchingEndedBy.UserCanceled, projectModules, false);
+            return new MatchingResult(DeviceMatchingEndedBy.Finished, newModule, isProjectModulesMatchToDifferentOrNone(projectModules, newModule));
         }
 
         /// <summary>

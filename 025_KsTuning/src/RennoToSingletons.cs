@@ -2,6 +2,7 @@ using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.OpcUa.Api;
 using RennoLix.KINGSTAR.TuningCore;
+using RennoLix.KINGSTAR.TuningCore.LogicLab;
 using KsTuning.RennoTo;
 using KsTuning.Test;
 using log4net;
@@ -41,6 +42,11 @@ namespace KsTuning
             _ioc.Register<ConfigSlaveVM>();
             _ioc.Register<ModbusSlaveVM>();
             _ioc.Register<PairSaver>();
+            _ioc.Register<IKLabSlavesConfigChangeHandler, RennoToSlavesConfigChangeHandler>();
+            _ioc.Register<IKLabSubsystemConfigChangeHandler, RennoToSubsystemConfigChangeHandler>();
+            _ioc.Register<IKLabModbusSlaveVarChangeHandler, RennoToModbusSlaveVarChangeHandler>();
+            _ioc.Register<IKLabCamProfileChangeHandler, RennoToCamProfileChangeHandler>();
+            _ioc.Register<IKLabCamTablePointsChangeHandler, RennoToCamTablePointsChangeHandler>();
             // Offline mode supplies an ESIData object wrapping a new DefaultAndUserDBData. It is
             // singleton by default, so that one object is shared.
             _ioc.Register<IESIData>(()=> new EmptyESIData());

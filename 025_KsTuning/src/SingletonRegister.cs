@@ -66,6 +66,7 @@ namespace KsTuning
             _ioc.Register<MainContentVM>();
             _ioc.Register<ConnectionSettingsVM>();
             _ioc.Register<HardwareListVM>();
+            _ioc.Register<IIOsDownloadUploadVM, GalvoDorDownloadUploadVM>();
             _ioc.Register<SidebarVM>();
             _ioc.Register<DevicePanelVM>();
 
