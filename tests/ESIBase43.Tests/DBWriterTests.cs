@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using ESIBase;
 using ESIParser;
+using RennoLix.Tests;
 using Xunit;
 
 namespace ESIBase43.Tests
@@ -67,16 +68,7 @@ namespace ESIBase43.Tests
             Directory.Delete(_dir, true);
         }
 
-        private EtherCATInfo Load()
-        {
-            var path = Path.Combine(_dir, "Test.xml");
-            using (var stream = File.OpenRead(path))
-            {
-                var info = new EthercatSlaveInformation(stream, path).EtherCATInfomation;
-                PostProcessor.PostProcessImport(info);
-                return info;
-            }
-        }
+        private EtherCATInfo Load() => EsiSample.Load(Path.Combine(_dir, "Test.xml"));
 
         private static IEnumerable<string> Pdos(EtherCATInfo info)
         {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ESIBase;
 using ESIParser;
+using RennoLix.Tests;
 using Xunit;
 
 namespace ESIImport.Tests
@@ -31,7 +32,7 @@ namespace ESIImport.Tests
         public async Task ImportedDevicesSavedToANewDatabaseReopenWithTheDriveDictionaryReadFromTheDatabase()
         {
             var esiPath = Path.Combine(_dir, "Test.xml");
-            File.WriteAllText(esiPath, EsiSample.Xml);
+            File.WriteAllText(esiPath, EsiSample.Xml());
             var currentDBInfo = new CurrentDBInfo();
             var importListOwner = new ImportListOwner();
             var deviceRemover = new DeviceRemover(importListOwner, null, new Selection());

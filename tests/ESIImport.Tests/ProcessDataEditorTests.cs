@@ -4,6 +4,7 @@ using System.Linq;
 using ESIBase;
 using ESIParser;
 using RennoLix.KINGSTAR.AppCore;
+using RennoLix.Tests;
 using Xunit;
 using DeviceType = ESIParser.DeviceType;
 
@@ -25,7 +26,7 @@ namespace ESIImport.Tests
             KsLanguage.LanManager.Initialize();
             Directory.CreateDirectory(_dir);
             var esiPath = Path.Combine(_dir, "Test.xml");
-            File.WriteAllText(esiPath, EsiSample.Xml);
+            File.WriteAllText(esiPath, EsiSample.Xml());
             _drive = EsiSample.Load(esiPath).Devices.First();
 
             var processData = _drive.KS.ProcessData;

@@ -1,11 +1,9 @@
 using System;
-using System.IO;
-using System.Threading;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
 using RennoLix.KINGSTAR.Class;
-using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using Xunit;
 
 namespace KINGSTAR.API.Tests
@@ -17,34 +15,15 @@ namespace KINGSTAR.API.Tests
     [Collection("RTX64 stand-in")]
     public class ClassTests : IDisposable
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "ksclass-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly RuntimeMachine _machine = new RuntimeMachine("ksclass-tests", "axis Drive1 vendor=0x539 product=0x2200001 resolution=131072");
 
-        public ClassTests()
-        {
-            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
-            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
-            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
-            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
-            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
-            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[] { "axis Drive1 vendor=0x539 product=0x2200001 resolution=131072" });
-        }
-
-        public void Dispose()
-        {
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
-            Environment.SetEnvironmentVariable("KINGSTARDir", null);
-            Directory.Delete(_dir, true);
-        }
+        public void Dispose() => _machine.Dispose();
 
         /// <summary>A started subsystem, once its tick has found the bus in OP and made its axis.</summary>
         private static async Task<IAxis> StartedAxis(Subsystem subsystem)
         {
             await subsystem.Start().WaitAsync(5000, false);
-            for (int i = 0; i < 250 && subsystem.Axes.Count == 0; i++)
-                Thread.Sleep(20);
+            RuntimeMachine.WaitUntil(() => subsystem.Axes.Count > 0);
             Assert.Equal("Drive1", subsystem.Axes[0].Name);
             return subsystem.Axes[0];
         }
@@ -90,8 +69,7 @@ namespace KINGSTAR.API.Tests
             IMoveRelativeCommand move = axis.MoveRelative(1000, 100, 1000, 1000, 0, McBufferMode.mcAborting);
             var timeout = await Assert.ThrowsAsync<KsException>(() => move.WaitAsync(50, true));
             Assert.Equal(KsError.errTimeout, timeout.Error);
-            for (int i = 0; i < 250 && move.Busy; i++)
-                Thread.Sleep(20);
+            RuntimeMachine.WaitUntil(() => !move.Busy);
             Assert.True(move.CommandAborted);
         }
     }

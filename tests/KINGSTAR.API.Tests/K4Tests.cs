@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
-using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.API.Tests
@@ -17,34 +17,21 @@ namespace RennoLix.KINGSTAR.API.Tests
     [Collection("RTX64 stand-in")]
     public class K4Tests : IDisposable
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "k4-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly RuntimeMachine _machine = new RuntimeMachine("k4-tests",
+            "io EL2008 vendor=0x2 product=0x07d83052 out=1",
+            "axis Drive1 vendor=0x539 product=0x2200001 resolution=131072");
         private readonly Api _api = new Api();
         private readonly Motion _motion;
 
         public K4Tests()
         {
-            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
-            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
-            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
-            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
-            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
-            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[]
-            {
-                "io EL2008 vendor=0x2 product=0x07d83052 out=1",
-                "axis Drive1 vendor=0x539 product=0x2200001 resolution=131072",
-            });
             _motion = new Motion(_api);
         }
 
         public void Dispose()
         {
             _api.Unlink();
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
-            Environment.SetEnvironmentVariable("KINGSTARDir", null);
-            Directory.Delete(_dir, true);
+            _machine.Dispose();
         }
 
         private void CreateAndStart()
@@ -88,7 +75,7 @@ namespace RennoLix.KINGSTAR.API.Tests
             Assert.Equal(KsError.errSubsystemNotRunning, _motion.PowerAxis(0, true, true, true).ErrorId);
 
             CreateAndStart();
-            string host = File.ReadAllLines(Path.Combine(_dir, "processes.txt")).Single().Split('|')[6];
+            string host = File.ReadAllLines(_machine.PathOf("processes.txt")).Single().Split('|')[6];
             Process.Start("kill", "-STOP " + host).WaitForExit();
 
             Assert.Equal(KsError.errTimeout, _motion.GetAxisPosition(0, McSource.mcActualValue).ErrorId);

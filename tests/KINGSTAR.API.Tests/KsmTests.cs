@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.API.Tests
@@ -31,8 +31,7 @@ namespace RennoLix.KINGSTAR.API.Tests
 
         public void Dispose()
         {
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
+            RuntimeMachine.EndRtssProcesses();
             Environment.CurrentDirectory = _cwd;
             Environment.SetEnvironmentVariable("PATH", _path);
             Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using RennoLix.Tests;
 using Xunit;
 
 namespace KINGSTAR.Tests
@@ -60,8 +61,7 @@ namespace KINGSTAR.Tests
             {
                 try
                 {
-                    for (int i = 0; i < 100 && Run("Check-KingstarSubsystem", "-instanceid", "1") != ExitCode.SUCCESS; i++)
-                        Thread.Sleep(100);
+                    RuntimeMachine.WaitUntil(() => Run("Check-KingstarSubsystem", "-instanceid", "1") == ExitCode.SUCCESS);
 
                     Assert.Equal(ExitCode.RTX_STOP_FAILED, Run("Stop-RealtimeSubsystem"));
                 }

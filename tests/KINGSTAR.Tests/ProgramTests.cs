@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Microsoft.Win32;
 using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using Xunit;
 
 namespace KINGSTAR.Tests
@@ -14,24 +15,21 @@ namespace KINGSTAR.Tests
     /// </summary>
     public class Machine : IDisposable
     {
-        public readonly string Dir = Path.Combine(Path.GetTempPath(), "kingstar-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly RuntimeMachine _machine = new RuntimeMachine("kingstar-tests");
 
         public Machine()
         {
-            Directory.CreateDirectory(Path.Combine(Dir, "bin"));
-            File.WriteAllText(Path.Combine(Dir, "bin", "KSruntime.rtss"), "");
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Dir, "registry"));
-            foreach (var name in new[] { "RTX64_STANDIN_DIR", "KINGSTARDir", "RTX64Dir", "RTX64Common" })
+            File.WriteAllLines(_machine.PathOf("subsystem.txt"), new[] { "State=STOPPED" });
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", _machine.PathOf("registry"));
+            foreach (var name in new[] { "RTX64Dir", "RTX64Common" })
                 Environment.SetEnvironmentVariable(name, Dir);
             using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\RennoLix\KingStar\Runtime0"))
                 key.SetValue("CoreAffinity", 1);
         }
 
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
-            Directory.Delete(Dir, true);
-        }
+        public string Dir => _machine.Dir;
+
+        public void Dispose() => _machine.Dispose();
     }
 
     [CollectionDefinition("machine")]
@@ -54,7 +52,6 @@ namespace KINGSTAR.Tests
         {
             _dir = machine.Dir;
             File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STOPPED" });
-            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
             File.WriteAllText(Path.Combine(_dir, "ksbus.txt"), "axis Drive1 vendor=0x539");
             Console.SetOut(_out);
         }
@@ -62,8 +59,7 @@ namespace KINGSTAR.Tests
         public void Dispose()
         {
             Console.SetOut(_console);
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                process.Kill();
+            RuntimeMachine.EndRtssProcesses();
             File.Delete(Path.Combine(_dir, "processes.txt"));
         }
 

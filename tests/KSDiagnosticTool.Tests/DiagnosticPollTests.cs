@@ -11,7 +11,7 @@ using KsLanguage;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Local.Api;
-using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using Xunit;
 
 namespace KSDiagnosticTool.Tests
@@ -24,24 +24,16 @@ namespace KSDiagnosticTool.Tests
     [Collection("RTX64 stand-in")]
     public class DiagnosticPollTests : IDisposable
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "ksdiag-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly RuntimeMachine _machine;
         private readonly Api _starter = new Api();
         private readonly NotifyAppShutdown _shutdown = new NotifyAppShutdown();
 
         public DiagnosticPollTests()
         {
             LanManager.Initialize(default(LanManager.SupportedLanguages));
-            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
-            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
-            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
-            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
-            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
-            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[]
-            {
+            _machine = new RuntimeMachine("ksdiag-tests",
                 "coupler EK1100 vendor=0x2 product=0x044c2c52",
-                "axis Drive1 vendor=0x539 product=0x2200001 wc=3 abnormal=2 crc=0,4",
-            });
+                "axis Drive1 vendor=0x539 product=0x2200001 wc=3 abnormal=2 crc=0,4");
             try
             {
                 Assert.Equal(KsError.errNoError, _starter.Create(0, 1));
@@ -58,11 +50,7 @@ namespace KSDiagnosticTool.Tests
         {
             _shutdown.IsShutdownRequested = true;
             _starter.Dispose();
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
-            Environment.SetEnvironmentVariable("KINGSTARDir", null);
-            Directory.Delete(_dir, true);
+            _machine.Dispose();
         }
 
         private MainWindowVM Compose(IKSApi ksApi, out UIManager ui)
@@ -99,7 +87,7 @@ namespace KSDiagnosticTool.Tests
 
         private static async Task WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 200 && !condition(); i++)
+            for (DateTime until = DateTime.UtcNow + RuntimeMachine.Patience; !condition() && DateTime.UtcNow < until; )
                 await Task.Delay(50);
             Assert.True(condition());
         }
@@ -146,7 +134,7 @@ namespace KSDiagnosticTool.Tests
             ksApi.WaitForSubsystemCreatedThenInitializeApi();
             SubsystemDiagnostics2 read = await ksApi.GetDiagnosticData();
             // Written as Ctrl+Shift+S writes it (MainWindow.Serialize).
-            string file = Path.Combine(_dir, "subsystemDiagnostic.xml");
+            string file = _machine.PathOf("subsystemDiagnostic.xml");
             using (var writer = new StreamWriter(file))
                 new XmlSerializer(typeof(SubsystemDiagnostics2)).Serialize(writer, read);
 

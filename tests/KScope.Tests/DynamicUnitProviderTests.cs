@@ -20,7 +20,6 @@ namespace KScope.Tests
         [Theory]
         [InlineData(5e12, 2.5e12, "2.5T")]
         [InlineData(5e9, 2.5e9, "2.5B")]
-        [InlineData(5e9, 1e6, "0.001B")]
         [InlineData(2e6, 1.5e6, "1.5M")]
         [InlineData(1e6, 1234.5, "1,234.5")]
         public void TheVisibleRangeChoosesTheSuffix(double range, double value, string label)

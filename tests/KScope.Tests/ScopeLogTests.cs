@@ -1,19 +1,10 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using System.Threading.Tasks;
-using Microsoft.Win32;
-using Opc.Ua;
-using Opc.Ua.Configuration;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.OpcUa;
 using RennoLix.KINGSTAR.OpcUa.Api;
-using RennoLix.KINGSTAR.OpcUa.Server;
-using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using Xunit;
 
 namespace KScope.Tests
@@ -26,69 +17,35 @@ namespace KScope.Tests
     public class ScopeLogTests : IDisposable
     {
         private const string Password = "secret";
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "kscope-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly int _port;
-        private readonly ApplicationInstance _server;
+        private readonly RuntimeMachine _machine = new RuntimeMachine("kscope-tests", "coupler EK1100 vendor=0x2", "axis Drive1 vendor=0x539 resolution=131072");
+        private readonly OpcUaServer _server;
 
         public ScopeLogTests()
         {
-            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
-            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(_dir, "registry"));
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
-            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _dir);
-            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
-            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
-            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[] { "coupler EK1100 vendor=0x2", "axis Drive1 vendor=0x539 resolution=131072" });
-            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\RennoLix\KINGSTAR\Configuration"))
-            {
-                key.SetValue("anonymous_enable", 0);
-                key.SetValue("api_enable", 1);
-                key.SetValue("api_password", KingstarServer.ComputeSha256Hash(Password));
-            }
-
-            _port = FreePort();
-            Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\RennoLix\KINGSTAR\Configuration", "ManagementServicePort", FreePort());
-            _server = new ApplicationInstance { ApplicationType = ApplicationType.Server, ConfigSectionName = "KingstarServer" };
-            _server.LoadApplicationConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KingstarServer.Config.xml"), false).Wait();
-            _server.ApplicationConfiguration.ServerConfiguration.BaseAddresses.Clear();
-            _server.ApplicationConfiguration.ServerConfiguration.BaseAddresses.Add("opc.tcp://localhost:" + _port + "/RennoLix/KINGSTAR/OpcUa/Server");
-            _server.Start(new KingstarServer()).Wait();
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", _machine.PathOf("registry"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _machine.Dir);
+            OpcUaServer.Users("api", Password);
+            _server = new OpcUaServer();
         }
 
         public void Dispose()
         {
-            _server.Stop();
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
-            Environment.SetEnvironmentVariable("KINGSTARDir", null);
+            _server.Dispose();
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-            Thread.Sleep(200);
-            Directory.Delete(_dir, true);
+            _machine.Dispose();
         }
 
         [Fact]
         public async Task ALogOfAMovingAxisHoldsThePositionsItPassed()
         {
             var api = new Api();
-            Assert.True(await api.Connect("localhost", UserRole.Api, Password, _port));
+            Assert.True(await api.Connect("localhost", UserRole.Api, Password, _server.Port));
+            // As the tuning program sets it once connected (OpcuaOperationTimeoutInMs).
+            api.Session.OperationTimeout = OpcUaServer.OperationTimeout;
             Assert.Equal(KsError.errNoError, api.Create(0, 1));
-            Assert.True(api.WaitForCommand(5, false, api.Start()).Done);
+            Assert.True(api.WaitForCommand(RuntimeMachine.Patience.TotalSeconds, false, api.Start()).Done);
             var motion = new Motion(api);
-            var power = api.WaitForCommand(5, false, motion.PowerAxis(0, true, true, true));
+            var power = api.WaitForCommand(RuntimeMachine.Patience.TotalSeconds, false, motion.PowerAxis(0, true, true, true));
             Assert.True(power.Done, "power: " + power.ErrorId);
             Assert.False(motion.MoveAxisVelocity(0, 1000, 1e9, 1e9, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting).Error);
 
@@ -98,9 +55,7 @@ namespace KScope.Tests
                 .Select(v => new KsLogChannel { Source = KsLogSource.logAxis, Index = 0, Variable = v }).ToArray();
             api.StopLog();
             var log = api.Log2(new LogParam(channels.Length, channels, 0, 0, KsLogTriggerType.logImmediately, 0.2));
-            var waited = Stopwatch.StartNew();
-            while (api.GetCommandStatus(log).Busy && waited.Elapsed.TotalSeconds < 10)
-                Thread.Sleep(20);
+            RuntimeMachine.WaitUntil(() => !api.GetCommandStatus(log).Busy);
             Assert.True(log.Done, "log: " + log.ErrorId);
             int count = log.InSyncLatch;
             Assert.InRange(count, 2, 50000);

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.OpcUa.Api;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.Scope.Tests
@@ -50,22 +51,22 @@ namespace RennoLix.KINGSTAR.Scope.Tests
         public async Task AContinuousLogOfAMovingAxisGivesSamplesThatFollowTheMove()
         {
             var api = _runtime.Api;
-            Assert.True(api.WaitForCommand(5, false, api.Start()).Done);
+            Assert.True(api.WaitForCommand(RuntimeMachine.Patience.TotalSeconds, false, api.Start()).Done);
             var motion = new Motion(api);
-            Assert.True(api.WaitForCommand(5, false, motion.PowerAxis(0, true, true, true)).Done);
+            Assert.True(api.WaitForCommand(RuntimeMachine.Patience.TotalSeconds, false, motion.PowerAxis(0, true, true, true)).Done);
             Assert.False(motion.MoveAxisVelocity(0, 1000, 1e9, 1e9, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting).Error);
 
             var model = new KsModel(api, _runtime.Connection);
             var monitoring = new CancellationTokenSource();
             var monitor = model.StartMonitoringSubsystem(monitoring.Token);
-            Runtime.WaitUntil(() => model.IsEcatLinkStarted);
+            RuntimeMachine.WaitUntil(() => model.IsEcatLinkStarted);
             var axis = Assert.Single(model.Axes);
             Assert.Equal("Drive1", axis.Name);
             int cycleTime = model.CycleTime.Value;
 
             api.StopLog();
             var log = api.Log(new[] { AxisPosition(axis.Index) }, 0, 0, KsLogTriggerType.logImmediately, 0);
-            Runtime.WaitUntil(() => api.GetCommandStatus(log).Active);
+            RuntimeMachine.WaitUntil(() => api.GetCommandStatus(log).Active);
             var info = Interval(cycleTime);
             var positions = new List<double>();
             for (int read = 0; read < 3 * info.CyclesForInterval; read += info.CyclesForInterval)
@@ -93,12 +94,12 @@ namespace RennoLix.KINGSTAR.Scope.Tests
             var model = new KsModel(api, _runtime.Connection);
             var monitoring = new CancellationTokenSource();
             var monitor = model.StartMonitoringSubsystem(monitoring.Token);
-            Assert.True(api.WaitForCommand(5, false, api.Start()).Done);
-            Runtime.WaitUntil(() => model.IsEcatLinkStarted);
+            Assert.True(api.WaitForCommand(RuntimeMachine.Patience.TotalSeconds, false, api.Start()).Done);
+            RuntimeMachine.WaitUntil(() => model.IsEcatLinkStarted);
 
             api.Destroy();
-            Runtime.WaitUntil(() => !_runtime.Connection.IsConnected);
-            Runtime.WaitUntil(() => !model.IsEcatLinkStarted);
+            RuntimeMachine.WaitUntil(() => !_runtime.Connection.IsConnected);
+            RuntimeMachine.WaitUntil(() => !model.IsEcatLinkStarted);
             Assert.Null(model.CycleTime);
             var log = api.Log(new[] { AxisPosition(0) }, 0, 0, KsLogTriggerType.logImmediately, 0);
 

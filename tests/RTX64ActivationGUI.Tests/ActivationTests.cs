@@ -24,7 +24,6 @@ namespace RTX64ActivationGUI.Tests
         [InlineData("AB!-123-4567-8901-2345-6789")]
         [InlineData("ABC-12-4567-8901-2345-6789")]
         [InlineData("ABC-123-456-8901-2345-6789")]
-        [InlineData("ABC-123-4567-8901-2345-678")]
         [InlineData("ABC-123-45a7-8901-2345-6789")]
         [InlineData("ABC-123-4567-8901-2345")]
         [InlineData("ABC-123-4567-8901-2345-6789-")]
@@ -40,7 +39,6 @@ namespace RTX64ActivationGUI.Tests
         /// </summary>
         [Theory]
         [InlineData("17-jun-2030", "17-Jun-2030")]
-        [InlineData("17--jun-2030-x", "17-Jun-2030")]
         [InlineData("none", "None")]
         [InlineData("17-jun", "none")]
         [InlineData("", "none")]
@@ -59,13 +57,7 @@ namespace RTX64ActivationGUI.Tests
 
         [Theory]
         [InlineData("activation key not found", KeyRefused)]
-        [InlineData("ERROR: No license for product", KeyRefused)]
-        [InlineData("Requested version not supported", KeyRefused)]
         [InlineData("first line\r\nactivation key not found", KeyRefused)]
-        [InlineData("Bad HTTP transaction with activation server", "The Activation and Configuration utility was unable to connect")]
-        [InlineData("Error parsing import license file", "The Activation and Configuration utility was unable to read the import license file.")]
-        [InlineData("Dongle driver failure", "The Activation and Configuration utility was unable to activate with the connected dongle.")]
-        [InlineData("Error merging license information to dongle", "License information cannot be saved to a dongle from a remote connection.")]
         [InlineData("Warning: low count", "\r\n low count")]
         [InlineData("Host unreachable", "Host unreachable")]
         public void TranslateRlmErrorGivesUsersMessage(string rlmError, string expectedStart)

@@ -1,12 +1,10 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Threading;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
 using RennoLix.KINGSTAR.AppCore;
-using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using RTX64MessageBusManaged;
 using Xunit;
 
@@ -21,20 +19,16 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
     /// </summary>
     public class Machine : IDisposable
     {
-        public readonly string Dir = Path.Combine(Path.GetTempPath(), "controlpanel-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly RuntimeMachine _machine = new RuntimeMachine("controlpanel-tests", "axis Drive1 vendor=0x539");
         private readonly string _licenceFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "RennoLix");
         private readonly bool _createdLicenceFolder;
 
         public Machine()
         {
-            Directory.CreateDirectory(Path.Combine(Dir, "bin"));
-            File.WriteAllText(Path.Combine(Dir, "bin", "KSruntime.rtss"), "");
-            File.WriteAllLines(Path.Combine(Dir, "subsystem.txt"), new[] { "State=STOPPED" });
-            File.WriteAllText(Path.Combine(Dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
-            File.WriteAllText(Path.Combine(Dir, "ksbus.txt"), "axis Drive1 vendor=0x539");
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Dir, "registry"));
-            foreach (var name in new[] { "RTX64_STANDIN_DIR", "KINGSTARDir", "RTX64Dir", "RTX64Common" })
-                Environment.SetEnvironmentVariable(name, Dir);
+            File.WriteAllLines(_machine.PathOf("subsystem.txt"), new[] { "State=STOPPED" });
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", _machine.PathOf("registry"));
+            foreach (var name in new[] { "RTX64Dir", "RTX64Common" })
+                Environment.SetEnvironmentVariable(name, _machine.Dir);
             using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\RennoLix\KingStar\Runtime0"))
                 key.SetValue("CoreAffinity", 1);
             if (!Directory.Exists(_licenceFolder))
@@ -52,23 +46,13 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
 
         public T Get<T>() => SimpleIoc.Default.GetInstance<T>();
 
-        public static void WaitUntil(Func<bool> condition)
-        {
-            for (var i = 0; i < 200 && !condition(); i++)
-                Thread.Sleep(50);
-            Assert.True(condition());
-        }
-
         public void Dispose()
         {
             Messenger.Default.Send(new OnAppClosingMessage());
             MessageBusAPIs.RtmbClose();
-            foreach (RTProcess process in RTProcess.EnumerateProcesses().Where(p => p != null))
-                process.Kill();
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
             if (_createdLicenceFolder)
                 Directory.Delete(_licenceFolder);
-            Directory.Delete(Dir, true);
+            _machine.Dispose();
         }
 
         private class HiddenWindow : IMainWindowVisibility

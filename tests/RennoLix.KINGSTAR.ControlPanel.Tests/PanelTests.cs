@@ -4,6 +4,7 @@ using KsLanguage;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.RTX64.Control;
 using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using RTX64MessageBusManaged;
 using Xunit;
 
@@ -27,7 +28,7 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
         private async Task StartRealTimeSystem()
         {
             Assert.Null(await _machine.Get<IRealTimeSystem>().Start());
-            Machine.WaitUntil(() => _machine.Get<IRealTimeSystem>().State == RealTimeState.Started);
+            RuntimeMachine.WaitUntil(() => _machine.Get<IRealTimeSystem>().State == RealTimeState.Started);
         }
 
         /// <summary>
@@ -37,7 +38,7 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
         private async Task StopRealTimeSystem()
         {
             await _machine.Get<IRtAsyncOperator>().Stop();
-            Machine.WaitUntil(() => _machine.Get<IRealTimeSystem>().State == RealTimeState.Stopped);
+            RuntimeMachine.WaitUntil(() => _machine.Get<IRealTimeSystem>().State == RealTimeState.Stopped);
         }
 
         [Fact]
@@ -71,10 +72,10 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
 
             var runtime = RTProcess.EnumerateProcesses().Single(p => p != null && p.ProcessName.EndsWith("KSruntime.rtss"));
             Assert.Equal(1u, runtime.IdealProcessor);
-            Machine.WaitUntil(() => kingstar.State == KingstarState.Started);
+            RuntimeMachine.WaitUntil(() => kingstar.State == KingstarState.Started);
 
             var stop = kingstar.Stop();
-            Machine.WaitUntil(() => runtime.HasExited);
+            RuntimeMachine.WaitUntil(() => runtime.HasExited);
             var (error, action) = await stop;
 
             Assert.Null(error);

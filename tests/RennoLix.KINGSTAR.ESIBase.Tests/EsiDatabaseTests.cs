@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml;
 using ESIBase;
 using ESIParser;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.ESIBase.Tests

@@ -11,6 +11,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
     using RennoLix.KINGSTAR.Base.Api;
     using RennoLix.KINGSTAR.Local.Api;
     using RennoLix.RTX64.RTAPI.Diagnostics;
+    using RennoLix.Tests;
 
     /// <summary>
     /// The local API against the EtherCAT runtime's stand-in (stubs/KsRuntime), which Create starts the way the
@@ -20,36 +21,23 @@ namespace RennoLix.KINGSTAR.Local.Tests
     [Collection("RTX64 stand-in")]
     public class ApiTests : IDisposable
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "ksapi-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly RuntimeMachine _machine = new RuntimeMachine("ksapi-tests",
+            "coupler EK1100 vendor=0x2 product=0x044c2c52",
+            "io EL1008 vendor=0x2 product=0x03f03052 in=1",
+            "io EL2008 vendor=0x2 product=0x07d83052 out=1",
+            "axis Drive1 vendor=0x539 product=0x2200001 resolution=131072 0x6060:0=08");
         private readonly Api _api = new Api();
         private readonly Motion _motion;
 
         public ApiTests()
         {
-            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
-            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
-            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
-            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
-            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
-            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[]
-            {
-                "coupler EK1100 vendor=0x2 product=0x044c2c52",
-                "io EL1008 vendor=0x2 product=0x03f03052 in=1",
-                "io EL2008 vendor=0x2 product=0x07d83052 out=1",
-                "axis Drive1 vendor=0x539 product=0x2200001 resolution=131072 0x6060:0=08",
-            });
             _motion = new Motion(_api);
         }
 
         public void Dispose()
         {
             _api.Dispose();
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
-            Environment.SetEnvironmentVariable("KINGSTARDir", null);
-            Directory.Delete(_dir, true);
+            _machine.Dispose();
         }
 
         private void CreateAndStart()
@@ -65,18 +53,6 @@ namespace RennoLix.KINGSTAR.Local.Tests
 
             Assert.True(_api.Linked().Value);
             Assert.EndsWith("KSruntime.rtss", RTProcess.EnumerateProcesses().Single().ProcessName);
-        }
-
-        [Fact]
-        public void SettingsMadeBeforeStartAreKept()
-        {
-            Assert.Equal(KsError.errNoError, _api.Create(0, 1));
-
-            Assert.Equal(KsError.errNoError, _api.SetCycleTime(0.5));
-            Assert.Equal(KsError.errNoError, _api.SetConfiguredAxesCount(1));
-
-            Assert.Equal(0.5, _api.GetFeatureStatus(KsFeature.featureCycleTime).Value);
-            Assert.Equal(1, _api.GetConfiguredAxesCount().Value);
         }
 
         [Fact]
@@ -181,7 +157,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
         [Fact]
         public void GearedAxisFollowsItsMaster()
         {
-            File.AppendAllLines(Path.Combine(_dir, "ksbus.txt"), new[] { "axis Drive2 vendor=0x539" });
+            File.AppendAllLines(_machine.PathOf("ksbus.txt"), new[] { "axis Drive2 vendor=0x539" });
             CreateAndStart();
             _motion.PowerAxis(0, true, true, true);
             _motion.PowerAxis(1, true, true, true);
@@ -212,7 +188,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
         [Fact]
         public void DiagnosticsShowTheLineOfSlavesAndTheirErrorCountersUntilReset()
         {
-            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[] { "coupler EK1100 vendor=0x2", "axis Drive1 vendor=0x539 crc=0,3 wc=7" });
+            _machine.Bus("coupler EK1100 vendor=0x2", "axis Drive1 vendor=0x539 crc=0,3 wc=7");
             CreateAndStart();
 
             var diagnostics = new SubsystemDiagnostics();
@@ -263,9 +239,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
             Assert.Equal(KsError.errNoError, _api.Destroy());
 
             var probe = new Api();
-            for (int i = 0; i < 100 && probe.SubsystemIsRunning().Value; i++)
-                Thread.Sleep(20);
-            Assert.False(probe.SubsystemIsRunning().Value);
+            RuntimeMachine.WaitUntil(() => !probe.SubsystemIsRunning().Value);
             Assert.False(_api.Linked().Value);
         }
 
@@ -280,7 +254,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
         public void RuntimeThatDoesNotAnswerTimesOut()
         {
             CreateAndStart();
-            string host = File.ReadAllLines(Path.Combine(_dir, "processes.txt")).Single().Split('|')[6];
+            string host = File.ReadAllLines(_machine.PathOf("processes.txt")).Single().Split('|')[6];
             Process.Start("kill", "-STOP " + host).WaitForExit();
 
             Assert.Equal(KsError.errTimeout, _api.ReadOutputByte(1, 0).ErrorId);

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
 using RennoLix.KINGSTAR.Local.Class;
-using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.Local.Tests
@@ -17,40 +17,23 @@ namespace RennoLix.KINGSTAR.Local.Tests
     [Collection("RTX64 stand-in")]
     public class SubsystemTests : IDisposable
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "kssub-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly RuntimeMachine _machine = new RuntimeMachine("kssub-tests",
+            "io EL1008 vendor=0x2 in=1",
+            "io EL2008 vendor=0x2 out=1",
+            "axis DriveA vendor=0x539 product=0x1",
+            "axis DriveB vendor=0x539 product=0x2");
         private Subsystem _subsystem;
-
-        public SubsystemTests()
-        {
-            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
-            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
-            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
-            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
-            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
-            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[]
-            {
-                "io EL1008 vendor=0x2 in=1",
-                "io EL2008 vendor=0x2 out=1",
-                "axis DriveA vendor=0x539 product=0x1",
-                "axis DriveB vendor=0x539 product=0x2",
-            });
-        }
 
         public void Dispose()
         {
             _subsystem?.Dispose();
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
-            Environment.SetEnvironmentVariable("KINGSTARDir", null);
-            Directory.Delete(_dir, true);
+            _machine.Dispose();
         }
 
         [Fact]
         public async Task ProjectFileConfiguresTheAxesAndIoModulesThatTheStartFinds()
         {
-            string project = Path.Combine(_dir, "Project.xml");
+            string project = _machine.PathOf("Project.xml");
             File.WriteAllText(project, @"<?xml version=""1.0"" encoding=""utf-8""?>
 <SubsystemData>
   <Version>4.5.5.5326</Version>

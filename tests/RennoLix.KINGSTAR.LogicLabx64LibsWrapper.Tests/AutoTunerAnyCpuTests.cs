@@ -1,10 +1,9 @@
 using System;
-using System.IO;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
 using RennoLix.KINGSTAR.Local.Class;
-using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.LogicLabx64LibsWrapper.Tests
@@ -15,28 +14,13 @@ namespace RennoLix.KINGSTAR.LogicLabx64LibsWrapper.Tests
     /// </summary>
     public class AutoTunerAnyCpuTests : IDisposable
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "autotuner-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly RuntimeMachine _machine = new RuntimeMachine("autotuner-tests", "axis Drive1 vendor=0x539 product=0x2200001");
         private Subsystem _subsystem;
-
-        public AutoTunerAnyCpuTests()
-        {
-            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
-            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
-            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
-            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
-            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
-            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[] { "axis Drive1 vendor=0x539 product=0x2200001" });
-        }
 
         public void Dispose()
         {
             _subsystem?.Dispose();
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
-            Environment.SetEnvironmentVariable("KINGSTARDir", null);
-            Directory.Delete(_dir, true);
+            _machine.Dispose();
         }
 
         private static AutoTuningParameters Parameters(double targetTime) =>

@@ -1,8 +1,8 @@
 using System;
 using System.Diagnostics;
-using System.Threading;
 using Opc.Ua.Client;
 using RennoLix.KINGSTAR.Base;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
@@ -25,10 +25,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
             using (Session api = _server.Connect("api", "apipw"))
             {
                 rtx.StopForce();
-                bool rtxStarted = true;
-                for (int i = 0; i < 100 && rtxStarted; i++, Thread.Sleep(100))
-                    rtxStarted = (bool)ServerFixture.Call(full, "API/Management/Control", "GetStatus", "RtxStarted", 0)[0];
-                Assert.False(rtxStarted);
+                RuntimeMachine.WaitUntil(() => !(bool)ServerFixture.Call(full, "API/Management/Control", "GetStatus", "RtxStarted", 0)[0]);
 
                 // Create answers once the server has seen the subsystem start; Destroy once it has seen the runtime end.
                 rtx.Start();

@@ -10,6 +10,7 @@ using Opc.Ua;
 using Opc.Ua.Client;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
@@ -30,11 +31,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
         private static T Poll<T>(Func<T> read, Func<T, bool> done)
         {
             T value = read();
-            for (int i = 0; i < 100 && !done(value); i++)
-            {
+            for (DateTime until = DateTime.UtcNow + RuntimeMachine.Patience; !done(value) && DateTime.UtcNow < until; value = read())
                 Thread.Sleep(100);
-                value = read();
-            }
             return value;
         }
 
@@ -108,7 +106,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
                 ulong handle = (ulong)ServerFixture.Call(session, "API/Management/FileOperations", "OpenFile", @"User Files\axis.txt", (int)FileMode.Create)[0];
                 ServerFixture.Call(session, "API/Management/FileOperations", "WriteFile", handle, data.Length, data);
                 ServerFixture.Call(session, "API/Management/FileOperations", "CloseFile", handle);
-                Assert.Equal(data, File.ReadAllBytes(Path.Combine(_server.Dir, "ks", "bin", "User Files", "axis.txt")));
+                Assert.Equal(data, File.ReadAllBytes(Path.Combine(_server.Dir, "bin", "User Files", "axis.txt")));
 
                 handle = (ulong)ServerFixture.Call(session, "API/Management/FileOperations", "OpenFile", @"User Files\axis.txt", (int)FileMode.Open)[0];
                 IList<object> read = ServerFixture.Call(session, "API/Management/FileOperations", "ReadFile", handle, 1000);

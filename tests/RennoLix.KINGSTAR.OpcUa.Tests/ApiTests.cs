@@ -1,7 +1,7 @@
-using System.Threading;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.OpcUa.Management;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.OpcUa.Tests
@@ -25,13 +25,13 @@ namespace RennoLix.KINGSTAR.OpcUa.Tests
 
             var api = new Api.Api();
             Assert.True(await api.Connect("localhost", UserRole.Api, Server.Password, _server.Port));
+            api.Session.OperationTimeout = OpcUaServer.OperationTimeout;
             var running = api.SubsystemIsRunning();
             Assert.Equal(KsError.errNoError, running.ErrorId);
             Assert.False(running.Value);
 
             // The server reports the first runtime session as an event.
-            for (int i = 0; i < 50 && !controller.Control.HasRuntimeClients; i++) Thread.Sleep(100);
-            Assert.True(controller.Control.HasRuntimeClients);
+            RuntimeMachine.WaitUntil(() => controller.Control.HasRuntimeClients);
 
             api.Disconnect();
             Assert.Equal(KsError.errOpcDisconnected, api.SubsystemIsRunning().ErrorId);

@@ -3,12 +3,12 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.RTX64.Config;
 using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
@@ -38,11 +38,10 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
 
         public void Dispose()
         {
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
+            RuntimeMachine.EndRtssProcesses();
             foreach (string name in new[] { "RTX64_STANDIN_DIR", "KINGSTARDir", "RTX64Dir", "RTX64Common" })
                 Environment.SetEnvironmentVariable(name, null);
-            Directory.Delete(_dir, true);
+            RuntimeMachine.Delete(_dir);
         }
 
         /// <summary>AppCore's RtNetwork names a WPF message box, which Mono cannot load: the same calls, unlocked.</summary>
@@ -61,18 +60,18 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
         private void StartPlc()
         {
             RTProcess.Start(Path.Combine(_dir, "bin", "LLExec_RTX64.rtss"), "-rem").Dispose();
-            for (int i = 0; i < 200; i++)
+            RuntimeMachine.WaitUntil(() =>
             {
                 try
                 {
                     using (new TcpClient("127.0.0.1", DeviceLinkPort))
-                        return;
+                        return true;
                 }
                 catch (SocketException)
                 {
-                    Thread.Sleep(50);
+                    return false;
                 }
-            }
+            });
         }
 
         private static int Run(string exe, string arguments)
@@ -94,9 +93,7 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
 
             Assert.Equal(0, Run(DeviceLink, "127.0.0.1"));
 
-            for (int i = 0; i < 100 && PlcExists(); i++)
-                Thread.Sleep(50);
-            Assert.False(PlcExists());
+            RuntimeMachine.WaitUntil(() => !PlcExists());
             Assert.StartsWith("Shutdown=127.0.0.1:", File.ReadAllText(Path.Combine(_dir, "plcruntime.txt")));
         }
 

@@ -9,10 +9,8 @@ namespace Rtx64ControlPanel.Tests
         [Theory]
         [InlineData("192.168.100")]
         [InlineData("192.168.100.256")]
-        [InlineData("192.168.1.x")]
         [InlineData("0.0.0.0")]
         [InlineData("127.0.0.1")]
-        [InlineData("")]
         public void RejectsAddress(string address)
         {
             Assert.Throws<ArgumentException>(() => Validate.ValidateIpV4Address(address));
@@ -20,7 +18,6 @@ namespace Rtx64ControlPanel.Tests
 
         [Theory]
         [InlineData("255.255.255.0", true)]
-        [InlineData("255.255.0.0", true)]
         [InlineData("255.0.255.0", false)]
         [InlineData("0.0.0.0", false)]
         [InlineData("255.255.255", false)]

@@ -9,7 +9,7 @@ using KsTuning;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Local.Api;
-using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using Xunit;
 
 namespace ScanBus.Tests
@@ -22,34 +22,17 @@ namespace ScanBus.Tests
     public class ScanBusTests : IDisposable
     {
         private const string BEGIN = "-----SCANBUS_RESULT_BEGIN-----";
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "scanbus-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly RuntimeMachine _machine = new RuntimeMachine("scanbus-tests",
+            "coupler EK1100 vendor=0x2",
+            "io EL1008 vendor=0x2 in=1",
+            "io EL2008 vendor=0x2 out=1",
+            "axis Drive1 vendor=0x539 resolution=131072");
         private readonly Api _api = new Api();
-
-        public ScanBusTests()
-        {
-            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
-            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
-            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
-            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
-            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
-            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[]
-            {
-                "coupler EK1100 vendor=0x2",
-                "io EL1008 vendor=0x2 in=1",
-                "io EL2008 vendor=0x2 out=1",
-                "axis Drive1 vendor=0x539 resolution=131072",
-            });
-        }
 
         public void Dispose()
         {
             _api.Dispose();
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
-            Environment.SetEnvironmentVariable("KINGSTARDir", null);
-            Directory.Delete(_dir, true);
+            _machine.Dispose();
         }
 
         /// <summary>
@@ -126,7 +109,7 @@ namespace ScanBus.Tests
         [Fact]
         public void ABusThatCannotStartGivesAnEmptyResult()
         {
-            File.Delete(Path.Combine(_dir, "ksbus.txt"));
+            File.Delete(_machine.PathOf("ksbus.txt"));
 
             ScanResult result = Scan();
 

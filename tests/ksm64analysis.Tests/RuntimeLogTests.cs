@@ -9,7 +9,7 @@ using RennoLix.KINGSTAR.AnalysisConsole;
 using RennoLix.KINGSTAR.Base;
 using KsLogSource = RennoLix.KINGSTAR.AnalysisConsole.KsLogSource;
 using RennoLix.KINGSTAR.Local.Api;
-using RennoLix.RTX64.RTAPI.Diagnostics;
+using RennoLix.Tests;
 using Xunit;
 
 namespace ksm64analysis.Tests
@@ -23,7 +23,7 @@ namespace ksm64analysis.Tests
     [Collection("console")]
     public class RuntimeLogTests : IDisposable
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "ksm64analysis-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly RuntimeMachine _machine = new RuntimeMachine("ksm64analysis-tests", "coupler EK1100 vendor=0x2", "axis Drive1 vendor=0x539");
         private readonly Api _api = new Api();
         private readonly Motion _motion;
         private readonly LogMemoryContainer _memories;
@@ -31,13 +31,6 @@ namespace ksm64analysis.Tests
 
         public RuntimeLogTests()
         {
-            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
-            File.WriteAllText(Path.Combine(_dir, "bin", "KSruntime.rtss"), "");
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", _dir);
-            Environment.SetEnvironmentVariable("KINGSTARDir", _dir);
-            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED", "NAL=Started" });
-            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "KSruntime.rtss=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KSruntime.exe"));
-            File.WriteAllLines(Path.Combine(_dir, "ksbus.txt"), new[] { "coupler EK1100 vendor=0x2", "axis Drive1 vendor=0x539" });
             _motion = new Motion(_api);
 
             _memories = new LogMemoryContainer();
@@ -48,14 +41,11 @@ namespace ksm64analysis.Tests
         {
             _statusLog.DisableRuntimeLogging();
             _api.Dispose();
-            foreach (RTProcess process in RTProcess.EnumerateProcesses())
-                try { process.Kill(); } catch (RennoLix.RTX64.RTX64Exception) { } // it may end on its own meanwhile
+            RuntimeMachine.EndRtssProcesses();
             _memories.KsStatusBuffer.Dispose();
             _memories.KsUserBuffer.Dispose();
             _memories.KsTraceBuffer.Dispose();
-            Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
-            Environment.SetEnvironmentVariable("KINGSTARDir", null);
-            Directory.Delete(_dir, true);
+            _machine.Dispose();
         }
 
         /// <summary>Starts the runtime and its bus, then makes a command fail: a move of the unpowered axis.</summary>
@@ -66,11 +56,11 @@ namespace ksm64analysis.Tests
             Assert.Equal(KsError.errWrongAxisState, _motion.MoveAxisAbsolute(0, 100, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting).ErrorId);
         }
 
-        /// <summary>Reads as StdReadWorker does each cycle, until the failed command's error entry has come (at most 5 s).</summary>
+        /// <summary>Reads as StdReadWorker does each cycle, until the failed command's error entry has come.</summary>
         private List<LogEntry> ReadTheStatusLog()
         {
             var entries = new List<LogEntry>();
-            DateTime until = DateTime.Now.AddSeconds(5);
+            DateTime until = DateTime.Now + RuntimeMachine.Patience;
             while (DateTime.Now < until && !entries.Any(e => e.MessageType == DbgMsgType.dbgError))
             {
                 foreach (LogEntry entry in _statusLog.ParseEntries(DateTime.UtcNow - TimeSpan.FromMilliseconds(AppConfig.StandardMessageReadDelayMillisecond)))
@@ -161,7 +151,7 @@ namespace ksm64analysis.Tests
             Assert.NotEmpty(entries);
             var settings = SimpleIoc.Default.GetInstance<LogSettings>();
             string previous = settings.Directory;
-            settings.Directory = Path.Combine(_dir, "logs");
+            settings.Directory = _machine.PathOf("logs");
             try
             {
                 // The standard saver's file, written line by line as StdSaveWorker writes its queue.
@@ -171,7 +161,7 @@ namespace ksm64analysis.Tests
                 file.Flush();
                 file.Close();
 
-                Assert.Equal(entries.Select(e => e.UiMessage), File.ReadAllLines(Path.Combine(_dir, "logs", "Standard.txt")));
+                Assert.Equal(entries.Select(e => e.UiMessage), File.ReadAllLines(Path.Combine(_machine.Dir, "logs", "Standard.txt")));
             }
             finally
             {

@@ -4,7 +4,7 @@ using System.Linq;
 using ESIBase;
 using ESIParser;
 
-namespace RennoLix.KINGSTAR.ESIBase.Tests
+namespace RennoLix.Tests
 {
     /// <summary>
     /// An ESI file of one vendor with a drive (CoE dictionary, PDO configuration) and an I/O device
