@@ -16,7 +16,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
     /// <summary>
     /// Handlers of the Management folder: files under the KINGSTAR bin folder (%KINGSTARDir%\bin,
     /// where the "User Files" and "ESI Database" folders are), the user settings in the registry,
-    /// the controller's status and the licences. Only full and local users may call them.
+    /// the controller's status and the licences. Only full and local users may call them, but for the
+    /// controller's status and version, which the clients read as they connect, with any role that has API access.
     /// </summary>
     class ManagementWrapper
     {
@@ -52,10 +53,10 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             return Path.Combine(RootPath, path.Replace('\\', Path.DirectorySeparatorChar));
         }
 
-        /// <summary>Runs a handler for full and local users; a missing file or folder is BadNotFound, one in use BadResourceUnavailable.</summary>
-        private static ServiceResult Execute(ISystemContext context, Func<ServiceResult> handler)
+        /// <summary>Runs a handler for the users the access check passes (full and local when none is given); a missing file or folder is BadNotFound, one in use BadResourceUnavailable.</summary>
+        private static ServiceResult Execute(ISystemContext context, Func<ServiceResult> handler, Func<IUserIdentity, bool> hasAccess = null)
         {
-            if (!KingstarSessionManager.HasManagementAccess(context.UserIdentity))
+            if (!(hasAccess ?? KingstarSessionManager.HasManagementAccess)(context.UserIdentity))
             {
                 return new ServiceResult(StatusCodes.BadUserAccessDenied, new LocalizedText("Bad User : Access Denied"));
             }
@@ -371,7 +372,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                     default: return new ServiceResult(StatusCodes.BadInvalidArgument, new LocalizedText("Unknown feature"));
                 }
                 return ServiceResult.Good;
-            });
+            }, KingstarSessionManager.HasApiAccess);
         }
 
         public ServiceResult CloseAllRuntimeSessions(ISystemContext context, MethodState method, IList<object> inputArguments, IList<object> outputArguments)
@@ -413,7 +414,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             {
                 outputArguments[0] = RennoLix.KINGSTAR.VersionInternal.ProductVersion.VERSION;
                 return ServiceResult.Good;
-            });
+            }, KingstarSessionManager.HasApiAccess);
         }
 
         /// <summary>

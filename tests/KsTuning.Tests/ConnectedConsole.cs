@@ -9,13 +9,11 @@ namespace KsTuning.Tests
 {
     /// <summary>
     /// The Tuning Console's objects, joined as its container joins them, and 017's server on the port the console's
-    /// connection names (62567, awaited while another test run holds it), over the runtime's stand-in.
-    /// RuntimeConnector connects through the connection dialog, whose first step (OpcUaConnection.ConnectToController)
-    /// is refused here, since the RtUtility stand-in answers no boot line and 017 reports the real-time subsystem not
-    /// booted; its last step (OpcUaConnection.ConnectToKsSubsystem) connects the subsystem and then drops it, since
-    /// 023's subsystem never reports itself initialized. Connect connects the subsystem that the console's
-    /// SubsystemFactory made, as ConnectToKsSubsystem does first, with the user full, and starts EtherCAT through the
-    /// SubsystemModel, as the connection settings page does.
+    /// connection names (62567, awaited while another test run holds it), over the runtime's stand-in. Connect takes
+    /// the steps of RuntimeConnector's connection, whose dialog is a WPF window: the dialog's connection
+    /// (OpcUaConnection.ConnectToController, then ConnectToKsSubsystem) to instance 0 as the console's default role
+    /// (Api), but for the runtime's device databases, which that role may not read; then RuntimeConnector's own steps
+    /// after the dialog. EtherCAT is started through the SubsystemModel, as the connection settings page does.
     /// </summary>
     public sealed class ConnectedConsole : IDisposable
     {
@@ -31,17 +29,20 @@ namespace KsTuning.Tests
 
         private static async Task<ISubsystemModel> ConnectCore()
         {
-            var client = Program.Get<IRuntimeSubsystemContainer>().SubsystemOpcUaClient;
+            var connection = Program.Get<IOpcUaConnection>();
+            await connection.ConnectToController("localhost", UserRole.Api, Machine.Password, 0);
+            await connection.ConnectToKsSubsystem("localhost", 0, UserRole.Api, Machine.Password);
+            connection.DisconnectController();
+            connection.Api.Session.OperationTimeout = AppConfig.OpcuaOperationTimeoutInMs;
+            Program.Get<IRuntimeSubsystemContainer>().SubsystemOpcUaClient.OperationTimeout = AppConfig.OpcuaOperationTimeoutInMs;
             var subsystem = Program.Get<ISubsystemModel>();
-            await client.Connect("localhost", UserRole.Full, Machine.Password);
-            client.OperationTimeout = AppConfig.OpcuaOperationTimeoutInMs;
             await subsystem.StartAsync((int)RuntimeMachine.Patience.TotalSeconds);
             return subsystem;
         }
 
         public void Dispose()
         {
-            Program.Get<IRuntimeSubsystemContainer>().SubsystemOpcUaClient.Disconnect();
+            Program.Get<IOpcUaConnection>().Disconnect();
             _server.Dispose();
             RuntimeMachine.EndRtssProcesses();
         }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using KsLanguage;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.Tests;
@@ -7,10 +8,11 @@ using Xunit;
 namespace KsTuning.Tests
 {
     /// <summary>
-    /// The machine of the test run: the real-time subsystem stand-in's state folder (also %KINGSTARDir%), whose
-    /// launch.txt runs the EtherCAT runtime's stand-in on a bus with a coupler and two axes; Mono's HKLM
+    /// The machine of the test run: the real-time subsystem stand-in's state folder (also %KINGSTARDir%), booted for
+    /// the real-time subsystem (its boot line gives Windows one processor), whose launch.txt runs the EtherCAT
+    /// runtime's stand-in on a bus with a coupler and two axes; Mono's HKLM
     /// (MONO_REGISTRY_PATH, read once a process) and the user's application data folders in that folder too, with the
-    /// user full and its password for 017's server. The program's unit-test switch (KDebugger.IsUnitTesting) is on, as
+    /// user api and its password for 017's server. The program's unit-test switch (KDebugger.IsUnitTesting) is on, as
     /// the container's UI-less choices assume.
     /// </summary>
     public sealed class Machine : IDisposable
@@ -26,7 +28,8 @@ namespace KsTuning.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _machine.PathOf("roaming"));
             KDebugger.IsUnitTesting = true;
             LanManager.Initialize(LanManager.SupportedLanguages.en_us);
-            OpcUaServer.Users("full", Password);
+            File.AppendAllText(_machine.PathOf("subsystem.txt"), "BootLine=NOEXECUTE=OPTIN NUMPROC=1\n");
+            OpcUaServer.Users("api", Password);
         }
 
         public string PathOf(string file) => _machine.PathOf(file);

@@ -55,7 +55,11 @@ namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
             using (Session api = _server.Connect("api", "apipw"))
             {
                 Assert.Equal(StatusCodes.BadUserAccessDenied, Assert.Throws<ServiceResultException>(() => ServerFixture.Call(hmi, "API/Fieldbus", "GetStatus")).StatusCode);
-                Assert.Equal(StatusCodes.BadUserAccessDenied, Assert.Throws<ServiceResultException>(() => ServerFixture.Call(api, "API/Management/Control", "GetKingstarVersion")).StatusCode);
+                Assert.Equal(StatusCodes.BadUserAccessDenied, Assert.Throws<ServiceResultException>(() => ServerFixture.Call(api, "API/Management/UserManagement", "GetUserList")).StatusCode);
+                Assert.Equal(StatusCodes.BadUserAccessDenied, Assert.Throws<ServiceResultException>(() => ServerFixture.Call(hmi, "API/Management/Control", "GetStatus", "RtxBooted", 0)).StatusCode);
+                // The controller's status and version, which the clients read as they connect, answer the API role.
+                Assert.IsType<bool>(ServerFixture.Call(api, "API/Management/Control", "GetStatus", "RtxBooted", 0)[0]);
+                Assert.IsType<string>(ServerFixture.Call(api, "API/Management/Control", "GetKingstarVersion")[0]);
             }
         }
 

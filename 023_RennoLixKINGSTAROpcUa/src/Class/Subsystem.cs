@@ -385,6 +385,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
                 KsError ret = aPI.Create(_instance, _idealProcessor);
                 if (ret != KsError.errNoError)
                     throw new KsException("Create", ret);
+                _initialized = aPI.SubsystemIsRunning().Value;
                 LoadAndSetConfiguration(remotefile);
                 // Guards against starting a second tick loop after a reconnect.
                 if (!isRunningTickActionLoop)

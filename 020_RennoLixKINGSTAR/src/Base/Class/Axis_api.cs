@@ -10,7 +10,7 @@ using RennoLix.KINGSTAR.Base.Class;
 
 namespace RennoLix.KINGSTAR.Base.Class
 {
-    partial class Axis : IAxis
+    partial class Axis : IAxis, ITunable
     {
         #region IAxis implementation
 
@@ -646,6 +646,21 @@ namespace RennoLix.KINGSTAR.Base.Class
                 throw new KsException(MethodBase.GetCurrentMethod().Name, command.ErrorId);
 
             return new TestCommand(container, command, amplitude);
+        }
+
+        #endregion
+
+        #region ITunable
+
+        /// <summary>
+        /// Starts the runtime's auto-tuning of the axis' control loop (TuneAxisPid) with the given moves and targets.
+        /// </summary>
+        public ITuningCommand Tune(int loopType, bool SingleDirection, bool TcurveReversed, double TcurveDis, double TcurveVel, double TcurveAcc, double TcurveDec, double TargetOvershoot, double TargetTime)
+        {
+            KsCommandStatus command = ((IMotionInternal)container.motion).TuneAxisPid(IndexAlias, loopType, SingleDirection, TcurveReversed, TcurveDis, TcurveVel, TcurveAcc, TcurveDec, TargetOvershoot, TargetTime);
+            if (command.Error)
+                throw new KsException("TuneAxisPid", command.ErrorId);
+            return new TuningCommand(container, command, loopType, SingleDirection, TcurveReversed, TcurveDis, TcurveVel, TcurveAcc, TcurveDec, TargetOvershoot, TargetTime);
         }
 
         #endregion
