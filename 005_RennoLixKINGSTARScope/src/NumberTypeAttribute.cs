@@ -1,4 +1,5 @@
 using System;
+using ESIBase;
 
 namespace RennoLix.KINGSTAR.Scope
 {

@@ -71,12 +71,7 @@ namespace GongSolutions.Wpf.DragDrop
     /// <summary>The adorner kinds a handler names; each stands for its own type.</summary>
     public static class DropTargetAdorners
     {
-        public static Type Highlight => typeof(DropTargetHighlightAdorner);
         public static Type Insert => typeof(DropTargetInsertionAdorner);
-    }
-
-    public class DropTargetHighlightAdorner
-    {
     }
 
     public class DropTargetInsertionAdorner

@@ -198,11 +198,6 @@ namespace LogicLab
 
         public string HMIGetLinkedWindow(string id, string path) => Node(id, path, false)?.Element;
 
-        /// <summary>
-        /// Captions of an element's children, in order.
-        /// </summary>
-        public IList<string> GetChildCaptions(string id, string path) => Node(id, path, false)?.Children.Select(c => c.Caption).ToList() ?? new List<string>();
-
         private bool AddDataBlock(int index, string type, string elementType, int size, int mode)
         {
             var key = type + index;

@@ -139,15 +139,10 @@ namespace SciChart.Charting.Model.DataSeries
         where TX : IComparable
         where TY : IComparable
     {
-        private readonly List<TY> _y1Values = new List<TY>();
-
-        public IList<TY> Y1Values => _y1Values;
-
         public void Append(TX x, TY y, TY y1)
         {
             _xValues.Add(x);
             _yValues.Add(y);
-            _y1Values.Add(y1);
             _metadata.Add(null);
         }
 
@@ -168,13 +163,11 @@ namespace SciChart.Charting.Model.DataSeries
         public override void Clear()
         {
             base.Clear();
-            _y1Values.Clear();
         }
 
         public override void RemoveAt(int index)
         {
             base.RemoveAt(index);
-            _y1Values.RemoveAt(index);
         }
     }
 }

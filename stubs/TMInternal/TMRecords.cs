@@ -1,5 +1,5 @@
-// Stands in for the task-manager agent's side (RTX64TMAgent.rtss): the records the Task Manager builds from the
-// agent's process/thread memory (see TMInternal.cs). Compiled into RTX64TaskManager.
+// Stands in for the task manager's TMInternal library: the records the Task Manager builds from the agent's
+// process/thread memory (see TMInternal.cs). Compiled into RTX64TaskManager.
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using RTX64TaskManager;

@@ -1,9 +1,7 @@
-using KsTuning.Properties;
-using KsTuning.ViewModel;
 using System;
 using System.Windows;
 
-namespace KsTuning.View
+namespace KsTuning
 {
     /// <summary>
     /// IncrementSettings.xaml 的交互逻辑
@@ -40,8 +38,8 @@ namespace KsTuning.View
             // stores the parsed values, so both must hold a value by then.
             if (DialogResult == true)
             {
-                Settings.Default.velIncrement = VM.VelocityIncrementInputVal.Value;
-                Settings.Default.torIncrement = VM.TorqueIncrementInputVal.Value;
+                App.SettingsManager.Settings.VelIncrement = VM.VelocityIncrementInputVal.Value;
+                App.SettingsManager.Settings.TorIncrement = VM.TorqueIncrementInputVal.Value;
             }
             else
             {

@@ -1,14 +1,14 @@
 using System.Windows;
 using GalaSoft.MvvmLight.Command;
-using KsTuning.View;
+using RennoLix.KINGSTAR.TuningCore;
 
-namespace KsTuning.ViewModel
+namespace KsTuning
 {
     /// <summary>
     /// Edits the extra encoder's count ratio, as a numerator and denominator, and shows the
     /// resulting counts per distance.
     /// </summary>
-    public class ExtraEncoderSettingsVM : ValidatableViewModelBase
+    public class ExtraEncoderSettingsVM : ValidatableViewModel
     {
         ExtraEncoderUI _extraEncoderUI;
         public ExtraEncoderUI ExtraEncoderUI
@@ -23,9 +23,9 @@ namespace KsTuning.ViewModel
             }
         }
 
-        public ExtraEncoderSettingsVM(ExtraEncoderUI extraEncoderUI)
+        public ExtraEncoderSettingsVM(FeedbackUI feedbackUI)
         {
-            ExtraEncoderUI = extraEncoderUI;
+            ExtraEncoderUI = feedbackUI.ExtraEncoderUI;
             // Each setting is bound to its text property and its parsed value property; the value
             // setters are private, so the parsed value is only written through this binding.
             BindSetting(ExtraEncoderUI.Numerator, "ExtraNumeratorInput", "ExtraNumeratorInputVal");

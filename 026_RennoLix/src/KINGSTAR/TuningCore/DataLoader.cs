@@ -10,7 +10,7 @@ namespace RennoLix.KINGSTAR.TuningCore
     /// Writes saved data back into live settings through SetConfigAndInput, so both the stored
     /// value and the editable input match the file.
     /// </summary>
-    public class DataLoader : IDataLoader
+    public class DataLoader : DataToConfig, IDataLoader
     {
         private readonly ICamObjectAdder _camObjectAdder;
         private readonly ISubsystemConfig _subsystemConfig;
@@ -20,6 +20,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         private readonly IKMessageBoxService _messageBoxService;
         public DataLoader(ISubsystemConfig subsystemConfig, ICamObjectRepository camObjectRepository, IVariableNameValidator varNameValidator,
             ICamObjectAdder camObjectAdder, IKMessageBoxService messageBoxService)
+            : base(subsystemConfig, camObjectRepository, varNameValidator, camObjectAdder, messageBoxService)
         {
             _subsystemConfig = subsystemConfig;
             _camObjectRepository = camObjectRepository;
@@ -58,55 +59,11 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         }
         /// <summary>
-        /// The module fields first, then the axis settings; the PID gains come last, after their
-        /// output limits.
+        /// The axis settings as DataToConfig loads them, with this loader's module fields.
         /// </summary>
         public void LoadAxisDataToConfig(IAxisConfig config, IAxisModel axis, AxisData data)
         {
-            LoadModuleData(config, axis, data);
-
-            config.InitialControlMode.SetConfigAndInput(new McControlModeWrapper(data.InitialControlMode));
-            config.Resolution.SetConfigAndInput(data.Resolution);
-
-            LoadUnitData(config.Unit, data.Unit);
-            LoadUnitData(config.SecondEncoder, data.SecondEncoder);
-
-            config.PosToVelRatio.SetConfigAndInput(data.PosToVelRatio);
-            config.TorqueReverse.SetConfigAndInput(data.TorqueReverse);
-            config.UnitConversion.SetConfigAndInput(data.UnitConversion);
-
-            config.EnablePositiveSoftLimit.SetConfigAndInput(data.EnablePositiveSoftLimit);
-            config.EnableNegativeSoftLimit.SetConfigAndInput(data.EnableNegativeSoftLimit);
-            config.PositiveSoftLimit.SetConfigAndInput(data.PositiveSoftLimit);
-            config.NegativeSoftLimit.SetConfigAndInput(data.NegativeSoftLimit);
-
-            LoadSwitchData(config.NegativeLimit, data.NegativeLimit);
-            LoadSwitchData(config.PositiveLimit, data.PositiveLimit);
-            LoadSwitchData(config.HomeSwitch, data.HomeSwitch);
-
-            config.SlaveHomingMode.SetConfigAndInput(data.SlaveHomingMode);
-            config.SlaveHomeOffset.SetConfigAndInput(data.SlaveHomeOffset);
-            config.FeedbackDelay.SetConfigAndInput(data.FeedbackDelay);
-
-            config.MotionProfileType.SetConfigAndInput(new MotionProfileTypeWrapper(data.MotionProfile.ProfileType));
-            config.MotionProfileMaximumVelocity.SetConfigAndInput(data.MotionProfile.MaximumVelocity);
-            config.MotionProfileAcceleration.SetConfigAndInput(data.MotionProfile.Acceleration);
-            config.MotionProfileDeceleration.SetConfigAndInput(data.MotionProfile.Deceleration);
-            config.MotionProfileJerk.SetConfigAndInput(data.MotionProfile.Jerk);
-            config.MotionProfileJolt.SetConfigAndInput(data.MotionProfile.Jolt);
-            config.MotionProfileMaximumFollowingError.SetConfigAndInput(data.MotionProfile.MaximumFollowingError);
-            config.MotionProfileMinimumFollowingError.SetConfigAndInput(data.MotionProfile.MinimumFollowingError);
-
-            config.VelocityPidMaximumOutput.SetConfigAndInput(data.VelocityPid.MaximumOutput);
-            config.VelocityPidMinimumOutput.SetConfigAndInput(data.VelocityPid.MinimumOutput);
-            config.TorquePidMaximumOutput.SetConfigAndInput(data.TorquePid.MaximumOutput);
-            config.TorquePidMinimumOutput.SetConfigAndInput(data.TorquePid.MinimumOutput);
-
-            config.SaveAndRestoreActualPositionOffset.SetConfigAndInput(data.SaveAndRestoreActualPositionOffset);
-            config.ActualPositionOffsetForRestore.SetConfigAndInput(data.ActualPositionOffsetForRestore);
-
-            LoadPidData(config.VelocityPid, data.VelocityPid);
-            LoadPidData(config.TorquePid, data.TorquePid);
+            LoadToAxisConfig(config, axis, data);
         }
 
         /// <summary>
@@ -215,7 +172,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             config.Invert.SetConfigAndInput(unitData.Invert);
         }
 
-        private void LoadModuleData(IModuleConfig config, IModuleModel module, ModuleData data)
+        protected override void LoadModuleData(IModuleConfig config, IModuleModel module, ModuleData data)
         {
             config.Index.SetConfigAndInput(data.Index);
             config.CustomName.SetConfigAndInput(data.CustomName);

@@ -214,7 +214,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 			config.Invert.SetConfigAndInput(unitData.Invert);
 		}
 
-		private void LoadModuleData(IModuleConfig config, IModuleModel module, ModuleData data)
+		protected virtual void LoadModuleData(IModuleConfig config, IModuleModel module, ModuleData data)
 		{
 			config.Index.SetConfigAndInput(data.Index);
 			config.CustomName.SetConfigAndInput(data.CustomName);
