@@ -24,7 +24,7 @@ namespace AppCore.Tests
         }
 
         /// <summary>Writes the stand-in's subsystem state.</summary>
-        public void Subsystem(params string[] lines) => File.WriteAllLines(Path.Combine(Dir, "rtx64", "subsystem.txt"), lines);
+        public void Subsystem(params string[] lines) => RennoLix.Tests.RuntimeMachine.Write(Path.Combine(Dir, "rtx64", "subsystem.txt"), lines);
 
         public void Dispose()
         {

@@ -51,8 +51,8 @@ namespace KINGSTAR.Tests
         public ProgramTests(Machine machine)
         {
             _dir = machine.Dir;
-            File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STOPPED" });
-            File.WriteAllText(Path.Combine(_dir, "ksbus.txt"), "axis Drive1 vendor=0x539");
+            RuntimeMachine.Write(Path.Combine(_dir, "subsystem.txt"), "State=STOPPED");
+            RuntimeMachine.Write(Path.Combine(_dir, "ksbus.txt"), "axis Drive1 vendor=0x539");
             Console.SetOut(_out);
         }
 
@@ -105,7 +105,7 @@ namespace KINGSTAR.Tests
         public void ARunningRealtimeProcessBlocksTheStopUnlessForced()
         {
             Assert.Equal(ExitCode.SUCCESS, Run("Start-RealtimeSubsystem"));
-            File.WriteAllText(Path.Combine(_dir, "processes.txt"), @"1|C:\apps\Demo.rtss");
+            RuntimeMachine.Write(Path.Combine(_dir, "processes.txt"), @"1|C:\apps\Demo.rtss");
 
             Assert.Equal(ExitCode.RTX_STOP_FAILED, Run("Stop-RealtimeSubsystem"));
             Assert.Contains("Demo.rtss", _out.ToString());

@@ -56,6 +56,24 @@ namespace RennoLix.Tests
             Assert.True(condition());
         }
 
+        /// <summary>Writes a state file, again while a thread that is still ending reads it.</summary>
+        public static void Write(string path, params string[] lines)
+        {
+            DateTime until = DateTime.UtcNow + Patience;
+            while (true)
+            {
+                try
+                {
+                    File.WriteAllLines(path, lines);
+                    return;
+                }
+                catch (IOException) when (DateTime.UtcNow < until)
+                {
+                    Thread.Sleep(50);
+                }
+            }
+        }
+
         /// <summary>Deletes the folder, again while a process that is ending still writes into it.</summary>
         public static void Delete(string dir)
         {

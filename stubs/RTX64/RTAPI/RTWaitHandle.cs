@@ -2,8 +2,8 @@
 // RtCreateEvent/RtOpenEvent and the waits on them), shared between processes. Each object
 // is a small file in the stand-in's state folder (rtobjects/<name>.mutex or
 // .event): a mutex is owned by the process that holds a record lock on the file's first byte (the system frees
-// it when that process ends, as an abandoned mutex), an event's state is the file's first byte, mapped into every
-// process that opens it. Waits poll.
+// it when that process ends, as an abandoned mutex), an event's state is the file's first four bytes, mapped into
+// every process that opens it and changed atomically, so that a process stopped at any point blocks no other. Waits poll.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -21,13 +21,15 @@ namespace RennoLix.RTX64.RTAPI.Threading
 
         internal readonly FileStream File;
         internal readonly MemoryMappedViewAccessor State;
+        /// <summary>The event's state word in the mapping.</summary>
+        internal readonly unsafe int* StateWord;
         // Kept: finalising the mapping closes a handle of the file, and POSIX then drops the process's locks on it.
         private readonly MemoryMappedFile _map;
         internal readonly bool Created;
         internal int OwnerThread;
         internal int Count;
 
-        private RTObjectFile(string path)
+        private unsafe RTObjectFile(string path)
         {
             try
             {
@@ -42,6 +44,9 @@ namespace RennoLix.RTX64.RTAPI.Threading
                 File.SetLength(8);
             _map = MemoryMappedFile.CreateFromFile(File, null, 8, MemoryMappedFileAccess.ReadWrite, null, HandleInheritability.None, true);
             State = _map.CreateViewAccessor(0, 8);
+            byte* pointer = null;
+            State.SafeMemoryMappedViewHandle.AcquirePointer(ref pointer);
+            StateWord = (int*)(pointer + State.PointerOffset);
         }
 
         /// <summary>The file of an object: the name with the characters a file name cannot hold replaced.</summary>
@@ -76,18 +81,6 @@ namespace RennoLix.RTX64.RTAPI.Threading
             catch (IOException)
             {
                 return false;
-            }
-        }
-
-        /// <summary>Runs a read-modify-write of the state while no other thread or process does.</summary>
-        internal T Locked<T>(Func<T> action)
-        {
-            lock (this)
-            {
-                while (!TryLock(1))
-                    Thread.Sleep(0);
-                try { return action(); }
-                finally { File.Unlock(1, 1); }
             }
         }
     }
@@ -170,18 +163,21 @@ namespace RennoLix.RTX64.RTAPI.Threading
                 Set();
         }
 
-        public bool Set() => _object.Locked(() => { _object.State.Write(0, (byte)1); return true; });
+        public unsafe bool Set()
+        {
+            Interlocked.Exchange(ref *_object.StateWord, 1);
+            return true;
+        }
 
-        public bool Reset() => _object.Locked(() => { _object.State.Write(0, (byte)0); return true; });
+        public unsafe bool Reset()
+        {
+            Interlocked.Exchange(ref *_object.StateWord, 0);
+            return true;
+        }
 
         /// <summary>Signalled: an auto-reset event lets one waiter through and turns unsignalled.</summary>
-        internal override bool TryTake() => _object.Locked(() =>
-        {
-            if (_object.State.ReadByte(0) == 0)
-                return false;
-            if (_mode == EventResetMode.AutoReset)
-                _object.State.Write(0, (byte)0);
-            return true;
-        });
+        internal override unsafe bool TryTake() => _mode == EventResetMode.AutoReset
+            ? Interlocked.CompareExchange(ref *_object.StateWord, 0, 1) == 1
+            : Volatile.Read(ref *_object.StateWord) != 0;
     }
 }
