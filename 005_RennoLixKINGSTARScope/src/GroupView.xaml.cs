@@ -50,6 +50,16 @@ namespace RennoLix.KINGSTAR.Scope {
         }
 
         /// <summary>
+        /// Dragging a channel of the group with the left button held hands it to the group
+        /// editor's ungrouped list.
+        /// </summary>
+        private void channels_MouseMove(object sender, MouseEventArgs e) {
+            var channel = (e.OriginalSource as FrameworkElement)?.DataContext as Channel;
+            if (e.LeftButton == MouseButtonState.Pressed && channel != null)
+                DragDrop.DoDragDrop((DependencyObject) sender, channel, DragDropEffects.Move);
+        }
+
+        /// <summary>
         /// Clicking a group that is not the target makes it the target. Clicking the current target
         /// resets to all axes, unless IsInZoomPanOnAllMode is set; then the click does nothing.
         /// ModelGroup must be set.

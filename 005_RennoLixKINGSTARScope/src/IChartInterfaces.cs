@@ -57,6 +57,7 @@ namespace RennoLix.KINGSTAR.Scope
         new DoubleRange XAxisDataRange { get; set; }
         new int CurrentCycle { get; set; }
         ObservableCollection<IRenderableSeriesViewModel> RenderableSeries { get; }
+        IEnumerable<IAxis> ZoomPanYAxes { get; }
     }
 
     public interface INumericAxisExt

@@ -51,6 +51,9 @@ namespace RennoLix.KINGSTAR.Scope
             DataContext = Locator.MainWindowVM;
             var chart = Locator.SciChartVM;
             primarySurface.XAxis = chart.XAxis;
+            // Wheel zoom and drag pan act on the chart's zoom/pan target.
+            mouseWheelZoom.Chart = chart;
+            zoomPan.Chart = chart;
             showYAxes(chart);
             chart.YAxes.CollectionChanged += (s, a) => showYAxes(chart);
 

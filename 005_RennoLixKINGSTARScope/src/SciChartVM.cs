@@ -30,6 +30,7 @@ namespace RennoLix.KINGSTAR.Scope
         public const string X_AXIS_ID = "XAxis";
 
         private readonly IChannelsOwner _channelsOwner;
+        private readonly IZoomPanTargetManager _zoomPanTargetManager;
         private readonly List<XyDataSeriesExt> _dataSeriesList = new List<XyDataSeriesExt>();
         private readonly Dictionary<Channel, LineRenderableSeriesViewModel> _renderableSeries =
             new Dictionary<Channel, LineRenderableSeriesViewModel>();
@@ -38,9 +39,10 @@ namespace RennoLix.KINGSTAR.Scope
         private bool _isWaitingForTrigger;
         private int _currentCycle;
 
-        public SciChartVM(IChannelsOwner channelsOwner, IYAxesManager yAxesManager)
+        public SciChartVM(IChannelsOwner channelsOwner, IYAxesManager yAxesManager, IZoomPanTargetManager zoomPanTargetManager)
         {
             _channelsOwner = channelsOwner;
+            _zoomPanTargetManager = zoomPanTargetManager;
             XAxis = new NumericAxis
             {
                 Id = X_AXIS_ID,
@@ -111,6 +113,19 @@ namespace RennoLix.KINGSTAR.Scope
 
         public ObservableCollection<IRenderableSeriesViewModel> RenderableSeries { get; } =
             new ObservableCollection<IRenderableSeriesViewModel>();
+
+        /// <summary>
+        /// The y-axes that zoom and pan act on: the axis of the zoom/pan target (a group's or an
+        /// ungrouped channel's), or every y-axis when there is no target.
+        /// </summary>
+        public IEnumerable<IAxis> ZoomPanYAxes
+        {
+            get
+            {
+                var target = _zoomPanTargetManager.ZoomPanTarget;
+                return target == null ? YAxes.ToList() : YAxes.Where(d => d.Id == target.SciChartYAxisId).ToList();
+            }
+        }
 
         /// <summary>
         /// Only the first y-axis draws grid lines, so the lines of several axes do not overlap.

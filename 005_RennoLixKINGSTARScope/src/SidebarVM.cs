@@ -50,6 +50,10 @@ namespace RennoLix.KINGSTAR.Scope {
                 await Task.Delay(2500);
                 IsRuntimeConnectedCalloutVisible = false;
             }, nameof(OpcUaConnection.IsConnected));
+            // The tooltips follow the EtherCAT link and the runtime connection.
+            mainVM.KsModel.DoWhenPropertyChanged(() => RaisePropertyChanged(nameof(EcatConnectionTooltip)), nameof(IKsModel.IsEcatLinkStarted));
+            OpcUaConnection.DoWhenPropertyChanged(() => RaisePropertyChanged(nameof(RuntimeConnectionTooltip)),
+                nameof(OpcUaConnection.IsConnected), nameof(OpcUaConnection.IsLocalRuntimeConnected), nameof(OpcUaConnection.ConnectedHost));
             _runtimeConnector = runtimeConnector;
             _kMessageBoxService = kMessageBoxService;
         }

@@ -2247,8 +2247,8 @@ namespace KsLanguage
             // skipped. Reading the metadata for typeof(DependencyObject) works without an
             // instance, which a static constructor does not have. DefaultValue is typed as object,
             // so the cast to bool is needed, and it would throw if the value were ever null.
-            // A runtime without WPF cannot compile that check and runs no designer, so it is
-            // asked only where PresentationFramework is loaded, from a method of its own.
+            // The check is asked only when PresentationFramework is already loaded, and from a
+            // method of its own, so reading LAN never loads PresentationFramework.
             if (System.AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "PresentationFramework") && IsInDesignMode())
             {
                 // Loads US English so design-time previews show readable texts instead of nulls.

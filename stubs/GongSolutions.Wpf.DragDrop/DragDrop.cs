@@ -18,8 +18,7 @@ namespace GongSolutions.Wpf.DragDrop
     {
         None = 0,
         BeforeTargetItem = 1,
-        AfterTargetItem = 2,
-        TargetItemCenter = 4
+        AfterTargetItem = 2
     }
 
     public interface IDragInfo
@@ -36,7 +35,6 @@ namespace GongSolutions.Wpf.DragDrop
         IDragInfo DragInfo { get; }
         IEnumerable TargetCollection { get; }
         object TargetItem { get; }
-        int InsertIndex { get; }
         RelativeInsertPosition InsertPosition { get; }
         Type DropTargetAdorner { get; set; }
         DragDropEffects Effects { get; set; }
@@ -62,7 +60,6 @@ namespace GongSolutions.Wpf.DragDrop
         public IDragInfo DragInfo { get; set; }
         public IEnumerable TargetCollection { get; set; }
         public object TargetItem { get; set; }
-        public int InsertIndex { get; set; }
         public RelativeInsertPosition InsertPosition { get; set; }
         public Type DropTargetAdorner { get; set; }
         public DragDropEffects Effects { get; set; }
@@ -170,10 +167,8 @@ namespace GongSolutions.Wpf.DragDrop
             if (container != null)
             {
                 dropInfo.TargetItem = itemsControl.ItemContainerGenerator.ItemFromContainer(container);
-                var index = itemsControl.ItemContainerGenerator.IndexFromContainer(container);
                 var after = e.GetPosition(container).Y > container.RenderSize.Height / 2;
                 dropInfo.InsertPosition = after ? RelativeInsertPosition.AfterTargetItem : RelativeInsertPosition.BeforeTargetItem;
-                dropInfo.InsertIndex = after ? index + 1 : index;
             }
             return dropInfo;
         }

@@ -1,10 +1,11 @@
 // Stands in for the PLC runtime (the RTSS process LLExec_RTX64.rtss that AppCore's PlcStarter starts through RtssRun)
 // and its device link, the TCP service on the runtime's address that PlcDeviceLink (019) speaks to. The real-time
-// subsystem's stand-in starts it for that image (launch.txt: LLExec_RTX64.rtss=<path>/PlcRuntime.exe <address>), or a
-// person starts it by hand (PlcRuntime.exe [address]). It listens on the address (loopback when the first argument is
-// none) and the device link's port 5040, one request line a connection: SHUTDOWN is recorded in plcruntime.txt in the
-// stand-in's state folder, answered OK, and ends the program, i.e. the PLC process (the real-time subsystem's stand-in
-// then sees its RTSS process gone); any other line is answered ERROR.
+// subsystem's stand-in starts it for that image (launch.txt: LLExec_RTX64.rtss=<path>/PlcRuntime.exe <address> [port]),
+// or a person starts it by hand (PlcRuntime.exe [address [port]]). It listens on the address (loopback when the first
+// argument is none) and the device link's port (5040, or the second argument: the port that PlcDeviceLink's setting
+// DeviceLinkPort names), one request line a connection: SHUTDOWN is recorded in plcruntime.txt in the stand-in's
+// state folder, answered OK, and ends the program, i.e. the PLC process (the real-time subsystem's stand-in then sees
+// its RTSS process gone); any other line is answered ERROR.
 using System;
 using System.IO;
 using System.Net;
@@ -23,7 +24,7 @@ namespace PlcRuntime
             string folder = Environment.GetEnvironmentVariable("RTX64_STANDIN_DIR");
             if (string.IsNullOrEmpty(folder))
                 folder = Path.Combine(Path.GetTempPath(), "rtx64-standin");
-            var listener = new TcpListener(address, DeviceLinkPort);
+            var listener = new TcpListener(address, args.Length > 1 ? int.Parse(args[1]) : DeviceLinkPort);
             listener.Start();
             while (true)
             {

@@ -40,6 +40,12 @@ namespace SciChart.Charting.Model.DataSeries
         void InvalidateParentSurface(RangeMode rangeMode, bool hasDataChanged);
     }
 
+    /// <summary>A series whose points each have a second Y value.</summary>
+    public interface IXyyDataSeries : IDataSeries
+    {
+        IList Y1Values { get; }
+    }
+
     public abstract class DataSeries<TX, TY> : IDataSeries
         where TX : IComparable
         where TY : IComparable
@@ -135,14 +141,21 @@ namespace SciChart.Charting.Model.DataSeries
     }
 
     /// <summary>X values with two Y values each, such as the edges of a band.</summary>
-    public class XyyDataSeries<TX, TY> : DataSeries<TX, TY>
+    public class XyyDataSeries<TX, TY> : DataSeries<TX, TY>, IXyyDataSeries
         where TX : IComparable
         where TY : IComparable
     {
+        private readonly List<TY> _y1Values = new List<TY>();
+
+        public IList<TY> Y1Values => _y1Values;
+
+        IList IXyyDataSeries.Y1Values => _y1Values;
+
         public void Append(TX x, TY y, TY y1)
         {
             _xValues.Add(x);
             _yValues.Add(y);
+            _y1Values.Add(y1);
             _metadata.Add(null);
         }
 
@@ -163,11 +176,13 @@ namespace SciChart.Charting.Model.DataSeries
         public override void Clear()
         {
             base.Clear();
+            _y1Values.Clear();
         }
 
         public override void RemoveAt(int index)
         {
             base.RemoveAt(index);
+            _y1Values.RemoveAt(index);
         }
     }
 }

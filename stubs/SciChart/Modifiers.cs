@@ -1,7 +1,7 @@
 // Stands in for the SciChart chart library's chart modifiers (SciChart.Charting.ChartModifiers): the
-// mouse handlers a surface passes its input to. A group passes it on to its enabled members; the
-// series-selection modifier selects the series under the mouse. The zoom, pan, rollover and legend
-// modifiers carry the settings the XAML gives them and change no range.
+// mouse and wheel handlers a surface passes its input to. A group passes it on to its enabled
+// members; the series-selection modifier selects the series under the mouse. The zoom, pan, rollover
+// and legend modifiers carry the settings the XAML gives them and change no range.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -51,6 +51,10 @@ namespace SciChart.Charting.ChartModifiers
         }
 
         public virtual void OnModifierMouseUp(ModifierMouseArgs e)
+        {
+        }
+
+        public virtual void OnModifierMouseWheel(ModifierMouseArgs e)
         {
         }
     }
@@ -110,6 +114,14 @@ namespace SciChart.Charting.ChartModifiers
             foreach (var modifier in enabled)
             {
                 modifier.OnModifierMouseUp(e);
+            }
+        }
+
+        public override void OnModifierMouseWheel(ModifierMouseArgs e)
+        {
+            foreach (var modifier in enabled)
+            {
+                modifier.OnModifierMouseWheel(e);
             }
         }
     }

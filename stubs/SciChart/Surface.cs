@@ -1,7 +1,7 @@
 // Stands in for the SciChart chart library's surface (SciChart.Charting.Visuals,
 // SciChart.Charting.Visuals.RenderableSeries, SeriesBinding, ThemeManager, the zoom history): a
 // control that holds the axes, the modifiers and one renderable series per bound series view model,
-// passes mouse input to the modifiers, fits axes to the data and keeps a zoom history. Nothing is
+// passes mouse and wheel input to the modifiers, fits axes to the data and keeps a zoom history. Nothing is
 // drawn; the licence key it is given unlocks nothing.
 using System;
 using System.Collections;
@@ -61,6 +61,14 @@ namespace SciChart.Core.Utility.Mouse
         {
             MousePoint = mousePoint;
         }
+
+        public ModifierMouseArgs(Point mousePoint, int delta) : this(mousePoint)
+        {
+            Delta = delta;
+        }
+
+        /// <summary>The wheel's turn, 120 a notch, positive away from the user.</summary>
+        public int Delta { get; }
 
         /// <summary>The mouse position in pixels of the surface.</summary>
         public Point MousePoint { get; }
@@ -183,8 +191,8 @@ namespace SciChart.Charting.Visuals
         }
 
         /// <summary>
-        /// Sets the X axis to the X values of all visible series, and each Y axis to the Y values
-        /// of the visible series drawn on it.
+        /// Sets the X axis to the X values of all visible series, and each Y axis to the Y (and Y1)
+        /// values of the visible series drawn on it.
         /// </summary>
         public void ZoomExtents()
         {
@@ -195,7 +203,8 @@ namespace SciChart.Charting.Visuals
             }
             foreach (var yAxis in YAxes)
             {
-                setRange(yAxis, visible.Where(e => e.YAxis == yAxis).SelectMany(e => values(e.DataSeries.YValues)));
+                setRange(yAxis, visible.Where(e => e.YAxis == yAxis).SelectMany(e => values(e.DataSeries.YValues)
+                    .Concat(values((e.DataSeries as IXyyDataSeries)?.Y1Values ?? new object[0]))));
             }
         }
 
@@ -309,6 +318,12 @@ namespace SciChart.Charting.Visuals
         {
             base.OnMouseUp(e);
             _chartModifier?.OnModifierMouseUp(new ModifierMouseArgs(e.GetPosition(this)));
+        }
+
+        protected override void OnMouseWheel(MouseWheelEventArgs e)
+        {
+            base.OnMouseWheel(e);
+            _chartModifier?.OnModifierMouseWheel(new ModifierMouseArgs(e.GetPosition(this), e.Delta));
         }
     }
 

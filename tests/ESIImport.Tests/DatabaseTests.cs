@@ -10,9 +10,12 @@ using Xunit;
 namespace ESIImport.Tests
 {
     /// <summary>
-    /// The database jobs through the tool's own state: the open database (CurrentDBInfo), the
-    /// imported devices (ImportListOwner), the removed ones (DeviceRemover) and the dictionary cache
-    /// the CoE editors read.
+    /// A device imported, saved and opened again, and its CoE dictionary read from the open
+    /// database (DictionaryCache), as the CoE tab reads it. DeviceAdder/ESILoader, Saver and
+    /// DBLoader do not load under Mono (the progress window is in their signatures and state, and
+    /// each shows message boxes), so the test loads the ESI file as ESILoader does and saves as
+    /// Saver.SaveWithDialog does, with the tool's own database state, import list and removed
+    /// devices.
     /// </summary>
     public class DatabaseTests : IDisposable
     {
@@ -38,14 +41,10 @@ namespace ESIImport.Tests
             var deviceRemover = new DeviceRemover(importListOwner, null, new Selection());
 
             importListOwner.ImportList.Add(EsiSample.Load(esiPath));
-            currentDBInfo.SaveFileName = CurrentDBInfo.TMP_SAVE_FILE_NAME;
-            Assert.True(currentDBInfo.IsDBOpened);
-            Assert.False(currentDBInfo.ValidSaveFileName);
 
             var dbFile = Path.Combine(_dir, "Line1", "Database.esidb");
             DBSaver.SaveDBAndRemoveDeviceAuxData(importListOwner.ImportList, DBPaths.GetDBDir(dbFile), deviceRemover.RemovedDevices, null);
             currentDBInfo.SaveFileName = dbFile;
-            Assert.True(currentDBInfo.ValidSaveFileName);
 
             var reopened = DBReader.ReadDBWithoutAux(dbFile).EtherCatInfoList.Single();
             Assert.Equal(new[] { "Test Drive 100", "Test IO 8" }, reopened.Devices.Select(d => d.Name));

@@ -11,15 +11,18 @@ using DeviceType = ESIParser.DeviceType;
 namespace ESIImport.Tests
 {
     /// <summary>
-    /// The process data editor of a drive, its models joined as DeviceModelVMsCompositionRoot joins
-    /// them (the root itself also builds the CoE dictionary view, whose message box service needs
-    /// WPF).
+    /// A drive's process data editor as ProcessDataView shows it: ProcessDataVM, its input mapping
+    /// (IoMappingVM) with the PDO table and the entries of the selected PDO, over the models joined
+    /// as DeviceModelVMsCompositionRoot joins them. The root itself does not load under Mono: it
+    /// also builds the CoE dictionary view, whose message box service's methods return WPF types;
+    /// so does PdoAssigner, which shows message boxes, and in its place the summaries hear of no
+    /// sync manager assignment.
     /// </summary>
     public class ProcessDataEditorTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "esiimport-" + Guid.NewGuid().ToString("N"));
         private readonly DeviceType _drive;
-        private readonly AllEntriesVM _inputEntries;
+        private readonly ProcessDataVM _editor;
 
         public ProcessDataEditorTests()
         {
@@ -34,11 +37,31 @@ namespace ESIImport.Tests
             var coeModel = new CoeModel(_drive, processData, deviceModel);
             var smOwner = new SmOwner(_drive.Sm);
             var availableEntries = new AvailableKSEntriesModel(processData.AvailableKSEntries, processData.AvailableKSEntriesForAllAxes);
+            var smExcluded = new SmExcluded(smOwner);
             var smAssignChangeNotifier = new SmAssignChangeNotifier(smOwner);
-            var pdoOwner = new PdoOwner(processData, new SmExcluded(smOwner), coeModel, availableEntries, smAssignChangeNotifier);
-            var pdoTable = new PdoTableVM(PdoDir.Tx, coeModel, smOwner, pdoOwner, smAssignChangeNotifier);
-            _inputEntries = new AllEntriesVM(deviceModel, PdoDir.Tx, pdoTable, null,
-                pdo => pdo?.DefaultEntries ?? new SmartCollection<AppliedEntry>());
+            var pdoOwner = new PdoOwner(processData, smExcluded, coeModel, availableEntries, smAssignChangeNotifier);
+            var pdoAssigner = new NoAssignments();
+            var pdoCommonVM = new PdoCommonVM(coeModel);
+
+            IoMappingVM CreateIoMapping(PdoDir dir)
+            {
+                EntryDisplayInfoProviderRepository<EntryHeaderVM> Headers() =>
+                    new EntryDisplayInfoProviderRepository<EntryHeaderVM>(dir, info => new EntryHeaderVM(info));
+                var pdoTable = new PdoTableVM(dir, coeModel, smOwner, pdoOwner, smAssignChangeNotifier);
+                AllEntriesVM Entries(Func<KSPdo, SmartCollection<AppliedEntry>> getEntries) =>
+                    new AllEntriesVM(deviceModel, dir, pdoTable, null, getEntries);
+                var entriesView = new EntriesViewVM(dir, coeModel, deviceModel, pdoTable,
+                    Entries(pdo => pdo?.DefaultEntries ?? new SmartCollection<AppliedEntry>()),
+                    Entries(pdo => pdo?.ManualEntries ?? new SmartCollection<AppliedEntry>()),
+                    new DefaultVariablesVM(pdoTable, Headers()));
+                return new IoMappingVM(deviceModel, dir, pdoCommonVM, pdoTable,
+                    new SmUsageVM(pdoTable, dir, smOwner, pdoOwner, coeModel, pdoAssigner),
+                    new VariablesSummaryVM(dir, pdoOwner, coeModel, Headers(), availableEntries, pdoAssigner),
+                    coeModel, processData, new AvailableEntriesVMCreator(dir, processData.AvailableKSEntries), entriesView);
+            }
+
+            _editor = new ProcessDataVM(deviceModel, new SlotsModel(deviceModel, _drive.KS), pdoCommonVM,
+                CreateIoMapping(PdoDir.Tx), CreateIoMapping(PdoDir.Rx));
         }
 
         public void Dispose()
@@ -46,10 +69,17 @@ namespace ESIImport.Tests
             Directory.Delete(_dir, true);
         }
 
+        private class NoAssignments : IPdoAssignNotifier
+        {
+            public event Action<PdoDir, PdoAssignmentType> PdoAssigned { add { } remove { } }
+        }
+
         [Fact]
         public void AnEntryBitLengthThatDoesNotFitItsDataTypeIsRefusedAndRevertedOrAcceptedOnceTheTypeFits()
         {
-            var statusWord = _inputEntries.EntryEditVMs.First();
+            var inputs = _editor.InputMappingVM;
+            Assert.Equal(0x1A00u, inputs.PdoTableVM.SelectedPdo.Index);
+            var statusWord = inputs.EntriesViewVM.AllEntriesVM.EntryEditVMs.First();
             Assert.Equal(0x6041u, statusWord.Model.Index);
             Assert.Equal("UINT", statusWord.DataTypeInput);
 
@@ -69,6 +99,28 @@ namespace ESIImport.Tests
             Assert.False(statusWord.HasErrors);
             Assert.Equal(8, statusWord.BitLen.ConfigValue);
             Assert.Equal("USINT", statusWord.Model.DataType);
+        }
+
+        [Fact]
+        public void ManualConfigurationEditsThePdosOwnEntriesAndTheTableShowsTheirBitLength()
+        {
+            var inputs = _editor.InputMappingVM;
+            var manual = _editor.PdoCommonVM.PdoConfigTypeValues.Single(type => (PdoConfigType)type.Value == PdoConfigType.Manual);
+
+            _editor.PdoCommonVM.SelectedPdoConfigType = manual;
+
+            Assert.Equal(PdoConfigType.Manual, _drive.KS.ProcessData.Type);
+            Assert.True(inputs.EntriesViewVM.IsEditable);
+            var pdo = inputs.PdoTableVM.Selected;
+            Assert.Equal(48, pdo.BitLength);
+            var statusWord = inputs.EntriesViewVM.AllEntriesVM.EntryEditVMs.First();
+            Assert.Same(pdo.KSPdo.ManualEntries.First(), statusWord.Model);
+
+            statusWord.DataTypeInput = "USINT";
+            statusWord.BitLenInput = "8";
+
+            Assert.Equal(40, pdo.BitLength);
+            Assert.Equal(16, pdo.KSPdo.DefaultEntries.First().BitLen);
         }
     }
 }

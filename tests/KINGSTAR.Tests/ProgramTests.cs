@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
@@ -124,6 +125,43 @@ namespace KINGSTAR.Tests
             Assert.Equal(ExitCode.SUCCESS, Run("Stop-KingstarSubsystem"));
             Assert.Equal(ExitCode.FALSE, Run("Check-KingstarSubsystem"));
             Assert.Equal(ExitCode.SUCCESS, Run("Check-RealtimeSubsystem"));
+        }
+
+        [Fact]
+        public void AnInstanceStartsOnTheGivenProcessorAndStopsByItsId()
+        {
+            Assert.Equal(ExitCode.SUCCESS, Run("Start-KingstarSubsystem", "-instanceid", "1", "-idealprocessor", "2"));
+
+            Assert.Equal(2u, RTProcess.EnumerateProcesses().Single().IdealProcessor);
+            Assert.Equal(ExitCode.SUCCESS, Run("Check-KingstarSubsystem", "-instanceid", "1"));
+            Assert.Equal(ExitCode.FALSE, Run("Check-KingstarSubsystem"));
+            Assert.Equal(ExitCode.SUCCESS, Run("Stop-KingstarSubsystem", "-instanceid", "1"));
+            Assert.Equal(ExitCode.FALSE, Run("Check-KingstarSubsystem", "-instanceid", "1"));
+        }
+
+        [Fact]
+        public void ThePlcsOpcUaServerIsSeenAndStopped()
+        {
+            // A program of the server's name.
+            string server = Path.Combine(_dir, "AlOPCUAServer");
+            File.Copy("/bin/sleep", server, true);
+            using (Process process = Process.Start(new ProcessStartInfo(server, "600") { UseShellExecute = false }))
+            {
+                try
+                {
+                    Assert.Equal(ExitCode.SUCCESS, Run("Check-PlcOpcuaServer"));
+
+                    Assert.Equal(ExitCode.SUCCESS, Run("Stop-PlcOpcuaServer"));
+
+                    Assert.True(process.WaitForExit(60000));
+                    Assert.Equal(ExitCode.FALSE, Run("Check-PlcOpcuaServer"));
+                }
+                finally
+                {
+                    if (!process.HasExited)
+                        process.Kill();
+                }
+            }
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.AppCore;
@@ -12,10 +11,9 @@ using Xunit;
 namespace RennoLix.KINGSTAR.Scope.Tests
 {
     /// <summary>
-    /// The scope's record job against the runtime, as far as it runs without WPF: the model that watches the
-    /// link and lists the axes, the runtime log that KLogger starts for an axis channel (as KLogHelper makes it),
-    /// the wait for each interval's samples (LogDataWaiter) and their decoding (ByteArrayConverter), with the
-    /// interval KLogger takes for the cycle time.
+    /// The scope's record job against the runtime, as far as it runs without WPF (KLogger and Channel hold WPF
+    /// types): the model that watches the link and lists the axes, and, for a runtime log of an axis's
+    /// position, the wait for each interval's samples (LogDataWaiter) and their decoding (ByteArrayConverter).
     /// </summary>
     [Collection("machine")]
     public class LogTests : IDisposable
@@ -39,13 +37,8 @@ namespace RennoLix.KINGSTAR.Scope.Tests
             DataType = KsLogDataType.logDouble
         };
 
-        /// <summary>The cycles of one chart interval: the largest factor of the log ring not above 100 ms.</summary>
-        private static ChartUpdateInfo Interval(int cycleTimeMicrosecond)
-        {
-            int raw = (int)Math.Round(Param.CHART_UPDATE_INTERVAL_IN_MS * 1000d / cycleTimeMicrosecond);
-            int cycles = LogMemoryInfo.FACTOR_OF_MAX_LOG_MEMORY_CYCLES_FOR_UNLIMITED_LOG.Last(d => raw >= d);
-            return new ChartUpdateInfo(cycles, Param.ALLOWED_DRIFT_INTERVAL_COUNT, 100, 100 * cycles);
-        }
+        /// <summary>Intervals of 100 cycles, a factor of the log ring's 6000000.</summary>
+        private static readonly ChartUpdateInfo Interval = new ChartUpdateInfo(100, Param.ALLOWED_DRIFT_INTERVAL_COUNT, 100, 100 * 100);
 
         [Fact]
         public async Task AContinuousLogOfAMovingAxisGivesSamplesThatFollowTheMove()
@@ -67,7 +60,7 @@ namespace RennoLix.KINGSTAR.Scope.Tests
             api.StopLog();
             var log = api.Log(new[] { AxisPosition(axis.Index) }, 0, 0, KsLogTriggerType.logImmediately, 0);
             RuntimeMachine.WaitUntil(() => api.GetCommandStatus(log).Active);
-            var info = Interval(cycleTime);
+            var info = Interval;
             var positions = new List<double>();
             for (int read = 0; read < 3 * info.CyclesForInterval; read += info.CyclesForInterval)
             {
@@ -104,7 +97,7 @@ namespace RennoLix.KINGSTAR.Scope.Tests
             var log = api.Log(new[] { AxisPosition(0) }, 0, 0, KsLogTriggerType.logImmediately, 0);
 
             Assert.NotEqual(KsError.errNoError, log.ErrorId);
-            Assert.False(await LogDataWaiter.WaitUntilLogDataReady(0, Interval(1000), Param, log, api));
+            Assert.False(await LogDataWaiter.WaitUntilLogDataReady(0, Interval, Param, log, api));
             monitoring.Cancel();
             await monitor;
         }

@@ -27,17 +27,22 @@ namespace RTX64ControlPanelHelper.Tests
             Directory.Delete(_dir, true);
         }
 
-        private static int Run(string args)
+        private static readonly bool Mono = Type.GetType("Mono.Runtime") != null;
+
+        /// <summary>Runs the program; its exit code and what it wrote to standard error.</summary>
+        private static (int, string) Run(string args)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RTX64ControlPanelHelper.exe");
-            var info = Type.GetType("Mono.Runtime") != null
+            var info = Mono
                 ? new ProcessStartInfo("xvfb-run", "-a mono \"" + exe + "\" " + args)
                 : new ProcessStartInfo(exe, args);
             info.UseShellExecute = false;
+            info.RedirectStandardError = true;
             using (Process process = Process.Start(info))
             {
+                string errors = process.StandardError.ReadToEnd();
                 process.WaitForExit();
-                return process.ExitCode;
+                return (process.ExitCode, errors);
             }
         }
 
@@ -48,19 +53,25 @@ namespace RTX64ControlPanelHelper.Tests
         public void SetsTheStartMode(string mode, SubsystemStartMode expected)
         {
             new Subsystem().StartMode = expected == SubsystemStartMode.BOOT_START ? SubsystemStartMode.DEMAND_START : SubsystemStartMode.BOOT_START;
-            Assert.Equal(0, Run("subsystemstartuptype " + mode));
+            Assert.Equal(0, Run("subsystemstartuptype " + mode).Item1);
             Assert.Equal(expected, new Subsystem().StartMode);
         }
 
         /// <summary>
-        /// The refusal shows a message box owned by the process's main window, then returns -1. Mono's MessageBox
-        /// cannot take that owner and throws, so here the exit code is only non-zero.
+        /// The refusal shows its message box (owner, text and caption) owned by the process's main window, then
+        /// returns -1. Mono's MessageBox takes as owner only a window of its own and throws inside that call.
         /// </summary>
         [Fact]
         public void RefusesAnUnknownModeAndKeepsTheStartMode()
         {
             new Subsystem().StartMode = SubsystemStartMode.BOOT_START;
-            Assert.NotEqual(0, Run("subsystemstartuptype sometimes"));
+
+            (int exitCode, string errors) = Run("subsystemstartuptype sometimes");
+
+            if (Mono)
+                Assert.Matches(@"MessageBox\.Show \(System\.Windows\.Forms\.IWin32Window owner, System\.String text, System\.String caption\).*\r?\n\s*at RTX64ControlPanelHelper\.Program\.Main", errors);
+            else
+                Assert.Equal(-1, exitCode);
             Assert.Equal(SubsystemStartMode.BOOT_START, new Subsystem().StartMode);
         }
     }

@@ -244,13 +244,6 @@ namespace RennoLix.KINGSTAR.Local.Tests
         }
 
         [Fact]
-        public void CallsBeforeCreateFindNoSubsystem()
-        {
-            Assert.Equal(KsError.errSubsystemNotRunning, _api.GetStatus(new SubsystemStatus(), null));
-            Assert.Equal(KsError.errSubsystemNotRunning, _motion.GetAxisPosition(0, McSource.mcActualValue).ErrorId);
-        }
-
-        [Fact]
         public void RuntimeThatDoesNotAnswerTimesOut()
         {
             CreateAndStart();

@@ -1,5 +1,7 @@
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using Opc.Ua.Client;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.Tests;
@@ -36,15 +38,25 @@ namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
             }
         }
 
+        /// <summary>How many times this process maps the runtime's command memory: once for each link that sends commands through it.</summary>
+        private int CommandMemoryMappings()
+        {
+            string memory = Path.Combine(_server.Dir, "rtobjects", "KsCmdMemory.shm");
+            return File.ReadAllLines("/proc/self/maps").Count(line => line.Contains(memory));
+        }
+
         [Fact]
         public void AClosingApiSessionLetsGoOfItsRuntimeLinkAtOnce()
         {
             Session api = _server.Connect("api", "apipw");
             Assert.Equal((int)KsError.errNoError, ServerFixture.Call(api, "API/Fieldbus", "Create", 0, 1)[0]);
+            // This session's link, and those of other tests' sessions that the server still keeps.
+            int links = CommandMemoryMappings();
 
             Stopwatch closing = Stopwatch.StartNew();
             api.Close();
             Assert.InRange(closing.Elapsed.TotalSeconds, 0, 10);
+            Assert.Equal(links - 1, CommandMemoryMappings());
         }
     }
 }

@@ -26,6 +26,9 @@ namespace RennoLix.KINGSTAR.OpcUa.Tests
 
         public int Port => _server.Port;
 
+        /// <summary>The state folder, which is also %KINGSTARDir%: the server's files are under its bin folder.</summary>
+        public string Dir => _machine.Dir;
+
         public void Dispose()
         {
             _server.Dispose();

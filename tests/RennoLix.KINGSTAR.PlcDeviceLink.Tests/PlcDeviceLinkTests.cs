@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Microsoft.Win32;
@@ -16,24 +17,32 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
     /// <summary>
     /// PlcDeviceLink.exe against the PLC runtime's stand-in (stubs/PlcRuntime), which the real-time subsystem's
     /// stand-in starts for the RTSS image LLExec_RTX64.rtss (launch.txt), listening on loopback. Each test has a
-    /// state folder of its own.
+    /// state folder of its own, where the program stands as installed (bin\ControlPanelMain), and a free port of its
+    /// own for the device link, which the stand-in is given and the program's setting DeviceLinkPort names.
     /// </summary>
     public class PlcDeviceLinkTests : IDisposable
     {
-        /// <summary>The device link's port, as PlcDeviceLink names it.</summary>
-        private const int DeviceLinkPort = 5040;
         private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
-        private static readonly string DeviceLink = Path.Combine(Bin, "RennoLix.KINGSTAR.PlcDeviceLink.exe");
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "plclink-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly string _deviceLink;
+        private readonly int _port;
 
         public PlcDeviceLinkTests()
         {
-            Directory.CreateDirectory(Path.Combine(_dir, "bin"));
+            Directory.CreateDirectory(Path.Combine(_dir, "bin", "ControlPanelMain"));
             File.WriteAllText(Path.Combine(_dir, "bin", "LLExec_RTX64.rtss"), "");
             foreach (string name in new[] { "RTX64_STANDIN_DIR", "KINGSTARDir", "RTX64Dir", "RTX64Common" })
                 Environment.SetEnvironmentVariable(name, _dir);
             File.WriteAllLines(Path.Combine(_dir, "subsystem.txt"), new[] { "State=STARTED" });
-            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "LLExec_RTX64.rtss=" + Path.Combine(Bin, "PlcRuntime.exe") + " 127.0.0.1");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            _port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            File.WriteAllText(Path.Combine(_dir, "launch.txt"), "LLExec_RTX64.rtss=" + Path.Combine(Bin, "PlcRuntime.exe") + " 127.0.0.1 " + _port);
+            // KsRuntimeConstants.PLC_DEV_LINK_EXE_PATH, whose backslashes the process start reads as separators.
+            _deviceLink = Path.Combine(_dir, "bin", "ControlPanelMain", "RennoLix.KINGSTAR.PlcDeviceLink.exe");
+            File.Copy(Path.Combine(Bin, "RennoLix.KINGSTAR.PlcDeviceLink.exe"), _deviceLink);
+            File.WriteAllText(_deviceLink + ".config", "<configuration><appSettings><add key=\"DeviceLinkPort\" value=\"" + _port + "\" /></appSettings></configuration>");
         }
 
         public void Dispose()
@@ -64,7 +73,7 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
             {
                 try
                 {
-                    using (new TcpClient("127.0.0.1", DeviceLinkPort))
+                    using (new TcpClient("127.0.0.1", _port))
                         return true;
                 }
                 catch (SocketException)
@@ -91,7 +100,7 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
         {
             StartPlc();
 
-            Assert.Equal(0, Run(DeviceLink, "127.0.0.1"));
+            Assert.Equal(0, Run(_deviceLink, "127.0.0.1"));
 
             RuntimeMachine.WaitUntil(() => !PlcExists());
             Assert.StartsWith("Shutdown=127.0.0.1:", File.ReadAllText(Path.Combine(_dir, "plcruntime.txt")));
@@ -100,7 +109,7 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
         [Fact]
         public void NoPlcAtTheAddressFails()
         {
-            Assert.NotEqual(0, Run(DeviceLink, "127.0.0.1"));
+            Assert.NotEqual(0, Run(_deviceLink, "127.0.0.1"));
         }
 
         [Fact]
@@ -111,9 +120,6 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
             Registry.LocalMachine.CreateSubKey(@"SOFTWARE\RennoLix\RTX64\RtTCPIP\TCPIP00").Dispose();
             var network = new Net();
             network.InternalNetwork.CreateNetworkInterface("RtVirtualNic", "RtVirtualNic.rtdll", true, "127.0.0.1", "255.0.0.0");
-            // KsRuntimeConstants.PLC_DEV_LINK_EXE_PATH, whose backslashes the process start reads as separators.
-            Directory.CreateDirectory(Path.Combine(_dir, "bin", "ControlPanelMain"));
-            File.Copy(DeviceLink, Path.Combine(_dir, "bin", "ControlPanelMain", "RennoLix.KINGSTAR.PlcDeviceLink.exe"));
             StartPlc();
 
             Assert.Null(await new PlcStopper(network).Stop(PlcExists));

@@ -45,5 +45,33 @@ namespace RtUtilityManaged.Tests
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void GetExtendedStatus_DescribesTheSubsystemsState()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            try
+            {
+                Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", dir);
+                Directory.CreateDirectory(dir);
+                Assert.Equal("Stopped", Utility.GetExtendedStatus());
+                File.WriteAllText(Path.Combine(dir, "subsystem.txt"), "State=NOT_CONFIGURED\n");
+                Assert.Equal("Not configured", Utility.GetExtendedStatus());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("RTX64_STANDIN_DIR", null);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void ErrorCodeToString_GivesTheErrorsMessage_AndRefusesAnUnknownCode()
+        {
+            Assert.Equal("Network interface configuration netmask is invalid.", Utility.ErrorCodeToString(0x2000004C));
+            Assert.Equal("The system cannot find the file specified.", Utility.ErrorCodeToString(2));
+            var refused = Assert.Throws<Exception>(() => Utility.ErrorCodeToString(0x2FFFFFFF));
+            Assert.Equal("Native API ErrorCodeToStringW failed: error = 317!", refused.Message);
+        }
     }
 }

@@ -11,9 +11,9 @@ namespace RennoLix.Tests
 {
     /// <summary>
     /// 017's server, from the KingstarServer.Config.xml beside the tests, listening on one loopback port: a free one,
-    /// or the one the code under test names (62567), which is awaited while another process holds it. Its management
-    /// service for the local API clients takes a free port (ManagementServicePort), and its users come from Mono's
-    /// HKLM, whose folder MONO_REGISTRY_PATH names (read once a process).
+    /// or the one the code under test names (62567), which is awaited for a few seconds while another process holds
+    /// it. Its management service for the local API clients takes a free port (ManagementServicePort), and its users
+    /// come from Mono's HKLM, whose folder MONO_REGISTRY_PATH names (read once a process).
     /// </summary>
     public sealed class OpcUaServer : IDisposable
     {
@@ -41,7 +41,7 @@ namespace RennoLix.Tests
             _application.ApplicationConfiguration.ServerConfiguration.BaseAddresses.Add("opc.tcp://localhost:" + port + "/RennoLix/KINGSTAR/OpcUa/Server");
             for (int attempt = 1; ; attempt++)
             {
-                RuntimeMachine.WaitUntil(() => IsFree(port), TimeSpan.FromMinutes(5));
+                RuntimeMachine.WaitUntil(() => IsFree(port), TimeSpan.FromSeconds(10));
                 // A server that did not start keeps its management service's port until it is finalised.
                 Registry.SetValue(Configuration, "ManagementServicePort", FreePort());
                 var server = new KingstarServer();

@@ -1,6 +1,7 @@
 namespace RennoLix.KINGSTAR.PlcDeviceLink
 {
     using System;
+    using System.Configuration;
     using System.IO;
     using System.Net;
     using System.Net.Sockets;
@@ -12,8 +13,10 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink
     /// </summary>
     partial class Program
     {
-        /// <summary>The device link's port on the PLC runtime's address.</summary>
+        /// <summary>The device link's port on the PLC runtime's address, unless the setting DeviceLinkPort names another.</summary>
         internal const int DEVICE_LINK_PORT = 5040;
+
+        private static int DeviceLinkPort => int.TryParse(ConfigurationManager.AppSettings["DeviceLinkPort"], out int port) ? port : DEVICE_LINK_PORT;
 
         private const int TIMEOUT_MS = 5000;
 
@@ -21,7 +24,7 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink
         {
             using (var client = new TcpClient())
             {
-                if (!client.ConnectAsync(IPAddress.Parse(ipAddress), DEVICE_LINK_PORT).Wait(TIMEOUT_MS))
+                if (!client.ConnectAsync(IPAddress.Parse(ipAddress), DeviceLinkPort).Wait(TIMEOUT_MS))
                     throw new TimeoutException("The PLC device link at " + ipAddress + " does not answer");
                 client.ReceiveTimeout = TIMEOUT_MS;
                 NetworkStream stream = client.GetStream();

@@ -291,14 +291,15 @@ namespace ESIParser
         }
 
         /// <summary>
-        /// AppliedBitLen is not serialized and can only be set through UpdateBitLen, so after
-        /// loading it stays 0 until that method runs.
+        /// AppliedBitLen is not serialized and is set through UpdateBitLen (or, converting an old
+        /// database, ESIConvert's UpdateAppliedEntriesAndBitLen), so after loading it stays 0
+        /// until one of them runs.
         /// </summary>
         [XmlIgnore, DatIgnore]
         public int AppliedBitLen
         {
             get => appliedBitLen;
-            private set
+            internal set
             {
                 if (appliedBitLen == value)
                     return;

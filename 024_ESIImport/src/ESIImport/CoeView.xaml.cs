@@ -5,7 +5,8 @@ using RennoLix.KINGSTAR.AppCore;
 namespace ESIImport
 {
     /// <summary>
-    /// The device's CoE init commands and its object dictionary (CoeVM).
+    /// The device's CoE init commands and its object dictionary (CoeVM). The list's buttons run
+    /// the shell's CoE commands (add, remove, move up, move down), which this view handles.
     /// </summary>
     public partial class CoeView : UserControl
     {
@@ -23,6 +24,11 @@ namespace ESIImport
                 VM.AddInitCommand();
                 return true;
             });
+        }
+
+        private void RemoveButton_Click(object sender, RoutedEventArgs e)
+        {
+            VM.RemoveCommand.Execute(commandsGrid.SelectedItem);
         }
 
         private void MoveUpButton_Click(object sender, RoutedEventArgs e)

@@ -174,6 +174,14 @@ namespace ESIImport
 			}
 		}
 
+		/// <summary>
+		/// Opens the named database once the user agrees to close the open one.
+		/// </summary>
+		public async Task OpenDB(string fileName) {
+			if (!AskIfWantToCloseAndOpenAnotherDB(Path.GetFileName(fileName))) return;
+			await OpenDBCore(fileName, true);
+		}
+
 		GalaSoft.MvvmLight.Command.RelayCommand _openESIDBCommand;
 		public RelayCommand OpenESIDBCommand => _openESIDBCommand ?? (_openESIDBCommand = new GalaSoft.MvvmLight.Command.RelayCommand(async () => {
 			if (!AskIfWantToCloseAndOpenAnotherDB()) return;

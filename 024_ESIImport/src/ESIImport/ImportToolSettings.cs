@@ -1,3 +1,5 @@
+using System.Collections.ObjectModel;
+using ESIBase;
 using RennoLix.KINGSTAR.AppCore;
 
 namespace ESIImport
@@ -11,5 +13,10 @@ namespace ESIImport
         /// The folder the last database was saved to, offered first by the next Save As.
         /// </summary>
         public string lastSaveAsDir { get; set; }
+
+        /// <summary>
+        /// The databases last opened or saved, the latest first.
+        /// </summary>
+        public ObservableCollection<RecentFile> RecentFiles { get; set; } = new ObservableCollection<RecentFile>();
     }
 }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
@@ -9,16 +12,19 @@ using ESIParser;
 using KsLanguage;
 using log4net;
 using PropertyChanged;
+using RennoLix.KINGSTAR.AppCore;
+using DeviceType = ESIParser.DeviceType;
 
 namespace ESIImport
 {
     /// <summary>
     /// The main window: the device tree of the open database on the left, the selected device's or
     /// module's settings on the right, and the database and device jobs in the menus. The window
-    /// joins the jobs' objects; they share one database state, import list and selection.
+    /// joins the jobs' objects; they share one database state, import list and selection. Each
+    /// database opened or saved goes to the top of the recent files, kept in the user's settings.
     /// </summary>
     [AddINotifyPropertyChangedInterface]
-    public partial class MainWindow : Window, IDisable
+    public partial class MainWindow : Window, IDisable, IRecentFilesOwner
     {
         private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -66,6 +72,12 @@ namespace ESIImport
                     ShowSelection();
             };
 
+            CurrentDBInfo.DoWhenPropertyChanged(() =>
+            {
+                if (CurrentDBInfo.ValidSaveFileName)
+                    AddRecentFile(CurrentDBInfo.SaveFileName);
+            }, nameof(CurrentDBInfo.SaveFileName));
+
             BindCommand(Commands.AddFromESIFile, DeviceAdder.AddFromESICommand);
             BindCommand(Commands.OpenDatFile, DBLoader.OpenESIDBCommand);
             BindCommand(Commands.FullSave, Saver.SaveCommand);
@@ -75,11 +87,6 @@ namespace ESIImport
 
             DataContext = this;
         }
-
-        /// <summary>
-        /// Set when an editor changes the device being edited.
-        /// </summary>
-        public bool Dirty { get; set; }
 
         public CurrentDBInfo CurrentDBInfo { get; }
         public ImportListOwner ImportListOwner { get; }
@@ -91,6 +98,50 @@ namespace ESIImport
         public DeviceRemover DeviceRemover { get; }
         public DeviceRenamer DeviceRenamer { get; }
         public DeviceCloner DeviceCloner { get; }
+        public ObservableCollection<RecentFile> RecentFiles => App.SettingsManager.Settings.RecentFiles;
+
+        /// <summary>
+        /// The file goes first, once; the list keeps the last ten.
+        /// </summary>
+        private void AddRecentFile(string fullPath)
+        {
+            RecentFiles.Where(file => string.Compare(file.FullPath, fullPath, StringComparison.CurrentCultureIgnoreCase) == 0)
+                       .ToList()
+                       .ForEach(file => RecentFiles.Remove(file));
+            RecentFiles.Insert(0, new RecentFile { FullPath = fullPath });
+            while (RecentFiles.Count > 10)
+                RecentFiles.RemoveAt(RecentFiles.Count - 1);
+        }
+
+        /// <summary>
+        /// A recent database that is gone leaves the list; another is opened as File → Open
+        /// Database opens one.
+        /// </summary>
+        private async void OpenRecentFiles_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            var file = (RecentFile)e.Parameter;
+            if (!File.Exists(file.FullPath))
+            {
+                RecentFiles.Remove(file);
+                MessageBox.Show(string.Format(LAN.FILE_DOES_NOT_EXIST, file.FullPath), LAN.ESI_IMPORT_TOOL);
+                return;
+            }
+            await DBLoader.OpenDB(file.FullPath);
+        }
+
+        private void About_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            MessageBox.Show(this, LAN.ESI_IMPORT_TOOL + Environment.NewLine + LAN.VERSION + " " + Assembly.GetExecutingAssembly().GetName().Version,
+                LAN.ESI_IMPORT_TOOL);
+        }
+
+        /// <summary>
+        /// Opens the product's help home page.
+        /// </summary>
+        private void Website_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            HtmlViewer.OpenHtmlPage(DocumentLinks.OFFLINE_HELP_ROOT_HTML, DocumentLinks.OFFLINE_HELP_ROOT_HTML, new DefaultKMessageBoxService());
+        }
 
         /// <summary>
         /// The progress window disables the main window while it is shown.

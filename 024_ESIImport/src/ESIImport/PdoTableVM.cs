@@ -73,7 +73,7 @@ namespace ESIImport
         public bool IsManualSingleSmSelectionVisible => IsManualPdoAssignSupported && IsMultipleIoSmCache == false;
         public bool IsManualMultiSmSelectionVisible => IsManualPdoAssignSupported && IsMultipleIoSmCache == true;
 
-        bool IsAccessModePdoAssignSupported => SelectedPdoConfigTypeCache == PdoConfigType.AccessMode && IsPdoAssignmentSupportedCache;
+        public bool IsAccessModePdoAssignSupported => SelectedPdoConfigTypeCache == PdoConfigType.AccessMode && IsPdoAssignmentSupportedCache;
         public bool IsAccessModeSingleSmSelectionVisible => IsAccessModePdoAssignSupported && IsMultipleIoSmCache == false;
         public bool IsAccessModeMultiSmSelectionVisible => IsAccessModePdoAssignSupported && IsMultipleIoSmCache == true;
 
