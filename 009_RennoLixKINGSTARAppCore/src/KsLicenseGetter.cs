@@ -79,8 +79,8 @@ namespace RennoLix.KINGSTAR.AppCore
     }
 
     /// <summary>
-    /// The licence checks over 023's KsLicenseInfo, the one copy of the licence fields (KsLicenseGetter
-    /// fills it from shared memory, the remote controller from the server).
+    /// Compares the runtime's licence fields (KsLicenseInfo, as KsLicenseGetter reads them from shared
+    /// memory or the remote controller from the server) with the real-time subsystem's licence.
     /// </summary>
     public static class KsLicenseInfoExtensions
     {

@@ -6,8 +6,8 @@ namespace RennoLix.KINGSTAR.AppCore
     using System.Windows.Media.Animation;
 
     /// <summary>
-    /// An image button whose look comes from a default style keyed by this type, through the
-    /// DefaultStyleKey override. The properties below are values for that template to use.
+    /// An image button whose look comes from a default style keyed by this type (ImageButtonStyles).
+    /// The properties below are values for that style's template to use.
     /// </summary>
     public class BorderlessImageButton : Button
     {
@@ -54,6 +54,7 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(BorderlessImageButton),
                 new FrameworkPropertyMetadata(typeof(BorderlessImageButton)));
+            ImageButtonStyles.SetDefaultStyle(typeof(BorderlessImageButton));
         }
 
         public bool IsButtonTextVisible
@@ -117,6 +118,7 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(BorderlessImageToggle),
                 new FrameworkPropertyMetadata(typeof(BorderlessImageToggle)));
+            ImageButtonStyles.SetDefaultStyle(typeof(BorderlessImageToggle));
         }
 
         public ImageSource InnerImage

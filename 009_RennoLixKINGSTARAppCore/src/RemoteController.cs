@@ -21,13 +21,18 @@ namespace RennoLix.KINGSTAR.AppCore
 
         public string Host { get; private set; }
 
+        /// <summary>
+        /// The port of the controller's OPC UA server; 62567 unless set.
+        /// </summary>
+        public int Port { get; set; } = 62567;
+
         public async Task Connect(string host, OpcUa.UserRole user, string password, int runtimeInstanceToCheckExistance)
         {
             // Cleared before connecting so a failed connect leaves no entry from a previous
             // connection.
             IsKsAlreadyExistOnConnected.Clear();
-            // The port and server path are fixed. Host is set only after the connection succeeds.
-            await _controller.Connect(host, user, password, 62567, "RennoLix/KINGSTAR/OpcUa/Server");
+            // The server path is fixed. Host is set only after the connection succeeds.
+            await _controller.Connect(host, user, password, Port, "RennoLix/KINGSTAR/OpcUa/Server");
             Host = host;
 
             // for remote connections we want to inform the user 

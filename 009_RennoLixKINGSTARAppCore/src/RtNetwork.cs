@@ -41,7 +41,7 @@ namespace RennoLix.KINGSTAR.AppCore
             _rtxApiLock = rtxApiLock;
         }
 
-        // The message boxes sit in a method of their own, so a console host without WPF can compile the constructor.
+        // Tells the user that the control panel may not start: access to the real-time network was refused.
         private static void ShowPreventStart()
         {
             MessageBox.Show(LAN.APP_PREVENT_CONTROL_PANEL_START, LAN.KINGSTAR_CONTROL_PANEL, MessageBoxButton.OK, MessageBoxImage.Hand);

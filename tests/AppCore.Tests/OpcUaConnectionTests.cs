@@ -22,11 +22,11 @@ namespace AppCore.Tests
         public async Task ConnectToControllerConnectsTheRemoteControllerAndRefusesAnUnbootedSubsystem()
         {
             _machine.Subsystem("State=STARTED");
-            // 017's server on the port RemoteController names (62567), user full with password "secret".
+            // 017's server on a free port, user full with password "secret".
             OpcUaServer.Users("full", "secret");
-            using (new OpcUaServer(62567))
+            using (var server = new OpcUaServer())
             {
-                var remote = new RemoteController(new Controller());
+                var remote = new RemoteController(new Controller()) { Port = server.Port };
                 var connection = new OpcUaConnection(new Api(), remote);
 
                 // The stand-in's boot line names no real-time processors, so the subsystem is not booted.

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using GalaSoft.MvvmLight.Ioc;
 using RennoLix.KINGSTAR.AnalysisConsole;
 using Xunit;
@@ -8,8 +12,9 @@ using Xunit;
 namespace ksm64analysis.Tests
 {
     /// <summary>
-    /// The savers' log files, in the console's log settings pointed at a folder of the test's own. (The savers'
-    /// loops and the export start with WPF dialogs at hand, so their files are driven here.)
+    /// The log files and a pane's export, in the console's log settings pointed at a folder of the test's own. The
+    /// export (Exporter.Export) starts with WPF's save dialog, so its steps after the dialog are taken here: the name
+    /// it proposes, then the file.
     /// </summary>
     [Collection("console")]
     public class SavingTests : IDisposable
@@ -53,6 +58,38 @@ namespace ksm64analysis.Tests
             Assert.Matches(@"^Standard-\d{4}-\d\d-\d\d-\d{4}(\.1)?\.txt$", files[0]);
             Assert.Equal(new[] { "11", "22" }, files.Select(f => File.ReadAllLines(Path.Combine(_folder, f)).First().Substring(0, 2)));
             Assert.Equal("29", File.ReadAllLines(Path.Combine(_folder, "Standard.txt")).Last().Substring(0, 2));
+        }
+
+        [Fact]
+        public void APaneIsExportedAsItsShownTextUnderTheFirstFreeName()
+        {
+            var exporter = new Exporter(LogType.Standard, new Pane("first", "second"), null);
+            Directory.CreateDirectory(_folder);
+            File.WriteAllText(Path.Combine(_folder, "StandardMessages.txt"), "");
+
+            string name = (string)Step(exporter, "GetTargetFileName", _folder);
+            Step(exporter, "SaveToFile", Path.Combine(_folder, name));
+
+            Assert.Equal("StandardMessages2.txt", name);
+            Assert.Equal(new[] { "first", "second" }, File.ReadAllLines(Path.Combine(_folder, name)));
+        }
+
+        private static object Step(Exporter exporter, string step, string path) =>
+            typeof(Exporter).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(exporter, new object[] { path });
+
+        /// <summary>A pane showing entries with the given text.</summary>
+        private class Pane : IUiEntries
+        {
+            public Pane(params string[] shown)
+            {
+                Entries = new ObservableCollection<LogEntry>(shown.Select(text => new LogEntry { UiMessage = text }));
+            }
+
+            public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
+            public ObservableCollection<LogEntry> Entries { get; }
+            public IEnumerable<LogEntry> VisibleEntries => Entries;
+            public ICollectionView EntriesView => null;
+            public bool IsRefreshRequested { get; set; }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Windows;
 using RennoLix.RTX64.Monitor;
 using static RennoLix.RTX64.Monitor.Subsystem;
@@ -9,7 +10,7 @@ namespace RTX64MonitorUtility.ListView
 	/// An event kind on the start or stop trigger list. Two items are the same trigger when they are of one
 	/// class and have the same event kind and trigger kind; the names only label the item.
 	/// </summary>
-	public class TriggerItem
+	public class TriggerItem : INotifyPropertyChanged
 	{
 		private readonly string EventGroup;
 		private readonly string EventName;
@@ -32,17 +33,23 @@ namespace RTX64MonitorUtility.ListView
 		/// </summary>
 		public ObservableCollection<TriggerItem> ParentListViewCollection { get; set; }
 
-		// Kept as int, so the class loads where PresentationCore is missing.
+		// The Visibility's value; hidden until the event kind is found not monitored.
 		private int showWarning = (int)Visibility.Hidden;
 
 		/// <summary>
-		/// Visible while the event kind is not being monitored.
+		/// Visible while the event kind is not being monitored; the trigger lists show a warning by it.
 		/// </summary>
 		public Visibility ShowWarning
 		{
 			get { return (Visibility)showWarning; }
-			set { showWarning = (int)value; }
+			set
+			{
+				showWarning = (int)value;
+				PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ShowWarning)));
+			}
 		}
+
+		public event PropertyChangedEventHandler PropertyChanged;
 
 		public override bool Equals(object obj)
 		{
