@@ -27,6 +27,22 @@ namespace RennoLix.KINGSTAR.ControlPanel
             this.KsStarter = ksStarter;
             this.KsStopper = ksStopper;
             _switchingCounter = switchingCounter;
+
+            updateIsError();
+            _rtxStatusCache.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(_rtxStatusCache.IsNalStarted))
+                {
+                    updateIsError();
+                }
+            };
+            this.KsState.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(KsState.KsSubsystemState))
+                {
+                    updateIsError();
+                }
+            };
         }
 
         /// <summary>

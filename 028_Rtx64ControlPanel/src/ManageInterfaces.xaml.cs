@@ -163,6 +163,15 @@ namespace Rtx64ControlPanel
             new AddInterface { Owner = RoutedCommands.BoundWindow }.ShowDialog();
         }
 
+        /// <summary>Adds a filter driver, browsed for in the dialogue, to the selected interface, then shows it.</summary>
+        void AddFilterClick(object sender, RoutedEventArgs e)
+        {
+            if (Selected != null && new AddFilter { Owner = RoutedCommands.BoundWindow, NetworkInterface = Selected }.ShowDialog() == true)
+            {
+                InterfaceListSelectionChanged(this, null);
+            }
+        }
+
         void DeleteInterfaceClick(object sender, RoutedEventArgs e)
         {
             if (Selected != null)

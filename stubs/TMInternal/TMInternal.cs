@@ -1,6 +1,6 @@
 // Stands in for the task-manager agent's side (RTX64TMAgent.rtss): the layout of the RT shared memories it
-// shares with the Task Manager (RTX64TMAGENT_COMMSM, the process/thread memory and the CPU memory). Compiled
-// into RTX64TaskManager and into the agent's stand-in (stubs/RTX64TMAgent).
+// shares with the Task Manager (RTX64TMAGENT_COMMSM, the process/thread memory and the CPU memory), in the
+// assembly TMInternal that RTX64TaskManager and the agent's stand-in (stubs/RTX64TMAgent) both reference.
 using System;
 using System.Runtime.InteropServices;
 using System.Text;

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using KsLanguage;
@@ -32,11 +33,12 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
         }
 
         /// <summary>
-        /// The stop that RealTimeSystem.Stop makes once no other panel and no blocking process is left; its checks
-        /// ask through message boxes, which need WPF.
+        /// The stop that RealTimeSystem.Stop makes once its check finds no process of this panel's machine that
+        /// would block it; the question it asks otherwise is a message box, which needs WPF.
         /// </summary>
         private async Task StopRealTimeSystem()
         {
+            Assert.Empty((await RtProcessHelper.GetBlockingProcessAsync("RennoLix.KINGSTAR.ControlPanel")).blockingProcesses);
             await _machine.Get<IRtAsyncOperator>().Stop();
             RuntimeMachine.WaitUntil(() => _machine.Get<IRealTimeSystem>().State == RealTimeState.Stopped);
         }
@@ -82,6 +84,46 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
             Assert.Equal(CancelAction.False, action);
             Assert.Equal(KingstarState.Stopped, kingstar.State);
             await StopRealTimeSystem();
+        }
+
+        [Fact]
+        public async Task TheKingstarPanelShowsTheNalNotRunningWhileTheSubsystemRunsWithoutIt()
+        {
+            var panel = _machine.Get<KsPanelVM>();
+            var kingstar = _machine.Get<IKingstarSystem>();
+            await _machine.Get<IRtAsyncOperator>().Start();
+            RuntimeMachine.WaitUntil(() => _machine.Get<IRealTimeSystem>().State == RealTimeState.Started);
+            Assert.False(panel.IsError);
+
+            Assert.Null(await kingstar.Start());
+
+            RuntimeMachine.WaitUntil(() => panel.IsError);
+            Assert.Equal(LAN.NAL_NOT_RUNNING, panel.KsErrorMessage);
+
+            Assert.Null((await kingstar.Stop()).error);
+            Assert.False(panel.IsError);
+            Assert.Null(panel.KsErrorMessage);
+            await StopRealTimeSystem();
+        }
+
+        [Fact]
+        public void TheRealTimePanelWarnsAndLocksItsSwitchOnAMachineNotBootedForTheSubsystem()
+        {
+            Rtx64PanelVM Panel() => new Rtx64PanelVM(_machine.Get<IRtConfigSubsystem>(), _machine.Get<IRtx64Starter>(),
+                _machine.Get<IRtx64Stopper>(), _machine.Get<IRtx64State>(), _machine.Get<ISwitchingCounter>());
+            string subsystem = _machine.PathOf("subsystem.txt");
+
+            var notBooted = Panel();
+
+            Assert.Equal(LAN.NOT_USE_RTX_BOOT, notBooted.Rtx64WarningMessage);
+            Assert.False(notBooted.IsRtx64EnvironmentOKAndNotSwitching);
+
+            RuntimeMachine.Write(subsystem, File.ReadAllLines(subsystem).Append("BootLine=NOEXECUTE=OPTIN NUMPROC=1").ToArray());
+            var booted = Panel();
+            RuntimeMachine.Write(subsystem, File.ReadAllLines(subsystem).Where(l => !l.StartsWith("BootLine=")).ToArray());
+
+            Assert.Null(booted.Rtx64WarningMessage);
+            Assert.True(booted.IsRtx64EnvironmentOKAndNotSwitching);
         }
 
         [Fact]

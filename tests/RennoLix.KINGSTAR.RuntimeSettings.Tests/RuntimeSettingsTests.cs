@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using Microsoft.Win32;
+using Opc.Ua;
+using Opc.Ua.Client;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.RTX64.Config;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.RuntimeSettings.Tests
@@ -105,6 +108,31 @@ namespace RennoLix.KINGSTAR.RuntimeSettings.Tests
 
             licence.IsCableRedundancyLicensed = LicenseStatus.IsCableRedundancyLicensedIn(new[] { "True" });
             Assert.Equal(NicRole.Secondary, selection.SelectedRole);
+        }
+
+        [Fact]
+        public void The_opc_ua_users_written_here_are_the_ones_the_server_lets_in()
+        {
+            var users = new OpcUaVM { IsAnonymousEnabled = false, IsApiEnabled = true };
+            users.SetPassword(OpcUaVM.ROLE_API, "apipw");
+
+            using (var server = new OpcUaServer())
+            {
+                using (Session session = Login(server, "api", "apipw"))
+                    Assert.True(session.Connected);
+                Assert.Equal(StatusCodes.BadIdentityTokenRejected, Assert.Throws<ServiceResultException>(() => Login(server, "api", "wrong")).StatusCode);
+
+                users.IsApiEnabled = false;
+
+                Assert.Equal(StatusCodes.BadIdentityTokenRejected, Assert.Throws<ServiceResultException>(() => Login(server, "api", "apipw")).StatusCode);
+            }
+        }
+
+        /// <summary>A session with 017 as the user; a refused login throws the server's status.</summary>
+        private static Session Login(OpcUaServer server, string user, string password)
+        {
+            var endpoint = new ConfiguredEndpoint(null, new EndpointDescription { EndpointUrl = "opc.tcp://localhost:" + server.Port + "/RennoLix/KINGSTAR/OpcUa/Server" }, null);
+            return Session.Create(new ApplicationConfiguration(), endpoint, false, false, "test", 60000, new UserIdentity(user, password), null).GetAwaiter().GetResult();
         }
 
         private static string[] KingstarValueNames()

@@ -2665,7 +2665,7 @@ namespace RTX64TaskManager
         /// </summary>
         public ConfigScheduledProcess DraggedItem
         {
-            // A dependency property, so the drag label's DraggedItem.ProcessName binding follows
+            // A dependency property, so the drag label's DraggedItem.FileName binding follows
             // each new drag.
             get { return (ConfigScheduledProcess)GetValue(DraggedItemProperty); }
             set { SetValue(DraggedItemProperty, value); }

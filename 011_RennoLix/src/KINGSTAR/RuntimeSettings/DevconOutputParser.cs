@@ -18,7 +18,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
 
         /// <summary>
         /// The driver of each device in "devcon driverfiles" output, by device instance id. A
-        /// device without driver information maps to null. The driver is the real-time one when
+        /// device without driver information is left out. The driver is the real-time one when
         /// its .inf, its install section or one of its files bears the real-time .inf's name.
         /// </summary>
         public static Dictionary<string, DevInstDriverInfo> GetInfPathForPciDevices(string contents)
@@ -26,7 +26,6 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
             var result = new Dictionary<string, DevInstDriverInfo>(StringComparer.OrdinalIgnoreCase);
             foreach (var block in getPciDeviceBlocks(contents))
             {
-                DevInstDriverInfo info = null;
                 foreach (var line in block.Lines)
                 {
                     var match = DriverInstalledFrom.Match(line);
@@ -34,11 +33,10 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
                     {
                         var inf = match.Groups["inf"].Value.Trim();
                         var isRtx64 = block.Lines.Any(l => l.IndexOf(Constants.PNP_NET_INF_DEFAULT_NAME, StringComparison.OrdinalIgnoreCase) >= 0);
-                        info = new DevInstDriverInfo(inf, isRtx64);
+                        result[block.DeviceInstanceId] = new DevInstDriverInfo(inf, isRtx64);
                         break;
                     }
                 }
-                result[block.DeviceInstanceId] = info;
             }
             return result;
         }

@@ -73,7 +73,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
         public Dictionary<string, DevInstDriverInfo> GetDriverInfo(string hardwareId, IEnumerable<string> pnpDeviceIds)
         {
             return DevconOutputParser.GetInfPathForPciDevices(Devcon.DriverFiles(hardwareId))
-                .Where(e => e.Value != null && pnpDeviceIds.Contains(e.Key, StringComparer.OrdinalIgnoreCase))
+                .Where(e => pnpDeviceIds.Contains(e.Key, StringComparer.OrdinalIgnoreCase))
                 .ToDictionary(e => e.Key, e => e.Value, StringComparer.OrdinalIgnoreCase);
         }
     }
