@@ -29,6 +29,11 @@ namespace RennoLix.KINGSTAR.Runtime
         public double P0, V0, A, T0, Duration, VAfter;
         public Func<double, double> Follow;
         public Axis Master;
+        /// <summary>While the axis follows a cam: the table and the table's master value at a time.</summary>
+        public CamTable Cam;
+        public Func<double, double> CamInput;
+        /// <summary>While the axis follows a cam: its position at a table's slave value.</summary>
+        public Func<double, double> CamOutput;
         public double Target;
         public double HomeSwitch;
         public Plan Plan;
@@ -65,6 +70,17 @@ namespace RennoLix.KINGSTAR.Runtime
             VAfter = vAfter;
             Follow = null;
             Master = null;
+            Cam = null;
+            CamInput = null;
+            CamOutput = null;
+        }
+
+        /// <summary>The acceleration at the time t: its profile's, or how the velocity it follows changes.</summary>
+        public double Acceleration(double t)
+        {
+            if (Follow != null)
+                return (Velocity(t) - Velocity(t - 0.001)) / 0.001;
+            return t >= T0 && t - T0 < Duration ? A : 0;
         }
 
         /// <summary>True when this axis follows the given one, directly or through other masters.</summary>
@@ -86,6 +102,8 @@ namespace RennoLix.KINGSTAR.Runtime
         public double From, Base;
         public double EndsAt = double.PositiveInfinity;
         public double SyncAt = double.PositiveInfinity;
+        /// <summary>When set, the command is done at the first time it holds (a wait for a trigger).</summary>
+        public Func<double, bool> Until;
         public Action<Plan, Axis, double> Begin;
         public Action<Axis, double> End;
     }
@@ -96,19 +114,29 @@ namespace RennoLix.KINGSTAR.Runtime
         public double[] Master, Slave;
         public bool MasterAbsolute, SlaveAbsolute, Periodic;
 
-        public double At(double x)
+        public double At(double x) => At(x, out _, out _);
+
+        /// <summary>The slave value at the master value x, with the row (the segment's first point) and the periods passed.</summary>
+        public double At(double x, out int row, out int repetitions)
         {
             int n = Master.Length;
             double first = Master[0], last = Master[n - 1];
+            repetitions = 0;
             if (Periodic && last > first)
+            {
+                repetitions = (int)Math.Floor((x - first) / (last - first));
                 x = first + ((x - first) % (last - first) + (last - first)) % (last - first);
+            }
+            row = 0;
             if (x <= first)
                 return Slave[0];
+            row = n - 1;
             if (x >= last)
                 return Slave[n - 1];
             int i = 1;
             while (Master[i] < x)
                 i++;
+            row = i - 1;
             return Slave[i - 1] + (Slave[i] - Slave[i - 1]) * (x - Master[i - 1]) / (Master[i] - Master[i - 1]);
         }
     }
@@ -124,7 +152,8 @@ namespace RennoLix.KINGSTAR.Runtime
     {
         public readonly Dictionary<int, CamTable> CamTables = new Dictionary<int, CamTable>();
 
-        public Axis AxisAt(int index) => index >= 0 && index < Axes.Count ? Axes[index] : null;
+        /// <summary>The axis of an index, or of an alias while aliases are enabled.</summary>
+        public Axis AxisAt(int index) => Aliases ? Axes.FirstOrDefault(a => a.Slave.Alias == index) : index >= 0 && index < Axes.Count ? Axes[index] : null;
 
         private bool Feature(KsFeature feature) => Features.TryGetValue(feature, out double value) && value != 0;
 
@@ -196,34 +225,44 @@ namespace RennoLix.KINGSTAR.Runtime
             for (int index = 0; index < Axes.Count; index++)
             {
                 Axis axis = Axes[index];
-                for (int guard = 0; guard < 100; guard++)
-                {
-                    Plan plan = axis.Plan;
-                    if (plan != null && plan.Command.Busy)
-                    {
-                        if (t >= plan.SyncAt)
-                            plan.Command.InSync = true;
-                        if (t >= plan.EndsAt)
-                        {
-                            axis.Plan = null;
-                            plan.End?.Invoke(axis, plan.EndsAt);
-                            plan.Command.Done = true;
-                            plan.Command.Active = false;
-                            if (axis.Buffered.Count > 0)
-                                Begin(axis, axis.Buffered[0], plan.EndsAt);
-                            continue;
-                        }
-                        if (axis.Buffered.Count > 0 && (plan.Command.InVelocity || plan.Command.InSync))
-                            Begin(axis, axis.Buffered[0], t);
-                    }
-                    else if (axis.Buffered.Count > 0)
-                        Begin(axis, axis.Buffered[0], t);
-                    break;
-                }
+                AdvancePlans(axis, t);
                 AxisState state = StateOf(axis);
                 if (state != axis.Reported)
                     Messages?.State(KsLogSource.logAxis, index, axis.Slave.Name, (int)state);
                 axis.Reported = state;
+            }
+            foreach (Group group in Groups)
+                AdvancePlans(group.Path, t);
+        }
+
+        /// <summary>Ends an axis's (or a group path's) motion whose time has come and starts the buffered one after it.</summary>
+        private void AdvancePlans(Axis axis, double t)
+        {
+            for (int guard = 0; guard < 100; guard++)
+            {
+                Plan plan = axis.Plan;
+                if (plan != null && plan.Command.Busy)
+                {
+                    if (t >= plan.SyncAt)
+                        plan.Command.InSync = true;
+                    if (plan.Until != null && plan.EndsAt > t && plan.Until(t))
+                        plan.EndsAt = t;
+                    if (t >= plan.EndsAt)
+                    {
+                        axis.Plan = null;
+                        plan.End?.Invoke(axis, plan.EndsAt);
+                        plan.Command.Done = true;
+                        plan.Command.Active = false;
+                        if (axis.Buffered.Count > 0)
+                            Begin(axis, axis.Buffered[0], plan.EndsAt);
+                        continue;
+                    }
+                    if (axis.Buffered.Count > 0 && (plan.Command.InVelocity || plan.Command.InSync))
+                        Begin(axis, axis.Buffered[0], t);
+                }
+                else if (axis.Buffered.Count > 0)
+                    Begin(axis, axis.Buffered[0], t);
+                break;
             }
         }
 
@@ -487,11 +526,15 @@ namespace RennoLix.KINGSTAR.Runtime
                 Begin = (p, a, t) =>
                 {
                     double m0 = cam.MasterAbsolute ? 0 : master.Position(t), s0 = a.Position(t);
-                    Func<double, double> slavePosition = tt => slaveScaling * cam.At(masterScaling * (master.Position(tt) - m0) + masterOffset) + slaveOffset;
-                    double y0 = slavePosition(t);
+                    Func<double, double> input = tt => masterScaling * (master.Position(tt) - m0) + masterOffset;
+                    double y0 = slaveScaling * cam.At(input(t)) + slaveOffset;
+                    Func<double, double> output = y => absolute ? slaveScaling * y + slaveOffset : s0 + slaveScaling * y + slaveOffset - y0;
                     a.Lay(t, 0, 0, 0, 0);
-                    a.Follow = tt => absolute ? slavePosition(tt) : s0 + slavePosition(tt) - y0;
+                    a.Follow = tt => output(cam.At(input(tt)));
                     a.Master = master;
+                    a.Cam = cam;
+                    a.CamInput = input;
+                    a.CamOutput = output;
                     p.Command.InSync = true;
                 },
             };

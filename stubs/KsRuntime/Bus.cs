@@ -13,6 +13,10 @@
 //           layer and lost-link errors per port, e.g. crc=0,3), wc (working counter errors), notpresent,
 //           abnormal (abnormal state changes)
 // Each slave also holds its identity objects 0x1008:0 (name) and 0x1018:1-4, read-only.
+// Two kinds of line describe the runtime rather than a slave: `master name` with the master's identity (vendor,
+// product, revision, serial) and its lost frames (lost=cyclic,acyclic) for the diagnostics, and `group name
+// [axes=i,j,...]`, one of the runtime's axis groups in order, with the axes (the runtime's axis indexes) in its
+// slots from slot 0 (Groups.cs).
 //
 // When axes or IO modules were configured before the start (SetConfigured*Count, ConfigureAxis, ConfigureIo), the
 // runtime's axes and IO modules are the configured ones, in their order: each takes the first slave of its kind on
@@ -70,6 +74,8 @@ namespace RennoLix.KINGSTAR.Runtime
         public bool Done, Aborted, Active, InVelocity, InSync;
         public KsError Error;
         public int ValueLength, InSyncLatch;
+        /// <summary>The value a done command answers after its record (a touch probe's position).</summary>
+        public byte[] Value;
 
         public bool Busy => !Done && !Aborted && Error == KsError.errNoError;
     }
@@ -99,6 +105,9 @@ namespace RennoLix.KINGSTAR.Runtime
         public readonly Dictionary<KsFeature, double> Features = new Dictionary<KsFeature, double>();
         public Messages Messages;
 
+        /// <summary>Set by EnableAliases: axes and IO modules are then addressed by their slaves' aliases.</summary>
+        public bool Aliases;
+
         public Bus(string settingFile)
         {
             SettingFile = settingFile;
@@ -114,6 +123,7 @@ namespace RennoLix.KINGSTAR.Runtime
             }
             double t = Seconds;
             AdvanceAxes(t);
+            AdvanceSignals(t);
             Record(t);
         }
 
@@ -163,10 +173,17 @@ namespace RennoLix.KINGSTAR.Runtime
             if (!File.Exists(path))
                 return KsError.errNoFile;
             var slaves = new List<Slave>();
+            var groups = new List<(Group Group, string Axes)>();
+            Slave master = null;
             foreach (string line in File.ReadAllLines(path).Select(l => l.Split('#')[0].Trim()).Where(l => l.Length > 0))
             {
                 string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 var slave = new Slave { Id = slaves.Count, Kind = words[0].ToLowerInvariant(), Name = words.Length > 1 ? words[1] : words[0] };
+                if (slave.Kind == "group")
+                {
+                    groups.Add((new Group { Name = slave.Name }, words.Skip(2).Where(w => w.StartsWith("axes=")).Select(w => w.Substring(5)).FirstOrDefault()));
+                    continue;
+                }
                 try
                 {
                     foreach (string[] pair in words.Skip(2).Select(w => w.Split(new[] { '=' }, 2)))
@@ -200,6 +217,11 @@ namespace RennoLix.KINGSTAR.Runtime
                 {
                     return KsError.errIncorrectFormat;
                 }
+                if (slave.Kind == "master")
+                {
+                    master = slave;
+                    continue;
+                }
                 slave.Objects[Key(0x1008, 0)] = Encoding.ASCII.GetBytes(slave.Name);
                 uint[] identity = { slave.Vendor, slave.Product, slave.Revision, slave.Serial };
                 for (int i = 0; i < 4; i++)
@@ -218,6 +240,26 @@ namespace RennoLix.KINGSTAR.Runtime
                 Resolution = i < ConfiguredAxesCount && ConfiguredAxes.TryGetValue(i, out Slave wanted) && wanted.Resolution > 0 ? wanted.Resolution : s.Resolution,
                 ControlMode = AvailableControlModes().Contains(McControlMode.modeMasterIntPos) ? McControlMode.modeMasterIntPos : AvailableControlModes().Last(),
             }).ToList();
+            Groups = groups.Select(g => g.Group).ToList();
+            try
+            {
+                foreach ((Group group, string axes) in groups.Where(g => g.Axes != null))
+                    foreach ((int axis, int slot) in axes.Split(',').Select((a, i) => ((int)Number(a), i)))
+                        group.Slots[slot] = axis >= 0 && axis < Axes.Count ? axis : throw new FormatException();
+            }
+            catch (Exception)
+            {
+                return KsError.errIncorrectFormat;
+            }
+            if (master != null)
+            {
+                Master.Name = master.Name;
+                Master.Vendor = master.Vendor;
+                Master.Product = master.Product;
+                Master.Revision = master.Revision;
+                Master.Serial = master.Serial;
+                Master.LostLink = master.LostLink;
+            }
             LoadedFile = path;
             return KsError.errNoError;
         }
@@ -292,6 +334,8 @@ namespace RennoLix.KINGSTAR.Runtime
                 Abort(command.Handle);
             foreach (Axis axis in Axes)
                 axis.Powered = false;
+            foreach (Group group in Groups)
+                group.Enabled = false;
             SetStates(EthercatState.ecatOffline);
             return Immediate(KsError.errNoError);
         }
@@ -327,6 +371,9 @@ namespace RennoLix.KINGSTAR.Runtime
 
         public Slave SlaveAt(int id) => id >= 0 && id < Slaves.Count ? Slaves[id] : null;
 
+        /// <summary>The IO module of an index, or of an alias while aliases are enabled.</summary>
+        public Slave IoAt(int index) => Aliases ? IoModules.FirstOrDefault(m => m.Alias == index) : index >= 0 && index < IoModules.Count ? IoModules[index] : null;
+
         #endregion
 
         #region process images and objects
@@ -337,9 +384,10 @@ namespace RennoLix.KINGSTAR.Runtime
         /// </summary>
         public KsError Io(int index, int op, int width, int offset, ref uint value)
         {
-            if (index < 0 || index >= IoModules.Count)
+            Slave module = IoAt(index);
+            if (module == null)
                 return KsError.errWrongParameter;
-            byte[] image = op < 2 ? IoModules[index].Outputs : IoModules[index].Inputs;
+            byte[] image = op < 2 ? module.Outputs : module.Inputs;
             int size = width == 0 ? 1 : width;
             int start = width == 0 ? offset >> 3 : offset;
             if (offset < 0 || start + size > image.Length)
@@ -379,6 +427,56 @@ namespace RennoLix.KINGSTAR.Runtime
             Command done = Immediate(KsError.errNoError);
             done.ValueLength = value.Length;
             return done;
+        }
+
+        /// <summary>
+        /// A CoE object dictionary list: type 0 the lengths of the five lists (all objects, RxPDO and TxPDO mappable,
+        /// backup, settings), type 1 every object's index; the others are empty.
+        /// </summary>
+        public Command ObjectList(Slave slave, int listType, out ushort[] list)
+        {
+            list = new ushort[0];
+            Command check = Sdo(slave, 0x1008, 0, null, out _);
+            if (check.Error != KsError.errNoError && check.Error != KsError.errSdoObjectNotExist)
+                return check;
+            ushort[] all = slave.Objects.Keys.Select(k => (ushort)(k >> 8)).Distinct().OrderBy(i => i).ToArray();
+            if (listType == 0)
+                list = new[] { (ushort)all.Length, (ushort)0, (ushort)0, (ushort)0, (ushort)0 };
+            else if (listType == 1)
+                list = all;
+            return Immediate(KsError.errNoError);
+        }
+
+        /// <summary>
+        /// A CoE object's description (index, data type, highest sub-index, object code, name) or, with a sub-index, an
+        /// entry's (index, sub-index, value info, data type, bit length, access): the data type follows the value's
+        /// length (a visible string for the device name), the access is read in every state, and write too unless
+        /// read-only; the stand-in keeps no names.
+        /// </summary>
+        public Command Describe(Slave slave, int index, int subIndex, out byte[] description)
+        {
+            description = new byte[74];
+            Command check = Sdo(slave, index, Math.Max(0, subIndex), null, out byte[] value);
+            if (check.Error != KsError.errNoError && (subIndex >= 0 || check.Error != KsError.errSdoObjectNotExist))
+                return check;
+            if (subIndex < 0)
+            {
+                int[] subs = slave.Objects.Keys.Where(k => k >> 8 == index).Select(k => k & 0xFF).ToArray();
+                if (subs.Length == 0)
+                    return check;
+                value = slave.Objects[Key(index, subs.Min())];
+                subIndex = subs.Max();
+                description[5] = (byte)(subs.Length == 1 && subIndex == 0 ? 7 : 9);
+            }
+            ushort type = index == 0x1008 ? (ushort)0x0009 : value.Length == 1 ? (ushort)0x0005 : value.Length == 2 ? (ushort)0x0006
+                : value.Length == 4 ? (ushort)0x0007 : value.Length == 8 ? (ushort)0x001B : (ushort)0x000A;
+            ushort access = slave.ReadOnly.Contains(Key(index, subIndex)) ? (ushort)0x07 : (ushort)0x3F;
+            byte[] fields = description[5] != 0
+                ? BitConverter.GetBytes((ushort)index).Concat(BitConverter.GetBytes(type)).Concat(new[] { (byte)subIndex }).ToArray()
+                : BitConverter.GetBytes((ushort)index).Concat(new[] { (byte)subIndex, (byte)0 }).Concat(BitConverter.GetBytes(type))
+                    .Concat(BitConverter.GetBytes((ushort)(value.Length * 8))).Concat(BitConverter.GetBytes(access)).ToArray();
+            Array.Copy(fields, description, fields.Length);
+            return Immediate(KsError.errNoError);
         }
 
         #endregion

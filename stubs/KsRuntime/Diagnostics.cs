@@ -3,8 +3,10 @@
 // The slaves of ksbus.txt form a line in bus order: port 0 of the first one is on the master's network adapter,
 // port 0 of each other one on port 1 of the slave before it. The error counters are those the slave's line sets
 // (Bus.cs); the master's object dictionary, slave address 0xFFFF for the mailbox commands, holds 0xF200:0x10, and
-// a non-zero write to it resets every slave's error counters.
+// a non-zero write to it resets every slave's error counters and the master's lost frames. The master's identity and
+// lost frames are those of ksbus.txt's master line, if it has one.
 using System;
+using System.Linq;
 
 namespace RennoLix.KINGSTAR.Runtime
 {
@@ -25,7 +27,7 @@ namespace RennoLix.KINGSTAR.Runtime
 
         private void ResetErrorCounters()
         {
-            foreach (Slave slave in Slaves)
+            foreach (Slave slave in Slaves.Concat(new[] { Master }))
             {
                 slave.FrameCrc = new byte[4];
                 slave.PhyCrc = new byte[4];
@@ -38,17 +40,19 @@ namespace RennoLix.KINGSTAR.Runtime
     internal partial class K4Link
     {
         /// <summary>
-        /// The master's counters from 3100 (identity, lost cyclic and acyclic frames), the slave count at 3124, then
-        /// each slave's record of 51 words from word 782.
+        /// From the given place (3100 for GetStatus, 15408 for GetStatusEx): the master's identity (vendor, product,
+        /// revision, serial), its lost cyclic and acyclic frames, the slave count, then each slave's record of 51 words.
         /// </summary>
-        private void PutDiagnostics(Frame f)
+        private void PutDiagnostics(Frame f, int from)
         {
-            f.At = 3124;
+            f.At = from;
+            foreach (uint value in new[] { _bus.Master.Vendor, _bus.Master.Product, _bus.Master.Revision, _bus.Master.Serial, _bus.Master.LostLink[0], _bus.Master.LostLink[1] })
+                f.Put(value);
             f.Put(_bus.Slaves.Count);
             foreach (Slave slave in _bus.Slaves)
             {
                 bool next = slave.Id + 1 < _bus.Slaves.Count;
-                int at = (782 + 51 * slave.Id) * 4;
+                int at = from + 28 + 51 * 4 * slave.Id;
                 f.At = at;
                 f.Put(slave.PhysAddress);
                 f.Put(slave.Kind, 64);

@@ -1,6 +1,8 @@
 // Stands in for the EtherCAT runtime's motion commands of the K4 protocol (004's and 013's Motion): each command's
 // arguments at the offsets the API writes them, its status record right after them; the axes of Axes.cs answer.
-// Group, spline, kinematics, touch probe, cam switch and trigger commands answer errFeatureUnavailable.
+// The group commands are Groups.cs's; touch probes, cam and cyclic switches and waits for a trigger are Signals.cs's.
+// Splines and kinematics, which no program or API of the suite sends beyond passing them on, answer
+// errFeatureUnavailable.
 using System;
 using System.Linq;
 using RennoLix.KINGSTAR.Base;
@@ -132,6 +134,49 @@ namespace RennoLix.KINGSTAR.Runtime
                 case KsFunctions.fctSetAxisParameter:
                     var parameter = (McAxisParameter)f.Int();
                     return Answer(f, 28, _bus.SetParameter(axis, parameter, f.Double()));
+
+                case KsFunctions.fctSetAxisTouchProbe:
+                    // Window only, first and last position; the trigger from 96 (probe id, software, edge, index pulse,
+                    // axis switch, module index, bit offset); the status at 40.
+                    bool windowOnly = f.Int() == 1;
+                    double first = f.Double(), last = f.Double();
+                    f.At = 96;
+                    var trigger = new McProbeTrigger
+                    {
+                        TouchProbeId = f.Int(), Software = f.Int() == 1, Edge = f.Int() == 1, IndexPulse = f.Int() == 1, AxisSwitch = f.Int() == 1,
+                        Index = f.Int(), Offset = f.Int(),
+                    };
+                    return Answer(f, 40, _bus.TouchProbe(axis, trigger, windowOnly, first, last));
+                case KsFunctions.fctSetAxisCamSwitch:
+                    // Switch count, output count, enable mask, value source; the switches from word 21 (10 words each:
+                    // track, first and last on position, direction, mode, duration), the outputs from word 2581 (axis,
+                    // index, offset); the status at 28.
+                    int switches = f.Int(), outputs = f.Int();
+                    uint mask = (uint)f.Int();
+                    Func<int, int> word = w => BitConverter.ToInt32(f.Data, w * 4);
+                    Func<int, double> real = w => BitConverter.ToDouble(f.Data, w * 4);
+                    McCamSwitch[] cams = Enumerable.Range(0, Math.Max(0, Math.Min(switches, 256))).Select(i => new McCamSwitch
+                    {
+                        TrackNumber = word(21 + 10 * i), FirstOnPosition = real(23 + 10 * i), LastOnPosition = real(25 + 10 * i),
+                        AxisDirection = word(27 + 10 * i), CamSwitchMode = word(28 + 10 * i), Duration = real(29 + 10 * i),
+                    }).ToArray();
+                    McOutput[] tracks = Enumerable.Range(0, Math.Max(0, Math.Min(outputs, 32)))
+                        .Select(i => new McOutput { Axis = word(2581 + 3 * i) == 1, Index = word(2582 + 3 * i), Offset = word(2583 + 3 * i) }).ToArray();
+                    return Answer(f, 28, _bus.CamSwitch(axis, cams, tracks, mask));
+                case KsFunctions.fctSetAxisCyclicSwitch:
+                    // Start position, interval type, interval, duration type, duration, value source; the output from 104;
+                    // the status at 48.
+                    double start = f.Double();
+                    var intervalType = (McLengthType)f.Int();
+                    double interval = f.Double();
+                    var durationType = (McLengthType)f.Int();
+                    double duration = f.Double();
+                    f.At = 104;
+                    var output = new McOutput { Axis = f.Int() == 1, Index = f.Int(), Offset = f.Int() };
+                    return Answer(f, 48, _bus.CyclicSwitch(axis, output, start, intervalType, interval, durationType, duration));
+                case KsFunctions.fctAxisWaitForTrigger:
+                    int index = f.Int();
+                    return Answer(f, 20, _bus.AxisWaitForTrigger(axis, index, (McBufferMode)f.Int()));
             }
             if (axis == null && function != KsFunctions.fctGetAxesStatus)
                 return KsError.errWrongParameter;
@@ -162,6 +207,22 @@ namespace RennoLix.KINGSTAR.Runtime
                     return KsError.errNoError;
                 case KsFunctions.fctGetAxisError:
                     f.Put(0);
+                    return KsError.errNoError;
+                case KsFunctions.fctEnableAxisUnitConversion:
+                    axis.Parameters[McAxisParameter.mcRealUnitConversion] = f.Int() == 1 ? 1 : 0;
+                    return KsError.errNoError;
+                case KsFunctions.fctGetAxisCamInfo:
+                    // In sync, end of profile, repetitions, row, then the slave's position and the profile's lowest and
+                    // highest slave positions (doubles), from 12.
+                    CamTable cam = axis.Cam;
+                    int row = 0, repetitions = 0;
+                    double x = cam != null ? axis.CamInput(t) : 0;
+                    cam?.At(x, out row, out repetitions);
+                    double[] profile = cam?.Slave.Select(axis.CamOutput).ToArray() ?? new[] { axis.Position(t) };
+                    foreach (int flag in new[] { cam != null && axis.Motion != null && axis.Motion.InSync ? 1 : 0, cam != null && !cam.Periodic && x >= cam.Master.Last() ? 1 : 0, repetitions, row })
+                        f.Put(flag);
+                    foreach (double position in new[] { axis.Position(t), profile.Min(), profile.Max() })
+                        f.Put(position);
                     return KsError.errNoError;
                 case KsFunctions.fctGetAxesStatus:
                     // The count and the indexes; each axis's record from word 260, 38 words apiece.

@@ -2,8 +2,9 @@
 // instance through the real-time subsystem (RTProcess.Start(...\bin\KSruntime.rtss, "<instance>")); here the
 // real-time subsystem's stand-in starts this program for that image through its launch.txt. It holds the
 // instance's singleton mutex, creates the command memory, events and mutex, signals KsRunning and answers each
-// command written to the command memory from the bus of Bus.cs (its axes: Axes.cs and K4Motion.cs; its data log:
-// Log.cs; its diagnostics: Diagnostics.cs; its message logs: Messages.cs), until KsDestroy is set or it is killed.
+// command written to the command memory from the bus of Bus.cs (its axes: Axes.cs and K4Motion.cs; its axis groups:
+// Groups.cs; touch probes, switches and triggers: Signals.cs; its data log: Log.cs; its diagnostics: Diagnostics.cs;
+// its message logs: Messages.cs), until KsDestroy is set or it is killed.
 // Command layout (as the API writes it): function id at 0, the answer's KsError at 4, the arguments from 8 and
 // the answer right after them; a command's status record is 56 bytes (handle at +0, value length at +16, then
 // done, in-sync, in-velocity, busy, active, aborted, error and error id, 4 bytes each).
@@ -13,6 +14,7 @@
 // image (ksm64link.rtss=.../KSruntime.exe ksm): KsmLink.cs.
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using RennoLix.KINGSTAR.Base;
@@ -70,6 +72,8 @@ namespace RennoLix.KINGSTAR.Runtime
             foreach (int value in new[] { command.ValueLength, command.Done ? 1 : 0, command.InSync ? 1 : command.InSyncLatch, command.InVelocity ? 1 : 0, command.Busy ? 1 : 0,
                                           command.Busy && command.Active ? 1 : 0, command.Aborted ? 1 : 0, command.Error != KsError.errNoError ? 1 : 0, (int)command.Error, 0 })
                 Put(value);
+            if (command.Done && command.Value != null)
+                Put(command.Value);
         }
 
         /// <summary>Reads the identity of a slave's record (as Put(Slave, Bus) writes it) and its image sizes.</summary>
@@ -284,10 +288,28 @@ namespace RennoLix.KINGSTAR.Runtime
                     PutStatus(f);
                     return KsError.errNoError;
 
+                case KsFunctions.fctGetStatusEx:
+                    PutStatusEx(f);
+                    return KsError.errNoError;
+                case KsFunctions.fctEnableAliases:
+                    _bus.Aliases = f.Int() == 1;
+                    return KsError.errNoError;
+                case KsFunctions.fctGetAliasesStatus:
+                    f.Put(_bus.Aliases ? 1 : 0);
+                    return KsError.errNoError;
+
+                case KsFunctions.fctReadAxisAlias:
+                case KsFunctions.fctReadIOAlias:
+                    at = f.Int();
+                    Slave slave = function == KsFunctions.fctReadAxisAlias ? _bus.AxisAt(at)?.Slave : _bus.IoAt(at);
+                    if (slave == null)
+                        return KsError.errWrongParameter;
+                    f.Put((int)slave.Alias);
+                    return KsError.errNoError;
                 case KsFunctions.fctGetSlaveById:
                 case KsFunctions.fctGetIOByIndex:
                     at = f.Int();
-                    Slave slave = function == KsFunctions.fctGetSlaveById ? _bus.SlaveAt(at) : at >= 0 && at < _bus.IoModules.Count ? _bus.IoModules[at] : null;
+                    slave = function == KsFunctions.fctGetSlaveById ? _bus.SlaveAt(at) : _bus.IoAt(at);
                     if (slave == null)
                         return KsError.errWrongParameter;
                     f.Put(slave, _bus);
@@ -316,7 +338,7 @@ namespace RennoLix.KINGSTAR.Runtime
                 case KsFunctions.fctWriteAxisSdoObject:
                     at = f.Int();
                     slave = function <= KsFunctions.fctCoeWriteSdoObject ? _bus.MailboxSlave(at)
-                        : function <= KsFunctions.fctWriteIOSdoObject ? (at >= 0 && at < _bus.IoModules.Count ? _bus.IoModules[at] : null)
+                        : function <= KsFunctions.fctWriteIOSdoObject ? _bus.IoAt(at)
                         : _bus.AxisAt(at)?.Slave;
                     int index = f.Int(), subIndex = f.Int(), completeAccess = f.Int(), length = f.Int();
                     bool write = function == KsFunctions.fctCoeWriteSdoObject || function == KsFunctions.fctWriteIOSdoObject || function == KsFunctions.fctWriteAxisSdoObject;
@@ -329,6 +351,33 @@ namespace RennoLix.KINGSTAR.Runtime
                         f.Put(read, Math.Min(read.Length, length));
                     return KsError.errNoError;
 
+                case KsFunctions.fctCoeReadSdoODList:
+                    // Slave, list type, the room for the list; the list's length in bytes at 20, the status at 24, the list from 80.
+                    slave = _bus.MailboxSlave(f.Int());
+                    int listType = f.Int(), room = f.Int();
+                    Command list = _bus.ObjectList(slave, listType, out ushort[] indexes);
+                    int copied = Math.Min(indexes.Length * 2, Math.Max(0, room)) / 2;
+                    f.Put(copied * 2);
+                    f.Put(list);
+                    f.At = 80;
+                    foreach (ushort entry in indexes.Take(copied))
+                        f.Put(entry);
+                    return KsError.errNoError;
+                case KsFunctions.fctCoeReadSdoObjectDescription:
+                case KsFunctions.fctCoeReadSdoEntryDescription:
+                    // Slave, the index at 68 (and the sub-index at 70); the status at 12, the description from 68.
+                    slave = _bus.MailboxSlave(f.Int());
+                    bool entryDescription = function == KsFunctions.fctCoeReadSdoEntryDescription;
+                    Command described = _bus.Describe(slave, BitConverter.ToUInt16(f.Data, 68), entryDescription ? f.Data[70] : -1, out byte[] description);
+                    f.At = 12;
+                    f.Put(described);
+                    f.Put(description);
+                    return KsError.errNoError;
+
+                case KsFunctions.fctSetTrigger:
+                case KsFunctions.fctGetTrigger:
+                case KsFunctions.fctGetTriggers:
+                    return ExecuteTrigger(function, f);
                 case KsFunctions.fctLog:
                     return Log(f);
                 case KsFunctions.fctDebugMessage:
@@ -345,7 +394,7 @@ namespace RennoLix.KINGSTAR.Runtime
                     f.Put(function == KsFunctions.fctAbortCommand ? _bus.Abort(handle) : _bus.Find(handle));
                     return KsError.errNoError;
             }
-            return ExecuteMotion(function, f);
+            return function >= KsFunctions.fctAddAxisToGroup ? ExecuteGroup(function, f) : ExecuteMotion(function, f);
         }
 
         /// <summary>The status answer at its fixed places: states and counts, then the diagnostics from 3100.</summary>
@@ -365,7 +414,7 @@ namespace RennoLix.KINGSTAR.Runtime
                 f.At = (519 + i) * 4;
                 f.Put((int)_bus.StateOf(_bus.Axes[i]));
             }
-            PutDiagnostics(f);
+            PutDiagnostics(f, 3100);
         }
     }
 

@@ -1,7 +1,11 @@
 // Stands in for the EtherCAT runtime's data log (Log, StopLog, the log's command status and its memory KSLogSpace[_N],
 // which 004's and 013's LogCommand and 017's ReadLogData read). A log records up to 8 channels every cycle of the
-// bus: the values of its axes (positions, velocities, accelerations as their profiles give them at that cycle's
-// time), the bytes of its IO images, and the states of the bus and its slaves. It waits for its trigger (the trigger
+// bus: the values of its axes, the bytes of its IO images, and the states of the bus and its slaves. An axis's set
+// values (interpolation position, velocity, acceleration) are its profile's at that cycle's time; the drive's actual
+// values (position, second encoder, velocity) are the set values of two cycles before (a set point goes out in one
+// cycle, the drive reports where it stands in the next), the following error is the set position less the actual
+// one, and the torque (set and actual, in per mille of the rated torque; the current follows it) is what the
+// motion takes: one per mille for each 1000 units/s of velocity (friction) and each 1000 units/s² of acceleration. It waits for its trigger (the trigger
 // channel above or below the trigger value, or its magnitude), then records Duration / cycle time cycles, or without a
 // duration keeps recording into a ring of 6,000,000 cycles until it is stopped. The memory holds the trigger time at 0
 // (100 ns ticks since 1601) and cycle i's value of channel p at (channels * i + p + 1) * 8, in the channel's data type.
@@ -47,7 +51,7 @@ namespace RennoLix.KINGSTAR.Runtime
             total = duration > 0 ? (long)Math.Round(duration / CycleTime) : DataLog.MaxCycles;
             bool known = Array.TrueForAll(channels, c =>
                 c.Source == KsLogSource.logAxis ? AxisAt(c.Index) != null
-                : c.Source == KsLogSource.logInput || c.Source == KsLogSource.logOutput ? c.Index >= 0 && c.Index < IoModules.Count
+                : c.Source == KsLogSource.logInput || c.Source == KsLogSource.logOutput ? IoAt(c.Index) != null
                 : c.Source != KsLogSource.logSlave || SlaveAt(c.Index) != null);
             if (channels.Length == 0 || channels.Length > DataLog.MaxChannels || duration < 0 || total > DataLog.MaxCycles || !known
                 || triggerType != KsLogTriggerType.logImmediately && (triggerChannel < 0 || triggerChannel >= channels.Length))
@@ -123,7 +127,7 @@ namespace RennoLix.KINGSTAR.Runtime
             byte[] bytes = new byte[8];
             if (channel.Source == KsLogSource.logInput || channel.Source == KsLogSource.logOutput)
             {
-                Slave module = IoModules[channel.Index];
+                Slave module = IoAt(channel.Index);
                 byte[] image = channel.Source == KsLogSource.logInput ? module.Inputs : module.Outputs;
                 if (channel.DataType == KsLogDataType.logBool)
                     bytes[0] = (byte)(channel.Offset >= 0 && channel.Offset / 8 < image.Length ? image[channel.Offset / 8] >> (channel.Offset % 8) & 1 : 0);
@@ -135,19 +139,35 @@ namespace RennoLix.KINGSTAR.Runtime
             if (channel.Source == KsLogSource.logAxis)
             {
                 Axis axis = AxisAt(channel.Index);
+                double actual = t - 2 * CycleTime;
+                Func<double, double> torque = at => (axis.Velocity(at) + axis.Acceleration(at)) / 1000;
                 switch ((KsLogVariable)channel.Variable)
                 {
                     case KsLogVariable.logActualPosition:
                     case KsLogVariable.logSecondEncoder:
+                        value = axis.Position(actual);
+                        break;
                     case KsLogVariable.logInterpolationPosition:
                         value = axis.Position(t);
                         break;
                     case KsLogVariable.logActualVelocity:
+                        value = axis.Velocity(actual);
+                        break;
                     case KsLogVariable.logInterpolationVelocity:
                         value = axis.Velocity(t);
                         break;
                     case KsLogVariable.logInterpolationAcceleration:
-                        value = axis.Follow == null && t - axis.T0 < axis.Duration ? axis.A : 0;
+                        value = axis.Acceleration(t);
+                        break;
+                    case KsLogVariable.logFollowingError:
+                        value = axis.Position(t) - axis.Position(actual);
+                        break;
+                    case KsLogVariable.logInterpolationTorque:
+                        value = torque(t);
+                        break;
+                    case KsLogVariable.logActualTorque:
+                    case KsLogVariable.logActualCurrent:
+                        value = torque(actual);
                         break;
                 }
             }

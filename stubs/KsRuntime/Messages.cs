@@ -7,7 +7,8 @@
 // write index at 52, the read index at 56) and a ring of 10,000 slots of 416 bytes from 64: a used flag, then the
 // message type, a format id, the time (100 ns ticks since 1601), the source (severity) and its index (category), the
 // text (256 bytes, UTF-16) and 128 bytes of data. An entry is written only when the reader's selection takes it,
-// into the slot at the write index while the reader has freed it.
+// into the slot at the write index while the reader has freed it; the last free slot of a ring takes instead the
+// buffer-full entry (message type 7, no text), after which entries are lost until the reader frees slots.
 using System;
 using System.IO;
 using System.Text;
@@ -21,6 +22,7 @@ namespace RennoLix.KINGSTAR.Runtime
     {
         Error = 0x00,
         Status = 0x01,
+        BufferFull = 0x07,
         TraceApi = 0x16,
         User = 0x1E,
     }
@@ -87,6 +89,14 @@ namespace RennoLix.KINGSTAR.Runtime
             memory.Seek(at, SeekOrigin.Begin);
             if (memory.ReadByte() != 0)
                 return;
+            memory.Seek(HeaderSize + (long)(slot + 1) % Slots * SlotSize, SeekOrigin.Begin);
+            if (memory.ReadByte() != 0)
+            {
+                type = (int)MessageType.BufferFull;
+                format = source = index = 0;
+                text = "";
+                data = null;
+            }
             byte[] entry = new byte[SlotSize - 8];
             Array.Copy(BitConverter.GetBytes(type), 0, entry, 0, 4);
             Array.Copy(BitConverter.GetBytes(format), 0, entry, 4, 4);

@@ -1,4 +1,5 @@
-// The types of 013's src/RennoLix.KINGSTAR.cs, moved here into the Base namespace where callers name them.
+// The motion layer's enums that the API exchanges with the runtime (axis and group parameters, buffer, cam, circle,
+// control, homing, trigger and transition modes, ...) and the module, safety and SoE codes.
 namespace RennoLix.KINGSTAR.Base
 {
     /// <summary>

@@ -1,6 +1,8 @@
 // Stands in for the real-time subsystem's side: its control service (start, stop and state of the subsystem,
 // its NAL and TCP/IP stack). The state lives in subsystem.txt of the stand-in's state folder (see StandIn.cs),
 // so a start in one process is seen by the next; each change is posted to the message bus as the subsystem's event.
+// The NAL and the TCP/IP stack run as the subsystem's own RTSS processes (RTX64Nal.rtss, RtTcpip.rtss), which the
+// process table does not list: their start and end are posted as a process's start and end.
 using System.Diagnostics;
 using System.Linq;
 using RennoLix.RTX64.Config;
@@ -45,8 +47,11 @@ namespace RennoLix.RTX64.Control
             if (StandIn.Processes().Any(p => p.Running))
                 throw Error(RTX64ErrorCode.RT_ERROR_RTSS_PROCESSES_RUNNING);
             StandIn.Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_STOPPING, Process.GetCurrentProcess().Id);
+            string[] started = new[] { "TCPIP", "NAL" }.Where(c => Component(c, out _) == ComponentStatus.Started).ToArray();
             StandIn.Set("NAL", ComponentStatus.Stopped);
             StandIn.Set("TCPIP", ComponentStatus.Stopped);
+            foreach (string component in started)
+                StandIn.Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_PROCESS_TERMINATED, Process.GetCurrentProcess().Id);
             StandIn.State = SubsystemState.STOPPED;
             StandIn.Post(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_STOPPED, Process.GetCurrentProcess().Id);
         }
@@ -88,6 +93,8 @@ namespace RennoLix.RTX64.Control
             if (Component(name, out _) == target)
                 throw Error(alreadyThere);
             StandIn.Set(name, target);
+            StandIn.Post(target == ComponentStatus.Started ? RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_PROCESS_STARTED
+                : RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_EVENT_PROCESS_TERMINATED, Process.GetCurrentProcess().Id);
             return true;
         }
     }

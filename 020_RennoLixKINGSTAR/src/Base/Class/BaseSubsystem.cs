@@ -351,6 +351,10 @@ namespace RennoLix.KINGSTAR.Base.Class
         {
             if (status.Error)
                 throw new KsException(command, status.ErrorId);
+            // A command the runtime has already done completes at once: the state it brought about is read first,
+            // as the tick reads it before it publishes a busy command's end.
+            if (!status.Busy && IsConnected())
+                Tick();
             return new KsCommand(this, status);
         }
 
