@@ -17,7 +17,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
     /// Handlers of the Management folder: files under the KINGSTAR bin folder (%KINGSTARDir%\bin,
     /// where the "User Files" and "ESI Database" folders are), the user settings in the registry,
     /// the controller's status and the licences. Only full and local users may call them, but for the
-    /// controller's status and version, which the clients read as they connect, with any role that has API access.
+    /// controller's status, version and KINGSTAR licence, which the clients read as they connect, with any role
+    /// that has API access.
     /// </summary>
     class ManagementWrapper
     {
@@ -494,7 +495,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                     outputArguments[i] = i == 0 || i == 2 || i == 6 || i == 7 ? (object)value : value != 0;
                 }
                 return ServiceResult.Good;
-            });
+            }, KingstarSessionManager.HasApiAccess);
         }
     }
 }

@@ -1,14 +1,16 @@
-// An example host of the LogicLab plug-in RennoTo.RennoToMainExtension, doing LogicLab's part: it creates
-// the extension by its ProgId, hands it LogicLab's automation object (the stand-in of stubs/LogicLab) and
-// calls it in LogicLab's order: the project is opened, an axis is added from the project tree, the project
-// is built, the target is connected and the download is started. It prints what each call answers.
+// An example host of the LogicLab plug-in RennoTo.RennoToMainExtension, doing LogicLab's part: it opens
+// LogicLab's main window, creates the extension and the project tree's controls by their ProgIds, hands
+// them LogicLab's automation object and calls them in LogicLab's order: the project is opened, the
+// connection settings page is shown in the main window, an axis is added from the project tree, the
+// project is built, the target is connected and the download is started. It prints what each call
+// answers.
 using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 using KsTuning.RennoTo;
-using RennoLix.KINGSTAR.TuningCore;
 
 namespace LogicLabHostExample
 {
@@ -25,16 +27,25 @@ namespace LogicLabHostExample
             Console.WriteLine("Project: " + logicLab.ProjectPath);
             Console.WriteLine("Device:  " + logicLab.DeviceDirectory);
 
+            // LogicLab's main window: it shows the pages of the project tree and owns the plug-in's dialogs.
+            var mainWindow = new Form { Text = "LogicLab - " + Path.GetFileName(logicLab.ProjectPath), Width = 800, Height = 600 };
+            mainWindow.Show();
+
             var extension = (IKLabMainExtension)Create("RennoTo.RennoToMainExtension");
             extension.Init(logicLab);
             Console.WriteLine("Init: done");
 
-            // The plug-in's dialogs are owned by LogicLab's window, which its connection settings page
-            // captures when it opens; this host has no window, so the dialogs open on their own.
-            LogicLabMainWindow.CaptureLogicLabWindowHandle();
-
             extension.OnLoadNode(null);
             Console.WriteLine("OnLoadNode: done; sources " + string.Join(", ", logicLab.Sources.Keys));
+
+            // The project tree's connection settings node, whose page opens in the main window.
+            var settingsPage = (IConnectionSettingsCtrl)Create("RennoTo.ConnectionSettingsCtrl");
+            settingsPage.Init(logicLab);
+            ((Control)settingsPage).Dock = DockStyle.Fill;
+            mainWindow.Controls.Add((Control)settingsPage);
+            settingsPage.SetData(null);
+            Application.DoEvents();
+            Console.WriteLine("Connection settings page: shown");
 
             // The project tree's "add axis" command, which LogicLab sends to the axis tree's control.
             var axisTree = (IAxisConfigCtrl)Create("RennoTo.AxisConfigCtrl");
@@ -47,9 +58,7 @@ namespace LogicLabHostExample
             Console.WriteLine("Data blocks: " + string.Join(", ", logicLab.DataBlocks.Keys));
 
             extension.OnConnected();
-            var licences = RuntimeInfo.LicenseStore.CurrentLicenses;
-            Console.WriteLine($"OnConnected: done; the target's licences: motion level {licences.MotionLevel}, " +
-                              $"motion axes {licences.MaxMotionAxisCount}, high speed {licences.IsHighSpeedLicensed}");
+            Console.WriteLine("OnConnected: done");
 
             var download = extension.PreDownloadHandler();
             Console.WriteLine("PreDownloadHandler: " + download + (download == enuLogLevels.LEV_OK ? " (download goes on)" : " (download refused)"));
@@ -58,6 +67,9 @@ namespace LogicLabHostExample
 
             extension.OnDisconnected();
             Console.WriteLine("OnDisconnected: done");
+
+            settingsPage.OnClose("");
+            mainWindow.Close();
         }
 
         /// <summary>

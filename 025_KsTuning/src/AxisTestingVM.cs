@@ -401,9 +401,9 @@ namespace KsTuning
         /// The constants are passed to the switcher, which picks the one that matches the selected
         /// simple control mode.
         /// </summary>
-        const McControlMode MODE_FOR_POS_TESTING = McControlMode.modeDirectPos;
-        const McControlMode MODE_FOR_VEL_TESTING = McControlMode.modeDirectVel;
-        const McControlMode MODE_FOR_TOR_TESTING = McControlMode.modeDirectTor;
+        const McControlMode MODE_FOR_POS_TESTING = McControlMode.modeMasterIntPos;
+        const McControlMode MODE_FOR_VEL_TESTING = McControlMode.modeMasterIntVel;
+        const McControlMode MODE_FOR_TOR_TESTING = McControlMode.modeMasterIntTor;
 
         readonly IWindow _mainWindow;
         readonly IControlModeSwitcher _controlModeSwitcher;

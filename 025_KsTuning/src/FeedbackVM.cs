@@ -799,7 +799,7 @@ namespace KsTuning
             // the axis is never powered.
             if (
                 !await
-                    _controlModeSwitcher.AskToSwitchControlModeIfNecessary(McControlMode.modeDirectPos, McControlMode.modeDirectVel,
+                    _controlModeSwitcher.AskToSwitchControlModeIfNecessary(McControlMode.modeMasterIntPos, McControlMode.modeMasterIntVel,
                         McControlMode.modeDirectTor, AxisUiControlModeManager.SelectedSimpleControlModeVal, Axis))
             {
                 return;
@@ -838,7 +838,7 @@ namespace KsTuning
 
             if (
                 !await
-                    _controlModeSwitcher.AskToSwitchControlModeIfNecessary(McControlMode.modeDirectPos, McControlMode.modeDirectVel,
+                    _controlModeSwitcher.AskToSwitchControlModeIfNecessary(McControlMode.modeMasterIntPos, McControlMode.modeMasterIntVel,
                         McControlMode.modeDirectTor, AxisUiControlModeManager.SelectedSimpleControlModeVal, Axis))
             {
                 return;

@@ -55,6 +55,7 @@ namespace KsTuning
             _camObjectAdder = camObjectAdder;
             CamObjectRepository = camObjectRepository;
             CamLists = camLists;
+            CamTablesRootElementText = LAN.CAM_TABLES;
             AxesUI = axesUI;
             GalvoDorUI = galvodorUI;
             DevicesUI = devicesUI;

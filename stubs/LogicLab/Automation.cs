@@ -1,12 +1,11 @@
 // Stand-in for the automation object of LogicLab, the PLC IDE that hosts the KINGSTAR plug-in: the
 // object the host hands to AlFramework.Initialize and that AlFramework drives late-bound through
 // CallFunction("logiclab.*" | "KScript.*" | "GDBFileTransfer.*") and its HMI, data and window
-// members. It holds one project: its global variables, application data blocks, POU and auxiliary
-// sources, the project tree, the project's XML data and the files on the device, and answers each
-// call from them. Its device link is a GDBDEVLib.DeviceLink over the device folder: files go to and
+// members. It holds one project: its global variables, application data blocks, POU sources, the
+// project tree, the project's XML data and the files on the device, and answers each call from them. Its device link is a GDBDEVLib.DeviceLink over the device folder: files go to and
 // from that folder through it, and its registers hold nothing, so the target reports no licences.
-// It has no user interface: a call that would open a dialog answers as if it was dismissed, and
-// windows are only recorded by name.
+// It has no user interface: nothing is selected in its project tree, the variable picker takes the
+// first variable that passes the filters it is given, and windows are only recorded by name.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,15 +19,18 @@ namespace LogicLab
         private const int OperationSucceeded = 2;
         private const int NoOccurrencesFound = 1;
         private const int InvalidObjectSpecified = 4;
+        private const int OnlyAutoFlag = 1 << 0;
+        private const int OnlySimpleFlag = 1 << 1;
+        private const int OnlyArraysFlag = 1 << 2;
         private const int HideDialogFlag = 1 << 3;
+        private const int SameSizeTypes = 1;
+        private const int AllTypes = 2;
 
         private readonly List<Variable> _globals = new List<Variable>();
         private readonly Dictionary<string, string> _sources = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        private readonly Dictionary<string, string> _auxSources = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, DataBlock> _dataBlocks = new Dictionary<string, DataBlock>();
         private readonly Dictionary<string, string> _data = new Dictionary<string, string>();
         private readonly Dictionary<string, TreeNode> _trees = new Dictionary<string, TreeNode>();
-        private readonly Dictionary<string, string> _currentElements = new Dictionary<string, string>();
         private GDBDEVLib.DeviceLink _deviceLink;
 
         /// <param name="projectPath">The project file; its folder holds the project's KS_Data.</param>
@@ -42,10 +44,7 @@ namespace LogicLab
         public string ProjectPath { get; }
         public string DeviceDirectory { get; }
         public string Language { get; set; } = "en";
-        public bool DarkTheme { get; set; }
         public bool IsModified { get; private set; }
-        public bool IsConnected { get; private set; }
-        public bool IsClosed { get; private set; }
         public string CurrentWindow { get; private set; } = "";
         public IReadOnlyList<Variable> GlobalVariables => _globals;
         public IReadOnlyDictionary<string, string> Sources => _sources;
@@ -63,20 +62,10 @@ namespace LogicLab
                     IsModified = true;
                     return null;
                 case "logiclab.Save": IsModified = false; return 0;
-                case "logiclab.Close": IsClosed = true; return 0;
-                case "logiclab.Connect": IsConnected = Convert.ToBoolean(args[0]); return 0;
                 case "logiclab.UnlockComm": return null;
                 case "logiclab.GetDeviceLink": return DeviceLink();
                 case "logiclab.AddApplicationDB": return AddDataBlock(Convert.ToInt32(args[0]), (string)args[1], (string)args[2], Convert.ToInt32(args[3]), Convert.ToInt32(args[4]));
                 case "logiclab.RemoveApplicationDB": IsModified = true; return _dataBlocks.Remove((string)args[1] + Convert.ToInt32(args[0]));
-                case "logiclab.AddAuxSource": _auxSources[(string)args[0]] = (string)args[1]; IsModified = true; return 0;
-                case "logiclab.GetAuxSrcVariables":
-                    return new VariableList(_auxSources.TryGetValue((string)args[0], out var aux) ? ParseDeclarations(aux) : new List<Variable>());
-                case "logiclab.GetPOUAddress":
-                    return _sources.ContainsKey((string)args[0]) ? (uint)(_sources.Keys.ToList().IndexOf((string)args[0]) + 1) * 0x100u : 0u;
-                case "logiclab.GetProjectVariables": return new VariableList(_globals);
-                case "logiclab.GetTargetVariables": return new VariableList(new List<Variable>());
-                case "logiclab.GetStructMembers": return new VariableList(new List<Variable>());
                 case "logiclab.GetGlobalVariable": return Find((string)args[0]);
                 case "logiclab.DeleteGlobalObject":
                     var removed = _globals.RemoveAll(v => v.Name == (string)args[0]) > 0;
@@ -89,16 +78,10 @@ namespace LogicLab
                     return Add((string)args[0], (string)args[1], (string)args[2], (string)args[3], dims, args[7], Convert.ToInt32(args[8]), (string)args[9]);
                 case "logiclab.RefreshGlobalVariables": return true;
                 case "logiclab.Refactor": return Refactor(args[0] as Variable, (string)args[1]);
-                case "KScript.GetGlobalVariableNamesFromGroup":
-                    return string.Join(",", _globals.Where(v => v.Group == (string)args[0]).Select(v => v.Name));
                 case "KScript.GetIoVariableNames":
                     return string.Join(",", _globals.Where(v => v.VarIO).Select(v => v.Name));
                 case "KScript.KAssignPLCVar_raw":
-                    // Without a dialog only the variable already assigned can be chosen.
-                    var previous = Find((string)args[2]);
-                    if (previous != null)
-                        return previous;
-                    return (Convert.ToInt32(args[3]) & HideDialogFlag) != 0 ? null : (object)false;
+                    return PickVariable((string)args[0], (string)args[1], (string)args[2], Convert.ToInt32(args[3]), Convert.ToInt32(args[4]), (string)args[5]);
                 case "GDBFileTransfer.GDBCopyFileToDevice":
                     return IsOpen(args[0]) && CopyFile((string)args[1], Path.Combine(DeviceDirectory, ((string)args[2]).TrimStart('/', '\\')));
                 case "GDBFileTransfer.GDBCopyFileFromDevice":
@@ -109,12 +92,6 @@ namespace LogicLab
         }
 
         public string CurrentLanguage() => Language;
-        public bool IsDarkTheme() => DarkTheme;
-
-        /// <summary>
-        /// There is nobody to answer a message box: it reports the first button (OK or Yes).
-        /// </summary>
-        public long MessageBox(string text, string caption, long flags) => flags == 4 || flags == 3 ? 6 : 1;
 
         public bool OpenWindow(string name, string title, string data)
         {
@@ -133,25 +110,10 @@ namespace LogicLab
             return true;
         }
 
-        public bool DataDelete(string path, int index)
-        {
-            IsModified = true;
-            return _data.Remove(path + "#" + index);
-        }
-
-        public string AddTemplateData(string templateName, string destPath, long opType, bool addTemplateAttr)
-        {
-            var prefix = destPath + "/" + templateName + "[";
-            var count = _data.Keys.Select(k => k.Split('#')[0]).Where(k => k.StartsWith(prefix)).Select(k => k.Substring(prefix.Length).Split(']')[0]).Distinct().Count();
-            var path = prefix + (count + 1) + "]";
-            DataSet(path, 0, templateName);
-            return path;
-        }
-
         public bool HMIAddElement(string id, string element, string path, string caption, string xmlDataPath, long opType)
         {
             var parent = Node(id, path, true);
-            parent.Children.Add(new TreeNode(element, caption, xmlDataPath));
+            parent.Children.Add(new TreeNode(element, caption));
             return true;
         }
 
@@ -171,44 +133,47 @@ namespace LogicLab
                 node.Caption = caption;
         }
 
-        public bool HMISetCurElement(string id, string path)
-        {
-            if (Node(id, path, false) == null)
-                return false;
-            _currentElements[id] = path;
-            return true;
-        }
-
-        public string HMIGetCurElementPath(string id) => _currentElements.TryGetValue(id, out var path) ? path : "";
-
-        public string HMIGetElementData(string id, string path)
-        {
-            return Node(id, string.IsNullOrEmpty(path) ? HMIGetCurElementPath(id) : path, false)?.Data;
-        }
+        /// <summary>
+        /// Nobody selects an element of the project tree.
+        /// </summary>
+        public string HMIGetCurElementPath(string id) => "";
 
         /// <summary>
-        /// The path of the first element that carries the given data.
+        /// Adds the block, or replaces the block of that type and index with the new size and mode.
         /// </summary>
-        public string HMIGetElementPath(string id, string data)
-        {
-            return _trees.TryGetValue(id, out var root) ? FindPath(root, "", data) : null;
-        }
-
-        public bool HMIEditElement(string windowId, string path) => Node(windowId, path, false) != null;
-
-        public string HMIGetLinkedWindow(string id, string path) => Node(id, path, false)?.Element;
-
         private bool AddDataBlock(int index, string type, string elementType, int size, int mode)
         {
-            var key = type + index;
-            if (_dataBlocks.ContainsKey(key))
-                return false;
-            _dataBlocks[key] = new DataBlock(index, type, elementType, size, mode);
+            _dataBlocks[type + index] = new DataBlock(index, type, elementType, size, mode);
             IsModified = true;
             return true;
         }
 
         private Variable Find(string name) => _globals.FirstOrDefault(v => v.Name == name);
+
+        /// <summary>
+        /// The variable picker, with nobody to pick: among the global variables that pass the filters it
+        /// is given, the previously assigned one, else the first. The filters are the types (a list, any
+        /// when empty: those types, or with SAMESIZE any type of their size, or with ALL any type), the
+        /// data block and the group (any when empty) and the flags ONLYAUTO (no fixed address),
+        /// ONLYSIMPLE (no arrays) and ALLOWARRAYS (arrays only). With none passing the picker is
+        /// dismissed: false, or null when it was to stay hidden.
+        /// </summary>
+        private object PickVariable(string typeFilter, string dataBlock, string previousLabel, int flags, int allowedTypes, string group)
+        {
+            var types = (typeFilter ?? "").Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            var candidates = _globals.Where(v =>
+                (allowedTypes == AllTypes || types.Length == 0 ||
+                    (allowedTypes == SameSizeTypes ? types.Any(t => Variable.BitsOf(t) == v.NumBits) : types.Contains(v.Type, StringComparer.OrdinalIgnoreCase)))
+                && (string.IsNullOrEmpty(dataBlock) || string.Equals(v.DataBlock, dataBlock, StringComparison.OrdinalIgnoreCase))
+                && (string.IsNullOrEmpty(group) || v.Group == group)
+                && ((flags & OnlyAutoFlag) == 0 || !v.IsDataBlock)
+                && ((flags & OnlySimpleFlag) == 0 || v.ElementCount == 1 && ((object[])v.Dims).Length == 0)
+                && ((flags & OnlyArraysFlag) == 0 || ((object[])v.Dims).Length > 0)).ToList();
+            var picked = candidates.FirstOrDefault(v => v.Name == previousLabel) ?? candidates.FirstOrDefault();
+            if (picked != null)
+                return picked;
+            return (flags & HideDialogFlag) != 0 ? null : (object)false;
+        }
 
         private Variable Add(string name, string type, string dataBlock, string group, int[] dims, object initValue, int attribute, string description)
         {
@@ -243,14 +208,6 @@ namespace LogicLab
             return OperationSucceeded;
         }
 
-        private static List<Variable> ParseDeclarations(string source)
-        {
-            return Regex.Matches(source, @"^\s*([A-Za-z_][A-Za-z0-9_]*)\s*:\s*([A-Za-z_][A-Za-z0-9_]*)", RegexOptions.Multiline)
-                .Cast<Match>()
-                .Select(m => new Variable(null, m.Groups[1].Value, m.Groups[2].Value, "Auto", "", new int[0], null, 0, "", 0))
-                .ToList();
-        }
-
         /// <summary>
         /// The project's link to its device; one closed by the plug-in is replaced by a new one.
         /// </summary>
@@ -283,7 +240,7 @@ namespace LogicLab
             {
                 if (!create)
                     return null;
-                _trees[id] = node = new TreeNode("", "", "");
+                _trees[id] = node = new TreeNode("", "");
             }
             foreach (var step in (path ?? "").Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
             {
@@ -293,7 +250,7 @@ namespace LogicLab
                 var matching = node.Children.Where(c => c.Element == element).ToList();
                 while (create && matching.Count < position)
                 {
-                    var added = new TreeNode(element, element, "");
+                    var added = new TreeNode(element, element);
                     node.Children.Add(added);
                     matching.Add(added);
                 }
@@ -304,37 +261,16 @@ namespace LogicLab
             return node;
         }
 
-        private static string FindPath(TreeNode node, string path, string data)
-        {
-            foreach (var group in node.Children.GroupBy(c => c.Element))
-            {
-                var position = 0;
-                foreach (var child in group)
-                {
-                    position++;
-                    var childPath = path + "/" + child.Element + "[" + position + "]";
-                    if (child.Data == data)
-                        return childPath;
-                    var found = FindPath(child, childPath, data);
-                    if (found != null)
-                        return found;
-                }
-            }
-            return null;
-        }
-
         private class TreeNode
         {
-            public TreeNode(string element, string caption, string data)
+            public TreeNode(string element, string caption)
             {
                 Element = element;
                 Caption = caption;
-                Data = data;
             }
 
             public string Element { get; }
             public string Caption { get; set; }
-            public string Data { get; }
             public List<TreeNode> Children { get; } = new List<TreeNode>();
         }
     }
@@ -358,23 +294,6 @@ namespace LogicLab
         public string ElementType { get; }
         public int Size { get; }
         public int Mode { get; }
-    }
-
-    /// <summary>
-    /// The automation's variable collections: Length and Item(index).
-    /// </summary>
-    public class VariableList
-    {
-        private readonly IList<Variable> _items;
-
-        public VariableList(IList<Variable> items)
-        {
-            _items = items;
-        }
-
-        public int Length => _items.Count;
-
-        public Variable Item(int index) => _items[index];
     }
 
     /// <summary>
@@ -412,16 +331,18 @@ namespace LogicLab
             Address = address;
         }
 
-        public string Name { get => _name; set { _name = value; _owner?.MarkModified(); } }
-        public string Type { get => _type; set { _type = value; _owner?.MarkModified(); } }
-        public string DataBlock { get => _dataBlock; set { _dataBlock = value; _owner?.MarkModified(); } }
-        public string Description { get => _description; set { _description = value; _owner?.MarkModified(); } }
-        public object InitValue { get => _initValue; set { _initValue = value; _owner?.MarkModified(); } }
+        public string Name { get => _name; set { _name = value; _owner.MarkModified(); } }
+        public string Type { get => _type; set { _type = value; _owner.MarkModified(); } }
+        public string DataBlock { get => _dataBlock; set { _dataBlock = value; _owner.MarkModified(); } }
+        public string Description { get => _description; set { _description = value; _owner.MarkModified(); } }
+        public object InitValue { get => _initValue; set { _initValue = value; _owner.MarkModified(); } }
         public string Group { get; }
         public object Dims { get; }
         public int Attribute { get; }
         public uint Address { get; }
-        public int NumBits => Bits.TryGetValue(Type ?? "", out var bits) ? bits : 0;
+        public int NumBits => BitsOf(Type);
+
+        internal static int BitsOf(string type) => Bits.TryGetValue(type ?? "", out var bits) ? bits : 0;
         public bool IsDataBlock => DataBlock != "Auto";
 
         /// <summary>

@@ -45,14 +45,12 @@ namespace RennoLix.KINGSTAR.Tuning
         private const double SettleTolerance = 0.01;
 
         private readonly IAxis _axis;
-        private readonly LoopType _loopType;
         private readonly TimeSpan _samplePeriod;
         private volatile bool _cancelled;
 
         public AutoTuner(IAxis axis, LoopType loopType, double cycleTime, int instance, int idealProcessor)
         {
             _axis = axis;
-            _loopType = loopType;
             _samplePeriod = TimeSpan.FromSeconds(Math.Max(cycleTime, 0.001));
         }
 

@@ -24,12 +24,20 @@ namespace KScope.Tests
         [InlineData(1e6, 1234.5, "1,234.5")]
         public void TheVisibleRangeChoosesTheSuffix(double range, double value, string label)
         {
+            var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            var provider = new DynamicUnitProvider();
-            provider.Init(new Axis { VisibleRange = new DoubleRange(0, range) });
+            try
+            {
+                var provider = new DynamicUnitProvider();
+                provider.Init(new Axis { VisibleRange = new DoubleRange(0, range) });
 
-            Assert.Equal(label, provider.FormatLabel(value));
-            Assert.DoesNotContain("B", provider.FormatCursorLabel(value));
+                Assert.Equal(label, provider.FormatLabel(value));
+                Assert.DoesNotContain("B", provider.FormatCursorLabel(value));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using KsLanguage;
+using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.ProjectLoader;
@@ -12,7 +14,8 @@ using Xunit;
 namespace KsTuning.Tests
 {
     /// <summary>
-    /// The console connected to the runtime, whose bus holds a coupler and the axes Drive1 and Drive2.
+    /// The console connected to the runtime, whose bus holds a coupler and the axes Drive1 and Drive2, and EtherCAT
+    /// started as after a licensed connect.
     /// </summary>
     [Collection("machine")]
     public class ConnectionTests : IClassFixture<ConnectedConsole>
@@ -27,7 +30,7 @@ namespace KsTuning.Tests
         /// <summary>The bus's axes as the console's axis models (AxisModel), as ModulesResetter makes them.</summary>
         private async Task<List<IAxisModel>> BusAxes()
         {
-            var subsystem = await _console.Connect();
+            var subsystem = await _console.Start();
             RuntimeMachine.WaitUntil(() => subsystem.Axes.Count == 2);
             return subsystem.Axes.Select(a => (IAxisModel)new AxisModel(a, Program.Get<IApi>())).ToList();
         }
@@ -35,7 +38,7 @@ namespace KsTuning.Tests
         [Fact]
         public async Task TheConnectedSubsystemListsTheBusAxes()
         {
-            var subsystem = await _console.Connect();
+            var subsystem = await _console.Start();
 
             RuntimeMachine.WaitUntil(() => subsystem.Axes.Count == 2);
             Assert.Equal(new[] { "Drive1", "Drive2" }, subsystem.Axes.Select(a => a.Name));
@@ -69,10 +72,10 @@ namespace KsTuning.Tests
         }
 
         /// <summary>
-        /// StepMove records the step through the scope (IScopeVM), which declares WPF types, and TuningMoveExecutor, which
-        /// runs it, shows a KMessageBox on failure, so neither runs under Mono. This is StepMove's step on the console's
-        /// axis model, once TuningMoveExecutor has powered the axis: the set position moved from the actual position by
-        /// the amplitude, in direct position mode.
+        /// StepMove's step on the console's axis model, once the axis is in the tuning page's step mode and powered. StepMove
+        /// itself records the step through the scope (IScopeVM), whose members declare System.Windows.Visibility, and
+        /// TuningMoveExecutor, which runs it, switches the control mode through ControlModeSwitcher, whose prompt returns
+        /// WPF's MessageBoxResult: Mono has neither type, so neither class runs here.
         /// </summary>
         [Fact]
         public async Task AStepMovesTheAxisByItsAmplitudeAndLeavesItStanding()
@@ -88,10 +91,53 @@ namespace KsTuning.Tests
             Assert.False(axis.IsRunning);
         }
 
+        /// <summary>The SDO page's read of a device's object dictionary (SdoVM.LoadSdoItems), over the SDO information service.</summary>
+        [Fact]
+        public async Task TheSdoPageReadsTheDrivesObjectDictionary()
+        {
+            var drive = (await BusAxes())[0];
+
+            var lists = await Program.Get<IESIInfoProvider>().GetDeviceDictionaryObjectListsFromSdoInfo(drive.SlaveId, drive.VendorId,
+                drive.ProductCode, drive.RevisionNumber);
+
+            var objects = lists.SelectMany(l => l).ToList();
+            Assert.Contains(objects, o => o.Index == 0x6060 && o.SubIndex == 0);
+            Assert.Equal(new uint[] { 1, 2, 3, 4 }, objects.Where(o => o.Index == 0x1018 && o.SubIndex > 0).Select(o => o.SubIndex));
+        }
+
         private static AxisData Axis(int index, string customName, uint productCode) => new AxisData
         {
             Index = index, Name = "Drive", CustomName = customName, VendorId = 0x539, ProductCode = productCode,
             InitialControlMode = McControlMode.modeDirectPos
         };
+    }
+
+    /// <summary>
+    /// The licences the connection page's connect checks (PreConnectProcessor, whose refusals go through the message box
+    /// service, whose ShowDialogue returns WPF's MessageBoxResult, so it does not run under Mono: this is its check, on its
+    /// backup) once the console has connected to the runtime, whose stand-in publishes no licence.
+    /// </summary>
+    [Collection("machine")]
+    public class LicenceTests : IClassFixture<ConnectedConsole>
+    {
+        private readonly ConnectedConsole _console;
+
+        public LicenceTests(ConnectedConsole console)
+        {
+            _console = console;
+        }
+
+        [Fact]
+        public async Task TheConnectIsRefusedWithoutTheFieldbusLicence()
+        {
+            await _console.Launch();
+            var backup = Program.Get<IConfigBackupper>().CreateBackup();
+
+            bool connectable = LicenseChecker.CheckLicenses(backup.SubsystemData, Program.Get<ILicenseStore>(), _console.Licences,
+                LAN.BELOW_LICENSES_REQURIED, Program.Get<IRuntimeConnectionInstanceInfo>().KingStarInstance);
+
+            Assert.False(connectable);
+            Assert.Equal(new[] { LAN.FIELDBUS_LICENSE }, _console.Licences.Missing);
+        }
     }
 }

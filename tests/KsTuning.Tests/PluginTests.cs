@@ -1,21 +1,25 @@
-using System.Collections.Generic;
+using System.IO;
 using GDBDEVLib;
 using KsLanguage;
 using KsTuning.RennoTo;
+using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.TuningCore;
+using RennoLix.Tests;
 using Xunit;
 
 namespace KsTuning.Tests
 {
     /// <summary>
-    /// The LogicLab plug-in's licence check on the target, as the host drives it: Init hands the plug-in LogicLab's
-    /// automation object, OnLoadNode reads the project's ST scripts, OnConnected reads the target's licences through
-    /// LogicLab's device link and PreDownloadHandler checks the project against them. RennoToMainExtension does not load
-    /// under Mono (its static constructor runs App.AppInit on the WPF application, and PreDownloadHandler's refusal shows
-    /// a KMessageBox), so the test takes those steps on the plug-in's objects: AlFramework.Initialize,
-    /// StProcessor.ReadStScripts (the rest of OnLoadNode's ResetProjectData needs the Modbus dialogue services, which
-    /// refuse a missing message box service), RuntimeInfo.UpdateRuntimeInfo and LicenseChecker.CheckLicenses. LogicLab's
-    /// automation stand-in has no licence on its target: every register of its device link reads 0.
+    /// The LogicLab plug-in as LogicLab drives RennoToMainExtension: Init hands it LogicLab's automation object,
+    /// OnLoadNode reads the project (its cam files, from the target when the project lacks them, and its ST scripts),
+    /// CustomBuild's save phase arranges the I/O modules' data blocks and writes the cam files, OnConnected reads the
+    /// target's licences through LogicLab's device link and PreDownloadHandler checks the project against them before
+    /// anything is sent. RennoToMainExtension does not load under Mono (its static constructor starts the WPF
+    /// application, and a refused download shows a KMessageBox), so the test takes its steps, in its order, on the
+    /// objects it resolves from RennoToLocator and Locator. Under Mono the modules hold no axis or I/O module (their view
+    /// models declare WPF types), and OnLoadNode's ResetProjectData and CustomBuild's Modbus sync need the Modbus
+    /// dialogue services, which refuse the missing message box service: those steps are followed through the code.
+    /// LogicLab's target holds no licence: every register of its device link reads 0.
     /// </summary>
     [Collection("machine")]
     public class PluginTests
@@ -30,35 +34,39 @@ namespace KsTuning.Tests
         }
 
         [Fact]
-        public void TheDownloadOfAProjectWithHotConnectIsRefusedWithoutItsLicence()
+        public void AProjectWithHotConnectIsSavedAndItsDownloadRefusedWithoutTheLicence()
         {
-            var alFramework = Program.Get<AlFramework>();
-            alFramework.Initialize(new global::LogicLab.Automation(_machine.PathOf("machine.ppjs"), _machine.PathOf("device")));
-            Program.Get<IStProcessor>().ReadStScripts();
-            var config = Program.Get<ISubsystemConfig>();
-            config.HotConnect.SetConfigAndInput(true);
+            var device = Directory.CreateDirectory(_machine.PathOf("plugin/device")).FullName;
+            var logicLab = new global::LogicLab.Automation(_machine.PathOf("plugin/machine.ppjs"), device);
+            var camFiles = RennoToLocator.CamTableDataSerializer;
+
+            // Init
+            var alFramework = RennoToLocator.AlFramework;
+            alFramework.Initialize(logicLab);
+            Directory.CreateDirectory(camFiles.GetCamFilesFolder());
+            // OnLoadNode
             IDeviceLink link = null;
-
+            RennoToLocator.CamTableDataTransfer.UploadCamTableFilesIfNeeded(ref link);
+            RennoToLocator.StProcessor.ReadStScripts();
+            // The connection settings page: hot connect on.
+            var config = Locator.SubsystemConfig;
+            config.HotConnect.SetConfigAndInput(true);
+            // CustomBuild, the save phase
+            RennoToLocator.ApplicationDatablockArranger.ArrangeApplicationDatablockForIoDevices();
+            camFiles.DeleteCamTableBinFiles();
+            camFiles.SaveCamTableBinFiles();
+            camFiles.SaveCamFileList();
+            // OnConnected
             RuntimeInfo.UpdateRuntimeInfo(ref link, alFramework);
-            bool proceed = LicenseChecker.CheckLicenses(config, Program.Get<IModules>(), Program.Get<ICamObjectRepository>(), RuntimeInfo.LicenseStore,
-                _dialogue, LAN.BELOW_LICENSES_REQURIED_ON_TARGET, false, 0);
+            LicenseChecker.CheckLicenses(config, Locator.Modules, Locator.CamObjectRepository, RuntimeInfo.LicenseStore, Locator.LicenseErrorDialogueService,
+                LAN.BELOW_LICENSES_REQURIED_ON_TARGET, false, 0);
+            // PreDownloadHandler
+            bool proceed = LicenseChecker.CheckLicenses(config, Locator.Modules, Locator.CamObjectRepository, RuntimeInfo.LicenseStore,
+                Locator.LicenseErrorDialogueService, LAN.BELOW_LICENSES_REQURIED_ON_TARGET, false, 0);
 
+            Assert.True(File.Exists(Path.Combine(camFiles.GetCamFilesFolder(), AppConstants.CAMTABLE_POSITION_FILE_LIST_FILE)));
             Assert.False(proceed);
-            Assert.Equal(new[] { LAN.HOT_CONNECT_LICENSE }, _dialogue.Missing);
-            Assert.Equal(LAN.BELOW_LICENSES_REQURIED_ON_TARGET, _dialogue.Message);
-        }
-
-        private class RecordingLicenseErrorDialogue : ILicenseErrorDialogueService
-        {
-            public List<string> Missing { get; } = new List<string>();
-
-            public string Message { get; private set; }
-
-            public void ShowDialogue(IEnumerable<string> licensesMissing, string message)
-            {
-                Missing.AddRange(licensesMissing);
-                Message = message;
-            }
+            Assert.Equal(new[] { LAN.HOT_CONNECT_LICENSE, LAN.HOT_CONNECT_LICENSE }, _dialogue.Missing);
         }
     }
 }

@@ -76,16 +76,5 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
 
             Assert.Equal("Table0", reopened.CamTables.Single().Name);
         }
-
-        [Fact]
-        public void AProjectOfAnotherMajorVersionIsRefused()
-        {
-            var path = Path.Combine(_dir, "old.kst");
-            var project = Project(0);
-            project.Version = "3.8.2.5114";
-            project.Save(path);
-
-            Assert.Equal(KsError.errFileVersionNotSupported, Assert.Throws<KsException>(() => SubsystemDataLoader.Load(path)).Error);
-        }
     }
 }

@@ -19,7 +19,6 @@ namespace KsTuning.RennoTo
             InitializeComponent();
             var wizardVM = RennoToLocator.AddSlaveWizardVM;
             DataContext = wizardVM;
-            configSlavePanel.DataContext = RennoToLocator.ConfigSlaveVM;
             if (wizardVM.AddAllDevicesMode)
                 RennoToLocator.ConfigSlaveVM.PrepareAddAllDevices();
             wizardVM.Start();

@@ -49,10 +49,7 @@ namespace KsTuning.RennoTo
 
         public bool IsSelectSlaveVisible => CurrentPage == ScanBusWizardPage.SelectSlave;
 
-        /// <summary>
-        /// The matching grid is where the selected slaves are configured before they are saved.
-        /// </summary>
-        public bool IsMatchingVisible => CurrentPage == ScanBusWizardPage.Matching || CurrentPage == ScanBusWizardPage.ConfigSlave;
+        public bool IsMatchingVisible => CurrentPage == ScanBusWizardPage.Matching;
 
         public bool IsConfigSlaveVisible => CurrentPage == ScanBusWizardPage.ConfigSlave;
 

@@ -1,6 +1,7 @@
 using System.Linq;
 using KsTuning;
 using MvvmValidation;
+using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.TuningCore;
 
 namespace KsTuning.RennoTo
@@ -18,16 +19,20 @@ namespace KsTuning.RennoTo
         private bool _isNewlyCreated;
         private double _numerator;
         private double _denominator = 1;
+        private string _numeratorInput = "0";
+        private string _denominatorInput = "1";
         private bool _isToCreateInputVariables;
         private bool _isToCreateOutputVariables;
-        private IEC_Type? _selectedInputTypeVal;
-        private IEC_Type? _selectedOutputTypeVal;
+        private IEC_Type? _selectedInputTypeVal = IEC_Type.BOOL;
+        private IEC_Type? _selectedOutputTypeVal = IEC_Type.BOOL;
 
         private BusSlave(IVariableNameValidator variableNameValidator, ScanBusVM scanBusVM)
         {
             _variableNameValidator = variableNameValidator;
             _scanBusVM = scanBusVM;
             Validator.AddRule(nameof(CustomNameInput), () => ValidateNewName());
+            Validator.AddRule(nameof(NumeratorInput), () => RuleResultHelper.AssertLarger0(NumeratorInput.ToDouble()));
+            Validator.AddRule(nameof(DenominatorInput), () => RuleResultHelper.AssertLarger0(DenominatorInput.ToDouble()));
         }
 
         /// <summary>
@@ -138,13 +143,62 @@ namespace KsTuning.RennoTo
         public double Numerator
         {
             get => _numerator;
-            set => Set(ref _numerator, value);
+            set
+            {
+                if (Set(ref _numerator, value))
+                    NumeratorInput = value.ToString();
+            }
         }
 
         public double Denominator
         {
             get => _denominator;
-            set => Set(ref _denominator, value);
+            set
+            {
+                if (Set(ref _denominator, value))
+                    DenominatorInput = value.ToString();
+            }
+        }
+
+        /// <summary>
+        /// The numerator as typed; a value above 0 becomes the Numerator.
+        /// </summary>
+        public string NumeratorInput
+        {
+            get => _numeratorInput;
+            set
+            {
+                if (!Set(ref _numeratorInput, value))
+                    return;
+                if (Validator.ValidateCaller(nameof(NumeratorInput)).IsValid)
+                    Numerator = value.ToDouble().Value;
+            }
+        }
+
+        /// <summary>
+        /// The denominator as typed; a value above 0 becomes the Denominator.
+        /// </summary>
+        public string DenominatorInput
+        {
+            get => _denominatorInput;
+            set
+            {
+                if (!Set(ref _denominatorInput, value))
+                    return;
+                if (Validator.ValidateCaller(nameof(DenominatorInput)).IsValid)
+                    Denominator = value.ToDouble().Value;
+            }
+        }
+
+        /// <summary>
+        /// Ends an edit: the custom name and the unit inputs show their values again, dropping text that
+        /// was not taken.
+        /// </summary>
+        public override void CancelEdit()
+        {
+            base.CancelEdit();
+            NumeratorInput = Numerator.ToString();
+            DenominatorInput = Denominator.ToString();
         }
 
         public bool IsToCreateInputVariables

@@ -46,8 +46,8 @@ namespace KsTuning.RennoTo
         private void IndexRange_KeyUp(object sender, KeyEventArgs e)
         {
             // On key-up, the PropertyChanged binding has already pushed the typed text to the
-            // index.
-            if (e.Key == Key.Return)
+            // range inputs; Enter applies them as the Apply button does, once both are valid.
+            if (e.Key == Key.Return && VM.IsApplyIndexEnabled)
             {
                 VM.ApplyIndexCommand.Execute(null);
             }

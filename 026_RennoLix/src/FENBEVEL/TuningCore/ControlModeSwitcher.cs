@@ -107,6 +107,9 @@ namespace RennoLix.KINGSTAR.TuningCore {
 					// The final true argument to WaitAsync is passed when the timeout elapses, so
 					// a slow switch surfaces as an exception caught below.
 					await axis.SetControlMode(targetMode).WaitAsync(AppConfig.SwitchControlModeTimeoutInMillisecond, true);
+					// The axis's ControlMode is read from the drive's configuration, so the next
+					// check sees the switched mode.
+					axis.UpdateConfiguration();
 				}
 				return true;
 			}
@@ -147,6 +150,7 @@ namespace RennoLix.KINGSTAR.TuningCore {
 
 				using (_progressWindow.Show(LAN.SWITCHING_CONTROL_MODE)) {
 					await axis.SetControlMode(targetMode).WaitAsync(AppConfig.SwitchControlModeTimeoutInMillisecond, true);
+					axis.UpdateConfiguration();
 				}
 
 				await axis.Power(true, isOriginalPowerOnPositive, isOriginalPowerOnNegative).WaitAsync(AppConfig.PowerAxisTimeoutInMillisecond, true);
@@ -180,6 +184,7 @@ namespace RennoLix.KINGSTAR.TuningCore {
 
 				using (_progressWindow.Show(LAN.SWITCHING_CONTROL_MODE)) {
 					await axis.SetControlMode(targetMode).WaitAsync(AppConfig.SwitchControlModeTimeoutInMillisecond, true);
+					axis.UpdateConfiguration();
 				}
 
 				await axis.Power(isOriginalOn, isOriginalPowerOnPositive, isOriginalPowerOnNegative).WaitAsync(AppConfig.PowerAxisTimeoutInMillisecond, true);

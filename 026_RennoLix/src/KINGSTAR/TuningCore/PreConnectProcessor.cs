@@ -37,7 +37,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             // With no EtherCAT state at all there is nothing to connect to, so the error is shown
             // before a backup is made or licences are checked.
-            if (_subsystemInfo.State == EthercatState.ecatOffline)
+            if (_subsystemInfo.State == EthercatState.ecatUnknown)
             {
                 _kMessageBoxService.ShowDialogue(LAN.ERROR+". EtherCAT state: "+TranslationHelper.ToTranslation(_subsystemInfo.State));
                 return (MasterEcatConnectionType.None, null);
@@ -52,8 +52,8 @@ namespace RennoLix.KINGSTAR.TuningCore
                 return (MasterEcatConnectionType.None, null);
             }
 
-            // Init needs a full start; any other state only needs a request to operational.
-            return _subsystemInfo.State == EthercatState.ecatInit
+            // A stopped master needs a full start; any other state only needs a request to operational.
+            return _subsystemInfo.State == EthercatState.ecatOffline
                 ? (MasterEcatConnectionType.StartEtherCAT, backup)
                 : (MasterEcatConnectionType.RequestStateToOp, backup);
         }

@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using RennoLix.KINGSTAR.TuningCore;
 
-namespace RennoLix.KINGSTAR.TuningCore.Tests
+namespace RennoLix.Tests
 {
-    internal class RecordingLicenseErrorDialogue : ILicenseErrorDialogueService
+    /// <summary>The licence error dialogue, keeping the licences it was told are missing.</summary>
+    public sealed class RecordingLicenseErrorDialogue : ILicenseErrorDialogueService
     {
         public List<string> Missing { get; } = new List<string>();
 
