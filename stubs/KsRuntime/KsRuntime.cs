@@ -300,11 +300,34 @@ namespace RennoLix.KINGSTAR.Runtime
 
                 case KsFunctions.fctReadAxisAlias:
                 case KsFunctions.fctReadIOAlias:
+                case KsFunctions.fctWriteAxisAlias:
+                case KsFunctions.fctWriteIOAlias:
+                    // Addressed by index even while aliases are enabled; the alias at 12, read or written.
                     at = f.Int();
-                    Slave slave = function == KsFunctions.fctReadAxisAlias ? _bus.AxisAt(at)?.Slave : _bus.IoAt(at);
+                    bool ofAxis = function == KsFunctions.fctReadAxisAlias || function == KsFunctions.fctWriteAxisAlias;
+                    Slave slave = at < 0 ? null : ofAxis ? (at < _bus.Axes.Count ? _bus.Axes[at].Slave : null) : at < _bus.IoModules.Count ? _bus.IoModules[at] : null;
                     if (slave == null)
                         return KsError.errWrongParameter;
-                    f.Put((int)slave.Alias);
+                    if (function == KsFunctions.fctReadAxisAlias || function == KsFunctions.fctReadIOAlias)
+                    {
+                        f.Put((int)slave.Alias);
+                        return KsError.errNoError;
+                    }
+                    int alias = f.Int();
+                    if (alias < 0 || alias > ushort.MaxValue)
+                        return KsError.errWrongParameter;
+                    slave.Alias = (ushort)alias;
+                    return KsError.errNoError;
+                case KsFunctions.fctReadSlaveAlias:
+                case KsFunctions.fctWriteSlaveAlias:
+                    // Slave, the alias at 12 (two bytes), the status at 16.
+                    slave = _bus.SlaveAt(f.Int());
+                    if (slave != null && function == KsFunctions.fctWriteSlaveAlias)
+                        slave.Alias = BitConverter.ToUInt16(f.Data, 12);
+                    else if (slave != null)
+                        f.Put(slave.Alias);
+                    f.At = 16;
+                    f.Put(Bus.Immediate(slave == null ? KsError.errUnknownSlave : KsError.errNoError));
                     return KsError.errNoError;
                 case KsFunctions.fctGetSlaveById:
                 case KsFunctions.fctGetIOByIndex:

@@ -170,6 +170,24 @@ namespace RennoLix.KINGSTAR.Local.Tests
         }
 
         [Fact]
+        public async Task AWrittenAliasIsReadBackByIndexAndAddressesItsDevice()
+        {
+            Subsystem subsystem = await StartedSubsystem();
+            IAxis axis = subsystem.Axes[0];
+            IModule module = subsystem.GalvoDor[1];
+            axis.Alias = 9;
+            module.Alias = 4;
+
+            subsystem.Alias = true;
+            axis.UpdateConfiguration();
+            module.UpdateConfiguration();
+            await axis.Power(true, true, true).WaitAsync(5000, false);
+
+            Assert.Equal(new[] { 9, 4, 4 }, new[] { axis.IndexAlias, module.IndexAlias, module.AliasAddress });
+            RuntimeMachine.WaitUntil(() => axis.State == AxisState.axisStandStill);
+        }
+
+        [Fact]
         public async Task TheObjectDictionaryListsTheDrivesObjects()
         {
             Subsystem subsystem = await StartedSubsystem();
