@@ -9,8 +9,8 @@
 // Depth. A jog moves along the velocity vector until a halt or stop; halt and stop brake along the path at their
 // deceleration. Relative moves count from where the axes stand, additive ones from the last end point. The path
 // coordinate is laid as an axis's profile (Axes.cs), so group commands run, wait behind each other and are aborted as
-// single-axis commands are, and GetStatusEx reports the groups with the runtime's other counts. The coordinate
-// systems are all the axes' own: no kinematic transformation is set.
+// single-axis commands are, and GetStatusEx reports the groups with the runtime's other counts. A move is laid in
+// the coordinate system it names (Kinematics.cs); spline moves are Splines.cs's.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,6 +30,11 @@ namespace RennoLix.KINGSTAR.Runtime
         public readonly Axis Path = new Axis();
         /// <summary>The last end point, where an additive move counts from.</summary>
         public double[] Target;
+        /// <summary>The kinematic transform and the cartesian transform set (Kinematics.cs).</summary>
+        public McKinType KinType;
+        public double[] KinParameters = new double[6], Cartesian = new double[6];
+        /// <summary>The splines created on the group, by id (Splines.cs).</summary>
+        public readonly Dictionary<int, Spline> Splines = new Dictionary<int, Spline>();
     }
 
     /// <summary>A path: the slots' positions at a path coordinate from 0 to Length, and its end point.</summary>
@@ -127,10 +132,10 @@ namespace RennoLix.KINGSTAR.Runtime
         }
 
         /// <summary>
-        /// A path move: when it begins, the path is laid from where the slots stand (and the last end point), the path
-        /// coordinate travels its length (or on, for a jog) and the group's axes follow it.
+        /// A path move: when it begins, the path is laid in the coordinate system from where the slots stand (and the
+        /// last end point), the path coordinate travels its length (or on, for a jog) and the group's axes follow it.
         /// </summary>
-        public Command MovePath(Group group, int axes, McBufferMode mode, double velocity, Func<double[], double[], Curve> lay, bool jog = false)
+        public Command MovePath(Group group, int axes, McBufferMode mode, double velocity, McCoordSystem system, Func<double[], double[], Curve> lay, bool jog = false)
         {
             KsError error = CanMove(group, axes);
             if (error == KsError.errNoError && velocity <= 0)
@@ -142,11 +147,12 @@ namespace RennoLix.KINGSTAR.Runtime
                 Moving = AxisState.axisDiscreteMotion, Velocity = velocity * group.VelocityFactor,
                 Begin = (p, path, t) =>
                 {
+                    Func<double[], double[]> toSystem = CoordinateMap(group, system, false), toAxes = CoordinateMap(group, system, true);
                     double[] from = OfSlots(group, a => a.Position(t));
-                    Curve curve = lay(from, group.Target ?? from);
+                    Curve curve = lay(toSystem(from), toSystem(group.Target ?? from));
                     if (curve.Velocity > 0)
                         p.Velocity = curve.Velocity * group.VelocityFactor;
-                    group.Target = curve.End;
+                    group.Target = toAxes(curve.End);
                     path.Lay(t, 0, 0, 0, 0);
                     path.P0 = 0;
                     if (jog)
@@ -159,7 +165,7 @@ namespace RennoLix.KINGSTAR.Runtime
                     foreach ((int slot, Axis axis) in Members(group))
                     {
                         axis.Lay(t, 0, 0, 0, 0);
-                        axis.Follow = tt => curve.At(path.Position(tt))[slot];
+                        axis.Follow = tt => toAxes(curve.At(path.Position(tt)))[slot];
                     }
                 },
             };
@@ -277,6 +283,9 @@ namespace RennoLix.KINGSTAR.Runtime
         private static double[] Over(double[] start, double[] values, Func<double, double, double> combine) =>
             start.Select((p, i) => i < values.Length ? combine(p, values[i]) : p).ToArray();
 
+        /// <summary>The coordinate system a command gives at the place.</summary>
+        private static McCoordSystem SystemAt(Frame f, int at) => (McCoordSystem)BitConverter.ToInt32(f.Data, at);
+
         private KsError ExecuteGroup(KsFunctions function, Frame f)
         {
             Group group = _bus.GroupAt(f.Int());
@@ -284,6 +293,7 @@ namespace RennoLix.KINGSTAR.Runtime
             int count;
             double[] values;
             McBufferMode mode;
+            McCoordSystem system;
             switch (function)
             {
                 case KsFunctions.fctAddAxisToGroup:
@@ -320,7 +330,7 @@ namespace RennoLix.KINGSTAR.Runtime
                     // Count, acceleration, deceleration, jerk, coordinate system; the velocities from word 25.
                     values = Values(f, 100, f.Int());
                     double speed = Math.Sqrt(values.Sum(v => v * v));
-                    return Answer(f, 44, _bus.MovePath(group, 1, McBufferMode.mcAborting, speed, (from, last) =>
+                    return Answer(f, 44, _bus.MovePath(group, 1, McBufferMode.mcAborting, speed, SystemAt(f, 40), (from, last) =>
                     {
                         double[] direction = Over(new double[from.Length], values, (_, v) => v / speed);
                         return new Curve { Length = double.PositiveInfinity, End = from, At = s => from.Select((p, i) => p + direction[i] * s).ToArray() };
@@ -332,7 +342,7 @@ namespace RennoLix.KINGSTAR.Runtime
                     double[] velocities = Values(f, 608, count);
                     if (velocities.Where((v, i) => values[i] != 0).Any(v => v <= 0))
                         return Answer(f, 44, Bus.Immediate(KsError.errWrongParameter));
-                    return Answer(f, 44, _bus.MovePath(group, 1, McBufferMode.mcAborting, 1,
+                    return Answer(f, 44, _bus.MovePath(group, 1, McBufferMode.mcAborting, 1, SystemAt(f, 40),
                         (from, last) => Bus.Stepped(from, Over(from, values, (p, d) => p + d), Over(new double[from.Length], velocities, (_, v) => v))));
                 case KsFunctions.fctMoveLinearAbsolute:
                 case KsFunctions.fctMoveLinearRelative:
@@ -343,7 +353,8 @@ namespace RennoLix.KINGSTAR.Runtime
                     // buffer mode, transition mode; the positions or distances from word 29.
                     count = f.Int();
                     velocity = f.Double();
-                    f.At = 52;
+                    f.At = 48;
+                    system = (McCoordSystem)f.Int();
                     mode = (McBufferMode)f.Int();
                     values = Values(f, 116, count);
                     bool absolute = function == KsFunctions.fctMoveLinearAbsolute || function == KsFunctions.fctMoveDirectAbsolute;
@@ -354,9 +365,9 @@ namespace RennoLix.KINGSTAR.Runtime
                         double[] maximum = group == null ? new double[0] : _bus.OfSlots(group, a => velocity * _bus.GetParameter(a, McAxisParameter.mcMaxVelocityApplication));
                         if (maximum.Where((v, i) => group.Slots[i] >= 0).Any(v => v <= 0))
                             return Answer(f, 60, Bus.Immediate(KsError.errWrongParameter));
-                        return Answer(f, 60, _bus.MovePath(group, 1, mode, 1, (from, last) => Bus.Stepped(from, end(from, last), maximum)));
+                        return Answer(f, 60, _bus.MovePath(group, 1, mode, 1, system, (from, last) => Bus.Stepped(from, end(from, last), maximum)));
                     }
-                    return Answer(f, 60, _bus.MovePath(group, 1, mode, velocity, (from, last) => Curve.Line(from, end(from, last))));
+                    return Answer(f, 60, _bus.MovePath(group, 1, mode, velocity, system, (from, last) => Curve.Line(from, end(from, last))));
                 case KsFunctions.fctMoveCircularAbsolute:
                 case KsFunctions.fctMoveCircularRelative:
                 case KsFunctions.fctMoveCircularAdditive:
@@ -374,12 +385,13 @@ namespace RennoLix.KINGSTAR.Runtime
                     bool helical = function >= KsFunctions.fctMoveHelicalAbsolute;
                     double depth = helical ? f.Double() : 0, pitch = helical ? f.Double() : 0;
                     velocity = f.Double();
-                    f.At += 32;
+                    f.At += 24;
+                    system = (McCoordSystem)f.Int();
                     mode = (McBufferMode)f.Int();
                     int kind = (function - KsFunctions.fctMoveCircularAbsolute) % 3;
                     if (circMode == McCircMode.mcRadius || count < 2)
                         return Answer(f, helical ? 132 : 116, Bus.Immediate(count < 2 ? KsError.errWrongParameter : KsError.errFeatureUnavailable));
-                    return Answer(f, helical ? 132 : 116, _bus.MovePath(group, 2, mode, velocity, (from, last) =>
+                    return Answer(f, helical ? 132 : 116, _bus.MovePath(group, 2, mode, velocity, system, (from, last) =>
                     {
                         double[] origin = kind == 0 ? new double[from.Length] : kind == 1 ? from : last;
                         Curve arc = Bus.Arc(from, Over(origin, aux, (p, v) => p + v), Over(kind == 0 ? from : origin, endPoint, (p, v) => kind == 0 ? v : p + v), circMode, choice, helical, depth, pitch);
@@ -388,6 +400,49 @@ namespace RennoLix.KINGSTAR.Runtime
                 case KsFunctions.fctGroupWaitForTrigger:
                     int trigger = f.Int();
                     return Answer(f, 20, _bus.GroupWaitForTrigger(group, trigger, (McBufferMode)f.Int()));
+
+                case KsFunctions.fctCreateSpline:
+                    // Mode, id, point count, dimension; the status at 28; -1 at 84 when points have no coordinates;
+                    // each point's velocity, acceleration, deceleration and jerk from word 26 (12 words apiece), its
+                    // coordinates from word 790 (three doubles apiece).
+                    var splineMode = (McSplineMode)f.Int();
+                    int id = f.Int();
+                    count = f.Int();
+                    int dimension = f.Int();
+                    if (BitConverter.ToInt32(f.Data, 84) == -1)
+                        return Answer(f, 28, Bus.Immediate(KsError.errFeatureUnavailable));
+                    if (count < 1 || count > 64 || dimension < 1 || dimension > 3)
+                        return Answer(f, 28, Bus.Immediate(KsError.errWrongParameter));
+                    var spline = new Spline
+                    {
+                        Mode = splineMode, Dimension = dimension,
+                        Points = Enumerable.Range(0, count).Select(i => Values(f, 3160 + 24 * i, dimension)).ToArray(),
+                        Profile = Enumerable.Range(0, count).Select(i => Values(f, 104 + 48 * i, 4)).ToArray(),
+                    };
+                    return Answer(f, 28, Bus.Immediate(_bus.CreateSpline(group, id, spline)));
+                case KsFunctions.fctMoveSpline:
+                    // Id, coordinate system, buffer mode, transition mode, time; the status at 36.
+                    id = f.Int();
+                    system = (McCoordSystem)f.Int();
+                    mode = (McBufferMode)f.Int();
+                    f.At += 4;
+                    return Answer(f, 36, _bus.MoveSpline(group, id, system, mode, f.Double()));
+                case KsFunctions.fctDeleteSpline:
+                    return _bus.DeleteSpline(group, f.Int());
+
+                case KsFunctions.fctSetKinTransform:
+                    // Execution mode, the type at 72 and six parameters from 76; the status at 16.
+                    var kinType = (McKinType)BitConverter.ToInt32(f.Data, 72);
+                    if (group == null || !Enum.IsDefined(typeof(McKinType), kinType))
+                        return Answer(f, 16, Bus.Immediate(KsError.errWrongParameter));
+                    group.KinType = kinType;
+                    group.KinParameters = Values(f, 76, 6);
+                    return Answer(f, 16, Bus.Immediate(KsError.errNoError));
+                case KsFunctions.fctSetCartesianTransform:
+                    // TransX, TransY, TransZ, RotAngle1, RotAngle2, RotAngle3, execution mode; the status at 64.
+                    if (group != null)
+                        group.Cartesian = Values(f, 12, 6);
+                    return Answer(f, 64, Bus.Immediate(group == null ? KsError.errWrongParameter : KsError.errNoError));
             }
             if (group == null)
                 return KsError.errWrongParameter;
@@ -402,17 +457,31 @@ namespace RennoLix.KINGSTAR.Runtime
                     f.Put(group.Slots[slot]);
                     return KsError.errNoError;
                 case KsFunctions.fctGetGroupPosition:
+                    // In the coordinate system at 12; the positions from 24.
                     f.At = 24;
-                    foreach (double position in _bus.OfSlots(group, a => a.Position(t)))
+                    foreach (double position in Bus.CoordinateMap(group, SystemAt(f, 12), false)(_bus.OfSlots(group, a => a.Position(t))))
                         f.Put(position);
                     return KsError.errNoError;
                 case KsFunctions.fctGetGroupVelocity:
                 case KsFunctions.fctGetGroupAcceleration:
-                    // The path's value at 24, the slots' from 32.
+                    // In the coordinate system at 12; the path's value at 24, the slots' from 32.
                     bool speed = function == KsFunctions.fctGetGroupVelocity;
                     f.At = 24;
                     f.Put(speed ? group.Path.Velocity(t) : group.Path.Acceleration(t));
-                    foreach (double value in _bus.OfSlots(group, a => speed ? a.Velocity(t) : a.Acceleration(t)))
+                    foreach (double value in Bus.CoordinateMap(group, SystemAt(f, 12), false, true)(_bus.OfSlots(group, a => speed ? a.Velocity(t) : a.Acceleration(t))))
+                        f.Put(value);
+                    return KsError.errNoError;
+                case KsFunctions.fctGetKinTransform:
+                    // The type at 12, the parameters from 16.
+                    f.At = 12;
+                    f.Put((int)group.KinType);
+                    foreach (double parameter in group.KinParameters)
+                        f.Put(parameter);
+                    return KsError.errNoError;
+                case KsFunctions.fctGetCartesianTransform:
+                    // TransX, TransY, TransZ, RotAngle1, RotAngle2, RotAngle3 from 12.
+                    f.At = 12;
+                    foreach (double value in group.Cartesian)
                         f.Put(value);
                     return KsError.errNoError;
                 case KsFunctions.fctGetGroupState:

@@ -1,8 +1,7 @@
 // Stands in for the EtherCAT runtime's motion commands of the K4 protocol (004's and 013's Motion): each command's
 // arguments at the offsets the API writes them, its status record right after them; the axes of Axes.cs answer.
-// The group commands are Groups.cs's; touch probes, cam and cyclic switches and waits for a trigger are Signals.cs's.
-// Splines and kinematics, which no program or API of the suite sends beyond passing them on, answer
-// errFeatureUnavailable.
+// The group commands are Groups.cs's (their splines and kinematics: Splines.cs, Kinematics.cs); touch probes, cam and
+// cyclic switches and waits for a trigger are Signals.cs's.
 using System;
 using System.Linq;
 using RennoLix.KINGSTAR.Base;

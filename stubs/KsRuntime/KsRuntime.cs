@@ -3,8 +3,9 @@
 // real-time subsystem's stand-in starts this program for that image through its launch.txt. It holds the
 // instance's singleton mutex, creates the command memory, events and mutex, signals KsRunning and answers each
 // command written to the command memory from the bus of Bus.cs (its axes: Axes.cs and K4Motion.cs; its axis groups:
-// Groups.cs; touch probes, switches and triggers: Signals.cs; its data log: Log.cs; its diagnostics: Diagnostics.cs;
-// its message logs: Messages.cs), until KsDestroy is set or it is killed.
+// Groups.cs, with their splines and kinematics: Splines.cs, Kinematics.cs; touch probes, switches and triggers:
+// Signals.cs; its data log: Log.cs; its diagnostics: Diagnostics.cs; its message logs: Messages.cs), until KsDestroy
+// is set or it is killed.
 // Command layout (as the API writes it): function id at 0, the answer's KsError at 4, the arguments from 8 and
 // the answer right after them; a command's status record is 56 bytes (handle at +0, value length at +16, then
 // done, in-sync, in-velocity, busy, active, aborted, error and error id, 4 bytes each).

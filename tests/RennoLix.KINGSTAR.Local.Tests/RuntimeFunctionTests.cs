@@ -16,9 +16,9 @@ namespace RennoLix.KINGSTAR.Local.Tests
 {
     /// <summary>
     /// The runtime's functions beyond the single-axis moves, through the local API and its object model against the
-    /// EtherCAT runtime's stand-in: groups, touch probes, cam switches, triggers, the tuning console's aliases and
-    /// object dictionary, the data log's drive values, the master's diagnostics and the message logs' buffer-full
-    /// entry. A state folder and bus per test.
+    /// EtherCAT runtime's stand-in: groups, their splines and kinematics, touch probes, cam switches, triggers, the
+    /// tuning console's aliases and object dictionary, the data log's drive values, the master's diagnostics and the
+    /// message logs' buffer-full entry. A state folder and bus per test.
     /// </summary>
     [Collection("RTX64 stand-in")]
     public class RuntimeFunctionTests : IDisposable
@@ -97,6 +97,50 @@ namespace RennoLix.KINGSTAR.Local.Tests
             await move.WaitAsync(5000, false);
             Assert.Equal(new[] { 30.0, 40.0 }, group.AxesPosition.Select(p => Math.Round(p, 6)));
             Assert.Equal(GroupState.groupStandStill, group.State);
+        }
+
+        [Fact]
+        public void ASplineMoveTakesTheGroupThroughEveryPointUntilTheSplineIsDeleted()
+        {
+            CreateStartAndPower();
+            Assert.True(_motion.PowerAxis(1, true, true, true).Done);
+            Assert.Equal(KsError.errNoError, _motion.EnableGroup(0));
+            McSplineData Point(double x, double y) => new McSplineData { Point = new[] { x, y }, Velocity = 100 };
+            Assert.False(_motion.CreateSpline(0, McSplineMode.mcBSplines, 1, 2, new[] { Point(10, 10), Point(20, 0) }, null).Error);
+
+            KsCommandStatus move = _motion.MoveSpline(0, 1, McCoordSystem.mcAxisCoordSystem, McBufferMode.mcAborting, McTransitionMode.mcNone, null, 0.4);
+            double highest = 0;
+            while (_api.GetCommandStatus(move).Busy)
+                highest = Math.Max(highest, _motion.GetGroupPosition(0, McCoordSystem.mcAxisCoordSystem, McSource.mcSetValue).Value[1]);
+
+            Assert.InRange(highest, 9, 10 + 1e-9);
+            Assert.Equal(new[] { 20.0, 0 }, _motion.GetGroupPosition(0, McCoordSystem.mcAxisCoordSystem, McSource.mcSetValue).Value.Take(2).Select(p => Math.Round(p, 6)));
+            Assert.Equal(KsError.errNoError, _motion.DeleteSpline(0, 1));
+            Assert.Equal(KsError.errWrongParameter, _motion.MoveSpline(0, 1, McCoordSystem.mcAxisCoordSystem, McBufferMode.mcAborting, McTransitionMode.mcNone, null, 0.4).ErrorId);
+        }
+
+        [Fact]
+        public void AMoveInProductCoordinatesGoesThroughTheCartesianTransformSet()
+        {
+            CreateStartAndPower();
+            Assert.True(_motion.PowerAxis(1, true, true, true).Done);
+            Assert.Equal(KsError.errNoError, _motion.EnableGroup(0));
+            var scara = new McKinRef { KinType = McKinType.kinSCARA4D1, KinParameters = new[] { 1.0, 2, 3 } };
+            Assert.False(_motion.SetKinTransform(0, scara, McExecutionMode.mcImmediately).Error);
+            Assert.False(_motion.SetCartesianTransform(0, 10, 20, 0, 0, 0, 90, McExecutionMode.mcImmediately).Error);
+
+            McKinRef kin = _motion.GetKinTransform(0).Value;
+            McCartTransParams frame = _motion.GetCartesianTransform(0).Value;
+            Assert.Equal(McKinType.kinSCARA4D1, kin.KinType);
+            Assert.Equal(new[] { 1.0, 2, 3 }, kin.KinParameters);
+            Assert.Equal(new[] { 10.0, 20, 0, 0, 0, 90 }, new[] { frame.TransX, frame.TransY, frame.TransZ, frame.RotAngle1, frame.RotAngle2, frame.RotAngle3 });
+            _api.WaitForCommand(5, false, _motion.MoveLinearAbsolute(0, new[] { 5.0, 0 }, 100, 1000, 1000, 0, McCoordSystem.mcProductCoordSystem,
+                McBufferMode.mcAborting, McTransitionMode.mcNone, new double[1]));
+
+            double[] Position(McCoordSystem system) => _motion.GetGroupPosition(0, system, McSource.mcSetValue).Value.Take(2).Select(p => Math.Round(p, 6)).ToArray();
+            Assert.Equal(new[] { 10.0, 25 }, Position(McCoordSystem.mcAxisCoordSystem));
+            Assert.Equal(new[] { 10.0, 25 }, Position(McCoordSystem.mcMachineCoordSystem));
+            Assert.Equal(new[] { 5.0, 0 }, Position(McCoordSystem.mcProductCoordSystem));
         }
 
         [Fact]
