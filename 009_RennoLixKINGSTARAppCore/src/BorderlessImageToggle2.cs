@@ -31,7 +31,6 @@ namespace RennoLix.KINGSTAR.AppCore
             // Points the default style lookup at this type so a style keyed to it replaces the
             // inherited toggle button look.
             FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(BorderlessImageToggle2), (PropertyMetadata)new FrameworkPropertyMetadata((object)typeof(BorderlessImageToggle2)));
-            ImageButtonStyles.SetDefaultStyle(typeof(BorderlessImageToggle2));
         }
 
         public ImageSource InnerImage

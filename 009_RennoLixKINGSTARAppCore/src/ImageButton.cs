@@ -28,7 +28,6 @@ namespace RennoLix.KINGSTAR.AppCore
 
             DefaultStyleKeyProperty.OverrideMetadata(typeof(ImageButton),
                 new FrameworkPropertyMetadata(typeof(ImageButton)));
-            ImageButtonStyles.SetDefaultStyle(typeof(ImageButton));
         }
 
         #region Properties

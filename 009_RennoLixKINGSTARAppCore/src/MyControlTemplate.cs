@@ -6,7 +6,7 @@ namespace RennoLix.KINGSTAR.AppCore
     using System.Windows.Media.Animation;
 
     /// <summary>
-    /// An image button whose look comes from a default style keyed by this type (ImageButtonStyles).
+    /// An image button whose look comes from a default style keyed by this type (Themes/Generic.xaml).
     /// The properties below are values for that style's template to use.
     /// </summary>
     public class BorderlessImageButton : Button
@@ -54,7 +54,6 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(BorderlessImageButton),
                 new FrameworkPropertyMetadata(typeof(BorderlessImageButton)));
-            ImageButtonStyles.SetDefaultStyle(typeof(BorderlessImageButton));
         }
 
         public bool IsButtonTextVisible
@@ -118,7 +117,6 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(BorderlessImageToggle),
                 new FrameworkPropertyMetadata(typeof(BorderlessImageToggle)));
-            ImageButtonStyles.SetDefaultStyle(typeof(BorderlessImageToggle));
         }
 
         public ImageSource InnerImage

@@ -83,15 +83,29 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
             });
         }
 
-        private static int Run(string exe, string arguments)
+        /// <summary>What a run of the program gave: its exit code and what it wrote.</summary>
+        private sealed class Result
+        {
+            public int ExitCode;
+            public string Output;
+            public string Error;
+        }
+
+        private static Result Run(string exe, string arguments)
         {
             bool mono = Type.GetType("Mono.Runtime") != null;
-            var info = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + arguments) { UseShellExecute = false, RedirectStandardError = true };
+            var info = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
             using (Process process = Process.Start(info))
             {
-                process.StandardError.ReadToEnd();
+                Task<string> output = process.StandardOutput.ReadToEndAsync();
+                string error = process.StandardError.ReadToEnd();
                 process.WaitForExit();
-                return process.ExitCode;
+                return new Result { ExitCode = process.ExitCode, Output = output.Result, Error = error };
             }
         }
 
@@ -100,16 +114,31 @@ namespace RennoLix.KINGSTAR.PlcDeviceLink.Tests
         {
             StartPlc();
 
-            Assert.Equal(0, Run(_deviceLink, "127.0.0.1"));
+            Result run = Run(_deviceLink, "127.0.0.1");
+
+            Assert.Equal(0, run.ExitCode);
+            Assert.Equal("The PLC at 127.0.0.1 is shutting down.", run.Output.Trim());
 
             RuntimeMachine.WaitUntil(() => !PlcExists());
             Assert.StartsWith("Shutdown=127.0.0.1:", File.ReadAllText(Path.Combine(_dir, "plcruntime.txt")));
         }
 
+        /// <summary>
+        /// The program reports the failure as its unhandled exception: the device link's port refused the
+        /// connection (a SocketException, with the runtime's text for a refused connection), raised where the
+        /// shutdown connects, and nothing on its output.
+        /// </summary>
         [Fact]
         public void NoPlcAtTheAddressFails()
         {
-            Assert.NotEqual(0, Run(_deviceLink, "127.0.0.1"));
+            Result run = Run(_deviceLink, "127.0.0.1");
+
+            Assert.NotEqual(0, run.ExitCode);
+            Assert.Equal("", run.Output);
+            Assert.Contains("Unhandled Exception:", run.Error);
+            Assert.Contains("System.Net.Sockets.SocketException", run.Error);
+            Assert.Contains(new SocketException((int)SocketError.ConnectionRefused).Message, run.Error);
+            Assert.Contains("RennoLix.KINGSTAR.PlcDeviceLink.Program.shutdownPlc", run.Error);
         }
 
         [Fact]

@@ -9,7 +9,8 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Holds the settings as editable strings, validates them, and writes them back to the format
-    /// manager and log settings only in ApplyChange.
+    /// manager and log settings only in ApplyChange, which OK and Apply run only while every input is
+    /// valid.
     /// </summary>
     public class SettingsDialogueVM : ValidatableViewModelBase
     {
@@ -32,9 +33,6 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             _logSettings = logSettings;
             _logController = logController;
             _settingsManager = settingsManager;
-            // Initialize runs before the rules below are added, so the values it sets are not
-            // checked by any of these rules at that point.
-            Initialize();
             // These subscriptions keep IsSavingMessages current while either log is saving.
             _logController.StandardLogController.PropertyChanged += LogController_PropertyChanged;
             _logController.TraceLogController.PropertyChanged += LogController_PropertyChanged;
@@ -74,6 +72,9 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             Validator.AddRule(
                 nameof(FileCountLimitInput),
                 () => RuleResultHelper.AssertNotNull(FileCountLimitInputVal));
+
+            // After the rules, so the values it loads are checked.
+            Initialize();
         }
 
         #endregion
@@ -82,7 +83,8 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
 
         /// <summary>
         /// Reloads every input from the current settings. It creates a new TimeFormatSetterVM each
-        /// time, so unapplied edits are dropped.
+        /// time, so unapplied edits are dropped. Every input is validated again, also one whose text
+        /// is unchanged (a folder removed since), so OK and Apply start enabled only on valid inputs.
         /// </summary>
         public void Initialize()
         {
@@ -93,11 +95,25 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             FileSizeLimitInMbInput = _logSettings.FileSizeLimitInMB.ToPureDigits();
             // A null limit, meaning no limit, is shown as "0".
             FileCountLimitInput = _logSettings.FileCountLimit != null ? _logSettings.FileCountLimit.Value.ToString() : "0";
+            Validator.ValidateAll();
         }
         #endregion
 
         #region Validation
-        public bool HasInputErrors => false;
+        /// <summary>
+        /// Runs after each validation, which each input's setter starts: OK and Apply ask again
+        /// whether they can act (<see cref="CanApplyChange"/>).
+        /// </summary>
+        public override void OnValidated()
+        {
+            OkCommand.RaiseCanExecuteChanged();
+            ApplyCommand.RaiseCanExecuteChanged();
+        }
+
+        /// <summary>
+        /// Gets whether the inputs can be applied: each one parses and lies in its range.
+        /// </summary>
+        public bool CanApplyChange => !HasErrors;
         #endregion
 
         #region Settings
@@ -111,8 +127,6 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             {
                 if (Equals(_timeFormatSetterVM, value)) return;
                 _timeFormatSetterVM = value;
-                RaisePropertyChanged(nameof(OkCommand));
-                RaisePropertyChanged(nameof(ApplyCommand));
                 RaisePropertyChanged(nameof(TimeFormatSetterVM));
             }
         }
@@ -129,10 +143,9 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 if (string.Equals(_decimalPlacesInput, value, StringComparison.Ordinal)) return;
                 _decimalPlacesInput = value;
                 // The parsed value is raised together with the text, and validation runs only
-                // after the new text is stored.
+                // after the new text is stored; it re-raises OK's and Apply's CanExecute
+                // (OnValidated), as in each input's setter.
                 RaisePropertyChanged(nameof(DecimalPlacesInputVal));
-                RaisePropertyChanged(nameof(OkCommand));
-                RaisePropertyChanged(nameof(ApplyCommand));
                 RaisePropertyChanged(nameof(DecimalPlacesInput));
                 Validator.ValidateCaller(nameof(DecimalPlacesInput));
             }
@@ -154,8 +167,6 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             {
                 if (string.Equals(_locationInput, value, StringComparison.Ordinal)) return;
                 _locationInput = value;
-                RaisePropertyChanged(nameof(OkCommand));
-                RaisePropertyChanged(nameof(ApplyCommand));
                 RaisePropertyChanged(nameof(LocationInput));
                 Validator.ValidateCaller(nameof(LocationInput));
             }
@@ -173,8 +184,6 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 if (string.Equals(_fileSizeLimitInMbInput, value, StringComparison.Ordinal)) return;
                 _fileSizeLimitInMbInput = value;
                 RaisePropertyChanged(nameof(FileSizeLimitInMbInputVal));
-                RaisePropertyChanged(nameof(OkCommand));
-                RaisePropertyChanged(nameof(ApplyCommand));
                 RaisePropertyChanged(nameof(FileSizeLimitInMbInput));
                 Validator.ValidateCaller(nameof(FileSizeLimitInMbInput));
             }
@@ -197,8 +206,6 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 if (string.Equals(_fileCountLimitInput, value, StringComparison.Ordinal)) return;
                 _fileCountLimitInput = value;
                 RaisePropertyChanged(nameof(FileCountLimitInputVal));
-                RaisePropertyChanged(nameof(OkCommand));
-                RaisePropertyChanged(nameof(ApplyCommand));
                 RaisePropertyChanged(nameof(FileCountLimitInput));
                 Validator.ValidateCaller(nameof(FileCountLimitInput));
             }
@@ -231,13 +238,10 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                         _logController.StandardLogController.IsSavingMsg || _logController.TraceLogController.IsSavingMsg;
 
         /// <summary>
-        /// Gets a <see cref="RelayCommand"/> that applies the selections
+        /// Gets a <see cref="RelayCommand"/> that applies the selections as Apply does (the view's click
+        /// handler closes the window); it can execute only while the inputs are valid
         /// </summary>
-        public RelayCommand OkCommand => _okCommand ?? (_okCommand = new RelayCommand(() =>
-        {
-            // OK and Apply run the same action; the view's click handler closes the window.
-            ApplyChange();
-        }));
+        public RelayCommand OkCommand => _okCommand ?? (_okCommand = new RelayCommand(ApplyChange, () => CanApplyChange));
 
         private RelayCommand _okCommand;
         #endregion
@@ -245,19 +249,17 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
         #region ApplyCommand
 
         /// <summary>
-        /// Gets a <see cref="RelayCommand"/> that applies the current settings selection
+        /// Gets a <see cref="RelayCommand"/> that applies the current settings selection; it can
+        /// execute only while the inputs are valid
         /// </summary>
-        public RelayCommand ApplyCommand => _applyCommand ?? (_applyCommand = new RelayCommand(() =>
-        {
-            ApplyChange();
-        }));
+        public RelayCommand ApplyCommand => _applyCommand ?? (_applyCommand = new RelayCommand(ApplyChange, () => CanApplyChange));
 
         private RelayCommand _applyCommand;
         #endregion
 
         /// <summary>
-        /// Expects every input to parse. Reading .Value on a null parse result throws
-        /// InvalidOperationException.
+        /// Runs only through OK and Apply, whose Execute runs it only while <see cref="CanApplyChange"/>:
+        /// every input has passed its rule, so each parse below has a value.
         /// </summary>
         private void ApplyChange()
         {
