@@ -17,10 +17,12 @@ namespace KsTuning
         {
             InitializeComponent();
 
-            // The connection timeout is meaningless offline, so its panel is hidden.
+            // The connection timeout is meaningless offline, so its panel is hidden; so is the console's row of
+            // Connect, Connect-and-restore, Download and Upload, which cannot work inside LogicLab.
             if (AppConfig.IsAxelOffline)
             {
                 ConnectionTimeoutPanel.Visibility = Visibility.Collapsed;
+                ConnectionCommandsPanel.Visibility = Visibility.Collapsed;
             }
 
             // The view model is attached only once the control has loaded, so the designer never

@@ -622,6 +622,22 @@ namespace RennoLix.KINGSTAR.Runtime
             return Immediate(KsError.errNoError);
         }
 
+        /// <summary>
+        /// The settings that two ids name, both the first commit's: the PLCopen ids (the soft limits and their enables,
+        /// the lag monitoring's enable), under which 020's Axis writes them, and the runtime's own (1017/1018,
+        /// 1021/1022, 1023), under which it reads them back. Each pair is one setting, kept under its PLCopen id.
+        /// </summary>
+        private static readonly Dictionary<McAxisParameter, McAxisParameter> SameSetting = new Dictionary<McAxisParameter, McAxisParameter>
+        {
+            [McAxisParameter.mcSoftwareLimitPositive] = McAxisParameter.mcSoftLimitPositive,
+            [McAxisParameter.mcSoftwareLimitNegative] = McAxisParameter.mcSoftLimitNegative,
+            [McAxisParameter.mcEnableSoftwareLimitPositive] = McAxisParameter.mcEnableLimitPositive,
+            [McAxisParameter.mcEnableSoftwareLimitNegative] = McAxisParameter.mcEnableLimitNegative,
+            [McAxisParameter.mcEnableFollowingErrorMonitoring] = McAxisParameter.mcEnablePosLagMonitoring,
+        };
+
+        private static McAxisParameter Setting(McAxisParameter parameter) => SameSetting.TryGetValue(parameter, out McAxisParameter kept) ? kept : parameter;
+
         public Command SetParameter(Axis axis, McAxisParameter parameter, double value)
         {
             if (axis == null)
@@ -631,16 +647,16 @@ namespace RennoLix.KINGSTAR.Runtime
             if (parameter == McAxisParameter.mcCancelHome && axis.Plan != null && axis.Plan.Moving == AxisState.axisHoming)
                 Abort(axis.Motion.Handle);
             else
-                axis.Parameters[parameter] = value;
+                axis.Parameters[Setting(parameter)] = value;
             return Immediate(KsError.errNoError);
         }
 
-        /// <summary>A parameter as last set; the count-per-unit terms are 1 and the interpolation time the cycle until then.</summary>
+        /// <summary>A parameter as last set (under either of its ids); the count-per-unit terms are 1 and the interpolation time the cycle until then.</summary>
         public double GetParameter(Axis axis, McAxisParameter parameter)
         {
             if (parameter == McAxisParameter.mcControlMode)
                 return (int)axis.ControlMode;
-            if (axis.Parameters.TryGetValue(parameter, out double value))
+            if (axis.Parameters.TryGetValue(Setting(parameter), out double value))
                 return value;
             if (parameter == McAxisParameter.mcInterpolationTime)
                 return CycleTime;

@@ -11,6 +11,14 @@
 // coordinate is laid as an axis's profile (Axes.cs), so group commands run, wait behind each other and are aborted as
 // single-axis commands are, and GetStatusEx reports the groups with the runtime's other counts. A move is laid in
 // the coordinate system it names (Kinematics.cs); spline moves are Splines.cs's.
+// GetGroupsStatus answers each group asked for: its state, its slots' positions, velocities and accelerations in the
+// axes', the machine's and the product's coordinates, and its path's velocity and acceleration (the set values are
+// the actual ones, as GetGroupPosition and GetAxesStatus answer them). A group keeps its parameters (the ACS motion
+// profile type and maxima) as last set, 0 until then, and answers them back; a parameter takes effect when it is set,
+// in either execution mode, as the axes' do, and the stand-in's moves do not read them. ReleaseGroup takes the group
+// out of the runtime's control: its commands are aborted (its axes stand where they are) and it is disabled, keeping
+// its axes; EnableGroup takes control again. A group function the stand-in does not serve answers its refusal,
+// errFeatureUnavailable, in the command's status where the function has one (SetGroupPathCamSwitch).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,6 +43,8 @@ namespace RennoLix.KINGSTAR.Runtime
         public double[] KinParameters = new double[6], Cartesian = new double[6];
         /// <summary>The splines created on the group, by id (Splines.cs).</summary>
         public readonly Dictionary<int, Spline> Splines = new Dictionary<int, Spline>();
+        /// <summary>The group parameters as last set.</summary>
+        public readonly Dictionary<McGroupParameter, double> Parameters = new Dictionary<McGroupParameter, double>();
     }
 
     /// <summary>A path: the slots' positions at a path coordinate from 0 to Length, and its end point.</summary>
@@ -109,6 +119,33 @@ namespace RennoLix.KINGSTAR.Runtime
                 foreach (Plan plan in group.Path.Buffered.Concat(new[] { group.Path.Plan }).Where(p => p != null).ToList())
                     Abort(plan.Command.Handle);
             group.Enabled = enable;
+            return KsError.errNoError;
+        }
+
+        /// <summary>Takes the group out of control: aborts its commands and disables it; it keeps its axes.</summary>
+        public KsError ReleaseGroup(Group group) => Enable(group, false);
+
+        /// <summary>Sets a group parameter: the profile type one of McProfileType's, a maximum not below 0.</summary>
+        public KsError SetGroupParameter(Group group, McGroupParameter parameter, double value)
+        {
+            if (group == null || !Enum.IsDefined(typeof(McGroupParameter), parameter))
+                return KsError.errWrongParameter;
+            bool valid = parameter == McGroupParameter.mcMotionProfileTypeACS
+                ? value == Math.Floor(value) && Enum.IsDefined(typeof(McProfileType), (int)value)
+                : value >= 0;
+            if (!valid)
+                return KsError.errWrongParameter;
+            group.Parameters[parameter] = value;
+            return KsError.errNoError;
+        }
+
+        /// <summary>A group parameter as last set, 0 until then.</summary>
+        public KsError GetGroupParameter(Group group, McGroupParameter parameter, out double value)
+        {
+            value = 0;
+            if (group == null || !Enum.IsDefined(typeof(McGroupParameter), parameter))
+                return KsError.errWrongParameter;
+            group.Parameters.TryGetValue(parameter, out value);
             return KsError.errNoError;
         }
 
@@ -443,6 +480,21 @@ namespace RennoLix.KINGSTAR.Runtime
                     if (group != null)
                         group.Cartesian = Values(f, 12, 6);
                     return Answer(f, 64, Bus.Immediate(group == null ? KsError.errWrongParameter : KsError.errNoError));
+
+                case KsFunctions.fctSetGroupParameter:
+                    // Parameter, value, execution mode; the status at 28.
+                    var groupParameter = (McGroupParameter)f.Int();
+                    return Answer(f, 28, Bus.Immediate(_bus.SetGroupParameter(group, groupParameter, f.Double())));
+                case KsFunctions.fctGetGroupParameter:
+                    // Parameter; the value at 16.
+                    KsError read = _bus.GetGroupParameter(group, (McGroupParameter)f.Int(), out double parameterValue);
+                    f.Put(parameterValue);
+                    return read;
+                case KsFunctions.fctReleaseGroup:
+                    return _bus.ReleaseGroup(group);
+                case KsFunctions.fctSetGroupPathCamSwitch:
+                    // Not served: the refusal in the status at 80.
+                    return Answer(f, 80, Bus.Immediate(KsError.errFeatureUnavailable));
             }
             if (group == null)
                 return KsError.errWrongParameter;
@@ -494,6 +546,44 @@ namespace RennoLix.KINGSTAR.Runtime
                     return KsError.errNoError;
             }
             return KsError.errFeatureUnavailable;
+        }
+
+        /// <summary>
+        /// GetGroupsStatus: the count at 8, the groups' indexes from word 3; each group's record of 986 words from word
+        /// 260 on: state, motion error, then doubles from word 262: positions (axes' 64, machine's 14, product's 14)
+        /// actual then set, velocities and accelerations likewise (64, 6, 6), then the path's velocity actual and set
+        /// and its acceleration actual and set.
+        /// </summary>
+        private KsError PutGroupsStatus(Frame f)
+        {
+            const int first = 260 * 4, record = 986 * 4;
+            int count = f.Int();
+            if (count < 1 || first + (long)count * record > f.Data.Length)
+                return KsError.errWrongParameter;
+            Group[] groups = Enumerable.Range(0, count).Select(i => _bus.GroupAt(f.Int())).ToArray();
+            if (groups.Any(g => g == null))
+                return KsError.errWrongParameter;
+            double t = Bus.Seconds;
+            for (int i = 0; i < count; i++)
+            {
+                Group group = groups[i];
+                f.At = first + record * i;
+                f.Put((int)_bus.StateOf(group));
+                f.Put(0);
+                var quantities = new (Func<Axis, double> Value, bool Vector)[] { (a => a.Position(t), false), (a => a.Velocity(t), true), (a => a.Acceleration(t), true) };
+                foreach ((Func<Axis, double> value, bool vector) in quantities)
+                {
+                    double[] axes = _bus.OfSlots(group, value);
+                    Func<McCoordSystem, double[]> inSystem = system => Bus.CoordinateMap(group, system, false, vector)(axes).Take(vector ? 6 : 14).ToArray();
+                    double[][] systems = { axes, inSystem(McCoordSystem.mcMachineCoordSystem), inSystem(McCoordSystem.mcProductCoordSystem) };
+                    foreach (double[] values in systems.Concat(systems))
+                        foreach (double v in values)
+                            f.Put(v);
+                }
+                foreach (double value in new[] { group.Path.Velocity(t), group.Path.Velocity(t), group.Path.Acceleration(t), group.Path.Acceleration(t) })
+                    f.Put(value);
+            }
+            return KsError.errNoError;
         }
 
         /// <summary>

@@ -178,6 +178,7 @@ namespace RennoLix.KINGSTAR.Runtime
             if (function == KsFunctions.fctSetCamTable || function == KsFunctions.fctGetCamTable)
                 return KsLogSource.logCam;
             if (function >= KsFunctions.fctGetAxisAvailableControlModes && function != KsFunctions.fctUpdateCommand && function != KsFunctions.fctGetAxesStatus
+                && function != KsFunctions.fctGetGroupsStatus
                 || name.Contains("Axis") && function != KsFunctions.fctSetAxisAccessMode)
                 return KsLogSource.logAxis;
             if (name.Contains("IO") || name.Contains("Output") || name.Contains("Input"))
@@ -292,6 +293,8 @@ namespace RennoLix.KINGSTAR.Runtime
                 case KsFunctions.fctGetStatusEx:
                     PutStatusEx(f);
                     return KsError.errNoError;
+                case KsFunctions.fctGetGroupsStatus:
+                    return PutGroupsStatus(f);
                 case KsFunctions.fctEnableAliases:
                     _bus.Aliases = f.Int() == 1;
                     return KsError.errNoError;

@@ -5,7 +5,8 @@
 // project tree, the project's XML data and the files on the device, and answers each call from them. Its device link is a GDBDEVLib.DeviceLink over the device folder: files go to and
 // from that folder through it, and its registers hold nothing, so the target reports no licences.
 // It has no user interface: nothing is selected in its project tree, the variable picker takes the
-// first variable that passes the filters it is given, and windows are only recorded by name.
+// previously assigned variable, else the first, and windows are only recorded by name. Names are
+// compared as PLC names are, without regard to case.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,12 +20,6 @@ namespace LogicLab
         private const int OperationSucceeded = 2;
         private const int NoOccurrencesFound = 1;
         private const int InvalidObjectSpecified = 4;
-        private const int OnlyAutoFlag = 1 << 0;
-        private const int OnlySimpleFlag = 1 << 1;
-        private const int OnlyArraysFlag = 1 << 2;
-        private const int HideDialogFlag = 1 << 3;
-        private const int SameSizeTypes = 1;
-        private const int AllTypes = 2;
 
         private readonly List<Variable> _globals = new List<Variable>();
         private readonly Dictionary<string, string> _sources = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -68,7 +63,7 @@ namespace LogicLab
                 case "logiclab.RemoveApplicationDB": IsModified = true; return _dataBlocks.Remove((string)args[1] + Convert.ToInt32(args[0]));
                 case "logiclab.GetGlobalVariable": return Find((string)args[0]);
                 case "logiclab.DeleteGlobalObject":
-                    var removed = _globals.RemoveAll(v => v.Name == (string)args[0]) > 0;
+                    var removed = _globals.RemoveAll(v => SameName(v.Name, (string)args[0])) > 0;
                     IsModified |= removed;
                     return removed;
                 case "logiclab.AddGlobalVariable":
@@ -148,31 +143,18 @@ namespace LogicLab
             return true;
         }
 
-        private Variable Find(string name) => _globals.FirstOrDefault(v => v.Name == name);
+        private static bool SameName(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+
+        private Variable Find(string name) => _globals.FirstOrDefault(v => SameName(v.Name, name));
 
         /// <summary>
-        /// The variable picker, with nobody to pick: among the global variables that pass the filters it
-        /// is given, the previously assigned one, else the first. The filters are the types (a list, any
-        /// when empty: those types, or with SAMESIZE any type of their size, or with ALL any type), the
-        /// data block and the group (any when empty) and the flags ONLYAUTO (no fixed address),
-        /// ONLYSIMPLE (no arrays) and ALLOWARRAYS (arrays only). With none passing the picker is
-        /// dismissed: false, or null when it was to stay hidden.
+        /// The variable picker, with nobody to pick, as the project's callers open it: any type, data block
+        /// and group, no flags. It picks the previously assigned variable, else the first global variable;
+        /// with none the picker is dismissed (false).
         /// </summary>
         private object PickVariable(string typeFilter, string dataBlock, string previousLabel, int flags, int allowedTypes, string group)
         {
-            var types = (typeFilter ?? "").Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            var candidates = _globals.Where(v =>
-                (allowedTypes == AllTypes || types.Length == 0 ||
-                    (allowedTypes == SameSizeTypes ? types.Any(t => Variable.BitsOf(t) == v.NumBits) : types.Contains(v.Type, StringComparer.OrdinalIgnoreCase)))
-                && (string.IsNullOrEmpty(dataBlock) || string.Equals(v.DataBlock, dataBlock, StringComparison.OrdinalIgnoreCase))
-                && (string.IsNullOrEmpty(group) || v.Group == group)
-                && ((flags & OnlyAutoFlag) == 0 || !v.IsDataBlock)
-                && ((flags & OnlySimpleFlag) == 0 || v.ElementCount == 1 && ((object[])v.Dims).Length == 0)
-                && ((flags & OnlyArraysFlag) == 0 || ((object[])v.Dims).Length > 0)).ToList();
-            var picked = candidates.FirstOrDefault(v => v.Name == previousLabel) ?? candidates.FirstOrDefault();
-            if (picked != null)
-                return picked;
-            return (flags & HideDialogFlag) != 0 ? null : (object)false;
+            return Find(previousLabel) ?? _globals.FirstOrDefault() ?? (object)false;
         }
 
         private Variable Add(string name, string type, string dataBlock, string group, int[] dims, object initValue, int attribute, string description)
@@ -194,16 +176,16 @@ namespace LogicLab
         /// </summary>
         private int Refactor(Variable variable, string newName)
         {
-            if (variable == null || Find(newName) != null)
+            if (variable == null || (Find(newName) ?? variable) != variable)
                 return InvalidObjectSpecified;
             if (IsModified)
                 return 3;
-            var pattern = @"\b" + Regex.Escape(variable.Name) + @"\b";
-            var names = _sources.Keys.Where(k => Regex.IsMatch(_sources[k], pattern)).ToList();
+            var pattern = new Regex(@"\b" + Regex.Escape(variable.Name) + @"\b", RegexOptions.IgnoreCase);
+            var names = _sources.Keys.Where(k => pattern.IsMatch(_sources[k])).ToList();
             if (names.Count == 0)
                 return NoOccurrencesFound;
             foreach (var key in names)
-                _sources[key] = Regex.Replace(_sources[key], pattern, newName);
+                _sources[key] = pattern.Replace(_sources[key], newName);
             variable.Name = newName;
             return OperationSucceeded;
         }

@@ -113,8 +113,11 @@ namespace RennoLix.RTX64
         internal static string[] ReadLines(string name)
         {
             string path = PathOf(name);
-            lock (Gate) // a read is refused while another thread of this process writes the file
-                return File.Exists(path) ? File.ReadAllLines(path).Where(l => l.Trim().Length > 0).ToArray() : new string[0];
+            // A read is refused while another thread of this process writes the file. A file that has gone, even
+            // since the check (a test's teardown deletes the folder under a waiter thread), reads as empty.
+            lock (Gate)
+                try { return File.Exists(path) ? File.ReadAllLines(path).Where(l => l.Trim().Length > 0).ToArray() : new string[0]; }
+                catch (Exception e) when (e is FileNotFoundException || e is DirectoryNotFoundException) { return new string[0]; }
         }
 
         internal static void WriteLines(string name, IEnumerable<string> lines)

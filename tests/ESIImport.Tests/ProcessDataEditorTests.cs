@@ -122,5 +122,42 @@ namespace ESIImport.Tests
             Assert.Equal(40, pdo.BitLength);
             Assert.Equal(16, pdo.KSPdo.DefaultEntries.First().BitLen);
         }
+
+        [Fact]
+        public void AnInlineEditOfABitLengthMovesTheLaterEntriesAsTheDialogsEditDoes()
+        {
+            var inputs = _editor.InputMappingVM;
+            _editor.PdoCommonVM.SelectedPdoConfigType = _editor.PdoCommonVM.PdoConfigTypeValues.Single(type => (PdoConfigType)type.Value == PdoConfigType.Manual);
+            var rows = inputs.EntriesViewVM.AllEntriesVM.EntryEditVMs;
+            var statusWord = rows[0];
+            var position = rows[1];
+            Assert.Equal(0x6064u, position.Model.Index);
+            Assert.Equal(16, position.Model.Offset);
+
+            // The grid's cells write the edit view model's inputs, as AllEntriesView binds them.
+            statusWord.DataTypeInput = "USINT";
+            statusWord.BitLenInput = "8";
+
+            Assert.Equal(8, statusWord.Model.BitLen);
+            Assert.Equal(new[] { 0, 8 }, inputs.PdoTableVM.Selected.KSPdo.ManualEntries.Select(entry => entry.Offset));
+
+            // A length its type refuses is not stored, and the offsets stay.
+            position.BitLenInput = "16";
+
+            Assert.Equal(32, position.Model.BitLen);
+            Assert.Equal(8, position.Model.Offset);
+
+            // The other order: the length is refused until the type takes it.
+            statusWord.DataTypeInput = "UINT";
+            statusWord.BitLenInput = "16";
+            Assert.Equal(16, position.Model.Offset);
+            statusWord.BitLenInput = "8";
+            Assert.Equal(16, position.Model.Offset);
+            statusWord.DataTypeInput = "USINT";
+
+            Assert.False(statusWord.HasErrors);
+            Assert.Equal(8, statusWord.Model.BitLen);
+            Assert.Equal(8, position.Model.Offset);
+        }
     }
 }

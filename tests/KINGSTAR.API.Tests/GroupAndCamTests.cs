@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.API;
 using RennoLix.KINGSTAR.Base;
@@ -11,8 +12,9 @@ using Subsystem = RennoLix.KINGSTAR.Class.Subsystem;
 namespace KINGSTAR.API.Tests
 {
     /// <summary>
-    /// A group's circular move through the object model's function block, and camming through the K4 API, against
-    /// the EtherCAT runtime's stand-in with two axes in a group; a state folder and bus per test.
+    /// A group's circular move through the object model's function block, camming, and the group's status, parameters
+    /// and release through the K4 API, against the EtherCAT runtime's stand-in with two axes in a group; a state
+    /// folder and bus per test.
     /// </summary>
     [Collection("RTX64 stand-in")]
     public class GroupAndCamTests : IDisposable
@@ -75,6 +77,39 @@ namespace KINGSTAR.API.Tests
                 McCamInfo info = motion.GetAxisCamInfo(1).Value;
                 Assert.Equal(new object[] { true, 1, 0, 2.5 }, new object[] { info.InSync, info.RepetitionCount, info.RowIndex, info.SlaveTargetPosition });
                 Assert.Equal(new[] { 0.0, 5 }, new[] { info.MinimumSlavePosition, info.MaximumSlavePosition });
+            }
+            finally
+            {
+                api.Unlink();
+            }
+        }
+
+        [Fact]
+        public void GroupStatusParametersAndReleaseGoThroughTheK4Api()
+        {
+            var api = new Api();
+            var motion = new Motion(api);
+            try
+            {
+                Assert.Equal(KsError.errNoError, api.Create(0, 1));
+                Assert.True(api.WaitForCommand(5, false, api.Start()).Done);
+                motion.PowerAxis(0, true, true, true);
+                motion.PowerAxis(1, true, true, true);
+                Assert.Equal(KsError.errNoError, motion.EnableGroup(0));
+                Assert.True(api.WaitForCommand(5, false, motion.MoveLinearAbsolute(0, new[] { 3.0, 4 }, 100, 1000, 1000, 0, McCoordSystem.mcAxisCoordSystem,
+                    McBufferMode.mcAborting, McTransitionMode.mcNone, new double[1])).Done);
+
+                KsReturn<GroupStatus[]> status = motion.GetGroupsStatus(new[] { 0 });
+                KsCommandStatus set = motion.SetGroupParameter(0, McGroupParameter.mcMaxDecelerationACS, 500, McExecutionMode.mcImmediately);
+                KsReturn<double> deceleration = motion.GetGroupParameter(0, McGroupParameter.mcMaxDecelerationACS);
+
+                Assert.Equal(KsError.errNoError, status.ErrorId);
+                Assert.Equal(GroupState.groupStandStill, status.Value[0].State);
+                Assert.Equal(new[] { 3.0, 4 }, status.Value[0].AcsPositionSetValue.Take(2).Select(p => Math.Round(p, 6)));
+                Assert.True(set.Done && !set.Error);
+                Assert.Equal(new object[] { KsError.errNoError, 500.0 }, new object[] { deceleration.ErrorId, deceleration.Value });
+                Assert.Equal(KsError.errNoError, motion.ReleaseGroup(0));
+                Assert.Equal(GroupState.groupDisabled, motion.GetGroupState(0).Value);
             }
             finally
             {

@@ -60,8 +60,9 @@ namespace KsTuning.Tests
         /// licences and device databases. The dialog connects the controller (OpcUaConnection.ConnectToController, on
         /// the server's port), takes the runtime's device databases, and connects the runtime (ConnectToKsSubsystem),
         /// whose subsystem client and API name the port 62567: they are connected to this server first, and
-        /// ConnectToKsSubsystem goes on over those sessions. The dialog closes once the licences that the connect reads
-        /// have come; each call then waits for its reply as long as the console's OpcuaOperationTimeoutInMs, since the
+        /// ConnectToKsSubsystem goes on over those sessions. The dialog closes as soon as ConnectToKsSubsystem has
+        /// returned, as the product's does (OpcUaConnectionDialog.Connect_Click), and RuntimeConnector then lets go of
+        /// the controller. Each call waits for its reply as long as the console's OpcuaOperationTimeoutInMs, since the
         /// API's own 100 ms are less than a busy machine's server may take.
         /// </summary>
         private sealed class ConnectionDialog : IOpcUaConnectionDialogService
@@ -85,7 +86,6 @@ namespace KsTuning.Tests
                 Program.Get<Api>().Connect("localhost", UserRole.Full, Machine.Password, _port).Wait();
                 Program.Get<Api>().Session.OperationTimeout = AppConfig.OpcuaOperationTimeoutInMs;
                 Program.Get<IOpcUaConnection>().ConnectToKsSubsystem("localhost", 0, UserRole.Full, Machine.Password).Wait();
-                RuntimeMachine.WaitUntil(() => !Program.Get<ILicenseStore>().CurrentLicenses.IsFieldBusLicensed);
                 return true;
             }
         }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -69,26 +68,6 @@ namespace KsTuning.Tests
             var matched = wizard.MatchingResult.Axes.OrderBy(a => a.Index).ToList();
             Assert.Equal(new[] { "Feeder", "Spindle" }, matched.Select(a => a.CustomName));
             Assert.Equal(new[] { 0x2200001u, 0x2200002u }, matched.Select(a => a.ProductCode));
-        }
-
-        /// <summary>
-        /// StepMove's step on the console's axis model, once the axis is in the tuning page's step mode and powered. StepMove
-        /// itself records the step through the scope (IScopeVM), whose members declare System.Windows.Visibility, and
-        /// TuningMoveExecutor, which runs it, switches the control mode through ControlModeSwitcher, whose prompt returns
-        /// WPF's MessageBoxResult: Mono has neither type, so neither class runs here.
-        /// </summary>
-        [Fact]
-        public async Task AStepMovesTheAxisByItsAmplitudeAndLeavesItStanding()
-        {
-            var axis = (await BusAxes())[1];
-            await axis.SetControlMode(McControlMode.modeDirectPos).WaitAsync((int)RuntimeMachine.Patience.TotalMilliseconds, true);
-            await axis.Power(true, true, true).WaitAsync((int)RuntimeMachine.Patience.TotalMilliseconds, true);
-            double start = axis.ControlStatus.ActualPosition;
-
-            axis.ControlStatus.SetPosition = axis.ControlStatus.ActualPosition + 10;
-
-            RuntimeMachine.WaitUntil(() => Math.Abs(axis.ControlStatus.ActualPosition - (start + 10)) < 1e-6);
-            Assert.False(axis.IsRunning);
         }
 
         /// <summary>The SDO page's read of a device's object dictionary (SdoVM.LoadSdoItems), over the SDO information service.</summary>

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GDBDEVLib;
 using KsLanguage;
 using KsTuning.RennoTo;
@@ -16,9 +19,11 @@ namespace KsTuning.Tests
     /// target's licences through LogicLab's device link and PreDownloadHandler checks the project against them before
     /// anything is sent. RennoToMainExtension does not load under Mono (its static constructor starts the WPF
     /// application, and a refused download shows a KMessageBox), so the test takes its steps, in its order, on the
-    /// objects it resolves from RennoToLocator and Locator. Under Mono the modules hold no axis or I/O module (their view
-    /// models declare WPF types), and OnLoadNode's ResetProjectData and CustomBuild's Modbus sync need the Modbus
-    /// dialogue services, which refuse the missing message box service: those steps are followed through the code.
+    /// objects it resolves from RennoToLocator and Locator. Under Mono the program's camp factories do not load (an axis's
+    /// or I/O module's view model declares WPF types): the modules hold no axis, and an I/O module is made as the
+    /// program's IoCampFactory makes it, without its view model. OnLoadNode's ResetProjectData, CustomBuild's Modbus sync
+    /// and the wizard's creation of an I/O module's variables need the Modbus dialogue services or the I/O variables'
+    /// factory, which refuse the missing message box service: those steps are followed through the code.
     /// LogicLab's target holds no licence: every register of its device link reads 0.
     /// </summary>
     [Collection("machine")]
@@ -30,7 +35,11 @@ namespace KsTuning.Tests
         public PluginTests(Machine machine)
         {
             _machine = machine;
-            Program.Register(true, ioc => ioc.Register<ILicenseErrorDialogueService>(() => _dialogue));
+            Program.Register(true, ioc =>
+            {
+                ioc.Register<ILicenseErrorDialogueService>(() => _dialogue);
+                ioc.Register<IIoCampFactory, OfflineIoCampFactory>(SimpleInjector.Lifestyle.Singleton);
+            });
         }
 
         [Fact]
@@ -67,6 +76,73 @@ namespace KsTuning.Tests
             Assert.True(File.Exists(Path.Combine(camFiles.GetCamFilesFolder(), AppConstants.CAMTABLE_POSITION_FILE_LIST_FILE)));
             Assert.False(proceed);
             Assert.Equal(new[] { LAN.HOT_CONNECT_LICENSE, LAN.HOT_CONNECT_LICENSE }, _dialogue.Missing);
+        }
+
+        /// <summary>
+        /// The add-slave wizard in its add-all mode, as the scan-bus page's "add all" opens it (AddSlaveWizard, then its
+        /// ConfigSlave step) once a scan has found two I/O modules, at indices 0 and 1, on a project that holds one I/O
+        /// module at index 0. The found module at 0 updates the project's module, which keeps its name; the one at 1
+        /// becomes a new module, and only its name is offered for editing. Finish saves both.
+        /// </summary>
+        [Fact]
+        public void TheAddSlaveWizardNamesOnlyTheModulesItCreates()
+        {
+            var device = Directory.CreateDirectory(_machine.PathOf("plugin/device")).FullName;
+            var logicLab = new global::LogicLab.Automation(_machine.PathOf("plugin/wizard.ppjs"), device);
+            RennoToLocator.AlFramework.Initialize(logicLab);
+            var modules = Locator.Modules;
+            var existing = Locator.SlavesAdder.AddOfflineIO(0x2, 0x3ec3052, 0x110000, 21, "EL1008", false, "Inputs");
+            existing.IoConfig.InputLength.SetConfigAndInput(8);
+
+            // The scan (ScanBusVM.Scan, with ScanBus.exe's result).
+            var scanBus = RennoToLocator.ScanBusVM;
+            var nameValidator = Program.Get<IVariableNameValidator>();
+            scanBus.ConnectedAxes = new List<BusSlave>();
+            scanBus.FoundGalvoDor = new[]
+            {
+                new ConnectedIO { Index = 0, Name = "EL1008", VendorId = 0x2, ProductCode = 0x3ec3052, RevisionNumber = 0x110000, SerialNumber = 31, InputLength = 8 },
+                new ConnectedIO { Index = 1, Name = "EL2008", VendorId = 0x2, ProductCode = 0x7d83052, RevisionNumber = 0x110000, SerialNumber = 32, OutputLength = 8 },
+            }.Select(io => new BusSlave(io, nameValidator, scanBus)).ToList();
+            // The scan-bus page's "add all", then the wizard's window and its ConfigSlave step.
+            var wizard = RennoToLocator.AddSlaveWizardVM;
+            var configSlave = RennoToLocator.ConfigSlaveVM;
+            wizard.AddAllDevicesMode = true;
+            configSlave.PrepareAddAllDevices();
+            wizard.Start();
+            Assert.True(wizard.IsConfigSlaveVisible);
+            configSlave.OnEntering();
+
+            var pairs = configSlave.IoPairs;
+            Assert.Equal(new[] { "Inputs", "EL2008" }, pairs.Select(p => p.Saved.CustomName));
+            Assert.Equal(new[] { false, true }, pairs.Select(p => p.Saved.IsNewlyCreated));
+            Assert.Equal(new[] { false, true }, pairs.Select(p => p.Saved.IsCustomNameEditable));
+
+            pairs[1].Saved.CustomNameInput = "Valves";
+            configSlave.FinishCommand.Execute(null);
+
+            Assert.Equal(new[] { "Inputs", "Valves" }, modules.GalvoDor.Select(m => m.ModuleConfig.CustomNameConfigVal));
+            Assert.Equal(new[] { 0, 1 }, modules.GalvoDor.Select(m => m.Index));
+            Assert.Equal(31u, existing.IoConfig.SerialNumber.ConfigValue);
+        }
+
+        /// <summary>
+        /// The camps of offline I/O modules, as the program's IoCampFactory makes them but without their view model
+        /// (IoVM), which Mono does not load.
+        /// </summary>
+        private class OfflineIoCampFactory : IIoCampFactory
+        {
+            public IoCamp CreateCampForOfflineIO(string customName, int index, int alias, uint vendorId, uint productCode, uint revision,
+                uint serialNumber, string name, bool simulation)
+            {
+                var io = new IoModel(new OfflineIO(vendorId, productCode, revision, serialNumber, index, alias, name, simulation));
+                var config = new IoConfig(customName, io, io, new ModuleConfigValidatorFactory(Locator.Modules), Program.Get<IConfigToolSettings>());
+                return new IoCamp(io, config, null, new IoUI(config), null, null, new IoVarManager(RennoToLocator.AlFramework, Locator.Modules, config))
+                {
+                    Disposer = new MemoryStream()
+                };
+            }
+
+            public IoCamp CreateCampForOnlineIO(IIoModel io) => throw new NotSupportedException();
         }
     }
 }

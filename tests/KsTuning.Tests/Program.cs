@@ -22,9 +22,10 @@ namespace KsTuning.Tests
     /// The program's container (CompositionRoot.Ioc), filled as CompositionRoot.Register fills it for the Tuning Console
     /// or the LogicLab plug-in, but for what needs WPF, which Mono lacks. App, the WPF application, holds the connection
     /// info and the user settings: a new RuntimeConnectionInfo, the plug-in's settings (RennoToToolSettings) and a new
-    /// user's project settings stand for them. The main windows are not registered; the window, toast, message box,
-    /// progress window and UI suspender services answer nothing (they are resolved as null, so a job that would show
-    /// one fails the test), since their interfaces declare WPF types or their classes hold them. The convention
+    /// user's project settings stand for them. The main windows are not registered; the window, message box, progress
+    /// window and UI suspender services answer nothing (they are resolved as null, so a job that would show one fails
+    /// the test), since their interfaces declare WPF types or their classes hold them. The toasts, whose interface
+    /// declares none, are kept by Toasts, new for each registration. The convention
     /// registration skips the classes that do not load, and ScopeDeviceRegister stops at the axis view model (AxisVM),
     /// whose base declares WPF types. The dialogs a test answers are handed in last.
     /// </summary>
@@ -33,6 +34,9 @@ namespace KsTuning.Tests
         private static Container _ioc => CompositionRoot.Ioc;
 
         public static T Get<T>() where T : class => _ioc.GetInstance<T>();
+
+        /// <summary>The toasts shown since the last registration.</summary>
+        public static RecordingToasts Toasts { get; private set; }
 
         public static void Register(bool isAxelOffline, Action<Container> dialogs)
         {
@@ -59,7 +63,8 @@ namespace KsTuning.Tests
             Answer<IKMessageBoxService>();
             Answer<IProgressWindow>();
             Answer<IAppUiSuspender>();
-            Answer<IToastMessageShower>();
+            Toasts = new RecordingToasts();
+            _ioc.Register<IToastMessageShower>(() => Toasts);
             dialogs(_ioc);
         }
 
@@ -241,6 +246,14 @@ namespace KsTuning.Tests
             _ioc.Register<IKLabCamTablePointsChangeHandler, RennoToCamTablePointsChangeHandler>();
             _ioc.Register<IESIData>(() => new EmptyESIData());
             _ioc.Register<IConfigToolSettings, RennoToToolSettings>();
+        }
+
+        /// <summary>The toast service (the main window's), keeping the messages it was told to show.</summary>
+        public sealed class RecordingToasts : IToastMessageShower
+        {
+            public List<string> Shown { get; } = new List<string>();
+
+            public void ShowToastMessage(string msg, MessageDuration time = MessageDuration.Short) => Shown.Add(msg);
         }
 
         private class NewUserSettings : IProjectSettings

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using KsLanguage;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.TuningCore;
@@ -44,6 +45,18 @@ namespace KsTuning.Tests
             Assert.Equal(CancelAction.False, opened);
             Assert.Equal(0.0005, config.Cycle.ConfigValue);
             Assert.True(config.HotConnect.ConfigValue);
+        }
+
+        /// <summary>The start page's New Project: the project is created and the main window's toast says so.</summary>
+        [Fact]
+        public void ANewProjectIsCreatedAndSaysSo()
+        {
+            var startPage = Program.Get<StartPageVM>();
+
+            startPage.NewProjectCommand.Execute(null);
+
+            Assert.True(startPage.ProjectState.IsProjectCreated);
+            Assert.Equal(new[] { string.Format(LAN.TUNING_CREATED_SUCCESS, LAN.TUNING_CONFIGURATION_DEFAULT_PROJECT_NAME) }, Program.Toasts.Shown);
         }
 
         /// <summary>

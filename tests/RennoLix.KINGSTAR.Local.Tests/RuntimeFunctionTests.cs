@@ -17,8 +17,9 @@ namespace RennoLix.KINGSTAR.Local.Tests
     /// <summary>
     /// The runtime's functions beyond the single-axis moves, through the local API and its object model against the
     /// EtherCAT runtime's stand-in: groups, their splines and kinematics, touch probes, cam switches, triggers, the
-    /// tuning console's aliases and object dictionary, the data log's drive values, the master's diagnostics and the
-    /// message logs' buffer-full entry. A state folder and bus per test.
+    /// tuning console's aliases, unit conversion and object dictionary, an axis's soft limits read back, the
+    /// data log's drive values, the master's diagnostics and the message logs' buffer-full entry. A state folder and
+    /// bus per test.
     /// </summary>
     [Collection("RTX64 stand-in")]
     public class RuntimeFunctionTests : IDisposable
@@ -211,6 +212,26 @@ namespace RennoLix.KINGSTAR.Local.Tests
             Assert.Equal(7, axis.IndexAlias);
             RuntimeMachine.WaitUntil(() => axis.State == AxisState.axisStandStill);
             Assert.Equal(AxisState.axisDisabled, subsystem.Axes[1].State);
+            // The unit conversion went to the axis of alias 7: the object model reads it back from there.
+            axis.UpdateConfiguration();
+            Assert.True(axis.UnitConversion);
+        }
+
+        [Fact]
+        public async Task SoftLimitsWrittenThroughTheAxisAreReadBackByItsConfiguration()
+        {
+            Subsystem subsystem = await StartedSubsystem();
+            IAxis axis = subsystem.Axes[0];
+            axis.PositiveSoftLimit = 50;
+            axis.NegativeSoftLimit = -20;
+            axis.EnablePositiveSoftLimit = true;
+            axis.EnableNegativeSoftLimit = true;
+            axis.EnablePositionLagMonitoring = true;
+
+            axis.UpdateConfiguration();
+
+            Assert.Equal(new object[] { 50.0, -20.0, true, true, true },
+                new object[] { axis.PositiveSoftLimit, axis.NegativeSoftLimit, axis.EnablePositiveSoftLimit, axis.EnableNegativeSoftLimit, axis.EnablePositionLagMonitoring });
         }
 
         [Fact]

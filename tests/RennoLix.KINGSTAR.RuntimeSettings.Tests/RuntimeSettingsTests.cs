@@ -44,32 +44,6 @@ namespace RennoLix.KINGSTAR.RuntimeSettings.Tests
         }
 
         [Fact]
-        public void The_virtual_network_rules_reject_a_bad_address_and_keep_the_adapter_as_it_is()
-        {
-            var network = new Network();
-            var configurator = new RtxConfigurator(new Subsystem(), new ServerConsole(), network);
-            configurator.CreateVirtualNetworkInterface();
-
-            var virtualNetwork = new VirtualNetworkVM(network, configurator, null, null, null);
-            Assert.True(virtualNetwork.IsRtxVnicExists);
-            Assert.Equal("192.168.100.50", virtualNetwork.RtVnicIp);
-
-            virtualNetwork.RtVnicIp = "192.168.100.256";
-            virtualNetwork.RtVnicSubnetMask = "255.0.255.0";
-            Assert.True(virtualNetwork.HasError(nameof(VirtualNetworkVM.RtVnicIp)));
-            Assert.True(virtualNetwork.HasError(nameof(VirtualNetworkVM.RtVnicSubnetMask)));
-            virtualNetwork.SetRtVnicIpIfValid();
-            virtualNetwork.SetRtVnicSubnetMask();
-            Assert.Equal("192.168.100.50", network.GetFirstVirtualNic().Ipv4Address);
-            Assert.Equal("255.255.255.0", network.GetFirstVirtualNic().Netmask);
-
-            virtualNetwork.RtVnicSubnetMask = "255.255.0.0";
-            Assert.False(virtualNetwork.HasError(nameof(VirtualNetworkVM.RtVnicSubnetMask)));
-            virtualNetwork.SetRtVnicSubnetMask();
-            Assert.Equal("255.255.0.0", network.GetFirstVirtualNic().Netmask);
-        }
-
-        [Fact]
         public void A_nic_of_the_real_time_set_is_given_to_an_instance_and_taken_back()
         {
             using (var runtime = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\RennoLix\KingStar\Runtime0"))

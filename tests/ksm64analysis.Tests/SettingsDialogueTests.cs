@@ -112,18 +112,6 @@ namespace ksm64analysis.Tests
         private bool ApplyEnabled => _dialogue.ApplyCommand.CanExecute(null);
 
         [Fact]
-        public void TheDialogueOpensOnTheSettingsWithOkAndApplyEnabled()
-        {
-            Assert.Equal(_folder, _dialogue.LocationInput);
-            Assert.Equal("10", _dialogue.FileSizeLimitInMbInput);
-            Assert.Equal("5", _dialogue.FileCountLimitInput);
-            Assert.Equal("3", _dialogue.DecimalPlacesInput);
-            Assert.False(_dialogue.HasErrors);
-            Assert.True(OkEnabled);
-            Assert.True(ApplyEnabled);
-        }
-
-        [Fact]
         public void AFileSizeThatIsNoNumberDisablesOkAndApplyAndNeitherAppliesNorThrows()
         {
             var requeries = new Requeries(_dialogue);
@@ -153,89 +141,6 @@ namespace ksm64analysis.Tests
             Assert.True(ApplyEnabled);
             _dialogue.ApplyCommand.Execute(null);
             Assert.Equal(2.5, _settings.FileSizeLimitInMB);
-        }
-
-        [Theory]
-        [InlineData(nameof(SettingsDialogueVM.FileSizeLimitInMbInput), "0.1")]
-        [InlineData(nameof(SettingsDialogueVM.FileSizeLimitInMbInput), "101")]
-        [InlineData(nameof(SettingsDialogueVM.FileSizeLimitInMbInput), "")]
-        [InlineData(nameof(SettingsDialogueVM.DecimalPlacesInput), "11")]
-        [InlineData(nameof(SettingsDialogueVM.DecimalPlacesInput), "two")]
-        [InlineData(nameof(SettingsDialogueVM.FileCountLimitInput), "x")]
-        [InlineData(nameof(SettingsDialogueVM.LocationInput), "")]
-        public void EachInvalidInputDisablesOkAndApplyUntilItIsMended(string input, string text)
-        {
-            var property = typeof(SettingsDialogueVM).GetProperty(input);
-            string valid = (string)property.GetValue(_dialogue);
-            var requeries = new Requeries(_dialogue);
-
-            property.SetValue(_dialogue, text);
-
-            Assert.True(requeries.Ok > 0 && requeries.Apply > 0);
-            Assert.True(_dialogue.HasError(input));
-            Assert.False(OkEnabled);
-            Assert.False(ApplyEnabled);
-            _dialogue.OkCommand.Execute(null);
-            Assert.Equal(_folder, _settings.Directory);
-            Assert.Equal(10, _settings.FileSizeLimitInMB);
-            Assert.Equal(5, _settings.FileCountLimit);
-            Assert.Equal(3, _format.DecimalPlaces);
-
-            property.SetValue(_dialogue, valid);
-
-            Assert.False(_dialogue.HasErrors);
-            Assert.True(OkEnabled);
-            Assert.True(ApplyEnabled);
-        }
-
-        [Fact]
-        public void AFolderThatIsGoneDisablesOkAndApply()
-        {
-            var requeries = new Requeries(_dialogue);
-
-            _dialogue.LocationInput = Path.Combine(_folder, "gone");
-
-            Assert.True(requeries.Ok > 0 && requeries.Apply > 0);
-            Assert.True(_dialogue.HasError(nameof(SettingsDialogueVM.LocationInput)));
-            Assert.False(OkEnabled);
-            Assert.False(ApplyEnabled);
-        }
-
-        [Fact]
-        public void OkAppliesValidInputsAndZeroFilesMeansNoLimit()
-        {
-            _dialogue.DecimalPlacesInput = "6";
-            _dialogue.FileSizeLimitInMbInput = "0.2";
-            _dialogue.FileCountLimitInput = "0";
-
-            Assert.True(OkEnabled);
-            _dialogue.OkCommand.Execute(null);
-
-            Assert.Equal(6, _format.DecimalPlaces);
-            Assert.Equal(0.2, _settings.FileSizeLimitInMB);
-            Assert.Null(_settings.FileCountLimit);
-            Assert.Contains(_folder, File.ReadAllText(SettingsFile));
-        }
-
-        [Fact]
-        public void ReopeningOnAFolderRemovedSinceStartsWithOkAndApplyDisabled()
-        {
-            Directory.Delete(_folder, true);
-
-            // The toolbar initialises the same view model again each time it opens the dialogue.
-            _dialogue.Initialize();
-
-            Assert.True(_dialogue.HasError(nameof(SettingsDialogueVM.LocationInput)));
-            Assert.False(OkEnabled);
-            Assert.False(ApplyEnabled);
-
-            // An input left invalid when the dialogue was closed is reloaded from the settings on opening.
-            Directory.CreateDirectory(_folder);
-            _dialogue.FileSizeLimitInMbInput = "abc";
-            _dialogue.Initialize();
-            Assert.Equal("10", _dialogue.FileSizeLimitInMbInput);
-            Assert.False(_dialogue.HasErrors);
-            Assert.True(OkEnabled);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using ESIBase;
@@ -187,6 +188,19 @@ namespace ESIImport
             _entries.Select(entry => new EntryEditVM(_dir, entry, EntryEditVMs)).ForEach(editVM => EntryEditVMs.Add(editVM));
 
             _entries.ItemAddedRemoved += AppliedEntries_ItemAddedRemoved;
+            _entries.ForEach(entry => entry.PropertyChanged += AppliedEntry_PropertyChanged);
+        }
+
+        /// <summary>
+        /// A bit length edited in the grid's cell is written to the entry by its EntryEditVM alone,
+        /// so the later entries are moved here, as after the dialog's edit.
+        /// </summary>
+        private void AppliedEntry_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(AppliedEntry.BitLen))
+            {
+                UpdateOffset();
+            }
         }
 
         private void AppliedEntries_ItemAddedRemoved(object sender, ItemAddedRemovedEventArgs<AppliedEntry> e)
@@ -198,7 +212,9 @@ namespace ESIImport
             foreach (var newEntry in e.NewItems)
             {
                 EntryEditVMs.Add(new EntryEditVM(_dir, newEntry, EntryEditVMs));
+                newEntry.PropertyChanged += AppliedEntry_PropertyChanged;
             }
+            e.OldItems.ForEach(oldEntry => oldEntry.PropertyChanged -= AppliedEntry_PropertyChanged);
             // Removes every row whose model left the collection; NewItems and OldItems may both be
             // filled in one event.
             var everyEntryEditVMToRemove = EntryEditVMs.Where(cmd => e.OldItems.Contains(cmd.Model)).ToList();
@@ -208,6 +224,7 @@ namespace ESIImport
         private void StopSyncingAndReset(SmartCollection<AppliedEntry> appliedEntries)
         {
             appliedEntries.ItemAddedRemoved -= AppliedEntries_ItemAddedRemoved;
+            appliedEntries.ForEach(entry => entry.PropertyChanged -= AppliedEntry_PropertyChanged);
             EntryEditVMs.Clear();
         }
 

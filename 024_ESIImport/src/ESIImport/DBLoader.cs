@@ -70,9 +70,16 @@ namespace ESIImport
 			var (dbLoaded, importInfo ) = await AddDevicesFromDB(fileName, false, showImportItemsSelectionDialog);
 			if (!dbLoaded)
 				_currentDBInfo.SaveFileName = null;
-			else
+			else {
 				importInfo.NotSelectedDevices.ForEach(dev => _deviceRemover.RemovedDevices.Add(dev));
+				Loaded?.Invoke(fileName);
+			}
 		}
+
+		/// <summary>
+		/// Raised with the database's name once it has been read and imported.
+		/// </summary>
+		public event Action<string> Loaded;
 
 		static ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 

@@ -90,6 +90,9 @@ namespace ESIImport
             );
             this.BitLen.SetConfigAndInput(this.Model.BitLen);
             this.BindSetting(this.BitLen, nameof(this.BitLenInput), newValue => this.Model.BitLen = newValue);
+            // A length the type refused is taken once the type allows it (8 typed under UINT, then
+            // USINT), with no new text: the entry follows the taken length too.
+            this.BitLen.ConfigChanged += (s, e) => this.Model.BitLen = this.BitLen.ConfigValue;
             this.DataType = Setting<KString>.CreateStringSetting(nameof(this.DataType), input => RuleResultHelper.AssertStringLength(input, 100));
             this.DataType.SetConfigAndInput(new KString { Value = entry.DataType });
             this.BindSetting(this.DataType, nameof(this.DataTypeInput), newValue => entry.DataType = newValue.Value);

@@ -72,11 +72,9 @@ namespace ESIImport
                     ShowSelection();
             };
 
-            CurrentDBInfo.DoWhenPropertyChanged(() =>
-            {
-                if (CurrentDBInfo.ValidSaveFileName)
-                    AddRecentFile(CurrentDBInfo.SaveFileName);
-            }, nameof(CurrentDBInfo.SaveFileName));
+            // A database goes to the recent files once it has loaded or been saved; the open names it before it reads it.
+            DBLoader.Loaded += AddRecentFile;
+            Saver.Saved += AddRecentFile;
 
             BindCommand(Commands.AddFromESIFile, DeviceAdder.AddFromESICommand);
             BindCommand(Commands.OpenDatFile, DBLoader.OpenESIDBCommand);

@@ -78,6 +78,7 @@ namespace ESIImport
                 // The save file name is updated only after a successful save, so a failed save
                 // keeps the earlier target.
                 _currentDBInfo.SaveFileName = targetFileName;
+                Saved?.Invoke(targetFileName);
             }
             catch (Exception e)
             {
@@ -90,6 +91,11 @@ namespace ESIImport
             }
             Mouse.OverrideCursor = null;
         }
+
+        /// <summary>
+        /// Raised with the database's name once it has been saved.
+        /// </summary>
+        public event Action<string> Saved;
 
         private RelayCommand _exportToKESICommand;
         public RelayCommand ExportToKESICommand

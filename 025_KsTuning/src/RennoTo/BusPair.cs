@@ -36,7 +36,9 @@ namespace KsTuning.RennoTo
                 if (value != null)
                 {
                     value.Parent = this;
-                    value.IsCustomNameEditable = true;
+                    // Only a module the wizard creates takes its name from here (PairSaver); a project module
+                    // keeps its own, so its name is not offered for editing.
+                    value.IsCustomNameEditable = value.IsNewlyCreated;
                 }
                 _saved = value;
                 RaisePropertyChanged(nameof(Saved));

@@ -125,7 +125,7 @@ namespace RennoLix.RTX64.RTFW
             var changed = Marshal.PtrToStructure<RTFW_NETWORK_INTERFACE>(networkInterface);
             var addresses = changed.Ipv4Configurations.Take((int)changed.CountIPv4Configurations).Select(c => c.IPv4Address).ToList();
             if (StoredInterfaces().Any(n => !string.Equals(n.FriendlyName, friendlyName, StringComparison.OrdinalIgnoreCase)
-                    && n.Ipv4Configurations.Take((int)n.CountIPv4Configurations).Any(c => addresses.Contains(c.IPv4Address))))
+                    && addresses.Any(a => Holds(n, a))))
                 return StandIn.Fail((int)NDIS_STATUS_CODES.RTX64_E_RTIP_INSTANCE_EXISTS);
             if (!RtfwDeleteNetworkInterfaceW(friendlyName, flags))
                 return false;
@@ -177,8 +177,15 @@ namespace RennoLix.RTX64.RTFW
         internal static bool CheckforDuplicateIPV4Addresses(RTFW_NETWORK_INTERFACE networkInterface, string ipv4Address, string interfaceWithDuplicate)
         {
             return StoredInterfaces().Any(n => !string.Equals(n.FriendlyName, networkInterface.FriendlyName, StringComparison.OrdinalIgnoreCase)
-                && n.Ipv4Configurations.Take((int)n.CountIPv4Configurations).Any(c => c.IPv4Address == ipv4Address));
+                && Holds(n, ipv4Address));
         }
+
+        /// <summary>
+        /// True when the interface holds the address. An interface without TCP/IP stores an empty address:
+        /// no address, so it collides with none.
+        /// </summary>
+        private static bool Holds(RTFW_NETWORK_INTERFACE networkInterface, string ipv4Address) => !string.IsNullOrEmpty(ipv4Address)
+            && networkInterface.Ipv4Configurations.Take((int)networkInterface.CountIPv4Configurations).Any(c => c.IPv4Address == ipv4Address);
 
         internal static bool RtfwDeleteMonitorSessionW(string sessionFolder)
         {

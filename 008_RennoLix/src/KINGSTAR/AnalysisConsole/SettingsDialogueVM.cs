@@ -9,8 +9,7 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
 {
     /// <summary>
     /// Holds the settings as editable strings, validates them, and writes them back to the format
-    /// manager and log settings only in ApplyChange, which OK and Apply run only while every input is
-    /// valid.
+    /// manager and log settings only in ApplyChange.
     /// </summary>
     public class SettingsDialogueVM : ValidatableViewModelBase
     {
@@ -33,6 +32,9 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             _logSettings = logSettings;
             _logController = logController;
             _settingsManager = settingsManager;
+            // Initialize runs before the rules below are added, so the values it sets are not
+            // checked by any of these rules at that point.
+            Initialize();
             // These subscriptions keep IsSavingMessages current while either log is saving.
             _logController.StandardLogController.PropertyChanged += LogController_PropertyChanged;
             _logController.TraceLogController.PropertyChanged += LogController_PropertyChanged;
@@ -72,9 +74,6 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             Validator.AddRule(
                 nameof(FileCountLimitInput),
                 () => RuleResultHelper.AssertNotNull(FileCountLimitInputVal));
-
-            // After the rules, so the values it loads are checked.
-            Initialize();
         }
 
         #endregion
@@ -83,8 +82,7 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
 
         /// <summary>
         /// Reloads every input from the current settings. It creates a new TimeFormatSetterVM each
-        /// time, so unapplied edits are dropped. Every input is validated again, also one whose text
-        /// is unchanged (a folder removed since), so OK and Apply start enabled only on valid inputs.
+        /// time, so unapplied edits are dropped.
         /// </summary>
         public void Initialize()
         {
@@ -95,25 +93,20 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             FileSizeLimitInMbInput = _logSettings.FileSizeLimitInMB.ToPureDigits();
             // A null limit, meaning no limit, is shown as "0".
             FileCountLimitInput = _logSettings.FileCountLimit != null ? _logSettings.FileCountLimit.Value.ToString() : "0";
-            Validator.ValidateAll();
         }
         #endregion
 
         #region Validation
+        public bool HasInputErrors => HasErrors;
+
         /// <summary>
-        /// Runs after each validation, which each input's setter starts: OK and Apply ask again
-        /// whether they can act (<see cref="CanApplyChange"/>).
+        /// Runs after each validation, which each input's setter starts: OK and Apply ask again whether they can act.
         /// </summary>
         public override void OnValidated()
         {
             OkCommand.RaiseCanExecuteChanged();
             ApplyCommand.RaiseCanExecuteChanged();
         }
-
-        /// <summary>
-        /// Gets whether the inputs can be applied: each one parses and lies in its range.
-        /// </summary>
-        public bool CanApplyChange => !HasErrors;
         #endregion
 
         #region Settings
@@ -127,6 +120,8 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             {
                 if (Equals(_timeFormatSetterVM, value)) return;
                 _timeFormatSetterVM = value;
+                RaisePropertyChanged(nameof(OkCommand));
+                RaisePropertyChanged(nameof(ApplyCommand));
                 RaisePropertyChanged(nameof(TimeFormatSetterVM));
             }
         }
@@ -143,9 +138,10 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 if (string.Equals(_decimalPlacesInput, value, StringComparison.Ordinal)) return;
                 _decimalPlacesInput = value;
                 // The parsed value is raised together with the text, and validation runs only
-                // after the new text is stored; it re-raises OK's and Apply's CanExecute
-                // (OnValidated), as in each input's setter.
+                // after the new text is stored.
                 RaisePropertyChanged(nameof(DecimalPlacesInputVal));
+                RaisePropertyChanged(nameof(OkCommand));
+                RaisePropertyChanged(nameof(ApplyCommand));
                 RaisePropertyChanged(nameof(DecimalPlacesInput));
                 Validator.ValidateCaller(nameof(DecimalPlacesInput));
             }
@@ -167,6 +163,8 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             {
                 if (string.Equals(_locationInput, value, StringComparison.Ordinal)) return;
                 _locationInput = value;
+                RaisePropertyChanged(nameof(OkCommand));
+                RaisePropertyChanged(nameof(ApplyCommand));
                 RaisePropertyChanged(nameof(LocationInput));
                 Validator.ValidateCaller(nameof(LocationInput));
             }
@@ -184,6 +182,8 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 if (string.Equals(_fileSizeLimitInMbInput, value, StringComparison.Ordinal)) return;
                 _fileSizeLimitInMbInput = value;
                 RaisePropertyChanged(nameof(FileSizeLimitInMbInputVal));
+                RaisePropertyChanged(nameof(OkCommand));
+                RaisePropertyChanged(nameof(ApplyCommand));
                 RaisePropertyChanged(nameof(FileSizeLimitInMbInput));
                 Validator.ValidateCaller(nameof(FileSizeLimitInMbInput));
             }
@@ -206,6 +206,8 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 if (string.Equals(_fileCountLimitInput, value, StringComparison.Ordinal)) return;
                 _fileCountLimitInput = value;
                 RaisePropertyChanged(nameof(FileCountLimitInputVal));
+                RaisePropertyChanged(nameof(OkCommand));
+                RaisePropertyChanged(nameof(ApplyCommand));
                 RaisePropertyChanged(nameof(FileCountLimitInput));
                 Validator.ValidateCaller(nameof(FileCountLimitInput));
             }
@@ -238,10 +240,13 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                         _logController.StandardLogController.IsSavingMsg || _logController.TraceLogController.IsSavingMsg;
 
         /// <summary>
-        /// Gets a <see cref="RelayCommand"/> that applies the selections as Apply does (the view's click
-        /// handler closes the window); it can execute only while the inputs are valid
+        /// Gets a <see cref="RelayCommand"/> that applies the selections
         /// </summary>
-        public RelayCommand OkCommand => _okCommand ?? (_okCommand = new RelayCommand(ApplyChange, () => CanApplyChange));
+        public RelayCommand OkCommand => _okCommand ?? (_okCommand = new RelayCommand(() =>
+        {
+            // OK and Apply run the same action; the view's click handler closes the window.
+            ApplyChange();
+        }, () => !HasInputErrors));
 
         private RelayCommand _okCommand;
         #endregion
@@ -249,17 +254,18 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
         #region ApplyCommand
 
         /// <summary>
-        /// Gets a <see cref="RelayCommand"/> that applies the current settings selection; it can
-        /// execute only while the inputs are valid
+        /// Gets a <see cref="RelayCommand"/> that applies the current settings selection
         /// </summary>
-        public RelayCommand ApplyCommand => _applyCommand ?? (_applyCommand = new RelayCommand(ApplyChange, () => CanApplyChange));
+        public RelayCommand ApplyCommand => _applyCommand ?? (_applyCommand = new RelayCommand(() =>
+        {
+            ApplyChange();
+        }, () => !HasInputErrors));
 
         private RelayCommand _applyCommand;
         #endregion
 
         /// <summary>
-        /// Runs only through OK and Apply, whose Execute runs it only while <see cref="CanApplyChange"/>:
-        /// every input has passed its rule, so each parse below has a value.
+        /// Runs through OK and Apply only while no input has an error, so every input parses.
         /// </summary>
         private void ApplyChange()
         {

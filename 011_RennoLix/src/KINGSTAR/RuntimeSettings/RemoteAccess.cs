@@ -5,6 +5,7 @@ using System;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading.Tasks;
+using System.Windows;
 
 namespace RennoLix.KINGSTAR.RuntimeSettings
 {
@@ -23,12 +24,12 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
         public const int PLC_DEVICE_LINK_PORT = 5040;
         private const string FIREWALL_RULE_NAME = "KINGSTAR PLC remote access";
 
-        private readonly IDispatcherInvoker _dispatcherInvoker;
+        private readonly Application _application;
         private readonly IKMessageBoxService _kMessageBoxService;
 
-        public RemoteAccess(IDispatcherInvoker dispatcherInvoker, IKMessageBoxService kMessageBoxService)
+        public RemoteAccess(Application application, IKMessageBoxService kMessageBoxService)
         {
-            _dispatcherInvoker = dispatcherInvoker;
+            _application = application;
             _kMessageBoxService = kMessageBoxService;
         }
 
@@ -51,7 +52,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
                 catch (Exception e)
                 {
                     _logger.Error(e.ToString());
-                    _dispatcherInvoker.InvokeAsync(() => _kMessageBoxService.ShowDialogue(LAN.KINGSTAR_PLC_REMOTE_ACCESS_SETUP_FAILED, e.Message));
+                    _application.Dispatcher.InvokeAsync(() => _kMessageBoxService.ShowDialogue(LAN.KINGSTAR_PLC_REMOTE_ACCESS_SETUP_FAILED, e.Message));
                 }
             });
         }

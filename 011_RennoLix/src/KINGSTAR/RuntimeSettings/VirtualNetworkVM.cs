@@ -21,17 +21,17 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
         public VirtualNetworkVM(
             Network network, 
             IRtxConfigurator rtx64Configurator,
-            IDispatcherInvoker dispatcherInvoker,
+            Application application,
             IConfigIpDialogueService configIpDialogueService,
             IKMessageBoxService kMessageBoxService)
         {
             _network = network;
-            _dispatcherInvoker = dispatcherInvoker;
+            _application = application;
             _rtx64Configurator = rtx64Configurator;
             _configIpDialogueService = configIpDialogueService;
             _kMessageBoxService = kMessageBoxService;
 
-            RemoteAccess = new RemoteAccess(dispatcherInvoker, kMessageBoxService);
+            RemoteAccess = new RemoteAccess(application, kMessageBoxService);
 
             // The RT vNIC must be read first, because it assigns _vnic. Proxy ports are only
             // updated when a vNIC was found.
@@ -136,7 +136,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
 
                 // The rollback and dialog go through the UI dispatcher. The text is reset to the
                 // adapter's actual value, and the setter revalidates it.
-                _dispatcherInvoker.InvokeAsync(() =>
+                _application.Dispatcher.InvokeAsync(() =>
                 {
                     RtVnicIp = _vnic.Ipv4Address;
                     _kMessageBoxService.ShowDialogue(e.Message);
@@ -162,7 +162,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
             {
                 _logger.Error(e.ToString());
 
-                _dispatcherInvoker.InvokeAsync(() =>
+                _application.Dispatcher.InvokeAsync(() =>
                 {
                     RtVnicSubnetMask = _vnic.Netmask;
                     _kMessageBoxService.ShowDialogue(e.Message);
@@ -187,7 +187,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
             {
                 _logger.Error(e.ToString());
 
-                _dispatcherInvoker.InvokeAsync(() =>
+                _application.Dispatcher.InvokeAsync(() =>
                 {
                     IsRtVnicEnabled = _vnic.Enabled;
                     _kMessageBoxService.ShowDialogue(e.Message);
@@ -277,7 +277,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
         /// </summary>
         private void rollbackWinIp(string errorMessage)
         {
-            _dispatcherInvoker.InvokeAsync(() =>
+            _application.Dispatcher.InvokeAsync(() =>
             {
                 WinVnicIp = WinNicIpGetter.GetWindowsVirtualNicAddress().Item1;
                 _kMessageBoxService.ShowDialogue(errorMessage);
@@ -286,7 +286,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
 
         private void rollbackWinSubnetMask(string errorMessage)
         {
-            _dispatcherInvoker.InvokeAsync(() =>
+            _application.Dispatcher.InvokeAsync(() =>
             {
                 WinVnicSubnetMask = WinNicIpGetter.GetWindowsVirtualNicAddress().Item2;
                 _kMessageBoxService.ShowDialogue(errorMessage);
@@ -551,7 +551,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
 
         private IConfigNetworkInterface _networkInterface;
         private readonly Network _network;
-        private readonly IDispatcherInvoker _dispatcherInvoker;
+        private readonly Application _application;
         private readonly IRtxConfigurator _rtx64Configurator;
         private readonly IConfigIpDialogueService _configIpDialogueService;
         private readonly IKMessageBoxService _kMessageBoxService;

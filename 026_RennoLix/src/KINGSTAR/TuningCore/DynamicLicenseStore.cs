@@ -55,12 +55,16 @@ namespace RennoLix.KINGSTAR.TuningCore
             // The first read is awaited before the handler is attached, so callers see a settled
             // licence when this task completes.
             await UpdateCurrentLicenses();
-            ((INotifyPropertyChanged)this._opcUaConnection).PropertyChanged += async (object s, PropertyChangedEventArgs e) =>
+            ((INotifyPropertyChanged)this._opcUaConnection).PropertyChanged += (object s, PropertyChangedEventArgs e) =>
             {
                 // Re-reads on every change of IsConnected, both connect and disconnect; the
-                // handler is never detached, so each call to this method adds another.
+                // handler is never detached, so each call to this method adds another. The read
+                // is waited for here, so the connect that raised IsConnected ends only after it:
+                // the console lets go of the controller once connected, which would cut it off.
+                // The reply is taken off the raising thread (which may be the UI thread), so the wait
+                // cannot block it.
                 if (e.PropertyName == "IsConnected")
-                    await UpdateCurrentLicenses();
+                    UpdateCurrentLicenses().Wait();
             };
         }
 
@@ -76,7 +80,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             try
             {
-                var ksLicenseInfo = await this._remoteController.GetKingstarLicenses(this._runtimeConnectionInfo.KingStarInstance);
+                var ksLicenseInfo = await this._remoteController.GetKingstarLicenses(this._runtimeConnectionInfo.KingStarInstance).ConfigureAwait(false);
                 this.CurrentLicenses = ToLicenseInfo(ksLicenseInfo);
             }
             catch (Exception ex)
