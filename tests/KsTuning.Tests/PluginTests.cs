@@ -38,7 +38,8 @@ namespace KsTuning.Tests
             Program.Register(true, ioc =>
             {
                 ioc.Register<ILicenseErrorDialogueService>(() => _dialogue);
-                ioc.Register<IIoCampFactory, OfflineIoCampFactory>(SimpleInjector.Lifestyle.Singleton);
+                ioc.Register<IIoCampFactory>(() => new OfflineIoCampFactory(RennoToLocator.AlFramework, Locator.Modules, Program.Get<IConfigToolSettings>()),
+                    SimpleInjector.Lifestyle.Singleton);
             });
         }
 
@@ -123,26 +124,6 @@ namespace KsTuning.Tests
             Assert.Equal(new[] { "Inputs", "Valves" }, modules.GalvoDor.Select(m => m.ModuleConfig.CustomNameConfigVal));
             Assert.Equal(new[] { 0, 1 }, modules.GalvoDor.Select(m => m.Index));
             Assert.Equal(31u, existing.IoConfig.SerialNumber.ConfigValue);
-        }
-
-        /// <summary>
-        /// The camps of offline I/O modules, as the program's IoCampFactory makes them but without their view model
-        /// (IoVM), which Mono does not load.
-        /// </summary>
-        private class OfflineIoCampFactory : IIoCampFactory
-        {
-            public IoCamp CreateCampForOfflineIO(string customName, int index, int alias, uint vendorId, uint productCode, uint revision,
-                uint serialNumber, string name, bool simulation)
-            {
-                var io = new IoModel(new OfflineIO(vendorId, productCode, revision, serialNumber, index, alias, name, simulation));
-                var config = new IoConfig(customName, io, io, new ModuleConfigValidatorFactory(Locator.Modules), Program.Get<IConfigToolSettings>());
-                return new IoCamp(io, config, null, new IoUI(config), null, null, new IoVarManager(RennoToLocator.AlFramework, Locator.Modules, config))
-                {
-                    Disposer = new MemoryStream()
-                };
-            }
-
-            public IoCamp CreateCampForOnlineIO(IIoModel io) => throw new NotSupportedException();
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using RennoLix.KINGSTAR.AppCore;
+using RennoLix.Tests;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.TuningCore.Tests
@@ -31,7 +32,7 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
             _alFramework.Initialize(_logicLab);
 
             var nameValidator = new VariableNameValidator(new LogicLabGlobalVariableNameChecker(_alFramework), _modules);
-            _modulesAdder = new ModulesAdder(_modules, _modules, nameValidator, null, new OfflineIoCampFactory(_alFramework, _modules));
+            _modulesAdder = new ModulesAdder(_modules, _modules, nameValidator, null, new OfflineIoCampFactory(_alFramework, _modules, new ConfigToolSettings()));
             _arranger = new ApplicationDatablockArranger(_alFramework, _modules);
         }
 
@@ -74,31 +75,6 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
         {
             public bool IsAliasSupportEnabledProcessCache { get; set; }
             public bool IsSaveAndRestorePositionOffsetEnabledProcessCache { get; set; }
-        }
-
-        private class OfflineIoCampFactory : IIoCampFactory
-        {
-            private readonly AlFramework _alFramework;
-            private readonly Modules _modules;
-
-            public OfflineIoCampFactory(AlFramework alFramework, Modules modules)
-            {
-                _alFramework = alFramework;
-                _modules = modules;
-            }
-
-            public IoCamp CreateCampForOfflineIO(string customName, int index, int alias, uint vendorId, uint productCode, uint revision,
-                uint serialNumber, string name, bool simulation)
-            {
-                var io = new IoModel(new OfflineIO(vendorId, productCode, revision, serialNumber, index, alias, name, simulation));
-                var config = new IoConfig(customName, io, io, new ModuleConfigValidatorFactory(_modules), new ConfigToolSettings());
-                return new IoCamp(io, config, null, new IoUI(config), null, null, new IoVarManager(_alFramework, _modules, config))
-                {
-                    Disposer = new MemoryStream()
-                };
-            }
-
-            public IoCamp CreateCampForOnlineIO(IIoModel io) => throw new NotSupportedException();
         }
     }
 }
