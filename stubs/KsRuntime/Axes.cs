@@ -20,7 +20,7 @@ namespace RennoLix.KINGSTAR.Runtime
     /// which the axis keeps the velocity VAfter. While Follow is set (gear, cam) the position is a function of the
     /// time, through the Master's position.
     /// </summary>
-    internal class Axis
+    internal partial class Axis
     {
         public Slave Slave;
         public int Resolution;
@@ -448,6 +448,7 @@ namespace RennoLix.KINGSTAR.Runtime
             plan.End = (a, t) =>
             {
                 Hold(a, t);
+                a.Offset += plan.Position - a.P0;
                 a.P0 = a.Target = a.HomeSwitch = plan.Position;
                 a.Homed = true;
             };
@@ -607,6 +608,7 @@ namespace RennoLix.KINGSTAR.Runtime
             axis.P0 += shift;
             axis.Target += shift;
             axis.HomeSwitch += shift;
+            axis.Offset += shift;
             return Immediate(KsError.errNoError);
         }
 
@@ -623,7 +625,7 @@ namespace RennoLix.KINGSTAR.Runtime
         }
 
         /// <summary>
-        /// The settings that two ids name, both the first commit's: the PLCopen ids (the soft limits and their enables,
+        /// The settings that two ids name: the PLCopen ids (the soft limits and their enables,
         /// the lag monitoring's enable), under which 020's Axis writes them, and the runtime's own (1017/1018,
         /// 1021/1022, 1023), under which it reads them back. Each pair is one setting, kept under its PLCopen id.
         /// </summary>

@@ -1,7 +1,8 @@
 // Stands in for the EtherCAT runtime's motion commands of the K4 protocol (004's and 013's Motion): each command's
 // arguments at the offsets the API writes them, its status record right after them; the axes of Axes.cs answer.
 // The group commands are Groups.cs's (their splines and kinematics: Splines.cs, Kinematics.cs); touch probes, cam and
-// cyclic switches and waits for a trigger are Signals.cs's.
+// cyclic switches and waits for a trigger are Signals.cs's; the test and tuning commands and the torque set point
+// are AxisTests.cs's.
 using System;
 using System.Linq;
 using RennoLix.KINGSTAR.Base;
@@ -17,6 +18,15 @@ namespace RennoLix.KINGSTAR.Runtime
             f.Put(command);
             return KsError.errNoError;
         }
+
+        /// <summary>The functions ExecuteMotion answers from a known axis, after its commands.</summary>
+        private static readonly KsFunctions[] AxisQueries =
+        {
+            KsFunctions.fctGetAxisPosition, KsFunctions.fctGetAxisVelocity, KsFunctions.fctGetAxisParameter, KsFunctions.fctGetAxisAvailableControlModes,
+            KsFunctions.fctGetAxisState, KsFunctions.fctGetAxisMotionState, KsFunctions.fctGetAxisInfo, KsFunctions.fctGetAxisError,
+            KsFunctions.fctReadAxisActualPosition, KsFunctions.fctReadAxisStatusWord, KsFunctions.fctWriteAxisControlWord, KsFunctions.fctSetAxisTorquePolarity,
+            KsFunctions.fctSetAxisHomeSwitch, KsFunctions.fctEnableAxisUnitConversion, KsFunctions.fctGetAxisCamInfo,
+        };
 
         private KsError ExecuteMotion(KsFunctions function, Frame f)
         {
@@ -176,9 +186,15 @@ namespace RennoLix.KINGSTAR.Runtime
                 case KsFunctions.fctAxisWaitForTrigger:
                     int index = f.Int();
                     return Answer(f, 20, _bus.AxisWaitForTrigger(axis, index, (McBufferMode)f.Int()));
+                case KsFunctions.fctTestAxis:
+                    return Answer(f, 20, _bus.Test(axis, f.Double()));
+                case KsFunctions.fctSetAxisTorque:
+                    return _bus.SetTorque(axis, f.Double());
+                case FctTuneAxisPid:
+                    return TuneAxisPid(axis, f);
             }
             if (axis == null && function != KsFunctions.fctGetAxesStatus)
-                return KsError.errWrongParameter;
+                return AxisQueries.Contains(function) ? KsError.errWrongParameter : Refuse(function, f);
             switch (function)
             {
                 case KsFunctions.fctGetAxisPosition:
@@ -207,6 +223,12 @@ namespace RennoLix.KINGSTAR.Runtime
                 case KsFunctions.fctGetAxisError:
                     f.Put(0);
                     return KsError.errNoError;
+                case KsFunctions.fctReadAxisActualPosition:
+                case KsFunctions.fctReadAxisStatusWord:
+                case KsFunctions.fctWriteAxisControlWord:
+                case KsFunctions.fctSetAxisTorquePolarity:
+                case KsFunctions.fctSetAxisHomeSwitch:
+                    return ExecuteDrive(function, axis, f, t);
                 case KsFunctions.fctEnableAxisUnitConversion:
                     axis.Parameters[McAxisParameter.mcRealUnitConversion] = f.Int() == 1 ? 1 : 0;
                     return KsError.errNoError;
@@ -237,7 +259,7 @@ namespace RennoLix.KINGSTAR.Runtime
                     }
                     return KsError.errNoError;
             }
-            return KsError.errFeatureUnavailable;
+            return Refuse(function, f);
         }
 
         /// <summary>Home switch, positive and negative limit switch, simulation, communication ready, ready for power on, power on, homed, warning.</summary>
@@ -255,7 +277,7 @@ namespace RennoLix.KINGSTAR.Runtime
         private void PutAxisStatus(Frame f, int at, Axis axis, double t)
         {
             f.At = at;
-            double position = axis.Position(t), velocity = axis.Velocity(t);
+            double position = axis.Position(t), velocity = axis.Velocity(t), torque = Bus.TorqueOf(axis, t);
             f.Put((int)_bus.StateOf(axis));
             f.Put((int)_bus.MotionStateOf(axis, t));
             f.Put((int)(velocity < 0 ? McDirection.mcNegativeDirection : McDirection.mcPositiveDirection));
@@ -264,8 +286,11 @@ namespace RennoLix.KINGSTAR.Runtime
                 f.Put(flag ? 1 : 0);
             f.Put(0);
             f.At = at + 16 * 4;
-            foreach (double value in new[] { position, position, position, position, velocity, velocity })
+            foreach (double value in new[] { position, position, position, position, velocity, velocity, torque, torque })
                 f.Put(value);
+            f.At = at + 36 * 4;
+            f.Put(_bus.AxisIo(axis, false));
+            f.Put(_bus.AxisIo(axis, true));
         }
     }
 }

@@ -2,14 +2,15 @@
 // instance through the real-time subsystem (RTProcess.Start(...\bin\KSruntime.rtss, "<instance>")); here the
 // real-time subsystem's stand-in starts this program for that image through its launch.txt. It holds the
 // instance's singleton mutex, creates the command memory, events and mutex, signals KsRunning and answers each
-// command written to the command memory from the bus of Bus.cs (its axes: Axes.cs and K4Motion.cs; its axis groups:
+// command written to the command memory from the bus of Bus.cs (its axes: Axes.cs and K4Motion.cs, their drives: Drives.cs,
+// their test and tuning commands: AxisTests.cs, their digital I/O: AxisIo.cs; its slaves' files (FoE): Foe.cs; its axis groups:
 // Groups.cs, with their splines and kinematics: Splines.cs, Kinematics.cs; touch probes, switches and triggers:
-// Signals.cs; its data log: Log.cs; its diagnostics: Diagnostics.cs; its message logs: Messages.cs), until KsDestroy
-// is set or it is killed.
+// Signals.cs; its user variables: Variables.cs; its data log: Log.cs; its diagnostics: Diagnostics.cs; its message
+// logs: Messages.cs), until KsDestroy is set or it is killed.
 // Command layout (as the API writes it): function id at 0, the answer's KsError at 4, the arguments from 8 and
 // the answer right after them; a command's status record is 56 bytes (handle at +0, value length at +16, then
 // done, in-sync, in-velocity, busy, active, aborted, error and error id, 4 bytes each).
-// An unknown function answers errFeatureUnavailable, the runtime's "not available" answer.
+// An unknown function answers errFeatureUnavailable, the runtime's "not available" answer (Unserved.cs).
 // The older protocol of 013's EtherCATLink (ksm64link.rtss: KSMSpace, KSMAPICmd/KSMAPIAck, KSMAPIMutex) is meant
 // to be a second link class beside K4Link over the same Bus, chosen by an argument that launch.txt gives for that
 // image (ksm64link.rtss=.../KSruntime.exe ksm): KsmLink.cs.
@@ -401,6 +402,19 @@ namespace RennoLix.KINGSTAR.Runtime
                     f.Put(description);
                     return KsError.errNoError;
 
+                case KsFunctions.fctAddVariable:
+                case KsFunctions.fctGetVariable:
+                case KsFunctions.fctGetVariables:
+                case KsFunctions.fctRemoveVariable:
+                case KsFunctions.fctGetDirectories:
+                    return ExecuteVariable(function, f);
+                case KsFunctions.fctReadAxisInputs:
+                case KsFunctions.fctReadAxisOutputs:
+                case KsFunctions.fctWriteAxisOutputs:
+                    return ExecuteAxisIo(function, f);
+                case KsFunctions.fctFoeReadFileToFile:
+                case KsFunctions.fctFoeWriteFileFromFile:
+                    return ExecuteFoe(function, f);
                 case KsFunctions.fctSetTrigger:
                 case KsFunctions.fctGetTrigger:
                 case KsFunctions.fctGetTriggers:

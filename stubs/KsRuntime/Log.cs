@@ -1,6 +1,7 @@
 // Stands in for the EtherCAT runtime's data log (Log, StopLog, the log's command status and its memory KSLogSpace[_N],
 // which 004's and 013's LogCommand and 017's ReadLogData read). A log records up to 8 channels every cycle of the
-// bus: the values of its axes, the bytes of its IO images, and the states of the bus and its slaves. An axis's set
+// bus: the values of its axes, the bytes of its IO images, the values of user variables (by their id as the
+// channel's handle), and the states of the bus and its slaves. An axis's set
 // values (interpolation position, velocity, acceleration) are its profile's at that cycle's time; the drive's actual
 // values (position, second encoder, velocity) are the set values of two cycles before (a set point goes out in one
 // cycle, the drive reports where it stands in the next), the following error is the set position less the actual
@@ -52,6 +53,7 @@ namespace RennoLix.KINGSTAR.Runtime
             bool known = Array.TrueForAll(channels, c =>
                 c.Source == KsLogSource.logAxis ? AxisAt(c.Index) != null
                 : c.Source == KsLogSource.logInput || c.Source == KsLogSource.logOutput ? IoAt(c.Index) != null
+                : c.Source == KsLogSource.logUser ? VariableOf(c) != null
                 : c.Source != KsLogSource.logSlave || SlaveAt(c.Index) != null);
             if (channels.Length == 0 || channels.Length > DataLog.MaxChannels || duration < 0 || total > DataLog.MaxCycles || !known
                 || triggerType != KsLogTriggerType.logImmediately && (triggerChannel < 0 || triggerChannel >= channels.Length))
@@ -124,6 +126,8 @@ namespace RennoLix.KINGSTAR.Runtime
         /// <summary>A channel's value at the time t, as 8 bytes in its recorded type.</summary>
         private byte[] Value(LogChannel channel, double t)
         {
+            if (channel.Source == KsLogSource.logUser)
+                return UserValue(channel);
             byte[] bytes = new byte[8];
             if (channel.Source == KsLogSource.logInput || channel.Source == KsLogSource.logOutput)
             {

@@ -76,7 +76,7 @@ namespace LogicLab
                 case "KScript.GetIoVariableNames":
                     return string.Join(",", _globals.Where(v => v.VarIO).Select(v => v.Name));
                 case "KScript.KAssignPLCVar_raw":
-                    return PickVariable((string)args[0], (string)args[1], (string)args[2], Convert.ToInt32(args[3]), Convert.ToInt32(args[4]), (string)args[5]);
+                    return PickVariable((string)args[2]);
                 case "GDBFileTransfer.GDBCopyFileToDevice":
                     return IsOpen(args[0]) && CopyFile((string)args[1], Path.Combine(DeviceDirectory, ((string)args[2]).TrimStart('/', '\\')));
                 case "GDBFileTransfer.GDBCopyFileFromDevice":
@@ -152,7 +152,7 @@ namespace LogicLab
         /// and group, no flags. It picks the previously assigned variable, else the first global variable;
         /// with none the picker is dismissed (false).
         /// </summary>
-        private object PickVariable(string typeFilter, string dataBlock, string previousLabel, int flags, int allowedTypes, string group)
+        private object PickVariable(string previousLabel)
         {
             return Find(previousLabel) ?? _globals.FirstOrDefault() ?? (object)false;
         }

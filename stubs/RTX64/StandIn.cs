@@ -114,7 +114,7 @@ namespace RennoLix.RTX64
         {
             string path = PathOf(name);
             // A read is refused while another thread of this process writes the file. A file that has gone, even
-            // since the check (a test's teardown deletes the folder under a waiter thread), reads as empty.
+            // since the check (its folder deleted while another thread waits on it), reads as empty.
             lock (Gate)
                 try { return File.Exists(path) ? File.ReadAllLines(path).Where(l => l.Trim().Length > 0).ToArray() : new string[0]; }
                 catch (Exception e) when (e is FileNotFoundException || e is DirectoryNotFoundException) { return new string[0]; }

@@ -13,6 +13,7 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
     /// data block in LogicLab's project, sized from the module's lengths, and on the next save drops the blocks no
     /// module needs any more. The camp factory does what the program's container does for an offline I/O module
     /// (025's IoCampFactory), without the module's view model (a WPF type), as StScriptTests does for an axis.
+    /// CustomBuild itself cannot run here: RennoToMainExtension's static constructor starts the WPF application, which Mono lacks.
     /// </summary>
     public class IoDatablockTests : IDisposable
     {

@@ -46,8 +46,7 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 () => RuleResultHelper.AssertBetween_andNotNull(
                     DecimalPlacesInputVal,
                     min: 0,
-                    max: 10,
-                    IncludeLimit.MinAndMax));
+                    max: 10));
 
             // An empty location fails the not-empty check. A location that does not exist is
             // reported as invalid. An existing directory must also allow writing files.
@@ -67,8 +66,7 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 () => RuleResultHelper.AssertBetween_andNotNull(
                     FileSizeLimitInMbInputVal,
                     min: 0.2,
-                    max: 100,
-                    IncludeLimit.MinAndMax));
+                    max: 100));
 
             // Any integer passes. The value 0 means no limit: it is stored as null in ApplyChange.
             Validator.AddRule(

@@ -660,7 +660,7 @@ namespace RennoLix.KINGSTAR.Base.Class
             KsCommandStatus command = ((IMotionInternal)container.motion).TuneAxisPid(IndexAlias, loopType, SingleDirection, TcurveReversed, TcurveDis, TcurveVel, TcurveAcc, TcurveDec, TargetOvershoot, TargetTime);
             if (command.Error)
                 throw new KsException("TuneAxisPid", command.ErrorId);
-            return new TuningCommand(container, command, loopType, SingleDirection, TcurveReversed, TcurveDis, TcurveVel, TcurveAcc, TcurveDec, TargetOvershoot, TargetTime);
+            return new TuningCommand(container, command, IndexAlias, loopType, SingleDirection, TcurveReversed, TcurveDis, TcurveVel, TcurveAcc, TcurveDec, TargetOvershoot, TargetTime);
         }
 
         #endregion

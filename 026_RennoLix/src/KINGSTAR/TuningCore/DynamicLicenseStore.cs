@@ -61,8 +61,8 @@ namespace RennoLix.KINGSTAR.TuningCore
                 // handler is never detached, so each call to this method adds another. The read
                 // is waited for here, so the connect that raised IsConnected ends only after it:
                 // the console lets go of the controller once connected, which would cut it off.
-                // The reply is taken off the raising thread (which may be the UI thread), so the wait
-                // cannot block it.
+                // The raising thread (which may be the UI thread) is blocked for the read; the reply is
+                // taken on another thread, so the wait cannot deadlock.
                 if (e.PropertyName == "IsConnected")
                     UpdateCurrentLicenses().Wait();
             };

@@ -1,0 +1,116 @@
+using System;
+using System.Threading.Tasks;
+using RennoLix.KINGSTAR.Base;
+using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.KINGSTAR.Base.Class;
+using RennoLix.KINGSTAR.LogicLabx64LibsWrapper;
+using RennoLix.KINGSTAR.TuningCore;
+using RennoLix.Tests;
+using Xunit;
+
+namespace KsTuning.Tests
+{
+    /// <summary>
+    /// The tuning and feedback pages' runs on the drive Drive2, through its axis model (AxisModel) as the pages use it.
+    /// The pages (ResponseTestingVM, FeedbackVM, AutoTuningVM) and the ControlModeSwitcher's prompts and progress window
+    /// declare WPF types, so Mono does not load them: Ready takes the switcher's steps.
+    /// </summary>
+    [Collection("machine")]
+    public class ResponseTests : IClassFixture<ConnectedConsole>
+    {
+        private const int Wait = 10000;
+        private readonly ConnectedConsole _console;
+
+        public ResponseTests(ConnectedConsole console)
+        {
+            _console = console;
+        }
+
+        /// <summary>
+        /// Drive2 with the connection page's access mode position/velocity/torque, downloaded as the page does it for
+        /// a started master: EtherCAT stopped, the connection settings downloaded, EtherCAT started again.
+        /// </summary>
+        private async Task<IAxisModel> Drive2()
+        {
+            var subsystem = await _console.Start();
+            if (subsystem.Access != KsAccessMode.accessPosVelTor)
+            {
+                Program.Get<ISubsystemConfig>().Access.SetConfigAndInput(new AccessModeWrapper(KsAccessMode.accessPosVelTor));
+                await subsystem.StopAsync();
+                Program.Get<ISubsystemDownloader>().DownloadConnectionSettings();
+                await subsystem.StartAsync((int)RuntimeMachine.Patience.TotalSeconds);
+            }
+            RuntimeMachine.WaitUntil(() => subsystem.Axes.Count == 2);
+            return new AxisModel(subsystem.Axes[1], Program.Get<IApi>());
+        }
+
+        /// <summary>
+        /// ControlModeSwitcher's switch of a running axis (powered off, the mode set, the configuration read again,
+        /// powered on), which the pages then find powered.
+        /// </summary>
+        private static async Task Ready(IAxisModel axis, McControlMode mode)
+        {
+            await axis.Power(false, true, true).WaitAsync(Wait, true);
+            await axis.SetControlMode(mode).WaitAsync(Wait, true);
+            axis.UpdateConfiguration();
+            await axis.Power(true, true, true).WaitAsync(Wait, true);
+        }
+
+        /// <summary>
+        /// The velocity and torque response tests (ResponseTestingVM.RunTestCommand): the amplitude is the set point
+        /// until the page powers the still running axis off.
+        /// </summary>
+        [Fact]
+        public async Task TheResponseTestsDriveTheAxisAtTheAmplitudeUntilItIsPoweredOff()
+        {
+            var axis = await Drive2();
+            await Ready(axis, McControlMode.modeDirectVel);
+            var velocityTest = axis.Test(3);
+            RuntimeMachine.WaitUntil(() => axis.Live.ActualVelocity == 3 && axis.IsRunning);
+
+            await Ready(axis, McControlMode.modeDirectTor);
+            var torqueTest = axis.Test(5);
+            RuntimeMachine.WaitUntil(() => axis.Live.ActualTorque == 5 && torqueTest.Busy);
+            await axis.Power(false, true, true).WaitAsync(Wait, true);
+
+            RuntimeMachine.WaitUntil(() => velocityTest.CommandAborted && torqueTest.CommandAborted && axis.Live.ActualVelocity == 0);
+        }
+
+        /// <summary>The feedback page's Start and Stop in torque mode (FeedbackVM.RunTorque, StopTorque).</summary>
+        [Fact]
+        public async Task StartInTorqueModeDrivesTheAxisAtTheTorqueUntilStopSetsItToZero()
+        {
+            var axis = await Drive2();
+            await Ready(axis, McControlMode.modeDirectTor);
+
+            axis.Live.TargetTorque = 2;
+            RuntimeMachine.WaitUntil(() => axis.Live.ActualTorque == 2 && axis.IsRunningOrDirectTorque);
+            axis.Live.TargetTorque = 0;
+            RuntimeMachine.WaitUntil(() => axis.Live.ActualVelocity == 0 && !axis.IsRunningOrDirectTorque);
+        }
+
+        /// <summary>
+        /// The auto-tuning's runs (AutoTuningVM.RunAutoTune through the tuner AutoTunerFactory makes): a T-curve move
+        /// longer than the target time fails, run again through the command; after Reset a longer target time passes.
+        /// </summary>
+        [Fact]
+        public async Task AutoTuningJudgesTheTCurveByTheTargetTimeAndRunsItAgain()
+        {
+            var axis = await Drive2();
+            await Ready(axis, McControlMode.modeMasterIntPos);
+            double start = axis.Live.ActualPosition;
+            var tuner = new AutoTunerFactory().Create(axis, AutoTunerLoopType.Vel);
+
+            tuner.SetParameters(new AutoTuningParameters(true, 0.5, true, 2, 20, 20, targetTime: 100, targetOvershoot: 10));
+            var first = tuner.RunTest(default(AutoTunerResult));
+            var second = tuner.RunTest(first);
+            tuner.Reset();
+            tuner.SetParameters(new AutoTuningParameters(true, 0.5, true, 2, 20, 20, targetTime: 1000, targetOvershoot: 10));
+            var third = tuner.RunTest(second);
+
+            Assert.True(first.StepOK && !first.TCurveOK && first.loggedCycles > 0 && !second.TCurveOK && second.loggedCycles > 0);
+            Assert.True(third.StepOK && third.TCurveOK && third.Error == KsError.errNoError);
+            RuntimeMachine.WaitUntil(() => Math.Abs(axis.Live.ActualPosition - (start - 1.5)) < 1e-6 && !axis.IsRunning);
+        }
+    }
+}
