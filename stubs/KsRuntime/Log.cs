@@ -144,7 +144,7 @@ namespace RennoLix.KINGSTAR.Runtime
             {
                 Axis axis = AxisAt(channel.Index);
                 double actual = t - 2 * CycleTime;
-                Func<double, double> torque = at => (axis.Velocity(at) + axis.Acceleration(at)) / 1000;
+                Func<double, double> torque = at => TorqueOf(axis, at);
                 switch ((KsLogVariable)channel.Variable)
                 {
                     case KsLogVariable.logActualPosition:

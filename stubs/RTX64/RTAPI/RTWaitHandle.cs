@@ -3,7 +3,9 @@
 // is a small file in the stand-in's state folder (rtobjects/<name>.mutex or
 // .event): a mutex is owned by the process that holds a record lock on the file's first byte (the system frees
 // it when that process ends, as an abandoned mutex), an event's state is the file's first four bytes, mapped into
-// every process that opens it and changed atomically, so that a process stopped at any point blocks no other. Waits poll.
+// every process that opens it and changed atomically, so that a process stopped at any point blocks no other. Waits poll;
+// a mutex's waiter that has waited a while claims its next free take in the same word, so that a thread that takes
+// the mutex again at once after each release starves no waiter.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -90,10 +92,13 @@ namespace RennoLix.RTX64.RTAPI.Threading
         /// <summary>One attempt to take the object, without waiting.</summary>
         internal abstract bool TryTake();
 
+        /// <summary>One attempt by a waiter that has waited the given milliseconds.</summary>
+        internal virtual bool TryTake(long waited) => TryTake();
+
         public bool WaitOne(int millisecondsTimeout)
         {
             Stopwatch waited = Stopwatch.StartNew();
-            while (!TryTake())
+            while (!TryTake(waited.ElapsedMilliseconds))
             {
                 if (millisecondsTimeout != Timeout.Infinite && waited.ElapsedMilliseconds >= millisecondsTimeout)
                     return false;
@@ -122,16 +127,35 @@ namespace RennoLix.RTX64.RTAPI.Threading
                 TryTake();
         }
 
-        /// <summary>Owned by one thread, recursively; across processes by the record lock on byte 0.</summary>
-        internal override bool TryTake()
+        /// <summary>How long (milliseconds) a waiter waits before it claims the next free take, and how long a claim holds.</summary>
+        private const int Patience = 20, ClaimHolds = 100;
+
+        internal override bool TryTake() => TryTake(0);
+
+        /// <summary>
+        /// Owned by one thread, recursively; across processes by the record lock on byte 0. A free mutex is left to a
+        /// waiter that has claimed it (the claim's time in the state word) unless this one has waited as long.
+        /// </summary>
+        internal override unsafe bool TryTake(long waited)
         {
             lock (_object)
             {
                 int me = Thread.CurrentThread.ManagedThreadId;
                 if (_object.Count > 0 && _object.OwnerThread != me)
                     return false;
-                if (_object.Count == 0 && !_object.TryLock(0))
-                    return false;
+                if (_object.Count == 0)
+                {
+                    int claim = Volatile.Read(ref *_object.StateWord), now = Environment.TickCount | 1;
+                    bool claimed = claim != 0 && unchecked(now - claim) < ClaimHolds;
+                    if (waited >= Patience)
+                        Interlocked.Exchange(ref *_object.StateWord, now);
+                    else if (claimed)
+                        return false;
+                    if (!_object.TryLock(0))
+                        return false;
+                    if (waited >= Patience)
+                        Interlocked.Exchange(ref *_object.StateWord, 0);
+                }
                 _object.OwnerThread = me;
                 _object.Count++;
                 return true;
