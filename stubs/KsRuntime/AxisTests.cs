@@ -1,7 +1,8 @@
 // Stands in for the EtherCAT runtime's test and tuning commands on an axis: TestAxis drives the axis at a set point
 // of its velocity or torque mode until the command is halted or aborted, SetAxisTorque is the set point of the direct
-// torque mode, and TuneAxisPid runs the T-curve moves of an auto-tuning as one command in the tuned loop's PID mode
-// (it computes no gains: the loop's gain parameters keep what was set). A torque drives the load at the velocity at
+// torque mode, and TuneAxisPid runs the T-curve moves of an auto-tuning as one command in the tuned loop's PID mode,
+// ramped at their acceleration and deceleration and judged by the target time in seconds (it computes no gains: the
+// loop's gain parameters keep what was set). A torque drives the load at the velocity at
 // which its friction takes that torque, as the data log reckons the torque (Log.cs): one per mille of the rated
 // torque for each 1000 units/s, so the axis's torque reads back the torque set.
 using System;
@@ -52,9 +53,11 @@ namespace RennoLix.KINGSTAR.Runtime
 
         /// <summary>
         /// Auto-tunes the velocity (loop type 0) or torque (1) loop of a powered, standing axis: switches it to that
-        /// loop's PID mode and travels the T-curve's distance at its velocity, backwards when reversed, and back again
-        /// unless in a single direction; done when the axis stands again, with its result: the cycles it ran, the step
-        /// OK (the moves do not overshoot) and the T-curve OK when each move ends within the target time (milliseconds).
+        /// loop's PID mode and travels the T-curve's distance, backwards when reversed, and back again unless in a
+        /// single direction, each move from a stand at the acceleration up to its velocity (or as near as the distance
+        /// lets it) and to a stand at the deceleration (a ramp of 0 is at once); done when the axis stands again, with
+        /// its result: the cycles it ran, the step OK (the moves do not overshoot) and the T-curve OK when each move
+        /// ends within the target time (seconds).
         /// </summary>
         public Command Tune(Axis axis, int loopType, bool singleDirection, bool reversed, double distance, double velocity, double acceleration,
                             double deceleration, double overshoot, double time)
@@ -65,21 +68,25 @@ namespace RennoLix.KINGSTAR.Runtime
                 : SetControlMode(axis, loopType == 0 ? McControlMode.modePidVel : McControlMode.modePidTor).Error;
             if (error != KsError.errNoError)
                 return Immediate(error);
-            double way = distance / velocity, sign = reversed ? -1 : 1;
+            double ramps = (acceleration > 0 ? 1 / acceleration : 0) + (deceleration > 0 ? 1 / deceleration : 0);
+            double peak = Math.Min(velocity, Math.Sqrt(2 * distance / ramps)), up = acceleration > 0 ? peak / acceleration : 0;
+            double down = deceleration > 0 ? peak / deceleration : 0, move = distance / peak + (up + down) / 2, sign = reversed ? -1 : 1;
+            double Along(double d) => peak * (d - up / 2) + acceleration * Math.Pow(Math.Max(0, up - d), 2) / 2
+                - deceleration * Math.Pow(Math.Max(0, d - move + down), 2) / 2;
             var plan = new Plan
             {
                 Moving = AxisState.axisDiscreteMotion, Position = distance, Velocity = velocity,
                 Begin = (p, a, t) =>
                 {
-                    double from = a.Position(t), total = singleDirection ? way : 2 * way;
+                    double from = a.Position(t), total = singleDirection ? move : 2 * move;
                     a.Lay(t, 0, 0, 0, 0);
                     a.Follow = tt =>
                     {
                         double d = Math.Max(0, Math.Min(tt - t, total));
-                        return from + sign * velocity * (d <= way ? d : total - d);
+                        return from + sign * (d <= move ? Along(d) : distance - Along(d - move));
                     };
                     p.EndsAt = t + total;
-                    p.Command.Value = new[] { (int)Math.Round(total / CycleTime), 1, way * 1000 <= time ? 1 : 0 }.SelectMany(BitConverter.GetBytes).ToArray();
+                    p.Command.Value = new[] { (int)Math.Round(total / CycleTime), 1, move <= time ? 1 : 0 }.SelectMany(BitConverter.GetBytes).ToArray();
                     p.Command.ValueLength = 12;
                 },
                 End = Hold,
@@ -95,8 +102,8 @@ namespace RennoLix.KINGSTAR.Runtime
 
         /// <summary>
         /// TuneAxisPid's arguments after the axis: loop type, single direction and T-curve reversed (4 bytes each), the
-        /// T-curve's distance, velocity, acceleration and deceleration, the target overshoot and settling time (doubles
-        /// from 24); the status at 72, once done followed by the result (cycles, step OK and T-curve OK, 4 bytes each).
+        /// T-curve's distance, velocity, acceleration and deceleration, the target overshoot and settling time (seconds;
+        /// doubles from 24); the status at 72, once done followed by the result (cycles, step OK and T-curve OK, 4 bytes each).
         /// </summary>
         private KsError TuneAxisPid(Axis axis, Frame f)
         {

@@ -90,8 +90,9 @@ namespace KsTuning.Tests
         }
 
         /// <summary>
-        /// The auto-tuning's runs (AutoTuningVM.RunAutoTune through the tuner AutoTunerFactory makes): a T-curve move
-        /// longer than the target time fails, run again through the command; after Reset a longer target time passes.
+        /// The auto-tuning's runs (AutoTuningVM.RunAutoTune through the tuner AutoTunerFactory makes), its target time in
+        /// seconds as the page passes it: 2 units at 8/s with ramps of 1000/s² take 0.258 s, so fail 0.2 s (run again
+        /// through the command too) and pass 0.3 s; with ramps of 16/s² they take 0.707 s and fail 0.3 s.
         /// </summary>
         [Fact]
         public async Task AutoTuningJudgesTheTCurveByTheTargetTimeAndRunsItAgain()
@@ -100,17 +101,22 @@ namespace KsTuning.Tests
             await Ready(axis, McControlMode.modeMasterIntPos);
             double start = axis.Live.ActualPosition;
             var tuner = new AutoTunerFactory().Create(axis, AutoTunerLoopType.Vel);
+            AutoTunerResult Run(double ramps, double targetTime)
+            {
+                tuner.Reset();
+                tuner.SetParameters(new AutoTuningParameters(true, 2, true, 8, ramps, ramps, targetTime, targetOvershoot: 10));
+                return tuner.RunTest(default(AutoTunerResult));
+            }
 
-            tuner.SetParameters(new AutoTuningParameters(true, 0.5, true, 2, 20, 20, targetTime: 100, targetOvershoot: 10));
-            var first = tuner.RunTest(default(AutoTunerResult));
+            var first = Run(1000, 0.2);
             var second = tuner.RunTest(first);
-            tuner.Reset();
-            tuner.SetParameters(new AutoTuningParameters(true, 0.5, true, 2, 20, 20, targetTime: 1000, targetOvershoot: 10));
-            var third = tuner.RunTest(second);
+            var slowRamps = Run(16, 0.3);
+            var third = Run(1000, 0.3);
 
             Assert.True(first.StepOK && !first.TCurveOK && first.loggedCycles > 0 && !second.TCurveOK && second.loggedCycles > 0);
+            Assert.True(slowRamps.StepOK && !slowRamps.TCurveOK && slowRamps.Error == KsError.errNoError);
             Assert.True(third.StepOK && third.TCurveOK && third.Error == KsError.errNoError);
-            RuntimeMachine.WaitUntil(() => Math.Abs(axis.Live.ActualPosition - (start - 1.5)) < 1e-6 && !axis.IsRunning);
+            RuntimeMachine.WaitUntil(() => Math.Abs(axis.Live.ActualPosition - (start - 8)) < 1e-6 && !axis.IsRunning);
         }
     }
 }
