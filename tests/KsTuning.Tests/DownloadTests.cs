@@ -94,26 +94,36 @@ namespace KsTuning.Tests
         }
 
         /// <summary>
-        /// The download's write of an enabled home switch on another axis's input (AxisDownloader.writeToAxis: the switch
-        /// disabled, its module, offset and inversion set, then enabled), then the next read of the axis.
+        /// The download's write of an enabled home switch on the IO module's input, then on another axis's
+        /// (AxisDownloader.writeToAxis: the switch disabled, its module, offset and inversion set, then enabled), each
+        /// followed by the next read of the axis.
         /// </summary>
         [Fact]
         public async Task TheHomeSwitchIsEnabledOnTheModuleDownloaded()
         {
             var axes = await BusAxes();
+            var io = (await _console.Start()).GalvoDor.Single();
             var homeSwitch = axes[0].Axis.HomeSwitch;
 
             homeSwitch.Enable = false;
-            homeSwitch.Module = axes[1].Module;
+            homeSwitch.Module = io;
             homeSwitch.Offset = 3;
             homeSwitch.Invert = true;
             homeSwitch.Enable = true;
 
             axes[0].Axis.UpdateConfiguration();
-            Assert.Equal(1, homeSwitch.Module.Index);
-            Assert.Equal(ModuleType.Axis, homeSwitch.Module.Type);
+            Assert.Equal(ModuleType.IO, homeSwitch.Module.Type);
+            Assert.Equal(io.Index, homeSwitch.Module.Index);
             Assert.Equal(3, homeSwitch.Offset);
             Assert.True(homeSwitch.Invert);
+
+            homeSwitch.Enable = false;
+            homeSwitch.Module = axes[1].Module;
+            homeSwitch.Enable = true;
+
+            axes[0].Axis.UpdateConfiguration();
+            Assert.Equal(ModuleType.Axis, homeSwitch.Module.Type);
+            Assert.Equal(1, homeSwitch.Module.Index);
         }
     }
 }

@@ -1863,9 +1863,9 @@ namespace RennoLix.KINGSTAR.Base.Class
             ret = container.motion.GetAxisParameter(IndexAlias, switchModuleType);
             if (ret.ErrorId == KsError.errNoError)
             {
-                // The stored code is mapped to a ModuleType by this expression. The send handlers
+                // A stored 1 is read as IO, any other code as Axis. The send handlers
                 // write 0 for a module that is not IO, and 1 for an IO module or for none.
-                currentType = (ModuleType)(ret.Value == 1 ? 0 : 1);
+                currentType = (ModuleType)(ret.Value == 1 ? 1 : 0);
             }
             ret = container.motion.GetAxisParameter(IndexAlias, switchModuleIndex);
             if (ret.ErrorId == KsError.errNoError)
