@@ -14,16 +14,11 @@ namespace RennoLix.KINGSTAR.Runtime
 
     internal partial class Bus
     {
-        /// <summary>CiA-402: a control word that enables operation (0x0F) powers the drive; any other disables it.</summary>
+        /// <summary>CiA-402: a control word with bits 0-3 set (as enable operation, 0x0F) powers the drive; any other disables it.</summary>
         public KsError WriteControlWord(Axis axis, ushort word) => Power(axis, (word & 0x0F) == 0x0F).Error;
 
-        /// <summary>CiA-402: operation enabled (0x27) while powered, else switch on disabled (0x40); the fault bit (3) on an axis error.</summary>
-        public ushort StatusWord(Axis axis)
-        {
-            AxisState state = StateOf(axis);
-            int fault = state == AxisState.axisMotionError || state == AxisState.axisCommunicationError ? 0x08 : 0;
-            return (ushort)((axis.Powered ? 0x27 : 0x40) | fault);
-        }
+        /// <summary>CiA-402: operation enabled (0x27) while powered, else switch on disabled (0x40).</summary>
+        public ushort StatusWord(Axis axis) => (ushort)(axis.Powered ? 0x27 : 0x40);
 
         /// <summary>
         /// The encoder's position in counts: the axis's position less its offsets, times the count-per-unit ratio

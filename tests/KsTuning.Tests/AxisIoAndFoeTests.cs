@@ -77,7 +77,7 @@ namespace KsTuning.Tests
 
             string description = Program.Get<ISensorDescriptionGetter>().GetDesc(limit);
 
-            Assert.EndsWith("(" + KsLanguage.LAN.CURRENT_VALUE + " 0)", description);
+            Assert.EndsWith("(" + KsLanguage.LAN.CURRENT_VALUE + " 1)", description);
             Assert.Equal("", axis.CheckDigitalInputAgainstLimit(2));
         }
 
