@@ -2,10 +2,11 @@
 // RtCreateEvent/RtOpenEvent and the waits on them), shared between processes. Each object
 // is a small file in the stand-in's state folder (rtobjects/<name>.mutex or
 // .event): a mutex is owned by the process that holds a record lock on the file's first byte (the system frees
-// it when that process ends, as an abandoned mutex), an event's state is the file's first four bytes, mapped into
+// it when that process ends, as an abandoned mutex, and within the process when its owner thread ends), an
+// event's state is the file's first four bytes, mapped into
 // every process that opens it and changed atomically, so that a process stopped at any point blocks no other. Waits poll;
-// a mutex's waiter that has waited a while claims its next free take in the same word, so that a thread that takes
-// the mutex again at once after each release starves no waiter.
+// a mutex's waiter that has waited a while claims its next free take in the same word, whoever holds the mutex, so
+// that a thread that takes the mutex again at once after each release starves no waiter.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -23,12 +24,12 @@ namespace RennoLix.RTX64.RTAPI.Threading
 
         internal readonly FileStream File;
         internal readonly MemoryMappedViewAccessor State;
-        /// <summary>The event's state word in the mapping.</summary>
+        /// <summary>The state word in the mapping: an event's state, or a mutex's claim (the time a waiter claimed it).</summary>
         internal readonly unsafe int* StateWord;
         // Kept: finalising the mapping closes a handle of the file, and POSIX then drops the process's locks on it.
         private readonly MemoryMappedFile _map;
         internal readonly bool Created;
-        internal int OwnerThread;
+        internal Thread Owner;
         internal int Count;
 
         private unsafe RTObjectFile(string path)
@@ -133,17 +134,18 @@ namespace RennoLix.RTX64.RTAPI.Threading
         internal override bool TryTake() => TryTake(0);
 
         /// <summary>
-        /// Owned by one thread, recursively; across processes by the record lock on byte 0. A free mutex is left to a
-        /// waiter that has claimed it (the claim's time in the state word) unless this one has waited as long.
+        /// Owned by one thread, recursively, until it releases it or ends (abandoned); across processes by the record
+        /// lock on byte 0. A free mutex is left to a waiter that has claimed it (the claim's time in the state word)
+        /// unless this one has waited as long.
         /// </summary>
         internal override unsafe bool TryTake(long waited)
         {
             lock (_object)
             {
-                int me = Thread.CurrentThread.ManagedThreadId;
-                if (_object.Count > 0 && _object.OwnerThread != me)
-                    return false;
-                if (_object.Count == 0)
+                Thread me = Thread.CurrentThread;
+                if (_object.Count > 0 && !_object.Owner.IsAlive)
+                    _object.Count = 0;
+                if (_object.Count == 0 || _object.Owner != me)
                 {
                     int claim = Volatile.Read(ref *_object.StateWord), now = Environment.TickCount | 1;
                     bool claimed = claim != 0 && unchecked(now - claim) < ClaimHolds;
@@ -151,12 +153,12 @@ namespace RennoLix.RTX64.RTAPI.Threading
                         Interlocked.Exchange(ref *_object.StateWord, now);
                     else if (claimed)
                         return false;
-                    if (!_object.TryLock(0))
+                    if (_object.Count > 0 || !_object.TryLock(0))
                         return false;
                     if (waited >= Patience)
                         Interlocked.Exchange(ref *_object.StateWord, 0);
                 }
-                _object.OwnerThread = me;
+                _object.Owner = me;
                 _object.Count++;
                 return true;
             }
@@ -166,7 +168,7 @@ namespace RennoLix.RTX64.RTAPI.Threading
         {
             lock (_object)
             {
-                if (_object.Count == 0 || _object.OwnerThread != Thread.CurrentThread.ManagedThreadId)
+                if (_object.Count == 0 || _object.Owner != Thread.CurrentThread)
                     throw new ApplicationException("Object synchronization method was called from an unsynchronized block of code.");
                 if (--_object.Count == 0)
                     _object.File.Unlock(0, 1);
