@@ -18,13 +18,6 @@ namespace RennoLix.KINGSTAR.Scope.Tests
     [Collection("machine")]
     public class LogTests : IDisposable
     {
-        private static readonly ChartUpdateParam Param = new ChartUpdateParam
-        {
-            CHART_UPDATE_INTERVAL_IN_MS = 100,
-            MAX_INTERVAL_WAITED_FOR_LOG_DATA = 20,
-            ALLOWED_DRIFT_INTERVAL_COUNT = 5
-        };
-
         private readonly Runtime _runtime = new Runtime();
 
         public void Dispose() => _runtime.Dispose();
@@ -36,9 +29,6 @@ namespace RennoLix.KINGSTAR.Scope.Tests
             Variable = KsLogVariable.logActualPosition,
             DataType = KsLogDataType.logDouble
         };
-
-        /// <summary>Intervals of 100 cycles, a factor of the log ring's 6000000.</summary>
-        private static readonly ChartUpdateInfo Interval = new ChartUpdateInfo(100, Param.ALLOWED_DRIFT_INTERVAL_COUNT, 100, 100 * 100);
 
         [Fact]
         public async Task AContinuousLogOfAMovingAxisGivesSamplesThatFollowTheMove()
@@ -60,11 +50,11 @@ namespace RennoLix.KINGSTAR.Scope.Tests
             api.StopLog();
             var log = api.Log(new[] { AxisPosition(axis.Index) }, 0, 0, KsLogTriggerType.logImmediately, 0);
             RuntimeMachine.WaitUntil(() => api.GetCommandStatus(log).Active);
-            var info = Interval;
+            var info = Runtime.Interval;
             var positions = new List<double>();
             for (int read = 0; read < 3 * info.CyclesForInterval; read += info.CyclesForInterval)
             {
-                Assert.True(await LogDataWaiter.WaitUntilLogDataReady(read, info, Param, log, api));
+                Assert.True(await LogDataWaiter.WaitUntilLogDataReady(read, info, Runtime.Param, log, api));
                 var data = api.ReadLogData(1, read, read + info.CyclesForInterval);
                 Assert.Equal(KsError.errNoError, data.ErrorId);
                 for (int i = 0; i < info.CyclesForInterval; i++)
@@ -97,7 +87,7 @@ namespace RennoLix.KINGSTAR.Scope.Tests
             var log = api.Log(new[] { AxisPosition(0) }, 0, 0, KsLogTriggerType.logImmediately, 0);
 
             Assert.NotEqual(KsError.errNoError, log.ErrorId);
-            Assert.False(await LogDataWaiter.WaitUntilLogDataReady(0, Interval, Param, log, api));
+            Assert.False(await LogDataWaiter.WaitUntilLogDataReady(0, Runtime.Interval, Runtime.Param, log, api));
             monitoring.Cancel();
             await monitor;
         }

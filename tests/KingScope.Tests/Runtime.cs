@@ -47,6 +47,17 @@ namespace RennoLix.KINGSTAR.Scope.Tests
     /// </summary>
     public class Runtime : IDisposable
     {
+        /// <summary>The record's waits: intervals of 100 ms, 20 intervals waited for data, 5 of drift allowed.</summary>
+        public static readonly ChartUpdateParam Param = new ChartUpdateParam
+        {
+            CHART_UPDATE_INTERVAL_IN_MS = 100,
+            MAX_INTERVAL_WAITED_FOR_LOG_DATA = 20,
+            ALLOWED_DRIFT_INTERVAL_COUNT = 5
+        };
+
+        /// <summary>Intervals of 100 cycles, a factor of the log ring's 6000000.</summary>
+        public static readonly ChartUpdateInfo Interval = new ChartUpdateInfo(100, Param.ALLOWED_DRIFT_INTERVAL_COUNT, 100, 100 * 100);
+
         private readonly OpcUaServer _server = new OpcUaServer();
 
         public Runtime()

@@ -17,13 +17,6 @@ namespace RennoLix.KINGSTAR.Scope.Tests
     [Collection("machine")]
     public class UserVariableTests : IDisposable
     {
-        private static readonly ChartUpdateParam Param = new ChartUpdateParam
-        {
-            CHART_UPDATE_INTERVAL_IN_MS = 100,
-            MAX_INTERVAL_WAITED_FOR_LOG_DATA = 20,
-            ALLOWED_DRIFT_INTERVAL_COUNT = 5
-        };
-
         private readonly Runtime _runtime = new Runtime();
 
         public void Dispose() => _runtime.Dispose();
@@ -51,8 +44,8 @@ namespace RennoLix.KINGSTAR.Scope.Tests
             var channel = new KsLogChannel { Source = KsLogSource.logUser, SourceHandle = listed.Id, DataType = listed.Type };
             var log = api.Log(new[] { channel }, 0, 0, KsLogTriggerType.logImmediately, 0);
             Assert.Equal(KsError.errNoError, log.ErrorId);
-            var interval = new ChartUpdateInfo(100, Param.ALLOWED_DRIFT_INTERVAL_COUNT, 100, 100 * 100);
-            Assert.True(await LogDataWaiter.WaitUntilLogDataReady(0, interval, Param, log, api));
+            var interval = Runtime.Interval;
+            Assert.True(await LogDataWaiter.WaitUntilLogDataReady(0, interval, Runtime.Param, log, api));
             var data = api.ReadLogData(1, 0, interval.CyclesForInterval);
             api.AbortCommand(log);
             Assert.Equal(KsError.errNoError, data.ErrorId);
