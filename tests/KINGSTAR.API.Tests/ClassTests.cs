@@ -22,7 +22,7 @@ namespace KINGSTAR.API.Tests
         /// <summary>A started subsystem, once its tick has found the bus in OP and made its axis.</summary>
         private static async Task<IAxis> StartedAxis(Subsystem subsystem)
         {
-            await subsystem.Start().WaitAsync(5000, false);
+            await subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             RuntimeMachine.WaitUntil(() => subsystem.Axes.Count > 0);
             Assert.Equal("Drive1", subsystem.Axes[0].Name);
             return subsystem.Axes[0];
@@ -32,11 +32,11 @@ namespace KINGSTAR.API.Tests
         public async Task AxisMoveCommandReachesItsDoneState()
         {
             IAxis axis = await StartedAxis(new Subsystem(0, 0, 10));
-            await axis.Power(true, true, true).WaitAsync(5000, false);
+            await axis.Power(true, true, true).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
 
             IMoveAbsoluteCommand move = axis.MoveAbsolute(50, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting);
             Assert.True(move.Busy);
-            await move.WaitAsync(5000, false);
+            await move.WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
 
             Assert.True(move.Done);
             Assert.False(move.Busy);
@@ -46,7 +46,7 @@ namespace KINGSTAR.API.Tests
         public async Task MotionCommandCallsItsBlockUntilTheMoveIsDone()
         {
             var axis = (Axis)await StartedAxis(new Subsystem(0, 0, 10));
-            await axis.Power(true, true, true).WaitAsync(5000, false);
+            await axis.Power(true, true, true).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             var move = new MotionMoveRelative(axis) { Distance = 20, Velocity = 1000, Acceleration = 10000, Deceleration = 10000 };
 
             Task run = move.RunCommandAsync();
@@ -65,7 +65,7 @@ namespace KINGSTAR.API.Tests
             var refused = Assert.Throws<KsException>(() => axis.MoveRelative(10, 100, 1000, 1000, 0, McBufferMode.mcAborting));
             Assert.Equal(KsError.errWrongAxisState, refused.Error);
 
-            await axis.Power(true, true, true).WaitAsync(5000, false);
+            await axis.Power(true, true, true).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             IMoveRelativeCommand move = axis.MoveRelative(1000, 100, 1000, 1000, 0, McBufferMode.mcAborting);
             var timeout = await Assert.ThrowsAsync<KsException>(() => move.WaitAsync(50, true));
             Assert.Equal(KsError.errTimeout, timeout.Error);

@@ -28,10 +28,10 @@ namespace KINGSTAR.API.Tests
         public async Task CircularMoveBlockTakesTheGroupAlongTheArcAroundItsCenter()
         {
             var subsystem = new Subsystem(0, 0, 10);
-            await subsystem.Start().WaitAsync(5000, false);
+            await subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             RuntimeMachine.WaitUntil(() => subsystem.Groups.Count == 1 && subsystem.Axes.Count == 2);
             foreach (IAxis axis in subsystem.Axes)
-                await axis.Power(true, true, true).WaitAsync(5000, false);
+                await axis.Power(true, true, true).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             var group = (Group)subsystem.Groups[0];
             group.Enable = true;
             var move = new RennoLix.KINGSTAR.Class.MotionMoveCircularAbsolute(group)

@@ -38,7 +38,8 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
         /// </summary>
         private async Task StopRealTimeSystem()
         {
-            Assert.Empty((await RtProcessHelper.GetBlockingProcessAsync("RennoLix.KINGSTAR.ControlPanel")).blockingProcesses);
+            // A runtime's process ends a while after its stop has freed the runtime's mutex: the check waits until it finds none.
+            RuntimeMachine.WaitUntil(() => RtProcessHelper.GetBlockingProcess("RennoLix.KINGSTAR.ControlPanel").blockingProcesses.Count == 0);
             await _machine.Get<IRtAsyncOperator>().Stop();
             RuntimeMachine.WaitUntil(() => _machine.Get<IRealTimeSystem>().State == RealTimeState.Stopped);
         }

@@ -57,7 +57,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
         private async Task<Subsystem> StartedSubsystem()
         {
             _subsystem = new Subsystem(0, 0, 10);
-            await _subsystem.Start().WaitAsync(5000, false);
+            await _subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             return _subsystem;
         }
 
@@ -66,10 +66,10 @@ namespace RennoLix.KINGSTAR.Local.Tests
         {
             // A tick once a second: only the stop's own completion can have read the state.
             _subsystem = new Subsystem(0, 0, 1000);
-            await _subsystem.Start().WaitAsync(5000, false);
+            await _subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             Assert.True(_subsystem.Started);
 
-            await _subsystem.Stop().WaitAsync(5000, false);
+            await _subsystem.Stop().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
 
             Assert.Equal(EthercatState.ecatOffline, _subsystem.State);
             Assert.False(_subsystem.Started);
@@ -83,7 +83,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
             IGroup group = subsystem.Groups[0];
             Assert.Equal(new[] { "DriveX", "DriveY" }, group.Axes.Select(a => a.Name));
             foreach (IAxis axis in subsystem.Axes)
-                await axis.Power(true, true, true).WaitAsync(5000, false);
+                await axis.Power(true, true, true).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             Assert.Throws<KsException>(() => group.MoveLinearAbsolute(new[] { 30.0, 40.0 }, 100, 1000, 1000, 0, McCoordSystem.mcAxisCoordSystem,
                 McBufferMode.mcAborting, McTransitionMode.mcNone, new double[1]));
 
@@ -95,7 +95,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
             double[] midway = group.AxesPosition.ToArray();
             Assert.InRange(midway[0], 0, 30);
             Assert.Equal(midway[0] * 4 / 3, midway[1], 6);
-            await move.WaitAsync(5000, false);
+            await move.WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             Assert.Equal(new[] { 30.0, 40.0 }, group.AxesPosition.Select(p => Math.Round(p, 6)));
             Assert.Equal(GroupState.groupStandStill, group.State);
         }
@@ -109,7 +109,8 @@ namespace RennoLix.KINGSTAR.Local.Tests
             McSplineData Point(double x, double y) => new McSplineData { Point = new[] { x, y }, Velocity = 100 };
             Assert.False(_motion.CreateSpline(0, McSplineMode.mcBSplines, 1, 2, new[] { Point(10, 10), Point(20, 0) }, null).Error);
 
-            KsCommandStatus move = _motion.MoveSpline(0, 1, McCoordSystem.mcAxisCoordSystem, McBufferMode.mcAborting, McTransitionMode.mcNone, null, 0.4);
+            // Four seconds, so that the samples still find the peak while the machine is busy.
+            KsCommandStatus move = _motion.MoveSpline(0, 1, McCoordSystem.mcAxisCoordSystem, McBufferMode.mcAborting, McTransitionMode.mcNone, null, 4);
             double highest = 0;
             while (_api.GetCommandStatus(move).Busy)
                 highest = Math.Max(highest, _motion.GetGroupPosition(0, McCoordSystem.mcAxisCoordSystem, McSource.mcSetValue).Value[1]);
@@ -206,7 +207,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
 
             subsystem.Alias = true;
             axis.UnitConversion = true;
-            await axis.Power(true, true, true).WaitAsync(5000, false);
+            await axis.Power(true, true, true).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
 
             Assert.True(subsystem.Alias);
             Assert.Equal(7, axis.IndexAlias);
@@ -246,7 +247,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
             subsystem.Alias = true;
             axis.UpdateConfiguration();
             module.UpdateConfiguration();
-            await axis.Power(true, true, true).WaitAsync(5000, false);
+            await axis.Power(true, true, true).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
 
             Assert.Equal(new[] { 9, 4, 4 }, new[] { axis.IndexAlias, module.IndexAlias, module.AliasAddress });
             RuntimeMachine.WaitUntil(() => axis.State == AxisState.axisStandStill);
@@ -271,14 +272,14 @@ namespace RennoLix.KINGSTAR.Local.Tests
         {
             Subsystem subsystem = await StartedSubsystem();
             IAxis axis = subsystem.Axes[0];
-            await axis.Power(true, true, true).WaitAsync(5000, false);
+            await axis.Power(true, true, true).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             KsLogChannel Channel(KsLogVariable variable) =>
                 new KsLogChannel { Source = KsLogSource.logAxis, Index = 0, Variable = variable, DataType = KsLogDataType.logDouble };
 
             ILogCommand log = subsystem.Log(new[] { Channel(KsLogVariable.logInterpolationPosition), Channel(KsLogVariable.logActualPosition),
                 Channel(KsLogVariable.logFollowingError), Channel(KsLogVariable.logActualTorque) }, 0, 0, KsLogTriggerType.logImmediately, 0.2);
             axis.MoveVelocity(1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting);
-            await log.WaitAsync(5000, false);
+            await log.WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
 
             double[][] points = log.Channels.Select(c => c.PointsData.Select(p => BitConverter.ToDouble(p, 0)).ToArray()).ToArray();
             Assert.Equal(2, points[2].Max(), 6);

@@ -50,7 +50,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
 </SubsystemData>");
             _subsystem = new Subsystem(project, 0, 0, 10);
 
-            await _subsystem.Start().WaitAsync(5000, false);
+            await _subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
 
             Assert.Equal(EthercatState.ecatOP, _subsystem.State);
             Assert.Equal(2, _subsystem.Axes.Count);
@@ -64,12 +64,12 @@ namespace RennoLix.KINGSTAR.Local.Tests
         {
             ISubsystem subsystem = _subsystem = new Subsystem(0, 0, 10);
 
-            await subsystem.Start().WaitAsync(5000, false);
+            await subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
 
             Assert.True(subsystem.Started);
             Assert.Equal(new[] { "DriveA", "DriveB" }, subsystem.Axes.Select(a => a.Name));
             Assert.Equal(new[] { "EL1008 1/0", "EL2008 0/1" }, subsystem.GalvoDor.Select(m => $"{m.Name} {m.InputLength}/{m.OutputLength}"));
-            await subsystem.Stop().WaitAsync(5000, false);
+            await subsystem.Stop().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             for (int i = 0; i < 100 && subsystem.Started; i++)
                 await Task.Delay(10);
 
@@ -82,7 +82,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
         public async Task AxisModuloIsKeptByTheRuntimeForTheNextClient()
         {
             _subsystem = new Subsystem(0, 0, 10);
-            await _subsystem.Start().WaitAsync(5000, false);
+            await _subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             IAxis axis = _subsystem.Axes[1];
 
             axis.ModuloValue = 360;
@@ -105,12 +105,12 @@ namespace RennoLix.KINGSTAR.Local.Tests
         public async Task VelocityMoveRunsUntilTheAxisIsHalted()
         {
             _subsystem = new Subsystem(0, 0, 10);
-            await _subsystem.Start().WaitAsync(5000, false);
+            await _subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             IAxis axis = _subsystem.Axes[0];
-            await axis.Power(true, true, true).WaitAsync(5000, false);
+            await axis.Power(true, true, true).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
 
             IMoveVelocityCommand move = axis.MoveVelocity(100, 1000, 1000, 0, McDirection.mcNegativeDirection, McBufferMode.mcAborting);
-            await move.WaitAsync(5000, false);
+            await move.WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             for (int i = 0; i < 250 && axis.ControlStatus.ActualPosition > -15; i++)
                 await Task.Delay(20);
 
@@ -118,7 +118,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
             Assert.Equal(AxisState.axisContinuousMotion, axis.State);
             Assert.Equal(-100, axis.ControlStatus.ActualVelocity, 6);
             Assert.True(axis.ControlStatus.ActualPosition <= -15);
-            await axis.Halt(1000, 0, McBufferMode.mcAborting).WaitAsync(5000, false);
+            await axis.Halt(1000, 0, McBufferMode.mcAborting).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             Assert.True(move.CommandAborted);
             double halted = axis.ControlStatus.ActualPosition;
             await Task.Delay(50);
@@ -129,14 +129,14 @@ namespace RennoLix.KINGSTAR.Local.Tests
         public async Task LogOfAMoveHoldsThePositionsTheAxisPassed()
         {
             _subsystem = new Subsystem(0, 0, 10);
-            await _subsystem.Start().WaitAsync(5000, false);
+            await _subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             IAxis axis = _subsystem.Axes[0];
-            await axis.Power(true, true, true).WaitAsync(5000, false);
+            await axis.Power(true, true, true).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             var position = new KsLogChannel { Source = KsLogSource.logAxis, Index = 0, Variable = KsLogVariable.logActualPosition, DataType = KsLogDataType.logDouble };
 
             ILogCommand log = _subsystem.Log(new[] { position }, 0, 0, KsLogTriggerType.logImmediately, 0.3);
             axis.MoveAbsolute(100, 2000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting);
-            await log.WaitAsync(5000, false);
+            await log.WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
 
             double[] points = log.Channels[0].PointsData.Select(p => BitConverter.ToDouble(p, 0)).ToArray();
             Assert.Equal(300, points.Length);

@@ -31,9 +31,9 @@ namespace RennoLix.KINGSTAR.LogicLabx64LibsWrapper.Tests
         public async Task ATestMoveOnAPoweredAxisIsJudgedFromItsPositions()
         {
             _subsystem = new Subsystem(0, 0, 10);
-            await _subsystem.Start().WaitAsync(5000, false);
+            await _subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             IAxis axis = _subsystem.Axes[0];
-            await axis.Power(true, true, true).WaitAsync(5000, false);
+            await axis.Power(true, true, true).WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             var tuner = new AutoTunerAnyCpu(axis, AutoTunerLoopType.Vel, 0.001, 0, 1);
 
             tuner.SetParameters(Parameters(targetTime: 5));
@@ -54,7 +54,7 @@ namespace RennoLix.KINGSTAR.LogicLabx64LibsWrapper.Tests
         public async Task AMoveTheUnpoweredAxisRefusesIsReportedAsItsError()
         {
             _subsystem = new Subsystem(0, 0, 10);
-            await _subsystem.Start().WaitAsync(5000, false);
+            await _subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             var tuner = new AutoTunerAnyCpu(_subsystem.Axes[0], AutoTunerLoopType.Tor, 0.001, 0, 1);
             tuner.SetParameters(Parameters(targetTime: 5));
 

@@ -21,6 +21,9 @@ namespace RennoLix.Tests
         /// <summary>How long a test waits for what another process does: long enough for a busy machine.</summary>
         public static readonly TimeSpan Patience = TimeSpan.FromSeconds(60);
 
+        /// <summary>Patience in milliseconds, as a command's WaitAsync takes it.</summary>
+        public static readonly int PatienceMilliseconds = (int)Patience.TotalMilliseconds;
+
         public readonly string Dir;
 
         public RuntimeMachine(string name, params string[] bus)
