@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using KsLanguage;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using Xunit;
@@ -26,6 +27,12 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
         private readonly StProcessor _stProcessor;
         private readonly SubsystemConfig _subsystemConfig;
         private readonly MainScript _mainScript;
+
+        // The axis settings' range messages are LAN's texts.
+        static StScriptTests()
+        {
+            LanManager.Initialize(LanManager.SupportedLanguages.en_us);
+        }
 
         public StScriptTests()
         {
