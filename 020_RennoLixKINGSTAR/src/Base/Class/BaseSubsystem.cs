@@ -423,6 +423,9 @@ namespace RennoLix.KINGSTAR.Base.Class
         protected void StartTickActionLoop()
         {
             isRunningTickActionLoop = true;
+            // A process that ended while a tick waits for the runtime's answer would leave that answer to the next
+            // client's command: at its end the tick in progress finishes (within a second), and no other starts.
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Monitor.TryEnter(tickLock, 1000);
             if (IsConnected())
                 Tick();
             CancellationToken token = cancelTickAction.Token;
