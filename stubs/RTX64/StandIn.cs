@@ -120,10 +120,18 @@ namespace RennoLix.RTX64
                 catch (Exception e) when (e is FileNotFoundException || e is DirectoryNotFoundException) { return new string[0]; }
         }
 
+        /// <summary>Writes the lines beside the file and moves them over it, so that another process reads the old lines or the new, never a part.</summary>
         internal static void WriteLines(string name, IEnumerable<string> lines)
         {
+            string path = PathOf(name), written = path + "." + Process.GetCurrentProcess().Id + ".new";
             lock (Gate)
-                File.WriteAllLines(PathOf(name), lines.ToArray());
+            {
+                File.WriteAllLines(written, lines.ToArray());
+                if (File.Exists(path))
+                    File.Replace(written, path, null);
+                else
+                    File.Move(written, path);
+            }
         }
 
         #region subsystem.txt

@@ -1323,6 +1323,9 @@ namespace RennoLix.RTX64.RTAPI.Diagnostics
 
                     // Confirmed to be an Real-Time process, down here have it initialised
                     RTProcess process = GetProcessById((int)currentProc.ProcessId);
+                    // A process that has ended since the enumeration can no longer be opened: it is left out.
+                    if (process == null)
+                        continue;
                     // Every entry is marked as a non-RTK process here, even one that
                     // GetProcessById built as an RTK entry.
                     process.IsRtkProcess = false;
