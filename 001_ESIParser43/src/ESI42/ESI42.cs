@@ -648,7 +648,7 @@ namespace ESI42
                 {
                     return false;
                 }
-                return (((bool?)(i.CoE?.PdoConfig)) == (bool?)(true));
+                return (((bool?)(i.CoE?.PdoAssign)) == (bool?)(true));
             }
         }
 
