@@ -710,7 +710,18 @@ namespace ESI42
                                 };
                                 if (parentObject is DiagnosticsType)
                                 {
-                                    ((DiagnosticsType)parentObject).DiagReaction.Add(enumInfoType);
+                                    if (((DiagnosticsType)parentObject).DiagType != null)
+                                    {
+                                        ((DiagnosticsType)parentObject).DiagType.Add(enumInfoType);
+                                    }
+                                    else if (((DiagnosticsType)parentObject).DiagReset != null)
+                                    {
+                                        ((DiagnosticsType)parentObject).DiagReset.Add(enumInfoType);
+                                    }
+                                    else
+                                    {
+                                        ((DiagnosticsType)parentObject).DiagReaction.Add(enumInfoType);
+                                    }
                                 }
                                 else if (parentObject is DataTypeType)
                                 {
@@ -1131,7 +1142,14 @@ namespace ESI42
                                 {
                                     if (((KSModuleType)parentObject).TxPdo == null)
                                     {
-                                        ((KSModuleType)parentObject).RxPdo.Add(ksPdoType);
+                                        if (((KSModuleType)parentObject).SafetyParaMapping == null)
+                                        {
+                                            ((KSModuleType)parentObject).RxPdo.Add(ksPdoType);
+                                        }
+                                        else
+                                        {
+                                            ((KSModuleType)parentObject).SafetyParaMapping.Add(ksPdoType);
+                                        }
                                     }
                                     else
                                     {
@@ -1608,7 +1626,14 @@ namespace ESI42
                                 stackObject[dataLevel] = vendorType;
                                 break;
                             case ESIDataDefinitions.DataType.dataString:
-                                ((DeviceTypeProfileType)parentObject).DictionaryFile.Add(ReadLongString(reader));
+                                if (parentObject is SoE)
+                                {
+                                    ((SoE)parentObject).DiagFile.Add(ReadLongString(reader));
+                                }
+                                else
+                                {
+                                    ((DeviceTypeProfileType)parentObject).DictionaryFile.Add(ReadLongString(reader));
+                                }
                                 break;
                             case ESIDataDefinitions.DataType.dataKSHeader:
                                 if (blockLength <= ESIDataDefinitions.HEADER_SIZE) break;
