@@ -3853,7 +3853,7 @@ namespace ESI42
                     case "PreopTimeout":
                         stateMachineTimeout.PreopTimeout = stateChildNode.ReadInt();
                         break;
-                    case "SafeopOpTimout":
+                    case "SafeopOpTimeout":
                         stateMachineTimeout.SafeopOpTimout = stateChildNode.ReadInt();
                         break;
                 }
