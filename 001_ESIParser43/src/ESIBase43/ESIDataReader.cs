@@ -66,6 +66,12 @@ namespace ESIBase43
                             return null;
                         }
 
+                        // A length shorter than the header cannot advance past this record.
+                        if (length < ESIDataDefinitions.HEADER_SIZE)
+                        {
+                            return null;
+                        }
+
                         // Becomes the parent passed to element readers. At level 0 it keeps the
                         // previous value.
                         if (level > 0)
