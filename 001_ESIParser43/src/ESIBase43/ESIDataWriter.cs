@@ -83,10 +83,9 @@ namespace ESIBase43
                 if (genericType.FullName.StartsWith("System"))
                 {
                     var header = new ESIDataDefinitions.Header(level + 1, genericType);
-                    // The length added is the character count of ToString(), not the byte count
-                    // that WritePrimitiveType produces. For an Int32 value of 1234 this adds 4,
-                    // while 4 bytes are written, and the two only match by coincidence.
-                    header.Length += item.ToString().Length;
+                    // The length added is the UTF-8 byte count of the text that WritePrimitiveType
+                    // writes after its 4-byte count.
+                    header.Length += Encoding.UTF8.GetByteCount(item.ToString());
 
                     if (genericType.FullName.Contains("String") || genericType.FullName.Contains("Bytes"))
                         header.Length += Marshal.SizeOf(typeof(Int32)); //sizeof(int) stored first or byte list
