@@ -188,15 +188,18 @@ namespace ESIBase
                                 var equal = line.Substring(endIndexAttr, 1);
                                 runData.Add(new RunData { RunText = equal, Type = DataType.AttributeAssign });
 
-                                var count = 0; //look for two Double Quote
+                                var count = 0; //look for two matching quotes
+                                var quote = '\0';
                                 var startIndexValue = endIndexAttr + 1;
                                 var endIndexValue = endIndexAttr + 1;
                                 // Scans past the opening and closing quote; the value text keeps
                                 // both quotes.
                                 while (count < 2)
                                 {
-                                    if (line[endIndexValue++] == '"')
+                                    var c = line[endIndexValue++];
+                                    if (quote == '\0' ? (c == '"' || c == '\'') : c == quote)
                                     {
+                                        quote = c;
                                         count++;
                                     }
                                 }
