@@ -87,9 +87,8 @@ namespace ESIConvert
                         var target = assignmentEntries.FirstOrDefault(e => e.Name == lookup.Name && e.Offset >= 0);
                         if (target == null)
                         {
-                            // This returns rather than continues, so one missing assignment entry
-                            // stops the correction of every later entry too.
-                            return;
+                            // A missing assignment entry leaves only this entry uncorrected.
+                            continue;
                         }
                         entry.Offset = target.Offset;
                         entry.BitLen = target.BitLen;
