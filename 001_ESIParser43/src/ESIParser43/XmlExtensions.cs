@@ -300,7 +300,7 @@ namespace ESIParser43
 
             // Unlike the readers, this throws on empty, malformed or overflowing text instead of
             // returning 0.
-            return Convert.ToUInt32(hex.Replace("#x", ""), 16);
+            return hex.StartsWith("#x") ? Convert.ToUInt32(hex.Replace("#x", ""), 16) : Convert.ToUInt32(hex);
 
         }
 
