@@ -197,18 +197,32 @@ namespace KScope
 			_logCommand = _api.Log2(_logParam);
 			Task.Run(delegate
 			{
-				// The chart is drawn on normal completion or on a user stop; on timeout nothing is
-				// read and only the command is aborted.
-				if (WaitLogDone() || _stopLogByUser)
+				try
 				{
-					// Refreshes the command status so InSyncLatch holds the final number of
-					// recorded points before it is used as the point count.
-					_api.GetCommandStatus(_logCommand);
-					UpdateChart(_logCommand.InSyncLatch, delayToShow, statistics);
+					// The chart is drawn on normal completion or on a user stop; on timeout nothing is
+					// read and only the command is aborted.
+					if (WaitLogDone() || _stopLogByUser)
+					{
+						// Refreshes the command status so InSyncLatch holds the final number of
+						// recorded points before it is used as the point count.
+						_api.GetCommandStatus(_logCommand);
+						UpdateChart(_logCommand.InSyncLatch, delayToShow, statistics);
+					}
+				}
+				catch (Exception ex)
+				{
+					_logger.Error("Log task failed", ex);
 				}
 				// The command is aborted on every path, including after a normal finish, before
 				// IsLogging is cleared; StopLog polls IsLogging to detect the end.
-				_api.AbortCommand(_logCommand);
+				try
+				{
+					_api.AbortCommand(_logCommand);
+				}
+				catch (Exception ex)
+				{
+					_logger.Error("AbortCommand failed", ex);
+				}
 				IsLogging = false;
 				IsProgressVisible = false;
 			});
@@ -776,9 +790,12 @@ namespace KScope
 			// The handler keeps axis counts and VisibleVariables in step when the user toggles a
 			// line.
 			lineRenderableSeriesViewModel.PropertyChanged += Line_PropertyChanged;
-			// Counts every line on its axis even if created hidden. Later IsVisible changes add or
+			// Counts the line on its axis only if created visible. Later IsVisible changes add or
 			// subtract one from that count.
-			updateSeriesCount(lineRenderableSeriesViewModel);
+			if (lineRenderableSeriesViewModel.IsVisible)
+			{
+				updateSeriesCount(lineRenderableSeriesViewModel);
+			}
 			_series_vs_logVar.Add(lineRenderableSeriesViewModel, channel.Variable);
 			RenderableSeriesViewModels.Add(lineRenderableSeriesViewModel);
 		}
@@ -848,9 +865,13 @@ namespace KScope
 		{
 			foreach (IRenderableSeriesViewModel renderableSeriesViewModel in RenderableSeriesViewModels)
 			{
-				// Indexes _series_vs_logVar, so every series in the collection must have an entry;
-				// a band added by DrawRange has none.
-				renderableSeriesViewModel.IsVisible = VisibleVariables.Contains(_series_vs_logVar[renderableSeriesViewModel]);
+				// Only series with an entry in _series_vs_logVar are updated; a band added by
+				// DrawRange has none and is left as is.
+				KsLogVariable logVariable;
+				if (_series_vs_logVar.TryGetValue(renderableSeriesViewModel, out logVariable))
+				{
+					renderableSeriesViewModel.IsVisible = VisibleVariables.Contains(logVariable);
+				}
 			}
 		}
 
