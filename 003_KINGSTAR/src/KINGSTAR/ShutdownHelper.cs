@@ -56,6 +56,9 @@ namespace KINGSTAR
             var ksRuntimeRtssProcess = allRtProcesses
                 .SingleOrDefault(s => s.ProcessName.Contains("KSruntime"));
 
+            if (ksRuntimeRtssProcess is object)
+                ksRuntimeRtssProcess.Kill();
+
             // kill all remaining real-time processes
             foreach (RTProcess process in allRtProcesses) {
                 // rttcpip and the runtime and LLExec processes are spared here; an
