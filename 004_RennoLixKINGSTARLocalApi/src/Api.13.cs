@@ -298,6 +298,8 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// <returns></returns>
         public KsError WriteMemoryBit(int Offset, int BitOffset, bool Value)
         {
+            if (KsMemory == null)
+                return KsError.errSubsystemNotRunning;
             // Every direct-memory method locks `KsMemory`, so a read-modify-write of one byte
             // cannot interleave with another writer in this process.
             lock (KsMemory)
@@ -338,6 +340,8 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// <returns></returns>
         public KsError WriteMemoryByte(int Offset, byte Value)
         {
+            if (KsMemory == null)
+                return KsError.errSubsystemNotRunning;
             lock (KsMemory)
             {
                 //check that we are still running
@@ -362,6 +366,8 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// <returns></returns>
         public KsError WriteMemoryWord(int Offset, ushort Value)
         {
+            if (KsMemory == null)
+                return KsError.errSubsystemNotRunning;
             lock (KsMemory)
             {
                 //check that we are still running
@@ -384,6 +390,8 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// <returns></returns>
         public KsError WriteMemoryDWord(int Offset, uint Value)
         {
+            if (KsMemory == null)
+                return KsError.errSubsystemNotRunning;
             lock (KsMemory)
             {
                 //check that we are still running
@@ -406,6 +414,8 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// <returns></returns>
         public KsError WriteMemoryLWord(int Offset, ulong Value)
         {
+            if (KsMemory == null)
+                return KsError.errSubsystemNotRunning;
             lock (KsMemory)
             {
                 //check that we are still running
@@ -428,6 +438,8 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// <returns>returns a KsReturn that will contain a bool value if error = KsError.errNoError</returns>
         public KsReturn<bool> ReadMemoryBit(int Offset, int BitOffset)
         {
+            if (KsMemory == null)
+                return new KsReturn<bool>(KsError.errSubsystemNotRunning);
             lock (KsMemory)
             {
                 //check that we are still running
@@ -458,6 +470,8 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// <returns>returns a KsReturn that will contain the byte value read if error = IO_CMD_OK</returns>
         public KsReturn<byte> ReadMemoryByte(int Offset)
         {
+            if (KsMemory == null)
+                return new KsReturn<byte>(KsError.errSubsystemNotRunning);
             lock (KsMemory)
             {
                 //check that we are still running
@@ -479,6 +493,8 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// <returns>returns a KsReturn that will contain the byte value read if error = IO_CMD_OK</returns>
         public KsReturn<ushort> ReadMemoryWord(int Offset)
         {
+            if (KsMemory == null)
+                return new KsReturn<ushort>(KsError.errSubsystemNotRunning);
             lock (KsMemory)
             {
                 //check that we are still running
@@ -502,6 +518,8 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// <returns>returns a KsReturn that will contain the byte value read if error = IO_CMD_OK</returns>
         public KsReturn<uint> ReadMemoryDWord(int Offset)
         {
+            if (KsMemory == null)
+                return new KsReturn<uint>(KsError.errSubsystemNotRunning);
             lock (KsMemory)
             {
                 //check that we are still running
@@ -523,6 +541,8 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// <returns>returns a KsReturn that will contain the byte value read if error = IO_CMD_OK</returns>
         public KsReturn<ulong> ReadMemoryLWord(int Offset)
         {
+            if (KsMemory == null)
+                return new KsReturn<ulong>(KsError.errSubsystemNotRunning);
             lock (KsMemory)
             {
                 //check that we are still running
