@@ -111,7 +111,9 @@ namespace RennoLix.KINGSTAR.Local.Api
         }
         public KsError AddModuleConfiguration(CanOpenSetting Configuration)
         {
-            if (Configuration == null)
+            if (Configuration == null
+                || (Configuration.RxPdos != null && Configuration.RxPdos.Length > 4)
+                || (Configuration.TxPdos != null && Configuration.TxPdos.Length > 4))
             {
                 return KsError.errNullParameter;
             }
