@@ -501,8 +501,10 @@ namespace RennoLix.KINGSTAR.Local.Api
             }, () =>
             {
                 // The first 4 bytes after the parameters are read before the status block.
-                GetParam(offset, 4);
-                return new KsCommandStatus<uint>(GetParam(offset, 56));
+                var value = BitConverter.ToUInt32(GetParam(offset, 4), 0);
+                var ret = new KsCommandStatus<uint>(GetParam(offset, 56));
+                ret.Value = value;
+                return ret;
             }, ksErr =>
             {
                 return new KsCommandStatus<uint>(ksErr);
