@@ -37,6 +37,8 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] bytes = BitConverter.GetBytes(131079);
+                    // Clear any acknowledgement still pending from an earlier timed-out command.
+                    _api.CmdAckEvt.WaitOne(0);
                     // This is a fresh all-zero buffer as large as the whole command block. Writing
                     // it first clears the offset 4 reply and any fields left by a longer earlier
                     // command, so unused fields reach the controller as zero.
@@ -107,6 +109,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] bytes = BitConverter.GetBytes(131080);
+                    _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(array, 0, _api.APISMemSize);
@@ -157,6 +160,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] bytes = BitConverter.GetBytes(131081);
+                    _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(array, 0, _api.APISMemSize);
@@ -213,6 +217,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] bytes = BitConverter.GetBytes(131082);
+                    _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(array, 0, _api.APISMemSize);
@@ -282,6 +287,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] bytes = BitConverter.GetBytes(131083);
+                    _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(array, 0, _api.APISMemSize);
@@ -359,6 +365,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] bytes = BitConverter.GetBytes(131084);
+                    _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(array, 0, _api.APISMemSize);
@@ -437,6 +444,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] bytes = BitConverter.GetBytes(131085);
+                    _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(array, 0, _api.APISMemSize);
@@ -512,6 +520,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] bytes = BitConverter.GetBytes(131086);
+                    _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(array, 0, _api.APISMemSize);
