@@ -10,8 +10,8 @@ namespace RennoLix.KINGSTAR.Local.Api
 	{
 		#region AbortCommand(base)
 		/// <summary>
-		/// The caller must hold CmdMutex and the CmdMemory lock. On success this leaves the mutex
-		/// held, and the caller releases it; on timeout it releases the mutex itself.
+		/// The caller must hold CmdMutex and the CmdMemory lock. This leaves the mutex held, and
+		/// the caller releases it.
 		/// </summary>
 		private void AbortCommandBase(KsCommandStatus Status)
 		{
@@ -71,11 +71,9 @@ namespace RennoLix.KINGSTAR.Local.Api
 			CmdMemory.Write(val, 0, val.Length);
 			CmdMemory.Seek(0L, SeekOrigin.Begin);
 			CmdReqEvt.Set();
-			// On timeout the mutex is released here, so the caller must not release it again. It
-			// still does, at the ReleaseMutex after this call returns.
+			// On timeout the mutex stays held; the caller releases it.
 			if (!CmdAckEvt.WaitOne(10000))
 			{
-				CmdMutex.ReleaseMutex();
 				Status.SetError(KsError.errTimeout);
 				return;
 			}
