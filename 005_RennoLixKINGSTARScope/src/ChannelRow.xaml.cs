@@ -63,7 +63,7 @@ namespace RennoLix.KINGSTAR.Scope
             "IsCaptionRowVisible", typeof(bool), typeof(ChannelRow), new FrameworkPropertyMetadata(
             (d, e) => {
                 ChannelRow ctrl = ((ChannelRow)d);
-                if (((bool)e.NewValue))
+                if (!((bool)e.NewValue))
                 {
                     ctrl.captionRow.Height = new GridLength(0);
                 }
