@@ -70,7 +70,7 @@ namespace RennoLix.KINGSTAR.Scope
             }
 
             // Throws when the executable cannot be started, which triggers the caller's fallbacks.
-            Process.Start(new ProcessStartInfo(defaultBrowserExe, url));
+            Process.Start(new ProcessStartInfo(defaultBrowserExe, "\"" + url + "\""));
         }
     }
 }
