@@ -37,6 +37,9 @@ namespace RennoLix.KINGSTAR.Scope
             _ioc.Register(() => new Controller(defaultCertificateLifeTimeInMonths,
                 certificateRecreationThresholdInMonths));
             _ioc.Register<IRemoteController, RemoteController>();
+            // The connection watches the OPC UA client, so it is registered in both modes.
+            _ioc.Register(() => new Api(defaultCertificateLifeTimeInMonths,
+                certificateRecreationThresholdInMonths));
             _ioc.Register<IRuntimeConnector, RuntimeConnector>();
             _ioc.Register<IOpcUaConnectionDialogService, OpcUaConnectionDialogService>();
             _ioc.Register<IOpcUaConnection>(() => new OpcUaConnection(_ioc.GetInstance<Api>(),
@@ -105,8 +108,6 @@ namespace RennoLix.KINGSTAR.Scope
             }
             else
             {
-                _ioc.Register(() => new Api(defaultCertificateLifeTimeInMonths,
-                    certificateRecreationThresholdInMonths));
                 // IApi forwards to the cached Api, so both names share one instance.
                 _ioc.Register<IApi>(() => _ioc.GetInstance<Api>());
                 _ioc.Register<ILogMemoryOwner, KsLogMemoryOwner>();
