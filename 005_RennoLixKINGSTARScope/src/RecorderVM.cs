@@ -83,9 +83,9 @@ namespace RennoLix.KINGSTAR.Scope {
                                       IncludeLimit.MinAndMax);
                               });
 
-            // Only emptiness is checked here, not whether the text is a number.
+            // The text must be present and must parse as a number.
             Validator.AddRule("TriggerValueInput",
-                              () => RuleResultHelper.AssertNotNullOrEmpty(TriggerValueInput));
+                              () => RuleResultHelper.AssertNotNullOrEmpty(TriggerValueInputVal == null ? null : TriggerValueInput));
 
             _ksModel.PropertyChanged += KsModel_PropertyChanged;
             _yAxesManager.YAxes.CollectionChanged += (s, e) => { HasYAxes = _yAxesManager.YAxes.Count > 0; };
@@ -315,8 +315,8 @@ namespace RennoLix.KINGSTAR.Scope {
                 }
                 _isTriggerModeChecked = value;
                 RaisePropertyChanged(nameof(IsTriggerModeChecked));
-                // TriggerValueInput should be filled with 0 if empty
-                if (!_isTriggerModeChecked && string.IsNullOrEmpty(TriggerValueInput)) {
+                // TriggerValueInput should be filled with 0 if empty or not a number
+                if (!_isTriggerModeChecked && (string.IsNullOrEmpty(TriggerValueInput) || TriggerValueInputVal == null)) {
                     TriggerValueInput = 0.ToString();
                 }
             }
