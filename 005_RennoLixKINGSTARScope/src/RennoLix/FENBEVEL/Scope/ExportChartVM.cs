@@ -56,7 +56,7 @@ namespace RennoLix.KINGSTAR.Scope
                 var dialog = new SaveFileDialog
                 {
                     FileName = LAN.SCOPE_EXPORT_DEFAULT_FILENAME,
-                    DefaultExt = "xlsx",
+                    DefaultExt = "csv",
                     Filter = FILE_FILTER
                 };
                 // ShowDialog returns bool?, and only an explicit true continues; a cancel or null
