@@ -66,6 +66,10 @@ namespace RennoLix.KINGSTAR.Scope
                     {
                         ToEditable(e.Channel).SetIsZoomPanTarget(true);
                     }
+                    else if (e.OriginalGroup.IsZoomPanTarget)
+                    {
+                        ToEditable(e.Channel).SetIsZoomPanTarget(false);
+                    }
                     break;
             }
         }
