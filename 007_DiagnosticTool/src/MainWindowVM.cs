@@ -266,13 +266,24 @@ namespace DiagnosticTool
 
 
         /// <summary>
-        /// IsResetting disables the button for the duration; if ResetErrors throws, it stays true.
+        /// IsResetting disables the button for the duration; if ResetErrors throws, the error is
+        /// logged and the button is enabled again.
         /// </summary>
         public async Task ResetErrors()
         {
             IsResetting = true;
-            await _ksApi.ResetErrors();
-            IsResetting = false;
+            try
+            {
+                await _ksApi.ResetErrors();
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex);
+            }
+            finally
+            {
+                IsResetting = false;
+            }
         }
 
         public async Task<SubsystemDiagnostics2> StartGettingDiagnosticData()
