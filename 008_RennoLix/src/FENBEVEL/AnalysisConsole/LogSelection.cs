@@ -282,8 +282,8 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
         }
 
         /// <summary>
-        /// Index fields are assigned directly, so PropertyChanged fires only if a map value
-        /// changes, and Data is only resynced in that case.
+        /// Index fields are assigned directly and then announced through PropertyChanged, so Data
+        /// is resynced once every value has been copied.
         /// </summary>
         public void CopyDataFrom(ILogSelectionInfo logSelection)
         {
@@ -294,6 +294,11 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             this._groupIndexes = logSelection.GroupIndexes;
             this._moduleIndexes = logSelection.ModuleIndexes;
             this._slaveIndexes = logSelection.SlaveIndexes;
+            RaisePropertyChanged(nameof(AxisIndexes));
+            RaisePropertyChanged(nameof(CamIndexes));
+            RaisePropertyChanged(nameof(GroupIndexes));
+            RaisePropertyChanged(nameof(ModuleIndexes));
+            RaisePropertyChanged(nameof(SlaveIndexes));
         }
     }
 }
