@@ -87,9 +87,10 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 _categoryMemory.Read(_buffer, 0, CATEGORY_SIZE);
 
                 string str = Constants.Encoding.GetString(_buffer);
-                // The name ends at the first NUL; if the slot has no NUL, IndexOf returns -1 and
-                // Substring throws.
-                return str.Substring(0, str.IndexOf('\0'));
+                // The name ends at the first NUL; if the slot has no NUL, the whole slot is the
+                // name.
+                int end = str.IndexOf('\0');
+                return end < 0 ? str : str.Substring(0, end);
             }
         }
 
