@@ -104,11 +104,11 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
 
             set
             {
-                if (_decimalPlaces == value)
-                    return;
-
-                _decimalPlaces = value;
-                RaisePropertyChanged(nameof(DecimalPlaces));
+                if (_decimalPlaces != value)
+                {
+                    _decimalPlaces = value;
+                    RaisePropertyChanged(nameof(DecimalPlaces));
+                }
                 // For example, 3 places gives "0.###", which shows at most three decimals and
                 // drops trailing zeros. With 0 places it gives "0.".
                 DecimalFormatString = "0." + new string('#', _decimalPlaces);
