@@ -160,8 +160,7 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
 
                 _selectedLogEntry = value;
                 // A change is raised for SyncSelectionCommand, but command CanExecute is not
-                // re-queried here. Sync still dereferences SelectedLogEntry, so running it with no
-                // selection throws.
+                // re-queried here. Sync does nothing when no entry is selected.
                 RaisePropertyChanged(nameof(SyncSelectionCommand));
                 RaisePropertyChanged(nameof(SelectedLogEntry));
             }
@@ -292,6 +291,10 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 return _syncSelectionCommand ??
                        (_syncSelectionCommand = new RelayCommand(() =>
                        {
+                           if (SelectedLogEntry == null)
+                           {
+                               return;
+                           }
                            Messenger.Default.Send(new SyncSelectionMessage(this, SelectedLogEntry.UtcTime));
                        }));
             }
