@@ -51,7 +51,7 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
                 // cycle still reach disk.
                 WriteAllEntriesInQueue();
             }
-            foreach (var file in filesToWriteAndClose)
+            foreach (var file in _files.Values.Where(d => d.IsCreated).ToList())
             {
                 file.Flush();
                 file.Close();
