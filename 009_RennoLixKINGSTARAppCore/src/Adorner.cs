@@ -274,26 +274,19 @@ namespace RennoLix.KINGSTAR.AppCore
             // so nothing changes.
             var transform = (Transform)TransformToDescendant(Placeholder);
 
-            if (transform == Transform.Identity)
+            if (transform.Value.IsIdentity)
             {
                 return;
             }
 
+            // The offset does not include this adorner's own RenderTransform, so it replaces the
+            // transform rather than being combined with it.
             var current = RenderTransform;
-            if (current == null || current == Transform.Identity)
+            if (current != null && current.Value == transform.Value)
             {
-                RenderTransform = transform;
+                return;
             }
-            else
-            {
-                // An existing transform is combined with the new one and frozen into a single
-                // matrix, so offsets accumulate across arrange passes.
-                var groupTransform = new TransformGroup();
-                groupTransform.Children.Add(current);
-                groupTransform.Children.Add(transform);
-
-                RenderTransform = new MatrixTransform(groupTransform.Value);
-            }
+            RenderTransform = transform;
         }
     }
 }
