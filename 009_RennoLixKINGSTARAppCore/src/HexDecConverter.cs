@@ -95,12 +95,12 @@ namespace RennoLix.KINGSTAR.AppCore
         }
 
         /// <summary>
-        /// A string shorter than bytesCount characters is never negative. Otherwise the sign comes
+        /// A string shorter than bytesCount * 2 characters is never negative. Otherwise the sign comes
         /// from the first character being 8 through F.
         /// </summary>
         private static bool isNegative(string hex, int bytesCount)
         {
-            if (hex.Length < bytesCount)
+            if (hex.Length < bytesCount * 2)
             {
                 return false;
             }
