@@ -97,7 +97,7 @@ namespace RennoLix.KINGSTAR.AppCore
             validateInputTextProperty(inputTxtProperty);
 
             this.bindingCore<T>(setting, inputTextPropertyName, inputTxtProperty,
-                nullable => onValidValueChanged(nullable.Value)
+                nullable => { if (nullable.HasValue) onValidValueChanged(nullable.Value); }
             );
         }
 
