@@ -11,7 +11,7 @@ namespace RennoLix.KINGSTAR.AppCore
 
         /// <summary>
         /// The constructor runs before property setters, so IsDarkTheme is still false here and the
-        /// light skin always loads.
+        /// light skin loads first; setting IsDarkTheme afterward switches the source.
         /// </summary>
         public SkinCommonResource()
         {
@@ -19,10 +19,19 @@ namespace RennoLix.KINGSTAR.AppCore
         }
 
         /// <summary>
-        /// Changing this after construction has no effect, because updateSource is only called from
-        /// the constructor.
+        /// Changing this after construction updates the source.
         /// </summary>
-        public bool IsDarkTheme { get; set; }
+        public bool IsDarkTheme
+        {
+            get => isDarkTheme;
+            set
+            {
+                isDarkTheme = value;
+                updateSource();
+            }
+        }
+
+        private bool isDarkTheme;
 
         private void updateSource()
         {
