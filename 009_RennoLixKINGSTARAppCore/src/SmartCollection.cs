@@ -38,6 +38,7 @@ namespace RennoLix.KINGSTAR.AppCore
         /// </summary>
         public void AddRange(IEnumerable<T> range)
         {
+            range = range.ToList();
             foreach (var item in range)
             {
                 this.Items.Add(item);
