@@ -12,7 +12,6 @@ namespace RennoLix.KINGSTAR.AppCore
         public static void ShowMessageDuringStartup(string message)
         {
             System.Windows.Forms.MessageBox.Show(message);
-            System.Windows.Forms.MessageBox.Show(message);
         }
     }
 }
