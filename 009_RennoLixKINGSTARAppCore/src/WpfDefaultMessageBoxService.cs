@@ -13,21 +13,29 @@ namespace RennoLix.KINGSTAR.AppCore
       const string DEFAULT_CAPTION = "KINGSTAR";
       public MessageBoxResult ShowDialogue(string message)
       {
-         return MessageBox.Show(GetActiveWindow, message);
+         return ShowOwned(message, string.Empty, MessageBoxButton.OK);
       }
       public MessageBoxResult ShowDialogue(string message, MessageBoxButton buttons)
       {
-         return MessageBox.Show(GetActiveWindow, message, DEFAULT_CAPTION, buttons);
+         return ShowOwned(message, DEFAULT_CAPTION, buttons);
       }
       public MessageBoxResult ShowDialogue(string message, string subMessage)
       {
          // The sub-message is appended on a new line of the same text.
-         return MessageBox.Show(GetActiveWindow, message + Environment.NewLine + subMessage, DEFAULT_CAPTION, MessageBoxButton.OK);
+         return ShowOwned(message + Environment.NewLine + subMessage, DEFAULT_CAPTION, MessageBoxButton.OK);
       }
       public MessageBoxResult ShowDialogue(string message, MessageBoxButton buttons, string yesDesc, string noDesc, string cancelDesc, bool focusPositiveButton = false, string subMessage = null)
       {
          // A null subMessage becomes an empty string, so the message ends with a bare line break.
-         return MessageBox.Show(GetActiveWindow, message + Environment.NewLine + subMessage, DEFAULT_CAPTION, buttons);
+         return ShowOwned(message + Environment.NewLine + subMessage, DEFAULT_CAPTION, buttons);
+      }
+
+      private static MessageBoxResult ShowOwned(string text, string caption, MessageBoxButton buttons)
+      {
+         Window owner = GetActiveWindow;
+         return owner != null
+            ? MessageBox.Show(owner, text, caption, buttons)
+            : MessageBox.Show(text, caption, buttons);
       }
 
       public static Window GetActiveWindow
