@@ -246,7 +246,7 @@ namespace RennoLix.RTX64.Utility
         /// The native return is marshalled as a 4-byte value, so any nonzero result counts as true.
         /// </summary>
         [DllImport(RTUTILITY_DLL_NAME, CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-        [return: MarshalAs(UnmanagedType.U4)]
+        [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool GetRegistryDwordValueW(string regpath, ref uint value);
 
         [DllImport(RTUTILITY_DLL_NAME, CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
