@@ -161,7 +161,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
             {
                 var contents = File.ReadAllText(driverfile);
                 // Entries for RTX64 drivers are skipped; only Windows drivers are recorded here.
-                var drivers = DevconOutputParser.GetInfPathForPciDevices(contents).Where(e => !e.Value.IsRtx64Driver);
+                var drivers = DevconOutputParser.GetInfPathForPciDevices(contents).Where(e => e.Value != null && !e.Value.IsRtx64Driver);
                 foreach (var driver in drivers)
                 {
                     if (driver.Value != null)
