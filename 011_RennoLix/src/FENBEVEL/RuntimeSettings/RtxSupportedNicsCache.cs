@@ -81,7 +81,7 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
 
         /// <summary>
         /// Only lines after the "[RennoLix.NTamd64]" section header are read as adapter lines. The
-        /// flag is never reset, so later sections are parsed too.
+        /// flag is reset at the next section header, so later sections are skipped.
         /// </summary>
         private static Dictionary<string, RtxSupportedNicInfo> GetNicInfos(string infFile)
         {
@@ -99,6 +99,10 @@ namespace RennoLix.KINGSTAR.RuntimeSettings
                 if (line.StartsWith("[RennoLix.NTamd64]"))
                 {
                     isNtAmd64Arch = true;
+                }
+                else if (line.StartsWith("["))
+                {
+                    isNtAmd64Arch = false;
                 }
                 else if (isNtAmd64Arch)
                 {
