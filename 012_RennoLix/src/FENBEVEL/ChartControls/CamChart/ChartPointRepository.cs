@@ -177,6 +177,11 @@ namespace RennoLix.KINGSTAR.ChartControls.CamChart
 
         public void RemoveAllSelected()
         {
+            if (_selectedPoints.Count == 0)
+            {
+                return;
+            }
+
             // Selection updates are paused so that removal and redraw cannot re-mark points as
             // selected.
             _pauseUpdateSelected = true;
@@ -192,7 +197,7 @@ namespace RennoLix.KINGSTAR.ChartControls.CamChart
             }
 
             // After the descending sort the last entry is the smallest removed index, the first
-            // place where indexes and relative values can differ. With no selection, Last throws.
+            // place where indexes and relative values can differ. The list is never empty here.
             UpdateTablePointsIndexAndRelativeXY(selectedPointIndexs.Last());
             UpdateChartPointsXYIfRelative(selectedPointIndexs.Last());
             _selectedPoints.Clear();
