@@ -27,7 +27,12 @@ namespace RennoLix.KINGSTAR.ChartControls.CamChart
         /// </summary>
         private void PositionEditor_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (VM == null) { return; }
+            if (VM == null)
+            {
+                xAxis.VisibleRangeChanged -= XAxis_VisibleRangeChanged;
+                yAxis.VisibleRangeChanged -= YAxis_VisibleRangeChanged;
+                return;
+            }
             
             pointEditModifier.ChartPointsRepository = VM.ChartPointRepository;
             pointEditModifier.CamTablePositionMode = VM.CamTablePositionMode;
