@@ -51,7 +51,7 @@ namespace RennoLix.KINGSTAR.ChartControls.CamChart
 
         private void pointAdded(object sender, PointAddedEventArgs e)
         {
-            if (e.NewPointIndex < 1)
+            if (e.NewPointIndex < 1 && _chartPoints.TablePoints.Count < 2)
             {
                 return;
             }
