@@ -112,6 +112,8 @@ namespace RennoLix.KINGSTAR.API
 
         public KsError WriteMemoryBit(Int32 Offset, Int32 BitOffset, Boolean Value)
         {
+            if (KsMemory == null)
+                return KsError.errWrongEnvironment;
             lock(KsMemory)
             {
                 if (KsMemory == null)
@@ -130,10 +132,9 @@ namespace RennoLix.KINGSTAR.API
                 // lock.
                 KsMemory.Seek(IOffset, SeekOrigin.Begin);
                 KsMemory.Read(D, 0, 1);
-                // The C# remainder keeps the sign of the dividend, so a negative BitOffset gives a
-                // negative shift here; the byte step above is checked for range but this shift is
-                // not.
-                Int32 iBitOffset = BitOffset % 8;
+                // The C# remainder keeps the sign of the dividend, so the result is brought into
+                // 0..7 here to match the rounded-down byte step above.
+                Int32 iBitOffset = ((BitOffset % 8) + 8) % 8;
                 if (Value == true)
                     D[0] |= (Byte)(1 << iBitOffset);
                 else
@@ -146,6 +147,8 @@ namespace RennoLix.KINGSTAR.API
 
         public KsError WriteMemoryByte(Int32 Offset, Byte Value)
         {
+            if (KsMemory == null)
+                return KsError.errWrongEnvironment;
             lock (KsMemory)
             {
                 if (KsMemory == null)
@@ -163,6 +166,8 @@ namespace RennoLix.KINGSTAR.API
 
         public KsError WriteMemoryWord(Int32 Offset, UInt16 Value)
         {
+            if (KsMemory == null)
+                return KsError.errWrongEnvironment;
             lock (KsMemory)
             {
                 if (KsMemory == null)
@@ -180,6 +185,8 @@ namespace RennoLix.KINGSTAR.API
 
         public KsError WriteMemoryDWord(Int32 Offset, UInt32 Value)
         {
+            if (KsMemory == null)
+                return KsError.errWrongEnvironment;
             lock (KsMemory)
             {
                 if (KsMemory == null)
@@ -197,6 +204,8 @@ namespace RennoLix.KINGSTAR.API
 
         public KsError WriteMemoryLWord(Int32 Offset, UInt64 Value)
         {
+            if (KsMemory == null)
+                return KsError.errWrongEnvironment;
             lock (KsMemory)
             {
                 if (KsMemory == null)
@@ -214,6 +223,8 @@ namespace RennoLix.KINGSTAR.API
 
         public KsReturn<Boolean> ReadMemoryBit(Int32 Offset, Int32 BitOffset)
         {
+            if (KsMemory == null)
+                return new KsReturn<Boolean>(KsError.errWrongEnvironment);
             lock (KsMemory)
             {
                 if (KsMemory == null)
@@ -224,7 +235,7 @@ namespace RennoLix.KINGSTAR.API
                     return new KsReturn<Boolean>(KsError.errWrongParameter);
                 KsMemory.Seek(IOffset, SeekOrigin.Begin);
                 KsMemory.Read(D, 0, 1);
-                Int32 iBitOffset = BitOffset % 8;
+                Int32 iBitOffset = ((BitOffset % 8) + 8) % 8;
                 // Bits are counted from the least significant bit, matching WriteMemoryBit, so bit
                 // 0 is mask 1 and bit 7 is mask 128.
                 if(((D[0] >> iBitOffset) & 1) == 1)
@@ -235,6 +246,8 @@ namespace RennoLix.KINGSTAR.API
 
         public KsReturn<Byte> ReadMemoryByte(Int32 Offset)
         {
+            if (KsMemory == null)
+                return new KsReturn<Byte>(KsError.errWrongEnvironment);
             lock (KsMemory)
             {
                 if (KsMemory == null)
@@ -250,6 +263,8 @@ namespace RennoLix.KINGSTAR.API
 
         public KsReturn<UInt16> ReadMemoryWord(Int32 Offset)
         {
+            if (KsMemory == null)
+                return new KsReturn<UInt16>(KsError.errWrongEnvironment);
             lock (KsMemory)
             {
                 if (KsMemory == null)
@@ -268,6 +283,8 @@ namespace RennoLix.KINGSTAR.API
 
         public KsReturn<UInt32> ReadMemoryDWord(Int32 Offset)
         {
+            if (KsMemory == null)
+                return new KsReturn<UInt32>(KsError.errWrongEnvironment);
             lock (KsMemory)
             {
                 if (KsMemory == null)
@@ -283,6 +300,8 @@ namespace RennoLix.KINGSTAR.API
 
         public KsReturn<UInt64> ReadMemoryLWord(Int32 Offset)
         {
+            if (KsMemory == null)
+                return new KsReturn<UInt64>(KsError.errWrongEnvironment);
             lock (KsMemory)
             {
                 if (KsMemory == null)
