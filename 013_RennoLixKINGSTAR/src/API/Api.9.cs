@@ -508,8 +508,7 @@ namespace RennoLix.KINGSTAR.API
             CmdReqEvt.Set();
             if (!CmdAckEvt.WaitOne(10000))
             {
-                this.CmdMutex.ReleaseMutex();
-                Status = new KsCommandStatus(KsError.errTimeout);
+                Status.Failed(KsError.errTimeout);
                 return;
             }
 
