@@ -347,7 +347,9 @@ namespace RennoLix.KINGSTAR.API
 				// The first 4 bytes after the parameters are read into Data and the 56-byte status
 				// is read after them, so the cursor moves past both.
 				var Data = GetParam(MemOffset, 4);
-				return new KsCommandStatus<UInt32>(GetParam(MemOffset, 56));
+				var ret = new KsCommandStatus<UInt32>(GetParam(MemOffset, 56));
+				ret.Value = BitConverter.ToUInt32(Data, 0);
+				return ret;
 			},
 			(KsError ksErr) =>
 			{
