@@ -307,16 +307,16 @@ namespace RennoLix.KINGSTAR.API
             // output active
             KSMSharedMem.Seek(APIOffset + (11 * Marshal.SizeOf(typeof(uint))), SeekOrigin.Begin);
             KSMSharedMem.Read(iBuff, 0, 4);
-            // Active occupies slot 11, and CommandAborted is read from slot 13.
+            // Active occupies slot 11, and CommandAborted is read from slot 12.
             Active = (System.BitConverter.ToInt32(iBuff, 0) == 1 ? true : false);
 
             // output commandAborted
-            KSMSharedMem.Seek(APIOffset + (13 * Marshal.SizeOf(typeof(uint))), SeekOrigin.Begin);
+            KSMSharedMem.Seek(APIOffset + (12 * Marshal.SizeOf(typeof(uint))), SeekOrigin.Begin);
             KSMSharedMem.Read(iBuff, 0, 4);
             CommandAborted = (System.BitConverter.ToInt32(iBuff, 0) == 1 ? true : false);
 
             // output error
-            KSMSharedMem.Seek(APIOffset + (14 * Marshal.SizeOf(typeof(uint))), SeekOrigin.Begin);
+            KSMSharedMem.Seek(APIOffset + (13 * Marshal.SizeOf(typeof(uint))), SeekOrigin.Begin);
             KSMSharedMem.Read(iBuff, 0, 4);
             Error = (System.BitConverter.ToInt32(iBuff, 0) == 1 ? true : false);
 
