@@ -294,8 +294,8 @@ namespace RennoLix.KINGSTAR.API
 			/// <summary>
 			/// Circular moves use a longer layout than the linear ones. There is an extra CircMode
 			/// field at 20, Length moves to 24, and the two point arrays follow. The status fields
-			/// start at 1108 instead of 588. TransitionParameter is accepted but never written to
-			/// the block.
+			/// start at 1108 instead of 588. Only the first TransitionParameter element is written,
+			/// at 1100.
 			/// </summary>
 			public void MoveCircularAbsolute(int Index, ref int QueueIndex, bool ContinuousUpdate, MC_CircMode CircMode, int Length, double[] AuxPoint, double[] EndPoint, MC_CircPathChoice PathChoice, double Velocity, double Acceleration, double Deceleration, double Jerk, MC_CoordSystem CoordSystem, MC_BufferMode BufferMode, MC_TransitionMode TransitionMode, double[] TransitionParameter, ref bool Done, ref bool Busy, ref bool Active, ref bool CommandAborted, ref bool Error, ref ushort ErrorID)
 			{
@@ -381,6 +381,16 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset + 1096, SeekOrigin.Begin);
 						intValue = BitConverter.GetBytes((int)TransitionMode);
 						KSMSharedMem.Write(intValue, 0, intValue.Length);
+						KSMSharedMem.Seek(APIOffset + 1100, SeekOrigin.Begin);
+						if (TransitionParameter != null)
+						{
+							doubleValue = BitConverter.GetBytes(TransitionParameter[0]);
+						}
+						else
+						{
+							doubleValue = BitConverter.GetBytes(0);
+						}
+						KSMSharedMem.Write(doubleValue, 0, doubleValue.Length);
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 						hAPICmdEvt.Set();
 						// The 10000 ms acknowledgement timeout and its cleanup match the linear
