@@ -134,6 +134,12 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset + 1096, SeekOrigin.Begin);
                         RAData = (byte[])BitConverter.GetBytes((int)TransitionMode);
                         KSMSharedMem.Write(RAData, 0, RAData.Length);
+                        if (TransitionParameter != null && TransitionParameter.Length > 0)
+                        {
+                            KSMSharedMem.Seek(APIOffset + 1100, SeekOrigin.Begin);
+                            DAData = (byte[])BitConverter.GetBytes(TransitionParameter[0]);
+                            KSMSharedMem.Write(DAData, 0, DAData.Length);
+                        }
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // The command event is set only after every field has been written,
                         // because the controller starts reading the area once it is signalled.
@@ -280,6 +286,12 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset + 1096, SeekOrigin.Begin);
                         RAData = (byte[])BitConverter.GetBytes((int)TransitionMode);
                         KSMSharedMem.Write(RAData, 0, RAData.Length);
+                        if (TransitionParameter != null && TransitionParameter.Length > 0)
+                        {
+                            KSMSharedMem.Seek(APIOffset + 1100, SeekOrigin.Begin);
+                            DAData = (byte[])BitConverter.GetBytes(TransitionParameter[0]);
+                            KSMSharedMem.Write(DAData, 0, DAData.Length);
+                        }
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -423,6 +435,12 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset + 1112, SeekOrigin.Begin);
                         RAData = (byte[])BitConverter.GetBytes((int)TransitionMode);
                         KSMSharedMem.Write(RAData, 0, RAData.Length);
+                        if (TransitionParameter != null && TransitionParameter.Length > 0)
+                        {
+                            KSMSharedMem.Seek(APIOffset + 1116, SeekOrigin.Begin);
+                            DAData = (byte[])BitConverter.GetBytes(TransitionParameter[0]);
+                            KSMSharedMem.Write(DAData, 0, DAData.Length);
+                        }
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
