@@ -346,15 +346,13 @@ namespace RennoLix.KINGSTAR.API
 
                         //Move the buffer
                         KSMSharedMem.Seek((int)APIOffset + 52, SeekOrigin.Begin);
-                        // Only BufLen bytes are copied, but the whole 128-byte Tbuffer is turned
-                        // into the string, so any bytes past BufLen stay at the zero value they
-                        // were given when Tbuffer was created. ASCII decoding maps each byte to
-                        // one char, so the string is always 128 chars long, whatever length the
-                        // service reports.
+                        // Only BufLen bytes are copied, and only those BufLen bytes are turned
+                        // into the string. ASCII decoding maps each byte to one char, so the
+                        // string is as long as the length the service reports, up to 128 chars.
                         KSMSharedMem.Read(Tbuffer, 0, BufLen);
                         // The text is decoded as ASCII, so any byte above 0x7F comes back as '?'
                         // rather than its original value.
-                        Value = new string(Encoding.ASCII.GetChars(Tbuffer));
+                        Value = new string(Encoding.ASCII.GetChars(Tbuffer, 0, BufLen));
 
                         //Move the response buffer offset back to the start of the shared memory buffer
                         KSMSharedMem.Seek((int)APIOffset, SeekOrigin.Begin);
