@@ -183,11 +183,11 @@ namespace RennoLix.KINGSTAR.API
                         Details.EncoderRes = BitConverter.ToUInt32(Buffer, 0);
 
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 52 + CharDef.NAME_MAX), SeekOrigin.Begin);
-                        Subsystem.KSMSharedMem.Read(Buffer, 0, 2);
+                        Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Details.CycleTime = BitConverter.ToUInt32(Buffer, 0);
 
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 56 + CharDef.NAME_MAX), SeekOrigin.Begin);
-                        Subsystem.KSMSharedMem.Read(Buffer, 0, 2);
+                        Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Details.VariableIndexOffset = BitConverter.ToUInt32(Buffer, 0); 
 
                         // hbREADY holds the status written by the real-time side; it is read only
