@@ -222,9 +222,13 @@ namespace RennoLix.KINGSTAR.API
             /// <returns>Operation result.</returns>
             public ReturnCode GetInterpolation(ref CycleTime Cycle)
             {
-                // Unlike GetStatus and GetState, this method and those after it do not test
-                // hAPIMutex for null, so calling them before the link exists throws outside the
-                // try block.
+                // Like GetStatus and GetState, this method and those after it test hAPIMutex
+                // for null, so calling them before the link exists does not throw.
+                if (Subsystem.hAPIMutex == null)
+                {
+                    return ReturnCode.WrongEnv;
+                }
+
                 lock (Subsystem.MemoryLock)
                 {
                     // A named Mutex is required for a Filemap.
@@ -294,6 +298,11 @@ namespace RennoLix.KINGSTAR.API
             /// <returns>Operation result.</returns>
             public ReturnCode GetAccessMode(ref AccessMode Mode)
             {
+                if (Subsystem.hAPIMutex == null)
+                {
+                    return ReturnCode.WrongEnv;
+                }
+
                 lock (Subsystem.MemoryLock)
                 {
                     // A named Mutex is required for a Filemap.
@@ -363,6 +372,11 @@ namespace RennoLix.KINGSTAR.API
             /// <returns>Operation result.</returns>
             public ReturnCode GetVerbosity(ref bool Active)
             {
+                if (Subsystem.hAPIMutex == null)
+                {
+                    return ReturnCode.WrongEnv;
+                }
+
                 lock (Subsystem.MemoryLock)
                 {
                     // A named Mutex is required for a Filemap.
@@ -440,6 +454,11 @@ namespace RennoLix.KINGSTAR.API
             /// <returns>Operation result.</returns>
             public ReturnCode GetFeature(Feature feature, ref bool Active)
             {
+                if (Subsystem.hAPIMutex == null)
+                {
+                    return ReturnCode.WrongEnv;
+                }
+
                 lock (Subsystem.MemoryLock)
                 {
                     // A named Mutex is required for a Filemap.
@@ -527,6 +546,11 @@ namespace RennoLix.KINGSTAR.API
             /// <returns>Operation result.</returns>
             public ReturnCode UseAliases(bool Active)
             {
+                if (Subsystem.hAPIMutex == null)
+                {
+                    return ReturnCode.WrongEnv;
+                }
+
                 // A named Mutex is required for a Filemap.
                 lock (Subsystem.MemoryLock)
                 {
@@ -603,6 +627,11 @@ namespace RennoLix.KINGSTAR.API
             /// <returns>Operation result.</returns>
             public ReturnCode AliasUsed(ref bool Active)
             {
+                if (Subsystem.hAPIMutex == null)
+                {
+                    return ReturnCode.WrongEnv;
+                }
+
                 // A named Mutex is required for a Filemap.
                 lock (Subsystem.MemoryLock)
                 {
@@ -680,6 +709,11 @@ namespace RennoLix.KINGSTAR.API
             /// <returns>Operation result.</returns>
             public ReturnCode GetDCSystemTime(bool Next, ref UInt64 Time)
             {
+                if (Subsystem.hAPIMutex == null)
+                {
+                    return ReturnCode.WrongEnv;
+                }
+
                 lock (Subsystem.MemoryLock)
                 {
                     // A named Mutex is required for a Filemap.
@@ -764,6 +798,11 @@ namespace RennoLix.KINGSTAR.API
             /// <returns>Operation result.</returns>
             public ReturnCode ConfigHeartbeat(bool Enable, double Timeout)
             {
+                if (Subsystem.hAPIMutex == null)
+                {
+                    return ReturnCode.WrongEnv;
+                }
+
                 // A named Mutex is required for a Filemap.
                 lock (Subsystem.MemoryLock)
                 {
@@ -845,6 +884,11 @@ namespace RennoLix.KINGSTAR.API
             /// </summary>
             public void PulseHeartbeat()
             {
+                if (Subsystem.hAPIMutex == null)
+                {
+                    return;
+                }
+
                 // A pulse returns nothing: a busy mutex, a dropped link, a timeout or an exception
                 // are all ignored without any sign to the caller.
                 lock (Subsystem.MemoryLock)
