@@ -156,6 +156,13 @@ namespace RennoLix.KINGSTAR.API
                         IntBytes = BitConverter.GetBytes((int)TransitionMode);
                         Subsystem.KSMSharedMem.Write(IntBytes, 0, IntBytes.Length);
 
+                        if ((TransitionParameter != null) && (TransitionParameter.Length > 0))
+                        {
+                            Subsystem.KSMSharedMem.Seek((long)(Subsystem.APIOffset+1116), System.IO.SeekOrigin.Begin); // Transition parameter
+                            LongBytes = BitConverter.GetBytes((double)TransitionParameter[0]);
+                            Subsystem.KSMSharedMem.Write(LongBytes, 0, LongBytes.Length);
+                        }
+
                         // Ready to call the extension
                         Subsystem.KSMSharedMem.Seek((long)Subsystem.APIOffset, System.IO.SeekOrigin.Begin);
 
@@ -363,6 +370,13 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Seek((long)(Subsystem.APIOffset+1112), System.IO.SeekOrigin.Begin); // Transition Mode
                         IntBytes = BitConverter.GetBytes((int)TransitionMode);
                         Subsystem.KSMSharedMem.Write(IntBytes, 0, IntBytes.Length);
+
+                        if ((TransitionParameter != null) && (TransitionParameter.Length > 0))
+                        {
+                            Subsystem.KSMSharedMem.Seek((long)(Subsystem.APIOffset+1116), System.IO.SeekOrigin.Begin); // Transition parameter
+                            LongBytes = BitConverter.GetBytes((double)TransitionParameter[0]);
+                            Subsystem.KSMSharedMem.Write(LongBytes, 0, LongBytes.Length);
+                        }
 
                         // Ready to call the extension
                         Subsystem.KSMSharedMem.Seek((long)Subsystem.APIOffset, System.IO.SeekOrigin.Begin);
