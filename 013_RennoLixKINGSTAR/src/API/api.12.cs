@@ -24,7 +24,7 @@ namespace RennoLix.KINGSTAR.API
 				cmdStat = new KsCommandStatus(KsError.errNullParameter);
 				return cmdStat;
 			}
-			if (Mac.Length != 8 || Ip.Length != 4 || Subnet.Length != 4 || Gateway.Length != 4 || Dns.Length != 4)
+			if (Mac.Length != 6 || Ip.Length != 4 || Subnet.Length != 4 || Gateway.Length != 4 || Dns.Length != 4)
 			{
 				cmdStat = new KsCommandStatus(KsError.errWrongParameter);
 				return cmdStat;
@@ -65,8 +65,8 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Write(bCommand, 0, bCommand.Length);
 					CmdMemory.Seek(12, SeekOrigin.Begin);
 					CmdMemory.Write(Mac, 0, Mac.Length);
-					// Mac was checked to be exactly 8 bytes, so it fills offsets 12 to 19 and the
-					// Ip field can start right at 20.
+					// Mac was checked to be exactly 6 bytes, so it fills offsets 12 to 17. Bytes 18
+					// and 19 stay zero from the clear, and the Ip field starts at 20.
 					CmdMemory.Seek(20, SeekOrigin.Begin);
 					CmdMemory.Write(Ip, 0, Ip.Length);
 					CmdMemory.Seek(24, SeekOrigin.Begin);
