@@ -244,12 +244,26 @@ namespace RennoLix.KINGSTAR.Base.Class
         }
 
         /// <summary>
-        /// This is the standard deserialization constructor. Only the base Exception state is read
-        /// from serializationInfo here.
+        /// This is the standard deserialization constructor. The base Exception state and Error are
+        /// read from serializationInfo here.
         /// </summary>
         protected AoeException(SerializationInfo serializationInfo, StreamingContext streamingContext)
             : base(serializationInfo, streamingContext)
         {
+            foreach (SerializationEntry entry in serializationInfo)
+            {
+                if (entry.Name == "Error")
+                {
+                    this.Error = (AoeError)serializationInfo.GetValue("Error", typeof(AoeError));
+                    break;
+                }
+            }
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("Error", this.Error, typeof(AoeError));
         }
 
         /// <summary>
