@@ -912,8 +912,8 @@ namespace RennoLix.KINGSTAR.Base.Class
             set 
             {
                 // Same three-way rule, with _posToVelRatioIn. The constructor seeds that field
-                // with 1, and UpdateConfiguration refreshes only the cache. Until another value
-                // has been written, assigning 1 therefore changes only the cache.
+                // with 1, and UpdateConfiguration refreshes it together with the cache. Until a
+                // value has been read or written, assigning 1 therefore changes only the cache.
                 if (value == _posToVelRatio)
                     return;
 
@@ -1580,6 +1580,7 @@ namespace RennoLix.KINGSTAR.Base.Class
             params_double = container.motion.GetAxisParameter(IndexAlias, McAxisParameter.mcPosToVelRatio);
             if (params_double.ErrorId == KsError.errNoError && params_double.Value != _posToVelRatio)
             {
+                _posToVelRatioIn = params_double.Value;
                 _posToVelRatio = params_double.Value;
                 OnPropertyChanged("PosToVelRatio");
             }
@@ -1951,7 +1952,7 @@ namespace RennoLix.KINGSTAR.Base.Class
         /// <summary>
         /// Forwards a change to one Override member. Disabling sends factors 1, 1, 1, which leave
         /// the profile unscaled. Enabling sends the three stored factors. A factor change is sent
-        /// together with the other two stored factors, and Enable is not consulted in that case.
+        /// together with the other two stored factors, but only while Enable is set.
         /// Unknown names are ignored.
         /// </summary>
         internal void _override_SendProperty(String name, Object newValue)
@@ -1969,6 +1970,8 @@ namespace RennoLix.KINGSTAR.Base.Class
                 else
                     container.motion.SetAxisMotionProfileOverride(IndexAlias, 1, 1, 1);
             }
+            else if (!_override.Enable)
+                return;
             else if ("VelocityFactor" == name)
                 container.motion.SetAxisMotionProfileOverride(IndexAlias, (Double)newValue, _override.AccelerationFactor, _override.JerkFactor);
             else if ("AccelerationFactor" == name)
