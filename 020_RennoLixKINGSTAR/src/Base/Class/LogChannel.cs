@@ -51,7 +51,7 @@ namespace RennoLix.KINGSTAR.Base.Class {
                 case KsLogDataType.logLWord:
                     return BitConverter.ToUInt64(data, 0);
                 case KsLogDataType.logSInt:
-                    return Convert.ToSByte(data[0]);
+                    return unchecked((sbyte)data[0]);
                 case KsLogDataType.logBool:
                 case KsLogDataType.logByte:
                     return data[0];
@@ -82,7 +82,7 @@ namespace RennoLix.KINGSTAR.Base.Class {
                 case KsLogDataType.logLWord:
                     return BitConverter.ToUInt64(data, 0);
                 case KsLogDataType.logSInt:
-                    return Convert.ToSByte(data[0]);
+                    return unchecked((sbyte)data[0]);
                 case KsLogDataType.logBool:
                 case KsLogDataType.logByte:
                     return data[0];
@@ -103,9 +103,8 @@ namespace RennoLix.KINGSTAR.Base.Class {
                 case KsLogDataType.logWord:
                     return BitConverter.ToUInt16(data, 0);
                 case KsLogDataType.logSInt:
-                    // Convert.ToSByte on a byte above 127 throws OverflowException, so a negative
-                    // logSInt sample makes this throw.
-                    return Convert.ToSByte(data[0]);
+                    // A byte above 127 is reinterpreted as a negative signed byte.
+                    return unchecked((sbyte)data[0]);
                 case KsLogDataType.logBool:
                 case KsLogDataType.logByte:
                     return data[0];
@@ -129,7 +128,7 @@ namespace RennoLix.KINGSTAR.Base.Class {
                 case KsLogDataType.logDWord:
                     return BitConverter.ToUInt32(data, 0);
                 case KsLogDataType.logSInt:
-                    return Convert.ToSByte(data[0]);
+                    return unchecked((sbyte)data[0]);
                 case KsLogDataType.logBool:
                 case KsLogDataType.logByte:
                     return data[0];
