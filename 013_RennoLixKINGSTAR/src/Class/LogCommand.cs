@@ -134,7 +134,7 @@ namespace RennoLix.KINGSTAR.Class {
                 }
                 // The first 4 bytes of the status value hold the recorded cycle count. Example:
                 // with 3 channels, cycle 2 channel 1 sits at (3*2+1+1)*8 = 64.
-                for (int i = 0; i < BitConverter.ToInt32(command._status.Value, 0); i++) {
+                for (int i = lastRead; i < BitConverter.ToInt32(command._status.Value, 0); i++) {
                     for (int c = 0; c < Channels.Length; c++) {
                         memory.Seek((Channels.Length * i + c + 1) * 8, System.IO.SeekOrigin.Begin);
                         Channels[c]._pointsData.Add(new byte[8]);
