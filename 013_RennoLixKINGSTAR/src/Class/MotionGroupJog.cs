@@ -400,8 +400,8 @@ namespace RennoLix.KINGSTAR.Class
             get { return _velocity; }
             set
             {
-                // Velocity is passed to the controller as the raw per-axis array, not remapped by
-                // ident as Distance is.
+                // Velocity is remapped by ident, as Distance is, before it is passed to the
+                // controller.
                 if (_velocity == value)
                     return;
 
@@ -588,6 +588,7 @@ namespace RennoLix.KINGSTAR.Class
             bool done = false;
 
             double[] distance = new double[Group.dimention];
+            double[] velocity = new double[Group.dimention];
 
             // Maps Distance values, ordered by ident position, onto dimension slots and zero-fills
             // the rest. Example: idents {1} with Distance {4} and a dimension of 2 gives {0,4}.
@@ -596,6 +597,7 @@ namespace RennoLix.KINGSTAR.Class
                 if (Group.idents.Contains(i))
                 {
                     distance[i] = Distance[Group.idents.IndexOf(i)];
+                    velocity[i] = Velocity[Group.idents.IndexOf(i)];
                 }
                 else
                     distance[i] = 0;
@@ -607,7 +609,7 @@ namespace RennoLix.KINGSTAR.Class
                                        InchBackward,
                                        Group.dimention,
                                        distance,
-                                       Velocity,
+                                       velocity,
                                        Acceleration,
                                        Deceleration,
                                        Jerk,
