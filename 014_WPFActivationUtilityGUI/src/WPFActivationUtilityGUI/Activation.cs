@@ -339,14 +339,16 @@ namespace WPFActivationUtilityGUI
             var processCompleted = false;
             var allResults = new StringBuilder();
 
+            var outputTask = process.StandardOutput.ReadToEndAsync();
             var start = DateTime.Now;
             while (!processCompleted && DateTime.Now - start < new TimeSpan(0, 0, 60))
             {
-                // Standard output is read while waiting, so the child never stalls on a full pipe.
-                // ReadToEnd returns only when the child closes its output. The limit is 60
-                // seconds, checked in 100 ms steps.
-                processCompleted = process.WaitForExit(100);
-                allResults.Append(process.StandardOutput.ReadToEnd());
+                // Standard output is read in the background while waiting, so the child never
+                // stalls on a full pipe. The run counts as complete once the child has exited and
+                // its output is closed. The limit is 60 seconds, checked in 100 ms steps.
+                processCompleted = process.WaitForExit(100) && outputTask.Wait(100);
+                if (processCompleted)
+                    allResults.Append(outputTask.Result);
             }
 
             if (processCompleted)
