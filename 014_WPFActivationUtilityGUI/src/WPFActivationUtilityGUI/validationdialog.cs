@@ -60,7 +60,9 @@ namespace WPFActivationUtilityGUI {
 								applicationPath = text2 + "bin\\" + "RTX64ControlPanel.exe";
 								page = "ManageInterfaces";
 							}
-							LaunchTarget(applicationPath, page);
+							if (applicationPath != null) {
+								LaunchTarget(applicationPath, page);
+							}
 						};
 						stackPanel.Children.Add(textBlock3);
 						TextBlock textBlock4 = new TextBlock {
