@@ -33,9 +33,14 @@ namespace RennoLix.KINGSTAR.ControlPanel
             if (condition == ExeCondition.SkipIfSwitching && IsSwitching) return false;
 
             SwitchingCount++;
-            var result = await func();
-            SwitchingCount--;
-            return result;
+            try
+            {
+                return await func();
+            }
+            finally
+            {
+                SwitchingCount--;
+            }
         }
     }
 }
