@@ -80,9 +80,8 @@ namespace Logging
                         : DateTime.Compare(file2.LastAccessTime, file1.LastAccessTime);
                     break;
                 case CompareBy.FileSize:
-                    // The size difference must fit in an int. Convert.ToInt32 throws
-                    // OverflowException for files more than int.MaxValue bytes apart.
-                    result = _sortOrder == SortOrder.Ascending ? Convert.ToInt32(file1.Length - file2.Length) : Convert.ToInt32(file2.Length - file1.Length);
+                    // Sizes are compared directly as long values.
+                    result = _sortOrder == SortOrder.Ascending ? file1.Length.CompareTo(file2.Length) : file2.Length.CompareTo(file1.Length);
                     break;
                 default:
                     // CaseInsensitiveComparer compares using the current culture.
