@@ -539,7 +539,8 @@ namespace Logging
         string ExpandAllVariables(string formatTemplate, int frameNumber, string message = "", string category = "General",
             Severity severity = Severity.Information, int priority = 0)
         {
-            return (ExpandEnvironmentVariables(ExpandInternalVariables(formatTemplate, frameNumber + 1, message, category, severity, priority)));
+            var messageToken = $"\u0001{Guid.NewGuid():N}\u0001";
+            return (ExpandEnvironmentVariables(ExpandInternalVariables(formatTemplate, frameNumber + 1, messageToken, category, severity, priority))).Replace(messageToken, message);
         }
 
         /// <summary>
