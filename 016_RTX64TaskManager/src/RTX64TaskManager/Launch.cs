@@ -73,10 +73,9 @@ namespace RTX64TaskManager
                 if (b == false)
                 {
                     int caughtError = Marshal.GetLastWin32Error();
-                    // For these codes, this tool is started again elevated through the runAs verb,
+                    // For this code, this tool is started again elevated through the runAs verb,
                     // and the launch settings are passed as its own arguments.
-                    if (caughtError == 0x000000B7 //ERROR_ALREADY_EXISTS 183
-                        || caughtError == 0x00000000)
+                    if (caughtError == 0x000002E4) //ERROR_ELEVATION_REQUIRED 740
                     {
                         //The app should be the one to handle this but as a default we can add quotes if the filename has spaces and no quotes                        
                         if (fileName.Contains(" ") && !fileName.Contains(@""""))
