@@ -103,7 +103,7 @@ namespace RTX64TaskManager
 
         public override int GetHashCode()
         {
-            return (((((unchecked(13 * 7) + this.FileName.GetHashCode()) * 7 + this.Parameters.GetHashCode()) * 7  +
+            return (((((unchecked(13 * 7) + StringComparer.CurrentCultureIgnoreCase.GetHashCode(this.FileName)) * 7 + StringComparer.CurrentCultureIgnoreCase.GetHashCode(this.Parameters)) * 7  +
                                                         this.Affinity.GetHashCode()) * 7 +
                                                         this.IdealProcessor.GetHashCode()) * 7 +
                                                         this.UseLocalMemory.GetHashCode());
