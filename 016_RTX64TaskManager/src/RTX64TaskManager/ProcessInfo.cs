@@ -327,7 +327,6 @@ namespace RTX64TaskManager
                 return isVisible;
             }
             set {
-                LocalMemoryVisible = value;
                 OnPropertyChanged();
             }
         }
@@ -397,7 +396,7 @@ namespace RTX64TaskManager
                 return string.Format("MSpace used: {0} of {1} bytes\nMSpace auto expand is {2}", LocalMemoryUsage, TotalMemoryUsage, autoExpand);
             }
             set {
-                ProcessLocalMemory = value;
+                OnPropertyChanged();
             }
         }
         #region Constructors
