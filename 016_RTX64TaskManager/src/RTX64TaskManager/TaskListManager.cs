@@ -554,11 +554,11 @@ namespace RTX64TaskManager
                                     handles[min] += (int)processInfo.HandleCount;
                                 }
 
-                                // Covers indexes 0 through _totalCores inclusive, so _totalCores
-                                // must stay at 63 or below. The counters are pushed to properties
+                                // Covers indexes 0 through _totalCores - 1, so _totalCores
+                                // must stay at 64 or below. The counters are pushed to properties
                                 // named Core{i}Processors, Core{i}Threads and Core{i}Handles
                                 // through reflection. A property that MainWindow lacks is skipped.
-                                for (int i = 0; i <= _totalCores; ++i)
+                                for (int i = 0; i < _totalCores; ++i)
                                 {
                                     PropertyInfo prop = MainWindow.This.GetType().GetProperty(String.Format("Core{0}Processors", i));
                                     if (prop != null)
