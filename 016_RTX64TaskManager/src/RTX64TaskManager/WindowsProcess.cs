@@ -52,7 +52,7 @@ namespace RTX64TaskManager
         /// Reads as 0 after exit. Otherwise the mask bits are reinterpreted as unsigned, so the bit
         /// for processor 63 is kept.
         /// </summary>
-        public ulong ProcessAffinityMask => WinProcess.HasExited ? (ulong)0 : Convert.ToUInt64(WinProcess.ProcessorAffinity.ToInt64());
+        public ulong ProcessAffinityMask => WinProcess.HasExited ? (ulong)0 : unchecked((ulong)WinProcess.ProcessorAffinity.ToInt64());
 
         /// <summary>
         /// Windows processes report no ideal processor here; this is always 0.
