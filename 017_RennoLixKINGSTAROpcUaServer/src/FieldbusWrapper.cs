@@ -207,8 +207,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
 
 
             ret = api.SubsystemIsRunning();
-            outputArguments[0] = 0;
-            outputArguments[1] = false;
+            outputArguments[0] = (int)ret.ErrorId;
+            outputArguments[1] = ret.Value;
             return ServiceResult.Good;
         }
 
@@ -497,7 +497,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                 // Fields are packed at fixed offsets. Booleans become 4-byte ints holding 1 or 0,
                 // and wide fields use 8 bytes. The offsets must stay in step with the client's
                 // decoder.
-                outputArguments[2] = 480; //blob size
+                outputArguments[2] = 488; //blob size
                 outputArguments[3] = new byte[490];
                 // Interpolation takes 8 bytes, so Alias starts at offset 8.
                 BitConverter.GetBytes(axi.Value.Interpolation).CopyTo((byte[])outputArguments[3], 0);
