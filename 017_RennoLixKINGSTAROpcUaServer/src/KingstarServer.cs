@@ -46,9 +46,22 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
 
         ~KingstarServer()
         {
-            // The finalizer runs on the GC thread at an unknown time, so the endpoint may stay
-            // open well after the server stops.
-            wcfHost.Close();
+            // The finalizer only covers a server that was never disposed; it runs on the GC
+            // thread at an unknown time.
+            if (wcfHost != null)
+            {
+                try { wcfHost.Close(); } catch { wcfHost.Abort(); }
+            }
+        }
+
+        public override void Stop()
+        {
+            base.Stop();
+            if (wcfHost != null)
+            {
+                try { wcfHost.Close(); } catch { wcfHost.Abort(); }
+                wcfHost = null;
+            }
         }
 
         /// <summary>
