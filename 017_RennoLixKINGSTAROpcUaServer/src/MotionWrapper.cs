@@ -21,6 +21,11 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
         List<KeyValuePair<NodeId, Motion>> Clients;
 
         /// <summary>
+        /// Guards creation of and access to the client list across server threads
+        /// </summary>
+        private readonly object ClientsLock = new object();
+
+        /// <summary>
         /// Instance of FieldbusWrapper
         /// </summary>
         FieldbusWrapper Fieldbus;
@@ -43,32 +48,35 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
         /// <returns>Motion instance</returns>
         private Motion GetClientBySession(NodeId sessionId)
         {
-            // create client list if needed
-            if (Clients == null)
+            lock (ClientsLock)
             {
-                // The list is created on first use, so RemoveSession has to cope with it still
-                // being null.
-                Clients = new List<KeyValuePair<NodeId, Motion>>();
-            }
+                // create client list if needed
+                if (Clients == null)
+                {
+                    // The list is created on first use, so RemoveSession has to cope with it still
+                    // being null.
+                    Clients = new List<KeyValuePair<NodeId, Motion>>();
+                }
 
-            // find client for session
-            KeyValuePair<NodeId, Motion> pClient;
-            // Find returns a default pair with a null Key when nothing matches, so the key
-            // comparison below is the "not found" test.
-            pClient = Clients.Find(x => x.Key == sessionId);
-            
-            // create client for this session
-            if (pClient.Key != sessionId)
-            {
-                // The Motion reuses the fieldbus client for the same session, so both wrappers act
-                // on one controller connection per session.
-                pClient = new KeyValuePair<NodeId, Motion>(sessionId, new Motion(Fieldbus.GetClientBySession(sessionId, false))); // Motion will have same client reference as Fieldbus (pClientHandle)
-                Clients.Add(pClient);
-            }
+                // find client for session
+                KeyValuePair<NodeId, Motion> pClient;
+                // Find returns a default pair with a null Key when nothing matches, so the key
+                // comparison below is the "not found" test.
+                pClient = Clients.Find(x => x.Key == sessionId);
 
-            // At most one entry exists per session, because a new entry is only added when the
-            // lookup fails.
-            return pClient.Value;
+                // create client for this session
+                if (pClient.Key != sessionId)
+                {
+                    // The Motion reuses the fieldbus client for the same session, so both wrappers act
+                    // on one controller connection per session.
+                    pClient = new KeyValuePair<NodeId, Motion>(sessionId, new Motion(Fieldbus.GetClientBySession(sessionId, false))); // Motion will have same client reference as Fieldbus (pClientHandle)
+                    Clients.Add(pClient);
+                }
+
+                // At most one entry exists per session, because a new entry is only added when the
+                // lookup fails.
+                return pClient.Value;
+            }
         }
 
         /// <summary>
@@ -120,30 +128,33 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
             }
 
             // remove session
-            try
+            lock (ClientsLock)
             {
-                // check if client list was created
-                if (Clients == null)
+                try
                 {
-                    return;
+                    // check if client list was created
+                    if (Clients == null)
+                    {
+                        return;
+                    }
+                    // check if client list is not empty
+                    if (Clients.Count == 0)
+                    {
+                        return;
+                    }
+                    // removes the client
+                    KeyValuePair<NodeId, Motion> pClient;
+                    // Only the list entry is dropped. The Motion is not disposed here, and the
+                    // fieldbus client it shares stays with the fieldbus wrapper.
+                    pClient = Clients.Find(x => x.Key == sessionId);
+                    if (pClient.Key == sessionId)
+                    {
+                        Clients.Remove(pClient);
+                    }
                 }
-                // check if client list is not empty
-                if (Clients.Count == 0)
+                catch
                 {
-                    return;
                 }
-                // removes the client
-                KeyValuePair<NodeId, Motion> pClient;
-                // Only the list entry is dropped. The Motion is not disposed here, and the
-                // fieldbus client it shares stays with the fieldbus wrapper.
-                pClient = Clients.Find(x => x.Key == sessionId);
-                if (pClient.Key == sessionId)
-                {
-                    Clients.Remove(pClient);
-                }
-            }
-            catch
-            {
             }
         }
 
