@@ -1743,6 +1743,7 @@ namespace RennoLix.RTX64.Config
             _friendlyName = networkInterface.FriendlyName;
 
             NetworkStack = stack;
+            DeviceName = deviceName;
         }
 
         /// <summary>
