@@ -91,13 +91,13 @@ namespace RennoLix.RTX64.Config
             {
                 throw new RTX64InvalidArgumentException("NetworkInterfaceList.Remove null member", "rtxNetworkInterface");
             }
-            // Only the native registry delete runs under the lock, and the object is not taken out
-            // of NetworkInterfaces here.
+            // The native registry delete and the removal from NetworkInterfaces run under the lock.
             lock (NetworkInterfaceListLock)
             {
                 RTFWNativeMethods.RtfwDeleteNetworkInterfaceW(rtxNetworkInterface.FriendlyName, 0);
+                this.NetworkInterfaces.Remove(rtxNetworkInterface);
             }
-            // The interface is disposed even though it may still be held in NetworkInterfaces.
+            // The interface is disposed once it is no longer held in NetworkInterfaces.
             rtxNetworkInterface.Dispose();
 
             // This clears only the local parameter and has no effect on the caller's reference.
