@@ -324,7 +324,7 @@ namespace RennoLix.RTX64.Monitor
                 Dictionary<UInt32, string> pidMap = new Dictionary<UInt32, string>();
                 try
                 {
-                    reader = new BinaryReader(File.Open(pidMapPathname, FileMode.Open));
+                    reader = new BinaryReader(File.Open(pidMapPathname, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                 }
                 catch (Exception ex)
                 {
@@ -530,12 +530,12 @@ namespace RennoLix.RTX64.Monitor
             {
                 // The reader decodes chars as UTF-16, so every ReadChars(260) in the decoder
                 // consumes 520 bytes. A null or unreadable _data makes the constructor throw, and
-                // null is returned instead of an array.
+                // an empty array is returned.
                 binaryReader = new BinaryReader(this._data, Encoding.Unicode);
             }
             catch (Exception)
             {
-                return null;
+                return list.ToArray();
             }
             // Each batch starts by seeking back to the offset saved when the previous batch ended,
             // because the stream was reopened in between.
@@ -601,6 +601,10 @@ namespace RennoLix.RTX64.Monitor
                             for (int index = 0; index < this._eventsToSkip; ++index)
                             {
                                 MonitorEvent evt = this.ReadNextMfEvent(binaryReader);
+                                if (this._data != null && binaryReader.BaseStream != this._data)
+                                {
+                                    binaryReader = new BinaryReader(this._data, Encoding.Unicode);
+                                }
                                 // Of the skipped records, only the first Marker is kept, so the
                                 // batch still tells the caller the session format and processor
                                 // counts. For example, with FirstEventIndex=5 and Markers at
@@ -639,6 +643,10 @@ namespace RennoLix.RTX64.Monitor
                         else
                         {
                             break;
+                        }
+                        if (this._data != null && binaryReader.BaseStream != this._data)
+                        {
+                            binaryReader = new BinaryReader(this._data, Encoding.Unicode);
                         }
                         // The reader moves to the next file as soon as the current one is fully
                         // read. A batch therefore never ends positioned at the end of a file, and
@@ -2499,7 +2507,7 @@ namespace RennoLix.RTX64.Monitor
                         return null;
                     }
                     OpenMEVFile();
-                    return ReadNextMfEvent(bytes);
+                    return ReadNextMfEvent(new BinaryReader(this._data, Encoding.Unicode));
                 }
                 return null;
             }
