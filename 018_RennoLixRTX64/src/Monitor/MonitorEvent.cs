@@ -953,11 +953,11 @@ namespace RennoLix.RTX64.Monitor
             StringBuilder strbuild = new StringBuilder(base.ToString());
             strbuild.AppendLine();
             // The placeholders are not in argument order. Handle is argument {9} but appears
-            // first, ProcAffinityMask {6} is labelled "Processor" and AffinedProcNum {7} is
+            // first, AffinedProcNum {6} is labelled "Processor" and ProcAffinityMask {7} is
             // labelled "Affinity". Moving an argument changes which label it is printed under.
             strbuild.AppendFormat("  Handle: {9}, Function Address: {0}, Context: {1}, Clock: {2}, Timer Period: {3} ticks, Timer Thread ID: {4}, " +
                 "Timer Priority: {5}, Processor: {6}, Affinity: 0x{7:X}, Stack Size: {8} bytes",
-                FormatHexAddress(FunctionAddress), FormatHexAddress(Context), ClockType, TimerPeriod, TimerThreadID, TimerThreadPriority, ProcAffinityMask, AffinedProcNum, StackSize, FormatHexAddress(Handle));
+                FormatHexAddress(FunctionAddress), FormatHexAddress(Context), ClockType, TimerPeriod, TimerThreadID, TimerThreadPriority, AffinedProcNum, ProcAffinityMask, StackSize, FormatHexAddress(Handle));
             return strbuild.ToString();
         }
     }
