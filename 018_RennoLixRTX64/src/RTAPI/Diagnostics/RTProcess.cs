@@ -900,6 +900,10 @@ namespace RennoLix.RTX64.RTAPI.Diagnostics
 			RTFWNativeMethods.TrampRtGetExitCodeProcess(_mProcInfo.hProcess, out int pExitCode);
 			ExitCode = pExitCode;
             HasExited = true;
+            if (_mProcInfo.hThread != IntPtr.Zero)
+                RTFWNativeMethods.TrampRtCloseHandle(_mProcInfo.hThread);
+            if (_mProcInfo.hProcess != IntPtr.Zero)
+                RTFWNativeMethods.TrampRtCloseHandle(_mProcInfo.hProcess);
             _mProcInfo.hProcess = IntPtr.Zero;
             _mProcInfo.hThread = IntPtr.Zero;
         }
@@ -954,6 +958,9 @@ namespace RennoLix.RTX64.RTAPI.Diagnostics
                 // retry.
                 if(!_exitCodeThreadHandle.Join(30000))
                     throw new RTX64Exception("Timeout in RTProcess.Close waiting for _hTerminateWaitForExitEvent!");
+
+                RTFWNativeMethods.TrampRtCloseHandle(this._hTerminateWaitForExitEvent);
+                this._hTerminateWaitForExitEvent = IntPtr.Zero;
             }
 
             if (_mProcInfo.hThread != IntPtr.Zero)
@@ -1098,8 +1105,13 @@ namespace RennoLix.RTX64.RTAPI.Diagnostics
             }
             finally
             {
-                // Always close the handles on the way out.
-                if (Subsystem.GetStateOfService() != SubsystemState.STARTED)
+                // Always close the handles on the way out, except on the waiter thread, which
+                // closes them itself after it reads the exit code.
+                if (Thread.CurrentThread == this._exitCodeThreadHandle)
+                {
+                    // WaitProc closes the handles.
+                }
+                else if (Subsystem.GetStateOfService() != SubsystemState.STARTED)
                 {
                     _mProcInfo.hProcess = IntPtr.Zero;
                     _mProcInfo.hThread = IntPtr.Zero;
