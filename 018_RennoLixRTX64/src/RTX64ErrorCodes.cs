@@ -208,7 +208,7 @@ namespace RennoLix.RTX64
 {RT_ERROR_INTERNAL_18, "Internal error 18.  Please contact RennoLix support for more information."},
 {RT_ERROR_NETWORK_CLIENTS_EXIST, "The RTX64 TCP/IP stack cannot be stopped, because one or more stack client processes are still running."},
 {RT_ERROR_SUBSYSTEM_START_STOP_IN_PROGRESS, "The subsystem is bus starting or stopping."},
-{RT_ERROR_RESTART_NETWORK, "The subsystem is bus starting or stopping."},
+{RT_ERROR_RESTART_NETWORK, "The RTX64 TCP/IP stack and NAL need to be restarted for configuration changes to take effect."},
 {RT_ERROR_TOO_MANY_NETWORK_INTERFACES, "There are no interface slots left. The maximum number of interfaces is 99."},
 {RT_ERROR_MONITORING_ALREADY_ENABLED, "Monitoring is already enabled."},
 {RT_ERROR_MONITORING_ALREADY_DISABLED, "Monitoring is already disabled."},
