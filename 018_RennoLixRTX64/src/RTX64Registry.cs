@@ -66,7 +66,7 @@ namespace RennoLix.RTX64
         /// </summary>
         /// <param name="keyBase">The RegistryKey to retrieve.</param>
         /// <returns>A RegistryKey that represents the key base.</returns>
-        private static RegistryKey Open64BitRegistryKey(RegistryKey keyBase)
+        private static RegistryKey Open64BitRegistryKey(RegistryKey keyBase, bool writable = false)
         {
             RegistryHive hive;
             // Splits the name at its first backslash: "HKEY_LOCAL_MACHINE\SOFTWARE\X" gives root
@@ -93,9 +93,9 @@ namespace RennoLix.RTX64
             }
             else
             {
-                // The subkey is opened read-only and may be null if it no longer exists; the base
-                // key opened above is not closed on this path.
-                return result.OpenSubKey(keyBase.Name.Substring(slashIndex + 1));
+                // The subkey is opened writable when asked and may be null if it no longer exists;
+                // the base key opened above is not closed on this path.
+                return result.OpenSubKey(keyBase.Name.Substring(slashIndex + 1), writable);
             }
         }
 
@@ -208,6 +208,7 @@ namespace RennoLix.RTX64
         {
             // Win32 registry calls return this value on success rather than setting a last error.
             const int ERROR_SUCCESS = 0;
+            const int ERROR_FILE_NOT_FOUND = 2;
 
             const string MethodName = "MoveTree";
 
@@ -219,7 +220,7 @@ namespace RennoLix.RTX64
 
             try
             {
-                nk = Open64BitRegistryKey(keyBase);
+                nk = Open64BitRegistryKey(keyBase, true);
 
                 // A case-insensitive match of source and destination does nothing, because copying
                 // a tree into itself and then deleting the source would lose it.
@@ -236,7 +237,12 @@ namespace RennoLix.RTX64
                     {
                         // The source is opened read-only; if it does not exist the method returns
                         // without error and nothing is moved.
-                        if (NativeMethods.RegOpenKeyEx(hbase, subKeyPath, 0, NativeMethods.REGSAM.KEY_READ, out hKey) == ERROR_SUCCESS)
+                        int rc = NativeMethods.RegOpenKeyEx(hbase, subKeyPath, 0, NativeMethods.REGSAM.KEY_READ, out hKey);
+                        if (rc != ERROR_SUCCESS && rc != ERROR_FILE_NOT_FOUND)
+                        {
+                            throw new RTX64Exception(string.Format("{0}: Cannot open key {1}\\{2}", MethodName, keyBase, subKeyPath));
+                        }
+                        if (rc == ERROR_SUCCESS)
                         {
                             // Creates the destination or opens it if it already exists; copied
                             // keys and values are merged into whatever is there.
@@ -255,8 +261,19 @@ namespace RennoLix.RTX64
                                 // both copies.
                                 if (NativeMethods.RegCopyTree(hKey, string.Empty, hNewKey) == ERROR_SUCCESS)
                                 {
-                                    NativeMethods.RegDeleteTree(hbase, subKeyPath);
+                                    if (NativeMethods.RegDeleteTree(hbase, subKeyPath) != ERROR_SUCCESS)
+                                    {
+                                        throw new RTX64Exception(string.Format("{0}: Cannot delete key {1}\\{2}", MethodName, keyBase, subKeyPath));
+                                    }
                                 }
+                                else
+                                {
+                                    throw new RTX64Exception(string.Format("{0}: Cannot copy key {1}\\{2}", MethodName, keyBase, subKeyPath));
+                                }
+                            }
+                            else
+                            {
+                                throw new RTX64Exception(string.Format("{0}: Cannot create key {1}\\{2}", MethodName, keyBase, dstSubKeyPath));
                             }
                         }
                     }
@@ -312,7 +329,7 @@ namespace RennoLix.RTX64
             try
             {
                 // Values are always written under the 64-bit view of keyBase's hive and path.
-                nk = Open64BitRegistryKey(keyBase);
+                nk = Open64BitRegistryKey(keyBase, true);
                 RegistryKey localParent = nk;
                 RegistryKey keyToWriteValueTo = null;
                 // Opened writable; null means the key is missing and is created below.
@@ -566,7 +583,7 @@ namespace RennoLix.RTX64
 
             try
             {
-                nk = Open64BitRegistryKey(keyBase);
+                nk = Open64BitRegistryKey(keyBase, true);
                 RegistryKey localParent = nk;
 
                 try
