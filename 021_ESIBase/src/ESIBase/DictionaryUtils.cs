@@ -37,7 +37,7 @@ namespace ESIBase
                     // becomes a single entry.
                     if (baseTypeName != null)
                     {
-                        sdoObjectInfoList = new List<SdoObjectInfo>() { new SdoObjectInfo(obj.Index.Index, 0, obj.Name, obj.BitSize, baseTypeName, obj.Flags.Access?.Access) };
+                        sdoObjectInfoList = new List<SdoObjectInfo>() { new SdoObjectInfo(obj.Index.Index, 0, obj.Name, obj.BitSize, baseTypeName, obj.Flags?.Access?.Access) };
                     }
                     else
                     {
