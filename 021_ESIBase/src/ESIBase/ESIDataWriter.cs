@@ -77,14 +77,13 @@ namespace ESIBase
                 foreach (var item in items)
                 {
                     // String items are written as header plus length plus text. Header length adds
-                    // the character count and 4, so "abc" gives HEADER + 3 + 4.
+                    // the UTF-8 byte count and 4, so "abc" gives HEADER + 3 + 4.
                     if (listType.FullName == "System.String")
                     {
                         Header nextHeader = new Header(level + 1, listType);
-                        // The added length counts characters while WritePrimitiveType emits UTF-8
-                        // bytes, so non-ASCII strings give a header length that differs from the
-                        // bytes written.
-                        nextHeader.Length += item.ToString().Length;
+                        // The added length counts the UTF-8 bytes that WritePrimitiveType emits,
+                        // so the header length matches the bytes written.
+                        nextHeader.Length += Encoding.UTF8.GetByteCount(item.ToString());
                         nextHeader.Length += Marshal.SizeOf(typeof(int));
                         byteList.AddRange(WriteHeader(nextHeader));
                         byteList.AddRange(WritePrimitiveType(item, listType));
