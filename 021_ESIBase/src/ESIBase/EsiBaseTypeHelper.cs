@@ -67,7 +67,7 @@ namespace ESIBase
                     return EsiBaseType.ARRAY_OF_INT;
                 }
 
-                if (upperCaseTextWithoutSpaces.EndsWith("]OFDSINT"))
+                if (upperCaseTextWithoutSpaces.EndsWith("]OFSINT"))
                 {
                     return EsiBaseType.ARRAY_OF_SINT;
                 }
