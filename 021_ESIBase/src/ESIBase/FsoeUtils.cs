@@ -18,7 +18,7 @@ namespace ESIBase
 
         public static PdoType GetSafetyPdo(IEnumerable<PdoType> pdos)
         {
-            return GetSafetyPdo<PdoType, PdoTypeEntry>(pdos, pdo => pdo.Entry, IsFsoeEntry);
+            return GetSafetyPdo<PdoType, PdoTypeEntry>(pdos, pdo => pdo.Entry ?? Enumerable.Empty<PdoTypeEntry>(), IsFsoeEntry);
         }
 
         public static KSPdo GetSafetyPdo(IEnumerable<KSPdo> pdos)
