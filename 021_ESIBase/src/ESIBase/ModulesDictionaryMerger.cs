@@ -97,8 +97,9 @@ namespace ESIBase
             foreach (ObjectType obj in dictionaryItems.Objects)
             {
                 // The object is skipped when the mappings already know its index after the offset.
-                // This checks against the mappings, not the device's list.
-                if (!objectMappings.IndexToDictionaryObjects.ContainsKey(obj.Index.Index))
+                // It is also skipped when the device's list already holds an object with that index.
+                if (!objectMappings.IndexToDictionaryObjects.ContainsKey(obj.Index.Index)
+                    && !device.FirstDictionary.Objects.Object.Any(existing => existing.Index.Index == obj.Index.Index))
                 {
                     device.FirstDictionary.Objects.Object.Add(obj);
                 }
@@ -107,7 +108,8 @@ namespace ESIBase
             foreach (DataTypeType dataType in dictionaryItems.DataTypes)
             {
                 // Data types are matched by name only and are never offset per slot.
-                if (!objectMappings.TypeNameToDataType.ContainsKey(dataType.Name))
+                if (!objectMappings.TypeNameToDataType.ContainsKey(dataType.Name)
+                    && !device.FirstDictionary.DataTypes.DataType.Any(existing => existing.Name == dataType.Name))
                 {
                     device.FirstDictionary.DataTypes.DataType.Add(dataType);
                 }
