@@ -106,7 +106,7 @@ namespace ESIBase
             {
                 return null;
             }
-            return (uint)Math.Abs(controlWordSecondAxisObjIndex - controlWordFirstAxisObjIndex);
+            return (uint)Math.Abs((long)controlWordSecondAxisObjIndex - controlWordFirstAxisObjIndex);
         }
     }
 }
