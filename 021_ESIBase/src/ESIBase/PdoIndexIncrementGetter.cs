@@ -80,7 +80,7 @@ namespace ESIBase
                 return null;
             }
 
-            return (uint)Math.Abs(secondAxisPdoIndex - firstAxisPdoIndex);
+            return (uint)Math.Abs((long)secondAxisPdoIndex - firstAxisPdoIndex);
         }
     }
 }
