@@ -522,10 +522,9 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         }
         public KsReturn<sbyte> ReadSIntVariable(UserVariable Variable)
         {
-            // This reads two bytes as a UTF-16 char and then narrows it to sbyte, which keeps only
-            // the low byte. The buffer therefore needs at least 2 bytes. For example, bytes FF 00
-            // give char 0x00FF, which becomes -1.
-            return ReadVariable(Variable.Id, Variable.Offset, Variable.ParentId, (b) => (sbyte)BitConverter.ToChar(b, 0));
+            // This reads the first byte and reinterprets it as sbyte. The buffer therefore needs
+            // at least 1 byte. For example, byte FF becomes -1.
+            return ReadVariable(Variable.Id, Variable.Offset, Variable.ParentId, (b) => unchecked((sbyte)b[0]));
         }
         public KsReturn<UInt16> ReadWordVariable(UserVariable Variable)
         {
