@@ -292,8 +292,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         {
             KsError ksErr;
             bool enable = default;
-            // The flag is in slot 0 and the error code is in slot 1. Only AxisNo is forwarded to
-            // the runtime.
+            // The flag is in slot 0 and the error code is in slot 1. MvrHandle and AxisNo are
+            // forwarded to the runtime.
             ksErr = Connection.Exec(nameof(ReadLinkedAxesError),
                 (outputArguments) =>
                 {
@@ -305,7 +305,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     ksErr = err;
                     enable = default;
                     return ksErr;
-                } , AxisNo);
+                } , MvrHandle, AxisNo);
             Enable = enable;
             // The status is built from the error code alone, and the flag is delivered through the
             // out parameter.
