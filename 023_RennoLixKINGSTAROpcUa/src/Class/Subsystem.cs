@@ -255,7 +255,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
         public async Task WaitAsync(int millisecondsTimeout, bool abortOnTimeout)
         {
             await command.WaitAsync(millisecondsTimeout, abortOnTimeout);
-            await _run.Task;
+            if (command.Done)
+                await _run.Task;
         }
         /// <summary>
         /// Waits until the logging command is done or aborted
@@ -264,7 +265,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
         public async Task WaitAsync()
         {
             await command.WaitAsync();
-            await _run.Task;
+            if (command.Done)
+                await _run.Task;
         }
     }
     /// <summary>
