@@ -142,8 +142,8 @@ namespace ESIImport
             {
                 // Matches by substring, so a name that is only part of an entry picks the first
                 // entry containing it, for example "Digital I/O" matches the entry whose key is
-                // 0x0004.
-                return entry.Value.Contains(pdiName);
+                // 0x0004. Decimal text is never matched by name; it is read as a number below.
+                return !pdiName.All(char.IsDigit) && entry.Value.Contains(pdiName);
             }
 
             var comboPdi = PdiLookUp.Where(Contains);
