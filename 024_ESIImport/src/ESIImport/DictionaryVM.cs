@@ -140,7 +140,7 @@ namespace ESIImport
 
                     // Every change rebuilds the grid from the full unfiltered lists, so shortening
                     // the search widens the result again.
-                    BuildTreeGrid(GetFiltered(_fullSdoObjectLists, _searchInput));
+                    BuildTreeGrid(_fullSdoObjectLists == null ? null : GetFiltered(_fullSdoObjectLists, _searchInput));
                 }
             }
         }
