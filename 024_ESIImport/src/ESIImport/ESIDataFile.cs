@@ -1405,6 +1405,10 @@ namespace ESIImport
                                 {
                                     ((ESIParser.DeviceTypeProfileType)basePointer).DiagMessages = diagnosticsType;
                                 }
+                                else if (basePointer is ESIParser.ProfileType)
+                                {
+                                    ((ESIParser.ProfileType)basePointer).DiagMessages.Add(diagnosticsType);
+                                }
                                 objectStack[level] = diagnosticsType;
                                 break;
 
@@ -1467,11 +1471,12 @@ namespace ESIImport
                                         Enum = reader.ReadInt32(),
                                         Text = ReadLongString(reader),
                                     };
-                                    // Enum items under a DiagnosticsType are added to
-                                    // DiagReaction.
+                                    // Enum items under a DiagnosticsType are added to the
+                                    // list whose array record was installed last.
                                     if (basePointer is ESIParser.DiagnosticsType)
                                     {
-                                        ((ESIParser.DiagnosticsType)basePointer).DiagReaction.Add(enumInfoType);
+                                        var diagnostics = (ESIParser.DiagnosticsType)basePointer;
+                                        (diagnostics.DiagType ?? diagnostics.DiagReset ?? diagnostics.DiagReaction).Add(enumInfoType);
                                     }
                                     else if (basePointer is ESIParser.DataTypeType)
                                     {
@@ -1976,8 +1981,8 @@ namespace ESIImport
                                         Name = ReadLongString(reader),
                                         Fixed = reader.ReadBoolean(),
                                     };
-                                    // Items go to RxPdo until the TxPdo array record has been
-                                    // seen, then to TxPdo. This is correct only because all Rx
+                                    // Items go to RxPdo (then SafetyParaMapping for modules) until
+                                    // the next array record has been seen, then to TxPdo. This is correct only because all Rx
                                     // items are written before the Tx array record.
                                     if (basePointer is ESIParser.DeviceType)
                                     {
@@ -1995,9 +2000,13 @@ namespace ESIImport
                                     }
                                     else if (basePointer is ESIParser.KSModuleType)
                                     {
-                                        if (((ESIParser.KSModuleType)basePointer).TxPdo == null)
+                                        if (((ESIParser.KSModuleType)basePointer).TxPdo == null && ((ESIParser.KSModuleType)basePointer).SafetyParaMapping == null)
                                         {
                                             ((ESIParser.KSModuleType)basePointer).RxPdo.Add(ksPdoType);
+                                        }
+                                        else if (((ESIParser.KSModuleType)basePointer).TxPdo == null)
+                                        {
+                                            ((ESIParser.KSModuleType)basePointer).SafetyParaMapping.Add(ksPdoType);
                                         }
                                         else
                                         {
@@ -2582,11 +2591,18 @@ namespace ESIImport
                                 }
                                 break;
 
-                            // A bare string record at level + 1 is appended to the parent
-                            // profile's DictionaryFile list. The string record header counts the
+                            // A bare string record at level + 1 is appended to the parent SoE's
+                            // DiagFile list or the parent profile's DictionaryFile list. The string record header counts the
                             // 4-byte length prefix.
                             case DataType.dataString:
-                                ((ESIParser.DeviceTypeProfileType)basePointer).DictionaryFile.Add(ReadLongString(reader));
+                                if (basePointer is ESIParser.SoE)
+                                {
+                                    ((ESIParser.SoE)basePointer).DiagFile.Add(ReadLongString(reader));
+                                }
+                                else
+                                {
+                                    ((ESIParser.DeviceTypeProfileType)basePointer).DictionaryFile.Add(ReadLongString(reader));
+                                }
                                 break;
 
                             case DataType.dataKSHeader:
@@ -3146,7 +3162,7 @@ namespace ESIImport
                                     headerClass = new Header(level + 1, itemType);
                                     // Primitive items get their own header. For strings the length
                                     // adds the 4-byte prefix. Example: "ab" gives 8 + 2 + 4 = 14.
-                                    headerClass.Length += item.ToString().Length;
+                                    headerClass.Length += Encoding.UTF8.GetByteCount(item.ToString());
                                     if (itemType.FullName.Contains("String") || itemType.FullName.Contains("Bytes"))
                                     {
                                         headerClass.Length += Marshal.SizeOf(typeof(Int32));
