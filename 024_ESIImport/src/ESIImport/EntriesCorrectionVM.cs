@@ -74,6 +74,7 @@ namespace ESIImport
                 RaisePropertyChanged(nameof(SaveCommand));
                 RaisePropertyChanged();
                 Validator.ValidateCaller();
+                RaisePropertyChanged(nameof(IsSavedCommandEnabled));
             }
         }
 
