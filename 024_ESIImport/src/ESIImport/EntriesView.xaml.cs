@@ -18,9 +18,12 @@ namespace ESIImport
             {
                 // The flag stops this programmatic IsChecked change from raising the confirmation
                 // dialog in EditableCheckBox_Checked.
-                _isUpdateFromVM = true;
-                editableCheckBox.IsChecked = VM.IsEditable;
-                _isUpdateFromVM = false;
+                if (VM != null)
+                {
+                    _isUpdateFromVM = true;
+                    editableCheckBox.IsChecked = VM.IsEditable;
+                    _isUpdateFromVM = false;
+                }
 
                 if (e.OldValue is INotifyPropertyChanged oldVm)
                 {
