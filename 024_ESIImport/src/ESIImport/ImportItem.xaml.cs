@@ -238,7 +238,7 @@ namespace ESIImport
             {
                // vendors are not identical, compare vendor names,
                // if names are idential, compare vendor ids
-               value = VendorName.CompareTo(other.VendorName);
+               value = string.Compare(VendorName, other.VendorName);
                if (value == 0)
                {
                   return VendorId.CompareTo(other.VendorId);
