@@ -62,8 +62,10 @@ namespace ESIImport
                 return;
             }
 
-            // The box is cleared here directly after Yes.
+            // The box is cleared here directly after Yes, and the click is marked handled so it
+            // does not toggle the box back.
             checkbox.IsChecked = false;
+            e.Handled = true;
         }
     }
 }
