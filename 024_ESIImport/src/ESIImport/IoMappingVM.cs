@@ -43,10 +43,11 @@ namespace ESIImport
 				? String.Empty
 				: String.Format(pdoDir == ESIBase.PdoDir.Tx ? LAN.INPUT_ITEMS : LAN.OUTPUT_ITEMS, pdoTableVM.SelectedPdo.Index.ToUiHexText()), "SelectedPdo");
 
-			// These three flags read SelectedPdo directly, so they must be raised here.
+			// These four flags read SelectedPdo directly, so they must be raised here.
 			// IsDriveCache changes do not cover them.
 			PdoTableVM.DoWhenPropertyChanged(() =>
 			{
+				RaisePropertyChanged("IsDriveSelectedPdoControlsVisible");
 				RaisePropertyChanged("IsDriveInputEntriesVisible");
 				RaisePropertyChanged("IsDriveOutputEntriesVisible");
 				RaisePropertyChanged("IsIoPdoEntriesVisible");
