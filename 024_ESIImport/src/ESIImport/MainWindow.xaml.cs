@@ -923,6 +923,7 @@ namespace ESIImport
             EoE = false;
             FoE = false;
             NoT = false;
+            PoT = false;
             OtInvert = false;
 
             ResolutionObject = false;
