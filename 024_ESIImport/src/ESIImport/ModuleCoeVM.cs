@@ -17,6 +17,7 @@ namespace ESIImport
         private bool _isSorting;
         private SmartCollection<ModuleCmdEditVM> _userCmds = new SmartCollection<ModuleCmdEditVM>();
         private RelayCommand<object> _removeCommand;
+        private object _subscribedInitCmds;
 
         public ModuleCoeVM(ModuleType module)
         {
@@ -96,6 +97,13 @@ namespace ESIImport
             }
 
             _module.DefaultAndUserInitCmds.Select(cmd => new ModuleCmdEditVM(cmd, UserCmds)).ForEach(editVM => UserCmds.Add(editVM));
+
+            if (ReferenceEquals(_subscribedInitCmds, _module.InitCmds))
+            {
+                return;
+            }
+
+            _subscribedInitCmds = _module.InitCmds;
 
             // Like the device list, model changes are mirrored into UserCmds, except during a
             // sort.
