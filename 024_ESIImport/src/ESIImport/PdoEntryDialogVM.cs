@@ -195,11 +195,22 @@ namespace ESIImport
         {
             this.IsReadingDictionaryObjects = true;
 
-            // The flag is the opposite letter on purpose: a Tx dialog lists objects whose
-            // PdoMapping contains "r", and an Rx dialog those with "t".
-            var txRxFlag = this._dir == ESIBase.PdoDir.Tx ? "r" : "t";
+            // A Tx dialog lists objects whose PdoMapping contains "t", and an Rx dialog those
+            // with "r".
+            var txRxFlag = this._dir == ESIBase.PdoDir.Tx ? "t" : "r";
 
-            var dictionaryData = await this._deviceDictionaryDataGetter.GetDictionaryData();
+            DictionaryData dictionaryData;
+            try
+            {
+                dictionaryData = await this._deviceDictionaryDataGetter.GetDictionaryData();
+            }
+            catch (Exception)
+            {
+                // If the dictionary cannot be read, the dictionary list stays empty.
+                this.IsReadingDictionaryObjects = false;
+                return;
+            }
+
             foreach (var o in dictionaryData.Objects)
             {
                 // Objects with no Flags or no PdoMapping are skipped.
@@ -221,8 +232,6 @@ namespace ESIImport
                 }
             }
 
-            // If GetDictionaryData throws, this line is never reached and the reading flag stays
-            // true.
             this.IsReadingDictionaryObjects = false;
         }
 
