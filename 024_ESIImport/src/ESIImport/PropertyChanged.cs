@@ -76,6 +76,16 @@ namespace ESIImport
             }
       }
 
+      protected override void ClearItems()
+      {
+         // Reset carries no old items, so unhook each item before the base clears them.
+         foreach (var item in this)
+         {
+            item.PropertyChanged -= ItemPropertyChanged;
+         }
+         base.ClearItems();
+      }
+
       private void ItemPropertyChanged(object sender, PropertyChangedEventArgs e)
       {
          // A Replace of the item with itself at its index makes bound views refresh that item.
