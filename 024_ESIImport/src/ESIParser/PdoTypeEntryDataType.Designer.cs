@@ -37,6 +37,7 @@ namespace ESIParser {
             }
             set {
                 this._dataType = value;
+                this.OnNotifyPropertyChanged("DataType");
             }
         }
         
