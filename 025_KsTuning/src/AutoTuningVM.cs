@@ -459,7 +459,9 @@ namespace KsTuning {
 			});
 
 			//Error process
-			if (cnt > AppConfig.AutoTuningExecutionCountLimit) {
+			if (cnt > AppConfig.AutoTuningExecutionCountLimit
+				&& !(result.StepOK && result.TCurveOK)
+				&& (int)result.TError == 0) {
 				// Stops the tuner when the iteration limit was reached without meeting both
 				// targets.
 				_tuner?.Cancel();
