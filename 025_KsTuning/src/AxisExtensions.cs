@@ -267,18 +267,24 @@ namespace KsTuning
       // The power state is captured before switching off, so it can be restored after the action
       // runs.
       var poweredOn = axis.PowerOn;
-      if ( axis.PowerOn == true ) 
-        await axis.PowerAsync( false, false, false ); 
+      try
+      {
+        if ( axis.PowerOn == true ) 
+          await axis.PowerAsync( false, false, false ); 
 
-      action.Invoke();
+        action.Invoke();
 
-      // Restore re-enables both directions, whatever the earlier enablePositive and enableNegative
-      // settings were.
-      if ( restorePowerStatus & poweredOn )
-        await axis.PowerAsync( true, true, true );
-
-      if ( bockUIWhenInvoking )
-        Locator.MainWindow.IsHitTestVisible = true;
+        // Restore re-enables both directions, whatever the earlier enablePositive and enableNegative
+        // settings were.
+        if ( restorePowerStatus & poweredOn )
+          await axis.PowerAsync( true, true, true );
+      }
+      finally
+      {
+        // A failed power call or action leaves the power as it is; the window is unblocked either way.
+        if ( bockUIWhenInvoking )
+          Locator.MainWindow.IsHitTestVisible = true;
+      }
     }
   }
 }
