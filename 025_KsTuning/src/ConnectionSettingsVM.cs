@@ -429,18 +429,30 @@ namespace KsTuning
             if (!SubsystemInfo.IsOp)
             {
                 _isConnecting = true;
-                // The timeout is read at call time, so edits made before pressing the button take
-                // effect.
-                if (!askBeforeExecute || KMessageBox.Show(Locator.MainWindow, GetConnectToEcatQuestion(SubsystemInfo.State), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
-                    await _connector.SwitchMasterToOp(SubsystemUI.EtherCatUI.ConnectionTimeoutSecond.ConfigValue);
-                _isConnecting = false;
+                try
+                {
+                    // The timeout is read at call time, so edits made before pressing the button take
+                    // effect.
+                    if (!askBeforeExecute || KMessageBox.Show(Locator.MainWindow, GetConnectToEcatQuestion(SubsystemInfo.State), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                        await _connector.SwitchMasterToOp(SubsystemUI.EtherCatUI.ConnectionTimeoutSecond.ConfigValue);
+                }
+                finally
+                {
+                    _isConnecting = false;
+                }
             }
             else
             {
                 _isDisconnecting = true;
-                if (!askBeforeExecute || KMessageBox.Show(Locator.MainWindow, LAN.DISCONNECT_FROM_HW_QUESTION, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
-                    await _disconnector.DisconnectFromKingStar();
-                _isDisconnecting = false;
+                try
+                {
+                    if (!askBeforeExecute || KMessageBox.Show(Locator.MainWindow, LAN.DISCONNECT_FROM_HW_QUESTION, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                        await _disconnector.DisconnectFromKingStar();
+                }
+                finally
+                {
+                    _isDisconnecting = false;
+                }
             }
         }
 
