@@ -71,9 +71,9 @@ namespace KsTuning
                               _axis.ControlStatus.SetPosition + offset);
 
                 var curveCompletion = await CurveMoveCore(token);
-                // A failed or canceled cycle returns false, which stops repeating; this can also
-                // overwrite a project-closing request that arrived during the cycle.
-                continueLoop = curveCompletion;
+                // A failed or canceled cycle returns false, which stops repeating; a project-closing
+                // request that arrived during the cycle is kept.
+                continueLoop = continueLoop && curveCompletion;
 
             } while (_params.CurveRepeat && continueLoop);
 
