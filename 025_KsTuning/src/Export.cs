@@ -1,6 +1,7 @@
 using RennoLix.KINGSTAR.ProjectLoader;
 using RennoLix.KINGSTAR.TuningCore;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -66,8 +67,8 @@ namespace KsTuning
 
         /// <summary>
         /// Startup and configuration each tear the system down when they fail: a stop with a 1000
-        /// timeout, then Destroy. The generated code does not return there, so execution falls
-        /// through to the user section.
+        /// timeout, then Destroy. The generated code then returns a nonzero code, so the user
+        /// section does not run.
         /// </summary>
         private static string ExportMain()
         {
@@ -78,11 +79,13 @@ namespace KsTuning
                 "\t\tRtPrintf(\"Startup Failed\\n\");\r\n" +
                 "\t\tWaitForCommand(1000, FALSE, Stop());\r\n" +
                 "\t\tDestroy();\r\n" +
+                "\t\treturn 1;\r\n" +
                 "\t}\r\n" +
                 "\tif (!ConfigureKingstar()) {\r\n" +
                 "\t\tRtPrintf(\"Configuration Failed\\n\");\r\n" +
                 "\t\tWaitForCommand(1000, FALSE, Stop());\r\n" +
                 "\t\tDestroy();\r\n" +
+                "\t\treturn 1;\r\n" +
                 "\t}\r\n" +
                 "\t//\r\n" +
                 "\t// TO DO:  your program code here\r\n" +
@@ -189,10 +192,11 @@ namespace KsTuning
             }
 
             Variables += "// Module Inputs\r\n";
-            // The module loops do not check IsIncludedForExport. Variables are emitted for every
-            // module, while ExportNames lists only the flagged ones.
+            // With aliases off, variables are emitted for every module, while ExportNames lists
+            // only the flagged ones. With aliases on, only flagged modules are emitted.
             foreach (ModuleData io in subsystem.GalvoDor)
             {
+                if (useAliases && !io.IsIncludedForExport) continue;
                 foreach (InputOutputVarData variable in io.InputVariables)
                 {
                     if (useAliases)
@@ -209,6 +213,7 @@ namespace KsTuning
             Variables += "// Module Outputs\r\n";
             foreach (ModuleData io in subsystem.GalvoDor)
             {
+                if (useAliases && !io.IsIncludedForExport) continue;
                 foreach (InputOutputVarData variable in io.OutputVariables)
                 {
                     if (useAliases)
@@ -226,28 +231,28 @@ namespace KsTuning
             // number, and the mask supplies the offset argument. Each macro ends in its own
             // semicolon, so it expands to complete statements.
             Variables += "\r\n";
-            Variables += "#define READ_INPUT_BIT(var, val) ReadInputBit(var >> 16, var & 0xFF, &val);\r\n";
-            Variables += "#define READ_INPUT_BYTE(var, val) ReadInputByte(var >> 16, var & 0xFF, &val);\r\n";
-            Variables += "#define READ_INPUT_WORD(var, val) ReadInputWord(var >> 16, var & 0xFF, &val);\r\n";
+            Variables += "#define READ_INPUT_BIT(var, val) ReadInputBit(var >> 16, var & 0xFFFF, &val);\r\n";
+            Variables += "#define READ_INPUT_BYTE(var, val) ReadInputByte(var >> 16, var & 0xFFFF, &val);\r\n";
+            Variables += "#define READ_INPUT_WORD(var, val) ReadInputWord(var >> 16, var & 0xFFFF, &val);\r\n";
             // The 3-byte forms are built from a word access followed by a byte access two bytes
             // further on.
-            Variables += "#define READ_INPUT_3BYTE(var, val) ReadInputWord(var >> 16, var & 0xFF, &val); ReadInputByte(var >> 16, var & 0xFF + 2, &val + 2);\r\n";
-            Variables += "#define READ_INPUT_DWORD(var, val) ReadInputDWord(var >> 16, var & 0xFF, &val);\r\n";
-            Variables += "#define READ_OUTPUT_BIT(var, val) ReadOutputBit(var >> 16, var & 0xFF, &val);\r\n";
-            Variables += "#define READ_OUTPUT_BYTE(var, val) ReadOutputByte(var >> 16, var & 0xFF, &val);\r\n";
-            Variables += "#define READ_OUTPUT_WORD(var, val) ReadOutputWord(var >> 16, var & 0xFF, &val);\r\n";
-            Variables += "#define READ_OUTPUT_3BYTE(var, val) ReadOutputWord(var >> 16, var & 0xFF, &val); ReadOutputByte(var >> 16, var & 0xFF + 2, &val + 2);\r\n";
-            Variables += "#define READ_OUTPUT_DWORD(var, val) ReadOutputDWord(var >> 16, var & 0xFF, &val);\r\n";
-            Variables += "#define WRITE_INPUT_BIT(var, val) ForceInputBit(var >> 16, var & 0xFF, val);\r\n";
-            Variables += "#define WRITE_INPUT_BYTE(var, val) ForceInputByte(var >> 16, var & 0xFF, val);\r\n";
-            Variables += "#define WRITE_INPUT_WORD(var, val) ForceInputWord(var >> 16, var & 0xFF, val);\r\n";
-            Variables += "#define WRITE_INPUT_3BYTE(var, val) ForceInputWord(var >> 16, var & 0xFF, val & 0xFFFF); ForceInputByte(var >> 16, var & 0xFF + 2, (val >> 16) & 0xFF);\r\n";
-            Variables += "#define WRITE_INPUT_DWORD(var, val) ForceInputDWord(var >> 16, var & 0xFF, val);\r\n";
-            Variables += "#define WRITE_OUTPUT_BIT(var, val) WriteOutputBit(var >> 16, var & 0xFF, val);\r\n";
-            Variables += "#define WRITE_OUTPUT_BYTE(var, val) WriteOutputByte(var >> 16, var & 0xFF, val);\r\n";
-            Variables += "#define WRITE_OUTPUT_WORD(var, val) WriteOutputWord(var >> 16, var & 0xFF, val);\r\n";
-            Variables += "#define WRITE_OUTPUT_3BYTE(var, val)  WriteOutputWord(var >> 16, var & 0xFF, val & 0xFFFF);  WriteOutputByte(var >> 16, var & 0xFF + 2, (val >> 16) & 0xFF);\r\n";
-            Variables += "#define WRITE_OUTPUT_DWORD(var, val) WriteOutputDWord(var >> 16, var & 0xFF, val);\r\n";
+            Variables += "#define READ_INPUT_3BYTE(var, val) ReadInputWord(var >> 16, var & 0xFFFF, &val); ReadInputByte(var >> 16, (var & 0xFFFF) + 2, (BYTE*)&val + 2);\r\n";
+            Variables += "#define READ_INPUT_DWORD(var, val) ReadInputDWord(var >> 16, var & 0xFFFF, &val);\r\n";
+            Variables += "#define READ_OUTPUT_BIT(var, val) ReadOutputBit(var >> 16, var & 0xFFFF, &val);\r\n";
+            Variables += "#define READ_OUTPUT_BYTE(var, val) ReadOutputByte(var >> 16, var & 0xFFFF, &val);\r\n";
+            Variables += "#define READ_OUTPUT_WORD(var, val) ReadOutputWord(var >> 16, var & 0xFFFF, &val);\r\n";
+            Variables += "#define READ_OUTPUT_3BYTE(var, val) ReadOutputWord(var >> 16, var & 0xFFFF, &val); ReadOutputByte(var >> 16, (var & 0xFFFF) + 2, (BYTE*)&val + 2);\r\n";
+            Variables += "#define READ_OUTPUT_DWORD(var, val) ReadOutputDWord(var >> 16, var & 0xFFFF, &val);\r\n";
+            Variables += "#define WRITE_INPUT_BIT(var, val) ForceInputBit(var >> 16, var & 0xFFFF, val);\r\n";
+            Variables += "#define WRITE_INPUT_BYTE(var, val) ForceInputByte(var >> 16, var & 0xFFFF, val);\r\n";
+            Variables += "#define WRITE_INPUT_WORD(var, val) ForceInputWord(var >> 16, var & 0xFFFF, val);\r\n";
+            Variables += "#define WRITE_INPUT_3BYTE(var, val) ForceInputWord(var >> 16, var & 0xFFFF, val & 0xFFFF); ForceInputByte(var >> 16, (var & 0xFFFF) + 2, (val >> 16) & 0xFF);\r\n";
+            Variables += "#define WRITE_INPUT_DWORD(var, val) ForceInputDWord(var >> 16, var & 0xFFFF, val);\r\n";
+            Variables += "#define WRITE_OUTPUT_BIT(var, val) WriteOutputBit(var >> 16, var & 0xFFFF, val);\r\n";
+            Variables += "#define WRITE_OUTPUT_BYTE(var, val) WriteOutputByte(var >> 16, var & 0xFFFF, val);\r\n";
+            Variables += "#define WRITE_OUTPUT_WORD(var, val) WriteOutputWord(var >> 16, var & 0xFFFF, val);\r\n";
+            Variables += "#define WRITE_OUTPUT_3BYTE(var, val)  WriteOutputWord(var >> 16, var & 0xFFFF, val & 0xFFFF);  WriteOutputByte(var >> 16, (var & 0xFFFF) + 2, (val >> 16) & 0xFF);\r\n";
+            Variables += "#define WRITE_OUTPUT_DWORD(var, val) WriteOutputDWord(var >> 16, var & 0xFFFF, val);\r\n";
             // The axis macros declare a local dVal. Each use therefore needs its own scope in the
             // generated code, or the name is declared twice.
             Variables += "#define READ_AXIS_INPUT(var, val) DWORD dVal = 0; ReadAxisInputs(var >> 16, &dVal); val = ((dVal >> (var & 0xFF)) & 0x1);\r\n";
@@ -423,16 +428,18 @@ namespace KsTuning
 
             if (useAliases)
             {
-                // Axis counts exported slots and is written as the slot number. Exported axes
-                // therefore take positions 0, 1, 2 and so on in list order, whatever their Index.
+                // Axis counts exported slots. Each exported alias is written to the slot given by
+                // the axis Index, and Exported lists those slots so the loop below skips them.
                 // Alias tracks the largest alias used, starting from 0.
                 int Axis = 0;
                 int Alias = 0;
+                string Exported = "";
                 foreach (AxisData axis in subsystem.Axes)
                 {
                     if (axis.IsIncludedForExport)
                     {
-                        Configuration += "\tWriteAxisAlias(" + Axis.ToString() + ", " + axis.Alias.ToString() + ");\r\n";
+                        Configuration += "\tWriteAxisAlias(" + axis.Index.ToString() + ", " + axis.Alias.ToString() + ");\r\n";
+                        Exported += " || i == " + axis.Index.ToString();
                         if (axis.Alias > Alias)
                         {
                             Alias = axis.Alias;
@@ -441,10 +448,11 @@ namespace KsTuning
                     }
                 }
                 Configuration += "\tint HighestAlias = " + Alias.ToString() + ";\r\n";
-                // Slots beyond the exported ones get consecutive aliases above the highest one
-                // used, so they never collide with it. For example, if aliases 5 and 9 go to slots
-                // 0 and 1, slots 2 and 3 get 10 and 11.
-                Configuration += "\tfor( int i = " + Axis.ToString() + "; i < Subsystem.AxesCount; i++) {\r\n";
+                // Slots not exported get consecutive aliases above the highest one used, so they
+                // never collide with it. For example, if aliases 5 and 9 go to slots 1 and 3,
+                // slots 0 and 2 get 10 and 11.
+                Configuration += "\tfor( int i = 0; i < Subsystem.AxesCount; i++) {\r\n";
+                Configuration += "\t\tif (FALSE" + Exported + ") continue;\r\n";
                 Configuration += "\t\tHighestAlias++;\r\n";
                 Configuration += "\t\tWriteAxisAlias(i, HighestAlias);\r\n";
                 Configuration += "\t}\r\n";
@@ -487,21 +495,21 @@ namespace KsTuning
                     Configuration += string.Format("\tMcPidSettings myVelPid{0} = ", useAliases ? axis.Alias : axis.Index) + "{ ";
                     // Fields are written in the order of the C++ structure's initializer.
                     // Reordering them here silently assigns gains to the wrong members. Numbers
-                    // use the current culture's format.
-                    Configuration += string.Format("{0}", axis.VelocityPid.KP) + ", ";
-                    Configuration += string.Format("{0}", axis.VelocityPid.KI) + ", ";
-                    Configuration += string.Format("{0}", axis.VelocityPid.KILimitPercent) + ", ";
-                    Configuration += string.Format("{0}", axis.VelocityPid.KD) + ", ";
-                    Configuration += string.Format("{0}", axis.VelocityPid.KV) + ", ";
-                    Configuration += string.Format("{0}", axis.VelocityPid.KAA) + ", ";
-                    Configuration += string.Format("{0}", axis.VelocityPid.KAD) + ", ";
-                    Configuration += string.Format("{0}", axis.VelocityPid.KJ) + ", ";
-                    Configuration += string.Format("{0}", axis.VelocityPid.ReducedGainsDelay) + ", ";
-                    Configuration += string.Format("{0}", axis.VelocityPid.RgFactor) + ", ";
+                    // use the invariant culture's format.
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.KP) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.KI) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.KILimitPercent) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.KD) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.KV) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.KAA) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.KAD) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.KJ) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.ReducedGainsDelay) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.RgFactor) + ", ";
                     Configuration += axis.VelocityPid.KIStoppedOnly.ToString().ToUpper() + ", ";
                     Configuration += axis.VelocityPid.KDUseSecondEncoder.ToString().ToUpper() + ", ";
-                    Configuration += string.Format("{0}", axis.VelocityPid.MinimumOutput) + ", ";
-                    Configuration += string.Format("{0}", axis.VelocityPid.MaximumOutput) + " };\r\n";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.MinimumOutput) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.VelocityPid.MaximumOutput) + " };\r\n";
                 }
             }
 
@@ -510,20 +518,20 @@ namespace KsTuning
                 if (axis.IsIncludedForExport)
                 {
                     Configuration += string.Format("\tMcPidSettings myTorPid{0} = ", useAliases ? axis.Alias : axis.Index) + "{ ";
-                    Configuration += string.Format("{0}", axis.TorquePid.KP) + ", ";
-                    Configuration += string.Format("{0}", axis.TorquePid.KI) + ", ";
-                    Configuration += string.Format("{0}", axis.TorquePid.KILimitPercent) + ", ";
-                    Configuration += string.Format("{0}", axis.TorquePid.KD) + ", ";
-                    Configuration += string.Format("{0}", axis.TorquePid.KV) + ", ";
-                    Configuration += string.Format("{0}", axis.TorquePid.KAA) + ", ";
-                    Configuration += string.Format("{0}", axis.TorquePid.KAD) + ", ";
-                    Configuration += string.Format("{0}", axis.TorquePid.KJ) + ", ";
-                    Configuration += string.Format("{0}", axis.TorquePid.ReducedGainsDelay) + ", ";
-                    Configuration += string.Format("{0}", axis.TorquePid.RgFactor) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.KP) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.KI) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.KILimitPercent) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.KD) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.KV) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.KAA) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.KAD) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.KJ) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.ReducedGainsDelay) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.RgFactor) + ", ";
                     Configuration += axis.TorquePid.KIStoppedOnly.ToString().ToUpper() + ", ";
                     Configuration += axis.TorquePid.KDUseSecondEncoder.ToString().ToUpper() + ", ";
-                    Configuration += string.Format("{0}", axis.TorquePid.MinimumOutput) + ", ";
-                    Configuration += string.Format("{0}", axis.TorquePid.MaximumOutput) + " };\r\n";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.MinimumOutput) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.TorquePid.MaximumOutput) + " };\r\n";
                 }
             }
 
@@ -532,13 +540,13 @@ namespace KsTuning
                 if (axis.IsIncludedForExport)
                 {
                     Configuration += string.Format("\tMcProfileSettings myMotion{0} = ", useAliases ? axis.Alias : axis.Index) + "{ ";
-                    Configuration += string.Format("{0}", axis.MotionProfile.MinimumFollowingError) + ", ";
-                    Configuration += string.Format("{0}", axis.MotionProfile.MaximumFollowingError) + ", ";
-                    Configuration += string.Format("{0}", axis.MotionProfile.MaximumVelocity) + ", ";
-                    Configuration += string.Format("{0}", axis.MotionProfile.Acceleration) + ", ";
-                    Configuration += string.Format("{0}", axis.MotionProfile.Deceleration) + ", ";
-                    Configuration += string.Format("{0}", axis.MotionProfile.Jerk) + ", ";
-                    Configuration += string.Format("{0}", axis.MotionProfile.Jolt) + " };\r\n";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.MotionProfile.MinimumFollowingError) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.MotionProfile.MaximumFollowingError) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.MotionProfile.MaximumVelocity) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.MotionProfile.Acceleration) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.MotionProfile.Deceleration) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.MotionProfile.Jerk) + ", ";
+                    Configuration += string.Format(CultureInfo.InvariantCulture, "{0}", axis.MotionProfile.Jolt) + " };\r\n";
                 }
             }
 
@@ -611,17 +619,17 @@ namespace KsTuning
                             case ESIBase.SdoDataType.UNSIGNED16:
                                 if (entry.Format == SdoDataFormat.HEX)
                                 {
-                                    // BitConverter returns the bytes least significant first. They
-                                    // are formatted here from the highest index down, so the
-                                    // literal reads as the number itself. For example, 0x1234
-                                    // gives b = {0x34, 0x12} and prints 0x1234.
+                                    // BitConverter returns the bytes least significant first. Each
+                                    // is written to its own element of SdoValue in that order. For
+                                    // example, 0x1234 gives b = {0x34, 0x12}, so SdoValue[0] is
+                                    // 0x34 and SdoValue[1] is 0x12.
                                     b = BitConverter.GetBytes(ushort.Parse(entry.InitialValue, System.Globalization.NumberStyles.HexNumber));
                                 }
                                 else
                                 {
                                     b = BitConverter.GetBytes(ushort.Parse(entry.InitialValue, System.Globalization.NumberStyles.Integer));
                                 }
-                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}{1:X2};\r\n", b[1], b[0]);
+                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}; SdoValue[1] = 0x{1:X2};\r\n", b[0], b[1]);
                                 Sdo += "\tWaitForCommand(5000, TRUE, WriteAxisSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, SdoValue, 2));\r\n";
                                 break;
                             case ESIBase.SdoDataType.INTEGER16:
@@ -633,7 +641,7 @@ namespace KsTuning
                                 {
                                     b = BitConverter.GetBytes(short.Parse(entry.InitialValue, System.Globalization.NumberStyles.Integer));
                                 }
-                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}{1:X2};\r\n", b[1], b[0]);
+                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}; SdoValue[1] = 0x{1:X2};\r\n", b[0], b[1]);
                                 Sdo += "\tWaitForCommand(5000, TRUE, WriteAxisSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, SdoValue, 2));\r\n";
                                 break;
                             case ESIBase.SdoDataType.UNSIGNED32:
@@ -645,9 +653,9 @@ namespace KsTuning
                                 {
                                     b = BitConverter.GetBytes(uint.Parse(entry.InitialValue, System.Globalization.NumberStyles.Integer));
                                 }
-                                // The same reversal applies to 4 bytes. For example, 0x12345678
-                                // gives b = {0x78, 0x56, 0x34, 0x12} and prints 0x12345678.
-                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}{1:X2}{2:X2}{3:X2};\r\n", b[3], b[2], b[1], b[0]);
+                                // The same applies to 4 bytes. For example, 0x12345678 gives
+                                // b = {0x78, 0x56, 0x34, 0x12}, written to SdoValue[0] to [3].
+                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}; SdoValue[1] = 0x{1:X2}; SdoValue[2] = 0x{2:X2}; SdoValue[3] = 0x{3:X2};\r\n", b[0], b[1], b[2], b[3]);
                                 Sdo += "\tWaitForCommand(5000, TRUE, WriteAxisSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, SdoValue, 4));\r\n";
                                 break;
                             case ESIBase.SdoDataType.INTEGER32:
@@ -659,15 +667,15 @@ namespace KsTuning
                                 {
                                     b = BitConverter.GetBytes(int.Parse(entry.InitialValue, System.Globalization.NumberStyles.Integer));
                                 }
-                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}{1:X2}{2:X2}{3:X2};\r\n", b[3], b[2], b[1], b[0]);
+                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}; SdoValue[1] = 0x{1:X2}; SdoValue[2] = 0x{2:X2}; SdoValue[3] = 0x{3:X2};\r\n", b[0], b[1], b[2], b[3]);
                                 Sdo += "\tWaitForCommand(5000, TRUE, WriteAxisSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, SdoValue, 4));\r\n";
                                 break;
                             case ESIBase.SdoDataType.REAL32:
                                 // float.Parse takes no number style and so uses the current
-                                // culture. The bytes printed are the IEEE single bits, written
-                                // most significant first. For example, 1.0 gives 0x3F800000.
+                                // culture. The bytes written are the IEEE single bits, least
+                                // significant first. For example, 1.0 gives 0x00, 0x00, 0x80, 0x3F.
                                 b = BitConverter.GetBytes(float.Parse(entry.InitialValue));
-                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}{1:X2}{2:X2}{3:X2};\r\n", b[3], b[2], b[1], b[0]);
+                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}; SdoValue[1] = 0x{1:X2}; SdoValue[2] = 0x{2:X2}; SdoValue[3] = 0x{3:X2};\r\n", b[0], b[1], b[2], b[3]);
                                 Sdo += "\tWaitForCommand(5000, TRUE, WriteAxisSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, SdoValue, 4));\r\n";
                                 break;
                             case ESIBase.SdoDataType.OCTET_STRING:
@@ -692,10 +700,9 @@ namespace KsTuning
                                         b = Encoding.UTF8.GetBytes(entry.InitialValue);
                                         break;
                                 }
-                                // The bytes are decoded back as UTF-8 and placed in a C string
-                                // literal. Quotes or backslashes in the value go into the source
-                                // as they are.
-                                Sdo += "\tWaitForCommand(5000, TRUE, WriteAxisSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, \"" + Encoding.UTF8.GetString(b) + "\", " + b.Length.ToString() + "));\r\n";
+                                // Each byte is placed in a C string literal as a hex escape, so
+                                // the literal holds exactly the encoded bytes.
+                                Sdo += "\tWaitForCommand(5000, TRUE, WriteAxisSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, \"" + string.Concat(b.Select(x => string.Format("\\x{0:X2}", x))) + "\", " + b.Length.ToString() + "));\r\n";
                                 break;
 
                         }
@@ -750,7 +757,7 @@ namespace KsTuning
                                 {
                                     b = BitConverter.GetBytes(ushort.Parse(entry.InitialValue, System.Globalization.NumberStyles.Integer));
                                 }
-                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}{1:X2};\r\n", b[1], b[0]);
+                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}; SdoValue[1] = 0x{1:X2};\r\n", b[0], b[1]);
                                 Sdo += "\tWaitForCommand(5000, TRUE, WriteIOSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, SdoValue, 2));\r\n";
                                 break;
                             case ESIBase.SdoDataType.INTEGER16:
@@ -762,7 +769,7 @@ namespace KsTuning
                                 {
                                     b = BitConverter.GetBytes(short.Parse(entry.InitialValue, System.Globalization.NumberStyles.Integer));
                                 }
-                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}{1:X2};\r\n", b[1], b[0]);
+                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}; SdoValue[1] = 0x{1:X2};\r\n", b[0], b[1]);
                                 Sdo += "\tWaitForCommand(5000, TRUE, WriteIOSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, SdoValue, 2));\r\n";
                                 break;
                             case ESIBase.SdoDataType.UNSIGNED32:
@@ -774,7 +781,7 @@ namespace KsTuning
                                 {
                                     b = BitConverter.GetBytes(uint.Parse(entry.InitialValue, System.Globalization.NumberStyles.Integer));
                                 }
-                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}{1:X2}{2:X2}{3:X2};\r\n", b[3], b[2], b[1], b[0]);
+                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}; SdoValue[1] = 0x{1:X2}; SdoValue[2] = 0x{2:X2}; SdoValue[3] = 0x{3:X2};\r\n", b[0], b[1], b[2], b[3]);
                                 Sdo += "\tWaitForCommand(5000, TRUE, WriteIOSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, SdoValue, 4));\r\n";
                                 break;
                             case ESIBase.SdoDataType.INTEGER32:
@@ -786,12 +793,12 @@ namespace KsTuning
                                 {
                                     b = BitConverter.GetBytes(int.Parse(entry.InitialValue, System.Globalization.NumberStyles.Integer));
                                 }
-                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}{1:X2}{2:X2}{3:X2};\r\n", b[3], b[2], b[1], b[0]);
+                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}; SdoValue[1] = 0x{1:X2}; SdoValue[2] = 0x{2:X2}; SdoValue[3] = 0x{3:X2};\r\n", b[0], b[1], b[2], b[3]);
                                 Sdo += "\tWaitForCommand(5000, TRUE, WriteIOSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, SdoValue, 4));\r\n";
                                 break;
                             case ESIBase.SdoDataType.REAL32:
                                 b = BitConverter.GetBytes(float.Parse(entry.InitialValue));
-                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}{1:X2}{2:X2}{3:X2};\r\n", b[3], b[2], b[1], b[0]);
+                                Sdo += string.Format("\tSdoValue[0] = 0x{0:X2}; SdoValue[1] = 0x{1:X2}; SdoValue[2] = 0x{2:X2}; SdoValue[3] = 0x{3:X2};\r\n", b[0], b[1], b[2], b[3]);
                                 Sdo += "\tWaitForCommand(5000, TRUE, WriteIOSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, SdoValue, 4));\r\n";
                                 break;
                             case ESIBase.SdoDataType.OCTET_STRING:
@@ -813,7 +820,7 @@ namespace KsTuning
                                         b = Encoding.UTF8.GetBytes(entry.InitialValue);
                                         break;
                                 }
-                                Sdo += "\tWaitForCommand(5000, TRUE, WriteIOSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, \"" + Encoding.UTF8.GetString(b) + "\", " + b.Length.ToString() + "));\r\n";
+                                Sdo += "\tWaitForCommand(5000, TRUE, WriteIOSdoObject(" + Index.ToString() + ", " + entry.ObjectIndex.ToString() + ", " + entry.SubIndex.ToString() + ", FALSE, \"" + string.Concat(b.Select(x => string.Format("\\x{0:X2}", x))) + "\", " + b.Length.ToString() + "));\r\n";
                                 break;
                         }
                     }
