@@ -107,6 +107,7 @@ namespace KsTuning
                         // Refreshing can make the ComboBox rewrite Text, so the typed text is
                         // saved and restored.
                         string tempFilter = Text;
+                        currentFilter = tempFilter;
                         RefreshFilter();
                         Text = tempFilter;
                         // A selection that no longer matches the typed text is dropped so
@@ -175,11 +176,11 @@ namespace KsTuning
             {
                 return false;
             }
-            if (Text.Length == 0)
+            if (currentFilter.Length == 0)
             {
                 return true;
             }
-            return value.ToString().ToLower().Contains(Text.ToLower());
+            return value.ToString().ToLower().Contains(currentFilter.ToLower());
         }
     }
 }
