@@ -54,6 +54,7 @@ namespace KsTuning
             if (e.PropertyName == "IsOnline")
             {
                 IsOnline = _io.IsOnline;
+                updateBitRange();
             }
         }
 
@@ -540,6 +541,7 @@ namespace KsTuning
                 // The backing field is set directly to avoid the setter's validate-and-commit
                 // step. Revalidating afterwards clears the error for the restored text.
                 _nameInput = Name;
+                RaisePropertyChanged("NameInput");
                 Validator.Validate("NameInput");
             }
         }
@@ -554,6 +556,8 @@ namespace KsTuning
             {
                 KMessageBox.Show(Locator.MainWindow, LAN.INPUT_VAL_NOT_VALID);
                 _offsetInput = Offset.ToString();
+                RaisePropertyChanged("OffsetInputVal");
+                RaisePropertyChanged("OffsetInput");
                 Validator.Validate("OffsetInput");
             }
         }
