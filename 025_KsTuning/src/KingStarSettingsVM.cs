@@ -270,14 +270,24 @@ namespace KsTuning
                     if (!SubsystemInfo.Started)
                     {
                         _isConnecting = true;
-                        // A null or false parameter skips the dialog and acts immediately.
-                        if (isNullOrFalse(popUpDialogue) || KMessageBox.Show(Locator.MainWindow, KsLanguage.LAN.CONNECT_TO_HW_QUESTION, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                        try
                         {
-                            await _connector.ConnectToEtherCAT(SubsystemUI.EtherCatUI.ConnectionTimeoutSecond.ConfigValue);
+                            // A null or false parameter skips the dialog and acts immediately.
+                            if (isNullOrFalse(popUpDialogue) || KMessageBox.Show(Locator.MainWindow, KsLanguage.LAN.CONNECT_TO_HW_QUESTION, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                            {
+                                await _connector.ConnectToEtherCAT(SubsystemUI.EtherCatUI.ConnectionTimeoutSecond.ConfigValue);
+                            }
                         }
-                        // The flag is reset after both a declined dialog and a finished await. If
-                        // the await throws, the reset does not run.
-                        _isConnecting = false;
+                        catch (Exception ex)
+                        {
+                            KMessageBox.Show(Locator.MainWindow, ex.Message, MessageBoxButton.OK);
+                        }
+                        finally
+                        {
+                            // The flag is reset after a declined dialog, a finished await, or a
+                            // failed await.
+                            _isConnecting = false;
+                        }
                     }
                     else
                     {
