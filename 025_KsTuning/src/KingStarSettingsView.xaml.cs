@@ -38,7 +38,13 @@ namespace KsTuning
                 DataContext = Locator.ConnectionSettingsVM;
                 // The property handler is attached only while the control is visible, so a hidden
                 // view raises no confirmation box.
+                IsVisibleChanged -= HandleIsVisibleChanged;
                 IsVisibleChanged += HandleIsVisibleChanged;
+                if (IsVisible)
+                {
+                    VM.PropertyChanged -= VM_PropertyChanged;
+                    VM.PropertyChanged += VM_PropertyChanged;
+                }
             }
         }
 
@@ -59,6 +65,7 @@ namespace KsTuning
         {
             if (IsVisible)
             {
+                VM.PropertyChanged -= VM_PropertyChanged;
                 VM.PropertyChanged += VM_PropertyChanged;
             }
             else
