@@ -7,7 +7,7 @@ namespace KsTuning
     {
         public static ModulesData AlignListIndexWithEthercatIndex(this ModulesData modulesData, int requestedAxisCount, int requestedIoCount)
         {
-            var ret = new ModulesData(modulesData.Axes, modulesData.GalvoDor);
+            var ret = new ModulesData(modulesData.Axes.ToList(), modulesData.GalvoDor.ToList());
             fillVacanciesWithNull(ret.Axes, requestedAxisCount);
             fillVacanciesWithNull(ret.GalvoDor, requestedIoCount);
             return ret;
