@@ -229,8 +229,8 @@ namespace KsTuning.RennoTo
                 }
                 var validationError = CompileValidator.ValidateRangeForIoVar(bitRange.Value, _ioLength);
                 IsExceedLength = validationError != null;
-                // This text is also stored on the created I/O variable in OKCommand, so an
-                // out-of-range message can end up there.
+                // This text is also stored on the created I/O variable in OKCommand, which
+                // refuses an out-of-range offset.
                 return (validationError == null) ? bitRange.Value.ToString() : validationError.Value.Message;
             }
         }
@@ -255,12 +255,18 @@ namespace KsTuning.RennoTo
         }
 
         /// <summary>
-        /// Returns false when the user cancels the address-change warning; the variable is then
-        /// left unassigned.
+        /// Returns false when the offsets are not valid or the user cancels the address-change
+        /// warning; the variable is then left unassigned.
         /// </summary>
         public bool OKCommand()
         {
             bool cancelOKCommand;
+
+            var bitMappings = BitMappings;
+            if (!Validator.ValidateAll().IsValid || IsExceedLength)
+            {
+                return false;
+            }
 
             showAddressChangeWanring(_selected, out cancelOKCommand);
             if (cancelOKCommand)
@@ -268,7 +274,7 @@ namespace KsTuning.RennoTo
                 return false; 
             }
             
-            var ioVar = RennoToLocator.IoVarFactory.CreateIoVar(_selected.Name, _selected.Type, _selected.ArraySize, BitMappings, _selected.Description, IoVar.GetDataBlock(_io.Index, ByteOffsetInputVal, BitOffsetInputVal, _ioType), _selected.Group);
+            var ioVar = RennoToLocator.IoVarFactory.CreateIoVar(_selected.Name, _selected.Type, _selected.ArraySize, bitMappings, _selected.Description, IoVar.GetDataBlock(_io.Index, ByteOffsetInputVal, BitOffsetInputVal, _ioType), _selected.Group);
             _io.IoVarManager.AssignIoVar(ioVar, _ioType);
 
             return true;
