@@ -283,7 +283,7 @@ namespace KsTuning.RennoTo {
             if(!Enum.TryParse(varType, out type) || type == IEC_Type.STRING) return null;
             var singleBitSize = type.GetBitSize();
             if(singleBitSize == null)return null;
-            int bitSize = arraySize == null ? (int)singleBitSize : (int) (arraySize * singleBitSize);
+            int bitSize = (arraySize == null || arraySize == 0) ? (int)singleBitSize : (int) (arraySize * singleBitSize);
             int byteOff = byteOffset == null ? 0 : (int)byteOffset;
             int bitOff = bitOffset == null ? 0 : (int)bitOffset;
             int start = byteOff * 8 + bitOff;
@@ -367,10 +367,6 @@ namespace KsTuning.RennoTo {
             this.VarType_doneEditing();
             this.Description_doneEditing();
 
-            // GetBitRange is nullable, so an unsupported type puts an empty string here instead of
-            // throwing.
-            this.BitRange = IoVar.GetBitRange(this.VarType, this.ArrayLength, this.ByteOffset, this.BitOffset).ToString();
-
             // Brings the offsets back into the BOOL shape (bit only) or the non-BOOL shape (byte
             // only), since the type may just have changed. Then the address is rebuilt from them.
             if (this.IsBoolType) {
@@ -382,6 +378,9 @@ namespace KsTuning.RennoTo {
                 this.BitOffset = null;
                 this.BitOffsetInput = null;
             }
+            // GetBitRange is nullable, so an unsupported type puts an empty string here instead of
+            // throwing.
+            this.BitRange = IoVar.GetBitRange(this.VarType, this.ArrayLength, this.ByteOffset, this.BitOffset).ToString();
             this.updateAddress(this.ModuleEtherCatIndex);
         }
         
