@@ -53,13 +53,19 @@ namespace KsTuning.RennoTo
                         globalVariableManager.DeleteGlobalObject(item.Name);
                     }
 
+                    if (retry >= 99)
+                    {
+                        globalVariableManager.RefreshGlobalVariables();
+                        throw;
+                    }
+
                     // Add postfix to name to avoid name related error
                     postFix = "_" + retry++;
                     continue;
                 }
             }
 
-            // Refresh runs once, after success or after all retries are spent.
+            // Refresh runs once, after success.
             globalVariableManager.RefreshGlobalVariables();
         }
 
@@ -113,9 +119,14 @@ namespace KsTuning.RennoTo
                 }
             }
 
+            // A module too short for even one variable gets none.
+            if (varCreationInfos.Count == 0)
+            {
+                return;
+            }
+
             // Offsets are zero-padded to the widest offset so names sort in order. For example,
-            // offsets 0 to 12 give "_00" to "_12". If the module is too short for even one
-            // variable, Max throws on the empty list and the retry loop is entered.
+            // offsets 0 to 12 give "_00" to "_12".
             int offsetMaxLength = varCreationInfos.Max(a => a.Offset).ToString().Length;
 
             foreach (var varCreationInfo in varCreationInfos)
