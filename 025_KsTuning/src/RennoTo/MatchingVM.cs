@@ -505,9 +505,9 @@ namespace KsTuning.RennoTo
             var targetEndIndex = targetIndex + SelectedUnusedFoundList.Count - 1; // 选中后最终的Index范围末端
             // With a target of 5 and three selected slaves the block would fill 5 to 7. If 7 is
             // past EndIndex, nothing is moved and the user sees both ends of the block. The start
-            // of the block is only checked for being a number, and the clamping in
+            // of the block must not be below StartIndex, and the clamping in
             // indexRangeUpdated keeps it in range when the range changes.
-            if (targetEndIndex > EndIndex)
+            if (targetIndex < StartIndex || targetEndIndex > EndIndex)
             {
                 KMessageBox.Show(Locator.MainWindow, string.Format(LAN.DESTINATION_EXCEEDS_INDEX_RANGE, targetIndex, targetEndIndex));
                 return;
@@ -542,8 +542,8 @@ namespace KsTuning.RennoTo
             // out of range
             var targetEndIndex = targetIndex + SelectedUnusedSavedList.Count - 1; // 选中后最终的Index范围末端
             // Same range check as for found slaves: the whole selected block must end at or before
-            // EndIndex.
-            if (targetEndIndex > EndIndex)
+            // EndIndex and start at or after StartIndex.
+            if (targetIndex < StartIndex || targetEndIndex > EndIndex)
             {
                 KMessageBox.Show(Locator.MainWindow, string.Format(LAN.DESTINATION_EXCEEDS_INDEX_RANGE, targetIndex, targetEndIndex));
                 return;
