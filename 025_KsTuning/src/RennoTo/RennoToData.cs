@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -81,6 +82,8 @@ namespace KsTuning.RennoTo
         private void ReadKsMain(Version projectVersion)
         {
             _isReadingMain = true;
+            try
+            {
 
             var scriptBody = _alframework.GetObjectSource(SCRIPT_KSMAIN);
             if (string.IsNullOrEmpty(scriptBody))
@@ -129,8 +132,11 @@ namespace KsTuning.RennoTo
                 _subsystemConfig.DcMasterShift.SetConfigAndInput(false);
                 _subsystemConfig.DcCheck.SetConfigAndInput(true);
             }
-
-            _isReadingMain = false;
+            }
+            finally
+            {
+                _isReadingMain = false;
+            }
         }
 
 
@@ -217,6 +223,8 @@ namespace KsTuning.RennoTo
         private void ReadKsAxes()
         {
             _isReadingAxes = true;
+            try
+            {
 
             var scriptBody = _alframework.GetObjectSource(SCRIPT_KSAXES);
             if (string.IsNullOrEmpty(scriptBody))
@@ -272,7 +280,11 @@ namespace KsTuning.RennoTo
             }
             
             
-            _isReadingAxes = false;
+            }
+            finally
+            {
+                _isReadingAxes = false;
+            }
         }
 
         /// <summary>
@@ -687,7 +699,7 @@ namespace KsTuning.RennoTo
                     axisInfoList[uiSequence].ControlMode = (RennoLix.KINGSTAR.API.ControlMode)Convert.ToInt32(varValue);
                     break;
                 case "MaxVelocitySystem":
-                    axisInfoList[uiSequence].MaxVelocitySystem = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].MaxVelocitySystem = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "EnableSoftLimitPositive":
                     axisInfoList[uiSequence].EnableSoftLimitPositive = Convert.ToBoolean(varValue);
@@ -744,57 +756,57 @@ namespace KsTuning.RennoTo
                     axisInfoList[uiSequence].HomingDirection = (RennoLix.KINGSTAR.API.MC_Direction)Convert.ToInt32(varValue);
                     break;
                 case "MaxHomingVelocity":
-                    axisInfoList[uiSequence].MaxHomingVelocity = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].MaxHomingVelocity = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MinHomingVelocity":
-                    axisInfoList[uiSequence].MinHomingVelocity = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].MinHomingVelocity = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "HomingAcceleration":
-                    axisInfoList[uiSequence].HomingAcceleration = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].HomingAcceleration = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "HomingDeceleration":
-                    axisInfoList[uiSequence].HomingDeceleration = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].HomingDeceleration = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "InvertHomeSensor":
                     axisInfoList[uiSequence].InvertHomeSensor = Convert.ToBoolean(varValue);
                     break;
                 case "SoftLimitPositive":
-                    axisInfoList[uiSequence].SoftLimitPositive = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].SoftLimitPositive = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "SoftLimitNegative":
-                    axisInfoList[uiSequence].SoftLimitNegative = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].SoftLimitNegative = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MaxVelocityApplication":
-                    axisInfoList[uiSequence].MaxVelocityApplication = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].MaxVelocityApplication = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 // Script keys without the "Application" suffix map to the Application-suffixed
                 // fields.
                 case "MaxAcceleration":
-                    axisInfoList[uiSequence].MaxAccelerationApplication = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].MaxAccelerationApplication = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MaxDeceleration":
-                    axisInfoList[uiSequence].MaxDecelerationApplication = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].MaxDecelerationApplication = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MaxJerk":
-                    axisInfoList[uiSequence].MaxJerkApplication = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].MaxJerkApplication = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorMaximumOutput":
-                    axisInfoList[uiSequence].TorMaximumOutput = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].TorMaximumOutput = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MinVelocitySystem":
-                    axisInfoList[uiSequence].MinVelocitySystem = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].MinVelocitySystem = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MaxPositionLag":
-                    axisInfoList[uiSequence].MaxPositionLag = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].MaxPositionLag = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MinPositionLag":
-                    axisInfoList[uiSequence].MinPositionLag = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].MinPositionLag = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "CountPerUnitNumerator":
-                    axisInfoList[uiSequence].CountPerUnitNumerator = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].CountPerUnitNumerator = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "CountPerUnitDenominator":
-                    axisInfoList[uiSequence].CountPerUnitDenominator = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].CountPerUnitDenominator = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "CountPerUnitReverse":
                     axisInfoList[uiSequence].CountPerUnitReverse = Convert.ToBoolean(varValue);
@@ -803,49 +815,49 @@ namespace KsTuning.RennoTo
                     axisInfoList[uiSequence].TorquePolarityReverse = Convert.ToBoolean(varValue);
                     break;
                 case "ExtraCountPerUnitNumerator":
-                    axisInfoList[uiSequence].ExtraCountPerUnitNumerator = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].ExtraCountPerUnitNumerator = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "ExtraCountPerUnitDenominator":
-                    axisInfoList[uiSequence].ExtraCountPerUnitDenominator = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].ExtraCountPerUnitDenominator = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "ExtraCountPerUnitReverse":
                     axisInfoList[uiSequence].ExtraCountPerUnitReverse = Convert.ToBoolean(varValue);
                     break;
                 case "PosToVelRatio":
-                    axisInfoList[uiSequence].PosToVelRatio = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].PosToVelRatio = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MotionProfileType":
                     axisInfoList[uiSequence].MotionProfileType = (RennoLix.KINGSTAR.API.MotionProfileType)int.Parse(varValue);
                     break;
                 case "VelKp":
-                    axisInfoList[uiSequence].VelKp = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].VelKp = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelKi":
-                    axisInfoList[uiSequence].VelKi = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].VelKi = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelKd":
-                    axisInfoList[uiSequence].VelKd = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].VelKd = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelKaa":
-                    axisInfoList[uiSequence].VelKaa = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].VelKaa = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelKad":
-                    axisInfoList[uiSequence].VelKad = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].VelKad = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelKv":
-                    axisInfoList[uiSequence].VelKv = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].VelKv = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelReducedGainsDelay":
-                    axisInfoList[uiSequence].VelReducedGainsDelay = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].VelReducedGainsDelay = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelRgFactor":
-                    axisInfoList[uiSequence].VelRgFactor = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].VelRgFactor = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelKiLimitPercent":
-                    axisInfoList[uiSequence].VelKiLimitPercent = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].VelKiLimitPercent = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelFeedbackDelay":
-                    axisInfoList[uiSequence].VelFeedbackDelay = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].VelFeedbackDelay = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelKiStoppedOnly":
                     axisInfoList[uiSequence].VelKiStoppedOnly = Convert.ToBoolean(varValue);
@@ -854,34 +866,34 @@ namespace KsTuning.RennoTo
                     axisInfoList[uiSequence].VelKdUseInternalPos = Convert.ToBoolean(varValue);
                     break;
                 case "TorKp":
-                    axisInfoList[uiSequence].TorKp = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].TorKp = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorKi":
-                    axisInfoList[uiSequence].TorKi = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].TorKi = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorKd":
-                    axisInfoList[uiSequence].TorKd = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].TorKd = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorKaa":
-                    axisInfoList[uiSequence].TorKaa = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].TorKaa = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorKad":
-                    axisInfoList[uiSequence].TorKad = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].TorKad = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorKv":
-                    axisInfoList[uiSequence].TorKv = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].TorKv = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorReducedGainsDelay":
-                    axisInfoList[uiSequence].TorReducedGainsDelay = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].TorReducedGainsDelay = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorRgFactor":
-                    axisInfoList[uiSequence].TorRgFactor = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].TorRgFactor = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorKiLimitPercent":
-                    axisInfoList[uiSequence].TorKiLimitPercent = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].TorKiLimitPercent = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorFeedbackDelay":
-                    axisInfoList[uiSequence].TorFeedbackDelay = Convert.ToDouble(varValue);
+                    axisInfoList[uiSequence].TorFeedbackDelay = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorKiStoppedOnly":
                     axisInfoList[uiSequence].TorKiStoppedOnly = Convert.ToBoolean(varValue);
@@ -990,9 +1002,8 @@ namespace KsTuning.RennoTo
             sb.Append(assignAxisProp(uiSequence, "TorMaximumOutput", axis.MaxTorquePid.ConfigValue));
             sb.Append(assignAxisProp(uiSequence, "MaxVelocitySystem", axis.MaxVelocityPid.ConfigValue));
             sb.Append(assignAxisProp(uiSequence, "MinVelocitySystem", axis.MinVelocity.ConfigValue));
-            // MaxVelocityApplication is written from the same PID maximum as MaxVelocitySystem;
-            // MaxVelocity itself is not written.
-            sb.Append(assignAxisProp(uiSequence, "MaxVelocityApplication", axis.MaxVelocityPid.ConfigValue));
+            // MaxVelocityApplication is written from MaxVelocity; configureAxis maps it back.
+            sb.Append(assignAxisProp(uiSequence, "MaxVelocityApplication", axis.MaxVelocity.ConfigValue));
             sb.Append(assignAxisProp(uiSequence, "MaxAcceleration", axis.MaxAcceleration.ConfigValue));
             sb.Append(assignAxisProp(uiSequence, "MaxDeceleration", axis.MaxDeceleration.ConfigValue));
             sb.Append(assignAxisProp(uiSequence, "MaxJerk", axis.MaxJerk.ConfigValue));
@@ -1132,10 +1143,8 @@ namespace KsTuning.RennoTo
         /// </summary>
         private string getValueString(object value)
         {
-            // ToString uses the current culture. Under a comma-decimal culture a double such as
-            // 1.5 becomes "1,5" and gains ".0", and reading splits ksConfigureModule arguments on
-            // commas.
-            var str = value.ToString();
+            // Formatted with the invariant culture, so decimals always use a dot.
+            var str = Convert.ToString(value, CultureInfo.InvariantCulture);
             if (value is double || value is float)
             {
                 //
