@@ -38,11 +38,11 @@ namespace KsTuning.RennoTo
         List<BusAxisPair> _scanResultAxisPairs = new List<BusAxisPair>();
         List<BusIoPair> _scanResultIoPairs = new List<BusIoPair>();
         /// <summary>
-        /// Null until the first successful scan; the visibility setters iterate this, so toggling
-        /// visibility before a scan would throw.
+        /// Empty until the first successful scan; the visibility setters and the pairing iterate
+        /// these.
         /// </summary>
-        List<BusSlave> _connectedAxes;
-        List<BusSlave> _foundGalvoDor;
+        List<BusSlave> _connectedAxes = new List<BusSlave>();
+        List<BusSlave> _foundGalvoDor = new List<BusSlave>();
         int _lockedAxesCount;
         int _lockedGalvoDorCount;
 
