@@ -27,8 +27,8 @@ namespace KsTuning
             catch (Exception ex)
             {
                 _logger.Error(ex.ToString());
-                // Rethrown after logging. An async void method cannot pass it back to the caller.
-                throw;
+                // Handled after logging. An async void method cannot pass it back to the caller.
+                return;
             }
         }
     }
