@@ -62,7 +62,9 @@ namespace KsTuning {
 
 
             ScopedRegister<KScope.ScopeVM>();
-            ScopedRegister<KScope.IScopeVM>(() => _ioc.GetInstance<KScope.ScopeVM>());
+            if (!AppConfig.SkipUpdateScopeWhenTuning) {
+                ScopedRegister<KScope.IScopeVM>(() => _ioc.GetInstance<KScope.ScopeVM>());
+            }
 
             ScopedRegister(() => _ioc.GetInstance<AxisUI>().TuningUI);
 
