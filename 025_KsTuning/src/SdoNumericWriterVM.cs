@@ -63,7 +63,7 @@ namespace KsTuning
                     {
                         case nameof(this.Type):
                         case nameof(this.Format):
-                            this.Validator.Validate(nameof(this.SdoValueTextInput));
+                            this.SdoValue = this.Validator.ValidateCaller(nameof(this.SdoValueTextInput)).IsValid ? this.SdoValueTextInput : null;
                             break;
                     }
                 };
