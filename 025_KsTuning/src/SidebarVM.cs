@@ -31,7 +31,7 @@ namespace KsTuning
             SubsystemInfo = subsystemInfo;
             // EcatState is derived from State, so a change of State must be forwarded for bindings
             // to refresh.
-            SubsystemInfo.DoWhenPropertyChanged(() => { RaisePropertyChanged(nameof(EcatState)); }, nameof(SubsystemInfo.State));
+            SubsystemInfo.DoWhenPropertyChanged(() => { RaisePropertyChanged(nameof(EcatState)); RaisePropertyChanged(nameof(EcatConnectionTooltip)); }, nameof(SubsystemInfo.State));
             FunctionEnablingState = functionEnablingState;
             Modules = modules;
             FunctionSelection = functionsVM;
