@@ -297,10 +297,12 @@ namespace KsTuning
         public void DeleteAxis(AxisCamp axis)
         {
             _axes.Remove(axis);
+            removeSensorSetting(axis);
         }
         public void DeleteIO(IoCamp io)
         {
             _galvodor.Remove(io);
+            removeSensorSetting(io);
         }
         /// <summary>
         /// Clears and disables every homing or limit sensor on any axis that points at the removed
