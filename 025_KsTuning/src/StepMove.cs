@@ -60,7 +60,7 @@ namespace KsTuning
                           StatisticsValues.RMS_Torque);
 
                 var stepCompletion = await StepMoveCore(token);
-                continueLoop = stepCompletion;
+                continueLoop = continueLoop && stepCompletion;
 
             } while (_params.StepRepeat && continueLoop);
 
