@@ -366,7 +366,7 @@ namespace KsTuning
                       // The selected devices fill consecutive indices; for example starting at 5
                       // with 3 selected gives 5 to 7, which must not pass EndIndex.
                       int endIndex = startIndex + SelectedUnusedSavedList.Count - 1;
-                      if (endIndex > EndIndex)
+                      if (startIndex < 0 || endIndex > EndIndex)
                       {
                           KMessageBox.Show(Locator.MainWindow, string.Format(LAN.DESTINATION_EXCEEDS_INDEX_RANGE, startIndex, endIndex));
                           return;
