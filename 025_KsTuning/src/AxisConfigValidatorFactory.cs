@@ -3,6 +3,7 @@ namespace KsTuning
     public class AxisConfigValidatorFactory
     {
         private IAxisConfigValidator _validator;
+        private IAxisConfig _axisConfig;
         private ISlaves _slaves;
 
         public AxisConfigValidatorFactory(ISlaves slaves)
@@ -11,13 +12,14 @@ namespace KsTuning
         }
 
         /// <summary>
-        /// The first axisConfig passed in is bound to the cached validator; later calls ignore
-        /// their argument and get that same instance.
+        /// The validator is made on the first call and reused while the same axisConfig is passed;
+        /// a different axisConfig gets a new validator.
         /// </summary>
         public IAxisConfigValidator Create(IAxisConfig axisConfig)
         {
-            if (_validator == null) {
+            if (_validator == null || _axisConfig != axisConfig) {
                 _validator = new AxisConfigValidator(axisConfig, _slaves);
+                _axisConfig = axisConfig;
             }
             return _validator;
         }
