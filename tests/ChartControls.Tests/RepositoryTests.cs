@@ -81,6 +81,21 @@ namespace ChartControls.Tests
         }
 
         [Fact]
+        public void DeletingWithNothingSelectedKeepsTheTableAndLaterSelectionsWork()
+        {
+            var table = new Table(true, true, 0, 0, 10, 10, 20, 30);
+
+            table.Repository.RemoveAllSelected();
+
+            Assert.Equal(new double[] { 0, 10, 20 }, table.X);
+            var points = table.Repository.TablePoints;
+            table.Repository.SelectedPoints = new List<ITablePoint> { points[1] };
+            Assert.True(table.DataSeries.Metadata[1].IsSelected);
+            table.Repository.RemoveAllSelected();
+            Assert.Equal(new double[] { 0, 20 }, table.X);
+        }
+
+        [Fact]
         public async Task AnExportedTableReadsBackAsTheSamePoints()
         {
             var source = new Table(true, true, 0, 0, 12.5, 3.25, 40, -7);
