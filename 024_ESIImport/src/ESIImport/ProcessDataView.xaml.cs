@@ -42,22 +42,21 @@ namespace ESIImport
         ProcessDataVM VM => DataContext as ProcessDataVM;
 
         /// <summary>
-        /// Runs in preview, before the CheckBox toggles itself. Setting Handled when the user
-        /// declines stops the click; when the user confirms, the view model flips the flag itself,
-        /// because the binding is one-way.
+        /// Runs in preview, before the CheckBox toggles itself. Setting Handled on either answer
+        /// stops the click; when the user confirms, the view model flips the flag itself, because
+        /// the binding is one-way.
         /// </summary>
         void PdoAssign_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             if (ConfirmChange())
                 VM.PdoCommonVM.IsPdoAssignmentSupported = !VM.PdoCommonVM.IsPdoAssignmentSupported;
-            else
-                e.Handled = true;
+            e.Handled = true;
         }
 
         void PdoConfig_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             if (ConfirmChange()) VM.PdoCommonVM.IsPdoConfigurationSupported = !VM.PdoCommonVM.IsPdoConfigurationSupported;
-            else e.Handled = true;
+            e.Handled = true;
         }
 
         /// <summary>
