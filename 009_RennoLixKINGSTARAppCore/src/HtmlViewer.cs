@@ -71,7 +71,7 @@ namespace RennoLix.KINGSTAR.AppCore
 
             if (client != null)
             {
-                Process.Start(new ProcessStartInfo(client, url));
+                Process.Start(new ProcessStartInfo(client, "\"" + url + "\""));
                 return true;
             }
             return false;
@@ -84,7 +84,7 @@ namespace RennoLix.KINGSTAR.AppCore
 
             if (File.Exists(edgeBrowserPath))
             {
-                Process.Start(edgeBrowserPath, htmlFilePathWithHash);
+                Process.Start(edgeBrowserPath, "\"" + htmlFilePathWithHash + "\"");
                 return true;
             }
             return false;
