@@ -9,10 +9,19 @@ namespace RennoLix.KINGSTAR.AppCore
         private Uri _lightSource;
         
         /// <summary>
-        /// Set this before DarkSource or LightSource. Changing it later does not reload the
-        /// dictionary.
+        /// Changing this after DarkSource or LightSource updates the source.
         /// </summary>
-        public bool IsDarkTheme { get; set; }
+        public bool IsDarkTheme
+        {
+            get => _isDarkTheme;
+            set
+            {
+                _isDarkTheme = value;
+                updateSource();
+            }
+        }
+
+        private bool _isDarkTheme;
 
         public Uri DarkSource
         {
