@@ -74,8 +74,39 @@ namespace ksm64analysis.Tests
             Assert.Equal(new[] { "first", "second" }, File.ReadAllLines(Path.Combine(_folder, name)));
         }
 
+        [Fact]
+        public void ATraceFileFirstWrittenAtTheStopIsFlushedAndClosedWithItsRow()
+        {
+            var forFile = new TraceEntriesForFile();
+            var saver = new TraceSaveWorker(forFile, SimpleIoc.Default.GetInstance<ITraceCsvHeader>(), new RawMessageRows(), _settings, null);
+            forFile.Entries.Enqueue(TraceEntry(DbgMsgType.dbgTraceApi, "api"));
+            typeof(SaveLogWorker).GetMethod("Background_SaveLoopCore", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(saver, null);
+            // Queued after the saver's last cycle, so only the stop's drain opens its file.
+            forFile.Entries.Enqueue(TraceEntry(DbgMsgType.dbgTraceInterpolation, "interpolation"));
+
+            saver.StopSaving();
+
+            var (folder, name) = TraceCsvFormatKeyExtensions.GetFileInfo(TraceCsvFormatKey.Interpolation0);
+            Assert.Equal("interpolation", File.ReadAllLines(Path.Combine(_folder, folder, name + ".csv")).Last());
+        }
+
+        /// <summary>A trace entry of format 0, as the parser fills it.</summary>
+        private static LogEntry TraceEntry(DbgMsgType type, string text)
+        {
+            var entry = new LogEntry { MessageType = type, RawMessage = text };
+            entry.UpdateReadonlyProperties();
+            return entry;
+        }
+
         private static object Step(Exporter exporter, string step, string path) =>
             typeof(Exporter).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(exporter, new object[] { path });
+
+        /// <summary>A trace entry's CSV row: its raw message.</summary>
+        private class RawMessageRows : IFullMessageGetter
+        {
+            public string GetUiMessage(LogType logType, LogEntry entry) => entry.RawMessage;
+            public string GetCsvRow(LogEntry entry) => entry.RawMessage;
+        }
 
         /// <summary>A pane showing entries with the given text.</summary>
         private class Pane : IUiEntries
