@@ -86,7 +86,6 @@ namespace RennoLix.KINGSTAR.Scope {
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e) {
             _logger.Error(e.ExceptionObject.ToString());
             MessageBox.Show(e.ExceptionObject.ToString());
-            MessageBox.Show(e.ExceptionObject.ToString());
         }
 
 

@@ -41,7 +41,6 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
         {
             _logger.Error(e.ExceptionObject.ToString());
             MessageBox.Show(e.ExceptionObject.ToString());
-            MessageBox.Show(e.ExceptionObject.ToString());
             // Both readers stop runtime logging before the process is terminated by the unhandled
             // exception.
             Locator.StdReadWorker.StopKsRuntimeLogging();
