@@ -45,7 +45,6 @@ namespace RennoLix.KINGSTAR.AppCore
         private static void ShowPreventStart()
         {
             MessageBox.Show(LAN.APP_PREVENT_CONTROL_PANEL_START, LAN.KINGSTAR_CONTROL_PANEL, MessageBoxButton.OK, MessageBoxImage.Hand);
-            MessageBox.Show(LAN.APP_PREVENT_CONTROL_PANEL_START, LAN.KINGSTAR_CONTROL_PANEL, MessageBoxButton.OK, MessageBoxImage.Hand);
         }
 
         public bool GetIsNalStarted()
