@@ -322,11 +322,19 @@ namespace KsTuning.RennoTo
 
 
         /// <summary>
-        /// Returns false and shows the name-used message if AddGlobalVariable throws, whatever the
-        /// exception is. Returns true only after the new variable is assigned to this camp.
+        /// Returns false when the offset runs past the module, and returns false and shows the
+        /// name-used message if AddGlobalVariable throws, whatever the exception is. Returns true
+        /// only after the new variable is assigned to this camp.
         /// </summary>
         public bool OkCommand()
         {
+            // Reading BitMapping refreshes IsExceedLength.
+            var bitMapping = BitMapping;
+            if (IsExceedLength)
+            {
+                return false;
+            }
+
             PlcVar _plcVar;
             try
             {
@@ -342,9 +350,7 @@ namespace KsTuning.RennoTo
                 return false;
             }
 
-            // Reads BitMapping again, which also refreshes IsExceedLength before the IO variable
-            // is created.
-            var _ioVar = RennoToLocator.IoVarFactory.CreateIoVar(_plcVar, BitMapping);
+            var _ioVar = RennoToLocator.IoVarFactory.CreateIoVar(_plcVar, bitMapping);
 
             _io.IoVarManager.AssignIoVar(_ioVar, _ioType);
 
