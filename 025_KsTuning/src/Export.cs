@@ -459,13 +459,16 @@ namespace KsTuning
 
                 int IO = 0;
                 // The I/O aliases are tracked separately from the axis aliases, so the highest
-                // value starts again at 0.
+                // value starts again at 0. Each exported alias goes to the module's Index slot, as
+                // for axes.
                 Alias = 0;
+                Exported = "";
                 foreach (ModuleData io in subsystem.GalvoDor)
                 {
                     if (io.IsIncludedForExport)
                     {
-                        Configuration += "\tWriteIOAlias(" + IO.ToString() + ", " + io.Alias.ToString() + ");\r\n";
+                        Configuration += "\tWriteIOAlias(" + io.Index.ToString() + ", " + io.Alias.ToString() + ");\r\n";
+                        Exported += " || i == " + io.Index.ToString();
                         if (io.Alias > Alias)
                         {
                             Alias = io.Alias;
@@ -475,7 +478,8 @@ namespace KsTuning
                 }
 
                 Configuration += "\tHighestAlias = " + Alias.ToString() + ";\r\n";
-                Configuration += "\tfor( int i = " + IO.ToString() + "; i < Subsystem.IOCount; i++) {\r\n";
+                Configuration += "\tfor( int i = 0; i < Subsystem.IOCount; i++) {\r\n";
+                Configuration += "\t\tif (FALSE" + Exported + ") continue;\r\n";
                 Configuration += "\t\tHighestAlias++;\r\n";
                 Configuration += "\t\tWriteIOAlias(i, HighestAlias);\r\n";
                 Configuration += "\t}\r\n";
