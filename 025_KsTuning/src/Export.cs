@@ -853,17 +853,17 @@ namespace KsTuning
                         Index = axis.Alias;
                     }
 
-                    Feedback += string.Format("\tSetAxisCountsPerUnit({0}, {1}, {2}, {3});\r\n", Index, axis.Unit.Numerator, axis.Unit.Denominator, axis.Unit.Invert.ToString().ToUpper());
-                    Feedback += string.Format("\tSetAxisSecondEncoderCountsPerUnit({0}, {1}, {2}, {3});\r\n", Index, axis.SecondEncoder.Numerator, axis.SecondEncoder.Denominator, axis.SecondEncoder.Invert.ToString().ToUpper());
+                    Feedback += string.Format(CultureInfo.InvariantCulture, "\tSetAxisCountsPerUnit({0}, {1}, {2}, {3});\r\n", Index, axis.Unit.Numerator, axis.Unit.Denominator, axis.Unit.Invert.ToString().ToUpper());
+                    Feedback += string.Format(CultureInfo.InvariantCulture, "\tSetAxisSecondEncoderCountsPerUnit({0}, {1}, {2}, {3});\r\n", Index, axis.SecondEncoder.Numerator, axis.SecondEncoder.Denominator, axis.SecondEncoder.Invert.ToString().ToUpper());
                     Feedback += string.Format("\tEnableAxisUnitConversion({0}, {1});\r\n", Index, axis.UnitConversion.ToString().ToUpper());
 
-                    Feedback += string.Format("\tSetAxisParameter({0}, mcPosToVelRatio, {1}, mcImmediately);\r\n", Index, axis.PosToVelRatio);
-                    Feedback += string.Format("\tSetAxisParameter({0}, mcFeedbackDelay, {1}, mcImmediately);\r\n", Index, axis.FeedbackDelay);
+                    Feedback += string.Format(CultureInfo.InvariantCulture, "\tSetAxisParameter({0}, mcPosToVelRatio, {1}, mcImmediately);\r\n", Index, axis.PosToVelRatio);
+                    Feedback += string.Format(CultureInfo.InvariantCulture, "\tSetAxisParameter({0}, mcFeedbackDelay, {1}, mcImmediately);\r\n", Index, axis.FeedbackDelay);
                     if (axis.EnableModulo)
                     {
                         // The modulo value is set before the flag that enables it, so modulo mode
                         // never starts with the previous value.
-                        Feedback += string.Format("\tSetAxisParameter({0}, mcModuloAxisValue, {1}, mcImmediately);\r\n", Index, axis.ModuloValue);
+                        Feedback += string.Format(CultureInfo.InvariantCulture, "\tSetAxisParameter({0}, mcModuloAxisValue, {1}, mcImmediately);\r\n", Index, axis.ModuloValue);
                         Feedback += string.Format("\tSetAxisParameter({0}, mcEnableModuloAxis, TRUE, mcImmediately);\r\n", Index);
                     }
                     if (axis.TorqueReverse)
@@ -901,12 +901,12 @@ namespace KsTuning
 
                     if (axis.EnablePositiveSoftLimit)
                     {
-                        Safety += string.Format("\tSetAxisParameter({0}, mcSoftLimitPositive, {1}, mcImmediately);\r\n", Index, axis.PositiveSoftLimit);
+                        Safety += string.Format(CultureInfo.InvariantCulture, "\tSetAxisParameter({0}, mcSoftLimitPositive, {1}, mcImmediately);\r\n", Index, axis.PositiveSoftLimit);
                         Safety += string.Format("\tSetAxisParameter({0}, mcEnableLimitPositive, TRUE, mcImmediately);\r\n", Index);
                     }
                     if (axis.EnableNegativeSoftLimit)
                     {
-                        Safety += string.Format("\tSetAxisParameter({0}, mcSoftLimitNegative, {1}, mcImmediately);\r\n", Index, axis.NegativeSoftLimit);
+                        Safety += string.Format(CultureInfo.InvariantCulture, "\tSetAxisParameter({0}, mcSoftLimitNegative, {1}, mcImmediately);\r\n", Index, axis.NegativeSoftLimit);
                         Safety += string.Format("\tSetAxisParameter({0}, mcEnableLimitNegative, TRUE, mcImmediately);\r\n", Index);
                     }
                     if (axis.PositiveLimit.Enabled && axis.PositiveLimit.Module != null)
@@ -1012,16 +1012,16 @@ namespace KsTuning
                     // the list, and }} in the format string is an escaped brace.
                     for (int i = 0; i < (table.Length - 1); i++)
                     {
-                        Cam += string.Format("{0}, ", table.XValues[i]);
+                        Cam += string.Format(CultureInfo.InvariantCulture, "{0}, ", table.XValues[i]);
                     }
-                    Cam += string.Format("{0}}};\r\n", table.XValues[table.Length - 1]);
+                    Cam += string.Format(CultureInfo.InvariantCulture, "{0}}};\r\n", table.XValues[table.Length - 1]);
 
                     Cam += string.Format("\tdouble slavePos{0}[{1}] = ", table.Index, table.Length) + "{ ";
                     for (int i = 0; i < (table.Length - 1); i++)
                     {
-                        Cam += string.Format("{0}, ", table.YValues[i]);
+                        Cam += string.Format(CultureInfo.InvariantCulture, "{0}, ", table.YValues[i]);
                     }
-                    Cam += string.Format("{0}}};\r\n", table.YValues[table.Length - 1]);
+                    Cam += string.Format(CultureInfo.InvariantCulture, "{0}}};\r\n", table.YValues[table.Length - 1]);
 
                     // Each table is uploaded with a 1000 timeout and the FALSE argument, so the
                     // result is not checked before the function returns TRUE.
