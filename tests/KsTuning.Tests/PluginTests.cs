@@ -125,5 +125,21 @@ namespace KsTuning.Tests
             Assert.Equal(new[] { 0, 1 }, modules.GalvoDor.Select(m => m.Index));
             Assert.Equal(31u, existing.IoConfig.SerialNumber.ConfigValue);
         }
+
+        /// <summary>
+        /// The scan-bus page before any scan has completed: showing its vendor/product column sets the flag on every list
+        /// the page holds, the found axes and modules among them, which are still empty.
+        /// </summary>
+        [Fact]
+        public void TheScanBusPageShowsAColumnBeforeAnyScan()
+        {
+            var scanBus = RennoToLocator.ScanBusVM;
+
+            scanBus.IsVendorProductVisible = true;
+
+            Assert.True(scanBus.IsVendorProductVisible);
+            Assert.Empty(scanBus.ConnectedAxes);
+            Assert.Empty(scanBus.FoundGalvoDor);
+        }
     }
 }
