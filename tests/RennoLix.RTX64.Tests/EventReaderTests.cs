@@ -106,6 +106,25 @@ namespace RennoLix.RTX64.Tests
         }
 
         [Fact]
+        public void ReadEvents_DropsARecordCutShortAndGoesOnInTheNextFile()
+        {
+            byte[] cut = Record(MF_EVENT_KIND.MF_EVENT_KIND_CUSTOM, Payload(w => { w.Write(7u); w.Write(4u); w.Write(new byte[4]); }));
+            Array.Resize(ref cut, 20);
+            WriteMev("0001.mev", Marker(1005), cut);
+            WriteMev("0002.mev", Record(MF_EVENT_KIND.MF_EVENT_KIND_CUSTOM, Payload(w => { w.Write(42u); w.Write(3u); w.Write(new byte[] { 1, 2, 3, 0 }); })));
+
+            using (var reader = new EventReader(_session))
+            {
+                MonitorEvent[] events = reader.ReadEvents(10);
+                Assert.Equal(2, events.Length);
+                Assert.IsType<MonitorEventMarker>(events[0]);
+                Assert.Equal(42u, Assert.IsType<MonitorEventCustom>(events[1]).UserKind);
+                // Past the session's end a batch is empty.
+                Assert.Empty(reader.ReadEvents(10));
+            }
+        }
+
+        [Fact]
         public void ReadEvents_RefusesAnUnsupportedFormatAndACorruptRecord()
         {
             WriteMev("0001.mev", Marker(999));

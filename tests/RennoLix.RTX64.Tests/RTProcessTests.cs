@@ -46,5 +46,21 @@ namespace RennoLix.RTX64.Tests
             var error = Assert.Throws<RTX64Win32Exception>(() => RTProcess.Start(image));
             Assert.Equal((int)RTX64ErrorCode.RT_ERROR_SUBSYSTEM_NOT_STARTED, error.ErrorCode);
         }
+
+        [Fact]
+        public void WaitForExitCodeGivesTheCodeTheProcessEndedWith()
+        {
+            using (RTProcess process = RTProcess.Start(Image("Demo.rtss")))
+            {
+                // The process ends on its own with exit code 7.
+                string table = Path.Combine(_dir, "processes.txt");
+                string[] fields = File.ReadAllText(table).Trim().Split('|');
+                fields[4] = "7";
+                File.WriteAllText(table, string.Join("|", fields) + Environment.NewLine);
+
+                Assert.Equal(7, process.WaitForExitCode(10000));
+                Assert.True(process.HasExited);
+            }
+        }
     }
 }
