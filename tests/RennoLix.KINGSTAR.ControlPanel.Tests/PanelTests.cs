@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -125,6 +126,17 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
 
             Assert.Null(booted.Rtx64WarningMessage);
             Assert.True(booted.IsRtx64EnvironmentOKAndNotSwitching);
+        }
+
+        [Fact]
+        public async Task ASwitchThatFailsLeavesThePanelsSwitchesFree()
+        {
+            var counter = new SwitchingCounter();
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => counter.Execute(ExeCondition.Always, () => throw new InvalidOperationException()));
+
+            Assert.False(counter.IsSwitching);
+            Assert.True(await counter.Execute(ExeCondition.SkipIfSwitching, () => Task.FromResult(true)));
         }
 
         [Fact]
