@@ -187,7 +187,6 @@ namespace RennoLix.KINGSTAR.ControlPanel
         {
             _logger.Error(e.ExceptionObject.ToString());
             MessageBox.Show(e.ExceptionObject.ToString());
-            MessageBox.Show(e.ExceptionObject.ToString());
         }
         
         /// <summary>
