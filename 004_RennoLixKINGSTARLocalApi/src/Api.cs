@@ -248,6 +248,8 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     var id = BitConverter.GetBytes((Int32)function);
+                    // Clear any acknowledgement still pending from an earlier timed-out command.
+                    this.CmdAckEvt.WaitOne(0);
                     // Clean Commands
                     byte[] Empty = new byte[APISMemSize];
                     this.CmdMemory.Seek(0, SeekOrigin.Begin);
