@@ -62,8 +62,10 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         /// <see cref="M:RennoLix.KINGSTAR.Base.Api.IApiBase.AddModuleConfiguration(RennoLix.KINGSTAR.Base.CanOpenSetting)" />
         public KsError AddModuleConfiguration(CanOpenSetting Configuration)
         {
-            // check for null.
-            if (Configuration == null)
+            // check for null and for more PDO entries than the blob holds.
+            if (Configuration == null
+                || (Configuration.RxPdos != null && Configuration.RxPdos.Length > 4)
+                || (Configuration.TxPdos != null && Configuration.TxPdos.Length > 4))
             {
                 // The error returned is the severity value added to the code value. A caller that
                 // compares against it must build the same sum.
