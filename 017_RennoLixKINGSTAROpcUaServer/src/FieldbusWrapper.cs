@@ -18,6 +18,11 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
     {
         private List<ApiClient> Clients;
 
+        /// <summary>
+        /// Guards creation of and access to the client list across server threads
+        /// </summary>
+        private readonly object ClientsLock = new object();
+
         KingstarServer _server;
 
         public FieldbusWrapper(KingstarServer server)
@@ -32,36 +37,39 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
         /// </summary>
         public Api GetClientBySession(NodeId sessionId, bool create = false)
         {
-            // The list is created lazily on first use. RemoveSession treats a null list as having
-            // no sessions.
-            if (Clients == null)
+            lock (ClientsLock)
             {
-                Clients = new List<ApiClient>();
-            }
-
-            // Sessions are matched by NodeId equality on Key. Each session has at most one entry,
-            // because a new one is only added when this lookup fails.
-            ApiClient client = Clients.Find(x => x.Key == sessionId);
-            if (client == null)
-            {
-                if(create)
+                // The list is created lazily on first use. RemoveSession treats a null list as having
+                // no sessions.
+                if (Clients == null)
                 {
-                    client = new ApiClient()
+                    Clients = new List<ApiClient>();
+                }
+
+                // Sessions are matched by NodeId equality on Key. Each session has at most one entry,
+                // because a new one is only added when this lookup fails.
+                ApiClient client = Clients.Find(x => x.Key == sessionId);
+                if (client == null)
+                {
+                    if(create)
                     {
-                        Key = sessionId,
-                        Value = new Api(),
-                    };
+                        client = new ApiClient()
+                        {
+                            Key = sessionId,
+                            Value = new Api(),
+                        };
 
-                    Clients.Add(client);
-                    _logger.Info(string.Format("ApiClient created. Key = {0}. Clients count = {1}", sessionId, Clients.Count));
+                        Clients.Add(client);
+                        _logger.Info(string.Format("ApiClient created. Key = {0}. Clients count = {1}", sessionId, Clients.Count));
+                    }
+                    else
+                    {
+                        return null;
+                    }
                 }
-                else
-                {
-                    return null;
-                }
-            }
             
-            return client.Value;
+                return client.Value;
+            }
         }
 
         /// <summary>
@@ -91,6 +99,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
         public void RemoveSession(NodeId sessionId)
         {
             lock (_server.CreationLock)
+            lock (ClientsLock)
             {
                 if (sessionId == null)
                 {
