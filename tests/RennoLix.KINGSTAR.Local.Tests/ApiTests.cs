@@ -254,6 +254,44 @@ namespace RennoLix.KINGSTAR.Local.Tests
         }
 
         [Fact]
+        public void AnAbortTheRuntimeDoesNotAnswerTimesOut()
+        {
+            CreateAndStart();
+            _motion.PowerAxis(0, true, true, true);
+            KsCommandStatus move = _motion.MoveAxisAbsolute(0, 1000, 100, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting);
+            Process.Start("kill", "-STOP " + RuntimeHost()).WaitForExit();
+
+            Assert.Equal(KsError.errTimeout, _api.AbortCommand(move).ErrorId);
+        }
+
+        [Fact]
+        public void AnAnswerThatComesAfterTheTimeoutIsNotTakenForTheNextCommand()
+        {
+            CreateAndStart();
+            string host = RuntimeHost();
+            Process.Start("kill", "-STOP " + host).WaitForExit();
+            Assert.Equal(KsError.errTimeout, _motion.SetAxisDirection(0, McPolarity.mcNegative));
+
+            Process.Start("kill", "-CONT " + host).WaitForExit();
+            // The runtime answers the request it was left with: its reply at 4, then its acknowledgement.
+            var reply = new byte[4];
+            RuntimeMachine.WaitUntil(() =>
+            {
+                lock (_api.CmdMemory)
+                {
+                    _api.CmdMemory.Seek(4, SeekOrigin.Begin);
+                    _api.CmdMemory.Read(reply, 0, 4);
+                    return BitConverter.ToInt32(reply, 0) != 0;
+                }
+            });
+            Thread.Sleep(100);
+
+            Assert.Equal(KsError.errFeatureUnavailable, _motion.SetAxisDirection(0, McPolarity.mcNegative));
+        }
+
+        private string RuntimeHost() => File.ReadAllLines(_machine.PathOf("processes.txt")).Single().Split('|')[6];
+
+        [Fact]
         public void WrongParametersAreRefused()
         {
             CreateAndStart();

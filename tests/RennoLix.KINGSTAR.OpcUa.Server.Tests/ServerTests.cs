@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using Microsoft.Win32;
 using Opc.Ua;
 using Opc.Ua.Client;
 using RennoLix.KINGSTAR.Base;
@@ -99,6 +102,27 @@ namespace RennoLix.KINGSTAR.OpcUa.Server.Tests
             Assert.Null(Poll(() => commandMemory.GetValue(other), memory => memory == null));
             destroying.Dispose();
             other.Dispose();
+        }
+
+        [Fact]
+        public void AStoppedServerLetsGoOfItsManagementServicePort()
+        {
+            const string configuration = @"HKEY_LOCAL_MACHINE\SOFTWARE\RennoLix\KINGSTAR\Configuration";
+            object used = Registry.GetValue(configuration, "ManagementServicePort", null);
+            int port = OpcUaServer.FreePort();
+            Registry.SetValue(configuration, "ManagementServicePort", port);
+            try
+            {
+                new KingstarServer().Stop();
+            }
+            finally
+            {
+                Registry.SetValue(configuration, "ManagementServicePort", used);
+            }
+
+            var listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            listener.Stop();
         }
 
         [Fact]
