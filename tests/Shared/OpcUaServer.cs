@@ -42,7 +42,7 @@ namespace RennoLix.Tests
             for (int attempt = 1; ; attempt++)
             {
                 RuntimeMachine.WaitUntil(() => IsFree(port), TimeSpan.FromSeconds(10));
-                // A server that did not start keeps its management service's port until it is finalised.
+                // Each attempt gives the management service a port that is free now.
                 Registry.SetValue(Configuration, "ManagementServicePort", FreePort());
                 var server = new KingstarServer();
                 try
@@ -99,9 +99,6 @@ namespace RennoLix.Tests
         {
             _application.Stop();
             _application = null;
-            // The server closes its management service only when finalised.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
         }
     }
 }
