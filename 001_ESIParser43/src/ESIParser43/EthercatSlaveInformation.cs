@@ -5107,9 +5107,9 @@ namespace ESIParser
 				{
 					if (!(a == "PreopTimeout"))
 					{
-						// Only an element with exactly this name sets SafeopOpTimout. Any other
-						// spelling falls through and leaves the field unchanged.
-						if (!(a == "SafeopOpTimout"))
+						// The SafeopOpTimeout element sets SafeopOpTimout. Any other name falls
+						// through and leaves the field unchanged.
+						if (!(a == "SafeopOpTimeout"))
 						{
 							if (!(a == "BackToInitTimeout"))
 							{

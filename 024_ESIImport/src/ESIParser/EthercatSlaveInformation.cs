@@ -3830,7 +3830,7 @@ namespace ESIParser
                         stateMachineTimeout.PreopTimeout = childNode.ReadInt();
                         break;
 
-                    case "SafeopOpTimout":
+                    case "SafeopOpTimeout":
                         stateMachineTimeout.SafeopOpTimout = childNode.ReadInt();
                         break;
                 }
