@@ -763,8 +763,9 @@ namespace ESIBase
                     break;
                 }
 
-                // This is created without a body check. It attaches to SoE or a device profile and
-                // stays on objectStack as the parent for DiagMessage and enum records.
+                // This is created without a body check. It attaches to SoE, a device profile or a
+                // module profile and stays on objectStack as the parent for DiagMessage and enum
+                // records.
                 case DataType.dataDiagnosticsType:
                 {
                     ESIParser.DiagnosticsType obj = new ESIParser.DiagnosticsType();
@@ -772,6 +773,8 @@ namespace ESIBase
                         ((ESIParser.SoE)baseObject).DiagMessages = obj;
                     else if (baseObject is ESIParser.DeviceTypeProfileType)
                         ((ESIParser.DeviceTypeProfileType)baseObject).DiagMessages = obj;
+                    else if (baseObject is ESIParser.ProfileType)
+                        ((ESIParser.ProfileType)baseObject).DiagMessages.Add(obj);
                     objectStack[(int)level] = obj;
                     break;
                 }
@@ -846,11 +849,13 @@ namespace ESIBase
                         obj.Enum = reader.ReadInt32();
                         obj.Text = ESIDataReader.ReadLongString(reader);
 
-                        // Enum entries under a DiagnosticsType always go into DiagReaction,
-                        // whichever of the three lists was created last. This depends on
-                        // DiagReaction having been set by the first array record.
+                        // Enum entries under a DiagnosticsType go into the list whose array
+                        // record came last.
                         if (baseObject is ESIParser.DiagnosticsType)
-                            ((ESIParser.DiagnosticsType)baseObject).DiagReaction.Add(obj);
+                        {
+                            var diagnostics = (ESIParser.DiagnosticsType)baseObject;
+                            (diagnostics.DiagType ?? diagnostics.DiagReset ?? diagnostics.DiagReaction).Add(obj);
+                        }
                         else if (baseObject is ESIParser.DataTypeType)
                             ((ESIParser.DataTypeType)baseObject).EnumInfo.Add(obj);
                         objectStack[(int)level] = obj;
@@ -1383,7 +1388,7 @@ namespace ESIBase
 
                         // Elements go to RxPdo until TxPdo exists, and then to TxPdo. For a
                         // module, PDOs that arrive after SafetyParaMapping is created but before
-                        // TxPdo still land in RxPdo, never in SafetyParaMapping.
+                        // TxPdo go to SafetyParaMapping.
                         if (baseObject is ESIParser.DeviceType)
                         {
                             if (((ESIParser.DeviceType)baseObject).TxPdo == null)
@@ -1392,9 +1397,11 @@ namespace ESIBase
                         }
                         else if (baseObject is ESIParser.ModuleType)
                         {
-                            if (((ESIParser.ModuleType)baseObject).TxPdo == null)
-                                ((ESIParser.ModuleType)baseObject).RxPdo.Add(obj);
-                            else ((ESIParser.ModuleType)baseObject).TxPdo.Add(obj);
+                            if (((ESIParser.ModuleType)baseObject).TxPdo != null)
+                                ((ESIParser.ModuleType)baseObject).TxPdo.Add(obj);
+                            else if (((ESIParser.ModuleType)baseObject).SafetyParaMapping != null)
+                                ((ESIParser.ModuleType)baseObject).SafetyParaMapping.Add(obj);
+                            else ((ESIParser.ModuleType)baseObject).RxPdo.Add(obj);
                         }
                         objectStack[(int)level] = obj;
                     }
@@ -1932,9 +1939,8 @@ namespace ESIBase
                     break;
                 }
 
-                // ProfileType takes a whole list of diagnostics containers, but
-                // dataDiagnosticsType above only attaches to SoE or a device profile. Under a
-                // ProfileType it never adds to this list.
+                // ProfileType takes a whole list of diagnostics containers, which
+                // dataDiagnosticsType above adds to.
                 case DataType.dataDiagnosticsTypeArray:
                 {
                     System.Collections.ObjectModel.ObservableCollection<ESIParser.DiagnosticsType> obj = new System.Collections.ObjectModel.ObservableCollection<ESIParser.DiagnosticsType>();
@@ -1983,11 +1989,14 @@ namespace ESIBase
                     break;
                 }
 
-                // A bare string record reads exactly one long string and always appends it to the
-                // DictionaryFile of a device profile. It depends on the preceding string-array
-                // record having created that list on the same profile.
+                // A bare string record reads exactly one long string and appends it to the DiagFile
+                // of an SoE or the DictionaryFile of a device profile. It depends on the preceding
+                // string-array record having created that list on the same owner.
                 case DataType.dataString:
-                    ((ESIParser.DeviceTypeProfileType)baseObject).DictionaryFile.Add(ESIDataReader.ReadLongString(reader));
+                    if (baseObject is ESIParser.SoE)
+                        ((ESIParser.SoE)baseObject).DiagFile.Add(ESIDataReader.ReadLongString(reader));
+                    else
+                        ((ESIParser.DeviceTypeProfileType)baseObject).DictionaryFile.Add(ESIDataReader.ReadLongString(reader));
                     break;
 
                 // Pdo groups Add into DeviceTypeSlots.ModulePdoGroup, so the ModulePdoGroupArray
