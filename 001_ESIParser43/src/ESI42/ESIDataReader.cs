@@ -71,6 +71,12 @@ namespace ESI42
                             throw new InvalidDataException("Data level exceeds the supported nesting depth.");
                         }
 
+                        // A length shorter than the header cannot advance past this record.
+                        if (blockLength < ESIDataDefinitions.HEADER_SIZE)
+                        {
+                            throw new InvalidDataException("Block length is shorter than its header.");
+                        }
+
                         if (firstBlock)
                         {
                             if (dataType != ESIDataDefinitions.DataType.dataKSHeader)
@@ -657,6 +663,10 @@ namespace ESI42
                                 else if (parentObject is DeviceTypeProfileType)
                                 {
                                     ((DeviceTypeProfileType)parentObject).DiagMessages = diagnosticsType;
+                                }
+                                else if (parentObject is ProfileType)
+                                {
+                                    ((ProfileType)parentObject).DiagMessages.Add(diagnosticsType);
                                 }
                                 stackObject[dataLevel] = diagnosticsType;
                                 break;
