@@ -90,7 +90,7 @@ namespace ESI42
             {
                 return null;
             }
-            return new uint?((uint)Math.Abs((long)(secondControlWordIndex - firstControlWordIndex)));
+            return new uint?((uint)Math.Abs((long)secondControlWordIndex - firstControlWordIndex));
         }
 
         private static uint? GetPdoIndexIncrement(IEnumerable<KSPdoType> pdos)
@@ -121,7 +121,7 @@ namespace ESI42
             {
                 return null;
             }
-            return new uint?((uint)Math.Abs((long)(pdoTwoIndex - pdoOneIndex)));
+            return new uint?((uint)Math.Abs((long)pdoTwoIndex - pdoOneIndex));
         }
     }
 }
