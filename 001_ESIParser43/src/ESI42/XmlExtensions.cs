@@ -318,7 +318,7 @@ namespace ESI42
         /// </summary>
         public static uint FromESIHexText(this string hex)
         {
-            return Convert.ToUInt32(hex.Replace("#x", ""), 16);
+            return hex.StartsWith("#x") ? Convert.ToUInt32(hex.Replace("#x", ""), 16) : Convert.ToUInt32(hex);
         }
     }
 }

@@ -327,7 +327,7 @@ namespace ESIParser
         /// </summary>
         public static uint FromESIHexText(this string hex)
         {
-            return Convert.ToUInt32(hex.Replace("#x", ""), 16);
+            return hex.StartsWith("#x") ? Convert.ToUInt32(hex.Replace("#x", ""), 16) : Convert.ToUInt32(hex);
         }
 
         #endregion
