@@ -50,6 +50,33 @@ namespace RennoLix.KINGSTAR.ESIBase.Tests
         }
 
         [Fact]
+        public void SoeDiagFilesAndModuleSafetyMappingReadBackFromTheDatabase()
+        {
+            File.WriteAllText(_esiPath, EsiSample.Xml()
+                .Replace("</CoE>", "</CoE>\n          <SoE ChannelCount=\"1\"><DiagFile>Störung.xml</DiagFile><DiagFile>Diag.xml</DiagFile></SoE>")
+                .Replace("</Devices>", @"</Devices>
+    <Modules>
+      <Module>
+        <Type ModuleIdent=""#x00000101"">SM-1</Type>
+        <Name>Safety Module</Name>
+        <RxPdo><Index>#x1601</Index><Name>Rx</Name></RxPdo>
+        <SafetyParaMapping><Index>#x1602</Index><Name>Safety</Name></SafetyParaMapping>
+        <TxPdo><Index>#x1A01</Index><Name>Tx</Name></TxPdo>
+      </Module>
+    </Modules>"));
+            var dbDir = Path.Combine(_dir, "db");
+            DBSaver.SaveDBAndRemoveDeviceAuxData(new List<EtherCATInfo> { EsiSample.Load(_esiPath) }, dbDir);
+
+            var read = DBReader.ReadFullDB(DBPaths.GetESIDBFilePath(dbDir)).EtherCatInfoList.Single();
+
+            Assert.Equal(new[] { "Störung.xml", "Diag.xml" }, read.Devices.First().Mailbox.SoE.DiagFile);
+            var module = read.Modules.Single();
+            Assert.Equal(new[] { "Rx" }, module.RxPdo.Select(p => p.Name));
+            Assert.Equal(new[] { "Safety" }, module.SafetyParaMapping.Select(p => p.Name));
+            Assert.Equal(new[] { "Tx" }, module.TxPdo.Select(p => p.Name));
+        }
+
+        [Fact]
         public void DatabaseReadWithoutAuxDataKeepsTheDictionaryInTheAuxFiles()
         {
             var dbDir = Path.Combine(_dir, "db");
