@@ -93,6 +93,20 @@ namespace ESIBase43.Tests
         }
 
         [Fact]
+        public void Format43DatabaseKeepsNonAsciiNamesInStringLists()
+        {
+            File.WriteAllText(Path.Combine(_dir, "Test.xml"),
+                Esi.Replace("</TxPdo>", "</TxPdo>\n        <Mailbox><SoE><DiagFile>Störung.xml</DiagFile><DiagFile>Diag.xml</DiagFile></SoE></Mailbox>"));
+            var dbDir = Path.Combine(_dir, "db");
+            DBWriter.WriteDB(new List<EtherCATInfo> { Load() }, dbDir);
+
+            var read = ESIBase.DBReader.ReadFullDB(Path.Combine(dbDir, "Database.esidb")).EtherCatInfoList.Single();
+
+            Assert.Equal(new[] { "Störung.xml", "Diag.xml" }, read.Devices.First().Mailbox.SoE.DiagFile);
+            Assert.Equal(Pdos(Load()), Pdos(read));
+        }
+
+        [Fact]
         public void Format43DatabaseFromKesiFilesHoldsEachDeviceOnce()
         {
             var kesiDir = Path.Combine(_dir, "kesi");
