@@ -19,9 +19,10 @@ namespace ESIConvert.Tests
         public void Dispose() => Directory.Delete(root, true);
 
         /// <summary>
-        /// One vendor with an I/O device: its KS settings, sync managers and one PDO each way.
+        /// One vendor with an I/O device: its KS settings, sync managers and one PDO each way, and
+        /// the device records that deviceRecords adds after its type.
         /// </summary>
-        private static byte[] OldDatabase() => new OldDat()
+        private static byte[] OldDatabase(Func<OldDat, OldDat> deviceRecords = null) => (deviceRecords ?? (d => d))(new OldDat()
             .Record(T.dataKSHeader, 0, 1u, 1, 0)
             .Record(T.dataEtherCATInfoArray, 0)
             .Record(T.dataEtherCATInfo, 1, "1.2", "")
@@ -30,7 +31,7 @@ namespace ESIConvert.Tests
             .Record(T.dataDevices, 3)
             .Record(T.dataDeviceTypeArray, 3)
             .Record(T.dataDeviceType, 4, "My IO", 1000, 1000, 0, -1, -1, false, 10000, 1, 0u, false, "", "IO", "", "", "", "Test IO 8", "")
-            .Record(T.dataDeviceTypeType, 5, "", "", "", false, 0, 0x2002u, 1u, 0u, false, "", true, "TIO-8")
+            .Record(T.dataDeviceTypeType, 5, "", "", "", false, 0, 0x2002u, 1u, 0u, false, "", true, "TIO-8"))
             .Record(T.dataDeviceTypeSmArray, 4)
             .Record(T.dataDeviceTypeSm, 5, 0x24u, 8u, false, 1u, false, false, 0u, 0u, 0u, false, false, false, 0x1100u, false, false, "Outputs")
             .Record(T.dataDeviceTypeSm, 5, 0x20u, 8u, false, 1u, false, false, 0u, 0u, 0u, false, false, false, 0x1180u, false, false, "Inputs")
@@ -69,6 +70,24 @@ namespace ESIConvert.Tests
             Assert.Equal("My IO", device.KS.DisplayName);
             Assert.Equal(new uint[] { 0x7000 }, device.KS.ProcessData.RxPdo.Single().AppliedEntries.Select(e => e.Index));
             Assert.Equal(new uint[] { 0x6000 }, device.KS.ProcessData.TxPdo.Single().AppliedEntries.Select(e => e.Index));
+        }
+
+        [Fact]
+        public void SoeDiagFilesAreConverted()
+        {
+            var source = Path.Combine(root, "ExtraDevices.dat");
+            File.WriteAllBytes(source, OldDatabase(d => d
+                .Record(T.dataDeviceTypeMailbox, 5, false)
+                .Record(T.dataSoE, 6, 1, false)
+                .Record(T.dataStringArray, 6)
+                .Record(T.dataString, 7, "Diag.xml")));
+            var destDatFile = Path.Combine(root, "UserDevices", "AutoConfig.dat");
+
+            DatConverter.DatTov43Dat(source, destDatFile);
+            ESIBase43.DBWriter.WriteESIDBFile(Path.Combine(root, "UserDevices", "Database.esidb"));
+
+            var device = ESIBase.DBReader.ReadFullDB(Path.Combine(root, "UserDevices", "Database.esidb")).EtherCatInfoList.Single().Devices.Single();
+            Assert.Equal(new[] { "Diag.xml" }, device.Mailbox.SoE.DiagFile);
         }
 
         [Fact]
