@@ -81,7 +81,7 @@ namespace KsTuning
                         //ObjectType for base type definition is the base type
                         resultList = new List<SdoObjectInfo>()
                         {
-                            new SdoObjectInfo(obj.Index.Index, 0, obj.Name, baseTypeText, obj.Flags.Access?.Access)
+                            new SdoObjectInfo(obj.Index.Index, 0, obj.Name, baseTypeText, obj.Flags?.Access?.Access)
                         };
                     }
                     else
