@@ -580,7 +580,8 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset + 12, SeekOrigin.Begin);
                         KSMSharedMem.Read(bData, 0, 4);         // QueueIndex
                         QueueIndex = BitConverter.ToInt32(bData, 0);
-                        // Output words: Done 36, Busy 40, Active 44, CommandAborted 52.
+                        // Output words: Done 36, Busy 40, Active 44, CommandAborted 48,
+                        // Error 52, ErrorID 56.
                         KSMSharedMem.Seek(APIOffset + 36, SeekOrigin.Begin);
                         KSMSharedMem.Read(bData, 0, 4);         // Done
                         Done = BitConverter.ToInt32(bData, 0) == 1 ? true : false;
@@ -590,10 +591,10 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset + 44, SeekOrigin.Begin);
                         KSMSharedMem.Read(bData, 0, 4);         // Active
                         Active = BitConverter.ToInt32(bData, 0) == 1 ? true : false;
-                        KSMSharedMem.Seek(APIOffset + 52, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + 48, SeekOrigin.Begin);
                         KSMSharedMem.Read(bData, 0, 4);         // CommandAborted
                         CommandAborted = BitConverter.ToInt32(bData, 0) == 1 ? true : false;
-                        KSMSharedMem.Seek(APIOffset + 56, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + 52, SeekOrigin.Begin);
                         KSMSharedMem.Read(bData, 0, 4);         // Error
                         Error = BitConverter.ToInt32(bData, 0) == 1 ? true : false;
                         KSMSharedMem.Seek(APIOffset + 56, SeekOrigin.Begin);
