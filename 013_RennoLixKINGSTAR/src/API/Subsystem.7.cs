@@ -500,7 +500,7 @@ namespace RennoLix.KINGSTAR.API
 					// BitOffset may exceed 7 and spills into following bytes. Example: Offset 10,
 					// BitOffset 11 gives byte 11 and bit 3.
 					int BitByte = Offset + (int)Math.Floor ((double)BitOffset / 8);
-					int Bit = BitOffset % 8;
+					int Bit = ((BitOffset % 8) + 8) % 8;
 
 					// Read-modify-write of one byte: the other 7 bits are kept as read, and the
 					// mutex must stay held across both seeks so no other holder changes the byte
@@ -649,7 +649,7 @@ namespace RennoLix.KINGSTAR.API
 					// Same byte and bit split as WriteMemoryBit, so both address the same bit for
 					// the same arguments.
 					int BitByte = Offset + (int)Math.Floor ((double)BitOffset / 8);
-					int Bit = BitOffset % 8;
+					int Bit = ((BitOffset % 8) + 8) % 8;
 
 					KsmPlcMemory.Seek (BitByte, SeekOrigin.Begin);
 					byte [] id = new byte [1];
