@@ -360,9 +360,11 @@ namespace RennoLix.KINGSTAR.API {
             return createError(KsError.errSubsystemNotRunning);
          }
 
+         if (VarMemory == null) {
+            return createError(KsError.errWrongEnvironment);
+         }
 
          lock (VarMemory) {
-            // This null test runs after lock(VarMemory), which already needs a non-null object.
             if (VarMemory == null) {
                return createError(KsError.errWrongEnvironment);
             }
@@ -583,6 +585,10 @@ namespace RennoLix.KINGSTAR.API {
          /* check for Subsystem running */
          if (!SubsystemIsRunningInt(false).Value) {
             return KsError.errSubsystemNotRunning;
+         }
+
+         if (VarMemory == null) {
+            return KsError.errWrongEnvironment;
          }
 
          lock (VarMemory) {
