@@ -9,25 +9,25 @@ namespace RennoLix.KINGSTAR.API
     public enum MotionStatus
     {
         /// This typically means some motion command was specified incorrectly
-        [BackwardCompatibleSince(2014, 5, 26, 5471), Level(LogLevel.Warning)]
+        [BackwardCompatibleSince(2014, 5, 26, 5471), Level(LogLevel.Warning), EnumMember]
         CommandJump = -4,
         /// The absolute position error limit was exceeded
-        [Level(LogLevel.Error)] MaxError = -3,
+        [Level(LogLevel.Error), EnumMember] MaxError = -3,
         /// Positive hardware limit detected
-        [Level(LogLevel.Warning)] MaxLimit = -2,
+        [Level(LogLevel.Warning), EnumMember] MaxLimit = -2,
         /// Negative hardware limit detected
-        [Level(LogLevel.Warning)] MinLimit = -1,
+        [Level(LogLevel.Warning), EnumMember] MinLimit = -1,
         /// Axis is now stopped
-        Stopped = 0,
+        [EnumMember] Stopped = 0,
         /// Axis is accelerating
-        Accelerating = 1,
+        [EnumMember] Accelerating = 1,
         /// <summary>
         /// Negative values are stop reasons and non-negative values are motion states; checking for
         /// a value below zero detects a fault stop.
         /// </summary>
-        Decelerating = 2,
-        Moving = 3,
+        [EnumMember] Decelerating = 2,
+        [EnumMember] Moving = 3,
         /// Axis is Homing
-        Homing = 4,
+        [EnumMember] Homing = 4,
     }
 }
