@@ -113,6 +113,8 @@ namespace RennoLix.KINGSTAR.API
 			/// </summary>
 			public ReturnCode SetInterpolation(CycleTime Cycle)
 			{
+				if (hAPIMutex == null)
+					return ReturnCode.WrongEnv;
 				lock (MemoryLock)
 				{
 					// wait for the mutex to be available otherwise exit
@@ -177,6 +179,8 @@ namespace RennoLix.KINGSTAR.API
 			/// </summary>
 			public ReturnCode SetAccessMode(AccessMode Mode)
 			{
+				if (hAPIMutex == null)
+					return ReturnCode.WrongEnv;
 				lock (MemoryLock)
 				{
 					// wait for the mutex to be available otherwise exit
@@ -239,6 +243,8 @@ namespace RennoLix.KINGSTAR.API
 			/// </summary>
 			public ReturnCode EnableVerbosity(bool Active)
 			{
+				if (hAPIMutex == null)
+					return ReturnCode.WrongEnv;
 				lock (MemoryLock)
 				{
 					// wait for the mutex to be available otherwise exit
@@ -308,6 +314,8 @@ namespace RennoLix.KINGSTAR.API
 			/// </summary>
 			public ReturnCode EnableServoInputAccess(bool Active)
 			{
+				if (hAPIMutex == null)
+					return ReturnCode.WrongEnv;
 				lock (MemoryLock)
 				{
 					// wait for the mutex to be available otherwise exit
@@ -376,6 +384,8 @@ namespace RennoLix.KINGSTAR.API
 			/// </summary>
 			public ReturnCode EnableServoOutputAccess(bool Active)
 			{
+				if (hAPIMutex == null)
+					return ReturnCode.WrongEnv;
 				lock (MemoryLock)
 				{
 					// wait for the mutex to be available otherwise exit
@@ -444,6 +454,8 @@ namespace RennoLix.KINGSTAR.API
 			/// </summary>
 			public ReturnCode EnableInternalPositionAccess(bool Active)
 			{
+				if (hAPIMutex == null)
+					return ReturnCode.WrongEnv;
 				lock (MemoryLock)
 				{
 					// wait for the mutex to be available otherwise exit
@@ -512,6 +524,8 @@ namespace RennoLix.KINGSTAR.API
 			/// </summary>
 			public ReturnCode EnableTorqueControl(bool Active)
 			{
+				if (hAPIMutex == null)
+					return ReturnCode.WrongEnv;
 				lock (MemoryLock)
 				{
 					// wait for the mutex to be available otherwise exit
@@ -579,6 +593,8 @@ namespace RennoLix.KINGSTAR.API
 			/// </summary>
 			public ReturnCode EnableSynchronizedControlMode(bool Active)
 			{
+				if (hAPIMutex == null)
+					return ReturnCode.WrongEnv;
 				lock (MemoryLock)
 				{
 					// wait for the mutex to be available otherwise exit
@@ -647,6 +663,8 @@ namespace RennoLix.KINGSTAR.API
 			/// </summary>
 			public ReturnCode EnableAutoRestart(bool Active)
 			{
+				if (hAPIMutex == null)
+					return ReturnCode.WrongEnv;
 				lock (MemoryLock)
 				{
 					// wait for the mutex to be available otherwise exit
@@ -714,6 +732,8 @@ namespace RennoLix.KINGSTAR.API
 			/// </summary>
 			public ReturnCode EnableAutoRepair(bool Active)
 			{
+				if (hAPIMutex == null)
+					return ReturnCode.WrongEnv;
 				lock (MemoryLock)
 				{
 					// wait for the mutex to be available otherwise exit

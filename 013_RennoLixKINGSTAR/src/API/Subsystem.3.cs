@@ -24,6 +24,8 @@ namespace RennoLix.KINGSTAR.API
             /// </summary>
             public ReturnCode EnableAutoConfig(bool Active)
             {
+                if (hAPIMutex == null)
+                    return ReturnCode.WrongEnv;
                 // MemoryLock serialises threads in this process. hAPIMutex serialises every
                 // process that shares the command area, so both are needed before the shared
                 // stream is touched.
@@ -94,6 +96,8 @@ namespace RennoLix.KINGSTAR.API
             /// </summary>
             public ReturnCode EnableDcMasterShift(bool Active)
             {
+                if (hAPIMutex == null)
+                    return ReturnCode.WrongEnv;
                 lock (MemoryLock)
                 {
                     if (!hAPIMutex.WaitOne(1000))
@@ -143,6 +147,8 @@ namespace RennoLix.KINGSTAR.API
             /// </summary>
             public ReturnCode EnableDcCheck(bool Active)
             {
+                if (hAPIMutex == null)
+                    return ReturnCode.WrongEnv;
                 lock (MemoryLock)
                 {
                     if (!hAPIMutex.WaitOne(1000))
@@ -191,6 +197,8 @@ namespace RennoLix.KINGSTAR.API
             /// </summary>
             public ReturnCode Start()
             {
+                if (hAPIMutex == null)
+                    return ReturnCode.WrongEnv;
                 lock (MemoryLock)
                 {
                     if (!hAPIMutex.WaitOne(1000))
@@ -299,6 +307,8 @@ namespace RennoLix.KINGSTAR.API
             /// </summary>
             public ReturnCode GetStartupError(ref StartLinkError ErrorCode, ref string ErrorMessage)
             {
+                if (hAPIMutex == null)
+                    return ReturnCode.WrongEnv;
                 lock (MemoryLock)
                 {
                     if (!hAPIMutex.WaitOne(1000))
@@ -354,6 +364,8 @@ namespace RennoLix.KINGSTAR.API
             /// </summary>
             public ReturnCode Restart()
             {
+                if (hAPIMutex == null)
+                    return ReturnCode.WrongEnv;
                 lock (MemoryLock)
                 {
                     if (!hAPIMutex.WaitOne(1000))
@@ -397,6 +409,8 @@ namespace RennoLix.KINGSTAR.API
             /// </summary>
             public ReturnCode RestartSlave(int SlaveId)
             {
+                if (hAPIMutex == null)
+                    return ReturnCode.WrongEnv;
                 lock (MemoryLock)
                 {
                     if (!hAPIMutex.WaitOne(1000))
@@ -442,6 +456,8 @@ namespace RennoLix.KINGSTAR.API
             /// </summary>
             public ReturnCode Stop()
             {
+                if (hAPIMutex == null)
+                    return ReturnCode.WrongEnv;
                 lock (MemoryLock)
                 {
                     if (!hAPIMutex.WaitOne(1000))
@@ -486,6 +502,8 @@ namespace RennoLix.KINGSTAR.API
             /// </summary>
             public ReturnCode Dispose()
             {
+                if (hAPIMutex == null)
+                    return ReturnCode.WrongEnv;
                 lock (MemoryLock)
                 {
                     if (!hAPIMutex.WaitOne(1000))

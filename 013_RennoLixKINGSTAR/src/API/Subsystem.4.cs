@@ -28,6 +28,8 @@ namespace RennoLix.KINGSTAR.API
             /// </summary>
             public ReturnCode ConfigLinkedDevice(int EthercatSlaveId, int LinkedDeviceId, CouplerProtocol Protocol, object Settings)
             {
+                if (hAPIMutex == null)
+                    return ReturnCode.WrongEnv;
                 // MemoryLock keeps threads in this process from interleaving Seek and Write on the
                 // shared stream. hAPIMutex then guards the block against other processes. Every
                 // return taken after WaitOne succeeds must release the mutex exactly once.
