@@ -152,7 +152,19 @@ namespace RennoLix.KINGSTAR.Base.Class {
         /// </summary>
         /// <param name="serializationInfo">The object that holds the serialized object data.</param>
         /// <param name="streamingContext">The contextual information about the source or destination.</param>
-        protected KsException(SerializationInfo serializationInfo, StreamingContext streamingContext) : base(serializationInfo, streamingContext) { }
+        protected KsException(SerializationInfo serializationInfo, StreamingContext streamingContext) : base(serializationInfo, streamingContext) {
+            foreach (SerializationEntry entry in serializationInfo) {
+                if (entry.Name == "Error") {
+                    this.Error = (KsError)serializationInfo.GetValue("Error", typeof(KsError));
+                    break;
+                }
+            }
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context) {
+            base.GetObjectData(info, context);
+            info.AddValue("Error", this.Error, typeof(KsError));
+        }
 
         /// <summary>
         /// Gets or sets the <see cref="KsError"/> value which indicate the error that occurred during the KINGSTAR command call.

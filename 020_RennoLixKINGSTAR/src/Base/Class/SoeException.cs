@@ -219,11 +219,25 @@ namespace RennoLix.KINGSTAR.Base.Class
         public SoeError Error { get; set; }
 
         /// <summary>
-        /// Required for a [Serializable] exception to be rebuilt from serialized data. It passes
-        /// everything straight to the base.
+        /// Required for a [Serializable] exception to be rebuilt from serialized data. The base
+        /// Exception state and Error are read from serializationInfo here.
         /// </summary>
         protected SoeException(SerializationInfo serializationInfo, StreamingContext streamingContext) : base(serializationInfo, streamingContext)
         {
+            foreach (SerializationEntry entry in serializationInfo)
+            {
+                if (entry.Name == "Error")
+                {
+                    this.Error = (SoeError)serializationInfo.GetValue("Error", typeof(SoeError));
+                    break;
+                }
+            }
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("Error", this.Error, typeof(SoeError));
         }
 
     }
