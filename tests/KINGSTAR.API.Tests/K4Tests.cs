@@ -80,5 +80,30 @@ namespace RennoLix.KINGSTAR.API.Tests
 
             Assert.Equal(KsError.errTimeout, _motion.GetAxisPosition(0, McSource.mcActualValue).ErrorId);
         }
+
+        [Fact]
+        public void StatusOfACommandWhoseRuntimeStoppedAnsweringIsATimeout()
+        {
+            CreateAndStart();
+            Assert.True(_motion.PowerAxis(0, true, true, true).Done);
+            KsCommandStatus move = _motion.MoveAxisAbsolute(0, 1000000, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting);
+            Assert.True(move.Busy);
+
+            string host = File.ReadAllLines(_machine.PathOf("processes.txt")).Single().Split('|')[6];
+            Process.Start("kill", "-STOP " + host).WaitForExit();
+
+            Assert.Equal(KsError.errTimeout, _api.GetCommandStatus(move).ErrorId);
+        }
+
+        [Fact]
+        public void MemoryBitBelowTheOffsetIsWrittenAndRead()
+        {
+            Assert.Equal(KsError.errNoError, _api.Create(0, 1));
+
+            Assert.Equal(KsError.errNoError, _api.WriteMemoryBit(10, -1, true));
+
+            Assert.Equal(0x80, _api.ReadMemoryByte(9).Value);
+            Assert.True(_api.ReadMemoryBit(10, -1).Value);
+        }
     }
 }
