@@ -72,5 +72,24 @@ namespace KINGSTAR.API.Tests
             RuntimeMachine.WaitUntil(() => !move.Busy);
             Assert.True(move.CommandAborted);
         }
+
+        [Fact]
+        public async Task LogOfANegativeSignedByteReadsItsValue()
+        {
+            _machine.Bus("io EL2008 vendor=0x2 product=0x07d83052 out=1", "axis Drive1 vendor=0x539 product=0x2200001 resolution=131072");
+            var subsystem = new Subsystem(0, 0, 10);
+            await StartedAxis(subsystem);
+            var api = new RennoLix.KINGSTAR.API.Api();
+            Assert.Equal(KsError.errNoError, api.Create(0, 0));
+            Assert.Equal(KsError.errNoError, api.WriteOutputByte(0, 0, 0xFF));
+
+            var channel = new KsLogChannel { Source = KsLogSource.logOutput, Index = 0, Offset = 0, DataType = KsLogDataType.logSInt };
+            ILogCommand log = subsystem.Log(new[] { channel }, 0, 0, KsLogTriggerType.logImmediately, 0.05);
+            await log.WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
+            api.Unlink();
+
+            Assert.Equal(-1, log.Channels[0].GetIntValue(0));
+            Assert.Equal(-1.0, log.Channels[0].GetDoubleValue(0));
+        }
     }
 }
