@@ -293,9 +293,8 @@ namespace RennoLix.KINGSTAR.API
             //Time out to wait for (in the IRQ)
             if (!CmdAckEvt.WaitOne(10000))
             {
-                // On timeout the mutex is released here, and the error is recorded in Status
-                // instead of being thrown.
-                CmdMutex.ReleaseMutex();
+                // On timeout the error is recorded in Status instead of being thrown; the caller
+                // releases the mutex.
                 Status.SetError(KsError.errTimeout);
                 return;
             }
