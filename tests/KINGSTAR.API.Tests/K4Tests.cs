@@ -82,17 +82,19 @@ namespace RennoLix.KINGSTAR.API.Tests
         }
 
         [Fact]
-        public void StatusOfACommandWhoseRuntimeStoppedAnsweringIsATimeout()
+        public void StatusAndAbortOfACommandWhoseRuntimeStoppedAnsweringAreATimeout()
         {
             CreateAndStart();
             Assert.True(_motion.PowerAxis(0, true, true, true).Done);
-            KsCommandStatus move = _motion.MoveAxisAbsolute(0, 1000000, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting);
-            Assert.True(move.Busy);
+            KsCommandStatus polled = _motion.MoveAxisAbsolute(0, 1000000, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting);
+            KsCommandStatus aborted = _motion.MoveAxisAbsolute(0, 1000000, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting);
+            Assert.True(polled.Busy && aborted.Busy);
 
             string host = File.ReadAllLines(_machine.PathOf("processes.txt")).Single().Split('|')[6];
             Process.Start("kill", "-STOP " + host).WaitForExit();
 
-            Assert.Equal(KsError.errTimeout, _api.GetCommandStatus(move).ErrorId);
+            Assert.Equal(KsError.errTimeout, _api.GetCommandStatus(polled).ErrorId);
+            Assert.Equal(KsError.errTimeout, _api.AbortCommand(aborted).ErrorId);
         }
 
         [Fact]
