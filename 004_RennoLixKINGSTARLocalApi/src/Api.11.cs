@@ -420,9 +420,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             CmdReqEvt.Set();
             if (!CmdAckEvt.WaitOne(10000))
             {
-                CmdMutex.ReleaseMutex();
-
-                Status = new KsCommandStatus(KsError.errTimeout);
+                Status.Failed(KsError.errTimeout);
                 return;
             }
 
