@@ -318,7 +318,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 KsMemory.Read(buff, 0, 1);
                 // With `BitOffset` 13, `BitNo` is 5. Setting ORs in 0x20, and clearing ANDs with
                 // 0xFF − 0x20 = 0xDF, which leaves the other seven bits as read.
-                int BitNo = BitOffset % 8;
+                int BitNo = ((BitOffset % 8) + 8) % 8;
                 //set or reset the bit of interest
                 if (Value)
                     buff[0] |= (byte)(1 << BitNo);
@@ -455,7 +455,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 KsMemory.Seek(ReadFromAddress, SeekOrigin.Begin);
                 KsMemory.Read(buff, 0, 1);
                 //is the bit of interest set or reset?
-                int BitNo = BitOffset % 8;
+                int BitNo = ((BitOffset % 8) + 8) % 8;
                 // The byte is shifted right so the bit of interest lands in position 0. For
                 // example, 0x20 >> 5 is 1.
                 if (((buff[0] >> BitNo) & 1) == 1)
