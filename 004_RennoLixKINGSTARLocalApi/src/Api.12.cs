@@ -14,16 +14,16 @@ namespace RennoLix.KINGSTAR.Local.Api
     public partial class Api : IApi, IApiInternal
     {
         /// <summary>
-        /// Request layout: command at 0, slave id at 8, MAC in 12..19, IP in 20..23, subnet in
+        /// Request layout: command at 0, slave id at 8, MAC in 12..17, IP in 20..23, subnet in
         /// 24..27, gateway in 28..31, DNS in 32..35, DNS name from 92. The status comes back at 36.
         /// </summary>
         public KsCommandStatus EoeSetSlaveEoeIp(int SlaveId, Byte[] Mac, Byte[] Ip, Byte[] Subnet, Byte[] Gateway, Byte[] Dns, String DnsName)
         { KsCommandStatus Result;
           if ((Mac == null) || (Ip == null) || (Subnet == null) || (Gateway == null) || (Dns == null))
                 return new KsCommandStatus(KsError.errNullParameter);
-            // The MAC must be exactly 8 bytes and each address exactly 4. Any other length is
+            // The MAC must be exactly 6 bytes and each address exactly 4. Any other length is
             // refused before the mailbox is touched.
-            if ((Mac.Length != 8) || (Ip.Length != 4) || (Subnet.Length != 4) || (Gateway.Length != 4) || (Dns.Length != 4)) 
+            if ((Mac.Length != 6) || (Ip.Length != 4) || (Subnet.Length != 4) || (Gateway.Length != 4) || (Dns.Length != 4)) 
                 return new KsCommandStatus(KsError.errWrongParameter);
             // This returns without taking the lock when the subsystem is not running, so no
             // mailbox write happens then.
@@ -54,7 +54,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = BitConverter.GetBytes(SlaveId);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(12, SeekOrigin.Begin);
-                    CmdMemory.Write(Mac, 0, 8);
+                    CmdMemory.Write(Mac, 0, Mac.Length);
                     CmdMemory.Seek(20, SeekOrigin.Begin);
                     CmdMemory.Write(Ip, 0, 4);
                     CmdMemory.Seek(24, SeekOrigin.Begin);
