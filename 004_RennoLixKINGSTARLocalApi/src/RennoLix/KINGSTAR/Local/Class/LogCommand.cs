@@ -119,7 +119,7 @@ namespace RennoLix.KINGSTAR.Local.Class
                 {
                     if (channel._pointsData == null) channel._pointsData = new List<byte[]>();
                 }
-                for (int i = 0; i < BitConverter.ToInt32(command._status.Value, 0); i++)
+                for (int i = lastRead; i < BitConverter.ToInt32(command._status.Value, 0); i++)
                 {
                     for (int p = 0; p < Channels.Length; p++)
                     {
