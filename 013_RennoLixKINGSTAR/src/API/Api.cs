@@ -248,6 +248,9 @@ namespace RennoLix.KINGSTAR.API
                     // command.
                     byte[] data = new byte[APISMemSize];
 
+                    // Clear any acknowledgement still pending from an earlier timed-out command.
+                    CmdAckEvt.WaitOne(0);
+
                     // Reset shared memory
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(data, 0, APISMemSize);
@@ -1199,9 +1202,12 @@ namespace RennoLix.KINGSTAR.API
          */
         public KsError AddModuleConfiguration(CanOpenSetting Configuration)
         {
-            // A null configuration is rejected before the subsystem check or any locking, so
-            // nothing is written to shared memory.
-            if (Configuration == null)
+            // A null configuration, or one with more PDO entries than the fixed sections hold, is
+            // rejected before the subsystem check or any locking, so nothing is written to shared
+            // memory.
+            if (Configuration == null
+                || (Configuration.RxPdos != null && Configuration.RxPdos.Length > 4)
+                || (Configuration.TxPdos != null && Configuration.TxPdos.Length > 4))
             {
                 return KsError.errNullParameter;
             }
