@@ -75,6 +75,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 case nameof(IIoModel.IsOp):
                     IsOp = _io.IsOp;
+                    updateBitRange();
                     break;
                 default:
                     break;
@@ -701,8 +702,8 @@ namespace RennoLix.KINGSTAR.TuningCore
         }
 
         /// <summary>
-        /// The edit is committed on cancel. When the input is invalid, the backing field is reset
-        /// to the last accepted value without raising a property change.
+        /// The edit is committed on cancel. When the input is invalid, the input is reset to the
+        /// last accepted value.
         /// </summary>
         public void CancelEdit()
         {
@@ -722,6 +723,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 // The field is written directly so that ValidateCaller does not run again.
                 // Validate then clears the error state.
                 _nameInput = Name;
+                RaisePropertyChanged(nameof(NameInput));
                 Validator.Validate(nameof(NameInput));
             }
         }
@@ -735,9 +737,9 @@ namespace RennoLix.KINGSTAR.TuningCore
             else
             {
                 MessageBoxService.ShowDialogue(LAN.INPUT_VAL_NOT_VALID);
-                // Writing the field directly bypasses the setter, so OffsetInput raises no change
-                // notification here.
+                // The field is written directly so that ValidateCaller does not run again.
                 _offsetInput = Offset.ToString();
+                RaisePropertyChanged(nameof(OffsetInput));
                 Validator.Validate(nameof(OffsetInput));
             }
         }
