@@ -12,7 +12,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         public static ModulesData AlignListIndexWithEthercatIndex(this ModulesData modulesData, int requestedAxisCount, int requestedIoCount)
         {
-            var result = new ModulesData(modulesData.Axes, modulesData.GalvoDor);
+            var result = new ModulesData(modulesData.Axes.ToList(), modulesData.GalvoDor.ToList());
 
             fillVacanciesWithNull(result.Axes, requestedAxisCount);
             fillVacanciesWithNull(result.GalvoDor, requestedIoCount);
