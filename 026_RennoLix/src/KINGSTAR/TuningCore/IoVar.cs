@@ -443,7 +443,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             // An array covers ArraySize * element bits. For example a 16-bit type with array size
             // 4 at byte 2 spans bits 16 - 79.
-            var varBitSize = arraySize == null ? bitSize.Value : arraySize.Value * bitSize.Value;
+            var varBitSize = (arraySize == null || arraySize == 0) ? bitSize.Value : arraySize.Value * bitSize.Value;
             var byteOffsetVal = byteOffset == null ? 0 : byteOffset.Value;
             var bitOffsetVal = bitOffset == null ? 0 : bitOffset.Value;
             var bitRangeStart = byteOffsetVal * 8 + bitOffsetVal;
@@ -612,9 +612,6 @@ namespace RennoLix.KINGSTAR.TuningCore
             VarType_doneEditing();
             Description_doneEditing();
 
-            // The range is computed before offsets are normalised below, so a null offset counts
-            // as 0 in it.
-            BitRange = GetBitRange(VarType, ArrayLength, ByteOffset, BitOffset).ToString();
             // Enforces the storage rule for BOOL versus other types after a type change, then
             // rewrites the address to match.
             if (IsBoolType)
@@ -635,6 +632,8 @@ namespace RennoLix.KINGSTAR.TuningCore
                 BitOffset = null;
                 BitOffsetInput = null;
             }
+            // The range is computed from the normalised offsets, so it matches the address.
+            BitRange = GetBitRange(VarType, ArrayLength, ByteOffset, BitOffset).ToString();
             updateAddress(ModuleEtherCatIndex);
         }
 
