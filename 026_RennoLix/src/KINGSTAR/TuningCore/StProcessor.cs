@@ -31,16 +31,26 @@ namespace RennoLix.KINGSTAR.TuningCore
         public void ReadStScripts()
         {
             _isReadingMain = true;
-
-            var version = _logicLabProjectVersion.ReadProjectVersion();
-            _mainScript.ReadKsMain(version);
-
-            _isReadingMain = false;
+            try
+            {
+                var version = _logicLabProjectVersion.ReadProjectVersion();
+                _mainScript.ReadKsMain(version);
+            }
+            finally
+            {
+                _isReadingMain = false;
+            }
 
             _isReadingAxes = true;
-            // Reads the project version a second time and does not reuse the value read above.
-            _axisScript.ReadKsAxes(_logicLabProjectVersion.ReadProjectVersion());
-            _isReadingAxes = false;
+            try
+            {
+                // Reads the project version a second time and does not reuse the value read above.
+                _axisScript.ReadKsAxes(_logicLabProjectVersion.ReadProjectVersion());
+            }
+            finally
+            {
+                _isReadingAxes = false;
+            }
 
             _camScript.ReadKsCamTables();
         }
