@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using KsLanguage;
@@ -206,7 +207,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                     _axes[subscript].ControlMode = (KINGSTAR.Base.McControlMode)Convert.ToInt32(varValue);
                     break;
                 case "VelocityMaximumOutput":
-                    _axes[subscript].VelocityMaximumOutput = Convert.ToDouble(varValue);
+                    _axes[subscript].VelocityMaximumOutput = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "EnableSoftwareLimitPositive":
                     _axes[subscript].EnableSoftwareLimitPositive = Convert.ToBoolean(varValue);
@@ -264,46 +265,46 @@ namespace RennoLix.KINGSTAR.TuningCore
                     _axes[subscript].HomeSwitchInvert = Convert.ToBoolean(varValue);
                     break;
                 case "SoftwareLimitPositive":
-                    _axes[subscript].SoftwareLimitPositive = Convert.ToDouble(varValue);
+                    _axes[subscript].SoftwareLimitPositive = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "SoftwareLimitNegative":
-                    _axes[subscript].SoftwareLimitNegative = Convert.ToDouble(varValue);
+                    _axes[subscript].SoftwareLimitNegative = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MaximumVelocity":
-                    _axes[subscript].MaximumVelocity = Convert.ToDouble(varValue);
+                    _axes[subscript].MaximumVelocity = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "Acceleration":
-                    _axes[subscript].Acceleration = Convert.ToDouble(varValue);
+                    _axes[subscript].Acceleration = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "Deceleration":
-                    _axes[subscript].Deceleration = Convert.ToDouble(varValue);
+                    _axes[subscript].Deceleration = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "Jerk":
-                    _axes[subscript].Jerk = Convert.ToDouble(varValue);
+                    _axes[subscript].Jerk = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorqueMaximumOutput":
-                    _axes[subscript].TorMaximumOutput = Convert.ToDouble(varValue);
+                    _axes[subscript].TorMaximumOutput = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorqueMinimumOutput":
-                    _axes[subscript].TorMinimumOutput = Convert.ToDouble(varValue);
+                    _axes[subscript].TorMinimumOutput = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelocityMinimumOutput":
-                    _axes[subscript].VelocityMinimumOutput = Convert.ToDouble(varValue);
+                    _axes[subscript].VelocityMinimumOutput = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MaximumFollowingError":
-                    _axes[subscript].MaximumFollowingError = Convert.ToDouble(varValue);
+                    _axes[subscript].MaximumFollowingError = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MinimumFollowingError":
-                    _axes[subscript].MinimumFollowingError = Convert.ToDouble(varValue);
+                    _axes[subscript].MinimumFollowingError = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "RealUnitConversion":
                     _axes[subscript].RealUnitConversion = Convert.ToBoolean(varValue);
                     break;
                 case "CountPerUnitNumerator":
-                    _axes[subscript].CountPerUnitNumerator = Convert.ToDouble(varValue);
+                    _axes[subscript].CountPerUnitNumerator = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "CountPerUnitDenominator":
-                    _axes[subscript].CountPerUnitDenominator = Convert.ToDouble(varValue);
+                    _axes[subscript].CountPerUnitDenominator = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "CountPerUnitReverse":
                     _axes[subscript].CountPerUnitReverse = Convert.ToBoolean(varValue);
@@ -312,16 +313,16 @@ namespace RennoLix.KINGSTAR.TuningCore
                     _axes[subscript].TorquePolarityReverse = Convert.ToBoolean(varValue);
                     break;
                 case "SecondaryCountPerUnitNumerator":
-                    _axes[subscript].SecondaryCountPerUnitNumerator = Convert.ToDouble(varValue);
+                    _axes[subscript].SecondaryCountPerUnitNumerator = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "SecondaryCountPerUnitDenominator":
-                    _axes[subscript].SecondaryCountPerUnitDenominator = Convert.ToDouble(varValue);
+                    _axes[subscript].SecondaryCountPerUnitDenominator = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "SecondaryCountPerUnitReverse":
                     _axes[subscript].SecondaryCountPerUnitReverse = Convert.ToBoolean(varValue);
                     break;
                 case "PosToVelRatio":
-                    _axes[subscript].PosToVelRatio = Convert.ToDouble(varValue);
+                    _axes[subscript].PosToVelRatio = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "MotionProfileType":
                     // int.Parse is used here where the other fields use Convert, so a null or
@@ -329,34 +330,34 @@ namespace RennoLix.KINGSTAR.TuningCore
                     _axes[subscript].MotionProfileType = (KINGSTAR.Base.McProfileType)(int.Parse(varValue));
                     break;
                 case "VelocityKP":
-                    _axes[subscript].VelocityKP = Convert.ToDouble(varValue);
+                    _axes[subscript].VelocityKP = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelocityKI":
-                    _axes[subscript].VelocityKI = Convert.ToDouble(varValue);
+                    _axes[subscript].VelocityKI = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelocityKD":
-                    _axes[subscript].VelocityKD = Convert.ToDouble(varValue);
+                    _axes[subscript].VelocityKD = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelocityKAA":
-                    _axes[subscript].VelocityKAA = Convert.ToDouble(varValue);
+                    _axes[subscript].VelocityKAA = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelocityKAD":
-                    _axes[subscript].VelocityKAD = Convert.ToDouble(varValue);
+                    _axes[subscript].VelocityKAD = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelocityKV":
-                    _axes[subscript].VelocityKV = Convert.ToDouble(varValue);
+                    _axes[subscript].VelocityKV = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelocityReducedGainsDelay":
-                    _axes[subscript].VelocityReducedGainsDelay = Convert.ToDouble(varValue);
+                    _axes[subscript].VelocityReducedGainsDelay = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelocityRgFactor":
-                    _axes[subscript].VelocityRgFactor = Convert.ToDouble(varValue);
+                    _axes[subscript].VelocityRgFactor = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelocityKILimitPercent":
-                    _axes[subscript].VelocityKILimitPercent = Convert.ToDouble(varValue);
+                    _axes[subscript].VelocityKILimitPercent = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "FeedbackDelay":
-                    _axes[subscript].FeedbackDelay = Convert.ToDouble(varValue);
+                    _axes[subscript].FeedbackDelay = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "VelocityKIStoppedOnly":
                     _axes[subscript].VelocityKIStoppedOnly = Convert.ToBoolean(varValue);
@@ -365,31 +366,31 @@ namespace RennoLix.KINGSTAR.TuningCore
                     _axes[subscript].VelocityKDUseSecondEncoder = Convert.ToBoolean(varValue);
                     break;
                 case "TorqueKP":
-                    _axes[subscript].TorqueKP = Convert.ToDouble(varValue);
+                    _axes[subscript].TorqueKP = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorqueKI":
-                    _axes[subscript].TorqueKI = Convert.ToDouble(varValue);
+                    _axes[subscript].TorqueKI = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorqueKD":
-                    _axes[subscript].TorqueKD = Convert.ToDouble(varValue);
+                    _axes[subscript].TorqueKD = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorqueKAA":
-                    _axes[subscript].TorqueKAA = Convert.ToDouble(varValue);
+                    _axes[subscript].TorqueKAA = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorqueKAD":
-                    _axes[subscript].TorqueKAD = Convert.ToDouble(varValue);
+                    _axes[subscript].TorqueKAD = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorqueKV":
-                    _axes[subscript].TorqueKV = Convert.ToDouble(varValue);
+                    _axes[subscript].TorqueKV = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorqueReducedGainsDelay":
-                    _axes[subscript].TorqueReducedGainsDelay = Convert.ToDouble(varValue);
+                    _axes[subscript].TorqueReducedGainsDelay = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorqueRgFactor":
-                    _axes[subscript].TorqueRgFactor = Convert.ToDouble(varValue);
+                    _axes[subscript].TorqueRgFactor = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorqueKILimitPercent":
-                    _axes[subscript].TorqueKILimitPercent = Convert.ToDouble(varValue);
+                    _axes[subscript].TorqueKILimitPercent = Convert.ToDouble(varValue, CultureInfo.InvariantCulture);
                     break;
                 case "TorqueKIStoppedOnly":
                     _axes[subscript].TorqueKIStoppedOnly = Convert.ToBoolean(varValue);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using RennoLix.KINGSTAR.AppCore;
@@ -405,11 +406,11 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         /// <summary>
         /// Doubles and floats always carry a decimal point, so 1.0 is written as "1.0" instead of
-        /// "1" and the script sees a real literal.
+        /// "1" and the script sees a real literal. Numbers are written in the invariant culture.
         /// </summary>
         public static string GetValueString(object value)
         {
-            var valueString = value.ToString();
+            var valueString = Convert.ToString(value, CultureInfo.InvariantCulture);
             if (value is double || value is float)
             {
                 if (!valueString.Contains(".")) valueString = valueString + ".0";
