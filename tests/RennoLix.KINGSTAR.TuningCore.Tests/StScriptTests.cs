@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using KsLanguage;
@@ -97,6 +98,53 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
 
             Assert.Equal(new[] { "AxisConfig0" }, _logicLab.GlobalVariables.Where(v => v.Type == "KS_AXIS_CONF").Select(v => v.Name));
             Assert.DoesNotContain("AxisConfig1", _logicLab.Sources["KsAxes"]);
+        }
+
+        [Fact]
+        public void AxisSettingsWrittenUnderACommaDecimalCultureKeepTheDotDecimal()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var axis = _modulesAdder.AddOfflineAxis(AxisMode.Motion, 0x539, 0x2200001, 3, 11, "Drive1", false, "Spindle");
+                axis.AxisConfig.MotionProfileAcceleration.SetConfigAndInput(2.0);
+                axis.AxisConfig.MotionProfileJerk.SetConfigAndInput(1.5);
+
+                _stProcessor.WriteKsAxes();
+
+                var axes = _logicLab.Sources["KsAxes"];
+                Assert.Contains("AxisConfig0.Acceleration:=2.0;", axes);
+                Assert.Contains("AxisConfig0.Jerk:=1.5;", axes);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AScriptThatFailsToReadDoesNotStopLaterSaves()
+        {
+            var mainScript = new UnreadableMainScript();
+            var stProcessor = new StProcessor(new LogicLabProjectVersion(_alFramework),
+                new AxisScript(_alFramework, _modules, _modulesAdder, _modulesResetter, _subsystemConfig),
+                mainScript,
+                new CamScript(_alFramework, _cams, _camAdder));
+            Assert.Throws<FormatException>(() => stProcessor.ReadStScripts());
+
+            stProcessor.WriteKsMain();
+
+            Assert.Equal(1, mainScript.Writes);
+        }
+
+        private class UnreadableMainScript : IMainScript
+        {
+            public int Writes { get; private set; }
+
+            public void ReadKsMain(Version projectVersion) => throw new FormatException();
+
+            public void WriteKsMain() => Writes++;
         }
 
         private class ConfigToolSettings : IConfigToolSettings
