@@ -215,8 +215,8 @@ namespace RennoLix.KINGSTAR.AppCore
         private static readonly log4net.ILog _logger = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod()?.DeclaringType);
 
         /// <summary>
-        /// Async void, so the caller gets nothing to await; an exception is logged and then
-        /// rethrown on the dispatcher context instead of reaching the caller.
+        /// Async void, so the caller gets nothing to await; an exception is logged and goes no
+        /// further.
         /// </summary>
         public static async void SafeExcuteActionASync(Action action)
         {
@@ -236,7 +236,6 @@ namespace RennoLix.KINGSTAR.AppCore
             catch (Exception e)
             {
                 _logger.Error(e.ToString());
-                throw;
             }
         }
     }
