@@ -94,7 +94,7 @@ namespace KsTuning.Utils
                 }
             }
 
-            var startInfo = new ProcessStartInfo(browserExeFile, url);
+            var startInfo = new ProcessStartInfo(browserExeFile, "\"" + url + "\"");
             Process.Start(startInfo);
         }
 
