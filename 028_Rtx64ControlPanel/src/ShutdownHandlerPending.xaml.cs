@@ -24,9 +24,9 @@ namespace Rtx64ControlPanel
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // This stores whichever application window is active at load, which may not be this
-            // dialog. It is null when no window is active.
+            // dialog. When no window is active, this dialog is stored.
             currentWindow = Application.Current.Windows.OfType<Window>()
-                                .SingleOrDefault(w => w.IsActive);
+                                .SingleOrDefault(w => w.IsActive) ?? this;
         }
 
         private static async Task LaunchHelp()
