@@ -39,10 +39,14 @@ namespace RennoLix.KINGSTAR.TuningCore {
 			_datablockArranger.Reset();
 
 			// Handler reactions are paused while scripts are read, so reading does not re-trigger
-			// config-change handling; resume must follow even though no try/finally protects it.
+			// config-change handling; they resume even when reading throws.
 			PauseConfigChangeHandler();
-			_stProcessor.ReadStScripts();
-			ResumeConfigChangeHandler();
+			try {
+				_stProcessor.ReadStScripts();
+			}
+			finally {
+				ResumeConfigChangeHandler();
+			}
 
 			_camTableDataSerializer.LoadCamTableBinFiles();
 
