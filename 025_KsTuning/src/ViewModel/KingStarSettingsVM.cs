@@ -299,113 +299,131 @@ namespace KsTuning.ViewModel
         {
             _isDisconnecting = true;
             Progress.ShowProgressDialog(LAN.DISCONNECTING_FROM_KINGSTAR);
-            // The data is captured before stopping, so it can be reloaded after the online devices
-            // are reset.
-            var subsystemData = _dataGenerator.CreateSubsystemData();
-
-            // Powered axes are switched off before the subsystem is stopped.
-            foreach (var axis in _subsystem.Axes)
+            try
             {
-                if (axis.PowerOn)
+                // The data is captured before stopping, so it can be reloaded after the online devices
+                // are reset.
+                var subsystemData = _dataGenerator.CreateSubsystemData();
+
+                // Powered axes are switched off before the subsystem is stopped.
+                foreach (var axis in _subsystem.Axes)
                 {
-                    await axis.PowerAsync(false, false, false);
+                    if (axis.PowerOn)
+                    {
+                        await axis.PowerAsync(false, false, false);
+                    }
                 }
+
+                await _subsystem.StopAsync();
+                _slaves.ResetAllByOnlineDevices(true);
+
+                // Device data is restored from the snapshot taken before the stop.
+                _slaves.Load(new ModulesData(subsystemData), DownloadBehavior.Auto);
             }
-
-            await _subsystem.StopAsync();
-            _slaves.ResetAllByOnlineDevices(true);
-
-            // Device data is restored from the snapshot taken before the stop.
-            _slaves.Load(new ModulesData(subsystemData), DownloadBehavior.Auto);
-            Progress.HideProgressDialog();
-            // There is no try/finally, so an exception above leaves _isDisconnecting true and the
-            // progress dialog shown.
-            _isDisconnecting = false;
+            finally
+            {
+                // The progress dialog is hidden and _isDisconnecting cleared even when a step above
+                // throws.
+                Progress.HideProgressDialog();
+                _isDisconnecting = false;
+            }
         }
 
         private async Task connectToKingStar()
         {
             _isConnecting = true;
-            // Settings changed since the last connection must be downloaded before StartAsync uses
-            // them.
-            _subsystemDownloader.DownlaodSettings(); // Ensure the changed settings since last connection are downloaded.
-
-            Progress.ShowProgressDialog(LAN.CONNECTING_TO_KINGSTAR);
-            // A backup is taken before starting, because ResetAllByOnlineDevices replaces the
-            // device list on both success and failure.
-            SubsystemData subsystemDataBackup = _dataGenerator.CreateSubsystemData();
-            bool successfullyConnected = false;
-
             try
             {
-                await _subsystem.StartAsync();
-                successfullyConnected = true;
+                // Settings changed since the last connection must be downloaded before StartAsync uses
+                // them.
+                _subsystemDownloader.DownlaodSettings(); // Ensure the changed settings since last connection are downloaded.
+
+                Progress.ShowProgressDialog(LAN.CONNECTING_TO_KINGSTAR);
+                // A backup is taken before starting, because ResetAllByOnlineDevices replaces the
+                // device list on both success and failure.
+                SubsystemData subsystemDataBackup = _dataGenerator.CreateSubsystemData();
+                bool successfullyConnected = false;
+
+                try
+                {
+                    await _subsystem.StartAsync();
+                    successfullyConnected = true;
+                }
+                catch (Exception e)
+                {
+                    _logger.Error(e.ToString());
+
+                    // With zero requested axes and IO, an Ethernet failure means nothing was found, so
+                    // a specific message is shown instead of the raw error.
+                    if (e.Message.Contains("EthernetNotConnected") && // Means neither servos nor Io devices were found.
+                        _subsystem.RequestedAxisCount == 0 && // Axes count should be 0.
+                        _subsystem.RequestedIoCount == 0) // Io count should be 0.
+                    {
+                        KMessageBox.Show(Locator.MainWindow, LAN.NO_SERVO_OR_IO_DETECTED);
+                    }
+                    else
+                    {
+                        KMessageBox.Show(Locator.MainWindow, LAN.CONNECT_FAILED);
+                        KMessageBox.Show(Locator.MainWindow, e.Message);
+                    }
+                }
+
+                Progress.HideProgressDialog();
+                // This runs whether or not the start succeeded, so the device list always reflects
+                // what is online.
+                _slaves.ResetAllByOnlineDevices(true);
+
+                if (successfullyConnected)
+                {
+                    bool needToReConnect;
+                    bool hasSlaves = subsystemDataBackup.HasSlaves();
+
+                    if (hasSlaves)
+                    {
+                        // Backed-up data is matched onto the online devices, and a reconnect may be
+                        // requested.
+                        DeviceMatchingTrigger.DeviceMatchingAndApplyData(out needToReConnect, new ModulesData(subsystemDataBackup), _slaves, DownloadBehavior.Auto, DeviceMatchingTriggerSource.ConnectToHardware);
+                    }
+                    else
+                    {
+                        needToReConnect = false;
+                    }
+
+                    // A reconnect request stops the subsystem and reloads the backup instead of
+                    // finishing start-up.
+                    if (needToReConnect)
+                    {
+                        Progress.ShowProgressDialog(LAN.DISCONNECTING_FROM_KINGSTAR);
+                        await _subsystem.StopAsync();
+
+                        Progress.HideProgressDialog();
+                        _slaves.ResetAllByOnlineDevices(false);
+                        _slaves.Load(new ModulesData(subsystemDataBackup), DownloadBehavior.Auto);
+                    }
+                    else
+                    {
+                        // The start-up commands and the simulated-device toast run only when no
+                        // reconnect was needed.
+                        await executeSdoInitCommands();
+                        showToastMessageForSimualtedDevicesCreated();
+                    }
+                }
+                else
+                {
+                    _slaves.Load(new ModulesData(subsystemDataBackup), DownloadBehavior.Auto);
+                }
             }
             catch (Exception e)
             {
                 _logger.Error(e.ToString());
-
-                // With zero requested axes and IO, an Ethernet failure means nothing was found, so
-                // a specific message is shown instead of the raw error.
-                if (e.Message.Contains("EthernetNotConnected") && // Means neither servos nor Io devices were found.
-                    _subsystem.RequestedAxisCount == 0 && // Axes count should be 0.
-                    _subsystem.RequestedIoCount == 0) // Io count should be 0.
-                {
-                    KMessageBox.Show(Locator.MainWindow, LAN.NO_SERVO_OR_IO_DETECTED);
-                }
-                else
-                {
-                    KMessageBox.Show(Locator.MainWindow, LAN.CONNECT_FAILED);
-                    KMessageBox.Show(Locator.MainWindow, e.Message);
-                }
+                Progress.HideProgressDialog();
+                KMessageBox.Show(Locator.MainWindow, LAN.CONNECT_FAILED);
+                KMessageBox.Show(Locator.MainWindow, e.Message);
             }
-
-            Progress.HideProgressDialog();
-            // This runs whether or not the start succeeded, so the device list always reflects
-            // what is online.
-            _slaves.ResetAllByOnlineDevices(true);
-
-            if (successfullyConnected)
+            finally
             {
-                bool needToReConnect;
-                bool hasSlaves = subsystemDataBackup.HasSlaves();
-
-                if (hasSlaves)
-                {
-                    // Backed-up data is matched onto the online devices, and a reconnect may be
-                    // requested.
-                    DeviceMatchingTrigger.DeviceMatchingAndApplyData(out needToReConnect, new ModulesData(subsystemDataBackup), _slaves, DownloadBehavior.Auto, DeviceMatchingTriggerSource.ConnectToHardware);
-                }
-                else
-                {
-                    needToReConnect = false;
-                }
-
-                // A reconnect request stops the subsystem and reloads the backup instead of
-                // finishing start-up.
-                if (needToReConnect)
-                {
-                    Progress.ShowProgressDialog(LAN.DISCONNECTING_FROM_KINGSTAR);
-                    await _subsystem.StopAsync();
-
-                    Progress.HideProgressDialog();
-                    _slaves.ResetAllByOnlineDevices(false);
-                    _slaves.Load(new ModulesData(subsystemDataBackup), DownloadBehavior.Auto);
-                }
-                else
-                {
-                    // The start-up commands and the simulated-device toast run only when no
-                    // reconnect was needed.
-                    await executeSdoInitCommands();
-                    showToastMessageForSimualtedDevicesCreated();
-                }
+                _isConnecting = false;
             }
-            else
-            {
-                _slaves.Load(new ModulesData(subsystemDataBackup), DownloadBehavior.Auto);
-            }
-
-            _isConnecting = false;
         }
 
         private async Task executeSdoInitCommands()
