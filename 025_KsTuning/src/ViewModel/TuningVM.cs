@@ -185,7 +185,7 @@ namespace KsTuning.ViewModel
 
         private static readonly List<MC_LogVariable> _stepVisibleVariables = new List<MC_LogVariable>
         {
-            MC_LogVariable.MC_LOG_POSITION_COMMAND, MC_LogVariable.MC_LOG_POSITION_FEEDBACK, MC_LogVariable.MC_LOG_TARGET_POSITION
+            MC_LogVariable.MC_LOG_TORQUE_COMMAND, MC_LogVariable.MC_LOG_TORQUE_FEEDBACK, MC_LogVariable.MC_LOG_TARGET_POSITION
         };
 
         private static readonly List<MC_LogVariable> _curveAndJogVisibleVariables = new List<MC_LogVariable>
