@@ -457,13 +457,13 @@ namespace RennoLix.KINGSTAR.TuningCore
                     new Mapping("4", "6"),
                 };
                 foreach (var pair in accessModeMapping)
-                    mainScript = mainScript.Replace(".ksAccessMode:=" + pair.Old + ";", ".ksAccessMode:=" + pair.New + ";");
+                    mainScript = mainScript.Replace("ksAccessMode:=" + pair.Old + ";", "ksAccessMode:=" + pair.New + ";");
             }
 
-            // Appends the default only if the property name appears nowhere in the script yet.
+            // Appends the default only if the property is not assigned anywhere in the script yet.
             void assignDefaultIfNotExists(string propertyName, object defaultValue)
             {
-                if (mainScript.ToString().Contains(propertyName))
+                if (mainScript.ToString().Contains(propertyName + ":="))
                     return;
 
                 mainScript.Append(StHelper.GetAssignmentCode(propertyName, defaultValue));
@@ -561,8 +561,8 @@ namespace RennoLix.KINGSTAR.TuningCore
                 new Mapping("7", "4"),
                 new Mapping("8", "5")
             };
-            foreach (var pair in controlModeMapping)
-                result = result.Replace(".ControlMode:=" + pair.Old + ";", ".ControlMode:=" + pair.New + ";");
+            result = new StringBuilder(System.Text.RegularExpressions.Regex.Replace(result.ToString(), @"\.ControlMode:=([0-8]);",
+                m => ".ControlMode:=" + controlModeMapping.First(p => p.Old == m.Groups[1].Value).New + ";"));
 
             foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(result.ToString(), @"HomingDirection:=[0-9]"))
                 result = result.Replace(match.Value, "RealUnitConversion:=True");
