@@ -16,6 +16,7 @@ public abstract class ModuleModel : PropertyChangedBase, IModuleModel
     {
         private tb.IModule _module;
         private ks.EthercatState _slaveState;
+        private tb.ISlave _slave;
 
         public abstract ks.ModuleType Type { get; }
 
@@ -77,15 +78,23 @@ public abstract class ModuleModel : PropertyChangedBase, IModuleModel
             // Subscribe after the state is read so the first Slave or State change is the only one
             // that updates SlaveState.
             Module.PropertyChanged += ModuleSettings_PropertyChanged;
-            if (Module.Slave != null)
-                Module.Slave.PropertyChanged += Slave_PropertyChanged;
+            _slave = Module.Slave;
+            if (_slave != null)
+                _slave.PropertyChanged += Slave_PropertyChanged;
         }
 
         private void ModuleSettings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // A new slave reference also means a new state, so the state is re-read.
             if (e.PropertyName == "Slave")
+            {
+                if (_slave != null)
+                    _slave.PropertyChanged -= Slave_PropertyChanged;
+                _slave = Module.Slave;
+                if (_slave != null)
+                    _slave.PropertyChanged += Slave_PropertyChanged;
                 Update_SlaveState();
+            }
         }
 
         private void Slave_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -122,12 +131,12 @@ public abstract class ModuleModel : PropertyChangedBase, IModuleModel
         }
 
         /// <summary>
-        /// Assumes Module.Slave is set; it is only reached from change handlers that report a slave
-        /// or its state.
+        /// A module without a slave is treated as Op; it is only reached from change handlers that
+        /// report a slave or its state.
         /// </summary>
         private void Update_SlaveState()
         {
-            SlaveState = Module.Slave.State;
+            SlaveState = Module.Slave == null ? ks.EthercatState.ecatOP : Module.Slave.State;
         }
 
 
