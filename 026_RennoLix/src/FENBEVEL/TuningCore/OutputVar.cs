@@ -95,8 +95,12 @@ namespace RennoLix.KINGSTAR.TuningCore
                     // The value check only asks for a nearly integer result, so it is rounded
                     // here. Otherwise the integer Parse calls below would reject a string such as
                     // "2.9999999".
-                    if (Type.IsInteger())
-                        value = Math.Round(getConvertedWriteValue()).ToString();
+                    // Without a conversion the entry is rounded as a decimal, which keeps every
+                    // digit of a 64-bit value.
+                    if (Type.IsInteger() && ConversionInfo.Type == ValueConversionType.None)
+                        value = Math.Round(decimal.Parse(WriteInputInDecimal, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands)).ToString();
+                    else if (Type.IsInteger())
+                        value = Math.Round(getConvertedWriteValue()).ToString("F0");
                     else
                         value = getConvertedWriteValue().ToString();
                 }
@@ -165,6 +169,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                     if (WriteInput == "1" || WriteInput == "0")
                         return true;
                     bool.Parse(WriteInput);
+                    return true;
                 }
 
                 // The entry is in engineering units, so it is converted back to the raw value
