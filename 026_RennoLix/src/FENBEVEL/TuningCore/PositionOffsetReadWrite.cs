@@ -138,9 +138,9 @@ namespace RennoLix.KINGSTAR.TuningCore
                     throw new InvalidOperationException(KsLanguage.LAN.POSITION_OFFSET_AXIS_STATE_REQUIREMENT);
                 }
 
-                // Identity is always read from the config, even in OP, unlike the save path, which
-                // reads it from the module when the axis is in OP.
-                var currentSlaveStatus = new SlaveStatus(matchingAxis.AxisConfig);
+                // Identity is read the same way as when saving: from the module in OP, from the
+                // config otherwise.
+                var currentSlaveStatus = matchingAxis.Module.IsOp ? new SlaveStatus(matchingAxis.Module) : new SlaveStatus(matchingAxis.AxisConfig);
                 if (!MatchSlaveStatus(data.SlaveSts, currentSlaveStatus))
                 {
                     throw new InvalidOperationException(String.Format(KsLanguage.LAN.HARDWARE_OR_CONNECTION_MISMATCH_FOR_AXIS_0, data.AxisIndex));
