@@ -83,7 +83,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         }
 
         /// <summary>
-        /// Zero bits gives zero bytes. Otherwise the result is floor((bits + 15) / 8), for example
+        /// Zero bits gives zero bytes. Otherwise the result is floor((bits + 15) / 16) * 2, for example
         /// 1 bit gives 2 bytes and 8 bits gives 2 bytes.
         /// </summary>
         public static int GetByteLength_AfterWordAlignment(uint bitLength)
@@ -92,7 +92,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 return 0;
             }
-            return (int)Math.Floor((bitLength + 15) / 8d);
+            return (int)Math.Floor((bitLength + 15) / 16d) * 2;
         }
 
         private struct DataBlockInfo
