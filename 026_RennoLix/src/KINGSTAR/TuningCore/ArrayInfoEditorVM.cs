@@ -370,7 +370,10 @@ namespace RennoLix.KINGSTAR.TuningCore
             get
             {
                 // With 5 elements of a 16-bit type, this gives 80 bits.
-                return TotalCount == null ? null : TotalCount * _typeSizeInBit;
+                // The dimensions are multiplied as doubles, since their int product can overflow.
+                var info = getArrayInfo();
+                double? bits = TotalCount == null ? null : (double?)(info.Dimension1Max + 1d) * (info.Dimension2Max + 1) * (info.Dimension3Max + 1) * _typeSizeInBit;
+                return bits > int.MaxValue ? int.MaxValue : (int?)bits;
             }
         }
 
