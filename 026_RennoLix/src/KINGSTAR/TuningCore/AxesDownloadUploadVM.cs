@@ -50,7 +50,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// Created lazily once and then reused, so bindings always see the same command instance.
         /// </summary>
-        public RelayCommand DownloadCommand => _downloadCommand ?? (_downloadCommand = new RelayCommand(() => 
+        public RelayCommand DownloadCommand => _downloadCommand ?? (_downloadCommand = new RelayCommand(async () => 
         {
             var (result, candidatesResult) = _downloadDialogueService.ShowDialogue(_modules.Axes);
 
@@ -62,7 +62,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                     a => a.IsSelected).Select(a => a.Axis.AxisDownloader);
                 foreach (var axis in toBeDownloaded)
                 {
-                    axis.DownloadSettings(DialogueOption.PopupErrors);
+                    await axis.DownloadSettings(DialogueOption.PopupErrors);
                 }
             }
         }));
