@@ -133,7 +133,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 							: default(double?);
 
 						newMasterValue = xIntervalSize != null
-							? previousMasterValue - xIntervalSize.Value + previousMasterValue
+							? previousMasterValue + xIntervalSize.Value
 							: previousMasterValue + 1;
 					}
 					else {
