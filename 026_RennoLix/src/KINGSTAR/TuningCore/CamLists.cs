@@ -58,9 +58,8 @@ namespace RennoLix.KINGSTAR.TuningCore
                 case NotifyCollectionChangedAction.Remove:
                     foreach (var item in e.OldItems)
                     {
-                        // Matched by profile index rather than by reference. SingleOrDefault
-                        // throws if two cams in the list share that index.
-                        var camObject = this._orderedCams.SingleOrDefault(a => ((CamObject)item).CamProfile.Index == a.CamProfile.Index);
+                        // Matched by reference, so cams sharing a profile index are told apart.
+                        var camObject = this._orderedCams.FirstOrDefault(a => ReferenceEquals(a, item));
                         if (camObject != null)
                         {
                             this._orderedCams.Remove(camObject);
