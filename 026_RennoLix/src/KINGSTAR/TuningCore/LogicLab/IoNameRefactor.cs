@@ -7,6 +7,7 @@ using KsLanguage;
 using log4net;
 using System.Windows;
 using System.Reflection;
+using System.Text.RegularExpressions;
 
 namespace RennoLix.KINGSTAR.TuningCore.LogicLab
 {
@@ -41,23 +42,24 @@ namespace RennoLix.KINGSTAR.TuningCore.LogicLab
 
         /// <summary>
         /// After the module is renamed, offers to rename every DI and DO variable whose name
-        /// contains the old name.
+        /// contains the old name as a whole name.
         /// </summary>
         protected override void RenameRelatedVairables( string originalName, string newName )
         {
             // Rebuilds the I/O variable lists from the current global variables before searching
             // them.
             IoHelper.RecreateIoVars_ByGlobalPlcVars( _alframework, _alframework, _modules, _ioVarFactory );
-            // This is a plain substring match, and Replace changes every occurrence. For example,
-            // with old name "IO1" and new name "Door", "IO10_x" becomes "Door0_x".
-            var relatedVars = _ioVarManager.DiVariables.Union( _ioVarManager.DoVariables ).Where( a => a.VarName.Contains( originalName ) ).ToList();
+            // The old name matches only when it is not part of a longer name, and only its first
+            // such occurrence is replaced. For example, with old name "IO1", "IO10_x" is not matched.
+            var namePattern = ModuleNamePattern( originalName );
+            var relatedVars = _ioVarManager.DiVariables.Union( _ioVarManager.DoVariables ).Where( a => namePattern.IsMatch( a.VarName ) ).ToList();
             if ( relatedVars.Count > 0 )
             {
                 // Shows the first match as a sample of the rename.
                 var desc =
                 LAN.DO_U_WANT_TO_REFACTOR_VARIABLS_RELATED + Environment.NewLine + Environment.NewLine +
                 LAN.FOR_EXAMPLE + " " +
-                relatedVars[0].VarName + " --> " + relatedVars[0].VarName.Replace( originalName, newName ) + Environment.NewLine + Environment.NewLine +
+                relatedVars[0].VarName + " --> " + namePattern.Replace( relatedVars[0].VarName, m => newName, 1 ) + Environment.NewLine + Environment.NewLine +
                 LAN.AUTO_SAVE_AFTERWARD_IF_YES;
                 // Answering No returns at once, so the save and refresh below do not run.
                 if ( _messageBoxService.ShowDialogue( desc, MessageBoxButton.YesNo ) != MessageBoxResult.Yes )
@@ -65,7 +67,7 @@ namespace RennoLix.KINGSTAR.TuningCore.LogicLab
 
                 foreach ( var v in relatedVars )
                 {
-                    var newVarName = v.VarName.Replace( originalName, newName );
+                    var newVarName = namePattern.Replace( v.VarName, m => newName, 1 );
                     try
                     {
                         bool isError;
@@ -90,6 +92,11 @@ namespace RennoLix.KINGSTAR.TuningCore.LogicLab
             // This also runs when no related variables were found.
             _alframework.Save();
             _alframework.RefreshGlobalVariables();
+        }
+
+        private static Regex ModuleNamePattern( string name )
+        {
+            return new Regex( "(?<![A-Za-z0-9])" + Regex.Escape( name ) + "(?![A-Za-z0-9])" );
         }
 
         protected override void CreateGlobalVar()
