@@ -62,10 +62,15 @@ namespace RennoLix.KINGSTAR.TuningCore
             // So if control box is created with these values exist, these should be added into PLC.
             foreach (var item in modbusSlaveVariablesDic)
             {
-                // A global that already uses the name but sits at another address is removed
-                // first, so the add does not clash on the name.
-                if (_globalVariableManager.GetGlobalVariable(item.Value.Name) != null)
+                // A global that already uses the name at the same address is removed first, so the
+                // add does not clash on the name. One at another address is kept and nothing is added.
+                var existingGlobal = _globalVariableManager.GetGlobalVariable(item.Value.Name);
+                if (existingGlobal != null)
+                {
+                    if (existingGlobal.DataBlock != item.Value.Address)
+                        continue;
                     _globalVariableManager.DeleteGlobalObject(item.Value.Name);
+                }
 
                 RennoToModbusSlaveVarChangeHandler.AddGlobalVariable(item.Value, _globalVariableManager);
             }
