@@ -128,7 +128,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 if (BlockInput == Block)
                     return new RuleResult();
 
-                var errMessage = _spaceValidator.Validate(BlockInput, ModbusAddressInputVal.Value, BitSize);
+                var errMessage = _spaceValidator.Validate(BlockInput, ModbusAddress, BitSize);
                 if (!string.IsNullOrEmpty(errMessage))
                 {
                     var result = new RuleResult();
