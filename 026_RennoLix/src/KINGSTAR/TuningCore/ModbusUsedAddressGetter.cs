@@ -34,9 +34,9 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             foreach (var variable in varsInBlock)
             {
-                // Register count is bits divided by 16, rounded down, and at least 1. A 32-bit
+                // Register count is bits divided by 16, rounded up, and at least 1. A 32-bit
                 // variable takes 2 addresses; an 8-bit one takes 1.
-                int maxBitSize = Math.Max(variable.BitSize / 16, 1);
+                int maxBitSize = Math.Max((variable.BitSize + 15) / 16, 1);
                 for (int i = 0; i < maxBitSize; i++)
                     usedAddresses.Add(variable.ModbusAddress + i);
             }
