@@ -159,6 +159,12 @@ namespace RennoLix.KINGSTAR.TuningCore
                 {
                     // Save as new file
                     SaveKstAs_WithDialog();
+
+                    // A path that is still null means nothing was saved, so the pending operation stops.
+                    if (_projectState.CurrentProjectFilePath == null)
+                    {
+                        return CancelAction.True;
+                    }
                 }
             }
 
