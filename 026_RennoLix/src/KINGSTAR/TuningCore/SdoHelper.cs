@@ -48,7 +48,12 @@ namespace RennoLix.KINGSTAR.TuningCore
                 }
                 else
                 {
-                    await WriteNumericValue(valueToWrite, objectIndex, subIndex, type, format, module, popupMessage, messageBoxService);
+                    var checkMessage = CheckNumericValueForWriting(valueToWrite, type, format, popupMessage, messageBoxService);
+                    if (checkMessage != null)
+                    {
+                        return checkMessage;
+                    }
+                    await WriteNumericValue(valueToWrite, objectIndex, subIndex, type, format, module, false, messageBoxService);
                 }
 
                 return "";
