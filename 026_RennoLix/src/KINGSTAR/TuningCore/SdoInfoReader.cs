@@ -119,8 +119,9 @@ namespace RennoLix.KINGSTAR.TuningCore
             byte maxSubIndex = objDesc.MaxSubIndex;
 
             // Iterate through sub-indices
-            for (byte subIndex = 0; subIndex <= maxSubIndex; subIndex++)
+            for (int subIndexValue = 0; subIndexValue <= maxSubIndex; subIndexValue++)
             {
+                byte subIndex = (byte)subIndexValue;
                 try
                 {
                     SdoEntryDescription entryDesc = null;
