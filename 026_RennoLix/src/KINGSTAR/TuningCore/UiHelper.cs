@@ -23,8 +23,14 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             mainWindow.IsHitTestVisible = false;
             // The window ignores input until the returned task completes, which prevents re-entry.
-            await action.Invoke();
-            mainWindow.IsHitTestVisible = true;
+            try
+            {
+                await action.Invoke();
+            }
+            finally
+            {
+                mainWindow.IsHitTestVisible = true;
+            }
         }
     }
 }
