@@ -143,6 +143,10 @@ namespace Rtx64ControlPanel
             var fi = new FileInfo(driverName);
             // Replace removes every occurrence of the extension text, not just the trailing one.
             var name = string.IsNullOrEmpty(fi.Extension) ? fi.Name : fi.Name.Replace(fi.Extension, "");
+            if (name.Length > MaxFriendlyNameLength)
+            {
+                name = name.Substring(0, MaxFriendlyNameLength);
+            }
 
             var interfaces = RoutedCommands.ConfigRtxNetwork.GetAllNetworkInterfaces();
 
@@ -163,6 +167,10 @@ namespace Rtx64ControlPanel
             do
             {
                 newName = string.Format("{0}-{1}", name, suffix);
+                if (newName.Length > MaxFriendlyNameLength)
+                {
+                    newName = newName.Substring(newName.Length - MaxFriendlyNameLength);
+                }
                 exists = interfaces.Any(configNetworkInterface => 
                     string.Compare(newName, configNetworkInterface.FriendlyName,
                         StringComparison.CurrentCultureIgnoreCase) == 0);
