@@ -87,7 +87,7 @@ namespace Rtx64ControlPanel
             NotDoneWidth.Width = new GridLength(100.0, GridUnitType.Star);
             // Leaves room for the 1-pixel frame stroke; a 20-pixel-high bar gives an 18-pixel
             // block.
-            IndeterminateRect.Height = ActualHeight - 2;
+            IndeterminateRect.Height = Math.Max(0.0, ActualHeight - 2);
             IndeterminateRect.Margin = new Thickness(0.0, 0.0, 0.0, 0.0);
 
             if (!IsIndeterminent)
