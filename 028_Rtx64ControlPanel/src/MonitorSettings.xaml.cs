@@ -153,8 +153,8 @@ namespace Rtx64ControlPanel
             }
         }
         /// <summary>
-        /// Megabytes free on the log folder's drive. It is assigned only in
-        /// MonitorSettingsPageLoaded, so DiskSpaceRemainingText uses the figure read at load.
+        /// Megabytes free on the log folder's drive. It is assigned in MonitorSettingsPageLoaded
+        /// and again in UpDateMonitorFolderGUI when the folder changes.
         /// </summary>
         private long freeDiskSpace;
 
@@ -2099,6 +2099,7 @@ namespace Rtx64ControlPanel
                     .Where(i => i.Name == drive.Root.Name)
                     .Select(i => (System.Convert.ToDouble(i.TotalFreeSpace) / (1024.0 * 1024.0)))
                     .FirstOrDefault();
+                freeDiskSpace = (long)freespace;
 
                 MonitorLogSlider.Maximum = Math.Round(freespace, 0);
                 // Setting Value raises the ValueChanged handlers, which send nothing when the
@@ -2113,6 +2114,7 @@ namespace Rtx64ControlPanel
                 MonitorLogFolderSlider.TickFrequency = freespace / 10.0;
                 MonitorLogFolderSlider.SmallChange = MonitorLogFolderSlider.TickFrequency;
                 MonitorLogFolderSlider.LargeChange = MonitorLogFolderSlider.TickFrequency;
+                FreeSpaceLabel.Content = DiskSpaceRemainingText;
             }
             catch (Exception exception)
             {
