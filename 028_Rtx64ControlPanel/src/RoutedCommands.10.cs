@@ -421,7 +421,7 @@ namespace Rtx64ControlPanel
             }
             #endregion Check if we need to Start the subbsystem first.
 
-            // The handlers are attached only once because NALworker is reused across runs.
+            // The progress and work handlers are attached only once because NALworker is reused across runs.
             // Attaching them again would make each event fire once per earlier run.
             if (!_nalIsInitialized)
             {
@@ -584,21 +584,21 @@ namespace Rtx64ControlPanel
                                 updateNalStatusOnPage(homepage, networkConfigPage, starting);
                             }
                         });
-                NALworker.RunWorkerCompleted +=
-                    new RunWorkerCompletedEventHandler(
-                        delegate (object o, RunWorkerCompletedEventArgs args)
-                        {
-                            // These handlers capture homepage, networkConfigPage, starting and e
-                            // from the first run only, because they are attached once. Later runs
-                            // update the pages and the command from that first call.
-                            updateNalStatusOnPage(homepage, networkConfigPage, starting);
-                            CurrentPage.Dispatcher.Invoke(new Func<bool>(() => CurrentPage.IsEnabled = true));
-                            win?.PageFrame.Refresh();
-                            e.Command.SetIsRunning(false, e.Parameter, nameof(StartStopNALCmdBinding));
-                        });
-
                 _nalIsInitialized = true;
             }
+
+            // The completion handler is attached for each run and removes itself, so it uses the
+            // pages, starting and e of this run.
+            RunWorkerCompletedEventHandler nalCompleted = null;
+            nalCompleted = delegate (object o, RunWorkerCompletedEventArgs args)
+            {
+                NALworker.RunWorkerCompleted -= nalCompleted;
+                updateNalStatusOnPage(homepage, networkConfigPage, starting);
+                CurrentPage.Dispatcher.Invoke(new Func<bool>(() => CurrentPage.IsEnabled = true));
+                win?.PageFrame.Refresh();
+                e.Command.SetIsRunning(false, e.Parameter, nameof(StartStopNALCmdBinding));
+            };
+            NALworker.RunWorkerCompleted += nalCompleted;
 
             // The status text is set at once, before the worker begins, so the page shows the
             // change without waiting for the first progress report.
@@ -701,7 +701,7 @@ namespace Rtx64ControlPanel
             }
             #endregion Check if we need to Start the subbsystem first.
 
-            // As with the NAL worker, the handlers are attached once. They capture the pages,
+            // As with the NAL worker, the progress and work handlers are attached once. They capture the pages,
             // starting and e from the first call only.
             if (!_stackisInitialized)
             {
@@ -862,27 +862,30 @@ namespace Rtx64ControlPanel
 
                             return;
                         });
-                Stackworker.RunWorkerCompleted +=
-                    new RunWorkerCompletedEventHandler(
-                        delegate (object o, RunWorkerCompletedEventArgs args)
-                        {
-                            // The completion handler shows "started"/"stopped" based on the
-                            // request, not on the state that was actually reached.
-                            if (homepage != null)
-                            {
-                                homepage.TCPIPStatus = starting ? "started." : "stopped.";
-                            }
-                            if (networkConfigPage != null)
-                            {
-                                networkConfigPage.TCPIPStatusSentence = starting ? "started" : "stopped";
-                            }
-                            CurrentPage.Dispatcher.Invoke(new Func<bool>(() => CurrentPage.IsEnabled = true));
-                            win?.PageFrame.Refresh();
-                            e.Command.SetIsRunning(false, e.Parameter, nameof(StartStopStackCmdBinding));
-                        });
-
                 _stackisInitialized = true;
             }
+
+            // The completion handler is attached for each run and removes itself, so it uses the
+            // pages, starting and e of this run.
+            RunWorkerCompletedEventHandler stackCompleted = null;
+            stackCompleted = delegate (object o, RunWorkerCompletedEventArgs args)
+            {
+                Stackworker.RunWorkerCompleted -= stackCompleted;
+                // The completion handler shows "started"/"stopped" based on the
+                // request, not on the state that was actually reached.
+                if (homepage != null)
+                {
+                    homepage.TCPIPStatus = starting ? "started." : "stopped.";
+                }
+                if (networkConfigPage != null)
+                {
+                    networkConfigPage.TCPIPStatusSentence = starting ? "started" : "stopped";
+                }
+                CurrentPage.Dispatcher.Invoke(new Func<bool>(() => CurrentPage.IsEnabled = true));
+                win?.PageFrame.Refresh();
+                e.Command.SetIsRunning(false, e.Parameter, nameof(StartStopStackCmdBinding));
+            };
+            Stackworker.RunWorkerCompleted += stackCompleted;
 
             if (homepage != null)
             {
