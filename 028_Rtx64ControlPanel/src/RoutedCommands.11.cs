@@ -683,6 +683,7 @@ namespace Rtx64ControlPanel
                 Error.DisplayParseError("toggle monitoring component", e.Parameter);
                 // Returning early before the worker starts is why the flag is cleared here as
                 // well; each path must clear it exactly once.
+                Extensions.SetIsRunning(e.Command, false, e.Parameter, "ToggleMonitoringComponentCmdBinding");
                 return;
             }
             BackgroundWorker worker = new BackgroundWorker();
