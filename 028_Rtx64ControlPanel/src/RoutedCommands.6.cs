@@ -50,9 +50,9 @@ namespace Rtx64ControlPanel
                 {
                     try
                     {
-                        // With no parameter at all, ToString throws here. The catch below reports
-                        // that as a help-opening error rather than letting it escape the worker.
-                        String helpTopic = e.Parameter.ToString();
+                        // With no parameter at all, the topic starts out blank so the page-specific
+                        // fallback below is used.
+                        String helpTopic = e.Parameter?.ToString() ?? String.Empty;
                         // if no parameter is passed display the help page related to the active page of 
                         // the ControlPanel 
                         if (String.IsNullOrWhiteSpace(helpTopic))
