@@ -308,7 +308,8 @@ namespace Rtx64ControlPanel
 
             // Text that is negative, non-numeric or above uint.MaxValue fails to parse and is
             // reported as a range error.
-            if (!uint.TryParse(e.Parameter.ToString(), out uint result))
+            if (!uint.TryParse(e.Parameter.ToString(), out uint result) ||
+                result < MIN_LOG_FILE_SIZE_IN_MB)
             {
                 DisplayRangeError("Server display buffer size", MIN_LOG_FILE_SIZE_IN_MB, uint.MaxValue, " mb");
             }
@@ -547,7 +548,8 @@ namespace Rtx64ControlPanel
 
             const uint MIN_LOG_FILE_SIZE_IN_MB = 1;             // 1 MB
 
-            if (!uint.TryParse(e.Parameter.ToString(), out uint result))
+            if (!uint.TryParse(e.Parameter.ToString(), out uint result) ||
+                result < MIN_LOG_FILE_SIZE_IN_MB)
             {
                 DisplayRangeError("Server log folder max size", MIN_LOG_FILE_SIZE_IN_MB, uint.MaxValue, " mb");
             }
