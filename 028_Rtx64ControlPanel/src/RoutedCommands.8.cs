@@ -373,8 +373,11 @@ namespace Rtx64ControlPanel
                                         }
                                         catch (Exception ex)
                                         {
-                                            CurrentPage.IsEnabled = true;
-                                            Error.DisplayException("Can not " + (subsystemIsStarting ? "Start" : "Stop") + " the Subsystem!", ex);
+                                            BoundWindow.Dispatcher.Invoke(() =>
+                                            {
+                                                CurrentPage.IsEnabled = true;
+                                                Error.DisplayException("Can not " + (subsystemIsStarting ? "Start" : "Stop") + " the Subsystem!", ex);
+                                            });
                                             // If the stop fails, the start pass is never
                                             // attempted, so the subsystem is not started on top of
                                             // a failed stop.
@@ -469,6 +472,7 @@ namespace Rtx64ControlPanel
                                 window.PageFrame.Refresh();
                             }
 
+                            CurrentPage.IsEnabled = true;
                             CurrentPage?.InvalidateVisual();
                             return;
                         }
