@@ -573,10 +573,11 @@ namespace Rtx64ControlPanel
                         throw;
                     }
                 }
-                // Outside the interfaces page the handler returns here without clearing the
-                // running flag.
+                // Outside the interfaces page the handler clears the running flag and returns
+                // here.
                 if (!(CurrentPage is ManageInterfaces))
                 {
+                    Extensions.SetIsRunning(e.Command, false, e.Parameter, "SetNalInterfaceSupportTcpIpCmdBinding");
                     return;
                 }
                 Extensions.SetIsRunning(e.Command, false, e.Parameter, "SetNalInterfaceSupportTcpIpCmdBinding");
