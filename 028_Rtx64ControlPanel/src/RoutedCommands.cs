@@ -842,6 +842,7 @@ namespace Rtx64ControlPanel
             windowsProcessList = RTProcess.EnumerateProxyProcesses(rtProcessList);
 
             List<RTProcess> itemsToRemove = new List<RTProcess>();
+            _rtNalIsRunning = false;
             foreach (
                 var item in
                     rtProcessList)
@@ -872,10 +873,10 @@ namespace Rtx64ControlPanel
                         rtNalIsRunning = true;
                     }
                 }
-                // This is overwritten for every remaining process, so after the loop it reflects
-                // only the last one examined. Items already removed as exited or RTK do not update
+                // This is set once any remaining process matches, so after the loop it reflects
+                // all processes examined. Items already removed as exited or RTK do not update
                 // it.
-                _rtNalIsRunning = rtNalIsRunning;
+                _rtNalIsRunning |= rtNalIsRunning;
                 if (isHiddenProcess)
                 {
                     itemsToRemove.Add(item);
