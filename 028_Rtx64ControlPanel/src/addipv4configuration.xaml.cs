@@ -34,11 +34,13 @@ namespace Rtx64ControlPanel
             if (string.IsNullOrEmpty(IPV4AddressTextBox.Text) )
             {
                 Error.DisplayDialog("Must provide an IPV4Address.", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
             }
 
             if (string.IsNullOrEmpty(NetmaskTextBox.Text))
             {
                 Error.DisplayDialog("Must provide a netmask.", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
             }
 
             try
