@@ -635,6 +635,7 @@ namespace RTX64MonitorUtility.Pages
 			// Handlers that use TryEnter skip the work when the lock is held, for example during a
 			// refresh or a commit, instead of blocking the UI thread.
 			if (Monitor.TryEnter(DisableEventCommitsLock))
+			try
 			{
 				if (e != null && e.Source != null)
 				{
@@ -675,6 +676,10 @@ namespace RTX64MonitorUtility.Pages
 					}
 				}
 			}
+			finally
+			{
+				Monitor.Exit(DisableEventCommitsLock);
+			}
 		}
 
 		private void CheckboxTreeGroup_Unchecked(object sender, RoutedEventArgs e)
@@ -683,6 +688,7 @@ namespace RTX64MonitorUtility.Pages
 			if (MainWindow.MonitorSubsystem.State == MonitorState.Disabled || DisableCommitActions) return;
 
 			if (Monitor.TryEnter(DisableEventCommitsLock))
+			try
 			{
 				if (e != null && e.Source != null)
 				{
@@ -717,11 +723,16 @@ namespace RTX64MonitorUtility.Pages
 					}
 				}
 			}
+			finally
+			{
+				Monitor.Exit(DisableEventCommitsLock);
+			}
 		}
 
 		private void CheckboxMonitorEvent_Checked(object sender, RoutedEventArgs e)
 		{
 			if (Monitor.TryEnter(DisableEventCommitsLock))
+			try
 			{
 				// Unlike the group handlers, this handler does not test the monitor state. It
 				// relies on the refresh flag and the lock.
@@ -753,11 +764,16 @@ namespace RTX64MonitorUtility.Pages
 					}
 				}
 			}
+			finally
+			{
+				Monitor.Exit(DisableEventCommitsLock);
+			}
 		}
 
 		private void CheckboxMonitorEvent_Unchecked(object sender, RoutedEventArgs e)
 		{
 			if (Monitor.TryEnter(DisableEventCommitsLock))
+			try
 			{
 				if (!DisableCommitActions && e != null && e.Source != null)
 				{
@@ -787,6 +803,10 @@ namespace RTX64MonitorUtility.Pages
 					}
 				}
 			}
+			finally
+			{
+				Monitor.Exit(DisableEventCommitsLock);
+			}
 		}
 
 		private void CustomEventCheckBox_Checked(object sender, RoutedEventArgs e)
@@ -796,6 +816,7 @@ namespace RTX64MonitorUtility.Pages
 			if (MainWindow.MonitorSubsystem.State == MonitorState.Disabled || DisableCommitActions) return;
 
 			if (Monitor.TryEnter(DisableEventCommitsLock))
+			try
 			{
 				if (e != null && e.Source != null)
 				{
@@ -825,6 +846,10 @@ namespace RTX64MonitorUtility.Pages
 					}
 				}
 			}
+			finally
+			{
+				Monitor.Exit(DisableEventCommitsLock);
+			}
 		}
 
 		private void CustomEventCheckBox_UnChecked(object sender, RoutedEventArgs e)
@@ -832,6 +857,7 @@ namespace RTX64MonitorUtility.Pages
 			if (MainWindow.MonitorSubsystem.State == MonitorState.Disabled || DisableCommitActions) return;
 
 			if (Monitor.TryEnter(DisableEventCommitsLock))
+			try
 			{
 				if (e != null && e.Source != null)
 				{
@@ -860,6 +886,10 @@ namespace RTX64MonitorUtility.Pages
 						}
 					}
 				}
+			}
+			finally
+			{
+				Monitor.Exit(DisableEventCommitsLock);
 			}
 		}
 
@@ -1228,7 +1258,7 @@ namespace RTX64MonitorUtility.Pages
 			{
 				// Indexes the table by the item's ID, so the ID is expected to be from 0 up to,
 				// but not including, the table length.
-				if ((CommittedCustomTriggers[trigger.CustomTriggerID] & triggerKind) == 0)
+				if (trigger.CustomTriggerID == -1 || (CommittedCustomTriggers[trigger.CustomTriggerID] & triggerKind) == 0)
 				{
 					return true;
 				}
