@@ -65,6 +65,7 @@ namespace ScanBus
           // These adapter errors give a result with empty lists and no exception text.
           return result;
         }
+        result.Exception = kex.ToString();
       }
       catch (Exception ex)
       {
