@@ -39,10 +39,17 @@ namespace ValidateRtx64Subsystem
             IsNetworkInstalled = GetIsRttcpIpInstalled();
             IsSubSystemConfigured = GetIsSubsystemConfigured();
 
-            // These two reads are not guarded, so a throwing subsystem configuration fails the
-            // type initializer even though GetIsSubsystemConfigured catches the same exception.
-            WinProcessors = ConfigSubsystem.WindowsProcessors;
-            RtssProcessors = ConfigSubsystem.RtssProcessorsRequested;
+            // A throwing subsystem configuration counts as not configured, as in
+            // GetIsSubsystemConfigured.
+            try
+            {
+                WinProcessors = ConfigSubsystem.WindowsProcessors;
+                RtssProcessors = ConfigSubsystem.RtssProcessorsRequested;
+            }
+            catch (Exception)
+            {
+                IsSubSystemConfigured = false;
+            }
             // An AffinityMask of zero marks an unusable configuration, and ValidateAffinityMask
             // reports it as an error.
             if (IsSubSystemConfigured && GetAffinityMask(out var actualAffinityMask))
