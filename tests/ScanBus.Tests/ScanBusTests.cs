@@ -113,7 +113,7 @@ namespace ScanBus.Tests
 
             ScanResult result = Scan();
 
-            Assert.True(result.Exception == null, result.Exception);
+            Assert.Contains("The file can't be found", result.Exception);
             Assert.Empty(result.Axes);
             Assert.Empty(result.GalvoDor);
         }
