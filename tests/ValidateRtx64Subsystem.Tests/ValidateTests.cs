@@ -114,5 +114,13 @@ namespace ValidateRtx64Subsystem.Tests
             Assert.Equal(255, Run(out string[] lines, out _) & 0xFF);
             Assert.Equal(new[] { "The subsystem is not configured correctly." }, lines);
         }
+
+        [Fact]
+        public void AnUnconfiguredSubsystemIsReported()
+        {
+            File.WriteAllText(Path.Combine(_dir, "subsystem.txt"), "State=NOT_CONFIGURED\n");
+            Assert.Equal(255, Run(out string[] lines, out _) & 0xFF);
+            Assert.Equal(new[] { "The subsystem is not configured correctly." }, lines);
+        }
     }
 }
