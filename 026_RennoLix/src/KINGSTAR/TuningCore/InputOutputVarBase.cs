@@ -534,8 +534,13 @@ namespace RennoLix.KINGSTAR.TuningCore
                 }
 
                 // Parsing uses the current culture. A non-numeric CurrentValue, such as one in a
-                // hex format, throws.
-                return double.Parse(CurrentValue);
+                // hex format, sorts after all numeric values.
+                double parsedValue;
+                if (!double.TryParse(CurrentValue, out parsedValue))
+                {
+                    return Double.MaxValue;
+                }
+                return parsedValue;
             }
         }
 
