@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -9,10 +10,24 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
 {
     /// <summary>
     /// The address a new Modbus slave variable gets, as ModbusSlaveVariableRepository.Add picks it
-    /// (NewModbusVarAddressGetter over ModbusUsedAddressGetter).
+    /// (NewModbusVarAddressGetter over ModbusUsedAddressGetter), and the plug-in save's sync of the
+    /// Modbus slave variables with LogicLab's globals (ModbusSlaveSyncHelper).
     /// </summary>
-    public class ModbusTests
+    public class ModbusTests : IDisposable
     {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "modbus-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly global::LogicLab.Automation _logicLab;
+        private readonly AlFramework _alFramework = new AlFramework();
+
+        public ModbusTests()
+        {
+            Directory.CreateDirectory(_dir);
+            _logicLab = new global::LogicLab.Automation(Path.Combine(_dir, "machine.ppjs"), Path.Combine(_dir, "device"));
+            _alFramework.Initialize(_logicLab);
+        }
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
         [Fact]
         public void ANewVariableStartsAfterTheLastRegisterOfAThreeByteArray()
         {
@@ -22,6 +37,18 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
             var address = new NewModbusVarAddressGetter(new ModbusUsedAddressGetter(repository)).GetAddressForNewVar(ModbusBlock.B3);
 
             Assert.Equal(3, address);
+        }
+
+        [Fact]
+        public void TheSyncKeepsAnotherGlobalThatHasTheNameOfAVariableWithoutGlobal()
+        {
+            _alFramework.AddGlobalVariable("Speed", IEC_Type.INT, "", "Globals", new PlcArrayInfo(), "", PlcVarAttribute.None, "");
+            var speed = new SlaveVar { Name = "Speed", Block = ModbusBlock.B3, ModbusAddress = 1, Type = IEC_Type.INT };
+
+            new ModbusSlaveSyncHelper(_alFramework, _alFramework, new Repository(speed)).Sync();
+
+            var global = Assert.Single(_logicLab.GlobalVariables);
+            Assert.Equal(("Speed", "Auto", "Globals"), (global.Name, global.DataBlock, global.Group));
         }
 
         private class SlaveVar : IModbusSlaveVar
