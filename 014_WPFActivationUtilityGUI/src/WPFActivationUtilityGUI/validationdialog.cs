@@ -20,59 +20,59 @@ namespace WPFActivationUtilityGUI {
 		public string ErrorsAndWarnings {
 			set {
 				Dispatcher.Invoke(delegate {
-					string[] array = value.Split(new char[2] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
-					int num = 0;
-					string[] array2 = array;
+					string[] lines = value.Split(new char[2] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+					int row = 0;
+					string[] array2 = lines;
 					foreach (string text in array2) {
 						ErrorGrid.RowDefinitions.Add(new RowDefinition());
-						TextBlock textBlock = new TextBlock {
+						TextBlock lineText = new TextBlock {
 							Text = text
 						};
-						ErrorGrid.Children.Add(textBlock);
-						textBlock.SetRow(num);
-						textBlock.SetColumn(0);
+						ErrorGrid.Children.Add(lineText);
+						lineText.SetRow(row);
+						lineText.SetColumn(0);
 						StackPanel stackPanel = new StackPanel {
 							Orientation = Orientation.Horizontal,
 							Margin = new Thickness(10.0, 0.0, 0.0, 0.0)
 						};
-						TextBlock textBlock2 = new TextBlock {
+						TextBlock goText = new TextBlock {
 							Text = "Go "
 						};
-						stackPanel.Children.Add(textBlock2);
-						TextBlock textBlock3 = new TextBlock {
+						stackPanel.Children.Add(goText);
+						TextBlock hereLink = new TextBlock {
 							Text = "here",
 							TextDecorations = TextDecorations.Underline,
 							Foreground = Brushes.Blue,
 							Cursor = Cursors.Hand
 						};
-						textBlock3.MouseUp += delegate {
+						hereLink.MouseUp += delegate {
 							string applicationPath = null;
 							string page = null;
-							string text2 = Environment.GetEnvironmentVariable("RTX64Dir");
+							string rtx64Dir = Environment.GetEnvironmentVariable("RTX64Dir");
 							if (text.ToLowerInvariant().Contains("scheduled task")) {
-								applicationPath = text2 + "bin\\" + "RTX64TaskManager.exe";
+								applicationPath = rtx64Dir + "bin\\" + "RTX64TaskManager.exe";
 							}
 							else if (text.ToLowerInvariant().Contains("network ideal processor") || text.ToLowerInvariant().Contains("network timer ideal processor")) {
-								applicationPath = text2 + "bin\\" + "RTX64ControlPanel.exe";
+								applicationPath = rtx64Dir + "bin\\" + "RTX64ControlPanel.exe";
 								page = "ConfigStackBehavior";
 							}
 							else if (text.ToLowerInvariant().Contains("network interface")) {
-								applicationPath = text2 + "bin\\" + "RTX64ControlPanel.exe";
+								applicationPath = rtx64Dir + "bin\\" + "RTX64ControlPanel.exe";
 								page = "ManageInterfaces";
 							}
 							if (applicationPath != null) {
 								LaunchTarget(applicationPath, page);
 							}
 						};
-						stackPanel.Children.Add(textBlock3);
-						TextBlock textBlock4 = new TextBlock {
+						stackPanel.Children.Add(hereLink);
+						TextBlock toResolveText = new TextBlock {
 							Text = " to resolve."
 						};
-						stackPanel.Children.Add(textBlock4);
+						stackPanel.Children.Add(toResolveText);
 						ErrorGrid.Children.Add(stackPanel);
-						stackPanel.SetRow(num);
+						stackPanel.SetRow(row);
 						stackPanel.SetColumn(1);
-						num++;
+						row++;
 					}
 				});
 			}
@@ -81,7 +81,7 @@ namespace WPFActivationUtilityGUI {
 		private static bool CplIsRunning {
 			get {
 				bool result = false;
-				bool flag = false;
+				bool ownsMutex = false;
 				Mutex mutex = new Mutex(initiallyOwned: false, "RTX64ControlPanelMutex");
 				try {
 					if (!mutex.WaitOne(0)) {
@@ -89,12 +89,12 @@ namespace WPFActivationUtilityGUI {
 					}
 					else {
 						result = false;
-						flag = true;
+						ownsMutex = true;
 					}
 					return result;
 				}
 				finally {
-					if (flag) {
+					if (ownsMutex) {
 						mutex.ReleaseMutex();
 					}
 					mutex.Dispose();
@@ -103,9 +103,9 @@ namespace WPFActivationUtilityGUI {
 		}
 
 		internal static void BringToFront(string title) {
-			IntPtr intPtr = NativeMethods.FindWindow(null, title);
-			if (!(intPtr == IntPtr.Zero)) {
-				NativeMethods.SetForegroundWindow(intPtr);
+			IntPtr windowHandle = NativeMethods.FindWindow(null, title);
+			if (!(windowHandle == IntPtr.Zero)) {
+				NativeMethods.SetForegroundWindow(windowHandle);
 			}
 		}
 
