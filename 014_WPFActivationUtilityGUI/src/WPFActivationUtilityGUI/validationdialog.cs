@@ -22,8 +22,7 @@ namespace WPFActivationUtilityGUI {
 				Dispatcher.Invoke(delegate {
 					string[] lines = value.Split(new char[2] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
 					int row = 0;
-					string[] array2 = lines;
-					foreach (string text in array2) {
+					foreach (string text in lines) {
 						ErrorGrid.RowDefinitions.Add(new RowDefinition());
 						TextBlock lineText = new TextBlock {
 							Text = text
