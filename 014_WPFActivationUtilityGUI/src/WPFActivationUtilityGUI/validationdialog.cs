@@ -81,7 +81,7 @@ namespace WPFActivationUtilityGUI {
 			get {
 				bool result = false;
 				bool ownsMutex = false;
-				Mutex mutex = new Mutex(initiallyOwned: false, "RTX64ControlPanelMutex");
+				Mutex mutex = new Mutex(initiallyOwned: false, ControlPanelMutextName);
 				try {
 					if (!mutex.WaitOne(0)) {
 						result = true;
