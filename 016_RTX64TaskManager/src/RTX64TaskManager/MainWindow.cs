@@ -3696,12 +3696,12 @@ namespace RTX64TaskManager
             var pos = e.GetPosition(TaskManagerDataGrid);
             var row = UiHelpers.TryFindFromPoint<DataGridRow>(TaskManagerDataGrid, pos);
 
-            var item123 = row.Item as ProcessInfo;
-            if (item123 == null) return;
+            var processInfo = row.Item as ProcessInfo;
+            if (processInfo == null) return;
             // Details are shown through row selection (VisibleWhenSelected).
             // ProcessInfo.IsSelected mirrors the details visibility, so open is the opposite of
             // what is shown now; if the row's selection already matches, nothing is done.
-            var open = !item123.IsSelected;
+            var open = !processInfo.IsSelected;
             if (row.IsSelected == open) return;
 
             // If we are not closing (it is the same row) we want
