@@ -597,7 +597,7 @@ namespace RennoLix.RTX64.Monitor
                             // The flag is cleared before skipping, so an exception part way
                             // through does not make the next call repeat the skip.
                             this._skipUnwantedEvents = false;
-                            bool flag = false;
+                            bool markerKept = false;
                             for (int index = 0; index < this._eventsToSkip; ++index)
                             {
                                 MonitorEvent evt = this.ReadNextMfEvent(binaryReader);
@@ -610,10 +610,10 @@ namespace RennoLix.RTX64.Monitor
                                 // counts. For example, with FirstEventIndex=5 and Markers at
                                 // positions 0 and 3, the batch starts with the Marker at 0
                                 // followed by the record at position 5.
-                                if (evt is MonitorEventMarker && !flag)
+                                if (evt is MonitorEventMarker && !markerKept)
                                 {
                                     list.Add(evt);
-                                    flag = true;
+                                    markerKept = true;
                                 }
                                 // A skip count longer than the current file carries on into the
                                 // following .mev files. When no file is left, the skip loop ends.
