@@ -1306,20 +1306,20 @@ namespace RTX64MonitorUtility.Pages
 				FrameworkElement FrameWorkElement = e.Source as FrameworkElement;
 				if (FrameWorkElement == null) return;
 
-				TreeGroup trigger = FrameWorkElement.DataContext as TreeGroup;
+				TreeGroup group = FrameWorkElement.DataContext as TreeGroup;
 				// A custom group drags as CustomEventTreeGroup, so the drop handler can tell it
 				// apart from a plain group.
-				CustomEventTreeGroup trigger2 = trigger as CustomEventTreeGroup;
+				CustomEventTreeGroup customGroup = group as CustomEventTreeGroup;
 
-				if (trigger2 != null)
+				if (customGroup != null)
 				{
-					DataObject dataObject2 = new DataObject(trigger2);
-					DragDrop.DoDragDrop(TreeViewMonitorEvents, dataObject2, DragDropEffects.Move);
+					DataObject customGroupData = new DataObject(customGroup);
+					DragDrop.DoDragDrop(TreeViewMonitorEvents, customGroupData, DragDropEffects.Move);
 				}
 				else
 				{
 					// Create an object to carry the data.
-					DataObject dataObject = new DataObject(trigger);
+					DataObject dataObject = new DataObject(group);
 
 					// Start the drag operation.
 					DragDrop.DoDragDrop(TreeViewMonitorEvents, dataObject, DragDropEffects.Move);
