@@ -185,13 +185,13 @@ namespace RennoLix.RTX64.Monitor
         {
             // Indexes by SlotPart, so the output order is set by the format string here and not by
             // the array layout.
-            uint[] array = ConvertSlot();
+            uint[] slotParts = ConvertSlot();
             StringBuilder stringBuilder = new StringBuilder();
 
             stringBuilder.AppendFormat("{0};{1};{2}",
-                array[(int)SlotPart.Bus],
-                array[(int)SlotPart.Function],
-                array[(int)SlotPart.Device]
+                slotParts[(int)SlotPart.Bus],
+                slotParts[(int)SlotPart.Function],
+                slotParts[(int)SlotPart.Device]
                 );
             return stringBuilder.ToString();
         }
@@ -432,13 +432,13 @@ namespace RennoLix.RTX64.Monitor
         /// </summary>
         private string SlotToString()
         {
-            uint[] array = ConvertSlot();
+            uint[] slotParts = ConvertSlot();
             StringBuilder stringBuilder = new StringBuilder();
 
             stringBuilder.AppendFormat("{0};{1};{2}",
-                array[(int)SlotPart.Bus],
-                array[(int)SlotPart.Function],
-                array[(int)SlotPart.Device]
+                slotParts[(int)SlotPart.Bus],
+                slotParts[(int)SlotPart.Function],
+                slotParts[(int)SlotPart.Device]
                 );
             return stringBuilder.ToString();
         }
