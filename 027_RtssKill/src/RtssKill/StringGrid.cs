@@ -682,8 +682,8 @@ namespace RtssKill
                     }
                     // Blank lines are added on top so shorter headers sit on the bottom line. With
                     // maxHeight 3, the example becomes "", "Total", "Used Memory".
-                    int num = maxHeight - col.HeaderString.Count;
-                    for (int j = 0; j < num; j++)
+                    int missingLines = maxHeight - col.HeaderString.Count;
+                    for (int j = 0; j < missingLines; j++)
                     {
                         col.HeaderString.Insert(0, string.Empty);
                     }
@@ -797,9 +797,9 @@ namespace RtssKill
                         string value = string.Empty;
                         if (j < length)
                         {
-                            object obj = this.Rows[i].Values[j];
+                            object cellValue = this.Rows[i].Values[j];
                             // A null value renders as an empty cell.
-                            value = (obj != null) ? this.Rows[i].Values[j].ToString()
+                            value = (cellValue != null) ? this.Rows[i].Values[j].ToString()
                                 : string.Empty;
                             // Values longer than the column are cut to fit, never wrapped.
                             if (value.Length > col.Width)
