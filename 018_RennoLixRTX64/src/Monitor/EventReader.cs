@@ -207,11 +207,11 @@ namespace RennoLix.RTX64.Monitor
                     // is taken as the most recent, so folder names must sort in recording order.
                     // An empty log folder makes First throw, which becomes the
                     // RTX64ConfigReadException below.
-                    this._folderPath = ((IEnumerable<DirectoryInfo>) directoryInfo.GetDirectories()).OrderByDescending<DirectoryInfo, string>((Func<DirectoryInfo, string>) (x => x.Name)).First<DirectoryInfo>().FullName;
+                    this._folderPath = directoryInfo.GetDirectories().OrderByDescending(x => x.Name).First().FullName;
                 }
                 catch (Exception ex)
                 {
-                    throw new RTX64ConfigReadException(string.Format("Failed to find any monitoring session folders in folder '{0}'!", (object)subsystem.LogFolder), ex);
+                    throw new RTX64ConfigReadException(string.Format("Failed to find any monitoring session folders in folder '{0}'!", subsystem.LogFolder), ex);
                 }
             }
             this.OpenMEVFile();
@@ -227,7 +227,7 @@ namespace RennoLix.RTX64.Monitor
             this._readingFromMemory = false;
             if (!Directory.Exists(folderPath))
             {
-                throw new RTX64Exception(string.Format("Monitoring session folder '{0}' not found!", (object) folderPath));
+                throw new RTX64Exception(string.Format("Monitoring session folder '{0}' not found!", folderPath));
             }
             // The folder is checked only for existence. A folder without .mev files fails in
             // OpenMEVFile, where looking up the first file throws.
@@ -253,7 +253,7 @@ namespace RennoLix.RTX64.Monitor
             this.Dispose(true);
             // Once Dispose(true) has closed the stream, the finalizer has nothing left to do, so
             // it is suppressed.
-            GC.SuppressFinalize((object)this);
+            GC.SuppressFinalize(this);
         }
 
         private object _disposeLock = new object();
@@ -295,7 +295,7 @@ namespace RennoLix.RTX64.Monitor
             // The stream is closed before _filePath is cleared, because OpenMEVFile refuses to
             // open while _data is set and picks the first file only when _filePath is blank.
             this.CloseData();
-            this._filePath = (string)null;
+            this._filePath = null;
             this._readingFromMemory = false;
             // Offset 0 matches the first file that OpenMEVFile is about to choose.
             this._streamPosition = 0L;
