@@ -238,7 +238,7 @@ namespace RtssKill
             // The count returned in needed is in bytes, so 12 means 3 PIDs.
             int[] processids = new int[1000];
             int size = Marshal.SizeOf(typeof(int));
-            int bytes = (int)size * 1000;
+            int bytes = size * 1000;
             int needed;
 
             // The machine object is disposed as soon as the core count is read.
