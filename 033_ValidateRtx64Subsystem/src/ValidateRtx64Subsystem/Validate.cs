@@ -186,29 +186,29 @@ namespace ValidateRtx64Subsystem
             }
 
 
-            string contract = "is not contained in the system affinity mask " + MaskToCores(AffinityMask);
+            string notInSystemMask = "is not contained in the system affinity mask " + MaskToCores(AffinityMask);
 
             // A scheduled task must run only on real-time processors. Its ideal processor must
             // also lie within both its own mask and the system mask.
-            foreach (RennoLix.RTX64.Config.IConfigScheduledProcess t in ConfigSubsystem.GetArrayOfScheduledProcesses())
+            foreach (RennoLix.RTX64.Config.IConfigScheduledProcess task in ConfigSubsystem.GetArrayOfScheduledProcesses())
             {
-                string tMask = "affinity mask " + MaskToCores(t.AffinityMask);
-                string ideal = "is not contained in the scheduled task affinity mask " + MaskToCores(t.AffinityMask);
-                string idealStr = string.Format("ideal processor {0}", t.IdealProcessor);
-                string tName = "Scheduled Task " + t.FileName;
+                string taskMask = "affinity mask " + MaskToCores(task.AffinityMask);
+                string notInTaskMask = "is not contained in the scheduled task affinity mask " + MaskToCores(task.AffinityMask);
+                string idealStr = string.Format("ideal processor {0}", task.IdealProcessor);
+                string taskName = "Scheduled Task " + task.FileName;
 
 
-                if (!MaskIsValid(t.AffinityMask, AffinityMask))
-                    errorsList.Add(tName + " " + tMask + " " + contract + ".");
+                if (!MaskIsValid(task.AffinityMask, AffinityMask))
+                    errorsList.Add(taskName + " " + taskMask + " " + notInSystemMask + ".");
 
 
                 // Allow the IdealProcesser == 0 to mean that the system will choose an appropriate processor
-                if (t.IdealProcessor != 0)
+                if (task.IdealProcessor != 0)
                 {
-                    if (!ProcessorIsValid(t.IdealProcessor, t.AffinityMask))
-                        errorsList.Add(tName + " " + idealStr + " " + ideal + ".");
-                    if (!ProcessorIsValid(t.IdealProcessor, AffinityMask))
-                        errorsList.Add(tName + " " + idealStr + " " + contract + ".");
+                    if (!ProcessorIsValid(task.IdealProcessor, task.AffinityMask))
+                        errorsList.Add(taskName + " " + idealStr + " " + notInTaskMask + ".");
+                    if (!ProcessorIsValid(task.IdealProcessor, AffinityMask))
+                        errorsList.Add(taskName + " " + idealStr + " " + notInSystemMask + ".");
                 }
             }
             // With no TCP/IP stack installed, the network settings are not checked at all.
@@ -221,7 +221,7 @@ namespace ValidateRtx64Subsystem
                 if (!ProcessorIsValid(ConfigNetwork.TCPIPStack.IdealProcessor, AffinityMask))
                 {
                     errorsList.Add(string.Format("Network ideal processor {0} {1}.",
-                                                 ConfigNetwork.TCPIPStack.IdealProcessor, contract));
+                                                 ConfigNetwork.TCPIPStack.IdealProcessor, notInSystemMask));
                 }
             }
             if (ConfigNetwork.TCPIPStack.TimerIdealProcessor != 0)
@@ -229,48 +229,48 @@ namespace ValidateRtx64Subsystem
                 if (!ProcessorIsValid(ConfigNetwork.TCPIPStack.TimerIdealProcessor, AffinityMask))
                 {
                     errorsList.Add(string.Format("Network timer ideal processor {0} {1}.",
-                                                 ConfigNetwork.TCPIPStack.TimerIdealProcessor, contract));
+                                                 ConfigNetwork.TCPIPStack.TimerIdealProcessor, notInSystemMask));
                 }
             }
 
             // An out-of-range processor is an error for an enabled interface but only a warning
             // for a disabled one. Main still fails the run on either.
-            foreach (RennoLix.RTX64.Config.IConfigNetworkInterface t in ConfigNetwork.GetAllNetworkInterfaces())
+            foreach (RennoLix.RTX64.Config.IConfigNetworkInterface networkInterface in ConfigNetwork.GetAllNetworkInterfaces())
             {
-                string name = "Network interface " + t.FriendlyName;
-                string interruptIdealProcessorString = string.Format("interrupt ideal processor {0}", t.InterruptIdealProcessor);
-                string receiveIdealProcessorString = string.Format("receive ideal processor {0}", t.ReceiveIdealProcessor);
-                string transmitCompleteIdealProcessorString = string.Format("transmit complete ideal processor {0}", t.TransmitCompleteIdealProcessor);
+                string name = "Network interface " + networkInterface.FriendlyName;
+                string interruptIdealProcessorString = string.Format("interrupt ideal processor {0}", networkInterface.InterruptIdealProcessor);
+                string receiveIdealProcessorString = string.Format("receive ideal processor {0}", networkInterface.ReceiveIdealProcessor);
+                string transmitCompleteIdealProcessorString = string.Format("transmit complete ideal processor {0}", networkInterface.TransmitCompleteIdealProcessor);
                 // Each of the three processors is checked on its own, so one interface can add up
                 // to three messages.
-                if (t.InterruptIdealProcessor != 0)
+                if (networkInterface.InterruptIdealProcessor != 0)
                 {
-                    if (!ProcessorIsValid(t.InterruptIdealProcessor, AffinityMask))
+                    if (!ProcessorIsValid(networkInterface.InterruptIdealProcessor, AffinityMask))
                     {
-                        if (t.Enabled)
-                            errorsList.Add(name + " " + interruptIdealProcessorString + " " + contract + ".");
+                        if (networkInterface.Enabled)
+                            errorsList.Add(name + " " + interruptIdealProcessorString + " " + notInSystemMask + ".");
                         else
-                            warningList.Add("Disabled " + name + " " + interruptIdealProcessorString + " " + contract + ".");
+                            warningList.Add("Disabled " + name + " " + interruptIdealProcessorString + " " + notInSystemMask + ".");
                     }
                 }
-                if (t.ReceiveIdealProcessor != 0)
+                if (networkInterface.ReceiveIdealProcessor != 0)
                 {
-                    if (!ProcessorIsValid(t.ReceiveIdealProcessor, AffinityMask))
+                    if (!ProcessorIsValid(networkInterface.ReceiveIdealProcessor, AffinityMask))
                     {
-                        if (t.Enabled)
-                            errorsList.Add(name + " " + receiveIdealProcessorString + " " + contract + ".");
+                        if (networkInterface.Enabled)
+                            errorsList.Add(name + " " + receiveIdealProcessorString + " " + notInSystemMask + ".");
                         else
-                            warningList.Add("Disabled " + name + " " + receiveIdealProcessorString + " " + contract +  ".");
+                            warningList.Add("Disabled " + name + " " + receiveIdealProcessorString + " " + notInSystemMask +  ".");
                     }
                 }
-                if (t.TransmitCompleteIdealProcessor != 0)
+                if (networkInterface.TransmitCompleteIdealProcessor != 0)
                 {
-                    if (!ProcessorIsValid(t.TransmitCompleteIdealProcessor, AffinityMask))
+                    if (!ProcessorIsValid(networkInterface.TransmitCompleteIdealProcessor, AffinityMask))
                     {
-                        if (t.Enabled)
-                            errorsList.Add(name + " " + transmitCompleteIdealProcessorString + " " + contract + ".");
+                        if (networkInterface.Enabled)
+                            errorsList.Add(name + " " + transmitCompleteIdealProcessorString + " " + notInSystemMask + ".");
                         else
-                            warningList.Add("Disabled " + name + " " + transmitCompleteIdealProcessorString + " " + contract + ".");
+                            warningList.Add("Disabled " + name + " " + transmitCompleteIdealProcessorString + " " + notInSystemMask + ".");
                     }
                 }
             }
