@@ -622,12 +622,12 @@ namespace RennoLix.RTX64.Utility
 
             public string ToJson()
             {
-                using (MemoryStream stream1 = new MemoryStream())
+                using (MemoryStream stream = new MemoryStream())
                 {
                     var ser = new System.Runtime.Serialization.Json.DataContractJsonSerializer(GetType());
-                    ser.WriteObject(stream1, this);
-                    stream1.Seek(0, SeekOrigin.Begin);
-                    using (StreamReader sr = new StreamReader(stream1))
+                    ser.WriteObject(stream, this);
+                    stream.Seek(0, SeekOrigin.Begin);
+                    using (StreamReader sr = new StreamReader(stream))
                     {
                         return sr.ReadToEnd();
                     }
@@ -636,10 +636,10 @@ namespace RennoLix.RTX64.Utility
 
             public static Message FromJson(string jsonstring)
             {
-                using (MemoryStream stream1 = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(jsonstring)))
+                using (MemoryStream stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(jsonstring)))
                 {
                     var ser = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(Message));
-                    return (Message)ser.ReadObject(stream1);
+                    return (Message)ser.ReadObject(stream);
                 }
             }
 
