@@ -657,7 +657,6 @@ namespace RennoLix.RTX64.Utility
                     var version = nextMessage.Element("Version");
                     if (version != null)
                     {
-                        var versionNumber = version;
                         var sender        = nextMessage.Element("Sender");
                         var target        = nextMessage.Element("Target");
                         var command       = nextMessage.Element("Command");
@@ -672,7 +671,7 @@ namespace RennoLix.RTX64.Utility
 
                         var message = new Message
                         {
-                            Version   = versionNumber.Value,
+                            Version   = version.Value,
                             Command   = command.Value,
                             UserId    = userId.Value
                         };
