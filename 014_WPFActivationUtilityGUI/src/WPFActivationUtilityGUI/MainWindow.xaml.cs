@@ -505,9 +505,9 @@ namespace WPFActivationUtilityGUI
                 // Everyone gets full control, so an instance started by another user or in another
                 // session can open the Global mutex. Without this it would fail with access
                 // denied, which would also land in the catch below.
-                MutexAccessRule mutexAccessRule3 = new MutexAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), MutexRights.FullControl, AccessControlType.Allow);
+                MutexAccessRule everyoneFullControl = new MutexAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), MutexRights.FullControl, AccessControlType.Allow);
                 MutexSecurity mutexSecurity = new MutexSecurity();
-                mutexSecurity.AddAccessRule(mutexAccessRule3);
+                mutexSecurity.AddAccessRule(everyoneFullControl);
                 bool createdNew; _singleInstanceMutex = new Mutex(false, MutextName, out createdNew, mutexSecurity);
                 // A zero timeout means a held mutex signals another running instance. Ownership
                 // belongs to this UI thread, which must also be the thread that releases it in the
