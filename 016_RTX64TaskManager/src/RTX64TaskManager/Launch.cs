@@ -58,19 +58,19 @@ namespace RTX64TaskManager
                 NativeMethods.StartupInfo startupInfo = new NativeMethods.StartupInfo(NativeMethods.WindowShowFlags.SwShowdefault);
                 NativeMethods.ProcessInformation processInfo;
                 
-                NativeMethods.SecurityAttributes secAttr1 = new NativeMethods.SecurityAttributes(),
-                                                 secAttr2 = new NativeMethods.SecurityAttributes();
-                secAttr1.nLength = Marshal.SizeOf(secAttr1);
-                secAttr2.nLength = Marshal.SizeOf(secAttr2);
+                NativeMethods.SecurityAttributes processAttributes = new NativeMethods.SecurityAttributes(),
+                                                 threadAttributes = new NativeMethods.SecurityAttributes();
+                processAttributes.nLength = Marshal.SizeOf(processAttributes);
+                threadAttributes.nLength = Marshal.SizeOf(threadAttributes);
                 
                 // With no application name, CreateProcess takes the program from the command line.
                 // The process starts suspended so its affinity and ideal processor are set before
                 // its first thread runs.
-                bool b = NativeMethods.CreateProcess(null, fileAndParamsString, ref secAttr1,
-                    ref secAttr2, false, Convert.ToUInt32(NativeMethods.DwCreationFlag.CreateSuspended), IntPtr.Zero,
+                bool created = NativeMethods.CreateProcess(null, fileAndParamsString, ref processAttributes,
+                    ref threadAttributes, false, Convert.ToUInt32(NativeMethods.DwCreationFlag.CreateSuspended), IntPtr.Zero,
                     workingDir, ref startupInfo, out processInfo);
 
-                if (b == false)
+                if (created == false)
                 {
                     int caughtError = Marshal.GetLastWin32Error();
                     // For this code, this tool is started again elevated through the runAs verb,
