@@ -114,7 +114,7 @@ namespace WPFActivationUtilityGUI {
 					if (!string.IsNullOrEmpty(page)) {
 						string s = RennoLix.RTX64.Utility.Utility.FormatCplCommand("NavigateToPageCmd", page, true);
 						byte[] bytes = System.Text.Encoding.ASCII.GetBytes(s);
-						RTX64MessageBusManaged.MessageBusAPIs.RtmbSend(100001, RTX64MessageBusManaged.RTMB_MESSAGE_TYPE.RTMB_MESSAGE_STRING, bytes, false);
+						RTX64MessageBusManaged.MessageBusAPIs.RtmbSend((int)RTX64MessageBusManaged.MessageRegistry.RTX64_CONTROL_PANEL_QUEUE_ID, RTX64MessageBusManaged.RTMB_MESSAGE_TYPE.RTMB_MESSAGE_STRING, bytes, false);
 					}
 					BringToFront("RTX64 4.5 Control Panel");
 					return;
