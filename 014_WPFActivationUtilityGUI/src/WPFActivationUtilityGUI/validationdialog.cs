@@ -112,8 +112,8 @@ namespace WPFActivationUtilityGUI {
 			if (applicationPath.ToLowerInvariant().Contains("rtx64controlpanel")) {
 				if (CplIsRunning) {
 					if (!string.IsNullOrEmpty(page)) {
-						string s = RennoLix.RTX64.Utility.Utility.FormatCplCommand("NavigateToPageCmd", page, true);
-						byte[] bytes = System.Text.Encoding.ASCII.GetBytes(s);
+						string command = RennoLix.RTX64.Utility.Utility.FormatCplCommand("NavigateToPageCmd", page, true);
+						byte[] bytes = System.Text.Encoding.ASCII.GetBytes(command);
 						RTX64MessageBusManaged.MessageBusAPIs.RtmbSend((int)RTX64MessageBusManaged.MessageRegistry.RTX64_CONTROL_PANEL_QUEUE_ID, RTX64MessageBusManaged.RTMB_MESSAGE_TYPE.RTMB_MESSAGE_STRING, bytes, false);
 					}
 					BringToFront("RTX64 4.5 Control Panel");
