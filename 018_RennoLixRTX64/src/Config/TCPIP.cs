@@ -22,7 +22,7 @@ namespace RennoLix.RTX64.Config
         /// Memory is set in KB, but the total in bytes must fit in 32 bits. The limit is 4294967295
         /// / 1024 = 4194303 KB.
         /// </summary>
-        private const ulong MaxMem = (ulong)UInt32.MaxValue;
+        private const ulong MaxMem = UInt32.MaxValue;
 
         internal static readonly string RegValueAutoStart = "AutoStart";
         internal static readonly string RegValueIdealProcessor = "IdealProcessor";
