@@ -66,7 +66,7 @@ namespace KsTuning
             // wait is swallowed, and the outcome is read from the command's error id instead.
             try
             {
-                ((IKsCommand)_tuningCmd).WaitAsync().Wait();
+                _tuningCmd.WaitAsync().Wait();
             }
             catch (Exception)
             {
@@ -76,8 +76,8 @@ namespace KsTuning
             // success throws here rather than returning a result.
             return new AutoTunerResult
             {
-                Error = ((IKsCommand)_tuningCmd).ErrorId,
-                TError = GetTError(((IKsCommand)_tuningCmd).ErrorId),
+                Error = _tuningCmd.ErrorId,
+                TError = GetTError(_tuningCmd.ErrorId),
                 loggedCycles = _tuningCmd.LoggedCycles,
                 StepOK = _tuningCmd.StepOK,
                 TCurveOK = _tuningCmd.TCurveOK
@@ -109,7 +109,7 @@ namespace KsTuning
         /// </summary>
         public void Cancel()
         {
-            ((IKsCommand)_tuningCmd).Abort();
+            _tuningCmd.Abort();
         }
 
         /// <summary>
