@@ -16,7 +16,7 @@ namespace KsTuning
         /// <summary>
         /// Selects the sample sets. When true, Scan uses the sets ending in 1.
         /// </summary>
-        private static readonly bool flag = true;
+        private static readonly bool useFirstSampleSets = true;
         /// <summary>
         /// Delay in milliseconds passed to Task.Delay.
         /// </summary>
@@ -84,12 +84,12 @@ namespace KsTuning
             await Task.Delay(FAKE_SCAN_DELAY);
 
             var result = new ScanResult();
-            if (flag)
+            if (useFirstSampleSets)
                 SetIoScanResult1(result);
             else
                 SetIoScanResult2(result);
 
-            if (flag)
+            if (useFirstSampleSets)
                 SetAxisScanResult1(result);
             else
                 SetAxisScanResult2(result);
