@@ -523,15 +523,15 @@ namespace KsTuning.RennoTo
                 }
             }
 
-            var num = 0;
+            var slotOffset = 0;
             // Slaves go into consecutive slots in the order of the selection. Each one also leaves
             // UnusedFoundList, so a slave is never listed as unused and placed in a slot at the
             // same time.
             foreach (var foundSlave in SelectedUnusedFoundList)
             {
-                SlavePairs[targetIndex + num].Found = foundSlave;
+                SlavePairs[targetIndex + slotOffset].Found = foundSlave;
                 ScanBusVM.UnusedFoundList.Remove(foundSlave);
-                num++;
+                slotOffset++;
             }
         }));
 
@@ -559,12 +559,12 @@ namespace KsTuning.RennoTo
                 }
             }
 
-            var num = 0;
+            var slotOffset = 0;
             foreach (var savedSlave in SelectedUnusedSavedList)
             {
-                SlavePairs[targetIndex + num].Saved = savedSlave;
+                SlavePairs[targetIndex + slotOffset].Saved = savedSlave;
                 ScanBusVM.UnusedSavedList.Remove(savedSlave);
-                num++;
+                slotOffset++;
             }
         }));
 
