@@ -282,8 +282,7 @@ namespace KsTuning
             var fullMessage = mainMessage
                 + (axisSwitchUsage.IsUsed ? Environment.NewLine + Environment.NewLine + axisSwitchUsage.GetUsageMessage() : "");
 
-            var result = KMessageBox.Show(Locator.MainWindow, fullMessage, MessageBoxButton.YesNo);
-            return result;
+            return KMessageBox.Show(Locator.MainWindow, fullMessage, MessageBoxButton.YesNo);
         }
 
         private RelayCommand _configureAxisCommand;

@@ -67,8 +67,7 @@ namespace KsTuning
 
             try
             {
-                var result = await action();
-                return result;
+                return await action();
             }
             catch (KsException ex)
             {

@@ -421,8 +421,7 @@ namespace KsTuning.RennoTo
             var xmlBody = xmlResult.Substring(xmlResult.IndexOf("-----SCANBUS_RESULT_BEGIN-----")).Replace("-----SCANBUS_RESULT_BEGIN-----" + Environment.NewLine, "");
             var xs = new XmlSerializer(typeof(ScanResult));
             var data = xs.Deserialize(new StringReader(xmlBody));
-            var result = data as ScanResult;
-            return result;
+            return data as ScanResult;
         }
 
         RelayCommand _launchAxisWizardCommandCommand;
