@@ -441,7 +441,7 @@ namespace KsTuning {
 				// after AutoTuningExecutionCountLimit + 1 runs; cnt exceeding the limit is how the
 				// caller detects the last case.
 				while (!_isCancelingAutoTune && !(result.StepOK && result.TCurveOK) &&
-				(result.Error == KsError.errNoError && (int)result.TError == 0) // If RUN-TIME error occured.(in most cases, user did sth wrong)
+				(result.Error == KsError.errNoError && result.TError == AutoTunerError.NoError) // If RUN-TIME error occured.(in most cases, user did sth wrong)
 				&& cnt <= AppConfig.AutoTuningExecutionCountLimit
 				) {
 					TuneAndLog(ref result);
@@ -450,7 +450,7 @@ namespace KsTuning {
 					// as KsException and the caller's ExecuteAndShowException reports it instead
 					// of a tuning dialog.
 					if (result.Error != KsError.errNoError
-					&& (int)result.TError == 0) {
+					&& result.TError == AutoTunerError.NoError) {
 						throw new RennoLix.KINGSTAR.Base.Class.KsException(result.Error);
 					}
 
@@ -461,7 +461,7 @@ namespace KsTuning {
 			//Error process
 			if (cnt > AppConfig.AutoTuningExecutionCountLimit
 				&& !(result.StepOK && result.TCurveOK)
-				&& (int)result.TError == 0) {
+				&& result.TError == AutoTunerError.NoError) {
 				// Stops the tuner when the iteration limit was reached without meeting both
 				// targets.
 				_tuner?.Cancel();
