@@ -68,8 +68,8 @@ namespace KsTuning
         public IModules Modules { get; }
         public ConnectionSettingsVM ConnectionSettingsVM { get; }
         public ProjectUI ProjectUI { get; }
-        private RelayCommand _SettingsCommandCommand;
-        public RelayCommand SettingsCommand => _SettingsCommandCommand ?? (_SettingsCommandCommand = new RelayCommand(
+        private RelayCommand _settingsCommand;
+        public RelayCommand SettingsCommand => _settingsCommand ?? (_settingsCommand = new RelayCommand(
               () =>
               {
                   var window = new OptionsView();

@@ -13,7 +13,7 @@ namespace KsTuning {
         #region Fields
 
         private DeviceMatchingVM _deviceMatchingVM;
-        private RelayCommand _cancelWizardCommandCommand;
+        private RelayCommand _cancelWizardCommand;
         private RelayCommand _nextStepCommand;
         private List<DevPair> _scanResultAxisPairs = new List<DevPair>();
         private List<DevPair> _scanResultIoPairs = new List<DevPair>();
@@ -116,8 +116,8 @@ namespace KsTuning {
         /// </summary>
         public RelayCommand CancelWizardCommand {
             get {
-                return _cancelWizardCommandCommand
-                    ?? (_cancelWizardCommandCommand = new RelayCommand(() => {
+                return _cancelWizardCommand
+                    ?? (_cancelWizardCommand = new RelayCommand(() => {
                         // The wizard is closed through the messenger, so this step needs no
                         // reference to the window that hosts it.
                         Messenger.Default.Send<CloseDeviceMatchingWizardMessage>(new CloseDeviceMatchingWizardMessage(true));

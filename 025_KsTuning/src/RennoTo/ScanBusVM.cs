@@ -424,12 +424,12 @@ namespace KsTuning.RennoTo
             return data as ScanResult;
         }
 
-        RelayCommand _launchAxisWizardCommandCommand;
+        RelayCommand _launchAxisWizardCommand;
         RelayCommand _launchIoWizardCommand;
 
 
-        public RelayCommand LaunchAxisWizardCommand => _launchAxisWizardCommandCommand
-            ?? (_launchAxisWizardCommandCommand = new RelayCommand(
+        public RelayCommand LaunchAxisWizardCommand => _launchAxisWizardCommand
+            ?? (_launchAxisWizardCommand = new RelayCommand(
                 () =>
                 {
                     // The wizard view model is shared through the locator, so its mode is set

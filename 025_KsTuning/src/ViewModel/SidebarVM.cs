@@ -65,12 +65,12 @@ namespace KsTuning.ViewModel
             }
         }
 
-        private RelayCommand _SettingsCommandCommand;
+        private RelayCommand _settingsCommand;
         public RelayCommand SettingsCommand
         {
             get
             {
-                return _SettingsCommandCommand ?? (_SettingsCommandCommand =
+                return _settingsCommand ?? (_settingsCommand =
                            new RelayCommand(() =>
                            {
                                // Owned by the application's main window, so the options dialog
