@@ -66,7 +66,7 @@ namespace RennoLix.KINGSTAR.Scope
         /// The axes for an axis channel, the IO devices for an IO channel.
         /// </summary>
         public IEnumerable<BindingItem> Slaves =>
-            (_typeSelection.LogTypeSelected == LogType.Axis ? _slaves.Axes : _slaves.GalvoDor)
+            (_typeSelection.LogTypeSelected == LogType.Axis ? _slaves.Axes : _slaves.IoModules)
             .Select(d => new BindingItem { Text = d.DisplayText, Value = d }).ToList();
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace RennoLix.KINGSTAR.Scope
     public interface IKsSlaves
     {
         List<SlaveInfo> Axes { get; }
-        List<SlaveInfo> GalvoDor { get; }
+        List<SlaveInfo> IoModules { get; }
     }
 
     /// <summary>

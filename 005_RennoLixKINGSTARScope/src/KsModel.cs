@@ -38,7 +38,7 @@ namespace RennoLix.KINGSTAR.Scope
         private int? _CycleTime;
         private bool _IsAxisInputEnabled = AXIS_IO_DEFAULT_ENABLE_STATUS;
         private bool _IsAxisOutputEnabled = AXIS_IO_DEFAULT_ENABLE_STATUS;
-        private List<SlaveInfo> _GalvoDor = new List<SlaveInfo>();
+        private List<SlaveInfo> _IoModules = new List<SlaveInfo>();
         private List<SlaveInfo> _Axes = new List<SlaveInfo>();
 
         public KsModel(IApi api, IOpcUaConnection opcUaConnection)
@@ -72,7 +72,7 @@ namespace RennoLix.KINGSTAR.Scope
                 }
                 else
                 {
-                    // GalvoDor and Axes are not cleared here, so they keep their last contents while
+                    // IoModules and Axes are not cleared here, so they keep their last contents while
                     // the link is down.
                     IsAxisInputEnabled = AXIS_IO_DEFAULT_ENABLE_STATUS;
                     IsAxisOutputEnabled = AXIS_IO_DEFAULT_ENABLE_STATUS;
@@ -149,21 +149,21 @@ namespace RennoLix.KINGSTAR.Scope
             }
         }
 
-        public List<SlaveInfo> GalvoDor
+        public List<SlaveInfo> IoModules
         {
             get
             {
-                return _GalvoDor;
+                return _IoModules;
             }
 
             private set
             {
-                if (Equals(_GalvoDor, value))
+                if (Equals(_IoModules, value))
                 {
                     return;
                 }
-                _GalvoDor = value;
-                RaisePropertyChanged(nameof(GalvoDor));
+                _IoModules = value;
+                RaisePropertyChanged(nameof(IoModules));
             }
         }
 
@@ -198,11 +198,11 @@ namespace RennoLix.KINGSTAR.Scope
                 }
                 return Axes.Single((info) => info.Index == index);
             }
-            if (!GalvoDor.Any((info) => info.Index == index))
+            if (!IoModules.Any((info) => info.Index == index))
             {
                 return null;
             }
-            return GalvoDor.Single((info) => info.Index == index);
+            return IoModules.Single((info) => info.Index == index);
         }
 
         /// <summary>
@@ -254,9 +254,9 @@ namespace RennoLix.KINGSTAR.Scope
             // position.
             bool isAliasesEnabled = _api.GetAliasesStatus().Value;
 
-            // The lists are refilled in place and the setter is bypassed, so no GalvoDor or Axes change
+            // The lists are refilled in place and the setter is bypassed, so no IoModules or Axes change
             // notification is raised.
-            GalvoDor.Clear();
+            IoModules.Clear();
             for (int ioIndex = 0; ioIndex < _subsystemStatus.IOCount; ioIndex++)
             {
                 int ioIndexForApiCall = ioIndex;
@@ -274,7 +274,7 @@ namespace RennoLix.KINGSTAR.Scope
                 var ioResult = _api.GetIOByIndex(ioIndexForApiCall);
                 if (ioResult.ErrorId == KsError.errNoError)
                 {
-                    GalvoDor.Add(new SlaveInfo(ioIndexForApiCall, false, ioResult.Value));
+                    IoModules.Add(new SlaveInfo(ioIndexForApiCall, false, ioResult.Value));
                 }
             }
 
@@ -303,7 +303,7 @@ namespace RennoLix.KINGSTAR.Scope
             // positions are already ascending.
             if (isAliasesEnabled)
             {
-                GalvoDor.Sort((x, y) => x.Index.CompareTo(y.Index));
+                IoModules.Sort((x, y) => x.Index.CompareTo(y.Index));
                 Axes.Sort((x, y) => x.Index.CompareTo(y.Index));
             }
         }

@@ -92,7 +92,7 @@ namespace RennoLix.KINGSTAR.Scope
             if (_slaves.Axes.Count == 0)
                 return LogType.IO;
 
-            if (_slaves.GalvoDor.Count == 0)
+            if (_slaves.IoModules.Count == 0)
                 return LogType.Axis;
 
             return _channel.LogType == LogType.Axis ? LogType.Axis : LogType.IO;

@@ -8,7 +8,7 @@ namespace RennoLix.KINGSTAR.AppCore
     /// </summary>
     public class DeviceSet
     {
-        public List<SlaveStatus> GalvoDor { get; private set; } = new List<SlaveStatus>();
+        public List<SlaveStatus> IoModules { get; private set; } = new List<SlaveStatus>();
         public List<SlaveStatus> Axes { get; private set; } = new List<SlaveStatus>();
     }
 }
