@@ -130,11 +130,11 @@ namespace KScope
 
 		public void LogAxis(int axisIndex, IEnumerable<KsLogVariable> variables, List<KsLogVariable> visibleVariables, double logMilliseconds, KsLogTriggerType triggerType, StatisticsValues statistics, KsLogVariable? triggerVariable = null, double? triggerValue = null, DelayType? delayToShow = null, bool logTriggerByOther = false, int logPointCount = 0, IEnumerable<KsLogVariable> variablesExcludedFromChart = null)
 		{
-			List<KsLogChannel> list = new List<KsLogChannel>();
-			KsLogChannel ksLogChannel = null;
+			List<KsLogChannel> channels = new List<KsLogChannel>();
+			KsLogChannel triggerChannel = null;
 			foreach (KsLogVariable variable in variables)
 			{
-				KsLogChannel ksLogChannel2 = new KsLogChannel
+				KsLogChannel channel = new KsLogChannel
 				{
 					Source = KsLogSource.logAxis,
 					Index = axisIndex,
@@ -147,11 +147,11 @@ namespace KScope
 				KsLogVariable ksLogVariable2 = variable;
 				if (ksLogVariable.GetValueOrDefault() == ksLogVariable2 && ksLogVariable.HasValue)
 				{
-					ksLogChannel = ksLogChannel2;
+					triggerChannel = channel;
 				}
-				list.Add(ksLogChannel2);
+				channels.Add(channel);
 			}
-			LogCore(list, visibleVariables, logMilliseconds, triggerType, statistics, ksLogChannel, triggerValue, delayToShow, logTriggerByOther, logPointCount, variablesExcludedFromChart);
+			LogCore(channels, visibleVariables, logMilliseconds, triggerType, statistics, triggerChannel, triggerValue, delayToShow, logTriggerByOther, logPointCount, variablesExcludedFromChart);
 		}
 
 		public void LogCore(List<KsLogChannel> channels, List<KsLogVariable> visibleVariables, double logMilliseconds, KsLogTriggerType triggerType, StatisticsValues statistics, KsLogChannel triggerChannel = null, double? triggerValue = null, DelayType? delayToShow = null, bool logTriggerByOther = false, int logPointCount = 0, IEnumerable<KsLogVariable> variablesExcludedFromChart = null)
@@ -415,29 +415,29 @@ namespace KScope
 
 		private void refreshActualDelay(List<ChannelResult> channelResults, DelayType delayToShow)
 		{
-			ChannelResult channelResult;
-			ChannelResult channelResult2;
+			ChannelResult actualResult;
+			ChannelResult commandResult;
 			switch (delayToShow)
 			{
 			case DelayType.Position:
-				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualPosition);
-				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logInterpolationPosition);
+				actualResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualPosition);
+				commandResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logInterpolationPosition);
 				DelayTooltip = LAN.DELAY_CMD_POS_ACT_POS;
 				break;
 			case DelayType.Velocity:
-				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualVelocity);
-				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logInterpolationVelocity);
+				actualResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualVelocity);
+				commandResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logInterpolationVelocity);
 				DelayTooltip = LAN.DELAY_CMD_VEL_ACT_VEL;
 				break;
 			case DelayType.Torque:
-				channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualCurrent);
-				channelResult2 = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logInterpolationTorque);
+				actualResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualCurrent);
+				commandResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logInterpolationTorque);
 				DelayTooltip = LAN.DELAY_CMD_TOR_ACT_TOR;
 				break;
 			default:
 				throw new Exception();
 			}
-			ActualDelay = getActualDelay(channelResult2, channelResult);
+			ActualDelay = getActualDelay(commandResult, actualResult);
 			if (!ActualDelay.HasValue)
 			{
 				DelayVisibility = Visibility.Collapsed;
@@ -456,44 +456,44 @@ namespace KScope
 			{
 				return 0.0;
 			}
-			bool flag = false;
-			int? num = null;
+			bool commandWasPositive = false;
+			int? commandFallIndex = null;
 			for (int i = 0; i < command.Points.Length; i++)
 			{
 				double point = command.Points[i];
-				if (flag)
+				if (commandWasPositive)
 				{
 					if (!(point <= 0.0))
 					{
 						continue;
 					}
-					num = i;
+					commandFallIndex = i;
 					break;
 				}
 				if (point > 0.0)
 				{
-					flag = true;
+					commandWasPositive = true;
 				}
 			}
-			if (!num.HasValue)
+			if (!commandFallIndex.HasValue)
 			{
 				return null;
 			}
-			int? num2 = null;
-			for (int i = num.Value; i < actual.Points.Length; i++)
+			int? actualFallIndex = null;
+			for (int i = commandFallIndex.Value; i < actual.Points.Length; i++)
 			{
 				if (actual.Points[i] <= 0.0)
 				{
-					num2 = i;
+					actualFallIndex = i;
 					break;
 				}
 			}
-			if (!num2.HasValue)
+			if (!actualFallIndex.HasValue)
 			{
 				return null;
 			}
-			int? num4 = num2;
-			int? num3 = num;
+			int? num4 = actualFallIndex;
+			int? num3 = commandFallIndex;
 			// Both values are already known to be non-null here, so this branch does not change
 			// the result.
 			if (!(num4.HasValue & num3.HasValue))
@@ -510,21 +510,21 @@ namespace KScope
 		private void refreshMaxFollowingError(List<ChannelResult> channelResults)
 		{
 			ChannelResult channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logFollowingError);
-			double num = 0.0;
-			double num2 = 0.0;
-			bool flag = true;
+			double maxAbsError = 0.0;
+			double absError = 0.0;
+			bool isPositive = true;
 			// SingleOrDefault returns null if no FollowingError channel was logged, so this loop
 			// assumes the channel is present.
 			for (int i = 0; i < channelResult.Points.Length; i++)
 			{
-				num2 = Math.Abs(channelResult.Points[i]);
-				if (num2 > num)
+				absError = Math.Abs(channelResult.Points[i]);
+				if (absError > maxAbsError)
 				{
-					num = num2;
-					flag = (channelResult.Points[i] > 0.0);
+					maxAbsError = absError;
+					isPositive = (channelResult.Points[i] > 0.0);
 				}
 			}
-			MaxFollowingError = num * (flag ? 1 : (-1));
+			MaxFollowingError = maxAbsError * (isPositive ? 1 : (-1));
 		}
 
 		/// <summary>
@@ -534,13 +534,13 @@ namespace KScope
 		private void refreshRmsTorque(List<ChannelResult> channelResults)
 		{
 			ChannelResult channelResult = channelResults.SingleOrDefault((ChannelResult e) => e.Channel.Variable == KsLogVariable.logActualCurrent);
-			double num = 0.0;
-			foreach (double num2 in channelResult.Points)
+			double sumOfSquares = 0.0;
+			foreach (double point in channelResult.Points)
 			{
-				num += num2 * num2;
+				sumOfSquares += point * point;
 			}
-			double num3 = num / (double)channelResult.Points.Length;
-			RmsTorque = Math.Sqrt(num3);
+			double meanSquare = sumOfSquares / (double)channelResult.Points.Length;
+			RmsTorque = Math.Sqrt(meanSquare);
 		}
 
 		/// <summary>
@@ -723,16 +723,16 @@ namespace KScope
 
 		private List<ChannelResult> readResult(KsLogChannel[] channels, int pointCount)
 		{
-			List<ChannelResult> list = new List<ChannelResult>(channels.Count());
-			foreach (KsLogChannel chanel in channels)
+			List<ChannelResult> results = new List<ChannelResult>(channels.Count());
+			foreach (KsLogChannel channel in channels)
 			{
-				list.Add(new ChannelResult(chanel, new double[pointCount]));
+				results.Add(new ChannelResult(channel, new double[pointCount]));
 			}
 			// Channels are returned with zero-length arrays when nothing was recorded, so callers
 			// always get one result per channel.
 			if (pointCount <= 0)
 			{
-				return list;
+				return results;
 			}
 			KsReturn<LogData> ksReturn = ((RennoLix.KINGSTAR.OpcUa.Api.Api)_api).ReadLogData(channels.Length, 0, pointCount);
 			for (int j = 0; j < pointCount; j++)
@@ -741,10 +741,10 @@ namespace KScope
 				{
 					// Each channel's data is a byte array of consecutive 8-byte doubles; sample j
 					// starts at byte j*8.
-					list[k].Points[j] = BitConverter.ToDouble(ksReturn.Value.Data[k], j * 8);
+					results[k].Points[j] = BitConverter.ToDouble(ksReturn.Value.Data[k], j * 8);
 				}
 			}
-			return list;
+			return results;
 		}
 
 		private void DrawChannels(List<ChannelResult> channelResults, int pointCount)
