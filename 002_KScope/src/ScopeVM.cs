@@ -143,9 +143,7 @@ namespace KScope
 				// A channel becomes the trigger only when triggerVariable has a value equal to
 				// this variable; with a null triggerVariable no channel is chosen. If the variable
 				// appears twice, the last match wins.
-				KsLogVariable? ksLogVariable = triggerVariable;
-				KsLogVariable ksLogVariable2 = variable;
-				if (ksLogVariable.GetValueOrDefault() == ksLogVariable2 && ksLogVariable.HasValue)
+				if (triggerVariable.GetValueOrDefault() == variable && triggerVariable.HasValue)
 				{
 					triggerChannel = channel;
 				}
@@ -492,15 +490,13 @@ namespace KScope
 			{
 				return null;
 			}
-			int? num4 = actualFallIndex;
-			int? num3 = commandFallIndex;
 			// Both values are already known to be non-null here, so this branch does not change
 			// the result.
-			if (!(num4.HasValue & num3.HasValue))
+			if (!(actualFallIndex.HasValue & commandFallIndex.HasValue))
 			{
 				return null;
 			}
-			return num4.GetValueOrDefault() - num3.GetValueOrDefault();
+			return actualFallIndex.GetValueOrDefault() - commandFallIndex.GetValueOrDefault();
 		}
 
 		/// <summary>
