@@ -12,17 +12,17 @@ namespace RennoLix.KINGSTAR.AppCore
         private enum Parameters { Normal, Inverted }
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            bool flag = (bool)value;
+            bool boolValue = (bool)value;
             // The parameter must be null or exactly "Normal" or "Inverted" (case-sensitive),
             // otherwise Enum.Parse throws.
             Parameters Parameter = (parameter == null ? Parameters.Normal : (Parameters)Enum.Parse(typeof(Parameters), (string)parameter));
             if (Parameter == Parameters.Inverted)
             {
-                return (!flag) ? Visibility.Visible : Visibility.Collapsed;
+                return (!boolValue) ? Visibility.Visible : Visibility.Collapsed;
             }
             else
             {
-                return (flag) ? Visibility.Visible : Visibility.Collapsed;
+                return (boolValue) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 

@@ -13,16 +13,16 @@ namespace RennoLix.KINGSTAR.AppCore
         private enum Parameters { Normal, Inverted }
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            bool flag = (bool)value;
+            bool boolValue = (bool)value;
             // The parameter must be null, "Normal" or "Inverted"; any other string throws.
             Parameters Parameter = (parameter == null ? Parameters.Normal : (Parameters)Enum.Parse(typeof(Parameters), (string)parameter));
             if (Parameter == Parameters.Inverted)
             {
-                return (!flag) ? Visibility.Visible : Visibility.Hidden;
+                return (!boolValue) ? Visibility.Visible : Visibility.Hidden;
             }
             else
             {
-                return (flag) ? Visibility.Visible : Visibility.Hidden;
+                return (boolValue) ? Visibility.Visible : Visibility.Hidden;
             }
         }
 
