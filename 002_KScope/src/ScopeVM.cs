@@ -535,7 +535,7 @@ namespace KScope
 			{
 				sumOfSquares += point * point;
 			}
-			double meanSquare = sumOfSquares / (double)channelResult.Points.Length;
+			double meanSquare = sumOfSquares / channelResult.Points.Length;
 			RmsTorque = Math.Sqrt(meanSquare);
 		}
 

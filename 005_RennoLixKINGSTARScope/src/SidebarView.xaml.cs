@@ -40,7 +40,7 @@ namespace RennoLix.KINGSTAR.Scope
                     if (null == e.NewValue) return;
 
                     var thiz = (SidebarView)d;
-                    var zoomMode = (MouseWheelZoomModifierExt)thiz.MouseWheelZoomModifierExt;
+                    var zoomMode = thiz.MouseWheelZoomModifierExt;
                     // A newly assigned modifier always starts in Y-only wheel zoom until one of
                     // the ZoomX/ZoomY/ZoomXY buttons changes it.
                     zoomMode.XyDirection = XyDirection.YDirection;

@@ -17,7 +17,7 @@ namespace RennoLix.KINGSTAR.AppCore
 
         public object Data
         {
-            get { return (object)GetValue(DataProperty); }
+            get { return GetValue(DataProperty); }
             set { SetValue(DataProperty, value); }
         }
     }

@@ -22,15 +22,15 @@ namespace RennoLix.KINGSTAR.AppCore
         {
             // Both image properties default to null, so the template shows no image until a source
             // is set.
-            InnerImageProperty = DependencyProperty.Register("InnerImage", typeof(ImageSource), typeof(BorderlessImageToggle2), new FrameworkPropertyMetadata((object)null, FrameworkPropertyMetadataOptions.None));
-            DisabledImageProperty = DependencyProperty.Register("DisabledImage", typeof(ImageSource), typeof(BorderlessImageToggle2), new FrameworkPropertyMetadata((object)null, FrameworkPropertyMetadataOptions.None));
+            InnerImageProperty = DependencyProperty.Register("InnerImage", typeof(ImageSource), typeof(BorderlessImageToggle2), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.None));
+            DisabledImageProperty = DependencyProperty.Register("DisabledImage", typeof(ImageSource), typeof(BorderlessImageToggle2), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.None));
             // Both background brushes default to transparent, so hover and checked states look
             // unchanged unless a brush is given.
-            MouseOverBackgroundProperty = DependencyProperty.Register("MouseOverBackground", typeof(SolidColorBrush), typeof(BorderlessImageToggle2), new FrameworkPropertyMetadata((object)Brushes.Transparent, FrameworkPropertyMetadataOptions.None));
-            ToggledBackgroundProperty = DependencyProperty.Register("ToggledBackground", typeof(SolidColorBrush), typeof(BorderlessImageToggle2), new FrameworkPropertyMetadata((object)Brushes.Transparent, FrameworkPropertyMetadataOptions.None));
+            MouseOverBackgroundProperty = DependencyProperty.Register("MouseOverBackground", typeof(SolidColorBrush), typeof(BorderlessImageToggle2), new FrameworkPropertyMetadata(Brushes.Transparent, FrameworkPropertyMetadataOptions.None));
+            ToggledBackgroundProperty = DependencyProperty.Register("ToggledBackground", typeof(SolidColorBrush), typeof(BorderlessImageToggle2), new FrameworkPropertyMetadata(Brushes.Transparent, FrameworkPropertyMetadataOptions.None));
             // Points the default style lookup at this type so a style keyed to it replaces the
             // inherited toggle button look.
-            FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(BorderlessImageToggle2), (PropertyMetadata)new FrameworkPropertyMetadata((object)typeof(BorderlessImageToggle2)));
+            FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(BorderlessImageToggle2), new FrameworkPropertyMetadata(typeof(BorderlessImageToggle2)));
         }
 
         public ImageSource InnerImage
