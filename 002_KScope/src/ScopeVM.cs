@@ -286,7 +286,7 @@ namespace KScope
 			{
 				// Timeout is the recording duration in seconds plus 50 seconds of slack; e.g. a
 				// 2000 ms log times out after 52 s. The literal matches LOG_TIMEOUT_IN_SECOND.
-				if (stopwatch.Elapsed.TotalSeconds > (double)_logParam.duration + 50.0)
+				if (stopwatch.Elapsed.TotalSeconds > _logParam.duration + 50.0)
 				{
 					_logger.Error("WaitLogDone timeout!");
 					if (ShowTimeoutMessageBox)
