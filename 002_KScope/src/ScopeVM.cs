@@ -171,10 +171,10 @@ namespace KScope
 			if (!_subsystemInfo.IsTorqueModeSupported() && !logTriggerByOther)
 			{
 				channels = channels.Where((KsLogChannel e) => e.Variable != KsLogVariable.logActualCurrent && e.Variable != KsLogVariable.logInterpolationTorque).ToList();
-				// Clears the bit with value 2 (mask -3 is all bits except 0x2), so a statistic
+				// Clears RMS_Torque, so a statistic
 				// that needs torque data is not computed when the current channels have just been
 				// filtered out.
-				statistics &= (StatisticsValues)(-3);
+				statistics &= ~StatisticsValues.RMS_Torque;
 			}
 			// The trigger index is looked up after filtering, so it refers to the trigger
 			// channel's position in the array actually sent. It is 0 when no trigger channel was
@@ -285,8 +285,8 @@ namespace KScope
 			while (_api.GetCommandStatus(_logCommand).Busy)
 			{
 				// Timeout is the recording duration in seconds plus 50 seconds of slack; e.g. a
-				// 2000 ms log times out after 52 s. The literal matches LOG_TIMEOUT_IN_SECOND.
-				if (stopwatch.Elapsed.TotalSeconds > _logParam.duration + 50.0)
+				// 2000 ms log times out after 52 s.
+				if (stopwatch.Elapsed.TotalSeconds > _logParam.duration + LOG_TIMEOUT_IN_SECOND)
 				{
 					_logger.Error("WaitLogDone timeout!");
 					if (ShowTimeoutMessageBox)
