@@ -39,9 +39,8 @@ namespace DiagnosticTool
                     break;
                 case ConnectType.PrimaryNic:
                 case ConnectType.SecondaryNic:
-                    // Port wiring to a NIC uses address 0, the same value as
-                    // MasterNode.MASTER_ADDRESS.
-                    ExpectAddress = 0;
+                    // Port wiring to a NIC uses the master's address, 0.
+                    ExpectAddress = MasterNode.MASTER_ADDRESS;
                     break;
             }
 

@@ -35,9 +35,9 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             _indexes = indexes;
             _getSelectable = getSelectable;
 
-            // Category indexes must be in 0..31, which matches CategoryMemory.CATEGORY_UPPER_LIMIT
+            // Category indexes must be in 0..31, CategoryMemory.CATEGORY_UPPER_LIMIT
             // (64 / 2 - 1).
-            Validator.AddRule(nameof(CategoriesInput), () => EditorHelper.ValidateIndexsInput(CategoriesInput, 31));
+            Validator.AddRule(nameof(CategoriesInput), () => EditorHelper.ValidateIndexsInput(CategoriesInput, CategoryMemory.CATEGORY_UPPER_LIMIT));
             // The message is sent from a background task, so the UI rebuild is marshalled onto the
             // dispatcher.
             Messenger.Default.Register<CategoryListChangedMessage>(this, (msg) =>

@@ -104,7 +104,7 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
             Indexes = indexes;
             IndexesInput = string.Join(EditorHelper.INDEX_SEPARATOR, indexes);
             // At most 4 indexes are allowed, each in 0..short.MaxValue.
-            Validator.AddRule(nameof(IndexesInput), () => EditorHelper.ValidateIndexsInput(IndexesInput, short.MaxValue, 4));
+            Validator.AddRule(nameof(IndexesInput), () => EditorHelper.ValidateIndexsInput(IndexesInput, short.MaxValue, LogSelection.INDEX_COUNT));
         }
 
         private bool _isAllIndexes;
