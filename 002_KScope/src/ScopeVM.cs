@@ -301,7 +301,7 @@ namespace KScope
 				{
 					_api.AbortCommand(_logCommand);
 				}
-				Thread.Sleep(20);
+				Thread.Sleep(WAIT_LOG_DONE_LOOP_TIME);
 			}
 			stopwatch.Stop();
 			return true;

@@ -240,7 +240,7 @@ namespace RennoLix.KINGSTAR.AnalysisConsole
 
             // More than four would produce over eight bytes, and ToUInt64 would read only the
             // first four slots.
-            if (indexes.Count > 4)
+            if (indexes.Count > INDEX_COUNT)
                 throw new ArgumentException($"Index count should be equal or less than {INDEX_COUNT}");
             var l = new List<byte>();
             foreach (var i in indexes)
