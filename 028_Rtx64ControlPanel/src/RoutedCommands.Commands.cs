@@ -149,8 +149,8 @@ namespace Rtx64ControlPanel
                         RoutedCommands.ConfigRtxNetworkTcpip.ResetMemory();
                         RoutedCommands.MonitorSubsystem.ResetMTBSize();
 
-                        Microsoft.VisualBasic.Devices.ComputerInfo System = new Microsoft.VisualBasic.Devices.ComputerInfo();
-                        double availMem = Convert.ToDouble(System.AvailablePhysicalMemory);
+                        Microsoft.VisualBasic.Devices.ComputerInfo computerInfo = new Microsoft.VisualBasic.Devices.ComputerInfo();
+                        double availMem = Convert.ToDouble(computerInfo.AvailablePhysicalMemory);
                         try
                         {
                             RegistryKey key = Registry.LocalMachine.OpenSubKey(RTX64CurrentControlSetRegPath, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
@@ -158,13 +158,13 @@ namespace Rtx64ControlPanel
                             // Windows use, and the available size in whole GiB times 1024 * 1024.
                             // For example, 7.6 GiB free floors to 7 and is stored as 7340032.
                             key.SetValue(NonPagedPoolPercentUsedByWindowsName, 50);
-                            double temp = Math.Floor(availMem / 1024.0 / 1024.0 / 1024.0);
+                            double availableGiB = Math.Floor(availMem / 1024.0 / 1024.0 / 1024.0);
                             // A floored size at or below the minimum, counted in the same units,
                             // is raised to 1 before it is stored.
-                            if (temp <= MemoryBehavior.MinimumAvailableNonPagedPoolSize / 1024 / 1024)
-                                temp = 1;
+                            if (availableGiB <= MemoryBehavior.MinimumAvailableNonPagedPoolSize / 1024 / 1024)
+                                availableGiB = 1;
                             {
-                                key.SetValue(NonPagedPoolAvailableName, temp * 1024 * 1024);
+                                key.SetValue(NonPagedPoolAvailableName, availableGiB * 1024 * 1024);
                             }
                         }
                         catch (Exception error)
