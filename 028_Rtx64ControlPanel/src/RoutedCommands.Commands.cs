@@ -648,18 +648,18 @@ namespace Rtx64ControlPanel
                    // wait until thread started or terminated
                    do
                    {
-                      bool temp;
+                      bool stackStarted;
                       try
                       {
-                         temp = RoutedCommands.ConfigRtxNetworkTcpip.Started;
+                         stackStarted = RoutedCommands.ConfigRtxNetworkTcpip.Started;
                       }
                       catch (Exception)
                       {
-                         temp = false;
+                         stackStarted = false;
                       }
                       // Any error flag counts as done so the loop can exit. The flags are then
                       // checked separately to decide whether to go on.
-                      started = temp || RoutedCommands.ERRORStartingSubSystem == true || _errorStoppingStack == true || _errorStartingStack == true;
+                      started = stackStarted || RoutedCommands.ERRORStartingSubSystem == true || _errorStoppingStack == true || _errorStartingStack == true;
                    }
                    while (started == false);
 
