@@ -85,7 +85,7 @@ namespace RennoLix.KINGSTAR.ControlPanel
             {
                 while (_updateProcessesPeriodically)
                 {
-                    Thread.Sleep(150);
+                    Thread.Sleep(KsRtProcesses.UPDATE_CYCLE_TIME_IN_MS);
                     // Uses the injected lock so other holders of UpdateKsProcessesLock are
                     // serialised with these checks.
                     lock (_updateKsProcessesLock.Lock)
