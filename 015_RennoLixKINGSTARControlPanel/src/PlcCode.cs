@@ -232,16 +232,16 @@ namespace RennoLix.KINGSTAR.ControlPanel
 
                 int Index = 0;
                 int count = 500;
-                Byte[] array = new Byte[count];
+                Byte[] buffer = new Byte[count];
                 // FileShare.ReadWrite allows the read while another process has the file open for
                 // writing.
                 using (FileStream fileStream = new FileStream(Constants.PLC_SymbolFile_Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    fileStream.Read(array, Index, count);
+                    fileStream.Read(buffer, Index, count);
                 }
-                string txt = Encoding.UTF8.GetString(array);
-                string str = txt.Substring(txt.IndexOf("Name=\"") + 6);
-                return str.Substring(0, str.IndexOf('"'));
+                string txt = Encoding.UTF8.GetString(buffer);
+                string fromName = txt.Substring(txt.IndexOf("Name=\"") + 6);
+                return fromName.Substring(0, fromName.IndexOf('"'));
             }
             catch (Exception ex)
             {
