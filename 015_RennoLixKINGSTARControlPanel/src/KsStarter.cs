@@ -38,14 +38,14 @@ namespace RennoLix.KINGSTAR.ControlPanel
             {
                 // Shows Starting before any awaited work so the panel reflects progress at once.
                 _ksState.ForceSetKsSubsystemState(ToggleState.Starting);
-                var r = true;
+                var realTimeStarted = true;
                 // Only Stopped triggers a real-time start; any other state goes straight on to the
                 // subsystem start.
                 if (_rtx64State.RealTimeSystemState == ToggleState.Stopped)
                 {
-                    r = await _rtx64Starter.StartRealTimeSystem(ExeCondition.Always);
+                    realTimeStarted = await _rtx64Starter.StartRealTimeSystem(ExeCondition.Always);
                 }
-                if (r == false)
+                if (realTimeStarted == false)
                 {
                     // ForceUpdate replaces the forced Starting with the state the system reports,
                     // so a failure never leaves the panel showing Starting.
