@@ -37,14 +37,14 @@ namespace RennoLix.KINGSTAR.ControlPanel
             {
                 // Shows Starting before any awaited work.
                 _plcState.ForceSetPlcState(ToggleState.Starting);
-                var r = true;
+                var subsystemStarted = true;
                 // Only Stopped triggers a subsystem start; other subsystem states go straight to
                 // the PLC start.
                 if (_ksState.KsSubsystemState == ToggleState.Stopped)
                 {
-                    r = await _ksStarter.StartKingstarSystem(ExeCondition.Always);
+                    subsystemStarted = await _ksStarter.StartKingstarSystem(ExeCondition.Always);
                 }
-                if (r == false)
+                if (subsystemStarted == false)
                 {
                     // Restores the reported PLC state instead of the forced Starting; no dialog is
                     // shown at this level.
