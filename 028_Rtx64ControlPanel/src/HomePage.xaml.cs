@@ -715,21 +715,21 @@ namespace Rtx64ControlPanel
 
 		public async Task UpdateMonitoringState() => await Task.Run(() =>
 																									  {
-																									  	var dRootState = RoutedCommands.MonitorSubsystem.State;
-																									  	var isStarted = dRootState == MonitorState.Started;
-																									  	var isEnabled = dRootState == MonitorState.Started || dRootState == MonitorState.Enabled;
-																									  	var isPaused = dRootState == MonitorState.Started || dRootState == MonitorState.Paused;
+																									  	var monitorState = RoutedCommands.MonitorSubsystem.State;
+																									  	var isStarted = monitorState == MonitorState.Started;
+																									  	var isEnabled = monitorState == MonitorState.Started || monitorState == MonitorState.Enabled;
+																									  	var isPaused = monitorState == MonitorState.Started || monitorState == MonitorState.Paused;
 																									  	var subsystemState = RoutedCommands.ControlSubsystem.StateEx;
 																									  	// Order matters because Started also counts as
 																									  	// enabled and paused. The precedence is Started,
 																									  	// then Enabled, then Paused. Any other monitor state
 																									  	// shows "Disabled".
-																									  	var t = isStarted
+																									  	var stateText = isStarted
 																											? "Started"
 																											: isEnabled
 																										 	? "Enabled"
 																										 	: isPaused ? "Paused" : "Disabled";
-			MonitoringState = t ?? "";
+			MonitoringState = stateText ?? "";
 																									  	MonitoringAutoEnabled = RoutedCommands.MonitorSubsystem.AutoEnable ? "Enabled" : "Disabled";
 																									  	MonitoringAutoStart = RoutedCommands.MonitorSubsystem.AutoStart ? "Enabled" : "Disabled";
 																									  });
