@@ -566,11 +566,11 @@ namespace Rtx64ControlPanel
 
             subsystemProgressWorker.ProgressChanged += (o,args) =>
             {
-                var sender2 = o as BackgroundWorker;
+                var worker = o as BackgroundWorker;
                 // A report of 0 or one that arrives after cancellation is ignored, so a late
                 // report cannot make the bar visible again once the subsystem wait loop has
                 // cancelled this worker.
-                if (sender2 == null || sender2.CancellationPending || args.ProgressPercentage == 0) return;
+                if (worker == null || worker.CancellationPending || args.ProgressPercentage == 0) return;
                 var pbar = BoundWindow.RestartProgressBar;
                 if (pbar.Visibility != Visibility.Visible)
                 {
@@ -581,11 +581,11 @@ namespace Rtx64ControlPanel
             };
             subsystemProgressWorker.DoWork += (o, args) =>
             {
-                var sender2 = o as BackgroundWorker;
-                if (sender2 == null) return;
+                var worker = o as BackgroundWorker;
+                if (worker == null) return;
 
                 int percentdone = 1;
-                sender2.ReportProgress(percentdone);
+                worker.ReportProgress(percentdone);
                 var RtxServices = new[] { "Rtx_Halext", "Rtx_Rtss", "RTX64Server" };
                 int index = 0;
                 // The services are checked in array order, and each one must reach Running before
@@ -596,7 +596,7 @@ namespace Rtx64ControlPanel
                     index++;
                     do
                     {
-                        if (sender2.CancellationPending)
+                        if (worker.CancellationPending)
                         {
                             return;
                         }
@@ -608,7 +608,7 @@ namespace Rtx64ControlPanel
                     // 33, 66 and 99, never 100. A percentage of 0 is skipped by the
                     // ProgressChanged handler, which is why the first report uses 1.
                     percentdone = 100 / RtxServices.Length * index;
-                    sender2.ReportProgress(percentdone);
+                    worker.ReportProgress(percentdone);
                 }
             };
             subsystemProgressWorker.RunWorkerCompleted += (o, args) =>
