@@ -380,11 +380,11 @@ namespace Rtx64ControlPanel
                     state = RoutedCommands.ControlSubsystem.StateEx;
                 }
 
-                Action action2 = () =>
+                Action closeAction = () =>
                 {
                     ShutdownHandlerPendingDialogue.Close();
                 };
-                page.Dispatcher.BeginInvoke(action2, Array.Empty<object>());
+                page.Dispatcher.BeginInvoke(closeAction, Array.Empty<object>());
             }
         }
 
