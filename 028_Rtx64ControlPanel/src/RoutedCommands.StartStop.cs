@@ -515,7 +515,7 @@ namespace Rtx64ControlPanel
                             try
                             {
                                 NALworker.ReportProgress(50, workerData);
-                                bool cond;
+                                bool done;
                                 // This spins with no delay until the NAL state matches the
                                 // requested one or an error flag is set. Because there is no
                                 // timeout, a state that never changes keeps the worker busy.
@@ -533,17 +533,17 @@ namespace Rtx64ControlPanel
                                     {
                                         isNalStarted = false;
                                     }
-                                    bool con2 = (isNalStarted == workerData.Starting) || error || ERRORStartingSubSystem;
-                                    if (con2)
+                                    bool stateReachedOrFailed = (isNalStarted == workerData.Starting) || error || ERRORStartingSubSystem;
+                                    if (stateReachedOrFailed)
                                     {
                                         Thread.Sleep(0);
-                                        cond = true;
+                                        done = true;
                                     }
                                     else
                                     {
-                                        cond = false;
+                                        done = false;
                                     }
-                                } while (!cond);
+                                } while (!done);
 
                                 // The failure dialog appears only when no error has been reported
                                 // already, so one failure gives one message.
