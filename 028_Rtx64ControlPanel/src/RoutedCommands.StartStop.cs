@@ -805,7 +805,7 @@ namespace Rtx64ControlPanel
                             try
                             {
                                 Stackworker.ReportProgress(50, workerData);
-                                bool cond;
+                                bool done;
                                 do
                                 {
                                     bool isStarted;
@@ -819,12 +819,12 @@ namespace Rtx64ControlPanel
                                     }
                                     // This spins with no delay until Started matches the request
                                     // or an error flag is set. There is no timeout.
-                                    cond = (isStarted == workerData.Starting) || error || ERRORStartingSubSystem;
-                                    if (cond)
+                                    done = (isStarted == workerData.Starting) || error || ERRORStartingSubSystem;
+                                    if (done)
                                     {
                                         Thread.Sleep(0);
                                     }
-                                } while (!cond);
+                                } while (!done);
                                 // Unlike the NAL path, the restart status here is refreshed only
                                 // when the requested state was reached, whether starting or
                                 // stopping.
