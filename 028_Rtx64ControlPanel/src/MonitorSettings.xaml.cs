@@ -664,17 +664,17 @@ namespace Rtx64ControlPanel
             var xmlPath = Path.Combine(RoutedCommands.BasePath, @"RTX64ControlPanelItems\", @"MonitoringEventPresets.xml");
             var xdoc = XDocument.Load(xmlPath);
             var customDetected = false;
-            foreach (var e1 in xdoc.Descendants("Preset"))
+            foreach (var presetElement in xdoc.Descendants("Preset"))
             {
                 var evtList = new List<global::RennoLix.RTX64.Monitor.MF_EVENT_KIND>();
-                var name = e1.Attribute("PresetName").Value;
-                var friendlyName = e1.Element("FriendlyName").Value;
+                var name = presetElement.Attribute("PresetName").Value;
+                var friendlyName = presetElement.Element("FriendlyName").Value;
                 var isChecked = false;
                 // customDetected turns true at the first matching preset. Later presets skip the
                 // comparison, so at most one preset radio starts checked.
                 if (!customDetected)
                 {
-                    foreach (var monEventEl in e1.Descendants("Event"))
+                    foreach (var monEventEl in presetElement.Descendants("Event"))
                     {
                         try
                         {
