@@ -619,7 +619,7 @@ namespace Rtx64ControlPanel
                 {
                     // This error code is the one case given its own message: the code looks for
                     // the other enabled interface that shares the device and names it to the user.
-                    if (iae.ErrorCode == 536871101)
+                    if (iae.ErrorCode == (int)RTX64ErrorCode.RT_ERROR_DUPLICATE_NETWORK_DEVICE)
                     {
                         var netInterfaces = ConfigRtxNetwork.GetAllNetworkInterfaces();
                         string enabledInterfaceName = String.Empty;

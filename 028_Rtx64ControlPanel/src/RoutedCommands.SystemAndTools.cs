@@ -88,7 +88,7 @@ namespace Rtx64ControlPanel
                 {
                     // This one library error code gets a specific message about a duplicate
                     // DeviceID. Every other failure shows the generic exception text.
-                    if (ex.ErrorCode == 536871101)
+                    if (ex.ErrorCode == (int)RTX64ErrorCode.RT_ERROR_DUPLICATE_NETWORK_DEVICE)
                     {
                         Error.DisplayError("Cannot enable the interface because another interface with the same DeviceID was detected.");
                     }
