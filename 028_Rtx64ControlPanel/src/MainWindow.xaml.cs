@@ -912,7 +912,7 @@ namespace Rtx64ControlPanel
                         RTX64MessageBusManaged.MessageBusAPIs.RtmbRecieve(new[]
                         {
                             (int) RTX64MessageBusManaged.RTMB_MESSAGE_TYPE.RTMB_MESSAGE_STRING,
-                            (int) RTX64MessageBusManaged.RTMB_MESSAGE_TYPE.RTMB_APPLICATION_MESSAGE, 100001
+                            (int) RTX64MessageBusManaged.RTMB_MESSAGE_TYPE.RTMB_APPLICATION_MESSAGE, (int) RTX64MessageBusManaged.MessageRegistry.RTX64_CONTROL_PANEL_QUEUE_ID
                         }, out var rtmbType, out _, out var data);
 
                         switch (rtmbType)
