@@ -29,7 +29,7 @@ namespace Rtx64ControlPanel
             this.SetCurrentPage();
             // This numeric topic id is formatted with the current culture before it is passed to
             // SetHelpTopic.
-            this.SetHelpTopic(4001080.ToString(CultureInfo.CurrentCulture));
+            this.SetHelpTopic(((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_application_output).ToString(CultureInfo.CurrentCulture));
             // Populate the configuration items with the current settings
             using (var config = new RennoLix.RTX64.Config.ServerConsole())
             {

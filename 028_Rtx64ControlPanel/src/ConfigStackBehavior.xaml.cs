@@ -75,7 +75,7 @@ namespace Rtx64ControlPanel
         async void PageLoaded(object sender, RoutedEventArgs e)
         {
             this.SetCurrentPage();
-            this.SetHelpTopic(4001010.ToString());
+            this.SetHelpTopic(((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_control_network).ToString());
             IsStackLicensed = MainWindow.IsTcpipLicensed ? "true" : "false";
             UpdateNalProcessor();
             UpdateStackProcessor();

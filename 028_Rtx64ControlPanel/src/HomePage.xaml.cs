@@ -1075,7 +1075,7 @@ namespace Rtx64ControlPanel
 			// UpdateInstalledSoftwareCollection fills the grid only when
 			// RoutedCommands.CurrentPage is a HomePage.
 			Extensions.SetCurrentPage(this);
-			Extensions.SetHelpTopic(this, (4001083).ToString(CultureInfo.CurrentCulture));
+			Extensions.SetHelpTopic(this, ((int)HelpTopic.control_panel_home).ToString(CultureInfo.CurrentCulture));
 			var UpdateTasks = new List<Task>();
 
 			UpdateTasks.Add(UpdateProcessorConfiguration());

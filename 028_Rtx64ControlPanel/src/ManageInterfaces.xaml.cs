@@ -227,7 +227,7 @@ namespace Rtx64ControlPanel
         void PageLoaded(object sender, RoutedEventArgs e)
         {
             this.SetCurrentPage();
-            this.SetHelpTopic(4001013.ToString());
+            this.SetHelpTopic(((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_manage_interfaces).ToString());
             IsStackLicensed = MainWindow.IsTcpipLicensed ? "true" : "false";
             LoadInterfaces();
         }

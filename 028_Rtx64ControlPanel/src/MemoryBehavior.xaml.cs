@@ -41,7 +41,7 @@ namespace Rtx64ControlPanel
         void PageLoaded(object sender, RoutedEventArgs e)
         {
             this.SetCurrentPage();
-            this.SetHelpTopic(4001004.ToString());
+            this.SetHelpTopic(((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_memory_allocation).ToString());
             UseLocalMemoryRadio.IsChecked = RoutedCommands.ConfigSubsystem.EnableLocalMemory;
             UseWindowsMemoryRadio.IsChecked = !UseLocalMemoryRadio.IsChecked;
             AutoExpandProcMSpaceCheckBox.IsChecked = RoutedCommands.ConfigSubsystem.ProcessMSpacesPoolExpandable;

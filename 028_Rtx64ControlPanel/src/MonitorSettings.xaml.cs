@@ -170,7 +170,7 @@ namespace Rtx64ControlPanel
         private void MonitorSettingsPageLoaded(object sender, RoutedEventArgs e)
         {
             Extensions.SetCurrentPage(this);
-            Extensions.SetHelpTopic(this, "4001005");
+            Extensions.SetHelpTopic(this, ((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_monitoring).ToString());
 
             EnableTracing.IsChecked = RoutedCommands.MonitorSubsystem.AutoEnable;
             AutostartSessionOnStartup.IsChecked = RoutedCommands.MonitorSubsystem.AutoStart;

@@ -135,7 +135,7 @@ namespace Rtx64ControlPanel
         void PowerManagementPageLoaded(object sender, RoutedEventArgs e)
         {
             Extensions.SetCurrentPage(this);
-            Extensions.SetHelpTopic(this, 4001008.ToString());
+            Extensions.SetHelpTopic(this, ((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_power_management).ToString());
             // The config stores a disable flag, so the checkbox shows its inverse.
             bool checkState = RoutedCommands.ConfigSubsystem.DisableSpeedStep;
             EnbleSpeedStep.IsChecked = !checkState;

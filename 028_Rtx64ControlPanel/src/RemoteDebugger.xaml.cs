@@ -81,7 +81,7 @@ namespace Rtx64ControlPanel
         {
             // Mark this page as active
             this.SetCurrentPage();
-            this.SetHelpTopic(4001081.ToString());
+            this.SetHelpTopic(((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_debugger_config).ToString());
 
             // Check if VS Versions supported by RTX64 have been installed/configured
             CheckVSVersions();

@@ -74,31 +74,31 @@ namespace Rtx64ControlPanel
                             // If nothing matches, helpTopic stays blank and that blank value is
                             // what gets passed on.
                             if (pageFrameName.Contains("home"))
-                                helpTopic = 4001083.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_home).ToString();
                             else if (pageFrameName.Contains("subsystem"))
-                                helpTopic = 4001002.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_subsystem).ToString();
                             else if (pageFrameName.Contains("systembehavior"))
-                                helpTopic = 4001003.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_system_behavior).ToString();
                             else if (pageFrameName.Contains("memory"))
-                                helpTopic = 4001004.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_memory_allocation).ToString();
                             else if (pageFrameName.Contains("monitor"))
-                                helpTopic = 4001005.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_monitoring).ToString();
                             else if (pageFrameName.Contains("watchdog"))
-                                helpTopic = 4001006.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_watchdog).ToString();
                             else if (pageFrameName.Contains("exception"))
-                                helpTopic = 4001007.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_exception).ToString();
                             else if (pageFrameName.Contains("power"))
-                                helpTopic = 4001008.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_power_management).ToString();
                             else if (pageFrameName.Contains("search"))
-                                helpTopic = 4001009.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_search_path).ToString();
                             else if (pageFrameName.Contains("stack"))
-                                helpTopic = 4001010.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_control_network).ToString();
                             else if (pageFrameName.Contains("interface"))
-                                helpTopic = 4001013.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_manage_interfaces).ToString();
                             else if (pageFrameName.Contains("procoutput"))
-                                helpTopic = 4001080.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_application_output).ToString();
                             else if (pageFrameName.Contains("remotedebugger"))
-                                helpTopic = 4001081.ToString();
+                                helpTopic = ((int)HelpTopic.control_panel_debugger_config).ToString();
                         }
 
                         // GetLastWin32Error is read right after the failed call. Any Win32 call

@@ -54,7 +54,7 @@ namespace Rtx64ControlPanel
         void PageLoaded(object sender, RoutedEventArgs e)
         {
             this.SetCurrentPage();
-            this.SetHelpTopic(4001009.ToString());
+            this.SetHelpTopic(((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_search_path).ToString());
             UpdateSearchPathGui();
         }
     }

@@ -12,7 +12,7 @@ namespace Rtx64ControlPanel
     /// </summary>
     public partial class ShutdownHandlerPending : Window
     {
-        private static readonly string HelpTopicId = 4001089.ToString();
+        private static readonly string HelpTopicId = ((int)HelpTopic.control_panel_force_stop).ToString();
         internal static Window currentWindow;
         public ShutdownHandlerPending()
         {

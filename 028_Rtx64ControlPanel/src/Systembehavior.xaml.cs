@@ -37,7 +37,7 @@ namespace Rtx64ControlPanel
         void PageLoaded(object sender, RoutedEventArgs e)
         {
             this.SetCurrentPage();
-            this.SetHelpTopic(4001003.ToString());
+            this.SetHelpTopic(((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_system_behavior).ToString());
             var subsystem = RoutedCommands.ConfigSubsystem;
             StartupTypeComboBox.SelectedIndex = subsystem.StartMode == SubsystemStartMode.BOOT_START ? 1 : 0;
             RefreshHalTimerGui();

@@ -17,7 +17,7 @@ namespace Rtx64ControlPanel
         void PageLoaded(object sender, RoutedEventArgs e)
         {
             this.SetCurrentPage();
-            this.SetHelpTopic(4001006.ToString());
+            this.SetHelpTopic(((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_watchdog).ToString());
             MonitorforRunawayThreadsCheckBox.IsChecked = RoutedCommands.ConfigSubsystem.WatchdogEnabled;
             WatchdogTimeoutTextBox.Text = RoutedCommands.ConfigSubsystem.WatchdogTimeout.ToString();
             WatchdogTimeoutTextBox.IsEnabled = RoutedCommands.ConfigSubsystem.WatchdogEnabled;

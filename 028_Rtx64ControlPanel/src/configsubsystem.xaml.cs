@@ -15,7 +15,7 @@ namespace Rtx64ControlPanel
             this.SetCurrentPage();
             // Runs on every Loaded, so returning to this page marks it current again and resets
             // the help topic.
-            this.SetHelpTopic(4001002.ToString());
+            this.SetHelpTopic(((int)RennoLix.RTX64.Utility.HelpTopic.control_panel_subsystem).ToString());
         }
     }
 }
