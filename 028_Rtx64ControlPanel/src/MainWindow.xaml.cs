@@ -808,8 +808,8 @@ namespace Rtx64ControlPanel
 
             Cursor = Cursors.Wait;
 
-            var b = false;
-            var log = false;
+            var closeAllowed = false;
+            var hadToWait = false;
             var startedWaiting = DateTime.Now;
             // The wait polls AllowClose every 100 ms for up to one minute and throws on timeout.
             // If any poll had to wait, a further 200 ms pause follows once the wait succeeds.
@@ -817,8 +817,8 @@ namespace Rtx64ControlPanel
             const int poll = 100;
             do
             {
-                b = RoutedCommands.AllowClose.WaitOne(new TimeSpan(0, 0, 0, 0, poll));
-                log |= b == false;
+                closeAllowed = RoutedCommands.AllowClose.WaitOne(new TimeSpan(0, 0, 0, 0, poll));
+                hadToWait |= closeAllowed == false;
                 System.Threading.Thread.Sleep(0);
                 if (DateTime.Now - startedWaiting > waitMax)
                 {
@@ -826,10 +826,10 @@ namespace Rtx64ControlPanel
                     throw new Exception("Timed out waiting to close the RTX64 4.5 Control Panel.");
                 }
             }
-            while (b == false);
+            while (closeAllowed == false);
 
 
-            if (log)
+            if (hadToWait)
             {
                 System.Threading.Thread.Sleep(200);
             }
