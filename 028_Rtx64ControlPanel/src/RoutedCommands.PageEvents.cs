@@ -615,11 +615,11 @@ namespace Rtx64ControlPanel
                         netInterface.Enabled = enable;
                     }
                 }
-                catch (RTX64Win32Exception iae)
+                catch (RTX64Win32Exception rtxException)
                 {
                     // This error code is the one case given its own message: the code looks for
                     // the other enabled interface that shares the device and names it to the user.
-                    if (iae.ErrorCode == (int)RTX64ErrorCode.RT_ERROR_DUPLICATE_NETWORK_DEVICE)
+                    if (rtxException.ErrorCode == (int)RTX64ErrorCode.RT_ERROR_DUPLICATE_NETWORK_DEVICE)
                     {
                         var netInterfaces = ConfigRtxNetwork.GetAllNetworkInterfaces();
                         string enabledInterfaceName = String.Empty;
@@ -655,7 +655,7 @@ namespace Rtx64ControlPanel
                     }
                     else
                     {
-                        Error.DisplaySetException("Network Interface Enable", iae);
+                        Error.DisplaySetException("Network Interface Enable", rtxException);
                     }
 
                     Extensions.SetIsRunning(e.Command, false, e.Parameter, "SetNalInterfaceEnableCmdBinding");
