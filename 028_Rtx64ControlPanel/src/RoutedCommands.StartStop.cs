@@ -962,7 +962,7 @@ namespace Rtx64ControlPanel
 
             // The prompt runs before the starting flag is worked out and before any check, so it
             // is shown on starts as well. Its choice decides whether a stop is forced.
-            var startstopprompt = AllowSubSystemToStop(out stopChoice);
+            var stopAllowed = AllowSubSystemToStop(out stopChoice);
 
             var starting = (string.IsNullOrEmpty(e.Parameter?.ToString()));
 
@@ -1079,13 +1079,13 @@ namespace Rtx64ControlPanel
 
             // A stop that the user declined at the prompt ends here. The running flag is cleared
             // and the worker never starts.
-            if ((!starting) && (!startstopprompt))
+            if ((!starting) && (!stopAllowed))
             {
                 e.Command.SetIsRunning(false, e.Parameter, nameof(StartSubSystemCommandBinding));
                 return;
             }
 
-            if ((starting || startstopprompt))
+            if ((starting || stopAllowed))
             {
                 // Starting the subsystem with an unlicensed stack that is set to start via the NAL
                 // asks for confirmation. A Yes disables StartWithNAL for good before the start.
