@@ -174,9 +174,9 @@ namespace RennoLix.KINGSTAR.ControlPanel
                 // Powers off each axis that is neither disabled nor stopping, waiting on each
                 // command, then stops the master. The bound on AxesStates guards against AxesCount
                 // exceeding the array length.
-                int n = subsystemStatus.AxesCount;
+                int axesCount = subsystemStatus.AxesCount;
                 Motion motion = new Motion((Api)_api);
-                for (int i = 0; i < n; i++)
+                for (int i = 0; i < axesCount; i++)
                 {
                     if (subsystemStatus.AxesStates.Count() > i && subsystemStatus.AxesStates[i] != AxisState.axisDisabled && subsystemStatus.AxesStates[i] != AxisState.axisLocked)
                     {
