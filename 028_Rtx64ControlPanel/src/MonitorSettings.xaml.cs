@@ -222,16 +222,16 @@ namespace Rtx64ControlPanel
             IncludeNetworkEvents.Unchecked += IncludeNetworkEventsOnUnchecked;
 
             NumberOfPreTriggerEvents.Text = RoutedCommands.MonitorSubsystem.GetPreTriggerEventsToSave(true).ToString();
-            var val = RoutedCommands.MonitorSubsystem.GetMaxEventsInSession(true);
+            var maxEvents = RoutedCommands.MonitorSubsystem.GetMaxEventsInSession(true);
             // uint.MaxValue marks "unlimited". The text box then shows 20000, so switching to
             // "Limit events to" starts from a usable number instead of the marker.
-            if (val == uint.MaxValue)
+            if (maxEvents == uint.MaxValue)
             {
                 MaxNumberofEventsTextBox.Text = @"20000";
             }
             else
             {
-                MaxNumberofEventsTextBox.Text = val.ToString();
+                MaxNumberofEventsTextBox.Text = maxEvents.ToString();
             }
 
             if (RoutedCommands.MonitorSubsystem.GetMaxEventsInSession(true) == uint.MaxValue)
