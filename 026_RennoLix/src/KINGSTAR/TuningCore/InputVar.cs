@@ -38,7 +38,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// The module reports its input length as a wider type, so it is cast to match
         /// ExpectedLength.
         /// </summary>
-        protected override uint ActualLength => (uint)_io.InputLength;
+        protected override uint ActualLength => _io.InputLength;
 
         public override void UpdateCurrentValue()
         {

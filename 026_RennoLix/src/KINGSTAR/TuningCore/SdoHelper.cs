@@ -135,7 +135,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // Hex input is turned into decimal text using the type's byte length and signedness,
             // so the parsing below is always decimal.
             var valueString = format == SdoDataFormat.Hexadecimal ?
-                (string)HexDecConverter.HexToDecimal(valueToWrite, type.GetByteLength().Value, type.IsSignedInteger()) : valueToWrite;
+                HexDecConverter.HexToDecimal(valueToWrite, type.GetByteLength().Value, type.IsSignedInteger()) : valueToWrite;
             switch (type)
             {
                 case SdoDataType.Byte:
