@@ -23,12 +23,12 @@ namespace RennoLix.KINGSTAR.TuningCore
             var bubbleBounds = new Rect( this.AdornedElement.DesiredSize );
             // The bubble's center sits 5 px in from the top-right corner of the adorned element.
             var ellipseCenter = new Point( bubbleBounds.Right - 5, bubbleBounds.Top + 5 );
-            var fillrush = new SolidColorBrush( Color.FromRgb(40, 186, 116) );
+            var fillBrush = new SolidColorBrush( Color.FromRgb(40, 186, 116) );
             var borderPen = new Pen( new SolidColorBrush(Color.FromRgb(40, 186, 116)), 1 );
             // The radius grows with the number of digits: 9 below 10, 10 for 10 to 99, 11 from 100
             // up. The font also drops from 11 to 10 at two digits.
             var r = _count < 10 ? 9 : _count < 100 ? 10 : 11;
-            drawingContext.DrawEllipse( fillrush, borderPen, ellipseCenter, r, r );
+            drawingContext.DrawEllipse( fillBrush, borderPen, ellipseCenter, r, r );
             var formattedText = new FormattedText( _count.ToString(),
                 new System.Globalization.CultureInfo( "en-us" ), FlowDirection.LeftToRight,
                 new Typeface( "Segoe UI" ), _count < 10 ? 11 : 10, Brushes.White,
