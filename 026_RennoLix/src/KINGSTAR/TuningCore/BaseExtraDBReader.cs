@@ -28,11 +28,11 @@ namespace RennoLix.KINGSTAR.TuningCore
             // A missing database file is skipped silently, leaving the data from the other one.
             if (!File.Exists(esiDbPath)) { return; }
 
-            var esisasterDB = global::ESIBase.DBReader.ReadDBWithoutAux(esiDbPath);
+            var header = global::ESIBase.DBReader.ReadDBWithoutAux(esiDbPath);
             var auxIndex = global::ESIBase.DBReader.ReadOrCreateAuxIndex(global::ESIBase.DBPaths.GetDBDir(type, esiDatabasesDir));
             var auxDataDir = global::ESIBase.DBPaths.GetAuxDataDir(global::ESIBase.DBPaths.GetDBDir(type, esiDatabasesDir));
 
-            foreach (var ecatInfo in esisasterDB.EtherCatInfoList)
+            foreach (var ecatInfo in header.EtherCatInfoList)
             {
                 // A vendor is looked up by id alone, so vendor equality must depend only on the
                 // id.
