@@ -533,7 +533,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // value 131072 so callers never get a non-positive divisor.
             if (unitPerRevolution <= 0)
             {
-                return 131072;
+                return Constants.DEFAULT_UNIT_PER_REVOLUTION;
             }
 
             return unitPerRevolution;

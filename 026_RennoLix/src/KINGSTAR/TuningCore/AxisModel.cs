@@ -300,7 +300,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // A zero or negative value is replaced by the fixed fallback, so callers always get a
             // positive number they can divide by.
             if (unit <= 0)
-                return 131072d;
+                return Constants.DEFAULT_UNIT_PER_REVOLUTION;
             else
                 return unit;
         }

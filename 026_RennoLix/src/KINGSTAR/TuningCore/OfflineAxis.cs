@@ -196,7 +196,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             SerialNumber = serialNumber;
             // A null resolution falls back to 131072. The profile and PID defaults below always
             // use 131072, even when a different resolution is passed.
-            Resolution = (uint)(resolution ?? 131072);
+            Resolution = (uint)(resolution ?? Constants.DEFAULT_OFFLINE_AXIS_RESOLUTION);
             Simulation = simulation;
 
             // A ratio of 1 leaves positions and velocities unscaled until it is configured.
