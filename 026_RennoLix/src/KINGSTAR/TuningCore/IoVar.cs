@@ -135,7 +135,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             // Descriptions longer than 190 characters fail validation.
             Validator.AddRule(nameof(DescriptionInput),
-               () => RuleResultHelper.AssertStringLength(DescriptionInput, 190));
+               () => RuleResultHelper.AssertStringLength(DescriptionInput, RennoToConst.MAX_VAR_DESC_LENGTH));
             #endregion
         }
 

@@ -35,7 +35,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             // Covers null and empty too, so the ToUpper call below never sees null; 256 is the
             // inclusive length limit.
-            var result = RuleResultHelper.AssertStringIsNotEmptyAndNotExceedMaxLength(newName, 256);
+            var result = RuleResultHelper.AssertStringIsNotEmptyAndNotExceedMaxLength(newName, VarNameHelper.MAX_VAR_NAME_LENGTH);
 
             if(result.HasError()) { return result; }
 
