@@ -29,7 +29,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             Validator.AddRule(nameof(AddressInput),
                () =>
                {
-                   var result = RuleResultHelper.AssertBetween_andNotNull(AddressInputVal, 1, 10000);
+                   var result = RuleResultHelper.AssertBetween_andNotNull(AddressInputVal, ModbusSlaveVar.MODBUS_ADDRESS_MIN, ModbusSlaveVar.MODBUS_ADDRESS_MAX);
                    if (result.HasError())
                        return result;
 

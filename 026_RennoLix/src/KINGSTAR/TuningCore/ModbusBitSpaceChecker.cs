@@ -39,7 +39,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             if (firstUsedAddress == 0)
             {
                 // No used address above, so the space runs to the end of the 1..10000 range.
-                int numOfBits = (10000 - address + 1) * ModbusBlockHelper.GetBitSizeForOneUnit(block);
+                int numOfBits = (ModbusSlaveVar.MODBUS_ADDRESS_MAX - address + 1) * ModbusBlockHelper.GetBitSizeForOneUnit(block);
                 return numOfBits;
             }
 
@@ -50,7 +50,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         public bool IsFull(ModbusBlock block)
         {
             // Full means all 10000 addresses are taken. The list holds no duplicates.
-            return _usedAddressGetter.GetUsedAddresses(block).Count == 10000;
+            return _usedAddressGetter.GetUsedAddresses(block).Count == ModbusSlaveVar.MODBUS_ADDRESS_MAX;
         }
     }
 }

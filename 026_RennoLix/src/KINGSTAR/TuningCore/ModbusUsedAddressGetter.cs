@@ -83,7 +83,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 addressPointer++;
             }
 
-            if (addressPointer <= 10000)
+            if (addressPointer <= ModbusSlaveVar.MODBUS_ADDRESS_MAX)
                 return addressPointer;
 
             return null;

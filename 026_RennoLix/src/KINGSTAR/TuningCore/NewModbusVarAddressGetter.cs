@@ -48,7 +48,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             var usedAddresses = _modbusUsedAddressGetter.GetUsedAddresses(block);
 
             int? lastUsedAddress;
-            if (usedAddresses.Count > 0 && usedAddresses.Last() < 10000)
+            if (usedAddresses.Count > 0 && usedAddresses.Last() < ModbusSlaveVar.MODBUS_ADDRESS_MAX)
                 lastUsedAddress = usedAddresses.Last() + 1;
             else
                 lastUsedAddress = null;
