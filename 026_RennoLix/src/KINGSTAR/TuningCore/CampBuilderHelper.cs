@@ -26,7 +26,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         public static int? GetNewModuleAlias(IEnumerable<IModuleConfig> currentModules)
         {
-            return GetNewIndex(currentModules.Select(a => a.Alias.ConfigValue), 255);
+            return GetNewIndex(currentModules.Select(a => a.Alias.ConfigValue), Constants.MAX_DEVICE_ALIAS);
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             // The range check runs first, so blank, non-numeric or out-of-range input is rejected
             // before any duplicate search.
-            var msg = ((double?)textInput.ToInt()).AssertBetween_andNotNull(0, 255).FirstErrorOrNull();
+            var msg = ((double?)textInput.ToInt()).AssertBetween_andNotNull(0, Constants.MAX_DEVICE_INDEX).FirstErrorOrNull();
             if (!string.IsNullOrEmpty(msg))
                 return msg;
 
@@ -44,7 +44,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         }
         public string Validate_Alias(string textInput)
         {
-            var msg = ((double?)textInput.ToInt()).AssertBetween_andNotNull(0, 255).FirstErrorOrNull();
+            var msg = ((double?)textInput.ToInt()).AssertBetween_andNotNull(0, Constants.MAX_DEVICE_ALIAS).FirstErrorOrNull();
             if (!string.IsNullOrEmpty(msg))
                 return msg;
 
