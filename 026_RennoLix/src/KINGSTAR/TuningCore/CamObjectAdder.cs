@@ -33,7 +33,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 				_nameValidator);
 
 			int? newIndex = CampBuilderHelper.GetNewIndex(
-				_camObjectRepository.CamObjectsInternal.Select((obj) => obj.CamProfile.Index), 150);
+				_camObjectRepository.CamObjectsInternal.Select((obj) => obj.CamProfile.Index), Constants.CAM_TABLE_MAX_INDEX);
 
 			// The name is already set on the created object, but it is dropped if no index is
 			// available.

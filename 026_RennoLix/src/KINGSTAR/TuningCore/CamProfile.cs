@@ -36,7 +36,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 			// another table; keeping the profile's own index is allowed.
 			Validator.AddRule(nameof(IndexInput), () =>
 			{
-				var result = RuleResultHelper.AssertBetween_andNotNull(IndexInputVal, 0, 150, IncludeLimit.MinAndMax);
+				var result = RuleResultHelper.AssertBetween_andNotNull(IndexInputVal, 0, Constants.CAM_TABLE_MAX_INDEX, IncludeLimit.MinAndMax);
 
 				if (result.HasError()) {
 					// IsIndexInputValid is updated inside the rule so the view can show the state
