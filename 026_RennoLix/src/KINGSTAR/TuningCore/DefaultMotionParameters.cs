@@ -26,26 +26,26 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// get a fixed 0.1.
         /// </summary>
         public static double GetDefaultAcceleration(this IAxisConfig axis, double? velocity = null)
-            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1);
+            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * Constants.DEFAULT_ACC_TO_VEL_RATIO : 0.1);
 
         public static double GetDefaultAcceleration(this IAxisModel axis, double? velocity = null)
-            => ((axis.MotionProfile.ProfileType == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1);
+            => ((axis.MotionProfile.ProfileType == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * Constants.DEFAULT_ACC_TO_VEL_RATIO : 0.1);
 
         public static double GetDefaultDeceleration(this IAxisConfig axis, double? velocity = null)
-            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1);
+            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * Constants.DEFAULT_DEC_TO_VEL_RATIO : 0.1);
 
         public static double GetDefaultDeceleration(this IAxisModel axis, double? velocity = null)
-            => (((axis.MotionProfile.ProfileType == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 10.0 : 0.1));
+            => (((axis.MotionProfile.ProfileType == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * Constants.DEFAULT_DEC_TO_VEL_RATIO : 0.1));
 
         /// <summary>
         /// Trapezoidal jerk is velocity × 1000, e.g. 1000 gives 1,000,000; other profiles get a
         /// fixed 0.01.
         /// </summary>
         public static double GetDefaultJerk(this IAxisConfig axis, double? velocity = null)
-            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 1000.0 : 0.01);
+            => ((axis.MotionProfileType.ConfigValue.Value == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * Constants.DEFAULT_JERK_TO_VEL_RATIO : 0.01);
 
         public static double GetDefaultJerk(this IAxisModel axis, double? velocity = null)
-            => ((axis.MotionProfile.ProfileType == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * 1000.0 : 0.01);
+            => ((axis.MotionProfile.ProfileType == McProfileType.profileUnitPerSecond) ? (velocity ?? axis.GetDefaultVelocity()) * Constants.DEFAULT_JERK_TO_VEL_RATIO : 0.01);
 
         // Default distance of a single move: 1 time of user unit or user resolution (same value)
         public static double GetDefaultDistance(this IAxisConfig axis)
