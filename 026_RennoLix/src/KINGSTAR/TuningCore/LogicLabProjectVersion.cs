@@ -45,8 +45,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         public string ReadMinSupportedVersion()
         {            
-            var value = _projectXmlAccessor.DataGet(XmlPath.MinimumSupportedVersion, 0);
-            return value;
+            return _projectXmlAccessor.DataGet(XmlPath.MinimumSupportedVersion, 0);
         }
     }
 }

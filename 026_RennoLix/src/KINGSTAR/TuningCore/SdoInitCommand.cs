@@ -908,8 +908,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <returns></returns>
         public async Task<string> Execute()
         {
-            var result = await SdoHelper.Write(this.InitialValueText, ObjectIndex, SubIndex, Type, Format, Encoding, OwnerModule, false, _messageBoxService);
-            return result;
+            return await SdoHelper.Write(this.InitialValueText, ObjectIndex, SubIndex, Type, Format, Encoding, OwnerModule, false, _messageBoxService);
         }
 
         int? GetBitSizeForStringSdo()
