@@ -23,8 +23,8 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 // The unit ratio is resolution : 360, matching the modulo of 360 set below.
                 // Example: resolution 131072 gives 131072 : 360.
-                axisConfig.Unit.Numerator.SetConfigAndInput((double)axis.Resolution);
-                axisConfig.Unit.Denominator.SetConfigAndInput((double)DEFAULT_MODULO_VALUE);
+                axisConfig.Unit.Numerator.SetConfigAndInput(axis.Resolution);
+                axisConfig.Unit.Denominator.SetConfigAndInput(DEFAULT_MODULO_VALUE);
                 axisConfig.UnitConversion.SetConfigAndInput(true);
             }
             // not valid resolution
@@ -33,7 +33,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 axisConfig.UnitConversion.SetConfigAndInput(false);
             }
 
-            axisConfig.ModuloValue.SetConfigAndInput((double)DEFAULT_MODULO_VALUE);
+            axisConfig.ModuloValue.SetConfigAndInput(DEFAULT_MODULO_VALUE);
             // These defaults are computed from the unit-per-revolution config value, so the
             // resolution and unit settings above must be written first.
             axisConfig.UpdateMotionProfileSettings(McProfileSettings.Default(axisConfig.GetUnitPerRevolutionConfigValue()), UpdateTarget.ConfigInput);
