@@ -188,7 +188,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                         }
                     }
 
-                    var sdoInfo = new SdoObjectInfo(index, (uint)subIndex, name,
+                    var sdoInfo = new SdoObjectInfo(index, subIndex, name,
                                                     entryDesc.BitLength, baseTypeName.ToString(), GetAccess(entryDesc.ObjectAccess));
                     bool extendedInfo = false;
                     // Contains compares whole enum values, so this holds unless a single enum
