@@ -170,8 +170,8 @@ namespace RennoLix.KINGSTAR.TuningCore {
 		/// state; the prompt text depends on whether the axis is currently powered.
 		/// </summary>
 		private async Task<bool> powerSwitchAndSetControlMode(IAxisModel axis, McControlMode targetMode, IKMessageBoxService kMessageBoxService) {
-			var tmp = string.Format(LAN.SET_MODE_FAILED_AND_TRY_AGAIN, targetMode.ToTranslation(), axis.PowerOn ? LAN.ENABLE_LOWER : LAN.DISABLE_LOWER, axis.PowerOn ? LAN.DISABLE_LOWER : LAN.ENABLE_LOWER);
-			if (kMessageBoxService.ShowDialogue(tmp, System.Windows.MessageBoxButton.OKCancel) == System.Windows.MessageBoxResult.Cancel) return false;
+			var prompt = string.Format(LAN.SET_MODE_FAILED_AND_TRY_AGAIN, targetMode.ToTranslation(), axis.PowerOn ? LAN.ENABLE_LOWER : LAN.DISABLE_LOWER, axis.PowerOn ? LAN.DISABLE_LOWER : LAN.ENABLE_LOWER);
+			if (kMessageBoxService.ShowDialogue(prompt, System.Windows.MessageBoxButton.OKCancel) == System.Windows.MessageBoxResult.Cancel) return false;
 
 			// Read after the prompt closes, so the state being restored is the one at retry time.
 			bool isOriginalOn = axis.PowerOn;
