@@ -57,14 +57,14 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             // A dimension whose max is 0 is left out of the text, and with no first dimension the
             // text is LAN.NO.
-            var str1 = Dimension1Max == 0 ? null : $"0..{Dimension1Max}";
-            var str2 = Dimension2Max == 0 ? null : $"0..{Dimension2Max}";
-            var str3 = Dimension3Max == 0 ? null : $"0..{Dimension3Max}";
+            var range1 = Dimension1Max == 0 ? null : $"0..{Dimension1Max}";
+            var range2 = Dimension2Max == 0 ? null : $"0..{Dimension2Max}";
+            var range3 = Dimension3Max == 0 ? null : $"0..{Dimension3Max}";
 
-            if (str1 == null) return LAN.NO;
-            if (str2 == null) return "[" + str1 + "]";
-            if (str3 == null) return "[" + str1 + ", " + str2 + "]";
-            return "[" + str1 + ", " + str2 + ", " + str3 + "]";
+            if (range1 == null) return LAN.NO;
+            if (range2 == null) return "[" + range1 + "]";
+            if (range3 == null) return "[" + range1 + ", " + range2 + "]";
+            return "[" + range1 + ", " + range2 + ", " + range3 + "]";
         }
 
         public int ElementCount
