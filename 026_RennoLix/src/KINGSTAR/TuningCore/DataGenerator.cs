@@ -201,20 +201,20 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         private static SwitchData toSwitchData(SwitchConfig sensor)
         {
-            var swi = new SwitchData();
-            swi.BitOffset = sensor.BitOffset.ConfigValue;
-            swi.Enabled = sensor.Enabled.ConfigValue;
-            swi.Invert = sensor.Invert.ConfigValue;
+            var switchData = new SwitchData();
+            switchData.BitOffset = sensor.BitOffset.ConfigValue;
+            switchData.Enabled = sensor.Enabled.ConfigValue;
+            switchData.Invert = sensor.Invert.ConfigValue;
 
             if (sensor.IsModuleSettingExist.ConfigValue)
             {
-                swi.Module = new SwitchModuleData()
+                switchData.Module = new SwitchModuleData()
                 {
                     Index = sensor.Index.ConfigValue,
                     ModuleType = sensor.ModuleType.ConfigValue.Value
                 };
             }
-            return swi;
+            return switchData;
         }
 
         private static Base.Class.UnitConversion toUnitConversionData(UnitConfig unit)
