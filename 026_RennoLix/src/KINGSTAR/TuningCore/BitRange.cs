@@ -23,16 +23,16 @@ namespace RennoLix.KINGSTAR.TuningCore
                 if (StartBit == EndBit)
                     return StartBit;
                 //超过1的情形
-                double xx = EndBit;
+                double endBitFraction = EndBit;
                 // Scales EndBit below 1 so that it acts as a decimal tie-breaker, for example
                 // 1-234 gives 1.234 and 1-5 gives 1.5; the end bits 1 and 10 become 1.0, which
                 // pushes the value to the next integer.
-                while (xx > 1)
+                while (endBitFraction > 1)
                 {
-                    xx /= 10.0;
+                    endBitFraction /= 10.0;
                 }
 
-                return StartBit + xx;
+                return StartBit + endBitFraction;
             }
         }
 
