@@ -26,8 +26,8 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             // The handler is copied first so a subscriber removed on another thread cannot null it
             // between the check and the call.
-            var temp = ConfigChanged;
-            temp?.Invoke(this, e);
+            var handler = ConfigChanged;
+            handler?.Invoke(this, e);
         }
 
         #endregion ISettingConfigChangedNotification Members
