@@ -26,12 +26,12 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         public static void CaptureLogicLabWindowHandle()
         {
-            var loglicLabProcess = Process.GetCurrentProcess();
-            _logicLabWindowHandle = loglicLabProcess.MainWindowHandle;
+            var logicLabProcess = Process.GetCurrentProcess();
+            _logicLabWindowHandle = logicLabProcess.MainWindowHandle;
 
             if (NativeMethods.IsWindow(_logicLabWindowHandle) == false)
             {
-                _logger.Error(string.Format("LogicLab's window handle is not valid. Process ID: {0} Handle value: {1}",loglicLabProcess.Id,_logicLabWindowHandle));
+                _logger.Error(string.Format("LogicLab's window handle is not valid. Process ID: {0} Handle value: {1}",logicLabProcess.Id,_logicLabWindowHandle));
                 _logicLabWindowHandle = IntPtr.Zero;
             }
 
