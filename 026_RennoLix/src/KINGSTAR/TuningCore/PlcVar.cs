@@ -23,10 +23,10 @@ namespace RennoLix.KINGSTAR.TuningCore
             get
             {
                 if (Dims.Length == 0) return null;
-                int cntr = Dims[0];
+                int size = Dims[0];
                 for (int i = 1; i < Dims.Length; i++)
-                    cntr *= Dims[i];
-                return cntr;
+                    size *= Dims[i];
+                return size;
             }
         }
     }
