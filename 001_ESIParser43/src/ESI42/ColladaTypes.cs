@@ -183,7 +183,7 @@ namespace ESI42 {
         }
 
         /// <summary>
-        /// Raises PropertyChanged with shared event arguments (see cq).
+        /// Raises PropertyChanged with shared event arguments (see KSPropertyChangedArgs).
         /// </summary>
         protected void abg(System.ComponentModel.PropertyChangedEventArgs e) {
             this.PropertyChanged?.Invoke(this, e);

@@ -1228,7 +1228,7 @@ namespace ESI42
         }
 
         /// <summary>
-        /// Raises PropertyChanged with shared event arguments (see cq).
+        /// Raises PropertyChanged with shared event arguments (see KSPropertyChangedArgs).
         /// </summary>
         protected void xa(PropertyChangedEventArgs e)
         {

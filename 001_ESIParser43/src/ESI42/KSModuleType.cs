@@ -33,9 +33,9 @@ namespace ESI42
                     return;
                 }
                 this._displayName = value;
-                // Records the change by its cq key before raising the UI notification; every
+                // Records the change by its KSPropertyChangedArgs key before raising the UI notification; every
                 // setter here uses this order.
-                this.aaq(cq.DisplayName);
+                this.aaq(KSPropertyChangedArgs.DisplayName);
                 base.OnNotifyPropertyChanged("DisplayName");
             }
         }
@@ -57,7 +57,7 @@ namespace ESI42
                     return;
                 }
                 this._inputLength = value;
-                this.aaq(cq.InputLength);
+                this.aaq(KSPropertyChangedArgs.InputLength);
                 base.OnNotifyPropertyChanged("InputLength");
             }
         }
@@ -79,7 +79,7 @@ namespace ESI42
                     return;
                 }
                 this._outputLength = value;
-                this.aaq(cq.OutputLength);
+                this.aaq(KSPropertyChangedArgs.OutputLength);
                 base.OnNotifyPropertyChanged("OutputLength");
             }
         }

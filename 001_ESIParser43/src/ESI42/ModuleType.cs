@@ -239,7 +239,7 @@ namespace ESI42 {
 		}
 
 		/// <summary>
-		/// Raises PropertyChanged with shared event arguments (see cq).
+		/// Raises PropertyChanged with shared event arguments (see KSPropertyChangedArgs).
 		/// </summary>
 		protected void aaq(System.ComponentModel.PropertyChangedEventArgs e)
 		{

@@ -5,7 +5,7 @@ namespace ESI42
     /// <summary>
     /// Shared event arguments of the KS device, module and PDO properties.
     /// </summary>
-    internal static class cq
+    internal static class KSPropertyChangedArgs
     {
         public static readonly PropertyChangedEventArgs AccessMode = new PropertyChangedEventArgs(nameof(AccessMode));
         public static readonly PropertyChangedEventArgs AssignmentEntry = new PropertyChangedEventArgs(nameof(AssignmentEntry));
