@@ -185,7 +185,7 @@ namespace ESI42 {
         /// <summary>
         /// Raises PropertyChanged with shared event arguments (see KSPropertyChangedArgs).
         /// </summary>
-        protected void abg(System.ComponentModel.PropertyChangedEventArgs e) {
+        protected void RaisePropertyChanged(System.ComponentModel.PropertyChangedEventArgs e) {
             this.PropertyChanged?.Invoke(this, e);
         }
     }

@@ -1230,7 +1230,7 @@ namespace ESI42
         /// <summary>
         /// Raises PropertyChanged with shared event arguments (see KSPropertyChangedArgs).
         /// </summary>
-        protected void xa(PropertyChangedEventArgs e)
+        protected void RaisePropertyChanged(PropertyChangedEventArgs e)
         {
             this.PropertyChanged?.Invoke(this, e);
         }

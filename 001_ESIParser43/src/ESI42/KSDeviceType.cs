@@ -76,7 +76,7 @@ namespace ESI42
                 this._displayName = value;
                 // Records the change by its KSPropertyChangedArgs key first, then raises the UI notification; every
                 // setter in this class keeps that order.
-                this.xa(KSPropertyChangedArgs.DisplayName);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.DisplayName);
                 OnNotifyPropertyChanged("DisplayName");
             }
         }
@@ -94,7 +94,7 @@ namespace ESI42
                 // a change nor notifies the UI.
                 if (_minimumCycleTime == value) return;
                 this._minimumCycleTime = value;
-                this.xa(KSPropertyChangedArgs.MinimumCycleTime);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.MinimumCycleTime);
                 OnNotifyPropertyChanged("MinimumCycleTime");
             }
         }
@@ -109,7 +109,7 @@ namespace ESI42
             {
                 if (_cycleTimeInterval == value) return;
                 this._cycleTimeInterval = value;
-                this.xa(KSPropertyChangedArgs.CycleTimeInterval);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.CycleTimeInterval);
                 OnNotifyPropertyChanged("CycleTimeInterval");
             }
         }
@@ -124,7 +124,7 @@ namespace ESI42
             {
                 if (_motionProtocol == value) return;
                 this._motionProtocol = value;
-                this.xa(KSPropertyChangedArgs.MotionProtocol);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.MotionProtocol);
                 OnNotifyPropertyChanged("MotionProtocol");
             }
         }
@@ -142,7 +142,7 @@ namespace ESI42
                 // no range check is made here.
                 if (_potOffset == value) return;
                 this._potOffset = value;
-                this.xa(KSPropertyChangedArgs.PotOffset);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.PotOffset);
                 OnNotifyPropertyChanged("PotOffset");
             }
         }
@@ -159,7 +159,7 @@ namespace ESI42
                 // Same rule as PotOffset: -1 means not used, and the value is stored as given.
                 if (_notOffset == value) return;
                 this._notOffset = value;
-                this.xa(KSPropertyChangedArgs.NotOffset);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.NotOffset);
                 OnNotifyPropertyChanged("NotOffset");
             }
         }
@@ -173,7 +173,7 @@ namespace ESI42
                 // Only a real toggle records a change; setting the same flag again does nothing.
                 if (_otReverse == value) return;
                 this._otReverse = value;
-                this.xa(KSPropertyChangedArgs.OtReverse);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.OtReverse);
                 OnNotifyPropertyChanged("OtReverse");
             }
         }
@@ -190,7 +190,7 @@ namespace ESI42
                 // Stored without validation, so zero or a negative count is accepted as it stands.
                 if (_defaultResolution == value) return;
                 this._defaultResolution = value;
-                this.xa(KSPropertyChangedArgs.DefaultResolution);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.DefaultResolution);
                 OnNotifyPropertyChanged("DefaultResolution");
             }
         }
@@ -205,7 +205,7 @@ namespace ESI42
             {
                 if (_defaultPitch == value) return;
                 this._defaultPitch = value;
-                this.xa(KSPropertyChangedArgs.DefaultPitch);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.DefaultPitch);
                 OnNotifyPropertyChanged("DefaultPitch");
             }
         }
@@ -223,7 +223,7 @@ namespace ESI42
                 // null to an entry or back is one.
                 if (Equals(_resolution, value)) return;
                 this._resolution = value;
-                this.xa(KSPropertyChangedArgs.Resolution);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.Resolution);
                 OnNotifyPropertyChanged("Resolution");
             }
         }
@@ -241,7 +241,7 @@ namespace ESI42
                 // stored one is ignored even if it is a different object.
                 if (Equals(_mxPdoObjects, value)) return;
                 this._mxPdoObjects = value;
-                this.xa(KSPropertyChangedArgs.MaxPdoObjects);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.MaxPdoObjects);
                 OnNotifyPropertyChanged("MaxPdoObjects");
             }
         }
@@ -259,7 +259,7 @@ namespace ESI42
                 this._supportedAxisModes = value;
                 // This setter records the change under its KSPropertyChangedArgs key but does not call
                 // OnNotifyPropertyChanged, so bindings are not told.
-                this.xa(KSPropertyChangedArgs.SupportedAxisModes);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.SupportedAxisModes);
             }
         }
 
@@ -276,7 +276,7 @@ namespace ESI42
                 this._mopReadonly = value;
                 // Like SupportedAxisModes, this records the change only and raises no
                 // property-changed event.
-                this.xa(KSPropertyChangedArgs.MopReadonly);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.MopReadonly);
             }
         }
 
@@ -293,7 +293,7 @@ namespace ESI42
                 // configuration object do not pass through this setter.
                 if (Equals(_PdoConfiguration, value)) return;
                 this._PdoConfiguration = value;
-                this.xa(KSPropertyChangedArgs.PdoConfiguration);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.PdoConfiguration);
                 OnNotifyPropertyChanged("PdoConfiguration");
             }
         }

@@ -35,7 +35,7 @@ namespace ESI42
                 this._displayName = value;
                 // Records the change by its KSPropertyChangedArgs key before raising the UI notification; every
                 // setter here uses this order.
-                this.aaq(KSPropertyChangedArgs.DisplayName);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.DisplayName);
                 base.OnNotifyPropertyChanged("DisplayName");
             }
         }
@@ -57,7 +57,7 @@ namespace ESI42
                     return;
                 }
                 this._inputLength = value;
-                this.aaq(KSPropertyChangedArgs.InputLength);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.InputLength);
                 base.OnNotifyPropertyChanged("InputLength");
             }
         }
@@ -79,7 +79,7 @@ namespace ESI42
                     return;
                 }
                 this._outputLength = value;
-                this.aaq(KSPropertyChangedArgs.OutputLength);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.OutputLength);
                 base.OnNotifyPropertyChanged("OutputLength");
             }
         }

@@ -32,7 +32,7 @@ namespace ESI42
                 // notifying.
                 if (_bitLen == value) return;
                 this._bitLen = value;
-                this.abg(KSPropertyChangedArgs.BitLen);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.BitLen);
                 OnNotifyPropertyChanged("BitLen");
             }
         }
@@ -51,7 +51,7 @@ namespace ESI42
                 // Stored as a plain integer with no check against a set of allowed modes.
                 if (_accessMode == value) return;
                 this._accessMode = value;
-                this.abg(KSPropertyChangedArgs.AccessMode);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.AccessMode);
                 OnNotifyPropertyChanged("AccessMode");
             }
         }
@@ -75,8 +75,8 @@ namespace ESI42
                 this._assignmentEntry = value;
                 // Records a change under both the Item key and the AssignmentEntry key, because
                 // the string indexer reads from this collection.
-                this.abg(KSPropertyChangedArgs.Item);
-                this.abg(KSPropertyChangedArgs.AssignmentEntry);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.Item);
+                this.RaisePropertyChanged(KSPropertyChangedArgs.AssignmentEntry);
                 OnNotifyPropertyChanged("AssignmentEntry");
             }
         }

@@ -241,7 +241,7 @@ namespace ESI42 {
 		/// <summary>
 		/// Raises PropertyChanged with shared event arguments (see KSPropertyChangedArgs).
 		/// </summary>
-		protected void aaq(System.ComponentModel.PropertyChangedEventArgs e)
+		protected void RaisePropertyChanged(System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			this.PropertyChanged?.Invoke(this, e);
 		}
