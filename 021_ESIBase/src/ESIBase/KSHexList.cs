@@ -35,8 +35,8 @@ namespace ESIBase
                 if (Equals(_items, value))
                     return;
                 _items = value;
-                this.NotifyChange(I.Values);
-                this.NotifyChange(I.Items);
+                this.NotifyChange(KSHexListValues.Values);
+                this.NotifyChange(KSHexListValues.Items);
             }
         }
 
@@ -56,7 +56,7 @@ namespace ESIBase
                 // prefix is stripped before hex parsing, and non-hex text throws FormatException.
                 Items = new SmartCollection<uint>(Array.ConvertAll(value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries),
                                                                     s => uint.Parse(s.Trim().Replace("#x", ""), NumberStyles.HexNumber)));
-                this.NotifyChange(I.Values);
+                this.NotifyChange(KSHexListValues.Values);
             }
         }
     }

@@ -86,7 +86,7 @@ namespace ESIParser
         /// <summary>
         /// Event arguments of the hex list's properties.
         /// </summary>
-        protected static class I
+        protected static class KSHexListValues
         {
             public static readonly PropertyChangedEventArgs Items = new PropertyChangedEventArgs(nameof(Items));
             public static readonly PropertyChangedEventArgs Values = new PropertyChangedEventArgs(nameof(Values));
