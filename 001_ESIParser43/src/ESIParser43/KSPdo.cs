@@ -63,7 +63,7 @@ namespace ESIParser43
             get => this._esiPdo;
             set
             {
-                if (object.Equals((object)this._esiPdo, (object)value))
+                if (object.Equals(this._esiPdo, value))
                     return;
                 this._esiPdo = value;
                 this.OnPropertyChanged(nameof(EsiPdo));
@@ -75,7 +75,7 @@ namespace ESIParser43
             get => this._accessModeSm;
             set
             {
-                if (object.Equals((object)this._accessModeSm, (object)value))
+                if (object.Equals(this._accessModeSm, value))
                     return;
                 this._accessModeSm = value;
                 this.OnPropertyChanged(nameof(AccessModeSm));
@@ -187,7 +187,7 @@ namespace ESIParser43
             get => this._entriesCorrection;
             set
             {
-                if (object.Equals((object)this._entriesCorrection, (object)value))
+                if (object.Equals(this._entriesCorrection, value))
                     return;
                 this._entriesCorrection = value;
                 this.OnPropertyChanged(nameof(EntriesCorrection));
@@ -199,7 +199,7 @@ namespace ESIParser43
             get => this._entriesSelection;
             set
             {
-                if (object.Equals((object)this._entriesSelection, (object)value))
+                if (object.Equals(this._entriesSelection, value))
                     return;
                 this._entriesSelection = value;
                 this.OnPropertyChanged(nameof(EntriesSelection));
@@ -211,7 +211,7 @@ namespace ESIParser43
             get => this._appliedEntries;
             set
             {
-                if (object.Equals((object)this._appliedEntries, (object)value))
+                if (object.Equals(this._appliedEntries, value))
                     return;
                 this._appliedEntries = value;
                 this.OnPropertyChanged(nameof(AppliedEntries));

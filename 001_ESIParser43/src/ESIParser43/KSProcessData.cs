@@ -108,7 +108,7 @@ namespace ESIParser
             get => this._rxPdo;
             set
             {
-                if (object.Equals((object)this._rxPdo, (object)value))
+                if (object.Equals(this._rxPdo, value))
                     return;
                 this._rxPdo = value;
                 // PDOs is computed from RxPdo and TxPdo, so its listeners are notified when either
@@ -124,7 +124,7 @@ namespace ESIParser
             get => this._txPdo;
             set
             {
-                if (object.Equals((object)this._txPdo, (object)value))
+                if (object.Equals(this._txPdo, value))
                     return;
                 this._txPdo = value;
                 this.OnPropertyChanged(nameof(PDOs));
@@ -138,7 +138,7 @@ namespace ESIParser
             get => this._availableKsEntries;
             set
             {
-                if (object.Equals((object)this._availableKsEntries, (object)value))
+                if (object.Equals(this._availableKsEntries, value))
                     return;
                 this._availableKsEntries = value;
                 this.OnPropertyChanged(nameof(AvailableKSEntries));
@@ -155,7 +155,7 @@ namespace ESIParser
             get => this._availableKsEntriesForAllAxes;
             set
             {
-                if (object.Equals((object)this._availableKsEntriesForAllAxes, (object)value))
+                if (object.Equals(this._availableKsEntriesForAllAxes, value))
                     return;
                 this._availableKsEntriesForAllAxes = value;
                 this.OnPropertyChanged(nameof(AvailableKSEntriesForAllAxes));

@@ -37,7 +37,7 @@ namespace ESIParser
             }
             set
             {
-                bool flag = object.Equals((object) this._deviceInfo, (object) value);
+                bool flag = object.Equals(this._deviceInfo, value);
                 if (flag)
                     return;
                 this._deviceInfo = value;
@@ -54,7 +54,7 @@ namespace ESIParser
             }
             set
             {
-                bool flag = object.Equals((object) this._moduleInfo, (object) value);
+                bool flag = object.Equals(this._moduleInfo, value);
                 if (flag)
                     return;
                 this._moduleInfo = value;
@@ -64,7 +64,7 @@ namespace ESIParser
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected virtual void OnNotifyPropertyChanged([CallerMemberName] string propertyName = null) => this.PropertyChanged?.Invoke((object) this, new PropertyChangedEventArgs(propertyName));
+        protected virtual void OnNotifyPropertyChanged([CallerMemberName] string propertyName = null) => this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
         public KSVendorSpecificType()
         {
@@ -72,6 +72,6 @@ namespace ESIParser
 
         [GeneratedCode("PropertyChanged.Fody", "3.1.3.0")]
         [DebuggerNonUserCode]
-        protected void OnPropertyChanged(PropertyChangedEventArgs eventArgs) => this.PropertyChanged?.Invoke((object) this, eventArgs);
+        protected void OnPropertyChanged(PropertyChangedEventArgs eventArgs) => this.PropertyChanged?.Invoke(this, eventArgs);
     }
 }
