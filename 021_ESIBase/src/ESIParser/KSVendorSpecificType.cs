@@ -19,8 +19,7 @@ namespace ESIParser
             }
             set
             {
-                bool flag = string.Equals(this._vendorSpecific, value, StringComparison.Ordinal);
-                if (flag)
+                if (string.Equals(this._vendorSpecific, value, StringComparison.Ordinal))
                     return;
                 this._vendorSpecific = value;
                 this.OnPropertyChanged(PropertyChangedEventArgsCache.VendorSpecific);
@@ -37,8 +36,7 @@ namespace ESIParser
             }
             set
             {
-                bool flag = object.Equals(this._deviceInfo, value);
-                if (flag)
+                if (object.Equals(this._deviceInfo, value))
                     return;
                 this._deviceInfo = value;
                 this.OnPropertyChanged(PropertyChangedEventArgsCache.KSDeviceInfo);
@@ -54,8 +52,7 @@ namespace ESIParser
             }
             set
             {
-                bool flag = object.Equals(this._moduleInfo, value);
-                if (flag)
+                if (object.Equals(this._moduleInfo, value))
                     return;
                 this._moduleInfo = value;
                 this.OnPropertyChanged(PropertyChangedEventArgsCache.KSModuleInfo);
