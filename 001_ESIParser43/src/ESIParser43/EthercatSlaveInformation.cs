@@ -92,7 +92,7 @@ namespace ESIParser
 			xmlDocument.Load(stream);
 			// Records that a recognised root was handled. It drives both the duplicate check and
 			// the final "no information" error.
-			bool flag = false;
+			bool infoFound = false;
 			// The document's ChildNodes also hold the XML declaration, comments and a doctype.
 			// Their names ("xml", "#comment" and so on) reach the continue below and are skipped.
 			foreach (XmlNode childNode in xmlDocument.ChildNodes)
@@ -100,19 +100,19 @@ namespace ESIParser
 				// Only the root name is matched case-insensitively. It is lower-cased with the
 				// invariant culture so the match does not depend on the machine's culture. Every
 				// nested element and attribute below is compared case-sensitively with ==.
-				string text = childNode.Name.ToLower(CultureInfo.InvariantCulture);
+				string rootName = childNode.Name.ToLower(CultureInfo.InvariantCulture);
 				string a;
-				if ((a = text) != null)
+				if ((a = rootName) != null)
 				{
 					if (a == "ethercatinfo")
 					{
 						// A second EtherCATInfo root is rejected, not merged into the first.
-						if (flag)
+						if (infoFound)
 						{
 							throw new Exception("Ethercat information already provided.");
 						}
 						ReadEtherCATInfo(childNode, EtherCATInfomation);
-						flag = true;
+						infoFound = true;
 						continue;
 					}
 					// Any other root name is skipped without error.
@@ -124,11 +124,11 @@ namespace ESIParser
 				// An EtherCATModule root also counts as information, so a module-only file loads
 				// without an EtherCATInfo element.
 				ReadEtherCATModule(childNode, EtherCATInfomation);
-				flag = true;
+				infoFound = true;
 			}
 			// Reached when neither root was found. For example, a document whose only element is
 			// <Config> throws here.
-			if (!flag)
+			if (!infoFound)
 			{
 				throw new Exception("No ethercat information provided.");
 			}
