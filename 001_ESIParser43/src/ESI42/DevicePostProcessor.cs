@@ -62,9 +62,9 @@ namespace ESI42
         {
             // The vendor is cut to 31 characters while the device name is cut to 32, so the
             // display name is at most 64 characters including the space.
-            string str = vendorName.Length > 32 ? vendorName.Substring(0, 31) : vendorName;
-            string str2 = deviceName.Length > 32 ? deviceName.Substring(0, 32) : deviceName;
-            return str + " " + str2;
+            string shortVendorName = vendorName.Length > 32 ? vendorName.Substring(0, 31) : vendorName;
+            string shortDeviceName = deviceName.Length > 32 ? deviceName.Substring(0, 32) : deviceName;
+            return shortVendorName + " " + shortDeviceName;
         }
 
         /// <summary>
