@@ -42,8 +42,8 @@ namespace ESIBase43
         /// </summary>
         public static string GetDBDirPath(DBType type, string esidbDir)
         {
-            string str = type == DBType.IZDevices ? DBConstants.DB_DIR_IZ_DEVICES : DBConstants.DB_DIR_USER_DEVICES;
-            return esidbDir + "\\" + str + "\\";
+            string dbDirName = type == DBType.IZDevices ? DBConstants.DB_DIR_IZ_DEVICES : DBConstants.DB_DIR_USER_DEVICES;
+            return esidbDir + "\\" + dbDirName + "\\";
         }
 
         public static string DefaultESIDBDir => GetDirInKingstarBin(DBConstants.DB_ROOT_DIR);
