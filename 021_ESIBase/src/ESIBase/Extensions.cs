@@ -117,17 +117,17 @@ namespace ESIBase
             switch (text)
             {
                 case { } t:
-                    string str = t.Trim();
+                    string trimmedText = t.Trim();
                     try
                     {
-                        result = str.StartsWith(@"#x") ? Convert.ToUInt32(str.Replace(@"#x", ""), 16)
-                            : Convert.ToUInt32(str);
+                        result = trimmedText.StartsWith(@"#x") ? Convert.ToUInt32(trimmedText.Replace(@"#x", ""), 16)
+                            : Convert.ToUInt32(trimmedText);
                     }
                     catch (Exception)
                     {
                         // Negative decimals fall back to int parsing and wrap, e.g. "-1" becomes
                         // 4294967295.
-                        if (int.TryParse(str, out int val))
+                        if (int.TryParse(trimmedText, out int val))
                         {
                             result = (uint)val;
                         }

@@ -23,7 +23,7 @@ namespace ESIParser
         /// </summary>
         public static string ReadNameType(this XmlNode node, out uint languageId)
         {
-            var str = node.InnerText.Trim();
+            var name = node.InnerText.Trim();
             languageId = 0;
 
             if (node.Attributes != null)
@@ -37,7 +37,7 @@ namespace ESIParser
                 }
             }
 
-            return str;
+            return name;
         }
 
         /// <summary>
@@ -216,16 +216,16 @@ namespace ESIParser
 
             if (xmlText != null)
             {
-                string str = xmlText.Trim();
+                string trimmedText = xmlText.Trim();
 
                 try
                 {
-                    value = str.StartsWith("#x") ? Convert.ToUInt32(str.Replace("#x", ""), 16) : Convert.ToUInt32(str);
+                    value = trimmedText.StartsWith("#x") ? Convert.ToUInt32(trimmedText.Replace("#x", ""), 16) : Convert.ToUInt32(trimmedText);
                 }
                 catch (System.Exception)
                 {
                     int parsedValue;
-                    if (int.TryParse(str, out parsedValue))
+                    if (int.TryParse(trimmedText, out parsedValue))
                     {
                         value = (uint)parsedValue;
                     }
