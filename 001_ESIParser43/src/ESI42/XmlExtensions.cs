@@ -178,12 +178,12 @@ namespace ESI42
             if (node.InnerText == null) return 0;
             if (node.InnerText.StartsWith("#x"))
             {
-                uint.TryParse(node.InnerText.Substring(2), NumberStyles.HexNumber, null, out var result);
-                return result;
+                uint.TryParse(node.InnerText.Substring(2), NumberStyles.HexNumber, null, out var hexValue);
+                return hexValue;
             }
 
-            uint.TryParse(node.InnerText, out var result2);
-            return result2;
+            uint.TryParse(node.InnerText, out var decimalValue);
+            return decimalValue;
         }
 
         /// <summary>
