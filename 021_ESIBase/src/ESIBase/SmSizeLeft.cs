@@ -25,8 +25,8 @@ namespace ESIBase
 		public SmSizeLeft(ESIParser.DeviceTypeSm sm, int index)
 		{
 			Index = index;
-			var t = sm.MaxBitLength;
-			BitLengthLeft = t.HasValue ? (uint)t.GetValueOrDefault() : uint.MaxValue;
+			var maxBitLength = sm.MaxBitLength;
+			BitLengthLeft = maxBitLength.HasValue ? (uint)maxBitLength.GetValueOrDefault() : uint.MaxValue;
 		}
 
 		public int Index { get; private set; }
