@@ -2,7 +2,7 @@ using System.CodeDom.Compiler;
 using System.Diagnostics;
 
 [GeneratedCode("PropertyChanged.Fody", "3.1.3.0"), DebuggerNonUserCode]
-internal static class fc {
+internal static class PropertyChangedEventArgsCache {
 
     internal static readonly System.ComponentModel.PropertyChangedEventArgs AccessMode = new System.ComponentModel.PropertyChangedEventArgs(nameof(AccessMode));
     internal static readonly System.ComponentModel.PropertyChangedEventArgs DeviceImage = new System.ComponentModel.PropertyChangedEventArgs(nameof(DeviceImage));
