@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using PropertyChanged;
-using RawElement = System.Xml.Linq.XElement;
 using KsLanguage;
 
 namespace ESIParser
