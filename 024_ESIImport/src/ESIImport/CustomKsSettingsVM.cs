@@ -8,17 +8,6 @@ using KsLanguage;
 using MvvmValidation;
 using Action = System.Action;
 using System.Collections.Concurrent;
-using ClrDoubleType = System.Double;
-using ClrBoolType = System.Boolean;
-using ClrByteType = System.SByte;
-using ClrUByteType = System.Byte;
-using ClrCharType = System.SByte;
-using ClrShortType = System.Int16;
-using ClrUShortType = System.UInt16;
-using ClrLongType = System.Int32;
-using ClrULongType = System.UInt32;
-using ClrLongLongType = System.Int64;
-using ClrULongLongType = System.UInt64;
 
 namespace ESIImport
 { 
