@@ -45,7 +45,7 @@ namespace ESIBase
                         ((ESIParser.OpMode)baseObject).ShiftTimeSync1 = obj;
                         // Storing the object at its own level makes it the parent for records one
                         // level deeper.
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -70,7 +70,7 @@ namespace ESIBase
                         obj.SyncType = reader.ReadInt32();
 
                         ((ESIParser.OpMode)baseObject).Sm.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -84,7 +84,7 @@ namespace ESIBase
                         obj.CycleTime = reader.ReadInt32();
 
                         ((ESIParser.OpModeSm)baseObject).CycleTime = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -97,7 +97,7 @@ namespace ESIBase
                         obj.Pdo = reader.ReadUInt32();
 
                         ((ESIParser.OpModeSm)baseObject).Pdo = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -111,7 +111,7 @@ namespace ESIBase
                         obj.ShiftTime = reader.ReadInt32();
 
                         ((ESIParser.OpModeSm)baseObject).ShiftTime = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -150,7 +150,7 @@ namespace ESIBase
                         else obj.Data = new System.Collections.ObjectModel.ObservableCollection<byte>();
 
                         ((ESIParser.DeviceType)baseObject).Eeprom = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -183,7 +183,7 @@ namespace ESIBase
                         obj.DataUINT = reader.ReadInt32();
 
                         ((ESIParser.EepromType)baseObject).Category.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -214,7 +214,7 @@ namespace ESIBase
                         else if (baseObject is ESIParser.ProfileType)
                             ((ESIParser.ProfileType)baseObject).VendorSpecific = obj;
 
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -231,7 +231,7 @@ namespace ESIBase
                         obj.Reg0420 = reader.ReadUInt32();
 
                         ((ESIParser.DeviceType)baseObject).ESC = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -255,7 +255,7 @@ namespace ESIBase
                         obj.Fmmu = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceType)baseObject).Fmmu.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -272,7 +272,7 @@ namespace ESIBase
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceType)baseObject).HideType = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -288,7 +288,7 @@ namespace ESIBase
                         obj.StationAliasSupported = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceType)baseObject).Info = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -304,7 +304,7 @@ namespace ESIBase
                         obj.Value = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.InfoType)baseObject).DeviceFeature = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -320,7 +320,7 @@ namespace ESIBase
                         obj.StartAddress = reader.ReadInt32();
 
                         ((ESIParser.DeviceFeature)baseObject).Register = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -334,7 +334,7 @@ namespace ESIBase
                         obj.EBusCurrent = reader.ReadInt32();
 
                         ((ESIParser.InfoType)baseObject).Electrical = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -350,7 +350,7 @@ namespace ESIBase
                         obj.SmCount = reader.ReadInt32();
 
                         ((ESIParser.InfoType)baseObject).EtherCATController = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -373,7 +373,7 @@ namespace ESIBase
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.InfoType)baseObject).ExecutionUnit.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -385,7 +385,7 @@ namespace ESIBase
                     ESIParser.InfoTypeMailbox obj = new ESIParser.InfoTypeMailbox();
 
                     ((ESIParser.InfoType)baseObject).Mailbox = obj;
-                    objectStack[(int)level] = obj;
+                    objectStack[level] = obj;
                     break;
                 }
 
@@ -399,7 +399,7 @@ namespace ESIBase
                         obj.ResponseTimeout = reader.ReadInt32();
 
                         ((ESIParser.InfoTypeMailbox)baseObject).Timeout = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -425,7 +425,7 @@ namespace ESIBase
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.InfoType)baseObject).Port.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -437,7 +437,7 @@ namespace ESIBase
                     ESIParser.InfoTypeStateMachine obj = new ESIParser.InfoTypeStateMachine();
 
                     ((ESIParser.InfoType)baseObject).StateMachine = obj;
-                    objectStack[(int)level] = obj;
+                    objectStack[level] = obj;
                     break;
                 }
 
@@ -453,7 +453,7 @@ namespace ESIBase
                         obj.StartToSafeopNoSync = reader.ReadBoolean();
 
                         ((ESIParser.InfoTypeStateMachine)baseObject).Behavior = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -470,7 +470,7 @@ namespace ESIBase
                         obj.SafeopOpTimout = reader.ReadInt32();
 
                         ((ESIParser.InfoTypeStateMachine)baseObject).Timeout = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -484,7 +484,7 @@ namespace ESIBase
                         obj.DataLinkLayer = reader.ReadBoolean();
 
                         ((ESIParser.DeviceType)baseObject).Mailbox = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -500,7 +500,7 @@ namespace ESIBase
                         obj.InitializeOwnNetId = reader.ReadBoolean();
 
                         ((ESIParser.DeviceTypeMailbox)baseObject).AoE = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -529,7 +529,7 @@ namespace ESIBase
                         obj.Transition = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.AoE)baseObject).InitCmd.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -551,7 +551,7 @@ namespace ESIBase
                         obj.SegmentedSdo = reader.ReadBoolean();
 
                         ((ESIParser.DeviceTypeMailbox)baseObject).CoE = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -591,7 +591,7 @@ namespace ESIBase
                         else if (((ESIParser.KSDeviceInfo)baseObject).ProcessDataInitCmds == null)
                             ((ESIParser.KSDeviceInfo)baseObject).DefaultAndUserInitCmds.Add(obj);
                         else ((ESIParser.KSDeviceInfo)baseObject).ProcessDataInitCmds.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -615,7 +615,7 @@ namespace ESIBase
                             ((ESIParser.KSCoEInitCommand)baseObject).Data = obj;
                         else if (baseObject is ESIParser.ModuleMailboxCoEInitCmd)
                             ((ESIParser.ModuleMailboxCoEInitCmd)baseObject).Data = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -649,7 +649,7 @@ namespace ESIBase
                         obj.SubIndex = reader.ReadInt32();
 
                         ((ESIParser.CoE)baseObject).Object.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -665,7 +665,7 @@ namespace ESIBase
                         obj.TimeStamp = reader.ReadBoolean();
 
                         ((ESIParser.DeviceTypeMailbox)baseObject).EoE = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -695,7 +695,7 @@ namespace ESIBase
                         obj.Type = reader.ReadInt32();
 
                         ((ESIParser.EoE)baseObject).InitCmd.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -709,7 +709,7 @@ namespace ESIBase
                         obj.FoEData = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceTypeMailbox)baseObject).FoE = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -738,7 +738,7 @@ namespace ESIBase
                         obj.DriveFollowsBit3Support = reader.ReadBoolean();
 
                         ((ESIParser.DeviceTypeMailbox)baseObject).SoE = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -775,7 +775,7 @@ namespace ESIBase
                         ((ESIParser.DeviceTypeProfileType)baseObject).DiagMessages = obj;
                     else if (baseObject is ESIParser.ProfileType)
                         ((ESIParser.ProfileType)baseObject).DiagMessages.Add(obj);
-                    objectStack[(int)level] = obj;
+                    objectStack[level] = obj;
                     break;
                 }
 
@@ -794,7 +794,7 @@ namespace ESIBase
                         obj.TextId = reader.ReadUInt32();
 
                         ((ESIParser.DiagnosticsType)baseObject).DiagMessage = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -817,7 +817,7 @@ namespace ESIBase
                         obj.Remedy = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DiagMessage)baseObject).CauseRemedy.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -834,7 +834,7 @@ namespace ESIBase
                         obj.DiagType = reader.ReadInt32();
 
                         ((ESIParser.DiagMessage)baseObject).Flags = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -858,7 +858,7 @@ namespace ESIBase
                         }
                         else if (baseObject is ESIParser.DataTypeType)
                             ((ESIParser.DataTypeType)baseObject).EnumInfo.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -903,7 +903,7 @@ namespace ESIBase
                         obj.VoEData = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceTypeMailbox)baseObject).VoE = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -938,7 +938,7 @@ namespace ESIBase
                             ((ESIParser.DeviceType)baseObject).Profile.Add(obj);
                         else if (baseObject is DeviceAux)
                             ((DeviceAux)baseObject).DeviceProfiles.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -962,7 +962,7 @@ namespace ESIBase
                         obj.DisplayName = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceTypeProfileType)baseObject).ChannelInfo.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -977,7 +977,7 @@ namespace ESIBase
                         ((ESIParser.DeviceTypeProfileType)baseObject).Dictionary = obj;
                     else if (baseObject is ESIParser.ProfileType)
                         ((ESIParser.ProfileType)baseObject).Dictionary = obj;
-                    objectStack[(int)level] = obj;
+                    objectStack[level] = obj;
                     break;
                 }
 
@@ -986,7 +986,7 @@ namespace ESIBase
                     ESIParser.DictionaryTypeDataTypes obj = new ESIParser.DictionaryTypeDataTypes();
 
                     ((ESIParser.DictionaryType)baseObject).DataTypes = obj;
-                    objectStack[(int)level] = obj;
+                    objectStack[level] = obj;
                     break;
                 }
 
@@ -1010,7 +1010,7 @@ namespace ESIBase
                         obj.BaseType = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DictionaryTypeDataTypes)baseObject).DataType.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1025,7 +1025,7 @@ namespace ESIBase
                         obj.LBound = reader.ReadInt32();
 
                         ((ESIParser.DataTypeType)baseObject).ArrayInfo = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1041,7 +1041,7 @@ namespace ESIBase
                         ((ESIParser.DataTypeType)baseObject).Properties = obj;
                     else if (baseObject is ESIParser.ObjectType)
                         ((ESIParser.ObjectType)baseObject).Properties = obj;
-                    objectStack[(int)level] = obj;
+                    objectStack[level] = obj;
                     break;
                 }
 
@@ -1066,7 +1066,7 @@ namespace ESIBase
                             ((ESIParser.Properties)baseObject).Property.Add(obj);
                         else if (baseObject is ESIParser.SubItemType)
                             ((ESIParser.SubItemType)baseObject).Property = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1104,7 +1104,7 @@ namespace ESIBase
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DataTypeType)baseObject).SubItem.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1123,7 +1123,7 @@ namespace ESIBase
                         obj.Setting = reader.ReadInt32();
 
                         ((ESIParser.SubItemType)baseObject).Flags = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1144,7 +1144,7 @@ namespace ESIBase
                             ((ESIParser.SubItemTypeFlags)baseObject).Access = obj;
                         else if (baseObject is ESIParser.ObjectTypeFlags)
                             ((ESIParser.ObjectTypeFlags)baseObject).Access = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1165,7 +1165,7 @@ namespace ESIBase
                             ((ESIParser.DataTypeType)baseObject).Xml = obj;
                         else if (baseObject is ESIParser.ObjectType)
                             ((ESIParser.ObjectType)baseObject).Xml = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1175,7 +1175,7 @@ namespace ESIBase
                     ESIParser.DictionaryTypeObjects obj = new ESIParser.DictionaryTypeObjects();
 
                     ((ESIParser.DictionaryType)baseObject).Objects = obj;
-                    objectStack[(int)level] = obj;
+                    objectStack[level] = obj;
                     break;
                 }
 
@@ -1198,7 +1198,7 @@ namespace ESIBase
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DictionaryTypeObjects)baseObject).Object.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1219,7 +1219,7 @@ namespace ESIBase
                         obj.Transition = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.ObjectType)baseObject).Flags = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1236,7 +1236,7 @@ namespace ESIBase
                         obj.Index = reader.ReadUInt32();
 
                         ((ESIParser.ObjectType)baseObject).Index = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1283,7 +1283,7 @@ namespace ESIBase
                             ((ESIParser.ObjectType)baseObject).Info = obj;
                         else if (baseObject is ESIParser.ObjectInfoTypeSubItem)
                             ((ESIParser.ObjectInfoTypeSubItem)baseObject).Info = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1304,7 +1304,7 @@ namespace ESIBase
                         obj.Name = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.ObjectInfoType)baseObject).SubItem.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1314,7 +1314,7 @@ namespace ESIBase
                     ESIParser.DictionaryTypeUnitTypes obj = new ESIParser.DictionaryTypeUnitTypes();
 
                     ((ESIParser.DictionaryType)baseObject).UnitTypes = obj;
-                    objectStack[(int)level] = obj;
+                    objectStack[level] = obj;
                     break;
                 }
 
@@ -1337,7 +1337,7 @@ namespace ESIBase
                         obj.Symbol = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DictionaryTypeUnitTypes)baseObject).UnitType.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1403,7 +1403,7 @@ namespace ESIBase
                                 ((ESIParser.ModuleType)baseObject).SafetyParaMapping.Add(obj);
                             else ((ESIParser.ModuleType)baseObject).RxPdo.Add(obj);
                         }
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1427,7 +1427,7 @@ namespace ESIBase
                         obj.Name = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.PdoType)baseObject).Entry.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1443,7 +1443,7 @@ namespace ESIBase
                         obj.DataType = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.PdoTypeEntry)baseObject).DataType = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1464,7 +1464,7 @@ namespace ESIBase
                             ((ESIParser.PdoTypeEntry)baseObject).Index = obj;
                         else if (baseObject is ESIParser.PdoType)
                             ((ESIParser.PdoType)baseObject).Index = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1487,7 +1487,7 @@ namespace ESIBase
                         obj.Exclude = reader.ReadUInt32();
 
                         ((ESIParser.PdoType)baseObject).Exclude.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1509,7 +1509,7 @@ namespace ESIBase
                         obj.SlotPdoIncrement = reader.ReadInt32();
 
                         ((ESIParser.DeviceType)baseObject).Slots = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1543,7 +1543,7 @@ namespace ESIBase
                             obj.Name = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceTypeSlots)baseObject).Slot.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1564,7 +1564,7 @@ namespace ESIBase
                         obj.VendorId = reader.ReadUInt32();
 
                         ((ESIParser.SlotType)baseObject).ModuleClass = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1580,7 +1580,7 @@ namespace ESIBase
 
                         ((ESIParser.SlotType)baseObject).ModuleIdent = obj;
                         ((ESIParser.SlotType)baseObject).ModuleIdentList.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1606,7 +1606,7 @@ namespace ESIBase
                         obj.Name = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceTypeSlots)baseObject).SlotGroupData.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1628,7 +1628,7 @@ namespace ESIBase
                         obj.Name = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceTypeSlots)baseObject).SlotSelections.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1666,7 +1666,7 @@ namespace ESIBase
                         obj.Sm = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceType)baseObject).Sm.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1691,7 +1691,7 @@ namespace ESIBase
                         obj.Su = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceType)baseObject).Su.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1709,7 +1709,7 @@ namespace ESIBase
                         obj.SubDevice = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceType)baseObject).SubDevice = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1734,7 +1734,7 @@ namespace ESIBase
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.DeviceType)baseObject).Type = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1746,7 +1746,7 @@ namespace ESIBase
                     ESIParser.Groups obj = new ESIParser.Groups();
 
                     ((ESIParser.Description)baseObject).Groups = obj;
-                    objectStack[(int)level] = obj;
+                    objectStack[level] = obj;
                     break;
                 }
 
@@ -1772,7 +1772,7 @@ namespace ESIBase
                         obj.Type = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.Groups)baseObject).Group.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1786,7 +1786,7 @@ namespace ESIBase
                         obj.ParentGroup = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.GroupType)baseObject).ParentGroup = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1796,7 +1796,7 @@ namespace ESIBase
                     ESIParser.Modules obj = new ESIParser.Modules();
 
                     ((ESIParser.Description)baseObject).Modules = obj;
-                    objectStack[(int)level] = obj;
+                    objectStack[level] = obj;
                     break;
                 }
 
@@ -1814,7 +1814,7 @@ namespace ESIBase
                         ESIParser.ModuleType obj = ReadModuleTypeCore(reader);
 
                         ((ESIParser.Modules)baseObject).Module.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1824,7 +1824,7 @@ namespace ESIBase
                     ESIParser.ModuleTypeMailbox obj = new ESIParser.ModuleTypeMailbox();
 
                     ((ESIParser.ModuleType)baseObject).Mailbox = obj;
-                    objectStack[(int)level] = obj;
+                    objectStack[level] = obj;
                     break;
                 }
 
@@ -1851,7 +1851,7 @@ namespace ESIBase
                         obj.ModuleOD = reader.ReadBoolean();
 
                         ((ESIParser.ModuleTypeMailbox)baseObject).CoE.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1879,7 +1879,7 @@ namespace ESIBase
                         }
 
                         ((ESIParser.ModuleMailboxCoE)baseObject).InitCmd.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1895,7 +1895,7 @@ namespace ESIBase
                         obj.Index = reader.ReadUInt32();
 
                         ((ESIParser.ModuleMailboxCoEInitCmd)baseObject).Index = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1916,7 +1916,7 @@ namespace ESIBase
                         obj.DictionaryFile = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.ModuleType)baseObject).Profile = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1934,7 +1934,7 @@ namespace ESIBase
                         obj.ProfileNo = reader.ReadInt32();
 
                         ((ESIParser.ProfileType)baseObject).ChannelInfo = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1959,7 +1959,7 @@ namespace ESIBase
                         obj.ModuleIdent = reader.ReadUInt32();
                         obj.ModulePdoGroup = reader.ReadInt32();
                         ((ESIParser.ModuleType)baseObject).Type = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -1984,7 +1984,7 @@ namespace ESIBase
                         obj.URL = ESIDataReader.ReadLongString(reader);
 
                         ((ESIParser.EtherCATInfo)baseObject).Vendor = obj;
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
@@ -2012,7 +2012,7 @@ namespace ESIBase
                         obj.RxPdo = reader.ReadInt32();
 
                         ((ESIParser.DeviceTypeSlots)baseObject).ModulePdoGroup.Add(obj);
-                        objectStack[(int)level] = obj;
+                        objectStack[level] = obj;
                     }
                     break;
                 }
