@@ -101,10 +101,9 @@ namespace ESIParser
 				// invariant culture so the match does not depend on the machine's culture. Every
 				// nested element and attribute below is compared case-sensitively with ==.
 				string rootName = childNode.Name.ToLower(CultureInfo.InvariantCulture);
-				string a;
-				if ((a = rootName) != null)
+				if (rootName != null)
 				{
-					if (a == "ethercatinfo")
+					if (rootName == "ethercatinfo")
 					{
 						// A second EtherCATInfo root is rejected, not merged into the first.
 						if (infoFound)
@@ -116,7 +115,7 @@ namespace ESIParser
 						continue;
 					}
 					// Any other root name is skipped without error.
-					if (!(a == "ethercatmodule"))
+					if (!(rootName == "ethercatmodule"))
 					{
 						continue;
 					}
@@ -165,15 +164,14 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "ReadRestrictions")
+					if (name == "ReadRestrictions")
 					{
 						accessType.ReadRestrictions = attribute.ReadNMTokenType();
 						continue;
 					}
-					if (a == "WriteRestrictions")
+					if (name == "WriteRestrictions")
 					{
 						accessType.WriteRestrictions = attribute.ReadNMTokenType();
 						continue;
@@ -192,20 +190,19 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (a == "AdsRouter")
+						if (name == "AdsRouter")
 						{
 							aoE.AdsRouter = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "GenerateOwnNetId")
+						if (name == "GenerateOwnNetId")
 						{
 							aoE.GenerateOwnNetId = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "InitializeOwnNetId")
+						if (name == "InitializeOwnNetId")
 						{
 							aoE.InitializeOwnNetId = attribute.ReadBooleanType();
 							continue;
@@ -237,14 +234,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Comment"))
+					if (!(name == "Comment"))
 					{
-						if (!(a == "Data"))
+						if (!(name == "Data"))
 						{
-							if (a == "Transition")
+							if (name == "Transition")
 							{
 								aoEInitCmd.Transition = childNode.ReadNMTokenType();
 							}
@@ -270,12 +266,11 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Elements"))
+					if (!(name == "Elements"))
 					{
-						if (a == "LBound")
+						if (name == "LBound")
 						{
 							arrayInfoType.LBound = childNode.ReadInt();
 						}
@@ -307,12 +302,11 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Cause"))
+					if (!(name == "Cause"))
 					{
-						if (a == "Remedy")
+						if (name == "Remedy")
 						{
 							uint linkId;
 							string text = childNode.ReadNameType(out linkId);
@@ -362,14 +356,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "ProfileNo"))
+					if (!(name == "ProfileNo"))
 					{
-						if (!(a == "AddInfo"))
+						if (!(name == "AddInfo"))
 						{
-							if (a == "DisplayName")
+							if (name == "DisplayName")
 							{
 								uint linkId;
 								string text = childNode.ReadNameType(out linkId);
@@ -403,50 +396,49 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (a == "CompleteAccess")
+						if (name == "CompleteAccess")
 						{
 							coE.CompleteAccess = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "DiagHistory")
+						if (name == "DiagHistory")
 						{
 							coE.DiagHistory = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "DS402Channels")
+						if (name == "DS402Channels")
 						{
 							coE.DS402Channels = attribute.ReadInt();
 							continue;
 						}
-						if (a == "EdsFile")
+						if (name == "EdsFile")
 						{
 							coE.EdsFile = attribute.ReadStringType();
 							continue;
 						}
-						if (a == "PdoAssign")
+						if (name == "PdoAssign")
 						{
 							coE.PdoAssign = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "PdoConfig")
+						if (name == "PdoConfig")
 						{
 							coE.PdoConfig = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "PdoUpload")
+						if (name == "PdoUpload")
 						{
 							coE.PdoUpload = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "SdoInfo")
+						if (name == "SdoInfo")
 						{
 							coE.SdoInfo = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "SegmentedSdo")
+						if (name == "SegmentedSdo")
 						{
 							coE.SegmentedSdo = attribute.ReadBooleanType();
 							continue;
@@ -460,12 +452,11 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name2 = childNode.Name;
-				string a2;
-				if ((a2 = name2) != null)
+				if (name2 != null)
 				{
-					if (!(a2 == "InitCmd"))
+					if (!(name2 == "InitCmd"))
 					{
-						if (a2 == "Object")
+						if (name2 == "Object")
 						{
 							var c = new CoEObject();
 							ReadCoEObject(childNode, c);
@@ -499,14 +490,13 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (!(a == "Fixed"))
+						if (!(name == "Fixed"))
 						{
-							if (!(a == "CompleteAccess"))
+							if (!(name == "CompleteAccess"))
 							{
-								if (a == "OverwrittenByModule")
+								if (name == "OverwrittenByModule")
 								{
 									coEInitCmd.OverwrittenByModule = attribute.ReadBooleanType();
 								}
@@ -526,20 +516,19 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name2 = childNode.Name;
-				string a2;
-				if ((a2 = name2) != null)
+				if (name2 != null)
 				{
-					if (!(a2 == "Comment"))
+					if (!(name2 == "Comment"))
 					{
-						if (!(a2 == "AccessMode"))
+						if (!(name2 == "AccessMode"))
 						{
-							if (!(a2 == "Data"))
+							if (!(name2 == "Data"))
 							{
-								if (!(a2 == "Index"))
+								if (!(name2 == "Index"))
 								{
-									if (!(a2 == "SubIndex"))
+									if (!(name2 == "SubIndex"))
 									{
-										if (a2 == "Transition")
+										if (name2 == "Transition")
 										{
 											coEInitCmd.Transition = childNode.ReadNMTokenType();
 										}
@@ -606,16 +595,15 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Comment"))
+					if (!(name == "Comment"))
 					{
-						if (!(a == "Data"))
+						if (!(name == "Data"))
 						{
-							if (!(a == "Index"))
+							if (!(name == "Index"))
 							{
-								if (a == "SubIndex")
+								if (name == "SubIndex")
 								{
 									coEObject.SubIndex = childNode.ReadInt();
 								}
@@ -668,28 +656,27 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Name"))
+					if (!(name == "Name"))
 					{
-						if (!(a == "Index"))
+						if (!(name == "Index"))
 						{
-							if (!(a == "BitSize"))
+							if (!(name == "BitSize"))
 							{
-								if (!(a == "BaseType"))
+								if (!(name == "BaseType"))
 								{
-									if (!(a == "ArrayInfo"))
+									if (!(name == "ArrayInfo"))
 									{
-										if (!(a == "SubItem"))
+										if (!(name == "SubItem"))
 										{
-											if (!(a == "Comment"))
+											if (!(name == "Comment"))
 											{
-												if (!(a == "EnumInfo"))
+												if (!(name == "EnumInfo"))
 												{
-													if (!(a == "Properties"))
+													if (!(name == "Properties"))
 													{
-														if (a == "Xml")
+														if (name == "Xml")
 														{
 															var xmlType = new XmlType();
 															ReadXmlType(childNode, xmlType);
@@ -777,14 +764,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Devices"))
+					if (!(name == "Devices"))
 					{
-						if (!(a == "Groups"))
+						if (!(name == "Groups"))
 						{
-							if (a == "Modules")
+							if (name == "Modules")
 							{
 								var modules = new Modules();
 								ReadModules(childNode, modules);
@@ -820,16 +806,15 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Name"))
+					if (!(name == "Name"))
 					{
-						if (!(a == "Description"))
+						if (!(name == "Description"))
 						{
-							if (!(a == "Value"))
+							if (!(name == "Value"))
 							{
-								if (a == "Register")
+								if (name == "Register")
 								{
 									var deviceFeatureRegister = new DeviceFeatureRegister();
 									ReadDeviceFeatureRegister(childNode, deviceFeatureRegister);
@@ -862,14 +847,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Length"))
+					if (!(name == "Length"))
 					{
-						if (!(a == "StartAddress"))
+						if (!(name == "StartAddress"))
 						{
-							if (a == "BitMask")
+							if (name == "BitMask")
 							{
 								deviceFeatureRegister.BitMask = childNode.ReadHexDecValue();
 							}
@@ -949,22 +933,21 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
 						// Crc32 goes through ReadHexDecValue like the other numeric identifiers
 						// here.
-						if (a == "Crc32")
+						if (name == "Crc32")
 						{
 							deviceType.Crc32 = attribute.ReadHexDecValue();
 							continue;
 						}
-						if (a == "Invisible")
+						if (name == "Invisible")
 						{
 							deviceType.Invisible = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "Physics")
+						if (name == "Physics")
 						{
 							// The XmlAttribute is passed as an XmlNode, so ReadPhysicsTypeClass
 							// reads the attribute value itself. The result is stored in
@@ -982,56 +965,55 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name2 = childNode.Name;
-				string a2;
-				if ((a2 = name2) != null)
+				if (name2 != null)
 				{
-					if (!(a2 == "Type"))
+					if (!(name2 == "Type"))
 					{
-						if (!(a2 == "Name"))
+						if (!(name2 == "Name"))
 						{
-							if (!(a2 == "URL"))
+							if (!(name2 == "URL"))
 							{
-								if (!(a2 == "GroupType"))
+								if (!(name2 == "GroupType"))
 								{
-									if (!(a2 == "Profile"))
+									if (!(name2 == "Profile"))
 									{
-										if (!(a2 == "Fmmu"))
+										if (!(name2 == "Fmmu"))
 										{
-											if (!(a2 == "Sm"))
+											if (!(name2 == "Sm"))
 											{
-												if (!(a2 == "Su"))
+												if (!(name2 == "Su"))
 												{
-													if (!(a2 == "Image16x14"))
+													if (!(name2 == "Image16x14"))
 													{
-														if (!(a2 == "ImageData16x14"))
+														if (!(name2 == "ImageData16x14"))
 														{
-															if (!(a2 == "ImageFile16x14"))
+															if (!(name2 == "ImageFile16x14"))
 															{
-																if (!(a2 == "Dc"))
+																if (!(name2 == "Dc"))
 																{
-																	if (!(a2 == "Mailbox"))
+																	if (!(name2 == "Mailbox"))
 																	{
-																		if (!(a2 == "Eeprom"))
+																		if (!(name2 == "Eeprom"))
 																		{
-																			if (!(a2 == "SubDevice"))
+																			if (!(name2 == "SubDevice"))
 																			{
-																				if (!(a2 == "HideType"))
+																				if (!(name2 == "HideType"))
 																				{
-																					if (!(a2 == "AlternativeType"))
+																					if (!(name2 == "AlternativeType"))
 																					{
-																						if (!(a2 == "Comment"))
+																						if (!(name2 == "Comment"))
 																						{
-																							if (!(a2 == "RxPdo"))
+																							if (!(name2 == "RxPdo"))
 																							{
-																								if (!(a2 == "TxPdo"))
+																								if (!(name2 == "TxPdo"))
 																								{
-																									if (!(a2 == "VendorSpecific"))
+																									if (!(name2 == "VendorSpecific"))
 																									{
-																										if (!(a2 == "ESC"))
+																										if (!(name2 == "ESC"))
 																										{
-																											if (!(a2 == "Slots"))
+																											if (!(name2 == "Slots"))
 																											{
-																												if (a2 == "Info")
+																												if (name2 == "Info")
 																												{
 																													var infoType = new InfoType();
 																													ReadInfoType(childNode, infoType);
@@ -1254,15 +1236,14 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "ProductCode")
+					if (name == "ProductCode")
 					{
 						deviceTypeAlternativeType.ProductCode = attribute.ReadHexDecValue();
 						continue;
 					}
-					if (a == "RevisionNo")
+					if (name == "RevisionNo")
 					{
 						deviceTypeAlternativeType.RevisionNo = attribute.ReadHexDecValue();
 						continue;
@@ -1282,18 +1263,17 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (!(a == "UnknownFRMW"))
+						if (!(name == "UnknownFRMW"))
 						{
-							if (!(a == "TimeLoopControlOnly"))
+							if (!(name == "TimeLoopControlOnly"))
 							{
-								if (!(a == "Unknown64Bit"))
+								if (!(name == "Unknown64Bit"))
 								{
-									if (!(a == "PotentialReferenceClock"))
+									if (!(name == "PotentialReferenceClock"))
 									{
-										if (a == "ExternalRefClock")
+										if (name == "ExternalRefClock")
 										{
 											deviceTypeDc.ExternalRefClock = attribute.ReadBooleanType();
 										}
@@ -1344,18 +1324,17 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Reg0108"))
+					if (!(name == "Reg0108"))
 					{
-						if (!(a == "Reg0400"))
+						if (!(name == "Reg0400"))
 						{
-							if (!(a == "Reg0410"))
+							if (!(name == "Reg0410"))
 							{
-								if (!(a == "Reg0420"))
+								if (!(name == "Reg0420"))
 								{
-									if (a == "VendorSpecific")
+									if (name == "VendorSpecific")
 									{
 										var vendorSpecificType = new VendorSpecificType();
 										ReadVendorSpecificType(childNode, vendorSpecificType);
@@ -1406,20 +1385,19 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "Sm")
+					if (name == "Sm")
 					{
 						deviceTypeFmmu.Sm = attribute.ReadInt();
 						continue;
 					}
-					if (a == "Su")
+					if (name == "Su")
 					{
 						deviceTypeFmmu.Su = attribute.ReadInt();
 						continue;
 					}
-					if (a == "OpOnly")
+					if (name == "OpOnly")
 					{
 						deviceTypeFmmu.OpOnly = attribute.ReadBooleanType();
 						continue;
@@ -1442,20 +1420,19 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "ProductCode")
+					if (name == "ProductCode")
 					{
 						deviceTypeHideType.ProductCode = attribute.ReadHexDecValue();
 						continue;
 					}
-					if (a == "RevisionNo")
+					if (name == "RevisionNo")
 					{
 						deviceTypeHideType.RevisionNo = attribute.ReadHexDecValue();
 						continue;
 					}
-					if (a == "ProductRevision")
+					if (name == "ProductRevision")
 					{
 						deviceTypeHideType.ProductRevision = attribute.ReadStringType();
 						continue;
@@ -1483,22 +1460,21 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "AoE"))
+					if (!(name == "AoE"))
 					{
-						if (!(a == "CoE"))
+						if (!(name == "CoE"))
 						{
-							if (!(a == "EoE"))
+							if (!(name == "EoE"))
 							{
-								if (!(a == "FoE"))
+								if (!(name == "FoE"))
 								{
-									if (!(a == "SoE"))
+									if (!(name == "SoE"))
 									{
-										if (!(a == "VoE"))
+										if (!(name == "VoE"))
 										{
-											if (a == "VendorSpecific")
+											if (name == "VendorSpecific")
 											{
 												var vendorSpecificType = new VendorSpecificType();
 												ReadVendorSpecificType(childNode, vendorSpecificType);
@@ -1570,26 +1546,25 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "ProfileNo"))
+					if (!(name == "ProfileNo"))
 					{
-						if (!(a == "AddInfo"))
+						if (!(name == "AddInfo"))
 						{
-							if (!(a == "ChannelCount"))
+							if (!(name == "ChannelCount"))
 							{
-								if (!(a == "ChannelInfo"))
+								if (!(name == "ChannelInfo"))
 								{
-									if (!(a == "DiagFile"))
+									if (!(name == "DiagFile"))
 									{
-										if (!(a == "DiagMessages"))
+										if (!(name == "DiagMessages"))
 										{
-											if (!(a == "Dictionary"))
+											if (!(name == "Dictionary"))
 											{
-												if (!(a == "DictionaryFile"))
+												if (!(name == "DictionaryFile"))
 												{
-													if (a == "VendorSpecific")
+													if (name == "VendorSpecific")
 													{
 														var vendorSpecificType = new VendorSpecificType();
 														ReadVendorSpecificType(childNode, vendorSpecificType);
@@ -1667,26 +1642,25 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (!(a == "MaxSlotCount"))
+						if (!(name == "MaxSlotCount"))
 						{
-							if (!(a == "MaxSlotGroupCount"))
+							if (!(name == "MaxSlotGroupCount"))
 							{
-								if (!(a == "SlotGroupIndexIncrement"))
+								if (!(name == "SlotGroupIndexIncrement"))
 								{
-									if (!(a == "SlotIndexIncrement"))
+									if (!(name == "SlotIndexIncrement"))
 									{
-										if (!(a == "SlotPdoIncrement"))
+										if (!(name == "SlotPdoIncrement"))
 										{
-											if (!(a == "DownloadModuleAddressList"))
+											if (!(name == "DownloadModuleAddressList"))
 											{
-												if (!(a == "DownloadModuleIdentList"))
+												if (!(name == "DownloadModuleIdentList"))
 												{
-													if (!(a == "DownloadModuleListTransition"))
+													if (!(name == "DownloadModuleListTransition"))
 													{
-														if (a == "IdentifyModuleBy")
+														if (name == "IdentifyModuleBy")
 														{
 															deviceTypeSlots.IdentifyModuleBy = attribute.ReadNMTokenType();
 														}
@@ -1738,16 +1712,15 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name2 = childNode.Name;
-				string a2;
-				if ((a2 = name2) != null)
+				if (name2 != null)
 				{
-					if (!(a2 == "Slot"))
+					if (!(name2 == "Slot"))
 					{
-						if (!(a2 == "SlotGroupData"))
+						if (!(name2 == "SlotGroupData"))
 						{
-							if (!(a2 == "SlotSelections"))
+							if (!(name2 == "SlotSelections"))
 							{
-								if (a2 == "ModulePdoGroup")
+								if (name2 == "ModulePdoGroup")
 								{
 									var modulePdoGroup = new ModulePdoGroup();
 									ReadModulePdoGroup(childNode, modulePdoGroup);
@@ -1808,14 +1781,13 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Alignment"))
+					if (!(name == "Alignment"))
 					{
-						if (!(a == "TxPdo"))
+						if (!(name == "TxPdo"))
 						{
-							if (a == "RxPdo")
+							if (name == "RxPdo")
 							{
 								modulePdoGroup.RxPdo = (int)attribute.ReadHexDecValue();
 							}
@@ -1847,80 +1819,79 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "SeparateFrame")
+					if (name == "SeparateFrame")
 					{
 						deviceTypeSm.SeparateFrame = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "SeparateSu")
+					if (name == "SeparateSu")
 					{
 						deviceTypeSm.SeparateSu = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "DependOnInputState")
+					if (name == "DependOnInputState")
 					{
 						deviceTypeSm.DependOnInputState = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "Enable")
+					if (name == "Enable")
 					{
 						deviceTypeSm.Enable = attribute.ReadHexDecValue();
 						continue;
 					}
-					if (a == "FixedAssignment")
+					if (name == "FixedAssignment")
 					{
 						deviceTypeSm.FixedAssignment = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "Watchdog")
+					if (name == "Watchdog")
 					{
 						deviceTypeSm.Watchdog = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "Virtual")
+					if (name == "Virtual")
 					{
 						deviceTypeSm.Virtual = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "ControlByte")
+					if (name == "ControlByte")
 					{
 						deviceTypeSm.ControlByte = attribute.ReadHexDecValue();
 						continue;
 					}
-					if (a == "DefaultSize")
+					if (name == "DefaultSize")
 					{
 						deviceTypeSm.DefaultSize = attribute.ReadHexDecValue();
 						continue;
 					}
-					if (a == "FrameRepeatSupport")
+					if (name == "FrameRepeatSupport")
 					{
 						deviceTypeSm.FrameRepeatSupport = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "MaxSize")
+					if (name == "MaxSize")
 					{
 						deviceTypeSm.MaxSize = attribute.ReadHexDecValue();
 						continue;
 					}
-					if (a == "MinSize")
+					if (name == "MinSize")
 					{
 						deviceTypeSm.MinSize = attribute.ReadHexDecValue();
 						continue;
 					}
-					if (a == "OneByteMode")
+					if (name == "OneByteMode")
 					{
 						deviceTypeSm.OneByteMode = attribute.ReadHexDecValue();
 						continue;
 					}
-					if (a == "OpOnly")
+					if (name == "OpOnly")
 					{
 						deviceTypeSm.OpOnly = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "StartAddress")
+					if (name == "StartAddress")
 					{
 						deviceTypeSm.StartAddress = attribute.ReadHexDecValue();
 						continue;
@@ -1942,25 +1913,24 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "SeparateFrame")
+					if (name == "SeparateFrame")
 					{
 						deviceTypeSu.SeparateFrame = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "SeparateSu")
+					if (name == "SeparateSu")
 					{
 						deviceTypeSu.SeparateSu = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "DependOnInputState")
+					if (name == "DependOnInputState")
 					{
 						deviceTypeSu.DependOnInputState = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "FrameRepeatSupport")
+					if (name == "FrameRepeatSupport")
 					{
 						deviceTypeSu.FrameRepeatSupport = attribute.ReadBooleanType();
 						continue;
@@ -1983,25 +1953,24 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "ProductCode")
+					if (name == "ProductCode")
 					{
 						deviceTypeSubDevice.ProductCode = attribute.ReadHexDecValue();
 						continue;
 					}
-					if (a == "RevisionNo")
+					if (name == "RevisionNo")
 					{
 						deviceTypeSubDevice.RevisionNo = attribute.ReadHexDecValue();
 						continue;
 					}
-					if (a == "PreviousDevice")
+					if (name == "PreviousDevice")
 					{
 						deviceTypeSubDevice.PreviousDevice = attribute.ReadInt();
 						continue;
 					}
-					if (a == "PreviousPortNo")
+					if (name == "PreviousPortNo")
 					{
 						deviceTypeSubDevice.PreviousPortNo = attribute.ReadInt();
 						continue;
@@ -2025,30 +1994,29 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "ProductCode"))
+					if (!(name == "ProductCode"))
 					{
-						if (!(a == "RevisionNo"))
+						if (!(name == "RevisionNo"))
 						{
-							if (!(a == "SerialNo"))
+							if (!(name == "SerialNo"))
 							{
-								if (!(a == "CheckProductCode"))
+								if (!(name == "CheckProductCode"))
 								{
-									if (!(a == "CheckRevisionNo"))
+									if (!(name == "CheckRevisionNo"))
 									{
-										if (!(a == "CheckSerialNo"))
+										if (!(name == "CheckSerialNo"))
 										{
-											if (!(a == "TcSmClass"))
+											if (!(name == "TcSmClass"))
 											{
-												if (!(a == "TcCfgModeSafeOp"))
+												if (!(name == "TcCfgModeSafeOp"))
 												{
-													if (!(a == "ModulePdoGroup"))
+													if (!(name == "ModulePdoGroup"))
 													{
-														if (!(a == "UseLrdLwr"))
+														if (!(name == "UseLrdLwr"))
 														{
-															if (a == "DownloadModuleList")
+															if (name == "DownloadModuleList")
 															{
 																deviceTypeType.DownloadModuleList = attribute.ReadBooleanType();
 															}
@@ -2115,22 +2083,21 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "TextId"))
+					if (!(name == "TextId"))
 					{
-						if (!(a == "Flags"))
+						if (!(name == "Flags"))
 						{
-							if (!(a == "MessageText"))
+							if (!(name == "MessageText"))
 							{
-								if (!(a == "Description"))
+								if (!(name == "Description"))
 								{
-									if (!(a == "Hint"))
+									if (!(name == "Hint"))
 									{
-										if (!(a == "Info"))
+										if (!(name == "Info"))
 										{
-											if (a == "CauseRemedy")
+											if (name == "CauseRemedy")
 											{
 												var causeRemedy = new CauseRemedy();
 												ReadCauseRemedy(childNode, causeRemedy);
@@ -2205,16 +2172,15 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "DiagType"))
+					if (!(name == "DiagType"))
 					{
-						if (!(a == "DiagClass"))
+						if (!(name == "DiagClass"))
 						{
-							if (!(a == "DiagReaction"))
+							if (!(name == "DiagReaction"))
 							{
-								if (a == "DiagReset")
+								if (name == "DiagReset")
 								{
 									diagMessageFlags.DiagReset = childNode.ReadInt();
 								}
@@ -2246,18 +2212,17 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "DiagType"))
+					if (!(name == "DiagType"))
 					{
-						if (!(a == "DiagClass"))
+						if (!(name == "DiagClass"))
 						{
-							if (!(a == "DiagReaction"))
+							if (!(name == "DiagReaction"))
 							{
-								if (!(a == "DiagReset"))
+								if (!(name == "DiagReset"))
 								{
-									if (a == "DiagMessage")
+									if (name == "DiagMessage")
 									{
 										var diagMessage = new DiagMessage();
 										ReadDiagMessage(childNode, diagMessage);
@@ -2321,14 +2286,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "DataTypes"))
+					if (!(name == "DataTypes"))
 					{
-						if (!(a == "Objects"))
+						if (!(name == "Objects"))
 						{
-							if (a == "UnitTypes")
+							if (name == "UnitTypes")
 							{
 								var dictionaryTypeUnitTypes = new DictionaryTypeUnitTypes();
 								ReadDictionaryTypeUnitTypes(childNode, dictionaryTypeUnitTypes);
@@ -2421,20 +2385,19 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Data"))
+					if (!(name == "Data"))
 					{
-						if (!(a == "Category"))
+						if (!(name == "Category"))
 						{
-							if (!(a == "ByteSize"))
+							if (!(name == "ByteSize"))
 							{
-								if (!(a == "ConfigData"))
+								if (!(name == "ConfigData"))
 								{
-									if (!(a == "BootStrap"))
+									if (!(name == "BootStrap"))
 									{
-										if (a == "VendorSpecific")
+										if (name == "VendorSpecific")
 										{
 											var vendorSpecificType = new VendorSpecificType();
 											ReadVendorSpecificType(childNode, vendorSpecificType);
@@ -2484,18 +2447,17 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Data"))
+					if (!(name == "Data"))
 					{
-						if (!(a == "CatNo"))
+						if (!(name == "CatNo"))
 						{
-							if (!(a == "DataString"))
+							if (!(name == "DataString"))
 							{
-								if (!(a == "DataUDINT"))
+								if (!(name == "DataUDINT"))
 								{
-									if (a == "DataUINT")
+									if (name == "DataUINT")
 									{
 										eepromTypeCategory.DataUINT = childNode.ReadInt();
 									}
@@ -2545,14 +2507,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Enum"))
+					if (!(name == "Enum"))
 					{
-						if (!(a == "Text"))
+						if (!(name == "Text"))
 						{
-							if (a == "Comment")
+							if (name == "Comment")
 							{
 								uint linkId;
 								string text = childNode.ReadNameType(out linkId);
@@ -2591,15 +2552,14 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (a == "IP")
+						if (name == "IP")
 						{
 							eoE.IP = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "MAC")
+						if (name == "MAC")
 						{
 							eoE.MAC = attribute.ReadBooleanType();
 							continue;
@@ -2610,12 +2570,11 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name2 = childNode.Name;
-				string a2;
-				if ((a2 = name2) != null)
+				if (name2 != null)
 				{
-					if (!(a2 == "TimeStamp"))
+					if (!(name2 == "TimeStamp"))
 					{
-						if (a2 == "InitCmd")
+						if (name2 == "InitCmd")
 						{
 							var eoEInitCmd = new EoEInitCmd();
 							ReadEoEInitCmd(childNode, eoEInitCmd);
@@ -2643,16 +2602,15 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Comment"))
+					if (!(name == "Comment"))
 					{
-						if (!(a == "Data"))
+						if (!(name == "Data"))
 						{
-							if (!(a == "Type"))
+							if (!(name == "Type"))
 							{
-								if (a == "Transition")
+								if (name == "Transition")
 								{
 									eoEInitCmd.Transition = childNode.ReadNMTokenType();
 								}
@@ -2683,14 +2641,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "FmmuCount"))
+					if (!(name == "FmmuCount"))
 					{
-						if (!(a == "DpramSize"))
+						if (!(name == "DpramSize"))
 						{
-							if (a == "SmCount")
+							if (name == "SmCount")
 							{
 								etherCATController.SmCount = childNode.ReadInt();
 							}
@@ -2717,12 +2674,11 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Vendor"))
+					if (!(name == "Vendor"))
 					{
-						if (a == "Modules")
+						if (name == "Modules")
 						{
 							// Unlike ReadDescription, which replaces Modules on every occurrence,
 							// this path reuses an existing Descriptions and Modules. Several
@@ -2768,14 +2724,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Descriptions"))
+					if (!(name == "Descriptions"))
 					{
-						if (!(a == "Vendor"))
+						if (!(name == "Vendor"))
 						{
-							if (a == "InfoReference")
+							if (name == "InfoReference")
 							{
 								etherCATInfo.InfoReference = childNode.ReadStringType();
 							}
@@ -2805,14 +2760,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Type"))
+					if (!(name == "Type"))
 					{
-						if (!(a == "TxDelay"))
+						if (!(name == "TxDelay"))
 						{
-							if (a == "RxDelay")
+							if (name == "RxDelay")
 							{
 								executionUnit.RxDelay = childNode.ReadInt();
 							}
@@ -2866,12 +2820,11 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (!(a == "SortOrder"))
+						if (!(name == "SortOrder"))
 						{
-							if (a == "ParentGroup")
+							if (name == "ParentGroup")
 							{
 								var parentGroupType = new ParentGroupType();
 								// As with Physics, the attribute node itself is handed to the
@@ -2890,22 +2843,21 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name2 = childNode.Name;
-				string a2;
-				if ((a2 = name2) != null)
+				if (name2 != null)
 				{
-					if (!(a2 == "Type"))
+					if (!(name2 == "Type"))
 					{
-						if (!(a2 == "Name"))
+						if (!(name2 == "Name"))
 						{
-							if (!(a2 == "Image16x14"))
+							if (!(name2 == "Image16x14"))
 							{
-								if (!(a2 == "ImageData16x14"))
+								if (!(name2 == "ImageData16x14"))
 								{
-									if (!(a2 == "ImageFile16x14"))
+									if (!(name2 == "ImageFile16x14"))
 									{
-										if (!(a2 == "Comment"))
+										if (!(name2 == "Comment"))
 										{
-											if (a2 == "VendorSpecific")
+											if (name2 == "VendorSpecific")
 											{
 												var vendorSpecificType = new VendorSpecificType();
 												ReadVendorSpecificType(childNode, vendorSpecificType);
@@ -2965,30 +2917,29 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "StateMachine"))
+					if (!(name == "StateMachine"))
 					{
-						if (!(a == "Mailbox"))
+						if (!(name == "Mailbox"))
 						{
-							if (!(a == "Port"))
+							if (!(name == "Port"))
 							{
-								if (!(a == "ExecutionUnit"))
+								if (!(name == "ExecutionUnit"))
 								{
-									if (!(a == "EtherCATController"))
+									if (!(name == "EtherCATController"))
 									{
-										if (!(a == "IdentificationReg134"))
+										if (!(name == "IdentificationReg134"))
 										{
-											if (!(a == "IdentificationAdo"))
+											if (!(name == "IdentificationAdo"))
 											{
-												if (!(a == "Electrical"))
+												if (!(name == "Electrical"))
 												{
-													if (!(a == "StationAliasSupported"))
+													if (!(name == "StationAliasSupported"))
 													{
-														if (!(a == "DeviceFeature"))
+														if (!(name == "DeviceFeature"))
 														{
-															if (a == "VendorSpecific")
+															if (name == "VendorSpecific")
 															{
 																var vendorSpecificType = new VendorSpecificType();
 																ReadVendorSpecificType(childNode, vendorSpecificType);
@@ -3094,12 +3045,11 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "RequestTimeout"))
+					if (!(name == "RequestTimeout"))
 					{
-						if (a == "ResponseTimeout")
+						if (name == "ResponseTimeout")
 						{
 							infoTypeMailboxTimeout.ResponseTimeout = childNode.ReadInt();
 						}
@@ -3120,12 +3070,11 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Timeout"))
+					if (!(name == "Timeout"))
 					{
-						if (a == "Behavior")
+						if (name == "Behavior")
 						{
 							var infoTypeStateMachineBehavior = new InfoTypeStateMachineBehavior();
 							ReadInfoTypeStateMachineBehavior(childNode, infoTypeStateMachineBehavior);
@@ -3155,16 +3104,15 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "StartToPreop"))
+					if (!(name == "StartToPreop"))
 					{
-						if (!(a == "StartToInit"))
+						if (!(name == "StartToInit"))
 						{
-							if (!(a == "StartToSafeop"))
+							if (!(name == "StartToSafeop"))
 							{
-								if (a == "StartToSafeopNoSync")
+								if (name == "StartToSafeopNoSync")
 								{
 									infoTypeStateMachineBehavior.StartToSafeopNoSync = attribute.ReadBooleanType();
 								}
@@ -3196,20 +3144,19 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Name"))
+					if (!(name == "Name"))
 					{
-						if (!(a == "VendorId"))
+						if (!(name == "VendorId"))
 						{
-							if (!(a == "Image16x14"))
+							if (!(name == "Image16x14"))
 							{
-								if (!(a == "ImageData16x14"))
+								if (!(name == "ImageData16x14"))
 								{
-									if (!(a == "ImageFile16x14"))
+									if (!(name == "ImageFile16x14"))
 									{
-										if (a == "Class")
+										if (name == "Class")
 										{
 											moduleClass.Class = childNode.ReadStringType();
 										}
@@ -3278,45 +3225,44 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (a == "CompleteAccess")
+						if (name == "CompleteAccess")
 						{
 							moduleMailboxCoE.CompleteAccess = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "EdsFile")
+						if (name == "EdsFile")
 						{
 							moduleMailboxCoE.EdsFile = attribute.ReadStringType();
 							continue;
 						}
-						if (a == "ModuleOD")
+						if (name == "ModuleOD")
 						{
 							moduleMailboxCoE.ModuleOD = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "PdoAssign")
+						if (name == "PdoAssign")
 						{
 							moduleMailboxCoE.PdoAssign = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "PdoConfig")
+						if (name == "PdoConfig")
 						{
 							moduleMailboxCoE.PdoConfig = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "PdoUpload")
+						if (name == "PdoUpload")
 						{
 							moduleMailboxCoE.PdoUpload = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "SdoInfo")
+						if (name == "SdoInfo")
 						{
 							moduleMailboxCoE.SdoInfo = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "SegmentedSdo")
+						if (name == "SegmentedSdo")
 						{
 							moduleMailboxCoE.SegmentedSdo = attribute.ReadBooleanType();
 							continue;
@@ -3350,12 +3296,11 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (!(a == "Fixed"))
+						if (!(name == "Fixed"))
 						{
-							if (a == "CompleteAccess")
+							if (name == "CompleteAccess")
 							{
 								moduleMailboxCoEInitCmd.CompleteAccess = attribute.ReadBooleanType();
 							}
@@ -3370,14 +3315,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name2 = childNode.Name;
-				string a2;
-				if ((a2 = name2) != null)
+				if (name2 != null)
 				{
-					if (!(a2 == "Data"))
+					if (!(name2 == "Data"))
 					{
-						if (!(a2 == "Index"))
+						if (!(name2 == "Index"))
 						{
-							if (a2 == "SubIndex")
+							if (name2 == "SubIndex")
 							{
 								moduleMailboxCoEInitCmd.SubIndex = childNode.ReadHexDecValue();
 							}
@@ -3412,15 +3356,14 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "DependOnSlot")
+					if (name == "DependOnSlot")
 					{
 						moduleMailboxCoEInitCmdIndex.DependOnSlot = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "DependOnSlotGroup")
+					if (name == "DependOnSlotGroup")
 					{
 						moduleMailboxCoEInitCmdIndex.DependOnSlotGroup = attribute.ReadBooleanType();
 						continue;
@@ -3469,32 +3412,31 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Name"))
+					if (!(name == "Name"))
 					{
-						if (!(a == "Type"))
+						if (!(name == "Type"))
 						{
-							if (!(a == "DcOpModeName"))
+							if (!(name == "DcOpModeName"))
 							{
-								if (!(a == "Profile"))
+								if (!(name == "Profile"))
 								{
-									if (!(a == "Image16x14"))
+									if (!(name == "Image16x14"))
 									{
-										if (!(a == "ImageData16x14"))
+										if (!(name == "ImageData16x14"))
 										{
-											if (!(a == "ImageFile16x14"))
+											if (!(name == "ImageFile16x14"))
 											{
-												if (!(a == "TxPdo"))
+												if (!(name == "TxPdo"))
 												{
-													if (!(a == "RxPdo"))
+													if (!(name == "RxPdo"))
 													{
-														if (!(a == "SafetyParaMapping"))
+														if (!(name == "SafetyParaMapping"))
 														{
-															if (!(a == "Mailbox"))
+															if (!(name == "Mailbox"))
 															{
-																if (a == "VendorSpecific")
+																if (name == "VendorSpecific")
 																{
 																	var kSVendorSpecificType = new KSVendorSpecificType();
 																	ReadKSVendorSpecificType(childNode, kSVendorSpecificType);
@@ -3625,14 +3567,13 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "ModuleClass"))
+					if (!(name == "ModuleClass"))
 					{
-						if (!(a == "ModuleIdent"))
+						if (!(name == "ModuleIdent"))
 						{
-							if (a == "ModulePdoGroup")
+							if (name == "ModulePdoGroup")
 							{
 								moduleTypeType.ModulePdoGroup = attribute.ReadInt();
 							}
@@ -3660,30 +3601,29 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "SubItem"))
+					if (!(name == "SubItem"))
 					{
-						if (!(a == "Name"))
+						if (!(name == "Name"))
 						{
-							if (!(a == "DisplayName"))
+							if (!(name == "DisplayName"))
 							{
-								if (!(a == "DefaultValue"))
+								if (!(name == "DefaultValue"))
 								{
-									if (!(a == "DefaultData"))
+									if (!(name == "DefaultData"))
 									{
-										if (!(a == "DefaultString"))
+										if (!(name == "DefaultString"))
 										{
-											if (!(a == "Unit"))
+											if (!(name == "Unit"))
 											{
-												if (!(a == "MaxValue"))
+												if (!(name == "MaxValue"))
 												{
-													if (!(a == "MaxData"))
+													if (!(name == "MaxData"))
 													{
-														if (!(a == "MinValue"))
+														if (!(name == "MinValue"))
 														{
-															if (a == "MinData")
+															if (name == "MinData")
 															{
 																objectInfoType.MinData = childNode.ReadHexBinary();
 															}
@@ -3756,12 +3696,11 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Name"))
+					if (!(name == "Name"))
 					{
-						if (a == "Info")
+						if (name == "Info")
 						{
 							var objectInfoType = new ObjectInfoType();
 							ReadObjectInfoType(childNode, objectInfoType);
@@ -3785,26 +3724,25 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Index"))
+					if (!(name == "Index"))
 					{
-						if (!(a == "Name"))
+						if (!(name == "Name"))
 						{
-							if (!(a == "Comment"))
+							if (!(name == "Comment"))
 							{
-								if (!(a == "Type"))
+								if (!(name == "Type"))
 								{
-									if (!(a == "BitSize"))
+									if (!(name == "BitSize"))
 									{
-										if (!(a == "Info"))
+										if (!(name == "Info"))
 										{
-											if (!(a == "Flags"))
+											if (!(name == "Flags"))
 											{
-												if (!(a == "Properties"))
+												if (!(name == "Properties"))
 												{
-													if (a == "Xml")
+													if (name == "Xml")
 													{
 														var xmlType = new XmlType();
 														ReadXmlType(childNode, xmlType);
@@ -3881,26 +3819,25 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Access"))
+					if (!(name == "Access"))
 					{
-						if (!(a == "Category"))
+						if (!(name == "Category"))
 						{
-							if (!(a == "PdoMapping"))
+							if (!(name == "PdoMapping"))
 							{
-								if (!(a == "SafetyMapping"))
+								if (!(name == "SafetyMapping"))
 								{
-									if (!(a == "Setting"))
+									if (!(name == "Setting"))
 									{
-										if (!(a == "Backup"))
+										if (!(name == "Backup"))
 										{
-											if (!(a == "Attribute"))
+											if (!(name == "Attribute"))
 											{
-												if (!(a == "Transition"))
+												if (!(name == "Transition"))
 												{
-													if (a == "SdoAccess")
+													if (name == "SdoAccess")
 													{
 														// InnerText joins all text under the element,
 														// whitespace included. It is stored as is, without
@@ -3968,14 +3905,13 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "DependOnSlot"))
+					if (!(name == "DependOnSlot"))
 					{
-						if (!(a == "DependOnSlotGroup"))
+						if (!(name == "DependOnSlotGroup"))
 						{
-							if (a == "OverwrittenByModule")
+							if (name == "OverwrittenByModule")
 							{
 								objectTypeIndex.OverwrittenByModule = attribute.ReadBooleanType();
 							}
@@ -4002,24 +3938,23 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Name"))
+					if (!(name == "Name"))
 					{
-						if (!(a == "Desc"))
+						if (!(name == "Desc"))
 						{
-							if (!(a == "AssignActivate"))
+							if (!(name == "AssignActivate"))
 							{
-								if (!(a == "CycleTimeSync0"))
+								if (!(name == "CycleTimeSync0"))
 								{
-									if (!(a == "ShiftTimeSync0"))
+									if (!(name == "ShiftTimeSync0"))
 									{
-										if (!(a == "CycleTimeSync1"))
+										if (!(name == "CycleTimeSync1"))
 										{
-											if (!(a == "ShiftTimeSync1"))
+											if (!(name == "ShiftTimeSync1"))
 											{
-												if (a == "Sm")
+												if (name == "Sm")
 												{
 													var opModeSm = new OpModeSm();
 													ReadOpModeSm(childNode, opModeSm);
@@ -4109,25 +4044,24 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "Factor")
+					if (name == "Factor")
 					{
 						opModeShiftTimeSync0Class.Factor = attribute.ReadInt();
 						continue;
 					}
-					if (a == "InputDelayTime")
+					if (name == "InputDelayTime")
 					{
 						opModeShiftTimeSync0Class.InputDelayTime = attribute.ReadInt();
 						continue;
 					}
-					if (a == "Input")
+					if (name == "Input")
 					{
 						opModeShiftTimeSync0Class.Input = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "OutputDelayTime")
+					if (name == "OutputDelayTime")
 					{
 						opModeShiftTimeSync0Class.OutputDelayTime = attribute.ReadInt();
 						continue;
@@ -4155,16 +4089,15 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "CycleTime"))
+					if (!(name == "CycleTime"))
 					{
-						if (!(a == "ShiftTime"))
+						if (!(name == "ShiftTime"))
 						{
-							if (!(a == "SyncType"))
+							if (!(name == "SyncType"))
 							{
-								if (a == "Pdo")
+								if (name == "Pdo")
 								{
 									var opModeSmPdo = new OpModeSmPdo();
 									ReadOpModeSmPdo(childNode, opModeSmPdo);
@@ -4252,25 +4185,24 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (a == "Sm")
+						if (name == "Sm")
 						{
 							pdoType.Sm = attribute.ReadInt();
 							continue;
 						}
-						if (a == "Fixed")
+						if (name == "Fixed")
 						{
 							pdoType.Fixed = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "Mandatory")
+						if (name == "Mandatory")
 						{
 							pdoType.Mandatory = attribute.ReadBooleanType();
 							continue;
 						}
-						if (a == "Virtual")
+						if (name == "Virtual")
 						{
 							pdoType.Virtual = attribute.ReadBooleanType();
 							continue;
@@ -4281,18 +4213,17 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name2 = childNode.Name;
-				string a2;
-				if ((a2 = name2) != null)
+				if (name2 != null)
 				{
-					if (!(a2 == "Index"))
+					if (!(name2 == "Index"))
 					{
-						if (!(a2 == "Name"))
+						if (!(name2 == "Name"))
 						{
-							if (!(a2 == "Entry"))
+							if (!(name2 == "Entry"))
 							{
-								if (!(a2 == "Exclude"))
+								if (!(name2 == "Exclude"))
 								{
-									if (a2 == "ExcludedSm")
+									if (name2 == "ExcludedSm")
 									{
 										pdoType.ExcludedSm = childNode.ReadInt();
 									}
@@ -4348,20 +4279,19 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Index"))
+					if (!(name == "Index"))
 					{
-						if (!(a == "SubIndex"))
+						if (!(name == "SubIndex"))
 						{
-							if (!(a == "BitLen"))
+							if (!(name == "BitLen"))
 							{
-								if (!(a == "Name"))
+								if (!(name == "Name"))
 								{
-									if (!(a == "Comment"))
+									if (!(name == "Comment"))
 									{
-										if (!(a == "DataType"))
+										if (!(name == "DataType"))
 										{
 											continue;
 										}
@@ -4418,15 +4348,14 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "SwapData")
+					if (name == "SwapData")
 					{
 						pdoTypeEntryDataType.SwapData = attribute.ReadNMTokenType();
 						continue;
 					}
-					if (a == "DScale")
+					if (name == "DScale")
 					{
 						pdoTypeEntryDataType.DScale = attribute.ReadStringType();
 						continue;
@@ -4449,15 +4378,14 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "DependOnSlot")
+					if (name == "DependOnSlot")
 					{
 						pdoTypeExclude.DependOnSlot = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "DependOnSlotGroup")
+					if (name == "DependOnSlotGroup")
 					{
 						pdoTypeExclude.DependOnSlotGroup = attribute.ReadBooleanType();
 						continue;
@@ -4480,15 +4408,14 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (a == "DependOnSlot")
+					if (name == "DependOnSlot")
 					{
 						pdoTypeIndex.DependOnSlot = attribute.ReadBooleanType();
 						continue;
 					}
-					if (a == "DependOnSlotGroup")
+					if (name == "DependOnSlotGroup")
 					{
 						pdoTypeIndex.DependOnSlotGroup = attribute.ReadBooleanType();
 						continue;
@@ -4511,20 +4438,19 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Type"))
+					if (!(name == "Type"))
 					{
-						if (!(a == "Connector"))
+						if (!(name == "Connector"))
 						{
-							if (!(a == "Label"))
+							if (!(name == "Label"))
 							{
-								if (!(a == "PhysicalPhyAddr"))
+								if (!(name == "PhysicalPhyAddr"))
 								{
-									if (!(a == "TxDelay"))
+									if (!(name == "TxDelay"))
 									{
-										if (a == "RxDelay")
+										if (name == "RxDelay")
 										{
 											port.RxDelay = childNode.ReadInt();
 										}
@@ -4566,26 +4492,25 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "AddInfo"))
+					if (!(name == "AddInfo"))
 					{
-						if (!(a == "ChannelCount"))
+						if (!(name == "ChannelCount"))
 						{
-							if (!(a == "ChannelInfo"))
+							if (!(name == "ChannelInfo"))
 							{
-								if (!(a == "DiagFile"))
+								if (!(name == "DiagFile"))
 								{
-									if (!(a == "DiagMessages"))
+									if (!(name == "DiagMessages"))
 									{
-										if (!(a == "Dictionary"))
+										if (!(name == "Dictionary"))
 										{
-											if (!(a == "DictionaryFile"))
+											if (!(name == "DictionaryFile"))
 											{
-												if (!(a == "ProfileNo"))
+												if (!(name == "ProfileNo"))
 												{
-													if (a == "VendorSpecific")
+													if (name == "VendorSpecific")
 													{
 														var vendorSpecificType = new VendorSpecificType();
 														ReadVendorSpecificType(childNode, vendorSpecificType);
@@ -4666,14 +4591,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "ProfileNo"))
+					if (!(name == "ProfileNo"))
 					{
-						if (!(a == "AddInfo"))
+						if (!(name == "AddInfo"))
 						{
-							if (a == "DisplayName")
+							if (name == "DisplayName")
 							{
 								profileTypeChannelInfo.DisplayName = childNode.ReadStringType();
 							}
@@ -4719,14 +4643,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Name"))
+					if (!(name == "Name"))
 					{
-						if (!(a == "Value"))
+						if (!(name == "Value"))
 						{
-							if (a == "Desc")
+							if (name == "Desc")
 							{
 								uint linkId;
 								string text = childNode.ReadNameType(out linkId);
@@ -4762,16 +4685,15 @@ namespace ESIParser
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
 				string name = attribute.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "InputDelayTime"))
+					if (!(name == "InputDelayTime"))
 					{
-						if (!(a == "Factor"))
+						if (!(name == "Factor"))
 						{
-							if (!(a == "Input"))
+							if (!(name == "Input"))
 							{
-								if (a == "OutputDelayTime")
+								if (name == "OutputDelayTime")
 								{
 									shiftTimeSync1Class.OutputDelayTime = attribute.ReadInt();
 								}
@@ -4812,14 +4734,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Name"))
+					if (!(name == "Name"))
 					{
-						if (!(a == "ImageData16x14"))
+						if (!(name == "ImageData16x14"))
 						{
-							if (a == "ImageFile16x14")
+							if (name == "ImageFile16x14")
 							{
 								slotGroupData.ImageFile16x14 = childNode.ReadStringType();
 							}
@@ -4845,12 +4766,11 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Name"))
+					if (!(name == "Name"))
 					{
-						if (a == "ModuleIdent")
+						if (name == "ModuleIdent")
 						{
 							slotSelections.ModuleIdent = childNode.ReadHexDecValue();
 						}
@@ -4879,24 +4799,23 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (!(a == "MinInstances"))
+						if (!(name == "MinInstances"))
 						{
-							if (!(a == "MaxInstances"))
+							if (!(name == "MaxInstances"))
 							{
-								if (!(a == "SlotGroup"))
+								if (!(name == "SlotGroup"))
 								{
-									if (!(a == "SlotGroupIndexIncrement"))
+									if (!(name == "SlotGroupIndexIncrement"))
 									{
-										if (!(a == "SlotIndexIncrement"))
+										if (!(name == "SlotIndexIncrement"))
 										{
-											if (!(a == "SlotPdoIncrement"))
+											if (!(name == "SlotPdoIncrement"))
 											{
-												if (!(a == "SlotGroupPdoIncrement"))
+												if (!(name == "SlotGroupPdoIncrement"))
 												{
-													if (a == "TreeView")
+													if (name == "TreeView")
 													{
 														slotType.TreeView = attribute.ReadNMTokenType();
 													}
@@ -4941,18 +4860,17 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name2 = childNode.Name;
-				string a2;
-				if ((a2 = name2) != null)
+				if (name2 != null)
 				{
-					if (!(a2 == "ModuleClass"))
+					if (!(name2 == "ModuleClass"))
 					{
-						if (!(a2 == "ModuleIdent"))
+						if (!(name2 == "ModuleIdent"))
 						{
-							if (!(a2 == "Image16x14"))
+							if (!(name2 == "Image16x14"))
 							{
-								if (!(a2 == "ImageData16x14"))
+								if (!(name2 == "ImageData16x14"))
 								{
-									if (a2 == "ImageFile16x14")
+									if (name2 == "ImageFile16x14")
 									{
 										slotType.ImageFile16x14 = childNode.ReadStringType();
 									}
@@ -4996,12 +4914,11 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (!(a == "ChannelCount"))
+						if (!(name == "ChannelCount"))
 						{
-							if (a == "DriveFollowsBit3Support")
+							if (name == "DriveFollowsBit3Support")
 							{
 								soE.DriveFollowsBit3Support = attribute.ReadBooleanType();
 							}
@@ -5016,14 +4933,13 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name2 = childNode.Name;
-				string a2;
-				if ((a2 = name2) != null)
+				if (name2 != null)
 				{
-					if (!(a2 == "DiagFile"))
+					if (!(name2 == "DiagFile"))
 					{
-						if (!(a2 == "DiagMessages"))
+						if (!(name2 == "DiagMessages"))
 						{
-							if (a2 == "InitCmd")
+							if (name2 == "InitCmd")
 							{
 								var soEInitCmd = new SoEInitCmd();
 								ReadSoEInitCmd(childNode, soEInitCmd);
@@ -5062,16 +4978,15 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Comment"))
+					if (!(name == "Comment"))
 					{
-						if (!(a == "IDN"))
+						if (!(name == "IDN"))
 						{
-							if (!(a == "Data"))
+							if (!(name == "Data"))
 							{
-								if (a == "Transition")
+								if (name == "Transition")
 								{
 									soEInitCmd.Transition = childNode.ReadNMTokenType();
 								}
@@ -5102,18 +5017,17 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "PreopTimeout"))
+					if (!(name == "PreopTimeout"))
 					{
 						// The SafeopOpTimeout element sets SafeopOpTimout. Any other name falls
 						// through and leaves the field unchanged.
-						if (!(a == "SafeopOpTimeout"))
+						if (!(name == "SafeopOpTimeout"))
 						{
-							if (!(a == "BackToInitTimeout"))
+							if (!(name == "BackToInitTimeout"))
 							{
-								if (a == "BackToSafeopTimeout")
+								if (name == "BackToSafeopTimeout")
 								{
 									stateMachineTimeout.BackToSafeopTimeout = childNode.ReadInt();
 								}
@@ -5146,38 +5060,37 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "SubIdx"))
+					if (!(name == "SubIdx"))
 					{
-						if (!(a == "Name"))
+						if (!(name == "Name"))
 						{
-							if (!(a == "DisplayName"))
+							if (!(name == "DisplayName"))
 							{
-								if (!(a == "BitOffs"))
+								if (!(name == "BitOffs"))
 								{
-									if (!(a == "BitSize"))
+									if (!(name == "BitSize"))
 									{
-										if (!(a == "DefaultValue"))
+										if (!(name == "DefaultValue"))
 										{
-											if (!(a == "DefaultString"))
+											if (!(name == "DefaultString"))
 											{
-												if (!(a == "DefaultData"))
+												if (!(name == "DefaultData"))
 												{
-													if (!(a == "MinValue"))
+													if (!(name == "MinValue"))
 													{
-														if (!(a == "MaxValue"))
+														if (!(name == "MaxValue"))
 														{
-															if (!(a == "Type"))
+															if (!(name == "Type"))
 															{
-																if (!(a == "Comment"))
+																if (!(name == "Comment"))
 																{
-																	if (!(a == "Flags"))
+																	if (!(name == "Flags"))
 																	{
-																		if (!(a == "Property"))
+																		if (!(name == "Property"))
 																		{
-																			if (a == "Xml")
+																			if (name == "Xml")
 																			{
 																				var xmlType = new XmlType();
 																				ReadXmlType(childNode, xmlType);
@@ -5280,22 +5193,21 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Access"))
+					if (!(name == "Access"))
 					{
-						if (!(a == "Category"))
+						if (!(name == "Category"))
 						{
-							if (!(a == "PdoMapping"))
+							if (!(name == "PdoMapping"))
 							{
-								if (!(a == "SafetyMapping"))
+								if (!(name == "SafetyMapping"))
 								{
-									if (!(a == "Setting"))
+									if (!(name == "Setting"))
 									{
-										if (!(a == "Backup"))
+										if (!(name == "Backup"))
 										{
-											if (a == "Attribute")
+											if (name == "Attribute")
 											{
 												subItemTypeFlags.Attribute = childNode.ReadHexDecValue();
 											}
@@ -5344,16 +5256,15 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name = childNode.Name;
-				string a;
-				if ((a = name) != null)
+				if (name != null)
 				{
-					if (!(a == "Name"))
+					if (!(name == "Name"))
 					{
-						if (!(a == "Symbol"))
+						if (!(name == "Symbol"))
 						{
-							if (!(a == "Index"))
+							if (!(name == "Index"))
 							{
-								if (a == "NotationIndex")
+								if (name == "NotationIndex")
 								{
 									unitTypeType.NotationIndex = childNode.ReadHexDecValue();
 								}
@@ -5404,15 +5315,14 @@ namespace ESIParser
 				foreach (XmlAttribute attribute in node.Attributes)
 				{
 					string name = attribute.Name;
-					string a;
-					if ((a = name) != null)
+					if (name != null)
 					{
-						if (a == "FileVersion")
+						if (name == "FileVersion")
 						{
 							vendorType.FileVersion = attribute.ReadInt();
 							continue;
 						}
-						if (a == "UniqueName")
+						if (name == "UniqueName")
 						{
 							vendorType.UniqueName = attribute.ReadStringType();
 							continue;
@@ -5423,26 +5333,25 @@ namespace ESIParser
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
 				string name2 = childNode.Name;
-				string a2;
-				if ((a2 = name2) != null)
+				if (name2 != null)
 				{
-					if (!(a2 == "Id"))
+					if (!(name2 == "Id"))
 					{
-						if (!(a2 == "Name"))
+						if (!(name2 == "Name"))
 						{
-							if (!(a2 == "URL"))
+							if (!(name2 == "URL"))
 							{
-								if (!(a2 == "Image16x14"))
+								if (!(name2 == "Image16x14"))
 								{
-									if (!(a2 == "ImageData16x14"))
+									if (!(name2 == "ImageData16x14"))
 									{
-										if (!(a2 == "ImageFile16x14"))
+										if (!(name2 == "ImageFile16x14"))
 										{
-											if (!(a2 == "DescriptionURL"))
+											if (!(name2 == "DescriptionURL"))
 											{
-												if (!(a2 == "Comment"))
+												if (!(name2 == "Comment"))
 												{
-													if (a2 == "VendorSpecific")
+													if (name2 == "VendorSpecific")
 													{
 														var vendorSpecificType = new VendorSpecificType();
 														ReadVendorSpecificType(childNode, vendorSpecificType);
