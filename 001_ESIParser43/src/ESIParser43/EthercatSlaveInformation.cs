@@ -22,7 +22,7 @@ namespace ESIParser
 	{
 		/// <summary>
 		/// 1033 is the Windows locale id for English (United States). The readers below compare
-		/// linkId with the literal 1033u, which has the same value. No comparison in this file uses
+		/// linkId with PreferedLanguage. No comparison in this file uses
 		/// any other id from this list.
 		/// </summary>
 		private const uint PreferedLanguage = 1033u;
@@ -316,7 +316,7 @@ namespace ESIParser
 							// 1033 text is kept. With 1031 then 1036 the 1031 text is kept. With
 							// two 1033 entries the later one wins. An empty first text counts as
 							// unset, so the next entry replaces it whatever its id.
-							if (string.IsNullOrEmpty(causeRemedy.Remedy) || linkId == 1033u)
+							if (string.IsNullOrEmpty(causeRemedy.Remedy) || linkId == PreferedLanguage)
 							{
 								causeRemedy.Remedy = text;
 							}
@@ -328,7 +328,7 @@ namespace ESIParser
 						string text2 = childNode.ReadNameType(out linkId);
 						// Same rule as Remedy: the first Cause is kept unless a later entry has
 						// linkId 1033.
-						if (string.IsNullOrEmpty(causeRemedy.Cause) || linkId == 1033u)
+						if (string.IsNullOrEmpty(causeRemedy.Cause) || linkId == PreferedLanguage)
 						{
 							causeRemedy.Cause = text2;
 						}
@@ -366,7 +366,7 @@ namespace ESIParser
 							{
 								uint linkId;
 								string text = childNode.ReadNameType(out linkId);
-								if (string.IsNullOrEmpty(channelInfo.DisplayName) || linkId == 1033u)
+								if (string.IsNullOrEmpty(channelInfo.DisplayName) || linkId == PreferedLanguage)
 								{
 									channelInfo.DisplayName = text;
 								}
@@ -708,7 +708,7 @@ namespace ESIParser
 												// Comment follows the linkId 1033 rule, unlike Name
 												// above, which is a plain string where the last one
 												// wins.
-												if (string.IsNullOrEmpty(dataTypeType.Comment) || linkId == 1033u)
+												if (string.IsNullOrEmpty(dataTypeType.Comment) || linkId == PreferedLanguage)
 												{
 													dataTypeType.Comment = text;
 												}
@@ -1072,7 +1072,7 @@ namespace ESIParser
 																							// later entry has linkId 1033.
 																							uint linkId;
 																							string text = childNode.ReadNameType(out linkId);
-																							if (string.IsNullOrEmpty(deviceType.Comment) || linkId == 1033u)
+																							if (string.IsNullOrEmpty(deviceType.Comment) || linkId == PreferedLanguage)
 																							{
 																								deviceType.Comment = text;
 																							}
@@ -1194,7 +1194,7 @@ namespace ESIParser
 								uint linkId2;
 								string text2 = childNode.ReadNameType(out linkId2);
 								// URL is localized text and follows the linkId 1033 rule.
-								if (string.IsNullOrEmpty(deviceType.URL) || linkId2 == 1033u)
+								if (string.IsNullOrEmpty(deviceType.URL) || linkId2 == PreferedLanguage)
 								{
 									deviceType.URL = text2;
 								}
@@ -1206,7 +1206,7 @@ namespace ESIParser
 							string text3 = childNode.ReadNameType(out linkId3);
 							// Name follows the linkId 1033 rule. The first name is kept when no
 							// entry has linkId 1033.
-							if (string.IsNullOrEmpty(deviceType.Name) || linkId3 == 1033u)
+							if (string.IsNullOrEmpty(deviceType.Name) || linkId3 == PreferedLanguage)
 							{
 								deviceType.Name = text3;
 							}
@@ -2112,7 +2112,7 @@ namespace ESIParser
 										{
 											uint linkId;
 											string text = childNode.ReadNameType(out linkId);
-											if (string.IsNullOrEmpty(diagMessage.Info) || linkId == 1033u)
+											if (string.IsNullOrEmpty(diagMessage.Info) || linkId == PreferedLanguage)
 											{
 												diagMessage.Info = text;
 											}
@@ -2122,7 +2122,7 @@ namespace ESIParser
 									{
 										uint linkId;
 										string text2 = childNode.ReadNameType(out linkId);
-										if (string.IsNullOrEmpty(diagMessage.Hint) || linkId == 1033u)
+										if (string.IsNullOrEmpty(diagMessage.Hint) || linkId == PreferedLanguage)
 										{
 											diagMessage.Hint = text2;
 										}
@@ -2132,7 +2132,7 @@ namespace ESIParser
 								{
 									uint linkId;
 									string text3 = childNode.ReadNameType(out linkId);
-									if (string.IsNullOrEmpty(diagMessage.Description) || linkId == 1033u)
+									if (string.IsNullOrEmpty(diagMessage.Description) || linkId == PreferedLanguage)
 									{
 										diagMessage.Description = text3;
 									}
@@ -2142,7 +2142,7 @@ namespace ESIParser
 							{
 								uint linkId;
 								string text4 = childNode.ReadNameType(out linkId);
-								if (string.IsNullOrEmpty(diagMessage.MessageText) || linkId == 1033u)
+								if (string.IsNullOrEmpty(diagMessage.MessageText) || linkId == PreferedLanguage)
 								{
 									diagMessage.MessageText = text4;
 								}
@@ -2517,7 +2517,7 @@ namespace ESIParser
 							{
 								uint linkId;
 								string text = childNode.ReadNameType(out linkId);
-								if (string.IsNullOrEmpty(enumInfoType.Comment) || linkId == 1033u)
+								if (string.IsNullOrEmpty(enumInfoType.Comment) || linkId == PreferedLanguage)
 								{
 									enumInfoType.Comment = text;
 								}
@@ -2527,7 +2527,7 @@ namespace ESIParser
 						{
 							uint linkId;
 							string text2 = childNode.ReadNameType(out linkId);
-							if (string.IsNullOrEmpty(enumInfoType.Text) || linkId == 1033u)
+							if (string.IsNullOrEmpty(enumInfoType.Text) || linkId == PreferedLanguage)
 							{
 								enumInfoType.Text = text2;
 							}
@@ -2868,7 +2868,7 @@ namespace ESIParser
 										{
 											uint linkId;
 											string text = childNode.ReadNameType(out linkId);
-											if (string.IsNullOrEmpty(groupType.Comment) || linkId == 1033u)
+											if (string.IsNullOrEmpty(groupType.Comment) || linkId == PreferedLanguage)
 											{
 												groupType.Comment = text;
 											}
@@ -2893,7 +2893,7 @@ namespace ESIParser
 						{
 							uint linkId;
 							string text2 = childNode.ReadNameType(out linkId);
-							if (string.IsNullOrEmpty(groupType.Name) || linkId == 1033u)
+							if (string.IsNullOrEmpty(groupType.Name) || linkId == PreferedLanguage)
 							{
 								groupType.Name = text2;
 							}
@@ -3185,7 +3185,7 @@ namespace ESIParser
 					{
 						uint linkId;
 						string text = childNode.ReadNameType(out linkId);
-						if (string.IsNullOrEmpty(moduleClass.Name) || linkId == 1033u)
+						if (string.IsNullOrEmpty(moduleClass.Name) || linkId == PreferedLanguage)
 						{
 							moduleClass.Name = text;
 						}
@@ -3523,7 +3523,7 @@ namespace ESIParser
 					{
 						uint linkId;
 						string text = childNode.ReadNameType(out linkId);
-						if (string.IsNullOrEmpty(moduleType.Name) || linkId == 1033u)
+						if (string.IsNullOrEmpty(moduleType.Name) || linkId == PreferedLanguage)
 						{
 							moduleType.Name = text;
 						}
@@ -3784,7 +3784,7 @@ namespace ESIParser
 							{
 								uint linkId;
 								string text = childNode.ReadNameType(out linkId);
-								if (string.IsNullOrEmpty(objectType.Comment) || linkId == 1033u)
+								if (string.IsNullOrEmpty(objectType.Comment) || linkId == PreferedLanguage)
 								{
 									objectType.Comment = text;
 								}
@@ -3794,7 +3794,7 @@ namespace ESIParser
 						{
 							uint linkId;
 							string text2 = childNode.ReadNameType(out linkId);
-							if (string.IsNullOrEmpty(objectType.Name) || linkId == 1033u)
+							if (string.IsNullOrEmpty(objectType.Name) || linkId == PreferedLanguage)
 							{
 								objectType.Name = text2;
 							}
@@ -4254,7 +4254,7 @@ namespace ESIParser
 						{
 							uint linkId;
 							string text = childNode.ReadNameType(out linkId);
-							if (string.IsNullOrEmpty(pdoType.Name) || linkId == 1033u)
+							if (string.IsNullOrEmpty(pdoType.Name) || linkId == PreferedLanguage)
 							{
 								pdoType.Name = text;
 							}
@@ -4312,7 +4312,7 @@ namespace ESIParser
 								}
 								uint linkId;
 								string text = childNode.ReadNameType(out linkId);
-								if (string.IsNullOrEmpty(pdoTypeEntry.Name) || linkId == 1033u)
+								if (string.IsNullOrEmpty(pdoTypeEntry.Name) || linkId == PreferedLanguage)
 								{
 									pdoTypeEntry.Name = text;
 								}
@@ -4653,7 +4653,7 @@ namespace ESIParser
 							{
 								uint linkId;
 								string text = childNode.ReadNameType(out linkId);
-								if (string.IsNullOrEmpty(propertyType.Desc) || linkId == 1033u)
+								if (string.IsNullOrEmpty(propertyType.Desc) || linkId == PreferedLanguage)
 								{
 									propertyType.Desc = text;
 								}
@@ -4779,7 +4779,7 @@ namespace ESIParser
 					{
 						uint linkId;
 						string text = childNode.ReadNameType(out linkId);
-						if (string.IsNullOrEmpty(slotSelections.Name) || linkId == 1033u)
+						if (string.IsNullOrEmpty(slotSelections.Name) || linkId == PreferedLanguage)
 						{
 							slotSelections.Name = text;
 						}
@@ -5115,7 +5115,7 @@ namespace ESIParser
 																{
 																	uint linkId;
 																	string text = childNode.ReadNameType(out linkId);
-																	if (string.IsNullOrEmpty(subItemType.Comment) || linkId == 1033u)
+																	if (string.IsNullOrEmpty(subItemType.Comment) || linkId == PreferedLanguage)
 																	{
 																		subItemType.Comment = text;
 																	}
@@ -5165,7 +5165,7 @@ namespace ESIParser
 							{
 								uint linkId;
 								string text2 = childNode.ReadNameType(out linkId);
-								if (string.IsNullOrEmpty(subItemType.DisplayName) || linkId == 1033u)
+								if (string.IsNullOrEmpty(subItemType.DisplayName) || linkId == PreferedLanguage)
 								{
 									subItemType.DisplayName = text2;
 								}
@@ -5362,7 +5362,7 @@ namespace ESIParser
 												{
 													uint linkId;
 													string text = childNode.ReadNameType(out linkId);
-													if (string.IsNullOrEmpty(vendorType.Comment) || linkId == 1033u)
+													if (string.IsNullOrEmpty(vendorType.Comment) || linkId == PreferedLanguage)
 													{
 														vendorType.Comment = text;
 													}
@@ -5372,7 +5372,7 @@ namespace ESIParser
 											{
 												uint linkId;
 												string text2 = childNode.ReadNameType(out linkId);
-												if (string.IsNullOrEmpty(vendorType.DescriptionURL) || linkId == 1033u)
+												if (string.IsNullOrEmpty(vendorType.DescriptionURL) || linkId == PreferedLanguage)
 												{
 													vendorType.DescriptionURL = text2;
 												}
@@ -5397,7 +5397,7 @@ namespace ESIParser
 							{
 								uint linkId;
 								string text3 = childNode.ReadNameType(out linkId);
-								if (string.IsNullOrEmpty(vendorType.URL) || linkId == 1033u)
+								if (string.IsNullOrEmpty(vendorType.URL) || linkId == PreferedLanguage)
 								{
 									vendorType.URL = text3;
 								}
@@ -5407,7 +5407,7 @@ namespace ESIParser
 						{
 							uint linkId;
 							string text4 = childNode.ReadNameType(out linkId);
-							if (string.IsNullOrEmpty(vendorType.Name) || linkId == 1033u)
+							if (string.IsNullOrEmpty(vendorType.Name) || linkId == PreferedLanguage)
 							{
 								vendorType.Name = text4;
 							}
