@@ -140,22 +140,22 @@ namespace ESI42
         /// </summary>
         public static string ReadNMTokenType(this XmlNode node)
         {
-            var temp = node.InnerText.Trim();
+            var token = node.InnerText.Trim();
 
-            if (!IsNMToken(temp))
+            if (!IsNMToken(token))
                 return "";
 
-            return temp;
+            return token;
         }
 
         public static string ReadNMTokenType(this XmlAttribute attribute)
         {
-            var temp = attribute.InnerText.Trim();
+            var token = attribute.InnerText.Trim();
 
-            if (!IsNMToken(temp))
+            if (!IsNMToken(token))
                 return "";
 
-            return temp;
+            return token;
         }
 
         public static string ReadImageDataType(this XmlNode node)
