@@ -451,12 +451,12 @@ namespace ESIParser
 			// the continue.
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				string name2 = childNode.Name;
-				if (name2 != null)
+				string childName = childNode.Name;
+				if (childName != null)
 				{
-					if (!(name2 == "InitCmd"))
+					if (!(childName == "InitCmd"))
 					{
-						if (name2 == "Object")
+						if (childName == "Object")
 						{
 							var c = new CoEObject();
 							ReadCoEObject(childNode, c);
@@ -515,20 +515,20 @@ namespace ESIParser
 			}
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				string name2 = childNode.Name;
-				if (name2 != null)
+				string childName = childNode.Name;
+				if (childName != null)
 				{
-					if (!(name2 == "Comment"))
+					if (!(childName == "Comment"))
 					{
-						if (!(name2 == "AccessMode"))
+						if (!(childName == "AccessMode"))
 						{
-							if (!(name2 == "Data"))
+							if (!(childName == "Data"))
 							{
-								if (!(name2 == "Index"))
+								if (!(childName == "Index"))
 								{
-									if (!(name2 == "SubIndex"))
+									if (!(childName == "SubIndex"))
 									{
-										if (name2 == "Transition")
+										if (childName == "Transition")
 										{
 											coEInitCmd.Transition = childNode.ReadNMTokenType();
 										}
@@ -964,56 +964,56 @@ namespace ESIParser
 			// when children are processed.
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				string name2 = childNode.Name;
-				if (name2 != null)
+				string childName = childNode.Name;
+				if (childName != null)
 				{
-					if (!(name2 == "Type"))
+					if (!(childName == "Type"))
 					{
-						if (!(name2 == "Name"))
+						if (!(childName == "Name"))
 						{
-							if (!(name2 == "URL"))
+							if (!(childName == "URL"))
 							{
-								if (!(name2 == "GroupType"))
+								if (!(childName == "GroupType"))
 								{
-									if (!(name2 == "Profile"))
+									if (!(childName == "Profile"))
 									{
-										if (!(name2 == "Fmmu"))
+										if (!(childName == "Fmmu"))
 										{
-											if (!(name2 == "Sm"))
+											if (!(childName == "Sm"))
 											{
-												if (!(name2 == "Su"))
+												if (!(childName == "Su"))
 												{
-													if (!(name2 == "Image16x14"))
+													if (!(childName == "Image16x14"))
 													{
-														if (!(name2 == "ImageData16x14"))
+														if (!(childName == "ImageData16x14"))
 														{
-															if (!(name2 == "ImageFile16x14"))
+															if (!(childName == "ImageFile16x14"))
 															{
-																if (!(name2 == "Dc"))
+																if (!(childName == "Dc"))
 																{
-																	if (!(name2 == "Mailbox"))
+																	if (!(childName == "Mailbox"))
 																	{
-																		if (!(name2 == "Eeprom"))
+																		if (!(childName == "Eeprom"))
 																		{
-																			if (!(name2 == "SubDevice"))
+																			if (!(childName == "SubDevice"))
 																			{
-																				if (!(name2 == "HideType"))
+																				if (!(childName == "HideType"))
 																				{
-																					if (!(name2 == "AlternativeType"))
+																					if (!(childName == "AlternativeType"))
 																					{
-																						if (!(name2 == "Comment"))
+																						if (!(childName == "Comment"))
 																						{
-																							if (!(name2 == "RxPdo"))
+																							if (!(childName == "RxPdo"))
 																							{
-																								if (!(name2 == "TxPdo"))
+																								if (!(childName == "TxPdo"))
 																								{
-																									if (!(name2 == "VendorSpecific"))
+																									if (!(childName == "VendorSpecific"))
 																									{
-																										if (!(name2 == "ESC"))
+																										if (!(childName == "ESC"))
 																										{
-																											if (!(name2 == "Slots"))
+																											if (!(childName == "Slots"))
 																											{
-																												if (name2 == "Info")
+																												if (childName == "Info")
 																												{
 																													var infoType = new InfoType();
 																													ReadInfoType(childNode, infoType);
@@ -1711,16 +1711,16 @@ namespace ESIParser
 			// own list in file order.
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				string name2 = childNode.Name;
-				if (name2 != null)
+				string childName = childNode.Name;
+				if (childName != null)
 				{
-					if (!(name2 == "Slot"))
+					if (!(childName == "Slot"))
 					{
-						if (!(name2 == "SlotGroupData"))
+						if (!(childName == "SlotGroupData"))
 						{
-							if (!(name2 == "SlotSelections"))
+							if (!(childName == "SlotSelections"))
 							{
-								if (name2 == "ModulePdoGroup")
+								if (childName == "ModulePdoGroup")
 								{
 									var modulePdoGroup = new ModulePdoGroup();
 									ReadModulePdoGroup(childNode, modulePdoGroup);
@@ -2569,12 +2569,12 @@ namespace ESIParser
 			}
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				string name2 = childNode.Name;
-				if (name2 != null)
+				string childName = childNode.Name;
+				if (childName != null)
 				{
-					if (!(name2 == "TimeStamp"))
+					if (!(childName == "TimeStamp"))
 					{
-						if (name2 == "InitCmd")
+						if (childName == "InitCmd")
 						{
 							var eoEInitCmd = new EoEInitCmd();
 							ReadEoEInitCmd(childNode, eoEInitCmd);
@@ -2842,22 +2842,22 @@ namespace ESIParser
 			}
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				string name2 = childNode.Name;
-				if (name2 != null)
+				string childName = childNode.Name;
+				if (childName != null)
 				{
-					if (!(name2 == "Type"))
+					if (!(childName == "Type"))
 					{
-						if (!(name2 == "Name"))
+						if (!(childName == "Name"))
 						{
-							if (!(name2 == "Image16x14"))
+							if (!(childName == "Image16x14"))
 							{
-								if (!(name2 == "ImageData16x14"))
+								if (!(childName == "ImageData16x14"))
 								{
-									if (!(name2 == "ImageFile16x14"))
+									if (!(childName == "ImageFile16x14"))
 									{
-										if (!(name2 == "Comment"))
+										if (!(childName == "Comment"))
 										{
-											if (name2 == "VendorSpecific")
+											if (childName == "VendorSpecific")
 											{
 												var vendorSpecificType = new VendorSpecificType();
 												ReadVendorSpecificType(childNode, vendorSpecificType);
@@ -3314,14 +3314,14 @@ namespace ESIParser
 			}
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				string name2 = childNode.Name;
-				if (name2 != null)
+				string childName = childNode.Name;
+				if (childName != null)
 				{
-					if (!(name2 == "Data"))
+					if (!(childName == "Data"))
 					{
-						if (!(name2 == "Index"))
+						if (!(childName == "Index"))
 						{
-							if (name2 == "SubIndex")
+							if (childName == "SubIndex")
 							{
 								moduleMailboxCoEInitCmd.SubIndex = childNode.ReadHexDecValue();
 							}
@@ -4212,18 +4212,18 @@ namespace ESIParser
 			}
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				string name2 = childNode.Name;
-				if (name2 != null)
+				string childName = childNode.Name;
+				if (childName != null)
 				{
-					if (!(name2 == "Index"))
+					if (!(childName == "Index"))
 					{
-						if (!(name2 == "Name"))
+						if (!(childName == "Name"))
 						{
-							if (!(name2 == "Entry"))
+							if (!(childName == "Entry"))
 							{
-								if (!(name2 == "Exclude"))
+								if (!(childName == "Exclude"))
 								{
-									if (name2 == "ExcludedSm")
+									if (childName == "ExcludedSm")
 									{
 										pdoType.ExcludedSm = childNode.ReadInt();
 									}
@@ -4859,18 +4859,18 @@ namespace ESIParser
 			}
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				string name2 = childNode.Name;
-				if (name2 != null)
+				string childName = childNode.Name;
+				if (childName != null)
 				{
-					if (!(name2 == "ModuleClass"))
+					if (!(childName == "ModuleClass"))
 					{
-						if (!(name2 == "ModuleIdent"))
+						if (!(childName == "ModuleIdent"))
 						{
-							if (!(name2 == "Image16x14"))
+							if (!(childName == "Image16x14"))
 							{
-								if (!(name2 == "ImageData16x14"))
+								if (!(childName == "ImageData16x14"))
 								{
-									if (name2 == "ImageFile16x14")
+									if (childName == "ImageFile16x14")
 									{
 										slotType.ImageFile16x14 = childNode.ReadStringType();
 									}
@@ -4932,14 +4932,14 @@ namespace ESIParser
 			}
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				string name2 = childNode.Name;
-				if (name2 != null)
+				string childName = childNode.Name;
+				if (childName != null)
 				{
-					if (!(name2 == "DiagFile"))
+					if (!(childName == "DiagFile"))
 					{
-						if (!(name2 == "DiagMessages"))
+						if (!(childName == "DiagMessages"))
 						{
-							if (name2 == "InitCmd")
+							if (childName == "InitCmd")
 							{
 								var soEInitCmd = new SoEInitCmd();
 								ReadSoEInitCmd(childNode, soEInitCmd);
@@ -5332,26 +5332,26 @@ namespace ESIParser
 			}
 			foreach (XmlNode childNode in node.ChildNodes)
 			{
-				string name2 = childNode.Name;
-				if (name2 != null)
+				string childName = childNode.Name;
+				if (childName != null)
 				{
-					if (!(name2 == "Id"))
+					if (!(childName == "Id"))
 					{
-						if (!(name2 == "Name"))
+						if (!(childName == "Name"))
 						{
-							if (!(name2 == "URL"))
+							if (!(childName == "URL"))
 							{
-								if (!(name2 == "Image16x14"))
+								if (!(childName == "Image16x14"))
 								{
-									if (!(name2 == "ImageData16x14"))
+									if (!(childName == "ImageData16x14"))
 									{
-										if (!(name2 == "ImageFile16x14"))
+										if (!(childName == "ImageFile16x14"))
 										{
-											if (!(name2 == "DescriptionURL"))
+											if (!(childName == "DescriptionURL"))
 											{
-												if (!(name2 == "Comment"))
+												if (!(childName == "Comment"))
 												{
-													if (name2 == "VendorSpecific")
+													if (childName == "VendorSpecific")
 													{
 														var vendorSpecificType = new VendorSpecificType();
 														ReadVendorSpecificType(childNode, vendorSpecificType);
