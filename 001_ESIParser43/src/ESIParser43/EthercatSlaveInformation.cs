@@ -309,7 +309,7 @@ namespace ESIParser
 						if (name == "Remedy")
 						{
 							uint linkId;
-							string text = childNode.ReadNameType(out linkId);
+							string remedyText = childNode.ReadNameType(out linkId);
 							// Rule for localized text: the first Remedy is kept, and a later one
 							// replaces it only when ReadNameType reports linkId 1033, the value of
 							// PreferedLanguage. With entries of linkId 1031, 1033 and 1036 the
@@ -318,19 +318,19 @@ namespace ESIParser
 							// unset, so the next entry replaces it whatever its id.
 							if (string.IsNullOrEmpty(causeRemedy.Remedy) || linkId == PreferedLanguage)
 							{
-								causeRemedy.Remedy = text;
+								causeRemedy.Remedy = remedyText;
 							}
 						}
 					}
 					else
 					{
 						uint linkId;
-						string text2 = childNode.ReadNameType(out linkId);
+						string causeText = childNode.ReadNameType(out linkId);
 						// Same rule as Remedy: the first Cause is kept unless a later entry has
 						// linkId 1033.
 						if (string.IsNullOrEmpty(causeRemedy.Cause) || linkId == PreferedLanguage)
 						{
-							causeRemedy.Cause = text2;
+							causeRemedy.Cause = causeText;
 						}
 					}
 				}
@@ -365,10 +365,10 @@ namespace ESIParser
 							if (name == "DisplayName")
 							{
 								uint linkId;
-								string text = childNode.ReadNameType(out linkId);
+								string displayNameText = childNode.ReadNameType(out linkId);
 								if (string.IsNullOrEmpty(channelInfo.DisplayName) || linkId == PreferedLanguage)
 								{
-									channelInfo.DisplayName = text;
+									channelInfo.DisplayName = displayNameText;
 								}
 							}
 						}
@@ -704,13 +704,13 @@ namespace ESIParser
 											else
 											{
 												uint linkId;
-												string text = childNode.ReadNameType(out linkId);
+												string commentText = childNode.ReadNameType(out linkId);
 												// Comment follows the linkId 1033 rule, unlike Name
 												// above, which is a plain string where the last one
 												// wins.
 												if (string.IsNullOrEmpty(dataTypeType.Comment) || linkId == PreferedLanguage)
 												{
-													dataTypeType.Comment = text;
+													dataTypeType.Comment = commentText;
 												}
 											}
 										}
@@ -1071,10 +1071,10 @@ namespace ESIParser
 																							// CauseRemedy.Remedy: the first one is kept unless a
 																							// later entry has linkId 1033.
 																							uint linkId;
-																							string text = childNode.ReadNameType(out linkId);
+																							string commentText = childNode.ReadNameType(out linkId);
 																							if (string.IsNullOrEmpty(deviceType.Comment) || linkId == PreferedLanguage)
 																							{
-																								deviceType.Comment = text;
+																								deviceType.Comment = commentText;
 																							}
 																						}
 																					}
@@ -1192,23 +1192,23 @@ namespace ESIParser
 							else
 							{
 								uint linkId2;
-								string text2 = childNode.ReadNameType(out linkId2);
+								string urlText = childNode.ReadNameType(out linkId2);
 								// URL is localized text and follows the linkId 1033 rule.
 								if (string.IsNullOrEmpty(deviceType.URL) || linkId2 == PreferedLanguage)
 								{
-									deviceType.URL = text2;
+									deviceType.URL = urlText;
 								}
 							}
 						}
 						else
 						{
 							uint linkId3;
-							string text3 = childNode.ReadNameType(out linkId3);
+							string nameText = childNode.ReadNameType(out linkId3);
 							// Name follows the linkId 1033 rule. The first name is kept when no
 							// entry has linkId 1033.
 							if (string.IsNullOrEmpty(deviceType.Name) || linkId3 == PreferedLanguage)
 							{
-								deviceType.Name = text3;
+								deviceType.Name = nameText;
 							}
 						}
 					}
@@ -2111,40 +2111,40 @@ namespace ESIParser
 										else
 										{
 											uint linkId;
-											string text = childNode.ReadNameType(out linkId);
+											string infoText = childNode.ReadNameType(out linkId);
 											if (string.IsNullOrEmpty(diagMessage.Info) || linkId == PreferedLanguage)
 											{
-												diagMessage.Info = text;
+												diagMessage.Info = infoText;
 											}
 										}
 									}
 									else
 									{
 										uint linkId;
-										string text2 = childNode.ReadNameType(out linkId);
+										string hintText = childNode.ReadNameType(out linkId);
 										if (string.IsNullOrEmpty(diagMessage.Hint) || linkId == PreferedLanguage)
 										{
-											diagMessage.Hint = text2;
+											diagMessage.Hint = hintText;
 										}
 									}
 								}
 								else
 								{
 									uint linkId;
-									string text3 = childNode.ReadNameType(out linkId);
+									string descriptionText = childNode.ReadNameType(out linkId);
 									if (string.IsNullOrEmpty(diagMessage.Description) || linkId == PreferedLanguage)
 									{
-										diagMessage.Description = text3;
+										diagMessage.Description = descriptionText;
 									}
 								}
 							}
 							else
 							{
 								uint linkId;
-								string text4 = childNode.ReadNameType(out linkId);
+								string messageText = childNode.ReadNameType(out linkId);
 								if (string.IsNullOrEmpty(diagMessage.MessageText) || linkId == PreferedLanguage)
 								{
-									diagMessage.MessageText = text4;
+									diagMessage.MessageText = messageText;
 								}
 							}
 						}
@@ -2516,20 +2516,20 @@ namespace ESIParser
 							if (name == "Comment")
 							{
 								uint linkId;
-								string text = childNode.ReadNameType(out linkId);
+								string commentText = childNode.ReadNameType(out linkId);
 								if (string.IsNullOrEmpty(enumInfoType.Comment) || linkId == PreferedLanguage)
 								{
-									enumInfoType.Comment = text;
+									enumInfoType.Comment = commentText;
 								}
 							}
 						}
 						else
 						{
 							uint linkId;
-							string text2 = childNode.ReadNameType(out linkId);
+							string text = childNode.ReadNameType(out linkId);
 							if (string.IsNullOrEmpty(enumInfoType.Text) || linkId == PreferedLanguage)
 							{
-								enumInfoType.Text = text2;
+								enumInfoType.Text = text;
 							}
 						}
 					}
@@ -2867,10 +2867,10 @@ namespace ESIParser
 										else
 										{
 											uint linkId;
-											string text = childNode.ReadNameType(out linkId);
+											string commentText = childNode.ReadNameType(out linkId);
 											if (string.IsNullOrEmpty(groupType.Comment) || linkId == PreferedLanguage)
 											{
-												groupType.Comment = text;
+												groupType.Comment = commentText;
 											}
 										}
 									}
@@ -2892,10 +2892,10 @@ namespace ESIParser
 						else
 						{
 							uint linkId;
-							string text2 = childNode.ReadNameType(out linkId);
+							string nameText = childNode.ReadNameType(out linkId);
 							if (string.IsNullOrEmpty(groupType.Name) || linkId == PreferedLanguage)
 							{
-								groupType.Name = text2;
+								groupType.Name = nameText;
 							}
 						}
 					}
@@ -3184,10 +3184,10 @@ namespace ESIParser
 					else
 					{
 						uint linkId;
-						string text = childNode.ReadNameType(out linkId);
+						string nameText = childNode.ReadNameType(out linkId);
 						if (string.IsNullOrEmpty(moduleClass.Name) || linkId == PreferedLanguage)
 						{
-							moduleClass.Name = text;
+							moduleClass.Name = nameText;
 						}
 					}
 				}
@@ -3522,10 +3522,10 @@ namespace ESIParser
 					else
 					{
 						uint linkId;
-						string text = childNode.ReadNameType(out linkId);
+						string nameText = childNode.ReadNameType(out linkId);
 						if (string.IsNullOrEmpty(moduleType.Name) || linkId == PreferedLanguage)
 						{
-							moduleType.Name = text;
+							moduleType.Name = nameText;
 						}
 					}
 				}
@@ -3783,20 +3783,20 @@ namespace ESIParser
 							else
 							{
 								uint linkId;
-								string text = childNode.ReadNameType(out linkId);
+								string commentText = childNode.ReadNameType(out linkId);
 								if (string.IsNullOrEmpty(objectType.Comment) || linkId == PreferedLanguage)
 								{
-									objectType.Comment = text;
+									objectType.Comment = commentText;
 								}
 							}
 						}
 						else
 						{
 							uint linkId;
-							string text2 = childNode.ReadNameType(out linkId);
+							string nameText = childNode.ReadNameType(out linkId);
 							if (string.IsNullOrEmpty(objectType.Name) || linkId == PreferedLanguage)
 							{
-								objectType.Name = text2;
+								objectType.Name = nameText;
 							}
 						}
 					}
@@ -4253,10 +4253,10 @@ namespace ESIParser
 						else
 						{
 							uint linkId;
-							string text = childNode.ReadNameType(out linkId);
+							string nameText = childNode.ReadNameType(out linkId);
 							if (string.IsNullOrEmpty(pdoType.Name) || linkId == PreferedLanguage)
 							{
-								pdoType.Name = text;
+								pdoType.Name = nameText;
 							}
 						}
 					}
@@ -4311,10 +4311,10 @@ namespace ESIParser
 									continue;
 								}
 								uint linkId;
-								string text = childNode.ReadNameType(out linkId);
+								string nameText = childNode.ReadNameType(out linkId);
 								if (string.IsNullOrEmpty(pdoTypeEntry.Name) || linkId == PreferedLanguage)
 								{
-									pdoTypeEntry.Name = text;
+									pdoTypeEntry.Name = nameText;
 								}
 							}
 							else
@@ -4652,10 +4652,10 @@ namespace ESIParser
 							if (name == "Desc")
 							{
 								uint linkId;
-								string text = childNode.ReadNameType(out linkId);
+								string descText = childNode.ReadNameType(out linkId);
 								if (string.IsNullOrEmpty(propertyType.Desc) || linkId == PreferedLanguage)
 								{
-									propertyType.Desc = text;
+									propertyType.Desc = descText;
 								}
 							}
 						}
@@ -4778,10 +4778,10 @@ namespace ESIParser
 					else
 					{
 						uint linkId;
-						string text = childNode.ReadNameType(out linkId);
+						string nameText = childNode.ReadNameType(out linkId);
 						if (string.IsNullOrEmpty(slotSelections.Name) || linkId == PreferedLanguage)
 						{
-							slotSelections.Name = text;
+							slotSelections.Name = nameText;
 						}
 					}
 				}
@@ -5114,10 +5114,10 @@ namespace ESIParser
 																else
 																{
 																	uint linkId;
-																	string text = childNode.ReadNameType(out linkId);
+																	string commentText = childNode.ReadNameType(out linkId);
 																	if (string.IsNullOrEmpty(subItemType.Comment) || linkId == PreferedLanguage)
 																	{
-																		subItemType.Comment = text;
+																		subItemType.Comment = commentText;
 																	}
 																}
 															}
@@ -5164,10 +5164,10 @@ namespace ESIParser
 							else
 							{
 								uint linkId;
-								string text2 = childNode.ReadNameType(out linkId);
+								string displayNameText = childNode.ReadNameType(out linkId);
 								if (string.IsNullOrEmpty(subItemType.DisplayName) || linkId == PreferedLanguage)
 								{
-									subItemType.DisplayName = text2;
+									subItemType.DisplayName = displayNameText;
 								}
 							}
 						}
@@ -5361,20 +5361,20 @@ namespace ESIParser
 												else
 												{
 													uint linkId;
-													string text = childNode.ReadNameType(out linkId);
+													string commentText = childNode.ReadNameType(out linkId);
 													if (string.IsNullOrEmpty(vendorType.Comment) || linkId == PreferedLanguage)
 													{
-														vendorType.Comment = text;
+														vendorType.Comment = commentText;
 													}
 												}
 											}
 											else
 											{
 												uint linkId;
-												string text2 = childNode.ReadNameType(out linkId);
+												string descriptionUrlText = childNode.ReadNameType(out linkId);
 												if (string.IsNullOrEmpty(vendorType.DescriptionURL) || linkId == PreferedLanguage)
 												{
-													vendorType.DescriptionURL = text2;
+													vendorType.DescriptionURL = descriptionUrlText;
 												}
 											}
 										}
@@ -5396,20 +5396,20 @@ namespace ESIParser
 							else
 							{
 								uint linkId;
-								string text3 = childNode.ReadNameType(out linkId);
+								string urlText = childNode.ReadNameType(out linkId);
 								if (string.IsNullOrEmpty(vendorType.URL) || linkId == PreferedLanguage)
 								{
-									vendorType.URL = text3;
+									vendorType.URL = urlText;
 								}
 							}
 						}
 						else
 						{
 							uint linkId;
-							string text4 = childNode.ReadNameType(out linkId);
+							string nameText = childNode.ReadNameType(out linkId);
 							if (string.IsNullOrEmpty(vendorType.Name) || linkId == PreferedLanguage)
 							{
-								vendorType.Name = text4;
+								vendorType.Name = nameText;
 							}
 						}
 					}
