@@ -458,23 +458,23 @@ namespace ESIParser
 					{
 						if (childName == "Object")
 						{
-							var c = new CoEObject();
-							ReadCoEObject(childNode, c);
+							var coeObject = new CoEObject();
+							ReadCoEObject(childNode, coeObject);
 							if (coE.Object == null)
 							{
 								coE.Object = new ObservableCollection<CoEObject>();
 							}
-							coE.Object.Add(c);
+							coE.Object.Add(coeObject);
 						}
 						continue;
 					}
-					var c2 = new KSCoEInitCommand();
-					ReadCoEInitCmd(childNode, c2);
+					var initCmd = new KSCoEInitCommand();
+					ReadCoEInitCmd(childNode, initCmd);
 					if (coE.InitCmd == null)
 					{
 						coE.InitCmd = new SmartCollection<KSCoEInitCommand>();
 					}
-					coE.InitCmd.Add(c2);
+					coE.InitCmd.Add(initCmd);
 				}
 			}
 		}
@@ -1045,24 +1045,24 @@ namespace ESIParser
 																								{
 																									// TxPdo and RxPdo entries go to separate lists but
 																									// share ReadPdoType.
-																									var pdoType = new PdoType();
-																									ReadPdoType(childNode, pdoType);
+																									var txPdo = new PdoType();
+																									ReadPdoType(childNode, txPdo);
 																									if (deviceType.TxPdo == null)
 																									{
 																										deviceType.TxPdo = new ObservableCollection<PdoType>();
 																									}
-																									deviceType.TxPdo.Add(pdoType);
+																									deviceType.TxPdo.Add(txPdo);
 																								}
 																							}
 																							else
 																							{
-																								var pdoType2 = new PdoType();
-																								ReadPdoType(childNode, pdoType2);
+																								var rxPdo = new PdoType();
+																								ReadPdoType(childNode, rxPdo);
 																								if (deviceType.RxPdo == null)
 																								{
 																									deviceType.RxPdo = new ObservableCollection<PdoType>();
 																								}
-																								deviceType.RxPdo.Add(pdoType2);
+																								deviceType.RxPdo.Add(rxPdo);
 																							}
 																						}
 																						else
@@ -3465,13 +3465,13 @@ namespace ESIParser
 													}
 													else
 													{
-														var pdoType2 = new PdoType();
-														ReadPdoType(childNode, pdoType2);
+														var rxPdo = new PdoType();
+														ReadPdoType(childNode, rxPdo);
 														if (moduleType.RxPdo == null)
 														{
 															moduleType.RxPdo = new ObservableCollection<PdoType>();
 														}
-														moduleType.RxPdo.Add(pdoType2);
+														moduleType.RxPdo.Add(rxPdo);
 													}
 												}
 												else
