@@ -41,7 +41,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Prepare command parameters
                     //--------Prepare common part comman header
-                    byte[] bcmd = BitConverter.GetBytes(65646); //Prepare command identity                    
+                    byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctAoeWriteControlCommand); //Prepare command identity                    
                     // The whole area is zeroed first so fields left over from an earlier, larger
                     // command cannot be read as part of this one.
                     byte[] bcroom = new byte[APISMemSize];     //Command common part size
@@ -142,7 +142,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Prepare command parameters
                     //--------Prepare common part comman header
-                    byte[] bcmd = BitConverter.GetBytes(65647); //Prepare command identity                    
+                    byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctAoeReadWriteCommand); //Prepare command identity                    
                     byte[] bcroom = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area

@@ -37,7 +37,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Prepare command parameters
                     //--------Prepare common part comman header
-                    byte[] bcmd = BitConverter.GetBytes(65648); //Prepare command identity                    
+                    byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctCoeReadSdoObject); //Prepare command identity                    
                     byte[] bcroom = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area
@@ -134,7 +134,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Prepare command parameters
                     //--------Prepare common part comman header
-                    byte[] bcmd = BitConverter.GetBytes(65649); //Prepare command identity                    
+                    byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctCoeWriteSdoObject); //Prepare command identity                    
                     byte[] bcroom = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area
@@ -212,7 +212,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Prepare command parameters
                     //--------Prepare common part comman header
-                    byte[] bcmd = BitConverter.GetBytes(65650); //Prepare command identity                    
+                    byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctCoeReadSdoODList); //Prepare command identity                    
                     byte[] bcroom = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area
@@ -307,7 +307,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Prepare command parameters
                     //--------Prepare common part comman header
-                    byte[] bcmd = BitConverter.GetBytes(65651); //Prepare command identity                    
+                    byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctCoeReadSdoObjectDescription); //Prepare command identity                    
                     byte[] bcroom = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area
@@ -382,7 +382,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     //Prepare command parameters
                     //--------Prepare common part comman header
-                    byte[] bcmd = BitConverter.GetBytes(65652); //Prepare command identity                    
+                    byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctCoeReadSdoEntryDescription); //Prepare command identity                    
                     byte[] bcroom = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area

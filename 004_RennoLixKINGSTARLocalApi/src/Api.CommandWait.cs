@@ -352,7 +352,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // A status that is not busy is left as is and no request is made.
             if (!Status.Busy) return;
 
-            Byte[] Bytes = BitConverter.GetBytes(65662);
+            Byte[] Bytes = BitConverter.GetBytes((int)KsFunctions.fctGetCommandStatus);
             Byte[] bClean = new Byte[APISMemSize];
 
             // The whole block is zeroed first, so no bytes left from an earlier command remain in

@@ -36,7 +36,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(131079);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisDirection);
                     // Clear any acknowledgement still pending from an earlier timed-out command.
                     _api.CmdAckEvt.WaitOne(0);
                     // This is a fresh all-zero buffer as large as the whole command block. Writing
@@ -108,7 +108,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(131080);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisEncoder);
                     _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
@@ -159,7 +159,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(131081);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctEnableAxisUnitConversion);
                     _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
@@ -216,7 +216,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(131082);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisHomeSwitch);
                     _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
@@ -286,7 +286,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(131083);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisPositiveLimitSwitch);
                     _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
@@ -364,7 +364,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(131084);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisNegativeLimitSwitch);
                     _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
@@ -443,7 +443,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(131085);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisMotionProfile);
                     _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
@@ -519,7 +519,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(131086);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisMotionProfileOverride);
                     _api.CmdAckEvt.WaitOne(0);
                     byte[] array = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);

@@ -309,7 +309,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // branches. Otherwise later commands from any client fail with the mutex error.
                 try
                 {
-                    var data = BitConverter.GetBytes(65583);
+                    var data = BitConverter.GetBytes((int)KsFunctions.fctGetSlaveById);
                     // The whole block is zeroed first so that bytes left by an earlier command
                     // cannot show up in fields this reply does not fill. The zeroing also gives
                     // the name its trailing NULs.
@@ -532,7 +532,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // Follows the same exchange as GetSlaveById: zero the block, write the id at
                     // 0, write the parameters from 8, signal, then wait for the acknowledgement.
-                    var data = BitConverter.GetBytes(65587);
+                    var data = BitConverter.GetBytes((int)KsFunctions.fctWriteSlaveEEprom);
                     var data1 = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(data1, 0, APISMemSize);
@@ -596,7 +596,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // Same exchange sequence as the other direct commands. The only parameter is
                     // SlaveId at byte 8.
-                    var data = BitConverter.GetBytes(65588);
+                    var data = BitConverter.GetBytes((int)KsFunctions.fctReadSlaveAlias);
                     var data1 = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(data1, 0, APISMemSize);
@@ -658,7 +658,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Same exchange sequence as the other direct commands.
-                    var data = BitConverter.GetBytes(65589);
+                    var data = BitConverter.GetBytes((int)KsFunctions.fctWriteSlaveAlias);
                     var data1 = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(data1, 0, APISMemSize);
@@ -716,7 +716,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // Same exchange sequence as the other direct commands, with SlaveId as the
                     // only parameter.
-                    var data = BitConverter.GetBytes(65671);
+                    var data = BitConverter.GetBytes((int)KsFunctions.fctResetSlaveEsc);
                     var data1 = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(data1, 0, APISMemSize);
@@ -768,7 +768,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Same exchange sequence as ResetSlaveEsc, with a different command id.
-                    var data = BitConverter.GetBytes(65672);
+                    var data = BitConverter.GetBytes((int)KsFunctions.fctReloadSlaveEEprom);
                     var data1 = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(data1, 0, APISMemSize);

@@ -301,7 +301,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // This code is written at offset 0 and tells the subsystem which request
                     // follows. Each AoE method uses its own code, and the field layout below must
                     // match it.
-                    byte[] buffer = BitConverter.GetBytes(65642);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctAoeReadSdoObject);
 
                     // Clear the shared memory
                     var temporaryBuffer = new byte[APISMemSize];
@@ -420,7 +420,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Prepares the instruction.
-                    byte[] buffer = BitConverter.GetBytes(65643);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctAoeWriteSdoObject);
 
                     // Clear the shared memory
                     var temporaryBuffer = new byte[APISMemSize];
@@ -522,7 +522,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // This code selects the ADS read. Its layout has one parameter fewer than the
                     // SDO read.
-                    byte[] buffer = BitConverter.GetBytes(65644);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctAoeReadCommand);
 
                     // Clear the shared memory
                     var temporaryBuffer = new byte[APISMemSize];
@@ -631,7 +631,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // This code selects the ADS write. It uses the ADS layout, with 4 fewer bytes
                     // of parameters than the SDO layout.
-                    byte[] buffer = BitConverter.GetBytes(65645);
+                    byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctAoeWriteCommand);
 
                     // Clear the shared memory
                     var temporaryBuffer = new byte[APISMemSize];

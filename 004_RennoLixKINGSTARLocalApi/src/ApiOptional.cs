@@ -39,7 +39,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    var CmdID = BitConverter.GetBytes(65615);
+                    var CmdID = BitConverter.GetBytes((int)KsFunctions.fctReadAxisActualVelocity);
 
                     // Zeroing the whole buffer before each command keeps bytes from the previous
                     // command out of fields this command does not write.
@@ -123,7 +123,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // This command follows the same request/acknowledge sequence as the velocity
                     // read; only the command code and the width of the result differ.
-                    var CmdID = BitConverter.GetBytes(65616);
+                    var CmdID = BitConverter.GetBytes((int)KsFunctions.fctReadAxisActualTorque);
                     var Data = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Data, 0, APISMemSize);
@@ -186,7 +186,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // This command uses the same buffer layout as the torque read and also returns
                     // a 16-bit result.
-                    var CmdID = BitConverter.GetBytes(65617);
+                    var CmdID = BitConverter.GetBytes((int)KsFunctions.fctReadAxisActualCurrent);
                     var Data = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Data, 0, APISMemSize);
@@ -248,7 +248,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // This command uses the same layout as the velocity read and returns all four
                     // bytes as a signed value.
-                    var CmdID = BitConverter.GetBytes(65618);
+                    var CmdID = BitConverter.GetBytes((int)KsFunctions.fctReadAxisSecondEncoder);
                     var Data = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Data, 0, APISMemSize);
@@ -308,7 +308,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The following error is returned as a signed 32-bit value, so negative
                     // deviations keep their sign.
-                    var CmdID = BitConverter.GetBytes(65619);
+                    var CmdID = BitConverter.GetBytes((int)KsFunctions.fctReadAxisFollowingError);
                     var Data = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Data, 0, APISMemSize);
@@ -368,7 +368,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // This command uses the same layout; the result is read as an unsigned 16-bit
                     // status word.
-                    var CmdID = BitConverter.GetBytes(65620);
+                    var CmdID = BitConverter.GetBytes((int)KsFunctions.fctReadAxisTouchProbeStatus);
                     var Data = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Data, 0, APISMemSize);
@@ -429,7 +429,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // This command uses the same layout; only one byte of the result is used.
-                    var CmdID = BitConverter.GetBytes(65621);
+                    var CmdID = BitConverter.GetBytes((int)KsFunctions.fctReadAxisMopDisplay);
                     var Data = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Data, 0, APISMemSize);
@@ -492,7 +492,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // Digital inputs come back as a full unsigned 32-bit word, one bit per input
                     // as the handler lays them out.
-                    var CmdID = BitConverter.GetBytes(65622);
+                    var CmdID = BitConverter.GetBytes((int)KsFunctions.fctReadAxisInputs);
                     var Data = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Data, 0, APISMemSize);
@@ -555,7 +555,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // This is the only command here that also fills the argument slot at offset
                     // 12. The zeroing above guarantees the bytes between the fields are 0.
-                    var CmdID = BitConverter.GetBytes(65623);
+                    var CmdID = BitConverter.GetBytes((int)KsFunctions.fctForceAxisInputs);
                     var Data = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Data, 0, APISMemSize);
@@ -622,7 +622,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // This read uses the same layout as ReadAxisInputs; only the command code
                     // differs.
-                    var CmdID = BitConverter.GetBytes(65624);
+                    var CmdID = BitConverter.GetBytes((int)KsFunctions.fctReadAxisCustomInput1);
                     var Data = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Data, 0, APISMemSize);
@@ -682,7 +682,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // This read matches the first custom input read except for the command code,
                     // which is the next one in sequence.
-                    var CmdID = BitConverter.GetBytes(65625);
+                    var CmdID = BitConverter.GetBytes((int)KsFunctions.fctReadAxisCustomInput2);
                     var Data = new byte[APISMemSize];
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(Data, 0, APISMemSize);

@@ -172,7 +172,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     }
                     // The request code goes in the first four bytes; the real-time side reads it
                     // to select the batch status operation.
-                    byte[] array = BitConverter.GetBytes(65679);
+                    byte[] array = BitConverter.GetBytes((int)KsFunctions.fctGetCommandsStatus);
                     // Zeroing the whole region first keeps results from an earlier request out of
                     // fields this request leaves unset.
                     byte[] buffer = new byte[APISMemSize];

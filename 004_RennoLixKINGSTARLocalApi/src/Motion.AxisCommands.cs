@@ -43,7 +43,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     }
 
                     // Command opcode.
-                    ts = BitConverter.GetBytes(131112);
+                    ts = BitConverter.GetBytes((int)KsFunctions.fctUpdateCommand);
 
                     // Set memory slice with zero.
                     byte[] zeroSlice = new Byte[_api.APISMemSize];
@@ -334,7 +334,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Command opcode.
-                    ts = BitConverter.GetBytes(131113);
+                    ts = BitConverter.GetBytes((int)KsFunctions.fctHomeAxis);
 
                     // Set memory slice with zero.
                     byte[] zeroSlice = new Byte[_api.APISMemSize];
@@ -429,7 +429,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Command opcode.
-                    ts = BitConverter.GetBytes(131114);
+                    ts = BitConverter.GetBytes((int)KsFunctions.fctStopAxis);
 
                     // Set memory slice with zero.
                     byte[] zeroSlice = new Byte[_api.APISMemSize];
@@ -494,7 +494,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Command opcode.
-                    ts = BitConverter.GetBytes(131115);
+                    ts = BitConverter.GetBytes((int)KsFunctions.fctHaltAxis);
 
                     // Set memory slice with zero.
                     byte[] zeroSlice = new Byte[_api.APISMemSize];
@@ -562,7 +562,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Command opcode.
-                    ts = BitConverter.GetBytes(131116);
+                    ts = BitConverter.GetBytes((int)KsFunctions.fctMoveAxisAbsolute);
 
                     // Set memory slice with zero.
                     byte[] zeroSlice = new Byte[_api.APISMemSize];

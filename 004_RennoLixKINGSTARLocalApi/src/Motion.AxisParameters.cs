@@ -30,7 +30,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				try
 				{
 					// Compose Message in Memory
-					byte[] MyBytes = BitConverter.GetBytes(131087);
+					byte[] MyBytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisVelocityPid);
 					// The block is cleared to its full size before each command, so any field this
 					// command does not write reads as zero on the real-time side rather than
 					// keeping a value from an earlier command.
@@ -185,7 +185,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				try
 				{
 					// Compose Message in Memory
-					byte[] MyBytes = BitConverter.GetBytes(131088);
+					byte[] MyBytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisTorquePid);
 					// The torque command uses the same block layout as the velocity command. Only
 					// the command code differs, so offsets changed in one must be changed in both.
 					byte[] ZeroBytes = new byte[_api.APISMemSize];
@@ -325,7 +325,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Compose Message in Memory
-                    byte[] MyBytes = BitConverter.GetBytes(131089);
+                    byte[] MyBytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisPositionOffset);
                     // This clears the block so that fields this command leaves unset reach the
                     // real-time side as zero.
                     byte[] ZeroBytes = new byte[_api.APISMemSize];
@@ -412,7 +412,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				try
 				{
 					// Compose Message in Memory
-					byte[] MyBytes = BitConverter.GetBytes(131090);
+					byte[] MyBytes = BitConverter.GetBytes((int)KsFunctions.fctGetAxisParameter);
 					// The block is cleared to its full size before the request is composed.
 					byte[] ZeroBytes = new byte[_api.APISMemSize];
 
@@ -497,7 +497,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Compose Message in Memory
-                    byte[] MyBytes = BitConverter.GetBytes(131091);
+                    byte[] MyBytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisParameter);
                     // The block is cleared to its full size before the request is composed.
                     byte[] ZeroBytes = new byte[_api.APISMemSize];
 
@@ -577,7 +577,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Compose Message in Memory
-                    byte[] MyBytes = BitConverter.GetBytes(131092);
+                    byte[] MyBytes = BitConverter.GetBytes((int)KsFunctions.fctGetAxisPosition);
                     // The block is cleared to its full size before the request is composed.
                     byte[] ZeroBytes = new byte[_api.APISMemSize];
 
@@ -659,7 +659,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Compose Message in Memory
-                    byte[] MyBytes = BitConverter.GetBytes(131093);
+                    byte[] MyBytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisPosition);
                     // The block is cleared to its full size before the request is composed.
                     byte[] ZeroBytes = new byte[_api.APISMemSize];
 

@@ -32,7 +32,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] value = BitConverter.GetBytes(131127);
+                    byte[] value = BitConverter.GetBytes((int)KsFunctions.fctGetCamTable);
                     // The whole command area is cleared first. This stops fields left over from an
                     // earlier, larger command from being read by the controller as part of this
                     // one.
@@ -169,7 +169,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] value = BitConverter.GetBytes(131128);
+                    byte[] value = BitConverter.GetBytes((int)KsFunctions.fctSetCamTable);
                     byte[] array = new byte[this._api.APISMemSize];
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     this._api.CmdMemory.Write(array, 0, this._api.APISMemSize);
@@ -293,7 +293,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] value = BitConverter.GetBytes(131129);
+                    byte[] value = BitConverter.GetBytes((int)KsFunctions.fctSetAxisCam);
                     byte[] array = new byte[this._api.APISMemSize];
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     this._api.CmdMemory.Write(array, 0, this._api.APISMemSize);
@@ -380,7 +380,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] value = BitConverter.GetBytes(131130);
+                    byte[] value = BitConverter.GetBytes((int)KsFunctions.fctGetAxisCamInfo);
                     byte[] array = new byte[this._api.APISMemSize];
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     this._api.CmdMemory.Write(array, 0, this._api.APISMemSize);
@@ -455,7 +455,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] value = BitConverter.GetBytes(131131);
+                    byte[] value = BitConverter.GetBytes((int)KsFunctions.fctSimulateAxisCam);
                     byte[] array = new byte[this._api.APISMemSize];
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     this._api.CmdMemory.Write(array, 0, this._api.APISMemSize);

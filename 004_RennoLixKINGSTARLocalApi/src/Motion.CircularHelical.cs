@@ -36,7 +36,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Specify the command ID.
-                    byte[] bytes = BitConverter.GetBytes(196631);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctMoveCircularAdditive);
 
                     // Clear entire memory area for command I/O.
                     byte[] empty = new byte[_api.APISMemSize];
@@ -195,7 +195,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Specify the command ID.
-                    byte[] bytes = BitConverter.GetBytes(196632);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctMoveHelicalAbsolute);
 
                     // Clear entire memory area for command I/O.
                     byte[] empty = new byte[_api.APISMemSize];
@@ -344,7 +344,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Specify the command ID.
-                    byte[] bytes = BitConverter.GetBytes(196633);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctMoveHelicalRelative);
 
                     // Clear entire memory area for command I/O.
                     byte[] empty = new byte[_api.APISMemSize];
@@ -487,7 +487,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     // Specify the command ID.
-                    byte[] bytes = BitConverter.GetBytes(196634);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctMoveHelicalAdditive);
 
                     // Clear entire memory area for command I/O.
                     byte[] empty = new byte[_api.APISMemSize];

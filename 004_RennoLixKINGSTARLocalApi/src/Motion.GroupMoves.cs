@@ -48,7 +48,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 // later callers would only get the busy status.
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(196624);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctJogGroup);
                     // The whole command area is zeroed first. Fields that are not written, such as
                     // bytes 4 to 7, slots beyond the array length and an absent transition
                     // parameter, then read as zero instead of keeping values from the previous
@@ -156,7 +156,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(196625);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctInchGroup);
                     byte[] buffer = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(buffer, 0, _api.APISMemSize);
@@ -248,7 +248,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(196645);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctMoveDirectAbsolute);
                     byte[] buffer = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(buffer, 0, _api.APISMemSize);
@@ -360,7 +360,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    byte[] bytes = BitConverter.GetBytes(196646);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctMoveDirectRelative);
                     byte[] buffer = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(buffer, 0, _api.APISMemSize);
@@ -467,7 +467,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // The header layout matches the direct moves. Here the doubles at 16 to 40 are
                     // absolute velocity, acceleration, deceleration and jerk rather than ratios.
-                    byte[] bytes = BitConverter.GetBytes(196626);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctMoveLinearAbsolute);
                     byte[] buffer = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(buffer, 0, _api.APISMemSize);

@@ -31,7 +31,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    byte[] bReqCode = BitConverter.GetBytes(131123);
+                    byte[] bReqCode = BitConverter.GetBytes((int)KsFunctions.fctSimulateAxisAbsolute);
                     // The whole block is zeroed first so fields this command does not write read
                     // as zero, not as values left by an earlier command with a different layout.
                     byte[] bReset = new byte[_api.APISMemSize];
@@ -143,7 +143,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     // Each command has its own request code; the subsystem uses it to choose how
                     // to decode the bytes from offset 8 onward.
-                    byte[] bReqCode = BitConverter.GetBytes(131124);
+                    byte[] bReqCode = BitConverter.GetBytes((int)KsFunctions.fctSimulateAxisRelative);
                     byte[] bReset = new byte[_api.APISMemSize];
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -236,7 +236,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    byte[] bReqCode = BitConverter.GetBytes(131125);//ReqCode
+                    byte[] bReqCode = BitConverter.GetBytes((int)KsFunctions.fctMoveAxisContinuousAbsolute);//ReqCode
                     byte[] bReset = new byte[_api.APISMemSize];
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
@@ -327,7 +327,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    byte[] bReqCode = BitConverter.GetBytes(131126);//ReqCode
+                    byte[] bReqCode = BitConverter.GetBytes((int)KsFunctions.fctMoveAxisContinuousRelative);//ReqCode
                     byte[] bReset = new byte[_api.APISMemSize];
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);

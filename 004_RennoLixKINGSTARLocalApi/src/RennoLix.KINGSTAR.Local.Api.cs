@@ -33,7 +33,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The request layout is a 4-byte command code at offset 0, a 4-byte result
                     // status at offset 4 that the real-time side fills in, a 4-byte slave id or
                     // index at offset 8, and command-specific data from offset 12 on.
-                    Byte[] Cmd = BitConverter.GetBytes(65673);
+                    Byte[] Cmd = BitConverter.GetBytes((int)RennoLix.KINGSTAR.Base.KsFunctions.fctReadAllSlaveEEprom);
                     // The whole block is zeroed first so no bytes from an earlier request remain.
                     // The file name written later relies on this: it carries no terminator of its
                     // own, so the zeros that follow it end the string.
@@ -103,7 +103,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    Byte[] Cmd = BitConverter.GetBytes(65674);
+                    Byte[] Cmd = BitConverter.GetBytes((int)RennoLix.KINGSTAR.Base.KsFunctions.fctWriteAllSlaveEEprom);
                     Byte[] ZeroCmd = new Byte[APISMemSize];
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(ZeroCmd, 0, APISMemSize);
@@ -159,7 +159,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Input length is written at offset 12 and output length at offset 16, each as
                     // a 4-byte integer. Their units are whatever the real-time side expects; this
                     // code passes them through unchanged.
-                    Byte[] Cmd = BitConverter.GetBytes(65708);
+                    Byte[] Cmd = BitConverter.GetBytes((int)RennoLix.KINGSTAR.Base.KsFunctions.fctOverrideSlavePdoConfiguration);
                     Byte[] ZeroCmd = new Byte[APISMemSize];
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(ZeroCmd, 0, APISMemSize);
@@ -223,7 +223,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    Byte[] Cmd = BitConverter.GetBytes(65590);
+                    Byte[] Cmd = BitConverter.GetBytes((int)RennoLix.KINGSTAR.Base.KsFunctions.fctGetIOByIndex);
                     Byte[] ZeroCmd = new Byte[APISMemSize];
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(ZeroCmd, 0, APISMemSize);
@@ -337,7 +337,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    Byte[] Cmd = BitConverter.GetBytes(65591);
+                    Byte[] Cmd = BitConverter.GetBytes((int)RennoLix.KINGSTAR.Base.KsFunctions.fctReadIOAlias);
                     Byte[] ZeroCmd = new Byte[APISMemSize];
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(ZeroCmd, 0, APISMemSize);
@@ -394,7 +394,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    Byte[] Cmd = BitConverter.GetBytes(65592);
+                    Byte[] Cmd = BitConverter.GetBytes((int)RennoLix.KINGSTAR.Base.KsFunctions.fctWriteIOAlias);
                     Byte[] ZeroCmd = new Byte[APISMemSize];
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(ZeroCmd, 0, APISMemSize);
@@ -459,7 +459,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    Byte[] Cmd = BitConverter.GetBytes(65594);
+                    Byte[] Cmd = BitConverter.GetBytes((int)RennoLix.KINGSTAR.Base.KsFunctions.fctWriteOutputBit);
                     Byte[] ZeroCmd = new Byte[APISMemSize];
                     // The flag is sent as a 4-byte integer, 0 or 1, at offset 16. The bit offset
                     // at offset 12 is passed on unchecked.
@@ -524,7 +524,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    Byte[] Cmd = BitConverter.GetBytes(65595);
+                    Byte[] Cmd = BitConverter.GetBytes((int)RennoLix.KINGSTAR.Base.KsFunctions.fctWriteOutputByte);
                     Byte[] ZeroCmd = new Byte[APISMemSize];
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(ZeroCmd, 0, APISMemSize);
@@ -590,7 +590,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 }
                 try
                 {
-                    Byte[] Cmd = BitConverter.GetBytes(65596);
+                    Byte[] Cmd = BitConverter.GetBytes((int)RennoLix.KINGSTAR.Base.KsFunctions.fctWriteOutputWord);
                     Byte[] ZeroCmd = new Byte[APISMemSize];
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     CmdMemory.Write(ZeroCmd, 0, APISMemSize);

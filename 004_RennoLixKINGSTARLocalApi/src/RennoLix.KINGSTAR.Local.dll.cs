@@ -137,7 +137,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 				{
 					// Bypasses LockExecute and writes the opcode as the first 4 bytes of a fully
 					// zeroed command buffer.
-					byte[] bytes = BitConverter.GetBytes(65688);
+					byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctGetVariableTableStamp);
 					byte[] asBuffer = new byte[APISMemSize];
 					CmdMemory.Seek(0L, SeekOrigin.Begin);
 					// Clears the whole buffer so no leftover parameters from an earlier command
