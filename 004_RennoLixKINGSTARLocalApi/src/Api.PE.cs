@@ -42,9 +42,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // This is a fresh all-zero buffer as large as the whole command block. Writing
                     // it first clears the offset 4 reply and any fields left by a longer earlier
                     // command, so unused fields reach the controller as zero.
-                    byte[] array = new byte[_api.APISMemSize];
+                    byte[] zeros = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    _api.CmdMemory.Write(array, 0, _api.APISMemSize);
+                    _api.CmdMemory.Write(zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     // The command code goes in last-zeroed slot 0. The values used here, 131079 to
                     // 131086, are consecutive, one per setter in this class. Keep each paired with
@@ -110,9 +110,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisEncoder);
                     _api.CmdAckEvt.WaitOne(0);
-                    byte[] array = new byte[_api.APISMemSize];
+                    byte[] zeros = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    _api.CmdMemory.Write(array, 0, _api.APISMemSize);
+                    _api.CmdMemory.Write(zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     _api.CmdMemory.Seek(8L, SeekOrigin.Begin);
@@ -161,9 +161,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctEnableAxisUnitConversion);
                     _api.CmdAckEvt.WaitOne(0);
-                    byte[] array = new byte[_api.APISMemSize];
+                    byte[] zeros = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    _api.CmdMemory.Write(array, 0, _api.APISMemSize);
+                    _api.CmdMemory.Write(zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     _api.CmdMemory.Seek(8L, SeekOrigin.Begin);
@@ -218,9 +218,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisHomeSwitch);
                     _api.CmdAckEvt.WaitOne(0);
-                    byte[] array = new byte[_api.APISMemSize];
+                    byte[] zeros = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    _api.CmdMemory.Write(array, 0, _api.APISMemSize);
+                    _api.CmdMemory.Write(zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     _api.CmdMemory.Seek(8L, SeekOrigin.Begin);
@@ -288,9 +288,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisPositiveLimitSwitch);
                     _api.CmdAckEvt.WaitOne(0);
-                    byte[] array = new byte[_api.APISMemSize];
+                    byte[] zeros = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    _api.CmdMemory.Write(array, 0, _api.APISMemSize);
+                    _api.CmdMemory.Write(zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     _api.CmdMemory.Seek(8L, SeekOrigin.Begin);
@@ -366,9 +366,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisNegativeLimitSwitch);
                     _api.CmdAckEvt.WaitOne(0);
-                    byte[] array = new byte[_api.APISMemSize];
+                    byte[] zeros = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    _api.CmdMemory.Write(array, 0, _api.APISMemSize);
+                    _api.CmdMemory.Write(zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     _api.CmdMemory.Seek(8L, SeekOrigin.Begin);
@@ -445,9 +445,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisMotionProfile);
                     _api.CmdAckEvt.WaitOne(0);
-                    byte[] array = new byte[_api.APISMemSize];
+                    byte[] zeros = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    _api.CmdMemory.Write(array, 0, _api.APISMemSize);
+                    _api.CmdMemory.Write(zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     _api.CmdMemory.Seek(8L, SeekOrigin.Begin);
@@ -521,9 +521,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                 {
                     byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctSetAxisMotionProfileOverride);
                     _api.CmdAckEvt.WaitOne(0);
-                    byte[] array = new byte[_api.APISMemSize];
+                    byte[] zeros = new byte[_api.APISMemSize];
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    _api.CmdMemory.Write(array, 0, _api.APISMemSize);
+                    _api.CmdMemory.Write(zeros, 0, _api.APISMemSize);
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     _api.CmdMemory.Seek(8L, SeekOrigin.Begin);
