@@ -36,9 +36,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The whole command area is cleared first. This stops fields left over from an
                     // earlier, larger command from being read by the controller as part of this
                     // one.
-                    byte[] array = new byte[this._api.APISMemSize];
+                    byte[] zeros = new byte[this._api.APISMemSize];
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    this._api.CmdMemory.Write(array, 0, this._api.APISMemSize);
+                    this._api.CmdMemory.Write(zeros, 0, this._api.APISMemSize);
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     this._api.CmdMemory.Write(value, 0, value.Length);
                     this._api.CmdMemory.Seek(8L, SeekOrigin.Begin);
@@ -69,7 +69,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // This is the point count returned by the controller. A count of zero or less
                     // leaves the position arrays null. The loop reads exactly this many rows and
                     // does not clamp the count against the 2048-entry spacing.
-                    int num = BitConverter.ToInt32(value, 0);
+                    int pointCount = BitConverter.ToInt32(value, 0);
                     this._api.CmdMemory.Seek(20L, SeekOrigin.Begin);
                     this._api.CmdMemory.Read(value, 0, 4);
                     // Flags are 32-bit integers, and only the value 1 means true.
@@ -83,15 +83,15 @@ namespace RennoLix.KINGSTAR.Local.Api
                     this._api.CmdMemory.Seek(32L, SeekOrigin.Begin);
                     this._api.CmdMemory.Read(value, 0, 4);
                     mcCamTable.InterpolationType = (McCamInterpolationType)BitConverter.ToInt32(value, 0);
-                    if (num > 0)
+                    if (pointCount > 0)
                     {
-                        mcCamTable.MasterPositions = new double[num];
-                        mcCamTable.SlavePositions = new double[num];
+                        mcCamTable.MasterPositions = new double[pointCount];
+                        mcCamTable.SlavePositions = new double[pointCount];
                         if (mcCamTable.InterpolationType == McCamInterpolationType.camPoly5)
                         {
-                            mcCamTable.PointParameters = new double[num];
+                            mcCamTable.PointParameters = new double[pointCount];
                         }
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < pointCount; i++)
                         {
                             // The precedence of + is higher than that of <<, so this offset is (9
                             // + 2*i) * 4, which equals 36 + 8*i. Master positions are therefore
@@ -170,9 +170,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] value = BitConverter.GetBytes((int)KsFunctions.fctSetCamTable);
-                    byte[] array = new byte[this._api.APISMemSize];
+                    byte[] zeros = new byte[this._api.APISMemSize];
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    this._api.CmdMemory.Write(array, 0, this._api.APISMemSize);
+                    this._api.CmdMemory.Write(zeros, 0, this._api.APISMemSize);
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     this._api.CmdMemory.Write(value, 0, value.Length);
                     this._api.CmdMemory.Seek(8L, SeekOrigin.Begin);
@@ -183,29 +183,29 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // 16, 20, 24 and the interpolation type at 28.
                     value = BitConverter.GetBytes(Table.MasterPositions.Length);
                     this._api.CmdMemory.Write(value, 0, value.Length);
-                    int num = 0;
+                    int flagValue = 0;
                     if (Table.MasterAbsolute)
                     {
-                        num = 1;
+                        flagValue = 1;
                     }
                     this._api.CmdMemory.Seek(16L, SeekOrigin.Begin);
-                    value = BitConverter.GetBytes(num);
+                    value = BitConverter.GetBytes(flagValue);
                     this._api.CmdMemory.Write(value, 0, value.Length);
-                    num = 0;
+                    flagValue = 0;
                     if (Table.SlaveAbsolute)
                     {
-                        num = 1;
+                        flagValue = 1;
                     }
                     this._api.CmdMemory.Seek(20L, SeekOrigin.Begin);
-                    value = BitConverter.GetBytes(num);
+                    value = BitConverter.GetBytes(flagValue);
                     this._api.CmdMemory.Write(value, 0, value.Length);
-                    num = 0;
+                    flagValue = 0;
                     if (Table.Periodic)
                     {
-                        num = 1;
+                        flagValue = 1;
                     }
                     this._api.CmdMemory.Seek(24L, SeekOrigin.Begin);
-                    value = BitConverter.GetBytes(num);
+                    value = BitConverter.GetBytes(flagValue);
                     this._api.CmdMemory.Write(value, 0, value.Length);
                     this._api.CmdMemory.Seek(28L, SeekOrigin.Begin);
                     value = BitConverter.GetBytes((int)Table.InterpolationType);
@@ -216,7 +216,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // Point parameters are sent only for a B-spline table whose
                         // PointParameters array matches the master count exactly. A mismatched
                         // array is not rejected. It is silently replaced by zeros.
-                        bool flag = Table.PointParameters != null && Table.InterpolationType == McCamInterpolationType.camPoly5 && Table.PointParameters.Length == Table.MasterPositions.Length;
+                        bool sendPointParameters = Table.PointParameters != null && Table.InterpolationType == McCamInterpolationType.camPoly5 && Table.PointParameters.Length == Table.MasterPositions.Length;
                         for (int i = 0; i < Table.MasterPositions.Length; i++)
                         {
                             // This offset is (22 + 2*i) * 4, which equals 88 + 8*i. The master
@@ -232,7 +232,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                             this._api.CmdMemory.Seek(4118 + 2 * i << 2, SeekOrigin.Begin);
                             value = BitConverter.GetBytes(Table.SlavePositions[i]);
                             this._api.CmdMemory.Write(value, 0, value.Length);
-                            if (flag)
+                            if (sendPointParameters)
                             {
                                 // This offset is (8214 + 2*i) * 4, which equals 32856 + 8*i. It is
                                 // the third 16384-byte block, and it holds one point parameter per
@@ -244,8 +244,8 @@ namespace RennoLix.KINGSTAR.Local.Api
                             else
                             {
                                 // The parameter slot is written with 0.0 explicitly in every case
-                                // where flag is false. That covers non-B-spline tables and a
-                                // PointParameters array that is null or of the wrong length. Every
+                                // where sendPointParameters is false. That covers non-B-spline tables
+                                // and a PointParameters array that is null or of the wrong length. Every
                                 // row therefore carries a defined value in the parameter slot.
                                 this._api.CmdMemory.Seek(8214 + 2 * i << 2, SeekOrigin.Begin);
                                 value = BitConverter.GetBytes(0.0);
@@ -294,9 +294,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] value = BitConverter.GetBytes((int)KsFunctions.fctSetAxisCam);
-                    byte[] array = new byte[this._api.APISMemSize];
+                    byte[] zeros = new byte[this._api.APISMemSize];
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    this._api.CmdMemory.Write(array, 0, this._api.APISMemSize);
+                    this._api.CmdMemory.Write(zeros, 0, this._api.APISMemSize);
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     this._api.CmdMemory.Write(value, 0, value.Length);
                     this._api.CmdMemory.Seek(8L, SeekOrigin.Begin);
@@ -305,14 +305,14 @@ namespace RennoLix.KINGSTAR.Local.Api
                     this._api.CmdMemory.Seek(12L, SeekOrigin.Begin);
                     value = BitConverter.GetBytes(Slave);
                     this._api.CmdMemory.Write(value, 0, value.Length);
-                    int num = 0;
+                    int permanentValue = 0;
                     // Permanent is sent as the integer 1 or 0.
                     if (Permanent)
                     {
-                        num = 1;
+                        permanentValue = 1;
                     }
                     this._api.CmdMemory.Seek(16L, SeekOrigin.Begin);
-                    value = BitConverter.GetBytes(num);
+                    value = BitConverter.GetBytes(permanentValue);
                     this._api.CmdMemory.Write(value, 0, value.Length);
                     this._api.CmdMemory.Seek(20L, SeekOrigin.Begin);
                     value = BitConverter.GetBytes(MasterOffset);
@@ -381,9 +381,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] value = BitConverter.GetBytes((int)KsFunctions.fctGetAxisCamInfo);
-                    byte[] array = new byte[this._api.APISMemSize];
+                    byte[] zeros = new byte[this._api.APISMemSize];
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    this._api.CmdMemory.Write(array, 0, this._api.APISMemSize);
+                    this._api.CmdMemory.Write(zeros, 0, this._api.APISMemSize);
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     this._api.CmdMemory.Write(value, 0, value.Length);
                     this._api.CmdMemory.Seek(8L, SeekOrigin.Begin);
@@ -456,9 +456,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                 try
                 {
                     byte[] value = BitConverter.GetBytes((int)KsFunctions.fctSimulateAxisCam);
-                    byte[] array = new byte[this._api.APISMemSize];
+                    byte[] zeros = new byte[this._api.APISMemSize];
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    this._api.CmdMemory.Write(array, 0, this._api.APISMemSize);
+                    this._api.CmdMemory.Write(zeros, 0, this._api.APISMemSize);
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     this._api.CmdMemory.Write(value, 0, value.Length);
                     this._api.CmdMemory.Seek(8L, SeekOrigin.Begin);
