@@ -25,9 +25,9 @@ namespace RennoLix.KINGSTAR.Local.Api
 			// This request code selects the abort operation. The request status block starts at
 			// byte 8, and the reply block at byte 64, using the same field order.
 			byte[] val = BitConverter.GetBytes((int)KsFunctions.fctAbortCommand);
-			byte[] array = new byte[APISMemSize];
+			byte[] zeros = new byte[APISMemSize];
 			CmdMemory.Seek(0L, SeekOrigin.Begin);
-			CmdMemory.Write(array, 0, APISMemSize);
+			CmdMemory.Write(zeros, 0, APISMemSize);
 			CmdMemory.Seek(0L, SeekOrigin.Begin);
 			CmdMemory.Write(val, 0, val.Length);
 			CmdMemory.Seek(8L, SeekOrigin.Begin);

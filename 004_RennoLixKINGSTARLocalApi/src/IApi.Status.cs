@@ -172,62 +172,62 @@ namespace RennoLix.KINGSTAR.Local.Api
                     }
                     // The request code goes in the first four bytes; the real-time side reads it
                     // to select the batch status operation.
-                    byte[] array = BitConverter.GetBytes((int)KsFunctions.fctGetCommandsStatus);
+                    byte[] bytes = BitConverter.GetBytes((int)KsFunctions.fctGetCommandsStatus);
                     // Zeroing the whole region first keeps results from an earlier request out of
                     // fields this request leaves unset.
                     byte[] buffer = new byte[APISMemSize];
                     CmdMemory.Seek(0L, SeekOrigin.Begin);
                     CmdMemory.Write(buffer, 0, APISMemSize);
                     CmdMemory.Seek(0L, SeekOrigin.Begin);
-                    CmdMemory.Write(array, 0, array.Length);
+                    CmdMemory.Write(bytes, 0, bytes.Length);
                     // The entry count is written at byte 8. On later passes the same Write stores
                     // ErrorId into the next entry's first slot, and the Handle written afterwards
                     // overwrites it.
                     CmdMemory.Seek(8L, SeekOrigin.Begin);
-                    array = BitConverter.GetBytes(Statuses.Length);
+                    bytes = BitConverter.GetBytes(Statuses.Length);
                     for (int i = 0; i < Statuses.Length; i++)
                     {
-                        CmdMemory.Write(array, 0, array.Length);
+                        CmdMemory.Write(bytes, 0, bytes.Length);
                         // Each entry takes 14 int slots starting at slot 3. For example, with
                         // IntLength 4, entry 1 starts at (3 + 14) * 4 = 68.
                         CmdMemory.Seek((3 + 14 * i) * Const.IntLength, SeekOrigin.Begin);
                         // The Handle is eight bytes wide, so it fills slots 3 and 4 of the entry.
                         // Slots 5 and 6 are not written and stay zero.
-                        array = BitConverter.GetBytes(Statuses[i].Handle);
-                        CmdMemory.Write(array, 0, array.Length);
+                        bytes = BitConverter.GetBytes(Statuses[i].Handle);
+                        CmdMemory.Write(bytes, 0, bytes.Length);
                         CmdMemory.Seek((7 + 14 * i) * Const.IntLength, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Statuses[i].ValueLength);
-                        CmdMemory.Write(array, 0, array.Length);
+                        bytes = BitConverter.GetBytes(Statuses[i].ValueLength);
+                        CmdMemory.Write(bytes, 0, bytes.Length);
                         CmdMemory.Seek((8 + 14 * i) * Const.IntLength, SeekOrigin.Begin);
-                        int num = Statuses[i].Done ? 1 : 0;
-                        array = BitConverter.GetBytes(num);
-                        CmdMemory.Write(array, 0, array.Length);
+                        int flagValue = Statuses[i].Done ? 1 : 0;
+                        bytes = BitConverter.GetBytes(flagValue);
+                        CmdMemory.Write(bytes, 0, bytes.Length);
                         CmdMemory.Seek((9 + 14 * i) * Const.IntLength, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Statuses[i].InSyncLatch);
-                        CmdMemory.Write(array, 0, array.Length);
+                        bytes = BitConverter.GetBytes(Statuses[i].InSyncLatch);
+                        CmdMemory.Write(bytes, 0, bytes.Length);
                         CmdMemory.Seek((10 + 14 * i) * Const.IntLength, SeekOrigin.Begin);
-                        num = (Statuses[i].InVelocity ? 1 : 0);
-                        array = BitConverter.GetBytes(num);
-                        CmdMemory.Write(array, 0, array.Length);
+                        flagValue = (Statuses[i].InVelocity ? 1 : 0);
+                        bytes = BitConverter.GetBytes(flagValue);
+                        CmdMemory.Write(bytes, 0, bytes.Length);
                         CmdMemory.Seek((11 + 14 * i) * Const.IntLength, SeekOrigin.Begin);
-                        num = (Statuses[i].Busy ? 1 : 0);
-                        array = BitConverter.GetBytes(num);
-                        CmdMemory.Write(array, 0, array.Length);
+                        flagValue = (Statuses[i].Busy ? 1 : 0);
+                        bytes = BitConverter.GetBytes(flagValue);
+                        CmdMemory.Write(bytes, 0, bytes.Length);
                         CmdMemory.Seek((12 + 14 * i) * Const.IntLength, SeekOrigin.Begin);
-                        num = (Statuses[i].Active ? 1 : 0);
-                        array = BitConverter.GetBytes(num);
-                        CmdMemory.Write(array, 0, array.Length);
+                        flagValue = (Statuses[i].Active ? 1 : 0);
+                        bytes = BitConverter.GetBytes(flagValue);
+                        CmdMemory.Write(bytes, 0, bytes.Length);
                         CmdMemory.Seek((13 + 14 * i) * Const.IntLength, SeekOrigin.Begin);
-                        num = (Statuses[i].CommandAborted ? 1 : 0);
-                        array = BitConverter.GetBytes(num);
-                        CmdMemory.Write(array, 0, array.Length);
+                        flagValue = (Statuses[i].CommandAborted ? 1 : 0);
+                        bytes = BitConverter.GetBytes(flagValue);
+                        CmdMemory.Write(bytes, 0, bytes.Length);
                         CmdMemory.Seek((14 + 14 * i) * Const.IntLength, SeekOrigin.Begin);
-                        num = (Statuses[i].Error ? 1 : 0);
-                        array = BitConverter.GetBytes(num);
-                        CmdMemory.Write(array, 0, array.Length);
+                        flagValue = (Statuses[i].Error ? 1 : 0);
+                        bytes = BitConverter.GetBytes(flagValue);
+                        CmdMemory.Write(bytes, 0, bytes.Length);
                         CmdMemory.Seek((15 + 14 * i) * Const.IntLength, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes((int)Statuses[i].ErrorId);
-                        CmdMemory.Write(array, 0, array.Length);
+                        bytes = BitConverter.GetBytes((int)Statuses[i].ErrorId);
+                        CmdMemory.Write(bytes, 0, bytes.Length);
                     }
                     // The position is rewound before signalling, so the stream is not left
                     // mid-record for the next user.
@@ -244,24 +244,24 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Seek(4L, SeekOrigin.Begin);
                     // array still holds the last four-byte ErrorId buffer here, so it has room for
                     // the result.
-                    CmdMemory.Read(array, 0, 4);
-                    KsError ksError = (KsError)BitConverter.ToInt32(array, 0);
+                    CmdMemory.Read(bytes, 0, 4);
+                    KsError ksError = (KsError)BitConverter.ToInt32(bytes, 0);
                     if (ksError != KsError.errNoError)
                     {
                         CmdMutex.ReleaseMutex();
                         return new KsReturn<KsCommandStatus<byte[]>[]>(ksError);
                     }
-                    KsCommandStatus<byte[]>[] array2 = new KsCommandStatus<byte[]>[Statuses.Length];
+                    KsCommandStatus<byte[]>[] results = new KsCommandStatus<byte[]>[Statuses.Length];
                     for (int j = 0; j < Statuses.Length; j++)
                     {
                         // Only Busy entries are re-read from their slot block, because the
                         // real-time side is taken to update only those.
                         if (Statuses[j].Busy)
                         {
-                            array2[j] = new KsCommandStatus<byte[]>(CmdMemory, (3 + 14 * j) * Const.IntLength);
+                            results[j] = new KsCommandStatus<byte[]>(CmdMemory, (3 + 14 * j) * Const.IntLength);
                             continue;
                         }
-                        array2[j] = Statuses[j];
+                        results[j] = Statuses[j];
                     }
                     for (int k = 0; k < Statuses.Length; k++)
                     {
@@ -272,25 +272,25 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // For a buffer-type handle, ValueLength carries a size rather than a
                         // payload length. It is returned as a four-byte Value, and ValueLength
                         // becomes IntLength.
-                        if (array2[k].Handle == (ulong)KsType.KS_TYPE_BUFFER)
+                        if (results[k].Handle == (ulong)KsType.KS_TYPE_BUFFER)
                         {
-                            array2[k].Value = BitConverter.GetBytes(array2[k].ValueLength);
-                            array2[k].ValueLength = Const.IntLength;
+                            results[k].Value = BitConverter.GetBytes(results[k].ValueLength);
+                            results[k].ValueLength = Const.IntLength;
                         }
-                        else if (array2[k].Done && array2[k].ValueLength > 0 && Statuses[k].Busy && array2[k].Handle >> 56 != 0)
+                        else if (results[k].Done && results[k].ValueLength > 0 && Statuses[k].Busy && results[k].Handle >> 56 != 0)
                         {
-                            array2[k].Value = new byte[array2[k].ValueLength];
+                            results[k].Value = new byte[results[k].ValueLength];
                             // Payload data follows all status blocks, at two int slots per entry.
                             // So a payload is read only if it fits in eight bytes with IntLength
                             // 4; a longer one overlaps the next entry's area.
                             CmdMemory.Seek((3 + 14 * Statuses.Length + 2 * k) * Const.IntLength, SeekOrigin.Begin);
-                            CmdMemory.Read(array2[k].Value, 0, array2[k].ValueLength);
+                            CmdMemory.Read(results[k].Value, 0, results[k].ValueLength);
                         }
                     }
                     // Every exit path releases the mutex exactly once; the catch below covers
                     // exceptions from stream I/O or status parsing.
                     CmdMutex.ReleaseMutex();
-                    return new KsReturn<KsCommandStatus<byte[]>[]>(ksError, array2);
+                    return new KsReturn<KsCommandStatus<byte[]>[]>(ksError, results);
                 }
                 catch
                 {
