@@ -77,53 +77,53 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Convert = BitConverter.GetBytes(MotionCommand.ValueLength);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                    int flag = 0;
+                    int flagValue = 0;
                     _api.CmdMemory.Seek(32, System.IO.SeekOrigin.Begin);
                     if (MotionCommand.Done)
-                        flag = 1;
-                    Convert = BitConverter.GetBytes(flag);
+                        flagValue = 1;
+                    Convert = BitConverter.GetBytes(flagValue);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                    flag = 0;
+                    flagValue = 0;
                     _api.CmdMemory.Seek(36, System.IO.SeekOrigin.Begin);
                     if (MotionCommand.InSync)
-                        flag = 1;
-                    Convert = BitConverter.GetBytes(flag);
+                        flagValue = 1;
+                    Convert = BitConverter.GetBytes(flagValue);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                    flag = 0;
+                    flagValue = 0;
                     _api.CmdMemory.Seek(40, System.IO.SeekOrigin.Begin);
                     if (MotionCommand.InVelocity)
-                        flag = 1;
-                    Convert = BitConverter.GetBytes(flag);
+                        flagValue = 1;
+                    Convert = BitConverter.GetBytes(flagValue);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                    flag = 0;
+                    flagValue = 0;
                     _api.CmdMemory.Seek(44, System.IO.SeekOrigin.Begin);
                     if (MotionCommand.Busy)
-                        flag = 1;
-                    Convert = BitConverter.GetBytes(flag);
+                        flagValue = 1;
+                    Convert = BitConverter.GetBytes(flagValue);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                    flag = 0;
+                    flagValue = 0;
                     _api.CmdMemory.Seek(48, System.IO.SeekOrigin.Begin);
                     if (MotionCommand.Active)
-                        flag = 1;
-                    Convert = BitConverter.GetBytes(flag);
+                        flagValue = 1;
+                    Convert = BitConverter.GetBytes(flagValue);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                    flag = 0;
+                    flagValue = 0;
                     _api.CmdMemory.Seek(52, System.IO.SeekOrigin.Begin);
                     if (MotionCommand.CommandAborted)
-                        flag = 1;
-                    Convert = BitConverter.GetBytes(flag);
+                        flagValue = 1;
+                    Convert = BitConverter.GetBytes(flagValue);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                    flag = 0;
+                    flagValue = 0;
                     _api.CmdMemory.Seek(56, System.IO.SeekOrigin.Begin);
                     if (MotionCommand.Error)
-                        flag = 1;
-                    Convert = BitConverter.GetBytes(flag);
+                        flagValue = 1;
+                    Convert = BitConverter.GetBytes(flagValue);
                     _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
                     _api.CmdMemory.Seek(60, System.IO.SeekOrigin.Begin);
@@ -188,13 +188,13 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // bytes) each, starting at byte 1132.
                         for (int i = 0; i < Outputs.Length; i++)
                         {
-                            int flag1 = 0;
+                            int axisValue = 0;
 
                             if (Outputs[i].Axis)
-                                flag1 = 1;
+                                axisValue = 1;
 
                             _api.CmdMemory.Seek((int)(274 + 3 * i) * 4, System.IO.SeekOrigin.Begin);
-                            Convert = BitConverter.GetBytes(flag1);
+                            Convert = BitConverter.GetBytes(axisValue);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
                             _api.CmdMemory.Seek((int)(275 + 3 * i) * 4, System.IO.SeekOrigin.Begin);
