@@ -159,13 +159,13 @@ namespace RennoLix.KINGSTAR.Local.Api
 					CmdMemory.Seek(8L, SeekOrigin.Begin);
 					CmdMemory.Read(bytes, 0, 8);
 					CmdMemory.Seek(4L, SeekOrigin.Begin);
-					byte[] array = new byte[4];
-					CmdMemory.Read(array, 0, 4);
+					byte[] statusBytes = new byte[4];
+					CmdMemory.Read(statusBytes, 0, 4);
 					CmdMemory.Seek(0L, SeekOrigin.Begin);
 					CmdMutex.ReleaseMutex();
 					// The stamp is returned with whatever status the server wrote, not only on
 					// success.
-					return new KsReturn<ulong>((KsError)BitConverter.ToInt32(array, 0), BitConverter.ToUInt64(bytes, 0));
+					return new KsReturn<ulong>((KsError)BitConverter.ToInt32(statusBytes, 0), BitConverter.ToUInt64(bytes, 0));
 				}
 				catch
 				{
@@ -198,14 +198,14 @@ namespace RennoLix.KINGSTAR.Local.Api
 				// The reply's length field sits at byte 16 regardless of how many bytes the
 				// request wrote.
 				offset.Offset = 16L;
-				int num = BitConverter.ToInt32(GetParam(offset, 4), 0);
+				int length = BitConverter.ToInt32(GetParam(offset, 4), 0);
 				// A zero length yields an empty array rather than null.
-				byte[] array = new byte[num];
-				if (num > 0)
+				byte[] reply = new byte[length];
+				if (length > 0)
 				{
-					array = GetParam(offset, num);
+					reply = GetParam(offset, length);
 				}
-				return new KsReturn<byte[]>(KsError.errNoError, array);
+				return new KsReturn<byte[]>(KsError.errNoError, reply);
 			}, delegate(KsError ksErr)
 			{
 				return new KsReturn<byte[]>(ksErr);
@@ -246,14 +246,14 @@ namespace RennoLix.KINGSTAR.Local.Api
 				throw new InvalidOperationException();
 			}
 			ReadIndex = 0;
-			string text = "";
+			string suffix = "";
 			// Instance 0 uses the bare name; instance n uses the suffix "_n", such as
 			// "KsMbMemory_3".
 			if (Instance > 0)
 			{
-				text = "_" + Instance.ToString();
+				suffix = "_" + Instance.ToString();
 			}
-			Memory = new RTSharedMemory(10348u, "KsMbMemory" + text);
+			Memory = new RTSharedMemory(10348u, "KsMbMemory" + suffix);
 			periodicTimer = new Timer(CyclicTimer_Tick);
 			// First tick runs at once, then every 1000 ms.
 			periodicTimer.Change(0, 1000);
@@ -272,82 +272,82 @@ namespace RennoLix.KINGSTAR.Local.Api
 			// together.
 			lock (Memory)
 			{
-				byte[] array = new byte[4];
+				byte[] buffer = new byte[4];
 				Memory.Seek(0L, SeekOrigin.Begin);
-				Memory.Read(array, 0, 4);
-				int num = BitConverter.ToInt32(array, 0);
+				Memory.Read(buffer, 0, 4);
+				int writeIndex = BitConverter.ToInt32(buffer, 0);
 				// Drains slots until the local read index catches up with the writer index in the
 				// first 4 bytes; an index outside 0..4 stops draining until a later tick.
-				while (num != ReadIndex && num >= 0 && num < 5)
+				while (writeIndex != ReadIndex && writeIndex >= 0 && writeIndex < 5)
 				{
 					// Each of the 5 slots is 2068 bytes starting at byte 8, so slot 2 starts at 8
 					// + 2 * 2068 = 4144; 8 + 5 * 2068 = 10348 matches the mapped size.
 					Memory.Seek(8 + 2068 * ReadIndex, SeekOrigin.Begin);
-					Memory.Read(array, 0, 4);
-					int num2 = BitConverter.ToInt32(array, 0);
+					Memory.Read(buffer, 0, 4);
+					int slaveId = BitConverter.ToInt32(buffer, 0);
 					Memory.Seek(12 + 2068 * ReadIndex, SeekOrigin.Begin);
-					Memory.Read(array, 0, 4);
-					int num3 = BitConverter.ToInt32(array, 0);
+					Memory.Read(buffer, 0, 4);
+					int messageType = BitConverter.ToInt32(buffer, 0);
 					// The slot type at offset 12 selects the message layout; types other than 0 to
 					// 3 are skipped but still consumed.
-					if (num3 == 0)
+					if (messageType == 0)
 					{
 						Memory.Seek(16 + 2068 * ReadIndex, SeekOrigin.Begin);
-						Memory.Read(array, 0, 4);
-						ushort errorRegister = BitConverter.ToUInt16(array, 0);
-						byte errorField = array[2];
+						Memory.Read(buffer, 0, 4);
+						ushort errorRegister = BitConverter.ToUInt16(buffer, 0);
+						byte errorField = buffer[2];
 						byte[] errorData = new byte[5];
 						// The 5 error data bytes start at offset 19, right after the 2-byte
 						// register and 1-byte field at 16.
 						Memory.Seek(19 + 2068 * ReadIndex, SeekOrigin.Begin);
 						Memory.Read(errorData, 0, 5);
-						Callback(num2, new CoeEmergencyMessage(errorRegister, errorField, errorData));
+						Callback(slaveId, new CoeEmergencyMessage(errorRegister, errorField, errorData));
 					}
-					if (num3 == 1)
+					if (messageType == 1)
 					{
 						Memory.Seek(16 + 2068 * ReadIndex, SeekOrigin.Begin);
-						Memory.Read(array, 0, 4);
-						byte operand = array[0];
-						ushort op_type = BitConverter.ToUInt16(array, 2);
+						Memory.Read(buffer, 0, 4);
+						byte operand = buffer[0];
+						ushort op_type = BitConverter.ToUInt16(buffer, 2);
 						Memory.Seek(20 + 2068 * ReadIndex, SeekOrigin.Begin);
-						Memory.Read(array, 0, 4);
-						ushort idn = BitConverter.ToUInt16(array, 0);
-						Callback(num2, new SoeNotificationMessage(operand, op_type, idn));
+						Memory.Read(buffer, 0, 4);
+						ushort idn = BitConverter.ToUInt16(buffer, 0);
+						Callback(slaveId, new SoeNotificationMessage(operand, op_type, idn));
 					}
-					if (num3 == 2)
+					if (messageType == 2)
 					{
 						Memory.Seek(16 + 2068 * ReadIndex, SeekOrigin.Begin);
-						Memory.Read(array, 0, 4);
-						byte event2 = array[0];
-						byte error_code = array[1];
-						ushort idn2 = BitConverter.ToUInt16(array, 2);
+						Memory.Read(buffer, 0, 4);
+						byte event2 = buffer[0];
+						byte error_code = buffer[1];
+						ushort idn2 = BitConverter.ToUInt16(buffer, 2);
 						Memory.Seek(20 + 2068 * ReadIndex, SeekOrigin.Begin);
-						Memory.Read(array, 0, 4);
+						Memory.Read(buffer, 0, 4);
 						// Length of the variable-length data that follows at offset 24; the read
 						// trusts this value as written.
-						int num4 = BitConverter.ToInt32(array, 0);
-						byte[] data = new byte[num4];
+						int dataLength = BitConverter.ToInt32(buffer, 0);
+						byte[] data = new byte[dataLength];
 						Memory.Seek(24 + 2068 * ReadIndex, SeekOrigin.Begin);
-						Memory.Read(data, 0, num4);
-						Callback(num2, new SoeSlaveInfoMessage(event2, error_code, idn2, data));
+						Memory.Read(data, 0, dataLength);
+						Callback(slaveId, new SoeSlaveInfoMessage(event2, error_code, idn2, data));
 					}
-					if (num3 == 3)
+					if (messageType == 3)
 					{
 						Memory.Seek(16 + 2068 * ReadIndex, SeekOrigin.Begin);
-						Memory.Read(array, 0, 4);
-						uint error_code2 = BitConverter.ToUInt32(array, 0);
+						Memory.Read(buffer, 0, 4);
+						uint error_code2 = BitConverter.ToUInt32(buffer, 0);
 						// The same 4 bytes at offset 16 are read again, and their low 2 bytes
 						// become the error register.
 						Memory.Seek(16 + 2068 * ReadIndex, SeekOrigin.Begin);
-						Memory.Read(array, 0, 4);
-						ushort error_register = BitConverter.ToUInt16(array, 0);
+						Memory.Read(buffer, 0, 4);
+						ushort error_register = BitConverter.ToUInt16(buffer, 0);
 						Memory.Seek(20 + 2068 * ReadIndex, SeekOrigin.Begin);
-						Memory.Read(array, 0, 4);
-						int num5 = BitConverter.ToInt32(array, 0);
-						byte[] error_data = new byte[num5];
+						Memory.Read(buffer, 0, 4);
+						int errorDataLength = BitConverter.ToInt32(buffer, 0);
+						byte[] error_data = new byte[errorDataLength];
 						Memory.Seek(24 + 2068 * ReadIndex, SeekOrigin.Begin);
-						Memory.Read(error_data, 0, num5);
-						Callback(num2, new VoeMessage(error_code2, error_register, error_data));
+						Memory.Read(error_data, 0, errorDataLength);
+						Callback(slaveId, new VoeMessage(error_code2, error_register, error_data));
 					}
 					// Wraps after slot 4 back to slot 0 to match the 5-slot ring.
 					ReadIndex++;
