@@ -82,10 +82,10 @@ namespace RennoLix.KINGSTAR.Local.Api
                     var n = 64;
                     // At most 64 characters are encoded, and the result is zero-padded to exactly
                     // 64 bytes so the following fields keep fixed positions.
-                    var array1 = Encoding.ASCII.GetBytes(Details.Status.Name.ToCharArray(), 0, Math.Min(Details.Status.Name.Length, n));
-                    var array2 = new byte[n];
-                    Array.Copy(array1, array2, Math.Min(array1.Length, n));
-                    SetParam(offset, array2);
+                    var nameBytes = Encoding.ASCII.GetBytes(Details.Status.Name.ToCharArray(), 0, Math.Min(Details.Status.Name.Length, n));
+                    var paddedName = new byte[n];
+                    Array.Copy(nameBytes, paddedName, Math.Min(nameBytes.Length, n));
+                    SetParam(offset, paddedName);
                     SetParam(offset, BitConverter.GetBytes(Details.Status.VendorId));
                     SetParam(offset, BitConverter.GetBytes(Details.Status.ProductCode));
                     SetParam(offset, BitConverter.GetBytes(Details.Status.RevisionNumber));
