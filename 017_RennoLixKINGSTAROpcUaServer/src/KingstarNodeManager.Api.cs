@@ -31,8 +31,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
 
         private static Argument Arg<T>(string name)
         {
-            bool array = typeof(T).IsArray && typeof(T) != typeof(byte[]);
-            return new Argument { Name = name, Description = null, DataType = ArgumentDataTypes[array ? typeof(T).GetElementType() : typeof(T)], ValueRank = array ? ValueRanks.OneDimension : ValueRanks.Scalar };
+            bool isArray = typeof(T).IsArray && typeof(T) != typeof(byte[]);
+            return new Argument { Name = name, Description = null, DataType = ArgumentDataTypes[isArray ? typeof(T).GetElementType() : typeof(T)], ValueRank = isArray ? ValueRanks.OneDimension : ValueRanks.Scalar };
         }
 
         /// <summary>
