@@ -410,27 +410,27 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
 
             // Output 1 is the trigger count and output 2 is an array holding one 40-byte blob per
             // trigger.
-            KsReturn<IList<McTriggerSource>> tri = ((IApiInternal)api).GetTriggers();
-            outputArguments[0] = (int)tri.ErrorId;
+            KsReturn<IList<McTriggerSource>> triggers = ((IApiInternal)api).GetTriggers();
+            outputArguments[0] = (int)triggers.ErrorId;
 
-            if (tri.Value != null)
+            if (triggers.Value != null)
             {
-                outputArguments[1] = tri.Value.Count;
+                outputArguments[1] = triggers.Value.Count;
 
-                outputArguments[2] = new byte[tri.Value.Count][];
-                for (int i = 0; i < tri.Value.Count; i++)
+                outputArguments[2] = new byte[triggers.Value.Count][];
+                for (int i = 0; i < triggers.Value.Count; i++)
                 {
                     ((byte[][])outputArguments[2])[i] = new byte[40];//Elements Blob
-                    BitConverter.GetBytes((int)tri.Value[i].SourceType).CopyTo(((byte[][])outputArguments[2])[i], 0);
-                    BitConverter.GetBytes((int)tri.Value[i].Type).CopyTo(((byte[][])outputArguments[2])[i], 4);
+                    BitConverter.GetBytes((int)triggers.Value[i].SourceType).CopyTo(((byte[][])outputArguments[2])[i], 0);
+                    BitConverter.GetBytes((int)triggers.Value[i].Type).CopyTo(((byte[][])outputArguments[2])[i], 4);
                     // Value is cast to double so that it always fills 8 bytes, whatever its
                     // declared type.
-                    BitConverter.GetBytes((Double)(tri.Value[i].Value)).CopyTo(((byte[][])outputArguments[2])[i], 8);
-                    BitConverter.GetBytes(tri.Value[i].SourceHandle).CopyTo(((byte[][])outputArguments[2])[i], 16);
-                    BitConverter.GetBytes(tri.Value[i].SourceIndex).CopyTo(((byte[][])outputArguments[2])[i], 24);
-                    BitConverter.GetBytes(tri.Value[i].SourceBitOffset).CopyTo(((byte[][])outputArguments[2])[i], 28);
-                    BitConverter.GetBytes((int)tri.Value[i].DataType).CopyTo(((byte[][])outputArguments[2])[i], 32);
-                    BitConverter.GetBytes((int)tri.Value[i].Variable).CopyTo(((byte[][])outputArguments[2])[i], 36);
+                    BitConverter.GetBytes((Double)(triggers.Value[i].Value)).CopyTo(((byte[][])outputArguments[2])[i], 8);
+                    BitConverter.GetBytes(triggers.Value[i].SourceHandle).CopyTo(((byte[][])outputArguments[2])[i], 16);
+                    BitConverter.GetBytes(triggers.Value[i].SourceIndex).CopyTo(((byte[][])outputArguments[2])[i], 24);
+                    BitConverter.GetBytes(triggers.Value[i].SourceBitOffset).CopyTo(((byte[][])outputArguments[2])[i], 28);
+                    BitConverter.GetBytes((int)triggers.Value[i].DataType).CopyTo(((byte[][])outputArguments[2])[i], 32);
+                    BitConverter.GetBytes((int)triggers.Value[i].Variable).CopyTo(((byte[][])outputArguments[2])[i], 36);
                 }
             }
 
@@ -456,21 +456,21 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
 
             // Each group is a 64-bit key paired with an int array. The key fills the first 8 bytes
             // of the blob.
-            KsReturn<IList<KeyValuePair<ulong, int[]>>> gro = ((IApiInternal)api).GetGroupsConfiguration();
-            outputArguments[0] = (int)gro.ErrorId;
+            KsReturn<IList<KeyValuePair<ulong, int[]>>> groups = ((IApiInternal)api).GetGroupsConfiguration();
+            outputArguments[0] = (int)groups.ErrorId;
 
-            if (gro.Value != null)
+            if (groups.Value != null)
             {
-                outputArguments[1] = gro.Value.Count;
+                outputArguments[1] = groups.Value.Count;
 
-                outputArguments[2] = new byte[gro.Value.Count][];
-                for (int i = 0; i < gro.Value.Count; i++)
+                outputArguments[2] = new byte[groups.Value.Count][];
+                for (int i = 0; i < groups.Value.Count; i++)
                 {
                     ((byte[][])outputArguments[2])[i] = new byte[4 * 64 + 8];//Elements Blob
-                    BitConverter.GetBytes(gro.Value[i].Key).CopyTo(((byte[][])outputArguments[2])[i], 0);
+                    BitConverter.GetBytes(groups.Value[i].Key).CopyTo(((byte[][])outputArguments[2])[i], 0);
                     for (int j = 0; j < 64; j++)
                     {
-                        BitConverter.GetBytes(gro.Value[i].Value[j]).CopyTo(((byte[][])outputArguments[2])[i], 8 + 4 * j);
+                        BitConverter.GetBytes(groups.Value[i].Value[j]).CopyTo(((byte[][])outputArguments[2])[i], 8 + 4 * j);
                     }
                 }
             }
@@ -497,104 +497,104 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
 
             // Input 0 selects the axis. Output 0 holds the error id even when no configuration
             // comes back.
-            KsReturn<AxisConfiguration> axi = ((IApiInternal)api).GetAxisConfiguration((Int32)inputArguments[0]);
-            outputArguments[0] = (int)axi.ErrorId;
+            KsReturn<AxisConfiguration> configuration = ((IApiInternal)api).GetAxisConfiguration((Int32)inputArguments[0]);
+            outputArguments[0] = (int)configuration.ErrorId;
 
-            if (axi.Value != null)
+            if (configuration.Value != null)
             {
-                outputArguments[1] = axi.Value.TimeStamp;
+                outputArguments[1] = configuration.Value.TimeStamp;
                 // Fields are packed at fixed offsets. Booleans become 4-byte ints holding 1 or 0,
                 // and wide fields use 8 bytes. The offsets must stay in step with the client's
                 // decoder.
                 outputArguments[2] = 488; //blob size
                 outputArguments[3] = new byte[490];
                 // Interpolation takes 8 bytes, so Alias starts at offset 8.
-                BitConverter.GetBytes(axi.Value.Interpolation).CopyTo((byte[])outputArguments[3], 0);
-                BitConverter.GetBytes(axi.Value.Alias).CopyTo((byte[])outputArguments[3], 8);
-                BitConverter.GetBytes(axi.Value.ControlMode).CopyTo((byte[])outputArguments[3], 12);
-                BitConverter.GetBytes(axi.Value.AvailableModes).CopyTo((byte[])outputArguments[3], 16);
-                BitConverter.GetBytes((axi.Value.HomeSwitchType) ? 1 : 0).CopyTo((byte[])outputArguments[3], 20);
-                BitConverter.GetBytes(axi.Value.HomeSwitchIndex).CopyTo((byte[])outputArguments[3], 24);
-                BitConverter.GetBytes(axi.Value.HomeSwitchOffset).CopyTo((byte[])outputArguments[3], 28);
-                BitConverter.GetBytes((axi.Value.HomeSwitchInvert) ? 1 : 0).CopyTo((byte[])outputArguments[3], 32);
-                BitConverter.GetBytes((axi.Value.PositiveLimitSwitchType) ? 1 : 0).CopyTo((byte[])outputArguments[3], 36);
-                BitConverter.GetBytes(axi.Value.PositiveLimitSwitchIndex).CopyTo((byte[])outputArguments[3], 40);
-                BitConverter.GetBytes(axi.Value.PositiveLimitSwitchOffset).CopyTo((byte[])outputArguments[3], 44);
-                BitConverter.GetBytes((axi.Value.PositiveLimitSwitchInvert) ? 1 : 0).CopyTo((byte[])outputArguments[3], 48);
-                BitConverter.GetBytes((axi.Value.PositiveLimitSwitchEnable) ? 1 : 0).CopyTo((byte[])outputArguments[3], 52);
-                BitConverter.GetBytes((axi.Value.NegativeLimitSwitchType) ? 1 : 0).CopyTo((byte[])outputArguments[3], 56);
-                BitConverter.GetBytes(axi.Value.NegativeLimitSwitchIndex).CopyTo((byte[])outputArguments[3], 60);
-                BitConverter.GetBytes(axi.Value.NegativeLimitSwitchOffset).CopyTo((byte[])outputArguments[3], 64);
-                BitConverter.GetBytes((axi.Value.NegativeLimitSwitchInvert) ? 1 : 0).CopyTo((byte[])outputArguments[3], 68);
-                BitConverter.GetBytes((axi.Value.NegativeLimitSwitchEnable) ? 1 : 0).CopyTo((byte[])outputArguments[3], 72);
-                BitConverter.GetBytes((axi.Value.PositiveLimitSoftEnable) ? 1 : 0).CopyTo((byte[])outputArguments[3], 76);
+                BitConverter.GetBytes(configuration.Value.Interpolation).CopyTo((byte[])outputArguments[3], 0);
+                BitConverter.GetBytes(configuration.Value.Alias).CopyTo((byte[])outputArguments[3], 8);
+                BitConverter.GetBytes(configuration.Value.ControlMode).CopyTo((byte[])outputArguments[3], 12);
+                BitConverter.GetBytes(configuration.Value.AvailableModes).CopyTo((byte[])outputArguments[3], 16);
+                BitConverter.GetBytes((configuration.Value.HomeSwitchType) ? 1 : 0).CopyTo((byte[])outputArguments[3], 20);
+                BitConverter.GetBytes(configuration.Value.HomeSwitchIndex).CopyTo((byte[])outputArguments[3], 24);
+                BitConverter.GetBytes(configuration.Value.HomeSwitchOffset).CopyTo((byte[])outputArguments[3], 28);
+                BitConverter.GetBytes((configuration.Value.HomeSwitchInvert) ? 1 : 0).CopyTo((byte[])outputArguments[3], 32);
+                BitConverter.GetBytes((configuration.Value.PositiveLimitSwitchType) ? 1 : 0).CopyTo((byte[])outputArguments[3], 36);
+                BitConverter.GetBytes(configuration.Value.PositiveLimitSwitchIndex).CopyTo((byte[])outputArguments[3], 40);
+                BitConverter.GetBytes(configuration.Value.PositiveLimitSwitchOffset).CopyTo((byte[])outputArguments[3], 44);
+                BitConverter.GetBytes((configuration.Value.PositiveLimitSwitchInvert) ? 1 : 0).CopyTo((byte[])outputArguments[3], 48);
+                BitConverter.GetBytes((configuration.Value.PositiveLimitSwitchEnable) ? 1 : 0).CopyTo((byte[])outputArguments[3], 52);
+                BitConverter.GetBytes((configuration.Value.NegativeLimitSwitchType) ? 1 : 0).CopyTo((byte[])outputArguments[3], 56);
+                BitConverter.GetBytes(configuration.Value.NegativeLimitSwitchIndex).CopyTo((byte[])outputArguments[3], 60);
+                BitConverter.GetBytes(configuration.Value.NegativeLimitSwitchOffset).CopyTo((byte[])outputArguments[3], 64);
+                BitConverter.GetBytes((configuration.Value.NegativeLimitSwitchInvert) ? 1 : 0).CopyTo((byte[])outputArguments[3], 68);
+                BitConverter.GetBytes((configuration.Value.NegativeLimitSwitchEnable) ? 1 : 0).CopyTo((byte[])outputArguments[3], 72);
+                BitConverter.GetBytes((configuration.Value.PositiveLimitSoftEnable) ? 1 : 0).CopyTo((byte[])outputArguments[3], 76);
                 // The soft limit values take 8 bytes each, at offsets 80 and 88. Their enable
                 // flags sit on either side, at 76 and 96.
-                BitConverter.GetBytes(axi.Value.PositiveLimitSoft).CopyTo((byte[])outputArguments[3], 80);
-                BitConverter.GetBytes(axi.Value.NegativeLimitSoft).CopyTo((byte[])outputArguments[3], 88);
-                BitConverter.GetBytes((axi.Value.NegativeLimitSoftEnable) ? 1 : 0).CopyTo((byte[])outputArguments[3], 96);
-                BitConverter.GetBytes((axi.Value.PositionLagMonitoringEnable) ? 1 : 0).CopyTo((byte[])outputArguments[3], 100);
+                BitConverter.GetBytes(configuration.Value.PositiveLimitSoft).CopyTo((byte[])outputArguments[3], 80);
+                BitConverter.GetBytes(configuration.Value.NegativeLimitSoft).CopyTo((byte[])outputArguments[3], 88);
+                BitConverter.GetBytes((configuration.Value.NegativeLimitSoftEnable) ? 1 : 0).CopyTo((byte[])outputArguments[3], 96);
+                BitConverter.GetBytes((configuration.Value.PositionLagMonitoringEnable) ? 1 : 0).CopyTo((byte[])outputArguments[3], 100);
                 // The numerator and denominator each take 8 bytes. The invert flags that follow
                 // are 4 bytes each.
-                BitConverter.GetBytes(axi.Value.CountPerUnitNumerator).CopyTo((byte[])outputArguments[3], 104);
-                BitConverter.GetBytes(axi.Value.CountPerUnitDenominator).CopyTo((byte[])outputArguments[3], 112);
-                BitConverter.GetBytes((axi.Value.CountPerUnitInvert) ? 1 : 0).CopyTo((byte[])outputArguments[3], 120);
-                BitConverter.GetBytes((axi.Value.SecCountPerUnitInvert) ? 1 : 0).CopyTo((byte[])outputArguments[3], 124);
-                BitConverter.GetBytes(axi.Value.SecCountPerUnitNumerator).CopyTo((byte[])outputArguments[3], 128);
-                BitConverter.GetBytes(axi.Value.SecCountPerUnitDenominator).CopyTo((byte[])outputArguments[3], 136);
-                BitConverter.GetBytes(axi.Value.PosToVelRatio).CopyTo((byte[])outputArguments[3], 144);
-                BitConverter.GetBytes(axi.Value.TorquePolarityReverse).CopyTo((byte[])outputArguments[3], 152);
-                BitConverter.GetBytes((axi.Value.RealUnitConversion) ? 1 : 0).CopyTo((byte[])outputArguments[3], 156);
-                BitConverter.GetBytes(axi.Value.MotionProfileType).CopyTo((byte[])outputArguments[3], 160);
+                BitConverter.GetBytes(configuration.Value.CountPerUnitNumerator).CopyTo((byte[])outputArguments[3], 104);
+                BitConverter.GetBytes(configuration.Value.CountPerUnitDenominator).CopyTo((byte[])outputArguments[3], 112);
+                BitConverter.GetBytes((configuration.Value.CountPerUnitInvert) ? 1 : 0).CopyTo((byte[])outputArguments[3], 120);
+                BitConverter.GetBytes((configuration.Value.SecCountPerUnitInvert) ? 1 : 0).CopyTo((byte[])outputArguments[3], 124);
+                BitConverter.GetBytes(configuration.Value.SecCountPerUnitNumerator).CopyTo((byte[])outputArguments[3], 128);
+                BitConverter.GetBytes(configuration.Value.SecCountPerUnitDenominator).CopyTo((byte[])outputArguments[3], 136);
+                BitConverter.GetBytes(configuration.Value.PosToVelRatio).CopyTo((byte[])outputArguments[3], 144);
+                BitConverter.GetBytes(configuration.Value.TorquePolarityReverse).CopyTo((byte[])outputArguments[3], 152);
+                BitConverter.GetBytes((configuration.Value.RealUnitConversion) ? 1 : 0).CopyTo((byte[])outputArguments[3], 156);
+                BitConverter.GetBytes(configuration.Value.MotionProfileType).CopyTo((byte[])outputArguments[3], 160);
                 // From MinimumFollowingError through TorqueMaximumOutput, each numeric field takes
                 // 8 bytes. The only exceptions are the 4-byte boolean flags placed between them.
-                BitConverter.GetBytes(axi.Value.MinimumFollowingError).CopyTo((byte[])outputArguments[3], 164);
-                BitConverter.GetBytes(axi.Value.MaximumFollowingError).CopyTo((byte[])outputArguments[3], 172);
-                BitConverter.GetBytes(axi.Value.MaximumVelocity).CopyTo((byte[])outputArguments[3], 180);
-                BitConverter.GetBytes(axi.Value.Acceleration).CopyTo((byte[])outputArguments[3], 188);
-                BitConverter.GetBytes(axi.Value.Deceleration).CopyTo((byte[])outputArguments[3], 196);
-                BitConverter.GetBytes(axi.Value.Jerk).CopyTo((byte[])outputArguments[3], 204);
-                BitConverter.GetBytes(axi.Value.Jolt).CopyTo((byte[])outputArguments[3], 212);
-                BitConverter.GetBytes(axi.Value.FeedbackDelay).CopyTo((byte[])outputArguments[3], 220);
-                BitConverter.GetBytes(axi.Value.VelocityKP).CopyTo((byte[])outputArguments[3], 228);
-                BitConverter.GetBytes(axi.Value.VelocityKI).CopyTo((byte[])outputArguments[3], 236);
-                BitConverter.GetBytes(axi.Value.VelocityKILimitPercent).CopyTo((byte[])outputArguments[3], 244);
-                BitConverter.GetBytes(axi.Value.VelocityKD).CopyTo((byte[])outputArguments[3], 252);
-                BitConverter.GetBytes(axi.Value.VelocityKV).CopyTo((byte[])outputArguments[3], 260);
-                BitConverter.GetBytes(axi.Value.VelocityKAA).CopyTo((byte[])outputArguments[3], 268);
-                BitConverter.GetBytes(axi.Value.VelocityKAD).CopyTo((byte[])outputArguments[3], 276);
-                BitConverter.GetBytes(axi.Value.VelocityKJ).CopyTo((byte[])outputArguments[3], 284);
-                BitConverter.GetBytes(axi.Value.VelocityReducedGainsDelay).CopyTo((byte[])outputArguments[3], 292);
-                BitConverter.GetBytes(axi.Value.VelocityRgFactor).CopyTo((byte[])outputArguments[3], 300);
-                BitConverter.GetBytes((axi.Value.VelocityKIStoppedOnly) ? 1 : 0).CopyTo((byte[])outputArguments[3], 308);
-                BitConverter.GetBytes((axi.Value.VelocityKDUseSecondEncoder) ? 1 : 0).CopyTo((byte[])outputArguments[3], 312);
-                BitConverter.GetBytes(axi.Value.VelocityMinimumOutput).CopyTo((byte[])outputArguments[3], 316);
-                BitConverter.GetBytes(axi.Value.VelocityMaximumOutput).CopyTo((byte[])outputArguments[3], 324);
-                BitConverter.GetBytes(axi.Value.TorqueKP).CopyTo((byte[])outputArguments[3], 332);
-                BitConverter.GetBytes(axi.Value.TorqueKI).CopyTo((byte[])outputArguments[3], 340);
-                BitConverter.GetBytes(axi.Value.TorqueKILimitPercent).CopyTo((byte[])outputArguments[3], 348);
-                BitConverter.GetBytes(axi.Value.TorqueKD).CopyTo((byte[])outputArguments[3], 356);
-                BitConverter.GetBytes(axi.Value.TorqueKV).CopyTo((byte[])outputArguments[3], 364);
-                BitConverter.GetBytes(axi.Value.TorqueKAA).CopyTo((byte[])outputArguments[3], 372);
-                BitConverter.GetBytes(axi.Value.TorqueKAD).CopyTo((byte[])outputArguments[3], 380);
-                BitConverter.GetBytes(axi.Value.TorqueKJ).CopyTo((byte[])outputArguments[3], 388);
-                BitConverter.GetBytes(axi.Value.TorqueReducedGainsDelay).CopyTo((byte[])outputArguments[3], 396);
-                BitConverter.GetBytes(axi.Value.TorqueRgFactor).CopyTo((byte[])outputArguments[3], 404);
-                BitConverter.GetBytes((axi.Value.TorqueKIStoppedOnly) ? 1 : 0).CopyTo((byte[])outputArguments[3], 412);
-                BitConverter.GetBytes((axi.Value.TorqueKDUseSecondEncoder) ? 1 : 0).CopyTo((byte[])outputArguments[3], 416);
-                BitConverter.GetBytes(axi.Value.TorqueMinimumOutput).CopyTo((byte[])outputArguments[3], 420);
-                BitConverter.GetBytes(axi.Value.TorqueMaximumOutput).CopyTo((byte[])outputArguments[3], 428);
-                BitConverter.GetBytes(axi.Value.SlaveHomeOffset).CopyTo((byte[])outputArguments[3], 436);
+                BitConverter.GetBytes(configuration.Value.MinimumFollowingError).CopyTo((byte[])outputArguments[3], 164);
+                BitConverter.GetBytes(configuration.Value.MaximumFollowingError).CopyTo((byte[])outputArguments[3], 172);
+                BitConverter.GetBytes(configuration.Value.MaximumVelocity).CopyTo((byte[])outputArguments[3], 180);
+                BitConverter.GetBytes(configuration.Value.Acceleration).CopyTo((byte[])outputArguments[3], 188);
+                BitConverter.GetBytes(configuration.Value.Deceleration).CopyTo((byte[])outputArguments[3], 196);
+                BitConverter.GetBytes(configuration.Value.Jerk).CopyTo((byte[])outputArguments[3], 204);
+                BitConverter.GetBytes(configuration.Value.Jolt).CopyTo((byte[])outputArguments[3], 212);
+                BitConverter.GetBytes(configuration.Value.FeedbackDelay).CopyTo((byte[])outputArguments[3], 220);
+                BitConverter.GetBytes(configuration.Value.VelocityKP).CopyTo((byte[])outputArguments[3], 228);
+                BitConverter.GetBytes(configuration.Value.VelocityKI).CopyTo((byte[])outputArguments[3], 236);
+                BitConverter.GetBytes(configuration.Value.VelocityKILimitPercent).CopyTo((byte[])outputArguments[3], 244);
+                BitConverter.GetBytes(configuration.Value.VelocityKD).CopyTo((byte[])outputArguments[3], 252);
+                BitConverter.GetBytes(configuration.Value.VelocityKV).CopyTo((byte[])outputArguments[3], 260);
+                BitConverter.GetBytes(configuration.Value.VelocityKAA).CopyTo((byte[])outputArguments[3], 268);
+                BitConverter.GetBytes(configuration.Value.VelocityKAD).CopyTo((byte[])outputArguments[3], 276);
+                BitConverter.GetBytes(configuration.Value.VelocityKJ).CopyTo((byte[])outputArguments[3], 284);
+                BitConverter.GetBytes(configuration.Value.VelocityReducedGainsDelay).CopyTo((byte[])outputArguments[3], 292);
+                BitConverter.GetBytes(configuration.Value.VelocityRgFactor).CopyTo((byte[])outputArguments[3], 300);
+                BitConverter.GetBytes((configuration.Value.VelocityKIStoppedOnly) ? 1 : 0).CopyTo((byte[])outputArguments[3], 308);
+                BitConverter.GetBytes((configuration.Value.VelocityKDUseSecondEncoder) ? 1 : 0).CopyTo((byte[])outputArguments[3], 312);
+                BitConverter.GetBytes(configuration.Value.VelocityMinimumOutput).CopyTo((byte[])outputArguments[3], 316);
+                BitConverter.GetBytes(configuration.Value.VelocityMaximumOutput).CopyTo((byte[])outputArguments[3], 324);
+                BitConverter.GetBytes(configuration.Value.TorqueKP).CopyTo((byte[])outputArguments[3], 332);
+                BitConverter.GetBytes(configuration.Value.TorqueKI).CopyTo((byte[])outputArguments[3], 340);
+                BitConverter.GetBytes(configuration.Value.TorqueKILimitPercent).CopyTo((byte[])outputArguments[3], 348);
+                BitConverter.GetBytes(configuration.Value.TorqueKD).CopyTo((byte[])outputArguments[3], 356);
+                BitConverter.GetBytes(configuration.Value.TorqueKV).CopyTo((byte[])outputArguments[3], 364);
+                BitConverter.GetBytes(configuration.Value.TorqueKAA).CopyTo((byte[])outputArguments[3], 372);
+                BitConverter.GetBytes(configuration.Value.TorqueKAD).CopyTo((byte[])outputArguments[3], 380);
+                BitConverter.GetBytes(configuration.Value.TorqueKJ).CopyTo((byte[])outputArguments[3], 388);
+                BitConverter.GetBytes(configuration.Value.TorqueReducedGainsDelay).CopyTo((byte[])outputArguments[3], 396);
+                BitConverter.GetBytes(configuration.Value.TorqueRgFactor).CopyTo((byte[])outputArguments[3], 404);
+                BitConverter.GetBytes((configuration.Value.TorqueKIStoppedOnly) ? 1 : 0).CopyTo((byte[])outputArguments[3], 412);
+                BitConverter.GetBytes((configuration.Value.TorqueKDUseSecondEncoder) ? 1 : 0).CopyTo((byte[])outputArguments[3], 416);
+                BitConverter.GetBytes(configuration.Value.TorqueMinimumOutput).CopyTo((byte[])outputArguments[3], 420);
+                BitConverter.GetBytes(configuration.Value.TorqueMaximumOutput).CopyTo((byte[])outputArguments[3], 428);
+                BitConverter.GetBytes(configuration.Value.SlaveHomeOffset).CopyTo((byte[])outputArguments[3], 436);
                 // SlaveHomingMode takes 4 bytes here, so SlaveControlLimit starts at offset 448.
-                BitConverter.GetBytes(axi.Value.SlaveHomingMode).CopyTo((byte[])outputArguments[3], 444);
-                BitConverter.GetBytes((axi.Value.SlaveControlLimit) ? 1 : 0).CopyTo((byte[])outputArguments[3], 448);
-                BitConverter.GetBytes(axi.Value.VelocityFactor).CopyTo((byte[])outputArguments[3], 452);
-                BitConverter.GetBytes(axi.Value.AccelerationFactor).CopyTo((byte[])outputArguments[3], 460);
-                BitConverter.GetBytes(axi.Value.JerkFactor).CopyTo((byte[])outputArguments[3], 468);
+                BitConverter.GetBytes(configuration.Value.SlaveHomingMode).CopyTo((byte[])outputArguments[3], 444);
+                BitConverter.GetBytes((configuration.Value.SlaveControlLimit) ? 1 : 0).CopyTo((byte[])outputArguments[3], 448);
+                BitConverter.GetBytes(configuration.Value.VelocityFactor).CopyTo((byte[])outputArguments[3], 452);
+                BitConverter.GetBytes(configuration.Value.AccelerationFactor).CopyTo((byte[])outputArguments[3], 460);
+                BitConverter.GetBytes(configuration.Value.JerkFactor).CopyTo((byte[])outputArguments[3], 468);
                 // ModuloValue is 8 bytes at 476, and the EnableModulo flag goes last, at offset
                 // 484.
-                BitConverter.GetBytes(axi.Value.ModuloValue).CopyTo((byte[])outputArguments[3], 476);
-                BitConverter.GetBytes((axi.Value.EnableModulo) ? 1 : 0).CopyTo((byte[])outputArguments[3], 484);
+                BitConverter.GetBytes(configuration.Value.ModuloValue).CopyTo((byte[])outputArguments[3], 476);
+                BitConverter.GetBytes((configuration.Value.EnableModulo) ? 1 : 0).CopyTo((byte[])outputArguments[3], 484);
             }
 
 
