@@ -249,33 +249,33 @@ namespace KINGSTAR
 		{
 			// A missing -instanceid means instance 0. Only a present but non-integer value is an
 			// error.
-			string text = parameters.FirstOrDefault((CmdParameterInfo s) => s.Parameter == CmdParameter.instanceid)?.Value;
-			if (text == null)
+			string value = parameters.FirstOrDefault((CmdParameterInfo s) => s.Parameter == CmdParameter.instanceid)?.Value;
+			if (value == null)
 			{
 				return (true, 0);
 			}
-			if (int.TryParse(text, out var result))
+			if (int.TryParse(value, out var result))
 			{
 				return (true, result);
 			}
-			ErrorPrinter.WriteLine(string.Format(LAN.NOT_VALID_FOR_INSTANCEID, text));
+			ErrorPrinter.WriteLine(string.Format(LAN.NOT_VALID_FOR_INSTANCEID, value));
 			return (false, 0);
 		}
 
 		private static (bool, int?) GetIdealProcessorParamValue(IEnumerable<CmdParameterInfo> parameters)
 		{
-			string text = parameters.FirstOrDefault((CmdParameterInfo s) => s.Parameter == CmdParameter.idealprocessor)?.Value;
+			string value = parameters.FirstOrDefault((CmdParameterInfo s) => s.Parameter == CmdParameter.idealprocessor)?.Value;
 			// A null ideal processor tells StartKsSubsystem to read the affinity for the instance
 			// from the registry.
-			if (text == null)
+			if (value == null)
 			{
 				return (true, null);
 			}
-			if (int.TryParse(text, out var result))
+			if (int.TryParse(value, out var result))
 			{
 				return (true, result);
 			}
-			ErrorPrinter.WriteLine(string.Format(LAN.NOT_VALID_FOR_IDEALPROCESSOR, text));
+			ErrorPrinter.WriteLine(string.Format(LAN.NOT_VALID_FOR_IDEALPROCESSOR, value));
 			// The 0 here carries no meaning, because callers stop on the false flag.
 			return (false, 0);
 		}
@@ -443,12 +443,12 @@ namespace KINGSTAR
 			return (ExitCode.NOT_A_VALID_COMMAND, validParams);
 		}
 
-		private static bool ParseCmdParameter(string text, out CmdParameter paramType)
+		private static bool ParseCmdParameter(string argument, out CmdParameter paramType)
 		{
 			// The first character is dropped whatever it is, so "-force" and "/force" both map to
 			// force. Matching is case-insensitive through ToLower, so the enum names must be
 			// lowercase.
-			return Enum.TryParse<CmdParameter>(text.ToLower().Substring(1), out paramType);
+			return Enum.TryParse<CmdParameter>(argument.ToLower().Substring(1), out paramType);
 		}
 	}
 
