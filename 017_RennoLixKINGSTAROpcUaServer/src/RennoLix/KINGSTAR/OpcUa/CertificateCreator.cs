@@ -131,12 +131,12 @@ namespace RennoLix.KINGSTAR.OpcUa
             {
                 throw new ArgumentNullException("certificate");
             }
-            string text = null;
+            string storePath = null;
             if (configuration != null && configuration.SecurityConfiguration != null && configuration.SecurityConfiguration.TrustedPeerCertificates != null)
             {
-                text = configuration.SecurityConfiguration.TrustedPeerCertificates.StorePath;
+                storePath = configuration.SecurityConfiguration.TrustedPeerCertificates.StorePath;
             }
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(storePath))
             {
                 Utils.LogWarning("WARNING: Trusted peer store not specified.");
                 return;
