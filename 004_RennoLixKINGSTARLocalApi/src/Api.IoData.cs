@@ -43,7 +43,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // This function code selects the request type on the subsystem side, and each
                     // method in this file uses its own code. A code that matches no request type
                     // cannot be paired with the parameters written below.
-                    Byte[] Interface = BitConverter.GetBytes((int)0x1003D);
+                    Byte[] Interface = BitConverter.GetBytes((int)KsFunctions.fctWriteOutputDWord);
                     Byte[] FillBuffer = new Byte[APISMemSize];
 
                     // Clear the buffer
@@ -126,7 +126,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    Byte[] Interface = BitConverter.GetBytes((int)0x1003E);
+                    Byte[] Interface = BitConverter.GetBytes((int)KsFunctions.fctReadOutputBit);
                     Byte[] FillBuffer = new Byte[APISMemSize];
 
                     // Clear the buffer
@@ -200,7 +200,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    Byte[] Interface = BitConverter.GetBytes((int)0x1003F);
+                    Byte[] Interface = BitConverter.GetBytes((int)KsFunctions.fctReadOutputByte);
                     Byte[] FillBuffer = new Byte[APISMemSize];
 
                     // Clear the buffer
@@ -271,7 +271,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    Byte[] Interface = BitConverter.GetBytes((int)0x10040);
+                    Byte[] Interface = BitConverter.GetBytes((int)KsFunctions.fctReadOutputWord);
                     Byte[] FillBuffer = new Byte[APISMemSize];
 
                     // Clear the buffer
@@ -341,7 +341,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    Byte[] Interface = BitConverter.GetBytes((int)0x10041);
+                    Byte[] Interface = BitConverter.GetBytes((int)KsFunctions.fctReadOutputDWord);
                     Byte[] FillBuffer = new Byte[APISMemSize];
 
                     // Clear the buffer
@@ -412,7 +412,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    Byte[] Interface = BitConverter.GetBytes((int)0x10042);
+                    Byte[] Interface = BitConverter.GetBytes((int)KsFunctions.fctForceInputBit);
                     Byte[] FillBuffer = new Byte[APISMemSize];
                     // This starts at 0 so that false is sent as 0 without a separate branch.
                     Int32 IValue = 0;
@@ -488,7 +488,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    Byte[] Interface = BitConverter.GetBytes((int)0x10043);
+                    Byte[] Interface = BitConverter.GetBytes((int)KsFunctions.fctForceInputByte);
                     Byte[] FillBuffer = new Byte[APISMemSize];
 
                     // Clear the buffer
@@ -561,7 +561,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    Byte[] Interface = BitConverter.GetBytes((int)0x10044);
+                    Byte[] Interface = BitConverter.GetBytes((int)KsFunctions.fctForceInputWord);
                     Byte[] FillBuffer = new Byte[APISMemSize];
 
                     // Clear the buffer
@@ -631,7 +631,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    Byte[] Interface = BitConverter.GetBytes((int)0x10045);
+                    Byte[] Interface = BitConverter.GetBytes((int)KsFunctions.fctForceInputDWord);
                     Byte[] FillBuffer = new Byte[APISMemSize];
 
                     // Clear the buffer
@@ -705,7 +705,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                 try
                 {
-                    Byte[] Interface = BitConverter.GetBytes((int)0x10046);
+                    Byte[] Interface = BitConverter.GetBytes((int)KsFunctions.fctReadInputBit);
                     Byte[] FillBuffer = new Byte[APISMemSize];
 
                     // Clear the buffer
