@@ -212,7 +212,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The byte is widened to a short and written as 2 bytes at offset 16, for
                     // example 0xAB becomes AB 00 on a little-endian machine. Bytes 18 and 19 stay
                     // zero from the clear above.
-                    Buffer = BitConverter.GetBytes((short)Value);
+                    Buffer = BitConverter.GetBytes(Value);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdReqEvt.Set();

@@ -337,7 +337,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The byte is widened to Int16, so two bytes land at offset 16. For example,
                     // 0xAB is written as AB 00, since BitConverter emits little-endian on this
                     // platform.
-                    CmdCode = BitConverter.GetBytes((Int16)Value);
+                    CmdCode = BitConverter.GetBytes(Value);
                     CmdMemory.Write(CmdCode, 0, CmdCode.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);

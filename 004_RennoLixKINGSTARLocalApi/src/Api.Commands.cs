@@ -637,7 +637,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The byte is widened to a short, so 2 bytes go to offsets 12 and 13, the same
                     // width as the other 16-bit commands. For example, 8 is written as 08 00,
                     // while a plain byte would have been written as just 08.
-                    data = BitConverter.GetBytes((short)Value);
+                    data = BitConverter.GetBytes(Value);
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);

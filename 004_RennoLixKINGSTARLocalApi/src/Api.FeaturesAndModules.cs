@@ -12,7 +12,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableActualTorque(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctEnableActualTorque, () =>
+            return LockExecute(KsFunctions.fctEnableActualTorque, () =>
                 {
                     // The flag is sent as a 4-byte integer, 1 or 0, not as a one-byte bool, so the
                     // controller reads a full int.
@@ -22,7 +22,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableActualCurrent(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctEnableActualCurrent, () =>
+            return LockExecute(KsFunctions.fctEnableActualCurrent, () =>
                 {
                     SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
                 }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
@@ -30,7 +30,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableSecondEncoder(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctEnableSecondEncoder, () =>
+            return LockExecute(KsFunctions.fctEnableSecondEncoder, () =>
                 {
                     SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
                 }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
@@ -38,7 +38,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableFollowingError(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctEnableFollowingError, () =>
+            return LockExecute(KsFunctions.fctEnableFollowingError, () =>
                 {
                     SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
                 }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
@@ -46,7 +46,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableTouchProbe(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctEnableTouchProbe, () =>
+            return LockExecute(KsFunctions.fctEnableTouchProbe, () =>
                 {
                     SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
                 }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
@@ -55,7 +55,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableTorqueOffset(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctEnableTorqueOffset, () =>
+            return LockExecute(KsFunctions.fctEnableTorqueOffset, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
@@ -64,7 +64,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableSynchronizedControlMode(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctEnableSynchronizedControlMode, () =>
+            return LockExecute(KsFunctions.fctEnableSynchronizedControlMode, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
@@ -72,7 +72,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableProfilePosition(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctEnableProfilePosition, () =>
+            return LockExecute(KsFunctions.fctEnableProfilePosition, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
@@ -80,7 +80,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableMaxTorque(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctEnableMaxTorque, () =>
+            return LockExecute(KsFunctions.fctEnableMaxTorque, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
@@ -88,7 +88,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError EnableMaxCurrent(bool Active)
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctEnableMaxCurrent, () =>
+            return LockExecute(KsFunctions.fctEnableMaxCurrent, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Active ? 1 : 0));
             }, () => { return KsError.errNoError; }, ksErr => { return ksErr; });
@@ -97,7 +97,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsReturn<int> GetConfiguredModuleCount()
         {
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctGetConfiguredModuleCount, () =>
+            return LockExecute(KsFunctions.fctGetConfiguredModuleCount, () =>
             {
             }, () =>
             {
@@ -122,7 +122,7 @@ namespace RennoLix.KINGSTAR.Local.Api
             // apart, because all overloads share one function code: 0 modular device, 1 IO-Link, 2
             // CANopen, 3 bridge terminal, 4 device description, 5 safety. Keep these values unique
             // and in the same position.
-            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
+            return LockExecute(KsFunctions.fctAddModuleConfiguration, () =>
             {
                 // A null RxPdos, TxPdos or SdoCommands array throws NullReferenceException inside
                 // the lambda instead of returning KSERR_INVALID_PARAM. Only the Configuration
@@ -209,7 +209,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 return KsError.errNullParameter;
             }
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
+            return LockExecute(KsFunctions.fctAddModuleConfiguration, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Configuration.SlaveId));
                 SetParam(offset, BitConverter.GetBytes(Configuration.Slot));
@@ -244,7 +244,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 return KsError.errNullParameter;
             }
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
+            return LockExecute(KsFunctions.fctAddModuleConfiguration, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Configuration.SlaveId));
                 SetParam(offset, BitConverter.GetBytes(Configuration.Slot));
@@ -274,7 +274,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 return KsError.errNullParameter;
             }
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
+            return LockExecute(KsFunctions.fctAddModuleConfiguration, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Configuration.SlaveId));
                 // In this layout Pdo takes the second slot, where other layouts put Slot or CanId.
@@ -293,7 +293,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 return KsError.errNullParameter;
             }
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
+            return LockExecute(KsFunctions.fctAddModuleConfiguration, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Configuration.SlaveId));
                 // The length is the character count. Encoding.ASCII writes one byte per character
@@ -313,7 +313,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 return KsError.errNullParameter;
             }
             var offset = new RennoLix.KINGSTAR.Base.Api.MemoryOffset();
-            return LockExecute((KsFunctions)KsFunctions.fctAddModuleConfiguration, () =>
+            return LockExecute(KsFunctions.fctAddModuleConfiguration, () =>
             {
                 SetParam(offset, BitConverter.GetBytes(Configuration.SlaveId));
                 // Type is written as its underlying int value, so reordering that enum changes

@@ -21,7 +21,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsCommandStatus WriteIOSdoObject(int Index, int ObIndex, int ObSubIndex, bool CompleteAccess, byte[] Value)
         {
-            if (!(bool)SubsystemIsRunningInt(skipdestroy: false).Value)
+            if (!SubsystemIsRunningInt(skipdestroy: false).Value)
                 return new KsCommandStatus(KsError.errSubsystemNotRunning);
             if (Value == null)
                 return new KsCommandStatus(KsError.errFailed);
@@ -109,7 +109,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsCommandStatus<byte[]> ReadAxisSdoObject(int Index, int ObIndex, int ObSubIndex, bool CompleteAccess, int Length)
         {
-            if (!(bool)SubsystemIsRunningInt(skipdestroy: false).Value)
+            if (!SubsystemIsRunningInt(skipdestroy: false).Value)
                 return new KsCommandStatus<byte[]>(KsError.errSubsystemNotRunning);
             // Zero or negative lengths are rejected before any shared state is touched, so `new
             // byte[Length]` below always gets a positive size.
@@ -205,7 +205,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsCommandStatus WriteAxisSdoObject(int Index, int ObIndex, int ObSubIndex, bool CompleteAccess, byte[] Value)
         {
-            if (!(bool)SubsystemIsRunningInt(skipdestroy: false).Value)
+            if (!SubsystemIsRunningInt(skipdestroy: false).Value)
                 return new KsCommandStatus(KsError.errSubsystemNotRunning);
             if (Value == null)
                 return new KsCommandStatus(KsError.errFailed);
@@ -352,7 +352,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     return KsError.errWrongParameter;
                 // `GetBytes` on a `short` yields two little-endian bytes. Writing only the first
                 // one stores exactly `Value`.
-                byte[] buff = BitConverter.GetBytes((short)Value);
+                byte[] buff = BitConverter.GetBytes(Value);
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
                 KsMemory.Write(buff, 0, 1);
                 return KsError.errNoError;
@@ -565,7 +565,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError DebugMessage(int Category, KsLogSeverity Severity, string Message, bool AppendValues, long Value0 = 0, long Value1 = 0, double Value2 = 0, double Value3 = 0)
         {
-            if (!(bool)SubsystemIsRunningInt(false).Value)
+            if (!SubsystemIsRunningInt(false).Value)
                 return KsError.errSubsystemNotRunning;
             if (Message == null)
                 return KsError.errFailed;
@@ -652,7 +652,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError SetCategoryName(int Category, string Name)
         {
-            if (!(bool)SubsystemIsRunningInt(false).Value)
+            if (!SubsystemIsRunningInt(false).Value)
                 return KsError.errSubsystemNotRunning;
             lock (CmdMemory)
             {
@@ -706,7 +706,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsReturn<string> GetCategoryName(int Category)
         {
-            if (!(bool)SubsystemIsRunningInt(false).Value)
+            if (!SubsystemIsRunningInt(false).Value)
                 return new KsReturn<string>(KsError.errSubsystemNotRunning);
             lock (CmdMemory)
             {

@@ -420,15 +420,15 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                             CmdMemory.Seek((3907 + (51 * i)) * 4 + 2, SeekOrigin.Begin);
                             CmdMemory.Read(buf, 0, 4);
-                            Diagnostics.Slaves[i].CyclicWc = (UInt32)BitConverter.ToUInt16(buf, 0);
+                            Diagnostics.Slaves[i].CyclicWc = BitConverter.ToUInt16(buf, 0);
 
                             CmdMemory.Seek((3908 + (51 * i)) * 4, SeekOrigin.Begin);
                             CmdMemory.Read(buf, 0, 4);
-                            Diagnostics.Slaves[i].NotPresent = (UInt32)BitConverter.ToUInt16(buf, 0);
+                            Diagnostics.Slaves[i].NotPresent = BitConverter.ToUInt16(buf, 0);
 
                             CmdMemory.Seek((3909 + (51 * i)) * 4, SeekOrigin.Begin);
                             CmdMemory.Read(buf, 0, 4);
-                            Diagnostics.Slaves[i].AbnormalState = (UInt32)BitConverter.ToUInt16(buf, 0);
+                            Diagnostics.Slaves[i].AbnormalState = BitConverter.ToUInt16(buf, 0);
                         }
                     }
 

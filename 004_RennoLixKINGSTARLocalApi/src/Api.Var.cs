@@ -292,7 +292,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         public KsError WriteVariable(UserVariable Variable, byte Value)
         {
             // A byte is widened to short, so two bytes are written.
-            return WriteVariable(Variable.Memory,Variable.ParentId,Variable.Offset,BitConverter.GetBytes((short)Value));
+            return WriteVariable(Variable.Memory,Variable.ParentId,Variable.Offset,BitConverter.GetBytes(Value));
         }
         /// <summary>
         /// Записать значения типа SINT в память подсистемы.
@@ -301,7 +301,7 @@ namespace RennoLix.KINGSTAR.Local.Api
         {
             // A sbyte is sign-extended to short, so -1 becomes FF FF; this pairs with the 2-byte
             // char decode in ReadSIntVariable.
-            return WriteVariable(Variable.Memory,Variable.ParentId,Variable.Offset,BitConverter.GetBytes((short)Value));
+            return WriteVariable(Variable.Memory,Variable.ParentId,Variable.Offset,BitConverter.GetBytes(Value));
         }
 
 

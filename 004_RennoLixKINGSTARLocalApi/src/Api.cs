@@ -253,7 +253,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Clean Commands
                     byte[] Empty = new byte[APISMemSize];
                     this.CmdMemory.Seek(0, SeekOrigin.Begin);
-                    this.CmdMemory.Write(Empty, 0, (int)APISMemSize);
+                    this.CmdMemory.Write(Empty, 0, APISMemSize);
                     this.CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Write Header
                     this.CmdMemory.Write(id, 0, id.Length);

@@ -66,7 +66,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                    (
                        Status,                                                       // Command parameters.
                        (KsError e) => Status.Failed(e) as KsCommandStatus<byte>,     // Return command status failed.
-                       (byte[] e) => (byte)e[0]                                      // Get returned value.
+                       (byte[] e) => e[0]                                            // Get returned value.
                    );
 	    }
 
@@ -82,7 +82,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                    (
                        Status,                                                         // Command parameters.
                        (KsError e) => Status.Failed(e) as KsCommandStatus<ushort>,     // Return command status failed.
-                       (byte[] e) => (ushort)(BitConverter.ToUInt16(e, 0))             // Get returned value.
+                       (byte[] e) => BitConverter.ToUInt16(e, 0)                       // Get returned value.
                    );
 	    }
 
@@ -96,7 +96,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                    (
                        Status,                                                        // Command parameters.
                        (KsError e) => Status.Failed(e) as KsCommandStatus<short>,     // Return command status failed.
-                       (byte[] e) => (short)(BitConverter.ToInt16(e, 0))              // Get returned value.
+                       (byte[] e) => BitConverter.ToInt16(e, 0)                       // Get returned value.
                    );
 	    }
 
@@ -110,7 +110,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                    (
                        Status,                                                         // Command parameters.
                        (KsError e) => Status.Failed(e) as KsCommandStatus<uint>,       // Return command status failed.
-                       (byte[] e) => (uint)(BitConverter.ToUInt32(e, 0))               // Get returned value.
+                       (byte[] e) => BitConverter.ToUInt32(e, 0)                       // Get returned value.
                    );
 	    }
 
@@ -124,7 +124,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                    (
                        Status,                                                        // Command parameters.
                        (KsError e) => Status.Failed(e) as KsCommandStatus<int>,       // Return command status failed.
-                       (byte[] e) => (int)(BitConverter.ToInt32(e, 0))                // Get returned value.
+                       (byte[] e) => BitConverter.ToInt32(e, 0)                       // Get returned value.
                    );
 	    }
 
@@ -138,7 +138,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                    (
                        Status,                                                          // Command parameters.
                        (KsError e) => Status.Failed(e) as KsCommandStatus<ulong>,       // Return command status failed.
-                       (byte[] e) => (ulong)(BitConverter.ToUInt64(e, 0))               // Get returned value.
+                       (byte[] e) => BitConverter.ToUInt64(e, 0)                        // Get returned value.
                    );
 	    }
 
@@ -152,7 +152,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                    (
                        Status,                                                         // Command parameters.
                        (KsError e) => Status.Failed(e) as KsCommandStatus<long>,       // Return command status failed.
-                       (byte[] e) => (long)(BitConverter.ToInt64(e, 0))                // Get returned value.
+                       (byte[] e) => BitConverter.ToInt64(e, 0)                        // Get returned value.
                    );
 	    }
 

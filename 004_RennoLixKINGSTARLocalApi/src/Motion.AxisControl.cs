@@ -49,7 +49,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // are where the controller writes its result code, which ReleaseAxis reads
                     // after the acknowledgement.
                     _api.CmdMemory.Seek(8, SeekOrigin.Begin);
-                    buf = BitConverter.GetBytes((Int32)Index);
+                    buf = BitConverter.GetBytes(Index);
                     _api.CmdMemory.Write(buf, 0, buf.Length);
                     // Rewind so that the stream position is at the start of the block when the
                     // controller's reply is parsed.
@@ -108,7 +108,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(8, SeekOrigin.Begin);
-                    buf = BitConverter.GetBytes((Int32)Index);
+                    buf = BitConverter.GetBytes(Index);
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -180,14 +180,14 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(8, SeekOrigin.Begin);
-                    buf = BitConverter.GetBytes((Int32)Index);
+                    buf = BitConverter.GetBytes(Index);
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     // The trigger description lives in its own area starting at byte 96, separate
                     // from the window arguments at 12..31. The order of writes does not matter
                     // because each Seek fixes the position.
                     _api.CmdMemory.Seek(96, SeekOrigin.Begin);
-                    buf = BitConverter.GetBytes((Int32)TriggerInput.TouchProbeId);
+                    buf = BitConverter.GetBytes(TriggerInput.TouchProbeId);
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(100, SeekOrigin.Begin);
@@ -221,7 +221,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(116, SeekOrigin.Begin);
-                    buf = BitConverter.GetBytes((Int32)TriggerInput.Index);
+                    buf = BitConverter.GetBytes(TriggerInput.Index);
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(120, SeekOrigin.Begin);
@@ -304,7 +304,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(8, SeekOrigin.Begin);
-                    buf = BitConverter.GetBytes((Int32)Index);   //Axis number
+                    buf = BitConverter.GetBytes(Index);   //Axis number
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -452,7 +452,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(8, SeekOrigin.Begin);
-                    buf = BitConverter.GetBytes((Int32)Index);
+                    buf = BitConverter.GetBytes(Index);
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(12, SeekOrigin.Begin);
@@ -494,7 +494,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(108, SeekOrigin.Begin);
-                    buf = BitConverter.GetBytes((Int32)Output.Index);
+                    buf = BitConverter.GetBytes(Output.Index);
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(112, SeekOrigin.Begin);
@@ -571,7 +571,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(buf, 0, buf.Length);
 
                     _api.CmdMemory.Seek(8, SeekOrigin.Begin);
-                    buf = BitConverter.GetBytes((Int32)Index);
+                    buf = BitConverter.GetBytes(Index);
                     _api.CmdMemory.Write(buf, 0, buf.Length);
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 

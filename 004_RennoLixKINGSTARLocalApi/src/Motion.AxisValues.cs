@@ -87,12 +87,12 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError SetAxisVelocity(int Index, double Velocity)
         {
-            if (!_api.SubsystemIsRunning().Value) return (KsError)KsError.errSubsystemNotRunning;
+            if (!_api.SubsystemIsRunning().Value) return KsError.errSubsystemNotRunning;
             lock (_api.CmdMemory)
             {
                 // A mutex wait of one second bounds the wait for another process's command. The
                 // ack wait below allows up to ten seconds for the controller itself to answer.
-                if (!_api.CmdMutex.WaitOne(1000)) return (KsError)KsError.errLinkBusy;
+                if (!_api.CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
                 try
                 {
                     byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctSetAxisVelocity);
@@ -112,7 +112,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return (KsError)KsError.errTimeout;
+                        return KsError.errTimeout;
                     }
                     // The error code is read into the first 4 bytes of the 8-byte velocity buffer,
                     // and only those 4 bytes are converted below.
@@ -125,7 +125,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return (KsError)KsError.errFailed;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -181,10 +181,10 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError SetAxisTorque(int Index, double Torque)
         {
-            if (!_api.SubsystemIsRunning().Value) return (KsError)KsError.errSubsystemNotRunning;
+            if (!_api.SubsystemIsRunning().Value) return KsError.errSubsystemNotRunning;
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return (KsError)KsError.errLinkBusy;
+                if (!_api.CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
                 try
                 {
                     byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctSetAxisTorque);
@@ -204,7 +204,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return (KsError)KsError.errTimeout;
+                        return KsError.errTimeout;
                     }
                     _api.CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Read(buffer, 0, 4);
@@ -215,7 +215,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return (KsError)KsError.errFailed;
+                    return KsError.errFailed;
                 }
             }
         }
@@ -273,10 +273,10 @@ namespace RennoLix.KINGSTAR.Local.Api
         /// </summary>
         public KsError SetAxisTorqueOffset(int Index, double Torque)
         {
-            if (!_api.SubsystemIsRunning().Value) return (KsError)KsError.errSubsystemNotRunning;
+            if (!_api.SubsystemIsRunning().Value) return KsError.errSubsystemNotRunning;
             lock (_api.CmdMemory)
             {
-                if (!_api.CmdMutex.WaitOne(1000)) return (KsError)KsError.errLinkBusy;
+                if (!_api.CmdMutex.WaitOne(1000)) return KsError.errLinkBusy;
                 try
                 {
                     byte[] buffer = BitConverter.GetBytes((int)KsFunctions.fctSetAxisTorqueOffset);
@@ -296,7 +296,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
                         _api.CmdMutex.ReleaseMutex();
-                        return (KsError)KsError.errTimeout;
+                        return KsError.errTimeout;
                     }
                     _api.CmdMemory.Seek(4, System.IO.SeekOrigin.Begin);
                     _api.CmdMemory.Read(buffer, 0, 4);
@@ -307,7 +307,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 catch
                 {
                     _api.CmdMutex.ReleaseMutex();
-                    return (KsError)KsError.errFailed;
+                    return KsError.errFailed;
                 }
             }
         }

@@ -86,7 +86,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // Velocity i is written at byte (25 + 2i) * 4 = 100 + 8i. For example, i =
                         // 0 goes to 100, i = 1 to 108 and i = 2 to 116. Each double takes one
                         // 8-byte slot.
-                        _api.CmdMemory.Seek((long)((25 + 2 * i) * 4), SeekOrigin.Begin);
+                        _api.CmdMemory.Seek((25 + 2 * i) * 4, SeekOrigin.Begin);
                         bytes = BitConverter.GetBytes(Velocity[i]);
                         _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     }
@@ -185,10 +185,10 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // 1, that is 108 and 616.
                     for (int i = 0; i < Velocity.Length; i++)
                     {
-                        _api.CmdMemory.Seek((long)((25 + 2 * i) * 4), SeekOrigin.Begin);
+                        _api.CmdMemory.Seek((25 + 2 * i) * 4, SeekOrigin.Begin);
                         bytes = BitConverter.GetBytes(Distance[i]);
                         _api.CmdMemory.Write(bytes, 0, bytes.Length);
-                        _api.CmdMemory.Seek((long)((152 + 2 * i) * 4), SeekOrigin.Begin);
+                        _api.CmdMemory.Seek((152 + 2 * i) * 4, SeekOrigin.Begin);
                         bytes = BitConverter.GetBytes(Velocity[i]);
                         _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     }
@@ -297,7 +297,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // Position i is written at (29 + 2i) * 4 = 116 + 8i. For example, i = 0
                         // goes to 116 and i = 3 to 140. Index 63 ends at byte 628, where the
                         // transition parameter begins.
-                        _api.CmdMemory.Seek((long)((29 + 2 * i) * 4), SeekOrigin.Begin);
+                        _api.CmdMemory.Seek((29 + 2 * i) * 4, SeekOrigin.Begin);
                         bytes = BitConverter.GetBytes(Position[i]);
                         _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     }
@@ -407,7 +407,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     for (int i = 0; i < Distance.Length; i++)
                     {
                         // Distance i goes to 116 + 8i. For example, i = 2 goes to 132.
-                        _api.CmdMemory.Seek((long)((29 + 2 * i) * 4), SeekOrigin.Begin);
+                        _api.CmdMemory.Seek((29 + 2 * i) * 4, SeekOrigin.Begin);
                         bytes = BitConverter.GetBytes(Distance[i]);
                         _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     }
@@ -511,7 +511,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     {
                         // Position i goes to 116 + 8i, in the same slots that the direct moves
                         // use.
-                        _api.CmdMemory.Seek((long)((29 + 2 * i) * 4), SeekOrigin.Begin);
+                        _api.CmdMemory.Seek((29 + 2 * i) * 4, SeekOrigin.Begin);
                         bytes = BitConverter.GetBytes(Position[i]);
                         _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     }

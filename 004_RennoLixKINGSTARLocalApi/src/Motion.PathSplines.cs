@@ -155,27 +155,27 @@ namespace RennoLix.KINGSTAR.Local.Api
                             // TrackNumber, FirstOnPosition and LastOnPosition are 8 bytes wide.
                             // Changing a field type in McCamSwitch would shift or overlap these
                             // offsets.
-                            _api.CmdMemory.Seek((int)(34 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((34 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(Switches[i].TrackNumber);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                            _api.CmdMemory.Seek((int)(36 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((36 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(Switches[i].FirstOnPosition);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                            _api.CmdMemory.Seek((int)(38 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((38 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(Switches[i].LastOnPosition);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                            _api.CmdMemory.Seek((int)(40 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((40 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(Switches[i].AxisDirection);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                            _api.CmdMemory.Seek((int)(41 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((41 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(Switches[i].CamSwitchMode);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                            _api.CmdMemory.Seek((int)(42 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((42 + 10 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(Switches[i].Duration);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
                         }
@@ -193,27 +193,27 @@ namespace RennoLix.KINGSTAR.Local.Api
                             if (Outputs[i].Axis)
                                 axisValue = 1;
 
-                            _api.CmdMemory.Seek((int)(274 + 3 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((274 + 3 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(axisValue);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                            _api.CmdMemory.Seek((int)(275 + 3 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((275 + 3 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(Outputs[i].Index);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                            _api.CmdMemory.Seek((int)(276 + 3 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((276 + 3 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(Outputs[i].Offset);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                            _api.CmdMemory.Seek((int)(283 + 6 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((283 + 6 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(Tracks[i].OnCompensation);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                            _api.CmdMemory.Seek((int)(285 + 6 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((285 + 6 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(Tracks[i].OffCompensation);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
 
-                            _api.CmdMemory.Seek((int)(287 + 6 * i) * 4, System.IO.SeekOrigin.Begin);
+                            _api.CmdMemory.Seek((287 + 6 * i) * 4, System.IO.SeekOrigin.Begin);
                             Convert = BitConverter.GetBytes(Tracks[i].Hysteresis);
                             _api.CmdMemory.Write(Convert, 0, Convert.Length);
                         }
@@ -458,7 +458,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                                 // (790 + 14) * 4 = 3216.
                                 for (int j = 0; j < 3; j++)
                                 {
-                                    _api.CmdMemory.Seek((int)(790 + ((i * 3 + j) * 2)) * 4, System.IO.SeekOrigin.Begin);
+                                    _api.CmdMemory.Seek((790 + ((i * 3 + j) * 2)) * 4, System.IO.SeekOrigin.Begin);
 
                                     if (j >= Dimension)
                                     {
@@ -475,7 +475,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                             else
                             {
                                 _api.CmdMemory.Seek(84, System.IO.SeekOrigin.Begin);
-                                Convert = BitConverter.GetBytes((int)-1);
+                                Convert = BitConverter.GetBytes(-1);
                                 _api.CmdMemory.Write(Convert, 0, Convert.Length);
                             }
 

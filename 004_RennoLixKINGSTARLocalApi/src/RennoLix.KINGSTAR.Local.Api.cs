@@ -543,7 +543,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The byte is widened to a 2-byte short, so offsets 16 and 17 are written. For
                     // example, 0xAB becomes the bytes AB 00 in little-endian order; byte 17 was
                     // already zero from the clearing step.
-                    Cmd = BitConverter.GetBytes((short)Value);
+                    Cmd = BitConverter.GetBytes(Value);
                     CmdMemory.Write(Cmd, 0, Cmd.Length);
                     
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
