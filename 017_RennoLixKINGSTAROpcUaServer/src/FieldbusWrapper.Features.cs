@@ -258,7 +258,7 @@ namespace  RennoLix.KINGSTAR.OpcUa.Server
             outputArguments[0] = (int)state.ErrorId;
             // The value is returned as a Double whatever the feature is. A caller reading a flag
             // feature gets, for example, 1.0 rather than true.
-            outputArguments[1] = (System.Double)state.Value;
+            outputArguments[1] = state.Value;
             return ServiceResult.Good;
         }
         /// <summary>
@@ -674,7 +674,7 @@ namespace  RennoLix.KINGSTAR.OpcUa.Server
             outputArguments[0] = (int)state.ErrorId;
             // The count is returned as an Int32. When the error code reports a failure, the value
             // in this slot should not be treated as a module count.
-            outputArguments[1] =  (System.Int32)state.Value;
+            outputArguments[1] =  state.Value;
             return ServiceResult.Good;
         }
 

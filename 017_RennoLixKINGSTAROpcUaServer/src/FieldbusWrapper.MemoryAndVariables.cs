@@ -911,7 +911,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                 outputArguments[2] = (int)u.Value.Type;
                 // The explicit double cast makes the boxed output a Double, which is what the
                 // method's output argument declares.
-                outputArguments[3] = (double)u.Value.Value;
+                outputArguments[3] = u.Value.Value;
                 outputArguments[4] = u.Value.SourceHandle;
                 outputArguments[5] = u.Value.SourceIndex;
                 outputArguments[6] = u.Value.SourceBitOffset;

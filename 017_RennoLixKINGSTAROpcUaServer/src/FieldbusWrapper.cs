@@ -353,7 +353,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Server
                 // dictates. Cycle takes 8 bytes at offset 0; each flag after it is a 4-byte int
                 // holding 1 or 0. The three counts end at offset 124, and the last 4 bytes stay
                 // zero.
-                outputArguments[2] = (int)128; //blob size
+                outputArguments[2] = 128; //blob size
                 outputArguments[3] = new byte[128];
                 BitConverter.GetBytes(cfg.Value.Cycle).CopyTo((byte[])outputArguments[3], 0);
                 BitConverter.GetBytes((cfg.Value.ServerLog) ? 1 : 0).CopyTo((byte[])outputArguments[3], 8);
