@@ -604,7 +604,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 status.Error = false;
                 // The error id is cleared so that the status passed to GetCommandStatus does not
                 // carry the informational code.
-                status.ErrorId = (KsError)0;
+                status.ErrorId = KsError.errNoError;
                 status.InSync = false;
                 status.InSyncLatch = 0;
                 status.InVelocity = false;

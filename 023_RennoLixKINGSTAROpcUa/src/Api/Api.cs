@@ -734,14 +734,14 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                     var item = new McTriggerSource();
                     // Record layout (40 bytes): int32 source type at 0, int32 type at 4, double
                     // value at 8, uint64 handle at 16, then int32 fields at 24, 28, 32 and 36.
-                    item.SourceType = (McTriggerSourceType)BitConverter.ToInt32((Byte[])((byte[][])outputArguments[2])[i], 0);
-                    item.Type = (McTriggerType)BitConverter.ToInt32((Byte[])((byte[][])outputArguments[2])[i], 4);
-                    item.Value = BitConverter.ToDouble((Byte[])((byte[][])outputArguments[2])[i], 8);
-                    item.SourceHandle = BitConverter.ToUInt64((Byte[])((byte[][])outputArguments[2])[i], 16);
-                    item.SourceIndex = BitConverter.ToInt32((Byte[])((byte[][])outputArguments[2])[i], 24);
-                    item.SourceBitOffset = BitConverter.ToInt32((Byte[])((byte[][])outputArguments[2])[i], 28);
-                    item.DataType = (KsLogDataType)BitConverter.ToInt32((Byte[])((byte[][])outputArguments[2])[i], 32);
-                    item.Variable = (McTriggerVariableType)BitConverter.ToInt32((Byte[])((byte[][])outputArguments[2])[i], 36);
+                    item.SourceType = (McTriggerSourceType)BitConverter.ToInt32(((byte[][])outputArguments[2])[i], 0);
+                    item.Type = (McTriggerType)BitConverter.ToInt32(((byte[][])outputArguments[2])[i], 4);
+                    item.Value = BitConverter.ToDouble(((byte[][])outputArguments[2])[i], 8);
+                    item.SourceHandle = BitConverter.ToUInt64(((byte[][])outputArguments[2])[i], 16);
+                    item.SourceIndex = BitConverter.ToInt32(((byte[][])outputArguments[2])[i], 24);
+                    item.SourceBitOffset = BitConverter.ToInt32(((byte[][])outputArguments[2])[i], 28);
+                    item.DataType = (KsLogDataType)BitConverter.ToInt32(((byte[][])outputArguments[2])[i], 32);
+                    item.Variable = (McTriggerVariableType)BitConverter.ToInt32(((byte[][])outputArguments[2])[i], 36);
                     data.Add(item);
                 }
 
@@ -774,10 +774,10 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 {
                     // KeyValuePair is a struct, but it holds a reference to the array, so filling
                     // item.Value fills the array stored in the list.
-                    var item = new KeyValuePair<ulong, int[]>(BitConverter.ToUInt64((Byte[])((byte[][])outputArguments[2])[i], 0), new int[64]);
+                    var item = new KeyValuePair<ulong, int[]>(BitConverter.ToUInt64(((byte[][])outputArguments[2])[i], 0), new int[64]);
                     for (int j = 0; j < 64; j++)
                     {
-                        item.Value[j] = BitConverter.ToInt32((Byte[])((byte[][])outputArguments[2])[i], 8 + (4 * j));
+                        item.Value[j] = BitConverter.ToInt32(((byte[][])outputArguments[2])[i], 8 + (4 * j));
                     }
 
                     data.Add(item);

@@ -52,11 +52,11 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 
         public KsError WriteVariable(UserVariable Variable, Byte Value)
         {
-            return WriteVariable(Variable, BitConverter.GetBytes((Int16)Value));
+            return WriteVariable(Variable, BitConverter.GetBytes(Value));
         }
         public KsError WriteVariable(UserVariable Variable, SByte Value)
         {
-            return WriteVariable(Variable, BitConverter.GetBytes((Int16)Value));
+            return WriteVariable(Variable, BitConverter.GetBytes(Value));
         }
         public KsError WriteVariable(UserVariable Variable, UInt16 Value)
         {
@@ -151,8 +151,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 },
                 outputArguments =>
                 {
-                    Int32 e = (Int32)(Int32)outputArguments[0];
-                    Int32 LibraryId = (Int32)(Int32)outputArguments[1];
+                    Int32 e = (Int32)outputArguments[0];
+                    Int32 LibraryId = (Int32)outputArguments[1];
                     return new KsReturn<Int32>((KsError)e, LibraryId);
 
                 },
@@ -200,8 +200,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 () => new object[] { Index },
                 outputArguments =>
                 {
-                    Int32 e = (Int32)(Int32)outputArguments[0];
-                    Int32 MotorType = (Int32)(Int32)outputArguments[1];
+                    Int32 e = (Int32)outputArguments[0];
+                    Int32 MotorType = (Int32)outputArguments[1];
                     return new KsReturn<McMotorType>((KsError)e, (McMotorType)MotorType);
                 },
                 ksErr => new KsReturn<McMotorType>(ksErr),

@@ -179,7 +179,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 						axisStatus[i].Warning = (((byte[][])outputArguments[1])[i][20] == 1);
 						axisStatus[i].PowerOnPositive = (((byte[][])outputArguments[1])[i][21] == 1);
 						axisStatus[i].PowerOnNegative = (((byte[][])outputArguments[1])[i][22] == 1);
-						axisStatus[i].MotionError = (UInt16)BitConverter.ToUInt16(((byte[][])outputArguments[1])[i], 24);
+						axisStatus[i].MotionError = BitConverter.ToUInt16(((byte[][])outputArguments[1])[i], 24);
 						// The doubles start at offset 26, which is not 8-byte aligned. Each one
 						// sits 8 bytes after the one before, so 26, 34, 42 and on up to 98.
 						axisStatus[i].PositionActualValue = BitConverter.ToDouble(((byte[][])outputArguments[1])[i], 26);
@@ -200,7 +200,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 					}
 					// This point is reached only when the code is Ks_OK, so the error passed here
 					// is always Ks_OK.
-					return new Base.Api.KsReturn<Base.Api.AxisStatus[]>((Base.KsError)((int)outputArguments[0]), (Base.Api.AxisStatus[])axisStatus);
+					return new Base.Api.KsReturn<Base.Api.AxisStatus[]>((Base.KsError)((int)outputArguments[0]), axisStatus);
 				},
 				(Base.KsError ksErr) => new Base.Api.KsReturn<Base.Api.AxisStatus[]>(ksErr));
 		}
@@ -405,7 +405,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
 					for (int i = 0; i < Tracks.Length; i++)
 					{
 						((byte[][])tmpArgs[4])[i] = new byte[10];
-						((byte[][])tmpArgs[4])[i][0] = (byte)(Outputs[i].Axis ? (byte)1 : (byte)0);
+						((byte[][])tmpArgs[4])[i][0] = Outputs[i].Axis ? (byte)1 : (byte)0;
 						BitConverter.GetBytes(Outputs[i].Index).CopyTo(((byte[][])tmpArgs[4])[i], 2);
 						BitConverter.GetBytes(Outputs[i].Offset).CopyTo(((byte[][])tmpArgs[4])[i], 6);
 

@@ -329,12 +329,12 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
         {
             aPI = new Api.Api(defaultCertificateLifeTimeInMonths, certificateRecreationThresholdInMonths);
             motion = new Api.Motion(aPI as Api.Api);
-            ((aPI as Api.Api) as Api.Api).ConnectedChanged += () => { Connected = (((aPI as Api.Api) as Api.Api)).Connected; };
+            (aPI as Api.Api).ConnectedChanged += () => { Connected = (aPI as Api.Api).Connected; };
             remotefile = configurationFile;
         }
         internal override bool IsConnected()
         {
-            return (((aPI as Api.Api) as Api.Api)).Connected;
+            return (aPI as Api.Api).Connected;
         }
         /// <summary>
         /// Start a log command 
