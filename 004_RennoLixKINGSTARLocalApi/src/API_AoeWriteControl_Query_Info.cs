@@ -44,9 +44,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                     byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctAoeWriteControlCommand); //Prepare command identity                    
                     // The whole area is zeroed first so fields left over from an earlier, larger
                     // command cannot be read as part of this one.
-                    byte[] bcroom = new byte[APISMemSize];     //Command common part size
+                    byte[] zeros = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
-                    CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area
+                    CmdMemory.Write(zeros, 0, APISMemSize); //Clear common memory area
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcmd, 0, bcmd.Length);
 
@@ -143,9 +143,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                     //Prepare command parameters
                     //--------Prepare common part comman header
                     byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctAoeReadWriteCommand); //Prepare command identity                    
-                    byte[] bcroom = new byte[APISMemSize];     //Command common part size
+                    byte[] zeros = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
-                    CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area
+                    CmdMemory.Write(zeros, 0, APISMemSize); //Clear common memory area
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcmd, 0, bcmd.Length);
 

@@ -38,9 +38,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                     //Prepare command parameters
                     //--------Prepare common part comman header
                     byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctCoeReadSdoObject); //Prepare command identity                    
-                    byte[] bcroom = new byte[APISMemSize];     //Command common part size
+                    byte[] zeros = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
-                    CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area
+                    CmdMemory.Write(zeros, 0, APISMemSize); //Clear common memory area
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcmd, 0, bcmd.Length);
 
@@ -135,9 +135,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                     //Prepare command parameters
                     //--------Prepare common part comman header
                     byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctCoeWriteSdoObject); //Prepare command identity                    
-                    byte[] bcroom = new byte[APISMemSize];     //Command common part size
+                    byte[] zeros = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
-                    CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area
+                    CmdMemory.Write(zeros, 0, APISMemSize); //Clear common memory area
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcmd, 0, bcmd.Length);
 
@@ -213,9 +213,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                     //Prepare command parameters
                     //--------Prepare common part comman header
                     byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctCoeReadSdoODList); //Prepare command identity                    
-                    byte[] bcroom = new byte[APISMemSize];     //Command common part size
+                    byte[] zeros = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
-                    CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area
+                    CmdMemory.Write(zeros, 0, APISMemSize); //Clear common memory area
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcmd, 0, bcmd.Length);
 
@@ -308,9 +308,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                     //Prepare command parameters
                     //--------Prepare common part comman header
                     byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctCoeReadSdoObjectDescription); //Prepare command identity                    
-                    byte[] bcroom = new byte[APISMemSize];     //Command common part size
+                    byte[] zeros = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
-                    CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area
+                    CmdMemory.Write(zeros, 0, APISMemSize); //Clear common memory area
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcmd, 0, bcmd.Length);
 
@@ -383,9 +383,9 @@ namespace RennoLix.KINGSTAR.Local.Api
                     //Prepare command parameters
                     //--------Prepare common part comman header
                     byte[] bcmd = BitConverter.GetBytes((int)KsFunctions.fctCoeReadSdoEntryDescription); //Prepare command identity                    
-                    byte[] bcroom = new byte[APISMemSize];     //Command common part size
+                    byte[] zeros = new byte[APISMemSize];     //Command common part size
                     CmdMemory.Seek(0, SeekOrigin.Begin);
-                    CmdMemory.Write(bcroom, 0, APISMemSize); //Clear common memory area
+                    CmdMemory.Write(zeros, 0, APISMemSize); //Clear common memory area
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     CmdMemory.Write(bcmd, 0, bcmd.Length);
 
