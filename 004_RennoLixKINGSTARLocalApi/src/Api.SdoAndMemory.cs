@@ -311,7 +311,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 //Get the address where to start reading
                 int ReadFromAddress = Offset + (int)Math.Floor(BitOffset / 8.0);
                 //check target address
-                if ((ReadFromAddress < 0) || (ReadFromAddress >= 1048576))
+                if ((ReadFromAddress < 0) || (ReadFromAddress >= KsMemorySize))
                     return KsError.errWrongParameter;
                 //Get the byte where the bit is
                 KsMemory.Seek(ReadFromAddress, SeekOrigin.Begin);
@@ -348,7 +348,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 if (KsMemory == null)
                     return KsError.errSubsystemNotRunning;
                 //check target address
-                if ((Offset < 0) || (Offset >= 1048576))
+                if ((Offset < 0) || (Offset >= KsMemorySize))
                     return KsError.errWrongParameter;
                 // `GetBytes` on a `short` yields two little-endian bytes. Writing only the first
                 // one stores exactly `Value`.
@@ -374,7 +374,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 if (KsMemory == null)
                     return KsError.errSubsystemNotRunning;
                 //check target address
-                if ((Offset < 0) || (Offset + 1 >= 1048576))
+                if ((Offset < 0) || (Offset + 1 >= KsMemorySize))
                     return KsError.errWrongParameter;
                 byte[] buff = BitConverter.GetBytes(Value);
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
@@ -398,7 +398,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 if (KsMemory == null)
                     return KsError.errSubsystemNotRunning;
                 //check target address
-                if ((Offset < 0) || (Offset + 3 >= 1048576))
+                if ((Offset < 0) || (Offset + 3 >= KsMemorySize))
                     return KsError.errWrongParameter;
                 byte[] buff = BitConverter.GetBytes(Value);
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
@@ -422,7 +422,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 if (KsMemory == null)
                     return KsError.errSubsystemNotRunning;
                 //check target address
-                if ((Offset < 0) || (Offset + 7 >= 1048576))
+                if ((Offset < 0) || (Offset + 7 >= KsMemorySize))
                     return KsError.errWrongParameter;
                 byte[] buff = BitConverter.GetBytes(Value);
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
@@ -449,7 +449,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 //Get the address where to start reading
                 int ReadFromAddress = Offset + (int)Math.Floor(BitOffset / 8.0);
                 //check target address
-                if ((ReadFromAddress < 0) || (ReadFromAddress >= 1048576))
+                if ((ReadFromAddress < 0) || (ReadFromAddress >= KsMemorySize))
                     return new KsReturn<bool>(KsError.errWrongParameter);
                 //Get the byte where the bit is
                 KsMemory.Seek(ReadFromAddress, SeekOrigin.Begin);
@@ -478,7 +478,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 if (KsMemory == null)
                     return new KsReturn<byte>(KsError.errSubsystemNotRunning);
                 //check target address
-                if ((Offset < 0) || (Offset >= 1048576))
+                if ((Offset < 0) || (Offset >= KsMemorySize))
                     return new KsReturn<byte>(KsError.errWrongParameter);
                 byte[] buff = new byte[8];
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
@@ -501,7 +501,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 if (KsMemory == null)
                     return new KsReturn<ushort>(KsError.errSubsystemNotRunning);
                 //check target address
-                if ((Offset < 0) || (Offset + 1 >= 1048576))
+                if ((Offset < 0) || (Offset + 1 >= KsMemorySize))
                     return new KsReturn<ushort>(KsError.errWrongParameter);
                 // The buffer is larger than the two bytes read. `ToUInt16` only uses the first
                 // two, in little-endian order.
@@ -526,7 +526,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 if (KsMemory == null)
                     return new KsReturn<uint>(KsError.errSubsystemNotRunning);
                 //check target address
-                if ((Offset < 0) || (Offset + 3 >= 1048576))
+                if ((Offset < 0) || (Offset + 3 >= KsMemorySize))
                     return new KsReturn<uint>(KsError.errWrongParameter);
                 byte[] buff = new byte[8];
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
@@ -549,7 +549,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 if (KsMemory == null)
                     return new KsReturn<ulong>(KsError.errSubsystemNotRunning);
                 //check target address
-                if ((Offset < 0) || (Offset + 7 >= 1048576))
+                if ((Offset < 0) || (Offset + 7 >= KsMemorySize))
                     return new KsReturn<ulong>(KsError.errWrongParameter);
                 byte[] buff = new byte[8];
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
