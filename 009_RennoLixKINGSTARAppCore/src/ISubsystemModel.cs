@@ -96,7 +96,7 @@ namespace RennoLix.KINGSTAR.AppCore
         /// <summary>
         /// The configured lists are editable. The live collections below are read-only.
         /// </summary>
-        IList<IoConfiguration> ConfiguredGalvodor { get; set; }
+        IList<IoConfiguration> ConfiguredIoModules { get; set; }
         IList<AxisConfiguration> ConfiguredAxes { get; set; }
         IList<ModuleConfiguration> ConfiguredModules { get; set; }
         #endregion
@@ -104,7 +104,7 @@ namespace RennoLix.KINGSTAR.AppCore
 
         #region Subsystem Values
         ReadOnlyCollection<IAxis> Axes { get; }
-        ReadOnlyCollection<IIoModule> GalvoDor { get; }
+        ReadOnlyCollection<IIoModule> IoModules { get; }
         ReadOnlyCollection<IGroup> Groups { get; }
         bool Initialized { get; }
         bool Started { get; }

@@ -28,7 +28,7 @@ namespace KsTuning
             RequestedAxisCount = 0;
             RequestedIoCount = 0;
             ConfiguredAxes = new List<AxisConfiguration>();
-            ConfiguredGalvodor = new List<IoConfiguration>();
+            ConfiguredIoModules = new List<IoConfiguration>();
             ConfiguredModules = new List<ModuleConfiguration>();
         }
 
@@ -56,7 +56,7 @@ namespace KsTuning
         public bool Dc { get => _dc; set => Set(ref _dc, value); }
         public int DcReference { get => _dcReference; set => Set(ref _dcReference, value); }
 
-        public IList<IoConfiguration> ConfiguredGalvodor { get => _configuredGalvodor; set => Set(ref _configuredGalvodor, value); }
+        public IList<IoConfiguration> ConfiguredIoModules { get => _configuredGalvodor; set => Set(ref _configuredGalvodor, value); }
         public IList<AxisConfiguration> ConfiguredAxes { get => _configuredAxes; set => Set(ref _configuredAxes, value); }
         public IList<ModuleConfiguration> ConfiguredModules { get => _configuredModules; set => Set(ref _configuredModules, value); }
 

@@ -60,14 +60,14 @@ namespace KsTuning
         /// <summary>
         /// Gets the I/O comparison infos.
         /// </summary>
-        public ReadOnlyCollection<IIoModule> GalvoDor
+        public ReadOnlyCollection<IIoModule> IoModules
         {
             get { return __galvodor; }
             private set
             {
                 if (Equals(__galvodor, value)) return;
                 __galvodor = value;
-                RaisePropertyChanged(() => GalvoDor);
+                RaisePropertyChanged(() => IoModules);
             }
         }
         /// <summary>

@@ -71,7 +71,7 @@ namespace KsTuning
         public void SetToDefaultValues()
         {
             ConfiguredAxes = new List<AxisConfiguration>();
-            ConfiguredGalvodor = new List<IoConfiguration>();
+            ConfiguredIoModules = new List<IoConfiguration>();
             ConfiguredModules = new List<ModuleConfiguration>();
             RaisePropertyChanged(nameof(RequestedAxisCount));
             RaisePropertyChanged(nameof(RequestedIoCount));
@@ -157,7 +157,7 @@ namespace KsTuning
         /// The counts a project asks for are the axes and IO modules configured for the next start.
         /// </summary>
         public int RequestedAxisCount => Subsystem.ConfiguredAxes?.Count ?? 0;
-        public int RequestedIoCount => Subsystem.ConfiguredGalvodor?.Count ?? 0;
+        public int RequestedIoCount => Subsystem.ConfiguredIoModules?.Count ?? 0;
 
         public bool AutoUpdate { get => Subsystem.AutoUpdate; set => Subsystem.AutoUpdate = value; }
         public double Cycle { get => Subsystem.Cycle; set => Subsystem.Cycle = value; }
@@ -185,7 +185,7 @@ namespace KsTuning
         public bool DcMasterShift { get => Subsystem.DcMasterShift; set => Subsystem.DcMasterShift = value; }
         public bool DcCheck { get => Subsystem.DcCheck; set => Subsystem.DcCheck = value; }
         public int DcReference { get => Subsystem.DcReference; set => Subsystem.DcReference = value; }
-        public IList<IoConfiguration> ConfiguredGalvodor { get => Subsystem.ConfiguredGalvodor; set => Subsystem.ConfiguredGalvodor = value; }
+        public IList<IoConfiguration> ConfiguredIoModules { get => Subsystem.ConfiguredIoModules; set => Subsystem.ConfiguredIoModules = value; }
         public IList<AxisConfiguration> ConfiguredAxes { get => Subsystem.ConfiguredAxes; set => Subsystem.ConfiguredAxes = value; }
         public IList<ModuleConfiguration> ConfiguredModules { get => Subsystem.ConfiguredModules; set => Subsystem.ConfiguredModules = value; }
         public bool Alias { get => Subsystem.Alias; set => Subsystem.Alias = value; }
@@ -193,7 +193,7 @@ namespace KsTuning
         public bool Heartbeat { get => Subsystem.Heartbeat; set => Subsystem.Heartbeat = value; }
 
         public ReadOnlyCollection<IAxis> Axes => Subsystem.Axes;
-        public ReadOnlyCollection<IIoModule> GalvoDor => Subsystem.GalvoDor;
+        public ReadOnlyCollection<IIoModule> IoModules => Subsystem.IoModules;
         public ReadOnlyCollection<IGroup> Groups => Subsystem.Groups;
         public ReadOnlyCollection<ISlave> Slaves => Subsystem.Slaves;
         public bool Initialized => Subsystem.Initialized;

@@ -25,15 +25,15 @@ namespace KsTuning
         {
             _licenseStore = licenseStore;
             // The read-only wrappers are views over the internal collections, so items added later
-            // by the scanner show through Axes, GalvoDor and Groups without rewrapping.
+            // by the scanner show through Axes, IoModules and Groups without rewrapping.
             Axes = new ReadOnlyCollection<IAxis>(AxesInternal);
-            GalvoDor = new ReadOnlyCollection<IIoModule>(GalvoDorInteral);
+            IoModules = new ReadOnlyCollection<IIoModule>(GalvoDorInteral);
             Groups = new ReadOnlyCollection<IGroup>(GroupsInternal);
             // The wrapper instance never changes when items are added or removed, so the Equals
             // guard in the Axes setter would never raise a notification; this handler raises it on
             // every add, remove or Clear instead.
             AxesInternal.CollectionChanged += (s, e) => RaisePropertyChanged(nameof(Axes));
-            GalvoDorInteral.CollectionChanged += (s, e) => RaisePropertyChanged(nameof(GalvoDor));
+            GalvoDorInteral.CollectionChanged += (s, e) => RaisePropertyChanged(nameof(IoModules));
             GroupsInternal.CollectionChanged += (s, e) => RaisePropertyChanged(nameof(Groups));
 
         }
@@ -43,7 +43,7 @@ namespace KsTuning
         public ObservableCollection<IIoModule> GalvoDorInteral
         {
             get { return galvodor; }
-            // Axes, GalvoDor and Groups wrap the collection that was present at construction, and the
+            // Axes, IoModules and Groups wrap the collection that was present at construction, and the
             // CollectionChanged handlers are attached to that instance only.
             internal set
             {
@@ -99,7 +99,7 @@ namespace KsTuning
        
 
 
-        public ReadOnlyCollection<IIoModule> GalvoDor
+        public ReadOnlyCollection<IIoModule> IoModules
         {
             get { return galvodorBack; }
             set
@@ -134,7 +134,7 @@ namespace KsTuning
 
          IList<IoConfiguration> configuredGalvodor = new List<IoConfiguration>();
 
-        public IList<IoConfiguration> ConfiguredGalvodor
+        public IList<IoConfiguration> ConfiguredIoModules
         {
             get { return configuredGalvodor; }
             set
@@ -948,7 +948,7 @@ namespace KsTuning
             // instead of blocking on Start.
             TaskCompletionSource<object> taskCompletionSource = new TaskCompletionSource<object>();
 
-            // Start returns at once. Axes, GalvoDor, Started and State change later on a thread-pool
+            // Start returns at once. Axes, IoModules, Started and State change later on a thread-pool
             // thread, so UI observers receive their notifications off the dispatcher thread.
             System.Threading.Tasks.Task.Run(async () =>
             {
@@ -1003,7 +1003,7 @@ namespace KsTuning
             }
 
             // Each Clear raises CollectionChanged, which in turn raises PropertyChanged for Axes
-            // and GalvoDor through the handlers attached in the constructor.
+            // and IoModules through the handlers attached in the constructor.
             AxesInternal.Clear();
             GalvoDorInteral.Clear();
 

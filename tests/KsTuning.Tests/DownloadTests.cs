@@ -102,7 +102,7 @@ namespace KsTuning.Tests
         public async Task TheHomeSwitchIsEnabledOnTheModuleDownloaded()
         {
             var axes = await BusAxes();
-            var io = (await _console.Start()).GalvoDor.Single();
+            var io = (await _console.Start()).IoModules.Single();
             var homeSwitch = axes[0].Axis.HomeSwitch;
 
             homeSwitch.Enable = false;

@@ -203,7 +203,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
         {
             Subsystem subsystem = await StartedSubsystem();
             IAxis axis = subsystem.Axes[0];
-            Assert.Equal(new[] { 7, 3 }, new[] { axis.Alias, subsystem.GalvoDor[0].Alias });
+            Assert.Equal(new[] { 7, 3 }, new[] { axis.Alias, subsystem.IoModules[0].Alias });
 
             subsystem.Alias = true;
             axis.UnitConversion = true;
@@ -240,7 +240,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
         {
             Subsystem subsystem = await StartedSubsystem();
             IAxis axis = subsystem.Axes[0];
-            IModule module = subsystem.GalvoDor[1];
+            IModule module = subsystem.IoModules[1];
             axis.Alias = 9;
             module.Alias = 4;
 

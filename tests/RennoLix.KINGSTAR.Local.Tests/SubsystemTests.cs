@@ -56,7 +56,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
             Assert.Equal(2, _subsystem.Axes.Count);
             Assert.Equal(new object[] { "DriveB", 4096u, false }, new object[] { _subsystem.Axes[0].Name, _subsystem.Axes[0].Resolution, _subsystem.Axes[0].Simulation });
             Assert.True(_subsystem.Axes[1].Simulation);
-            Assert.Equal("EL2008", Assert.Single(_subsystem.GalvoDor).Name);
+            Assert.Equal("EL2008", Assert.Single(_subsystem.IoModules).Name);
         }
 
         [Fact]
@@ -68,14 +68,14 @@ namespace RennoLix.KINGSTAR.Local.Tests
 
             Assert.True(subsystem.Started);
             Assert.Equal(new[] { "DriveA", "DriveB" }, subsystem.Axes.Select(a => a.Name));
-            Assert.Equal(new[] { "EL1008 1/0", "EL2008 0/1" }, subsystem.GalvoDor.Select(m => $"{m.Name} {m.InputLength}/{m.OutputLength}"));
+            Assert.Equal(new[] { "EL1008 1/0", "EL2008 0/1" }, subsystem.IoModules.Select(m => $"{m.Name} {m.InputLength}/{m.OutputLength}"));
             await subsystem.Stop().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
             for (int i = 0; i < 100 && subsystem.Started; i++)
                 await Task.Delay(10);
 
             Assert.False(subsystem.Started);
             Assert.Empty(subsystem.Axes);
-            Assert.Empty(subsystem.GalvoDor);
+            Assert.Empty(subsystem.IoModules);
         }
 
         [Fact]

@@ -52,11 +52,11 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
         public bool DcMasterShift { get; set; }
         public bool DcCheck { get; set; }
         public int DcReference { get; set; }
-        public IList<IoConfiguration> ConfiguredGalvodor { get; set; }
+        public IList<IoConfiguration> ConfiguredIoModules { get; set; }
         public IList<AxisConfiguration> ConfiguredAxes { get; set; }
         public IList<ModuleConfiguration> ConfiguredModules { get; set; }
         public ReadOnlyCollection<IAxis> Axes { get; } = new ReadOnlyCollection<IAxis>(new List<IAxis>());
-        public ReadOnlyCollection<IIoModule> GalvoDor { get; } = new ReadOnlyCollection<IIoModule>(new List<IIoModule>());
+        public ReadOnlyCollection<IIoModule> IoModules { get; } = new ReadOnlyCollection<IIoModule>(new List<IIoModule>());
         public ReadOnlyCollection<IGroup> Groups { get; } = new ReadOnlyCollection<IGroup>(new List<IGroup>());
         public bool Initialized { get; private set; }
         public bool Started { get; private set; }

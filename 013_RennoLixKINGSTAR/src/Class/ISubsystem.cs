@@ -84,7 +84,7 @@ namespace RennoLix.KINGSTAR.Class
 		/// <summary>
 		/// The configured lists are settable. The live collections below are read-only.
 		/// </summary>
-		IList<IoConfiguration> ConfiguredGalvodor { get; set; }
+		IList<IoConfiguration> ConfiguredIoModules { get; set; }
 		IList<AxisConfiguration> ConfiguredAxes { get; set; }
 		IList<ModuleConfiguration> ConfiguredModules { get; set; }
 
@@ -96,7 +96,7 @@ namespace RennoLix.KINGSTAR.Class
 		/// ReadOnlyCollection stops callers from adding or removing items through these references.
 		/// </summary>
 		System.Collections.ObjectModel.ReadOnlyCollection<IAxis> Axes { get; }
-		System.Collections.ObjectModel.ReadOnlyCollection<IIoModule> GalvoDor { get; }
+		System.Collections.ObjectModel.ReadOnlyCollection<IIoModule> IoModules { get; }
 		System.Collections.ObjectModel.ReadOnlyCollection<IGroup> Groups { get; }
 		System.Collections.ObjectModel.ReadOnlyCollection<ICamTable> Tables { get; }
 		System.Collections.ObjectModel.ReadOnlyCollection<ITrigger> Triggers { get; }

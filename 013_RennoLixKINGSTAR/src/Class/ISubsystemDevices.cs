@@ -9,7 +9,7 @@ namespace RennoLix.KINGSTAR.Class
     /// </summary>
     public interface ISubsystemDevices: INotifyPropertyChanged
     {
-        ReadOnlyCollection<IIoModule> GalvoDor { get; }
+        ReadOnlyCollection<IIoModule> IoModules { get; }
         ReadOnlyCollection<IAxisFull> Axes
         {
             get;

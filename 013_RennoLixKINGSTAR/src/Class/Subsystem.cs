@@ -231,7 +231,7 @@ namespace RennoLix.KINGSTAR.Class
 					}
 					this.ConfiguredAxes.Add(axisConfiguration);
 				}
-				this.ConfiguredGalvodor.Clear();
+				this.ConfiguredIoModules.Clear();
 				for (int j = 0; j < subsystemData.RequestedIoCount; j++)
 				{
 					IoConfiguration ioConfiguration = new IoConfiguration();
@@ -245,7 +245,7 @@ namespace RennoLix.KINGSTAR.Class
 						ioConfiguration.ProductCode = ioModuleData.ProductCode;
 						ioConfiguration.RevisionNumber = ioModuleData.RevisionNumber;
 					}
-					this.ConfiguredGalvodor.Add(ioConfiguration);
+					this.ConfiguredIoModules.Add(ioConfiguration);
 				}
 				this.ConfigurationFile = configurationFile;
 			}

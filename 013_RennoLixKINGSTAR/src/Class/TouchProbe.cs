@@ -26,10 +26,10 @@ namespace RennoLix.KINGSTAR.Class
         {
             get
             {
-                // The index points into Axes or into GalvoDor depending on the Axis flag that Source
+                // The index points into Axes or into IoModules depending on the Axis flag that Source
                 // recorded when it was set.
                 if (_trigger.Axis) return Axis.container.Axes[_trigger.Index];
-                return Axis.container.GalvoDor[_trigger.Index];
+                return Axis.container.IoModules[_trigger.Index];
             }
             set
             {

@@ -504,7 +504,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
                 ConfiguredAxes.Add(config);
             }
 
-            ConfiguredGalvodor.Clear();
+            ConfiguredIoModules.Clear();
             // Entries are filled the same way as axes: one per requested index, defaults where no
             // entry exists, and an exception on a duplicate index.
             for (int id = 0; id < data.RequestedIoCount; ++id)
@@ -520,7 +520,7 @@ namespace RennoLix.KINGSTAR.OpcUa.Class
                     config.RevisionNumber = cnf.RevisionNumber;
                 }
 
-                ConfiguredGalvodor.Add(config);
+                ConfiguredIoModules.Add(config);
             }
             // This stores the path that was requested, not the local copy that was actually
             // loaded.

@@ -51,7 +51,7 @@ namespace ScanBus
 
         // The lists are copied while the bus is up; with the bus stopped nothing would be listed.
         result.Axes = sub.Axes.Select(n => new ConnectedAxis(n)).ToList();
-        result.GalvoDor = sub.GalvoDor.Select(n => new ConnectedIO(n)).ToList();
+        result.GalvoDor = sub.IoModules.Select(n => new ConnectedIO(n)).ToList();
 
         if (!alreadyStarted) {
           // Stop bus

@@ -1906,7 +1906,7 @@ namespace RennoLix.KINGSTAR.Base.Class
             {
                 if (container.Alias == true)
                 {
-                    foreach (var element in container.GalvoDor)
+                    foreach (var element in container.IoModules)
                     {
                         if (element.Alias == currentIndex.Value)
                         {
@@ -1914,9 +1914,9 @@ namespace RennoLix.KINGSTAR.Base.Class
                         }
                     }
                 }
-                else if (currentIndex.Value >= 0 && currentIndex.Value < container.GalvoDor.Count)
+                else if (currentIndex.Value >= 0 && currentIndex.Value < container.IoModules.Count)
                 {
-                    target.SetModule(container.GalvoDor[currentIndex.Value]);
+                    target.SetModule(container.IoModules[currentIndex.Value]);
                 }
             }
         }

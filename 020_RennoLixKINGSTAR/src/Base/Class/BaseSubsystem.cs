@@ -24,7 +24,7 @@ namespace RennoLix.KINGSTAR.Base.Class
         private readonly List<KsCommand> commands = new List<KsCommand>();
         private readonly List<ISlave> slaves = new List<ISlave>();
         internal readonly List<IAxis> axes = new List<IAxis>();
-        internal readonly List<IIoModule> galvoDor = new List<IIoModule>();
+        internal readonly List<IIoModule> ioModules = new List<IIoModule>();
         private readonly List<IGroup> groups = new List<IGroup>();
         private readonly List<ICamTable> tables = new List<ICamTable>();
         private readonly List<ITrigger> triggers = new List<ITrigger>();
@@ -48,7 +48,7 @@ namespace RennoLix.KINGSTAR.Base.Class
             _updateInterval = updateInterval;
             ConfigurationFile = configurationFile;
             Axes = new ReadOnlyCollection<IAxis>(axes);
-            GalvoDor = new ReadOnlyCollection<IIoModule>(galvoDor);
+            IoModules = new ReadOnlyCollection<IIoModule>(ioModules);
             Slaves = new ReadOnlyCollection<ISlave>(slaves);
             Groups = new ReadOnlyCollection<IGroup>(groups);
             Tables = new ReadOnlyCollection<ICamTable>(tables);
@@ -92,7 +92,7 @@ namespace RennoLix.KINGSTAR.Base.Class
         public bool AutoUpdate { get; set; }
         public bool ShutdownHandler { get; set; }
         public IList<AxisConfiguration> ConfiguredAxes { get; set; } = new List<AxisConfiguration>();
-        public IList<IoConfiguration> ConfiguredGalvodor { get; set; } = new List<IoConfiguration>();
+        public IList<IoConfiguration> ConfiguredIoModules { get; set; } = new List<IoConfiguration>();
         public IList<ModuleConfiguration> ConfiguredModules { get; set; } = new List<ModuleConfiguration>();
         public string ConfigurationFile { get; protected set; }
         #endregion
@@ -102,7 +102,7 @@ namespace RennoLix.KINGSTAR.Base.Class
         public EthercatState State { get; private set; } = EthercatState.ecatOffline;
         public bool Started => State != EthercatState.ecatOffline && State != EthercatState.ecatUnknown;
         public ReadOnlyCollection<IAxis> Axes { get; }
-        public ReadOnlyCollection<IIoModule> GalvoDor { get; }
+        public ReadOnlyCollection<IIoModule> IoModules { get; }
         public ReadOnlyCollection<ISlave> Slaves { get; }
         public ReadOnlyCollection<IGroup> Groups { get; }
         public ReadOnlyCollection<ICamTable> Tables { get; }
@@ -221,11 +221,11 @@ namespace RennoLix.KINGSTAR.Base.Class
                 details.Status.RevisionNumber = axis.RevisionNumber;
                 Check("ConfigureAxis", aPI.ConfigureAxis(i, details));
             }
-            if (ConfiguredGalvodor.Count > 0)
-                Check("SetConfiguredIoCount", aPI.SetConfiguredIoCount(ConfiguredGalvodor.Count));
-            for (int i = 0; i < ConfiguredGalvodor.Count; i++)
+            if (ConfiguredIoModules.Count > 0)
+                Check("SetConfiguredIoCount", aPI.SetConfiguredIoCount(ConfiguredIoModules.Count));
+            for (int i = 0; i < ConfiguredIoModules.Count; i++)
             {
-                IoConfiguration io = ConfiguredGalvodor[i];
+                IoConfiguration io = ConfiguredIoModules[i];
                 Check("ConfigureIo", aPI.ConfigureIo(i, new SlaveStatus
                 {
                     Name = io.Name,
@@ -418,7 +418,7 @@ namespace RennoLix.KINGSTAR.Base.Class
         /// <summary>
         /// Every update interval: refresh the state, the slaves and the commands in progress, and
         /// read the mailbox, until cancelTickAction is cancelled. The first tick runs before the
-        /// constructor returns, so Started, Slaves, Axes and GalvoDor already show a bus that is up.
+        /// constructor returns, so Started, Slaves, Axes and IoModules already show a bus that is up.
         /// </summary>
         protected void StartTickActionLoop()
         {
@@ -474,10 +474,10 @@ namespace RennoLix.KINGSTAR.Base.Class
                         axes.Add(new Axis(this, i));
                     if (axes.Count > axesCount)
                         axes.RemoveRange(axesCount, axes.Count - axesCount);
-                    for (int i = galvoDor.Count; i < ioCount; i++)
-                        galvoDor.Add(new IoModule(this, i));
-                    if (galvoDor.Count > ioCount)
-                        galvoDor.RemoveRange(ioCount, galvoDor.Count - ioCount);
+                    for (int i = ioModules.Count; i < ioCount; i++)
+                        ioModules.Add(new IoModule(this, i));
+                    if (ioModules.Count > ioCount)
+                        ioModules.RemoveRange(ioCount, ioModules.Count - ioCount);
                     KsReturn<AxisStatus[]> axesStatus = axes.Count > 0 ? motion.GetAxesStatus(axes.Select(a => a.IndexAlias).ToArray()) : null;
                     for (int i = 0; axesStatus?.ErrorId == KsError.errNoError && i < axes.Count; i++)
                         ((Axis)axes[i]).UpdateStatus(axesStatus.Value[i]);

@@ -94,7 +94,7 @@ namespace RennoLix.KINGSTAR.Base.Class
 
     /// <summary>
     /// One configured I/O module: the identity and process-data lengths (in bits) the project file
-    /// requests for it (a subsystem's ConfiguredGalvodor).
+    /// requests for it (a subsystem's ConfiguredIoModules).
     /// </summary>
     public class IoConfiguration
     {

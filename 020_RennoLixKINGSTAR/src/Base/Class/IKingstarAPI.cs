@@ -1342,10 +1342,10 @@ namespace RennoLix.KINGSTAR.Base.Class
         bool AutoUpdate { get; set; }
 
         /// <summary>
-        /// The Configured lists are settable inputs. The Axes, GalvoDor, Groups, Tables and Triggers
+        /// The Configured lists are settable inputs. The Axes, IoModules, Groups, Tables and Triggers
         /// collections below are read-only results.
         /// </summary>
-        IList<IoConfiguration> ConfiguredGalvodor { get; set; }
+        IList<IoConfiguration> ConfiguredIoModules { get; set; }
 
         IList<AxisConfiguration> ConfiguredAxes { get; set; }
 
@@ -1362,7 +1362,7 @@ namespace RennoLix.KINGSTAR.Base.Class
         /// <summary>
         /// This property returns the list of configured I/Os.
         /// </summary>
-        ReadOnlyCollection<IIoModule> GalvoDor
+        ReadOnlyCollection<IIoModule> IoModules
         {
             get;
         }

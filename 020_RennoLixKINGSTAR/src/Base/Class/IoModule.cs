@@ -7,7 +7,7 @@ using RennoLix.KINGSTAR.Base.Api;
 namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
-    /// One I/O module of the subsystem (an entry of GalvoDor), addressed like an axis by IndexAlias.
+    /// One I/O module of the subsystem (an entry of IoModules), addressed like an axis by IndexAlias.
     /// Identity and image lengths come from GetIOByIndex; the process image is read and written
     /// through the runtime's I/O calls (bit offsets for bool, byte offsets otherwise; 64-bit values
     /// as two dwords, low half first), CoE objects through the I/O SDO calls.

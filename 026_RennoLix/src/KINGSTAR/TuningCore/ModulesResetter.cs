@@ -97,7 +97,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             // Add variables for GalvoDor (axes) to name checker by using ESI or EtherCAT
             long previousSlaveId = -1;
-            foreach (var io in _subsystemDevices.GalvoDor.Select(a => new IoModel(a)))
+            foreach (var io in _subsystemDevices.IoModules.Select(a => new IoModel(a)))
             {
                 var camp = _ioCampFactory.CreateCampForOnlineIO(io);
                 _modulesInternalAccess.GalvoDorInternal.Add(camp);   // Add until no more GalvoDor to add

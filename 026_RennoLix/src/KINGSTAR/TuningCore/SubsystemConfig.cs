@@ -258,7 +258,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             // A null list counts as 0. For example, 3 configured axes give RequestedAxisCount = 3.
             updateValues(RequestedAxisCount, _subsystemInfo.ConfiguredAxes == null ? 0 : _subsystemInfo.ConfiguredAxes.Count, updateActualValueOnly);
-            updateValues(RequestedIoCount, _subsystemInfo.ConfiguredGalvodor == null ? 0 : _subsystemInfo.ConfiguredGalvodor.Count, updateActualValueOnly);
+            updateValues(RequestedIoCount, _subsystemInfo.ConfiguredIoModules == null ? 0 : _subsystemInfo.ConfiguredIoModules.Count, updateActualValueOnly);
             updateValues(IsAllowedToCreateSimulatedDevices, _subsystemInfo.IsAllowedToCreateSimulatedDevices, updateActualValueOnly);
             updateValues(Alias, _subsystemInfo.Alias, updateActualValueOnly);
         }

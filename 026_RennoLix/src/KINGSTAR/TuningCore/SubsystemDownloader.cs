@@ -54,7 +54,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // Axes and I/Os are rebuilt as fresh lists sized by the requested counts, not by the
             // modules found.
             _subsystemInfo.ConfiguredAxes = createConfiguredAxes(_config.RequestedAxisCount.ConfigValue);
-            _subsystemInfo.ConfiguredGalvodor = createConfiguredGalvoDor(_config.RequestedIoCount.ConfigValue);
+            _subsystemInfo.ConfiguredIoModules = createConfiguredGalvoDor(_config.RequestedIoCount.ConfigValue);
 
         }
 

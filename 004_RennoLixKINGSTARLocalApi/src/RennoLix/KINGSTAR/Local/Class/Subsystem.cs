@@ -247,7 +247,7 @@ namespace RennoLix.KINGSTAR.Local.Class
                 ConfiguredAxes.Add(newaxis);
             }
 
-            ConfiguredGalvodor.Clear();
+            ConfiguredIoModules.Clear();
 
             for (int i = 0; i < configuration.RequestedIoCount; i++)
             {
@@ -262,7 +262,7 @@ namespace RennoLix.KINGSTAR.Local.Class
                     io.ProductCode = localio.ProductCode;
                     io.RevisionNumber = localio.RevisionNumber;
                 }
-                ConfiguredGalvodor.Add(io);
+                ConfiguredIoModules.Add(io);
             }
             ConfigurationFile = configurationFile;
         }
