@@ -93,7 +93,7 @@ namespace RennoLix.KINGSTAR.API
 
                         // Arguments start at pDATA inside the block; here the only argument is the
                         // drive index as a 4-byte int in machine byte order.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.pDATA, SeekOrigin.Begin);
                         Buffer = BitConverter.GetBytes(Index);
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
@@ -117,8 +117,8 @@ namespace RennoLix.KINGSTAR.API
                         // bytes into a 64-byte buffer; if NAME_MAX were larger than 64, Read would
                         // throw and the call would return Failed through the catch.
                         Buffer = new Byte[64];
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA), SeekOrigin.Begin);
-                        Subsystem.KSMSharedMem.Read(Buffer, 0, (int)(CharDef.NAME_MAX));
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.pDATA, SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Read(Buffer, 0, CharDef.NAME_MAX);
                         // The name is fixed-width and NUL-padded, so trailing and leading '\0'
                         // characters are trimmed. A name that fills the whole field comes back
                         // untrimmed at full length.
@@ -127,72 +127,72 @@ namespace RennoLix.KINGSTAR.API
                         // Fields after the name sit at fixed offsets from pDATA + NAME_MAX: four
                         // 32-bit values at +0, +4, +8 and +12, then SlaveId at +16.
                         Buffer = new Byte[4];
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Details.VendorId = BitConverter.ToUInt32(Buffer, 0);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 4 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 4 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Details.ProductCode = BitConverter.ToUInt32(Buffer, 0);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 8 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 8 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Details.RevisionNumber = BitConverter.ToUInt32(Buffer, 0);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 12 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 12 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Details.SerialNumber = BitConverter.ToUInt32(Buffer, 0);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 16 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 16 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Details.SlaveId = BitConverter.ToUInt32(Buffer, 0);
 
                         // The 16-bit fields follow at +20, +22, +24 and +26, so each one needs
                         // only a 2-byte buffer.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 20 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 20 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Buffer = new Byte[2];
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 2);
                         Details.AliasAddress = BitConverter.ToUInt16(Buffer, 0);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 22 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 22 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 2);
                         Details.PhysAddress = BitConverter.ToUInt16(Buffer, 0);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 24 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 24 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 2);
                         // The raw 16-bit value is cast to EcatState unchecked; a value with no
                         // matching member is kept as an unnamed enum value rather than rejected.
                         Details.SlaveState = (EcatState)((UInt16)BitConverter.ToUInt16(Buffer, 0));
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 26 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 26 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 2);
                         Details.Status = BitConverter.ToUInt16(Buffer, 0);
 
                         // Pitch is an 8-byte double at +32 from pDATA + NAME_MAX, so bytes +28 to
                         // +31 are not read into any field.
                         Buffer = new Byte[8];
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 32 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 32 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 8);
                         Details.Pitch = BitConverter.ToDouble(Buffer, 0);
 
                         // EncoderRes is a 32-bit value at +40. The next field is read at +52, so
                         // bytes +44 to +51 are not read.
                         Buffer = new Byte[4];
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 40 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 40 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Details.EncoderRes = BitConverter.ToUInt32(Buffer, 0);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 52 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 52 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Details.CycleTime = BitConverter.ToUInt32(Buffer, 0);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 56 + CharDef.NAME_MAX), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 56 + CharDef.NAME_MAX), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Details.VariableIndexOffset = BitConverter.ToUInt32(Buffer, 0); 
 
                         // hbREADY holds the status written by the real-time side; it is read only
                         // after all data fields, and its int value becomes the ReturnCode.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)APIDATAParms.hbREADY, SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.hbREADY, SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         // Rewinds to the block start before the mutex is released, so the next
                         // command begins from a known position.
@@ -269,14 +269,14 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);                        
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.pDATA, SeekOrigin.Begin);
                         Buffer = BitConverter.GetBytes(Index);
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
                         // The alias is sent as a full 4-byte int even though the alias field read
                         // by GetDetails is 16 bits wide; the real-time side decides how the value
                         // is used.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 4), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 4), SeekOrigin.Begin);
                         Buffer = BitConverter.GetBytes(Alias);
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
@@ -293,7 +293,7 @@ namespace RennoLix.KINGSTAR.API
 
                         // Buffer still holds the 4 alias bytes, which is exactly the size the
                         // status read needs, so it is reused.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)APIDATAParms.hbREADY, SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.hbREADY, SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
 
@@ -363,7 +363,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);                        
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.pDATA, SeekOrigin.Begin);
                         Buffer = BitConverter.GetBytes(Index);
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
                         // Rewinds to the block start before signalling, as in every other request.
@@ -379,13 +379,13 @@ namespace RennoLix.KINGSTAR.API
 
                         // The reply alias is a 4-byte signed int at pDATA + 4, the same slot
                         // SetAlias writes to.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 4), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 4), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         // Alias is assigned before the status is read, so it is set even when the
                         // returned code reports an error.
                         Alias = BitConverter.ToInt32(Buffer, 0);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)APIDATAParms.hbREADY, SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.hbREADY, SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
 
@@ -455,7 +455,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);                        
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.pDATA, SeekOrigin.Begin);
                         Buffer = BitConverter.GetBytes(Index);
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
@@ -471,13 +471,13 @@ namespace RennoLix.KINGSTAR.API
 
                         // Reply layout after pDATA: state at +4, then warning, fault, in-target
                         // and limit flags at +8, +12, +16 and +20, each a 32-bit word.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 4), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 4), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         // The state is cast unchecked, so an unknown value is kept as an unnamed
                         // CiA402State.
                         Status.CiA402State = (CiA402State)((int)BitConverter.ToUInt32(Buffer, 0));
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 8), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 8), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         // Each flag word counts as true for any non-zero value, not only 1.
                         if (BitConverter.ToUInt32(Buffer, 0) == 0)
@@ -485,21 +485,21 @@ namespace RennoLix.KINGSTAR.API
                         else
                             Status.Warning = true;
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 12), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 12), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         if (BitConverter.ToUInt32(Buffer, 0) == 0)
                             Status.Fault = false;
                         else
                             Status.Fault = true;
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 16), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 16), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         if (BitConverter.ToUInt32(Buffer, 0) == 0)
                             Status.InTarget = false;
                         else
                             Status.InTarget = true;
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 20), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 20), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         if (BitConverter.ToUInt32(Buffer, 0) == 0)
                             Status.LimitActive = false;
@@ -507,7 +507,7 @@ namespace RennoLix.KINGSTAR.API
                             Status.LimitActive = true;
 
                         // The status word is read after the data, as in every other request.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)APIDATAParms.hbREADY, SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.hbREADY, SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
 
@@ -572,7 +572,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);                        
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.pDATA, SeekOrigin.Begin);
                         Buffer = BitConverter.GetBytes(Index);
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
@@ -587,13 +587,13 @@ namespace RennoLix.KINGSTAR.API
 
                         // The mode is a 32-bit word at pDATA + 4, cast unchecked to ControlMode,
                         // so an unknown value is kept as an unnamed member.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 4), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 4), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         // ControlMode is assigned before the status is read, so it changes even
                         // when the returned code reports an error.
                         ControlMode = (ControlMode)((int)BitConverter.ToUInt32(Buffer, 0));
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)APIDATAParms.hbREADY, SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.hbREADY, SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
 
@@ -659,7 +659,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);                        
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.pDATA, SeekOrigin.Begin);
                         Buffer = BitConverter.GetBytes(Index);
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
@@ -674,13 +674,13 @@ namespace RennoLix.KINGSTAR.API
 
                         // Despite its name, NumOfModes holds a bit mask, not a count; each set bit
                         // below adds one mode.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 4), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 4), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         uint NumOfModes = BitConverter.ToUInt32(Buffer, 0);
 
                         // The status is read before the mutex is released, while the block still
                         // holds this reply.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)APIDATAParms.hbREADY, SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.hbREADY, SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
 
@@ -773,13 +773,13 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.pDATA, SeekOrigin.Begin);
                         Buffer = BitConverter.GetBytes(Index);
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
                         // The mode is sent as its enum value in a 32-bit word at pDATA + 4, the
                         // same slot GetControlMode reads from.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 4), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 4), SeekOrigin.Begin);
                         Buffer = BitConverter.GetBytes((int)ControlMode); ;
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
@@ -796,7 +796,7 @@ namespace RennoLix.KINGSTAR.API
 
                         // Buffer still holds the 4 mode bytes, so it is reused for the status
                         // word.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.hbREADY), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.hbREADY, SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
 
@@ -861,7 +861,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.pDATA, SeekOrigin.Begin);
                         Buffer = BitConverter.GetBytes(Index);
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
@@ -876,13 +876,13 @@ namespace RennoLix.KINGSTAR.API
 
                         // The cycle is read as an unsigned 32-bit value and cast to int, so values
                         // above int.MaxValue come back negative.
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)(APIDATAParms.pDATA + 4), SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (APIDATAParms.pDATA + 4), SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         // Cycle is assigned before the status is read, so it is set even when the
                         // returned code reports an error.
                         Cycle = (int)BitConverter.ToUInt32(Buffer, 0);
 
-                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + (int)APIDATAParms.hbREADY, SeekOrigin.Begin);
+                        Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset + APIDATAParms.hbREADY, SeekOrigin.Begin);
                         Subsystem.KSMSharedMem.Read(Buffer, 0, 4);
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
 

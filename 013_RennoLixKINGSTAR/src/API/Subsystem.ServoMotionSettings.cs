@@ -54,12 +54,12 @@ namespace RennoLix.KINGSTAR.API {
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the servo no.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Index);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the profile type.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
                         // The enum goes into the block as its int value, so the real-time side and
                         // this enum must agree on the numbering.
                         CmdBuf = BitConverter.GetBytes((int)Type);
@@ -133,33 +133,33 @@ namespace RennoLix.KINGSTAR.API {
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the servo no.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Index);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write profile settings.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
                         // Each Seek sets the position explicitly instead of relying on the end of
                         // the previous write, so the slot offsets stay fixed even if a value's
                         // byte width changes.
                         CmdBuf = BitConverter.GetBytes(Settings.MinimumVelocity);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8 + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8 + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Settings.MaximumVelocity);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8 * 2 + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8 * 2 + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Settings.Acceleration);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8 * 3 + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8 * 3 + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Settings.Deceleration);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8 * 4 + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8 * 4 + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Settings.AccelerationJerk);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8 * 5 + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8 * 5 + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Settings.DecelerationJerk);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8 * 6 + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8 * 6 + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Settings.Jolt);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
@@ -221,21 +221,21 @@ namespace RennoLix.KINGSTAR.API {
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the servo no.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Index);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write profile settings.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Acc);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8 + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8 + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Dec);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8 * 2 + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8 * 2 + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(MinVel);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8 * 3 + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8 * 3 + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(MaxVel);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
@@ -301,24 +301,24 @@ namespace RennoLix.KINGSTAR.API {
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the servo no.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Index);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the sensor type.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(SenserType);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write module no.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8, SeekOrigin.Begin);
                         // Both the module slot and the bit slot are written even when ServoSensor
                         // is true.
                         CmdBuf = BitConverter.GetBytes(ModuleIndex);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write bit index.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 12, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 12, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(BitOffset);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
@@ -384,27 +384,27 @@ namespace RennoLix.KINGSTAR.API {
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the servo no.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Index);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the sensor type.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(SenserType);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write module no.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(ModuleIndex);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write bit index.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 12, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 12, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(BitOffset);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the invert flag.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 16, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 16, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(intInvert);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
@@ -470,26 +470,26 @@ namespace RennoLix.KINGSTAR.API {
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the servo no.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Index);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the sensor type.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(SenserType);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write module no.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 8, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 8, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(ModuleIndex);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // The bit offset goes at P+12 and the invert flag at P+16, the same as in
                         // SetMaxSensor.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 12, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 12, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(BitOffset);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 16, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 16, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(intInvert);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
@@ -546,12 +546,12 @@ namespace RennoLix.KINGSTAR.API {
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the servo no.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Index);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the value.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
                         // The double is written in the machine's own byte order, which the
                         // real-time side must read the same way.
                         CmdBuf = BitConverter.GetBytes(Resolution);
@@ -609,12 +609,12 @@ namespace RennoLix.KINGSTAR.API {
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write the servo no.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Index);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
                         // Write pitch value.
-                        KSMSharedMem.Seek(APIOffset + (int)APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
+                        KSMSharedMem.Seek(APIOffset + APicmdPara.APICmdParaOffset + 4, SeekOrigin.Begin);
                         CmdBuf = BitConverter.GetBytes(Pitch);
                         KSMSharedMem.Write(CmdBuf, 0, CmdBuf.Length);
 
