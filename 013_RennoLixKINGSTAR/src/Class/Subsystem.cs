@@ -26,8 +26,7 @@ namespace RennoLix.KINGSTAR.Class
 			// The subsystem instance is created before anything else. If creation fails the
 			// constructor throws before any shared memory is opened.
 			KsError ksError = this.aPI.Create(instance, idealProcessor);
-			bool flag = ksError != KsError.errNoError;
-			if (flag)
+			if (ksError != KsError.errNoError)
 			{
 				throw new KsException("Create", ksError, null);
 			}
@@ -50,8 +49,7 @@ namespace RennoLix.KINGSTAR.Class
 			// Instance 0 uses the bare region names; instance 2 uses "KSLogSpace_2" and
 			// "KsMbMemory_2".
 			string suffix = "";
-			bool flag4 = instance > 0;
-			if (flag4)
+			if (instance > 0)
 			{
 				suffix = "_" + instance.ToString();
 			}
@@ -69,13 +67,11 @@ namespace RennoLix.KINGSTAR.Class
 		}
 		~Subsystem()
 		{
-			bool flag = this.aPI != null;
-			if (flag)
+			if (this.aPI != null)
 			{
 				this.aPI.Unlink();
 			}
-			bool flag2 = this.LogMemory != null;
-			if (flag2)
+			if (this.LogMemory != null)
 			{
 				this.LogMemory.Close();
 			}
@@ -99,8 +95,7 @@ namespace RennoLix.KINGSTAR.Class
 				while (writeIndex != this.MailboxReadIndex && writeIndex >= 0 && writeIndex < 5)
 				{
 					this.MailboxReadIndex++;
-					bool flag = this.MailboxReadIndex >= 5;
-					if (flag)
+					if (this.MailboxReadIndex >= 5)
 					{
 						this.MailboxReadIndex = 0;
 					}
@@ -111,8 +106,7 @@ namespace RennoLix.KINGSTAR.Class
 					this.MailboxMemory.Read(buffer, 0, 4);
 					int messageType = BitConverter.ToInt32(buffer, 0);
 					// Types other than 0 to 3 are consumed without a callback.
-					bool flag2 = messageType == 0;
-					if (flag2)
+					if (messageType == 0)
 					{
 						this.MailboxMemory.Seek((long)(16 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
@@ -125,8 +119,7 @@ namespace RennoLix.KINGSTAR.Class
 						this.MailboxMemory.Read(errorData, 0, 5);
 						this.MbCallback(slaveIndex, new CoeEmergencyMessage(errorCode, msgErrorReg, errorData));
 					}
-					bool flag3 = messageType == 1;
-					if (flag3)
+					if (messageType == 1)
 					{
 						this.MailboxMemory.Seek((long)(16 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
@@ -137,8 +130,7 @@ namespace RennoLix.KINGSTAR.Class
 						ushort index = BitConverter.ToUInt16(buffer, 0);
 						this.MbCallback(slaveIndex, new SoeNotificationMessage(@operator, reserved, index));
 					}
-					bool flag4 = messageType == 2;
-					if (flag4)
+					if (messageType == 2)
 					{
 						this.MailboxMemory.Seek((long)(16 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
@@ -160,8 +152,7 @@ namespace RennoLix.KINGSTAR.Class
 						this.MailboxMemory.Read(infoData, 0, infoLength);
 						this.MbCallback(slaveIndex, new SoeSlaveInfoMessage(state, move, reserved, infoData));
 					}
-					bool flag5 = messageType == 3;
-					if (flag5)
+					if (messageType == 3)
 					{
 						this.MailboxMemory.Seek((long)(16 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
@@ -188,8 +179,7 @@ namespace RennoLix.KINGSTAR.Class
 		{
 			// A missing file is not an error. No setting changes, and ConfigurationFile keeps its
 			// earlier value.
-			bool flag = !File.Exists(configurationFile);
-			if (!flag)
+			if (File.Exists(configurationFile))
 			{
 				SubsystemData subsystemData = SubsystemDataLoader.Load(configurationFile);
 				this.Cycle = subsystemData.Cycle;
@@ -221,8 +211,7 @@ namespace RennoLix.KINGSTAR.Class
 				{
 					AxisConfiguration axisConfiguration = new AxisConfiguration();
 					AxisData axisData = subsystemData.Axes.SingleOrDefault((AxisData e) => e.Index == i);
-					bool flag2 = axisData != null;
-					if (flag2)
+					if (axisData != null)
 					{
 						axisConfiguration.Resolution = (int)axisData.Resolution;
 						axisConfiguration.VendorId = axisData.VendorId;
@@ -236,8 +225,7 @@ namespace RennoLix.KINGSTAR.Class
 				{
 					IoConfiguration ioConfiguration = new IoConfiguration();
 					IoModuleData ioModuleData = subsystemData.GalvoDor.SingleOrDefault((IoModuleData e) => e.Index == j);
-					bool flag3 = ioModuleData != null;
-					if (flag3)
+					if (ioModuleData != null)
 					{
 						ioConfiguration.InputLength = ioModuleData.InputLength;
 						ioConfiguration.OutputLength = ioModuleData.OutputLength;
@@ -252,14 +240,12 @@ namespace RennoLix.KINGSTAR.Class
 		}
 		public override ILogCommand Log(KsLogChannel[] Channels, int TriggerChannel, double TriggerValue, KsLogTriggerType TriggerType, double Duration)
 		{
-			bool flag = !this.aPI.SubsystemIsRunning().Value;
-			if (flag)
+			if (!this.aPI.SubsystemIsRunning().Value)
 			{
 				throw new KsException("Subsystem not running", KsError.errSubsystemNotRunning, null);
 			}
 			KsCommandStatus<int> ksCommandStatus = this.aPI.Log(Channels, TriggerChannel, TriggerValue, TriggerType, Duration);
-			bool flag2 = ksCommandStatus.ErrorId != KsError.errNoError;
-			if (flag2)
+			if (ksCommandStatus.ErrorId != KsError.errNoError)
 			{
 				throw new KsException("Logging failed", ksCommandStatus.ErrorId, null);
 			}
