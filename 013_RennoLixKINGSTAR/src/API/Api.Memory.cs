@@ -125,7 +125,7 @@ namespace RennoLix.KINGSTAR.API
                 Int32 IOffset = Offset + (Int32)Math.Floor((double)BitOffset / 8);
                 // The process image is 1048576 bytes (1 MiB); only the single target byte has to
                 // fit.
-                if (IOffset < 0 || IOffset >= 1048576)
+                if (IOffset < 0 || IOffset >= Local.Api.Api.KsMemorySize)
                     return KsError.errWrongParameter;
                 // The read and the write below are two separate accesses with no interlock against
                 // the real-time side, so only other callers in this process are held off by the
@@ -153,7 +153,7 @@ namespace RennoLix.KINGSTAR.API
             {
                 if (KsMemory == null)
                     return KsError.errWrongEnvironment;
-                if (Offset < 0 || Offset >= 1048576)
+                if (Offset < 0 || Offset >= Local.Api.Api.KsMemorySize)
                     return KsError.errWrongParameter;
                 // Only the first byte of this array is written, which is the low byte on
                 // little-endian hardware and equals Value.
@@ -174,7 +174,7 @@ namespace RennoLix.KINGSTAR.API
                     return KsError.errWrongEnvironment;
                 // The last byte written, Offset + 1, must still be inside the 1 MiB image, so the
                 // highest accepted Offset is 1048574.
-                if (Offset < 0 || (Offset + sizeof(UInt16) - 1) >= 1048576)
+                if (Offset < 0 || (Offset + sizeof(UInt16) - 1) >= Local.Api.Api.KsMemorySize)
                     return KsError.errWrongParameter;
                 Byte[] D = BitConverter.GetBytes(Value);
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
@@ -193,7 +193,7 @@ namespace RennoLix.KINGSTAR.API
                     return KsError.errWrongEnvironment;
                 // The last of the four bytes must be inside the image, so the highest accepted
                 // Offset is 1048572.
-                if (Offset < 0 || (Offset + sizeof(UInt32) - 1) >= 1048576)
+                if (Offset < 0 || (Offset + sizeof(UInt32) - 1) >= Local.Api.Api.KsMemorySize)
                     return KsError.errWrongParameter;
                 Byte[] D = BitConverter.GetBytes(Value);
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
@@ -212,7 +212,7 @@ namespace RennoLix.KINGSTAR.API
                     return KsError.errWrongEnvironment;
                 // The last of the eight bytes must be inside the image, so the highest accepted
                 // Offset is 1048568.
-                if (Offset < 0 || (Offset + sizeof(UInt64) - 1) >= 1048576)
+                if (Offset < 0 || (Offset + sizeof(UInt64) - 1) >= Local.Api.Api.KsMemorySize)
                     return KsError.errWrongParameter;
                 Byte[] D = BitConverter.GetBytes(Value);
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
@@ -231,7 +231,7 @@ namespace RennoLix.KINGSTAR.API
                     return new KsReturn<Boolean>(KsError.errWrongEnvironment);
                 Byte[] D = new Byte[1];
                 Int32 IOffset = Offset + (Int32)Math.Floor((double)BitOffset / 8);
-                if (IOffset < 0 || IOffset >= 1048576)
+                if (IOffset < 0 || IOffset >= Local.Api.Api.KsMemorySize)
                     return new KsReturn<Boolean>(KsError.errWrongParameter);
                 KsMemory.Seek(IOffset, SeekOrigin.Begin);
                 KsMemory.Read(D, 0, 1);
@@ -252,7 +252,7 @@ namespace RennoLix.KINGSTAR.API
             {
                 if (KsMemory == null)
                     return new KsReturn<Byte>(KsError.errWrongEnvironment);
-                if (Offset < 0 || Offset >= 1048576)
+                if (Offset < 0 || Offset >= Local.Api.Api.KsMemorySize)
                     return new KsReturn<Byte>(KsError.errWrongParameter);
                 Byte[] D = new Byte[sizeof(UInt64)];
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
@@ -270,7 +270,7 @@ namespace RennoLix.KINGSTAR.API
                 if (KsMemory == null)
                     return new KsReturn<UInt16>(KsError.errWrongEnvironment);
                 // Same bound as the writer: the highest accepted Offset is 1048574.
-                if (Offset < 0 || (Offset + sizeof(UInt16) - 1) >= 1048576)
+                if (Offset < 0 || (Offset + sizeof(UInt16) - 1) >= Local.Api.Api.KsMemorySize)
                     return new KsReturn<UInt16>(KsError.errWrongParameter);
                 Byte[] D = new Byte[sizeof(UInt64)];
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
@@ -289,7 +289,7 @@ namespace RennoLix.KINGSTAR.API
             {
                 if (KsMemory == null)
                     return new KsReturn<UInt32>(KsError.errWrongEnvironment);
-                if (Offset < 0 || (Offset + sizeof(UInt32) - 1) >= 1048576)
+                if (Offset < 0 || (Offset + sizeof(UInt32) - 1) >= Local.Api.Api.KsMemorySize)
                     return new KsReturn<UInt32>(KsError.errWrongParameter);
                 Byte[] D = new Byte[8];
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
@@ -306,7 +306,7 @@ namespace RennoLix.KINGSTAR.API
             {
                 if (KsMemory == null)
                     return new KsReturn<UInt64>(KsError.errWrongEnvironment);
-                if (Offset < 0 || (Offset + sizeof(UInt64) - 1) >= 1048576)
+                if (Offset < 0 || (Offset + sizeof(UInt64) - 1) >= Local.Api.Api.KsMemorySize)
                     return new KsReturn<UInt64>(KsError.errWrongParameter);
                 Byte[] D = new Byte[8];
                 KsMemory.Seek(Offset, SeekOrigin.Begin);
