@@ -36,7 +36,7 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eWriteServoDO);
+                        Byte[] buffer = BitConverter.GetBytes((Int32)KSFunctions.eWriteServoDO);
                         // Zeroing the whole block first means argument slots this command does not
                         // write read as zero, rather than leftovers from the previous command.
                         Byte[] Owner = new Byte[APISMemSize];
@@ -46,14 +46,14 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // The command number goes in before any argument, and the result slot at
                         // offset 4 stays zero until the real-time side writes it.
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入参数                       
                         KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Index);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(Index);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         KSMSharedMem.Seek(APIOffset + 12, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Value);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(Value);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -72,14 +72,14 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset + 4, SeekOrigin.Begin);
                         // The reused 4-byte buffer takes the result code; it is the same size as
                         // the int written just before, so the read fills it exactly.
-                        KSMSharedMem.Read(array, 0, 4);
+                        KSMSharedMem.Read(buffer, 0, 4);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPIMutex.ReleaseMutex();
                         // The raw int is cast to ReturnCode without range checks, so an unknown
                         // code from the real-time side comes back as an unnamed enum value.
-                        return (ReturnCode)BitConverter.ToInt32(array, 0);
+                        return (ReturnCode)BitConverter.ToInt32(buffer, 0);
                     }
                     catch
                     {
@@ -110,17 +110,17 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoOn);
+                        Byte[] buffer = BitConverter.GetBytes((Int32)KSFunctions.eServoOn);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
                         //写入命令号
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入参数                       
                         KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Index);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(Index);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -132,12 +132,12 @@ namespace RennoLix.KINGSTAR.API
                         }
                         //获取返回值
                         KSMSharedMem.Seek(APIOffset + 4, SeekOrigin.Begin);
-                        KSMSharedMem.Read(array, 0, 4);
+                        KSMSharedMem.Read(buffer, 0, 4);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPIMutex.ReleaseMutex();
-                        return (ReturnCode)BitConverter.ToInt32(array, 0);
+                        return (ReturnCode)BitConverter.ToInt32(buffer, 0);
                     }
                     catch
                     {
@@ -164,17 +164,17 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoOff);
+                        Byte[] buffer = BitConverter.GetBytes((Int32)KSFunctions.eServoOff);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
                         //写入命令号
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入参数                       
                         KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Index);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(Index);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -187,12 +187,12 @@ namespace RennoLix.KINGSTAR.API
                         }
                         //获取返回值
                         KSMSharedMem.Seek(APIOffset + 4, SeekOrigin.Begin);
-                        KSMSharedMem.Read(array, 0, 4);
+                        KSMSharedMem.Read(buffer, 0, 4);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPIMutex.ReleaseMutex();
-                        return (ReturnCode)BitConverter.ToInt32(array, 0);
+                        return (ReturnCode)BitConverter.ToInt32(buffer, 0);
                     }
                     catch
                     {
@@ -222,20 +222,20 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoSetEcamSlave);
+                        Byte[] buffer = BitConverter.GetBytes((Int32)KSFunctions.eServoSetEcamSlave);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
                         //写入命令号
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入参数                       
                         KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Index);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(Index);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         KSMSharedMem.Seek(APIOffset + 12, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(TableIndex);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(TableIndex);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -247,12 +247,12 @@ namespace RennoLix.KINGSTAR.API
                         }
                         //获取返回值
                         KSMSharedMem.Seek(APIOffset + 4, SeekOrigin.Begin);
-                        KSMSharedMem.Read(array, 0, 4);
+                        KSMSharedMem.Read(buffer, 0, 4);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPIMutex.ReleaseMutex();
-                        return (ReturnCode)BitConverter.ToInt32(array, 0);
+                        return (ReturnCode)BitConverter.ToInt32(buffer, 0);
                     }
                     catch
                     {
@@ -283,20 +283,20 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoSetGantrySlave);
+                        Byte[] buffer = BitConverter.GetBytes((Int32)KSFunctions.eServoSetGantrySlave);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
                         //写入命令号
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入参数                       
                         KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Index);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(Index);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         KSMSharedMem.Seek(APIOffset + 12, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(MasterIndex);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(MasterIndex);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -308,12 +308,12 @@ namespace RennoLix.KINGSTAR.API
                         }
                         //获取返回值
                         KSMSharedMem.Seek(APIOffset + 4, SeekOrigin.Begin);
-                        KSMSharedMem.Read(array, 0, 4);
+                        KSMSharedMem.Read(buffer, 0, 4);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPIMutex.ReleaseMutex();
-                        return (ReturnCode)BitConverter.ToInt32(array, 0);
+                        return (ReturnCode)BitConverter.ToInt32(buffer, 0);
                     }
                     catch
                     {
@@ -347,29 +347,29 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eSetServoToPidCtrl);
+                        Byte[] buffer = BitConverter.GetBytes((Int32)KSFunctions.eSetServoToPidCtrl);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
                         //写入命令号
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入参数                       
                         KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Index);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(Index);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         KSMSharedMem.Seek(APIOffset + 12, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(ReferenceVelocityType);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(ReferenceVelocityType);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         KSMSharedMem.Seek(APIOffset + 16, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(MasterIndex);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(MasterIndex);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         KSMSharedMem.Seek(APIOffset + 20, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(FeedbackModuleIndex);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(FeedbackModuleIndex);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         KSMSharedMem.Seek(APIOffset + 24, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(FeedbackOffset);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(FeedbackOffset);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -381,12 +381,12 @@ namespace RennoLix.KINGSTAR.API
                         }
                         //获取返回值
                         KSMSharedMem.Seek(APIOffset + 4, SeekOrigin.Begin);
-                        KSMSharedMem.Read(array, 0, 4);
+                        KSMSharedMem.Read(buffer, 0, 4);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPIMutex.ReleaseMutex();
-                        return (ReturnCode)BitConverter.ToInt32(array, 0);
+                        return (ReturnCode)BitConverter.ToInt32(buffer, 0);
                     }
                     catch
                     {
@@ -416,17 +416,17 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoRemoveSlave);
+                        Byte[] buffer = BitConverter.GetBytes((Int32)KSFunctions.eServoRemoveSlave);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
                         //写入命令号
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入参数                       
                         KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Index);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(Index);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -438,12 +438,12 @@ namespace RennoLix.KINGSTAR.API
                         }
                         //获取返回值
                         KSMSharedMem.Seek(APIOffset + 4, SeekOrigin.Begin);
-                        KSMSharedMem.Read(array, 0, 4);
+                        KSMSharedMem.Read(buffer, 0, 4);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPIMutex.ReleaseMutex();
-                        return (ReturnCode)BitConverter.ToInt32(array, 0);
+                        return (ReturnCode)BitConverter.ToInt32(buffer, 0);
                     }
                     catch
                     {
@@ -472,17 +472,17 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoAlmReset);
+                        Byte[] buffer = BitConverter.GetBytes((Int32)KSFunctions.eServoAlmReset);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
                         //写入命令号
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入参数                       
                         KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Index);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(Index);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -494,12 +494,12 @@ namespace RennoLix.KINGSTAR.API
                         }
                         //获取返回值
                         KSMSharedMem.Seek(APIOffset + 4, SeekOrigin.Begin);
-                        KSMSharedMem.Read(array, 0, 4);
+                        KSMSharedMem.Read(buffer, 0, 4);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPIMutex.ReleaseMutex();
-                        return (ReturnCode)BitConverter.ToInt32(array, 0);
+                        return (ReturnCode)BitConverter.ToInt32(buffer, 0);
                     }
                     catch
                     {
@@ -529,23 +529,23 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoCfgParam);
+                        Byte[] buffer = BitConverter.GetBytes((Int32)KSFunctions.eServoCfgParam);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
                         //写入命令号
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入参数                       
                         KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
                         // The enum value of Param is sent as a 4-byte int.
-                        array = BitConverter.GetBytes((Int32)Param);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes((Int32)Param);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         KSMSharedMem.Seek(APIOffset + 12, SeekOrigin.Begin);
                         // An empty Indexes list still sends the command, with a count of zero and
                         // no index or value slots.
-                        array = BitConverter.GetBytes(Indexes.Count);//写入元素数量
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(Indexes.Count);//写入元素数量
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入索引号
                         for (Int32 i = 0; i < Indexes.Count; i++)
                         {
@@ -553,8 +553,8 @@ namespace RennoLix.KINGSTAR.API
                             // 4*i; this overlays the fixed 8 and 12 byte parameter slots of other
                             // commands. Example: three indexes occupy bytes 16, 20 and 24.
                             KSMSharedMem.Seek(APIOffset + (4 + i) * 4, SeekOrigin.Begin);
-                            array = BitConverter.GetBytes(Indexes[i]);
-                            KSMSharedMem.Write(array, 0, array.Length);
+                            buffer = BitConverter.GetBytes(Indexes[i]);
+                            KSMSharedMem.Write(buffer, 0, buffer.Length);
                         }
                         //写入值
                         for (Int32 i = 0; i < Values.Count; i++)
@@ -565,8 +565,8 @@ namespace RennoLix.KINGSTAR.API
                             // the count written at offset 12, which is Indexes.Count, not
                             // Values.Count.
                             KSMSharedMem.Seek(APIOffset + ((4 + Indexes.Count) * 4) + i * 8, SeekOrigin.Begin);
-                            array = BitConverter.GetBytes(Values[i]);
-                            KSMSharedMem.Write(array, 0, array.Length);
+                            buffer = BitConverter.GetBytes(Values[i]);
+                            KSMSharedMem.Write(buffer, 0, buffer.Length);
                         }
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
@@ -578,12 +578,12 @@ namespace RennoLix.KINGSTAR.API
                         }
                         //获取返回值
                         KSMSharedMem.Seek(APIOffset + 4, SeekOrigin.Begin);
-                        KSMSharedMem.Read(array, 0, 4);
+                        KSMSharedMem.Read(buffer, 0, 4);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPIMutex.ReleaseMutex();
-                        return (ReturnCode)BitConverter.ToInt32(array, 0);
+                        return (ReturnCode)BitConverter.ToInt32(buffer, 0);
                     }
                     catch
                     {
@@ -611,26 +611,26 @@ namespace RennoLix.KINGSTAR.API
                             return ReturnCode.WrongEnv;
                         }
                         //清除共享内存内容
-                        Byte[] array = BitConverter.GetBytes((Int32)KSFunctions.eServoReadParam);
+                        Byte[] buffer = BitConverter.GetBytes((Int32)KSFunctions.eServoReadParam);
                         Byte[] Owner = new Byte[APISMemSize];
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(Owner, 0, APISMemSize);
                         //写入命令号
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入参数                       
                         KSMSharedMem.Seek(APIOffset + 8, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes((Int32)Param);
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes((Int32)Param);
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         KSMSharedMem.Seek(APIOffset + 12, SeekOrigin.Begin);
-                        array = BitConverter.GetBytes(Indexes.Count);//写入元素数量
-                        KSMSharedMem.Write(array, 0, array.Length);
+                        buffer = BitConverter.GetBytes(Indexes.Count);//写入元素数量
+                        KSMSharedMem.Write(buffer, 0, buffer.Length);
                         //写入索引号
                         for (Int32 i = 0; i < Indexes.Count; i++)
                         {
                             KSMSharedMem.Seek(APIOffset + (4 + i) * 4, SeekOrigin.Begin);
-                            array = BitConverter.GetBytes(Indexes[i]);
-                            KSMSharedMem.Write(array, 0, array.Length);
+                            buffer = BitConverter.GetBytes(Indexes[i]);
+                            KSMSharedMem.Write(buffer, 0, buffer.Length);
                         }
 
                         //恢复offet偏移至起始地址
@@ -644,7 +644,7 @@ namespace RennoLix.KINGSTAR.API
 
                         // The buffer is replaced because the doubles are 8 bytes wide, while the
                         // earlier buffer held a 4-byte index.
-                        array = new Byte[8];
+                        buffer = new Byte[8];
                         //获取返回值
                         for (Int32 i = 0; i < Indexes.Count; i++)
                         {
@@ -653,24 +653,24 @@ namespace RennoLix.KINGSTAR.API
                             // read is Indexes.Count, and they are appended to the caller's list,
                             // so any items already in Values are kept ahead of them.
                             KSMSharedMem.Seek(APIOffset + ((4 + Indexes.Count) * 4) + i * 8, SeekOrigin.Begin);
-                            KSMSharedMem.Read(array, 0, 8);
+                            KSMSharedMem.Read(buffer, 0, 8);
                             // A null Values list throws here, and the catch turns that into
                             // ReturnCode.Failed after the command has already run on the real-time
                             // side.
-                            Values.Add(BitConverter.ToDouble(array, 0));
+                            Values.Add(BitConverter.ToDouble(buffer, 0));
                         }
 
                         // The result code is read after the values, from the fixed 4-byte slot at
                         // offset 4, into a fresh 4-byte buffer so ToInt32 sees only that slot.
-                        array = new Byte[4];
+                        buffer = new Byte[4];
                         //获取返回值
                         KSMSharedMem.Seek(APIOffset + 4, SeekOrigin.Begin);
-                        KSMSharedMem.Read(array, 0, 4);
+                        KSMSharedMem.Read(buffer, 0, 4);
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         hAPIMutex.ReleaseMutex();
-                        return (ReturnCode)BitConverter.ToInt32(array, 0);
+                        return (ReturnCode)BitConverter.ToInt32(buffer, 0);
                     }
                     catch
                     {
