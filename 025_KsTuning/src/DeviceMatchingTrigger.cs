@@ -26,7 +26,7 @@ namespace KsTuning
             // fail.
             bool isSameModuleNum =
                 DeviceMatcher.CheckIfDevicesMatch(modules.GetAxisModels().Cast<IModuleComparisonInfo>().ToList(), projectModules.Axes.Cast<IModuleComparisonInfo>().ToList()) &&
-                DeviceMatcher.CheckIfDevicesMatch(modules.GetIoModels().Cast<IModuleComparisonInfo>().ToList(), projectModules.GalvoDor.Cast<IModuleComparisonInfo>().ToList());
+                DeviceMatcher.CheckIfDevicesMatch(modules.GetIoModels().Cast<IModuleComparisonInfo>().ToList(), projectModules.IoModules.Cast<IModuleComparisonInfo>().ToList());
 
             if (isSameModuleNum)
             {
@@ -46,7 +46,7 @@ namespace KsTuning
         private static bool isProjectModulesMatchToDifferentOrNone(ModulesData projectModules, ModulesData matchResult)
         {
             return !DeviceMatcher.CheckIfDevicesMatch(projectModules.Axes.Cast<IModuleComparisonInfo>().ToList(), matchResult.Axes.Cast<IModuleComparisonInfo>().ToList()) || 
-                !DeviceMatcher.CheckIfDevicesMatch(projectModules.GalvoDor.Cast<IModuleComparisonInfo>().ToList(), matchResult.GalvoDor.Cast<IModuleComparisonInfo>().ToList());
+                !DeviceMatcher.CheckIfDevicesMatch(projectModules.IoModules.Cast<IModuleComparisonInfo>().ToList(), matchResult.IoModules.Cast<IModuleComparisonInfo>().ToList());
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace KsTuning
             var devicePairVM = new DeviceMatchingVM();
 
             var axisSlavesInProject = projectModules.Axes.Select(axisData => new DevSlave(axisData, devicePairVM, variableNameValidator)).ToList();
-            var ioSlavesInProject = projectModules.GalvoDor.Select(ioData => new DevSlave(ioData, devicePairVM, variableNameValidator)).ToList();
+            var ioSlavesInProject = projectModules.IoModules.Select(ioData => new DevSlave(ioData, devicePairVM, variableNameValidator)).ToList();
 
             var axisSlavesFound = modules.GetOnlineAxes().Select(axisModel => new DevSlave(axisModel, devicePairVM, variableNameValidator)).ToList();
             var ioSlavesFound = modules.GetOnlineGalvoDor().Select(ioModel => new DevSlave(ioModel, devicePairVM, variableNameValidator)).ToList();

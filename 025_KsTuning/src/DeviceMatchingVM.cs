@@ -53,7 +53,7 @@ namespace KsTuning
 
         public bool IsGalvoDorMatchingNeeded
         {
-            get { return _modulesData.GalvoDor.Count > 0; }
+            get { return _modulesData.IoModules.Count > 0; }
         }
 
         private List<DevPair> _axisPairs = new List<DevPair>();
@@ -366,7 +366,7 @@ namespace KsTuning
 
             // The same rules as for the axes apply here, using IoPairs and IoPairsEndIndex.
             var savedGalvodor = IoPairs.Where(a => a.Index <= galvodorEndIndexCache).Where(a => a.Saved != null)
-                                          .Select(a => getModuleDataCopy<IoModuleData>(a.Saved, a.Found, _modulesData.GalvoDor)).ToList();
+                                          .Select(a => getModuleDataCopy<IoModuleData>(a.Saved, a.Found, _modulesData.IoModules)).ToList();
 
             MatchingResult = new ModulesData(savedAxes, savedGalvodor);
 

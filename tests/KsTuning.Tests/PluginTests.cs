@@ -121,8 +121,8 @@ namespace KsTuning.Tests
             pairs[1].Saved.CustomNameInput = "Valves";
             configSlave.FinishCommand.Execute(null);
 
-            Assert.Equal(new[] { "Inputs", "Valves" }, modules.GalvoDor.Select(m => m.ModuleConfig.CustomNameConfigVal));
-            Assert.Equal(new[] { 0, 1 }, modules.GalvoDor.Select(m => m.Index));
+            Assert.Equal(new[] { "Inputs", "Valves" }, modules.IoModules.Select(m => m.ModuleConfig.CustomNameConfigVal));
+            Assert.Equal(new[] { 0, 1 }, modules.IoModules.Select(m => m.Index));
             Assert.Equal(31u, existing.IoConfig.SerialNumber.ConfigValue);
         }
 

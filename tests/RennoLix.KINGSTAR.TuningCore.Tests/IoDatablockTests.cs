@@ -52,7 +52,7 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
             // The first save: a module without inputs gets no input block.
             _arranger.ArrangeApplicationDatablockForIoDevices();
 
-            Assert.Equal(new[] { 0, 1 }, _modules.GalvoDor.Select(a => a.Index));
+            Assert.Equal(new[] { 0, 1 }, _modules.IoModules.Select(a => a.Index));
             Assert.Equal(new[] { "I0:B:2", "O0:B:2", "O1:B:4" }, Blocks());
             Assert.All(_logicLab.DataBlocks.Values, b => Assert.Equal(ReadWrite, b.Mode));
 

@@ -19,7 +19,7 @@ namespace KsTuning.RennoTo
             // The I/O shown is the one the static LogicLabControlBase.ElementPath points to when
             // this view is constructed; later path changes do not rebind it.
             AfIoVMContainer dataContext = new AfIoVMContainer();
-            var ioCamp = Locator.Modules.GalvoDor[ElementPath.GetItemModelIndex(LogicLabControlBase.ElementPath)];
+            var ioCamp = Locator.Modules.IoModules[ElementPath.GetItemModelIndex(LogicLabControlBase.ElementPath)];
             dataContext.ModuleCamp = ioCamp;
             dataContext.AfIoVM = new AfIoVM(ioCamp, Locator.Modules, RennoToLocator.AlFramework, RennoToLocator.IoVarFactory);
             this.DataContext = dataContext;

@@ -297,7 +297,7 @@ namespace KsTuning.RennoTo
                 {
                     //reassigned from io variable
                     int currentIoIndex = IoVar.GetModuleEtherCatIndex(originalDataBlock);
-                    var previousIo = _modules.GalvoDor.SingleOrDefault(a => a.Index == currentIoIndex);
+                    var previousIo = _modules.IoModules.SingleOrDefault(a => a.Index == currentIoIndex);
                     // Asks only when the variable leaves a different module; a move within the
                     // same module, or from a module index not in the list, goes ahead without
                     // asking.

@@ -94,7 +94,7 @@ namespace KsTuning.RennoTo
 
         private System.Windows.MessageBoxResult ConfirmDelete(string elementPath)
         {
-            IoCamp ioCamp = Modules.GalvoDor[RennoLix.KINGSTAR.TuningCore.ElementPath.GetItemModelIndex(elementPath)];
+            IoCamp ioCamp = Modules.IoModules[RennoLix.KINGSTAR.TuningCore.ElementPath.GetItemModelIndex(elementPath)];
             AxisSwitchUsage axisSwitchUsage = ModuleUsageChecker.GetAxisSwitchUsage(ioCamp.ModuleConfig);
             // The usage message is appended after a blank line only when the usage check reports
             // the device as used.
@@ -106,7 +106,7 @@ namespace KsTuning.RennoTo
         {
             string caption = AlFramework.HMIGetCaption(ElementDef.tree1, AlFramework.HMIGetCurElementPath(ElementDef.tree1));
             //Rename only is available when called from the TreeView. So it has to be from the Tree. So we use the litle trick below to find the corresponding Io object:
-            ((ModuleVM)Locator.Modules.GalvoDor.Single(a => ((ModuleVM)a.IoVM).CustomName == caption).IoVM).RenameCommand.Execute(null);
+            ((ModuleVM)Locator.Modules.IoModules.Single(a => ((ModuleVM)a.IoVM).CustomName == caption).IoVM).RenameCommand.Execute(null);
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace KsTuning.RennoTo
                 // The tree element is removed before the model lookup. The index still comes from
                 // the path string, not from the tree.
                 alFramework.HMIRemoveElement(ElementDef.tree1, elementPath);
-                IoCamp io = modules.GalvoDor[RennoLix.KINGSTAR.TuningCore.ElementPath.GetItemModelIndex(elementPath)];
+                IoCamp io = modules.IoModules[RennoLix.KINGSTAR.TuningCore.ElementPath.GetItemModelIndex(elementPath)];
                 if (deleteRelatedIoVariables)
                 {
                     // The loops iterate over copies, so DeleteIoVar can remove entries from the

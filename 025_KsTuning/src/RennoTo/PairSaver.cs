@@ -40,7 +40,7 @@ namespace KsTuning.RennoTo
             {
                 // SingleOrDefault throws if two modules already share the target index, so the
                 // earlier passes must leave at most one holder of each index.
-                IModuleCamp conflictModule = (forAxes ? _modules.Axes.Cast<IModuleCamp>() : _modules.GalvoDor).SingleOrDefault(a => a.Index == info.NewIndex);
+                IModuleCamp conflictModule = (forAxes ? _modules.Axes.Cast<IModuleCamp>() : _modules.IoModules).SingleOrDefault(a => a.Index == info.NewIndex);
                 // Whatever module already holds the target index is moved up by 9999 so it no
                 // longer collides; for example a holder at 3 becomes 10002.
                 conflictModule?.ModuleConfig.Index.SetConfigAndInput(conflictModule.Index + 9999);
@@ -88,7 +88,7 @@ namespace KsTuning.RennoTo
             // 找到对应的 slave: forAxes ? 轴 : I/O，否则，创建一个
             var slaves = forAxes ?
                 _modules.Axes.Cast<IModuleCamp>() :
-                _modules.GalvoDor.Cast<IModuleCamp>();
+                _modules.IoModules.Cast<IModuleCamp>();
             IModuleCamp axis;
 
             if (pair.Saved.IsNewlyCreated)

@@ -41,7 +41,7 @@ namespace KsTuning.RennoTo
             if (allowUsingCurrentSlavesNames)
             {
                 var currentSlavesNames = Locator.Modules.Axes.Select(d => d.AxisVM.CustomName.ToUpper()).Union
-                                        (Locator.Modules.GalvoDor.Select(d => d.IoVM.CustomName.ToUpper()));
+                                        (Locator.Modules.IoModules.Select(d => d.IoVM.CustomName.ToUpper()));
 
                 if (alframework.GetGlobalVariable(newName) != null && !currentSlavesNames.Contains(newName))
                 {

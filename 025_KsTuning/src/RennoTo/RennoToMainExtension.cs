@@ -364,7 +364,7 @@ namespace KsTuning.RennoTo
             var axisChecker1 = _modules.Axes.Any(a => a.Index <= RuntimeInfo.LockedAxesCount - 1);
 
             // Dispaly warning if any io device index out of available range 
-            var ioChecker1 = _modules.GalvoDor.Any(a => a.Index <= RuntimeInfo.LockedGalvoDorCount - 1);
+            var ioChecker1 = _modules.IoModules.Any(a => a.Index <= RuntimeInfo.LockedGalvoDorCount - 1);
 
             var r = axisChecker1 || ioChecker1;
 

@@ -516,7 +516,7 @@ namespace KsTuning.RennoTo
 
             ScanResultSummary = MatchSummarizer.GenerateScanResultSummary(ConnectedAxes.Count, FoundGalvoDor.Count, ScanResultAxisPairs, ScanResultIoPairs);
 
-            InitWithNoSlaves = _modules.Axes.Count == 0 && _modules.GalvoDor.Count == 0;
+            InitWithNoSlaves = _modules.Axes.Count == 0 && _modules.IoModules.Count == 0;
         }
 
         /// <summary>
@@ -537,7 +537,7 @@ namespace KsTuning.RennoTo
 
         public List<BusSlave> GetSavedGalvodorCopy()
         {
-            return _modules.GalvoDor.Select(a => new BusSlave(a.ModuleConfig, _variableNameValidator, this)).ToList();
+            return _modules.IoModules.Select(a => new BusSlave(a.ModuleConfig, _variableNameValidator, this)).ToList();
         }
 
         /// <summary>

@@ -14,10 +14,10 @@ namespace KsTuning.RennoTo
         public static int GetIoTreeIndex(this IModules modules, int etherCatIndex)
         {
             // Fetching treeIndex for ioTree from KsTree
-            var io = modules.GalvoDor.Single(a => a.Index == etherCatIndex);
+            var io = modules.IoModules.Single(a => a.Index == etherCatIndex);
             // The tree index is the position in the GalvoDor list plus one. For example, list position
             // 0 gives tree index 1.
-            return modules.GalvoDor.IndexOf(io) + 1;
+            return modules.IoModules.IndexOf(io) + 1;
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace KsTuning.RennoTo
                     _ioc.GetInstance<AlFramework>(),
                     _ioc.GetInstance<IModules>(),
                     _ioc.GetInstance<IStProcessor>(),
-                    _ioc.GetInstance<IModules>().GalvoDor.Single(a => a.Index == moduleConfig.IndexConfigVal).IoVarManager,
+                    _ioc.GetInstance<IModules>().IoModules.Single(a => a.Index == moduleConfig.IndexConfigVal).IoVarManager,
                     _ioc.GetInstance<IIoVarFactory>(),
                     _ioc.GetInstance<IKMessageBoxService>());
             }

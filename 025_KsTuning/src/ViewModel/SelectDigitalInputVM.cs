@@ -27,7 +27,7 @@ namespace KsTuning.ViewModel
 
             // Servo axes are offered as input sources only when servo input is enabled in the
             // subsystem config.
-            Modules = slaves.GalvoDor.Select(d => d.IoConfig).Cast<IModuleConfig>();
+            Modules = slaves.IoModules.Select(d => d.IoConfig).Cast<IModuleConfig>();
             if (IsServoInputEnabled)
                 Modules = slaves.Axes.Select(d => d.AxisConfig).Union(Modules);
             // Subscribed before the initial selection is set, so that assignment already triggers

@@ -29,7 +29,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             var result = new List<DataBlockInfo>();
 
-            var ioConfigs = _modules.GalvoDor.Select(a => a.IoConfig);
+            var ioConfigs = _modules.IoModules.Select(a => a.IoConfig);
 
             foreach (var ioConfig in ioConfigs)
             {

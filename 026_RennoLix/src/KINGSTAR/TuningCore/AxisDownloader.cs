@@ -387,7 +387,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             if (config.IsModuleSettingExist.ConfigValue)
             {
-                var modules = config.ModuleType.ConfigValue.Value == ModuleType.Axis ? (_modules.Axes as IEnumerable<IModuleCamp>) : _modules.GalvoDor;
+                var modules = config.ModuleType.ConfigValue.Value == ModuleType.Axis ? (_modules.Axes as IEnumerable<IModuleCamp>) : _modules.IoModules;
                 // SingleOrDefault throws if two modules share the same index.
                 switchValue.Module = modules.SingleOrDefault(m => m.Index == config.Index.ConfigValue)?.Module;
             }

@@ -123,7 +123,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         private void ShowToastMessageForSimualtedDevicesCreated()
         {
             var simulatedAxesCount = _modules.Axes.Count(a => a.Module.IsOnline && a.Axis.Simulation);
-            var simulatedIoCount = _modules.GalvoDor.Count(a => a.Module.IsOnline && a.IO.Simulation);
+            var simulatedIoCount = _modules.IoModules.Count(a => a.Module.IsOnline && a.IO.Simulation);
 
             // One toast only: a combined one when both axes and GalvoDor are simulated, otherwise one
             // for whichever kind exists.

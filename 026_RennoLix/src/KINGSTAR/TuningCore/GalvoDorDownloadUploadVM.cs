@@ -59,7 +59,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                     {
                         // Only a confirmed dialog continues, and only rows the user ticked are
                         // downloaded.
-                        var (ok, collection) = this._downloadDialogueService.ShowDialogue(this._modules.GalvoDor);
+                        var (ok, collection) = this._downloadDialogueService.ShowDialogue(this._modules.IoModules);
                         if (!ok)
                             return;
                         var selectedValues = collection.Where(a => a.IsSelected);
@@ -90,7 +90,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 return _uploadCommand ??
                     (_uploadCommand = new RelayCommand(() =>
                     {
-                        var (ok, collection) = this._uploadDialogueService.ShowDialogue(this._modules.GalvoDor);
+                        var (ok, collection) = this._uploadDialogueService.ShowDialogue(this._modules.IoModules);
                         if (!ok)
                             return;
                         var selectedValues = collection.Where(a => a.IsSelected);

@@ -13,13 +13,13 @@ namespace RennoLix.KINGSTAR.TuningCore
             // Children are rebuilt from the whole collection on every change instead of patched
             // per item.
             watchGalvoDor();
-            ((System.Collections.Specialized.INotifyCollectionChanged)this._modules.GalvoDor).CollectionChanged +=
+            ((System.Collections.Specialized.INotifyCollectionChanged)this._modules.IoModules).CollectionChanged +=
                 (object s, NotifyCollectionChangedEventArgs e) =>
                 { watchGalvoDor(); };
         }
         private void watchGalvoDor()
         {
-            var galvoDor = this._modules.GalvoDor.Select(a => a.IoUI)
+            var galvoDor = this._modules.IoModules.Select(a => a.IoUI)
                 .ToArray();
             this.WatchChildren(galvoDor);
         }

@@ -59,7 +59,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         public RelayCommand UploadCommand => _uploadCommand ?? (_uploadCommand = new RelayCommand(() =>
         {
             // The dialogue returns both its outcome and the candidate list the user edited.
-            var (result, galvodorUploadCandidates) = _multipleGalvoDorUploadDialogueService.ShowDialogue(_modules.GalvoDor);
+            var (result, galvodorUploadCandidates) = _multipleGalvoDorUploadDialogueService.ShowDialogue(_modules.IoModules);
 
             // On cancel nothing is read back, even if candidates were ticked.
             if (result)

@@ -12,10 +12,10 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// Read-only bound lists; mutate only through the internal access interface.
         /// </summary>
         ReadOnlyObservableCollection<AxisCamp> Axes { get; }
-        ReadOnlyObservableCollection<IoCamp> GalvoDor { get; }
+        ReadOnlyObservableCollection<IoCamp> IoModules { get; }
 
         /// <summary>
-        /// Axes and GalvoDor together as module camps.
+        /// Axes and IoModules together as module camps.
         /// </summary>
         IEnumerable<IModuleCamp> AxesAndGalvoDor { get; }
 

@@ -11,7 +11,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 	public interface ISlaves : INotifyPropertyChanged, ISlaveConfigs, ISlavesSelection
 	{
 		ReadOnlyObservableCollection<AxisCamp> Axes { get; }
-		ReadOnlyObservableCollection<IoCamp> GalvoDor { get; }
+		ReadOnlyObservableCollection<IoCamp> IoModules { get; }
 
 		AxisCamp GetAxis(int index);
 		IoCamp GetIO(int index);

@@ -16,8 +16,8 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         public static int GetListIndexOf(this IModules modules, IIoConfig ioConfig)
         {
-            IoCamp io = modules.GalvoDor.FirstOrDefault(a => a.IoConfig == ioConfig);
-            return (io != null) ? modules.GalvoDor.IndexOf(io) : -1;
+            IoCamp io = modules.IoModules.FirstOrDefault(a => a.IoConfig == ioConfig);
+            return (io != null) ? modules.IoModules.IndexOf(io) : -1;
         }
     }
 }

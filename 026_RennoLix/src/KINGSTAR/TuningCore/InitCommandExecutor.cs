@@ -30,7 +30,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // Prohibited modules are excluded, so their slaves neither change state nor run
             // commands.
             var moduleConfigs = _modules.Axes.Select(a => (IModuleConfig)a.AxisConfig)
-                .Union(_modules.GalvoDor.Select(a => a.IoConfig))
+                .Union(_modules.IoModules.Select(a => a.IoConfig))
                 .Where(a => !a.Prohibited.ConfigValue)
                 .ToList();
 

@@ -8,7 +8,7 @@ namespace RennoLix.KINGSTAR.TuningCore {
             _modules = modules;
             watchGalvoDor();
 
-            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.GalvoDor).CollectionChanged += (s, e) => {
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.IoModules).CollectionChanged += (s, e) => {
                 watchGalvoDor();
             };
         }
@@ -19,7 +19,7 @@ namespace RennoLix.KINGSTAR.TuningCore {
         /// </summary>
         void watchGalvoDor() {
 
-            var configs = _modules.GalvoDor.Select(a => a.IoConfig);
+            var configs = _modules.IoModules.Select(a => a.IoConfig);
             foreach (var config in configs) {
                 config.ModuleConfigChanged -= Config_ModuleConfigChanged;
                 config.ModuleConfigChanged += Config_ModuleConfigChanged;

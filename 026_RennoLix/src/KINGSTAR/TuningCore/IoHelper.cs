@@ -49,7 +49,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             IGlobalVariableGetter globalVariableGetter, IModules modules, IIoVarFactory ioVarFactory)
         {
             // Every module's lists are cleared first, so the rebuild leaves no stale entries.
-            foreach (IoVarManager ioVarManager in modules.GalvoDor.Select(a => a.IoVarManager))
+            foreach (IoVarManager ioVarManager in modules.IoModules.Select(a => a.IoVarManager))
             {
                 ioVarManager.DiVariables.Clear();
                 ioVarManager.DoVariables.Clear();
@@ -77,7 +77,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             // SingleOrDefault throws if two modules share the same index, and a variable with no
             // matching module is dropped.
-            IoCamp associatedIo = modules.GalvoDor.SingleOrDefault(a => a.Index == etherCatIndex);
+            IoCamp associatedIo = modules.IoModules.SingleOrDefault(a => a.Index == etherCatIndex);
             if (associatedIo == null)
                 return;
 

@@ -105,7 +105,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         private void removeSameNameFromLists(IoVar ioVar)
         {
-            foreach (var manager in _modules.GalvoDor.Select(a => a.IoVarManager))
+            foreach (var manager in _modules.IoModules.Select(a => a.IoVarManager))
             {
                 removeSameNameFromList(ioVar, manager.DiVariables);
                 removeSameNameFromList(ioVar, manager.DoVariables);

@@ -130,7 +130,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // The generated call looks like KsInitialize(3,2,1) for 3 I/Os, 2 axes and 1 cam. On
             // reading, this ksReturn line is ignored because it does not start with
             // KsConfigureModule.
-            stringBuilder.Append(StHelper.GetAssignmentCode("ksReturn", string.Format("{0}({1},{2},{3})", EmbeddedFunc.KsInitialize, _modules.GalvoDor.Count, _modules.Axes.Count, _camLists.OrderedCams.Count)));
+            stringBuilder.Append(StHelper.GetAssignmentCode("ksReturn", string.Format("{0}({1},{2},{3})", EmbeddedFunc.KsInitialize, _modules.IoModules.Count, _modules.Axes.Count, _camLists.OrderedCams.Count)));
 
             // The I/O lines must follow KsInitialize because each one adds a KsConfigureModule
             // call for one module.

@@ -35,7 +35,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // index. The module being edited is left out so its own value never counts as a clash.
             var occupiedIndexes = (_moduleConfig.ModuleType == ModuleType.Axis
                 ? _modules.Axes.Select(a => a.ModuleConfig)
-                : _modules.GalvoDor.Select(a => a.ModuleConfig))
+                : _modules.IoModules.Select(a => a.ModuleConfig))
                 .Where(a => a != _moduleConfig)
                 .Select(a => a.Index.ConfigValue.ToString())
                 .ToList();
@@ -50,7 +50,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             var occupiedAlias = (_moduleConfig.ModuleType == ModuleType.Axis
                 ? _modules.Axes.Select(a => a.ModuleConfig)
-                : _modules.GalvoDor.Select(a => a.ModuleConfig))
+                : _modules.IoModules.Select(a => a.ModuleConfig))
                 .Where(a => a != _moduleConfig)
                 .Select(a => a.Alias.ConfigValue.ToString())
                 .ToList();

@@ -43,13 +43,13 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 _orderedAxes.Add(vm);
             }
-            foreach (var vm in modules.GalvoDor)
+            foreach (var vm in modules.IoModules)
             {
                 _orderedGalvoDor.Add(vm);
             }
 
             ((System.Collections.Specialized.INotifyCollectionChanged)_modules.Axes).CollectionChanged += Axes_CollectionChanged;
-            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.GalvoDor).CollectionChanged += GalvoDor_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.IoModules).CollectionChanged += GalvoDor_CollectionChanged;
 
             // Nested batches are counted. Only the End that brings the count back to zero sorts,
             // and only when an index actually changed inside the batch.

@@ -26,7 +26,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // The read-only wrappers show the backing collections, so adds and removes made
             // through the internal access show up here too.
             Axes = new ReadOnlyObservableCollection<AxisCamp>(_axes);
-            GalvoDor = new ReadOnlyObservableCollection<IoCamp>(_galvodor);
+            IoModules = new ReadOnlyObservableCollection<IoCamp>(_galvodor);
 
             // The mode mismatch flag depends on configured versus actual axis mode, which this
             // class does not watch, so it is refreshed when that message arrives.
@@ -46,18 +46,18 @@ namespace RennoLix.KINGSTAR.TuningCore
         ObservableCollection<IoCamp> IModulesInternalAccess.GalvoDorInternal => _galvodor;
 
         public ReadOnlyObservableCollection<AxisCamp> Axes { get; }
-        public ReadOnlyObservableCollection<IoCamp> GalvoDor { get; }
+        public ReadOnlyObservableCollection<IoCamp> IoModules { get; }
         /// <summary>
         /// Union removes duplicates, so a module found in both lists is returned only once.
         /// </summary>
-        public IEnumerable<IModuleCamp> AxesAndGalvoDor => GalvoDor.OfType<IModuleCamp>().Union(Axes);
+        public IEnumerable<IModuleCamp> AxesAndGalvoDor => IoModules.OfType<IModuleCamp>().Union(Axes);
 
         /// <summary>
         /// SingleOrDefault throws if two axes share the same index, so indices must be unique
         /// within each list.
         /// </summary>
         public AxisCamp GetAxis(int index) => Axes.SingleOrDefault(a => a.Index == index);
-        public IoCamp GetIO(int index) => GalvoDor.SingleOrDefault(a => a.Index == index);
+        public IoCamp GetIO(int index) => IoModules.SingleOrDefault(a => a.Index == index);
 
         public IModuleCamp SelectedModule
         {
@@ -214,11 +214,11 @@ namespace RennoLix.KINGSTAR.TuningCore
         public bool IsSafeOpPreOpOpModuleSelected => IsModuleSelected && ((IEtherCatState)SelectedModule.Module).IsPreOpSafeOpOp;
 
         public IEnumerable<IAxisModel> GetAxisModels() => Axes.Select(a => a.Axis);
-        public IEnumerable<IIoModel> GetIoModels() => GalvoDor.Select(a => a.IO);
+        public IEnumerable<IIoModel> GetIoModels() => IoModules.Select(a => a.IO);
         public IEnumerable<IAxisModel> GetOnlineAxes() => GetAxisModels().Where(a => a.IsOnline);
         public IEnumerable<IIoModel> GetOnlineGalvoDor() => GetIoModels().Where(a => a.IsOnline);
         public IEnumerable<IAxisConfig> GetAxisConfigs() => Axes.Select(a => a.AxisConfig);
-        public IEnumerable<IIoConfig> GetIoConfigs() => GalvoDor.Select(a => a.IoConfig);
+        public IEnumerable<IIoConfig> GetIoConfigs() => IoModules.Select(a => a.IoConfig);
         /// <summary>
         /// The Cast lets axis and IO configs be joined into one sequence of IModuleConfig.
         /// </summary>

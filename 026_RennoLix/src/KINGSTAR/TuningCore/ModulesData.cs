@@ -8,7 +8,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         public ModulesData(List<AxisData> axes, List<IoModuleData> galvodor)
         {
             Axes = axes;
-            GalvoDor = galvodor;
+            IoModules = galvodor;
         }
 
         /// <summary>
@@ -18,16 +18,16 @@ namespace RennoLix.KINGSTAR.TuningCore
         public ModulesData(SubsystemData subsystemData)
         {
             Axes = subsystemData.Axes;
-            GalvoDor = subsystemData.GalvoDor;
+            IoModules = subsystemData.GalvoDor;
         }
 
         public List<AxisData> Axes { get; set; }
 
-        public List<IoModuleData> GalvoDor { get; set; }
+        public List<IoModuleData> IoModules { get; set; }
 
         /// <summary>
         /// Throws if either list is null.
         /// </summary>
-        public bool IsEmpty { get { return Axes.Count == 0 && GalvoDor.Count == 0; } }
+        public bool IsEmpty { get { return Axes.Count == 0 && IoModules.Count == 0; } }
     }
 }

@@ -12,10 +12,10 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         public static ModulesData AlignListIndexWithEthercatIndex(this ModulesData modulesData, int requestedAxisCount, int requestedIoCount)
         {
-            var result = new ModulesData(modulesData.Axes.ToList(), modulesData.GalvoDor.ToList());
+            var result = new ModulesData(modulesData.Axes.ToList(), modulesData.IoModules.ToList());
 
             fillVacanciesWithNull(result.Axes, requestedAxisCount);
-            fillVacanciesWithNull(result.GalvoDor, requestedIoCount);
+            fillVacanciesWithNull(result.IoModules, requestedIoCount);
 
             return result;
         }

@@ -62,7 +62,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             }
            
             // I/O modules are handled after all axes, each matched by index the same way.
-            foreach (var ioData in modulesData.GalvoDor)
+            foreach (var ioData in modulesData.IoModules)
             {
                 var ioCamp = _modules.GetIO(ioData.Index);
                 if (ioCamp == null)
@@ -113,13 +113,13 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         private async Task downloadConfigToGalvoDor(ModulesData modulesData)
         {
-            foreach (var io in _modules.GalvoDor)
+            foreach (var io in _modules.IoModules)
             {
                 if (!io.Module.IsOffline)
                 {
                     // SingleOrDefault throws if the saved data holds two I/O entries with the same
                     // index.
-                    var ioData = modulesData.GalvoDor.SingleOrDefault(a => a.Index == io.IO.Index);
+                    var ioData = modulesData.IoModules.SingleOrDefault(a => a.Index == io.IO.Index);
                     await io.IoDownloader.DownloadSettings(DialogueOption.PopupErrors);
                 }
             }

@@ -157,7 +157,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             IoCamp ioCamp = e.OldIo;
 
             // When the last I/O module is removed, an empty page is opened.
-            if (_modules.GalvoDor.Count == 0)
+            if (_modules.IoModules.Count == 0)
             {
                 _alframework.OpenWindow("emptypage", "", "");
             }

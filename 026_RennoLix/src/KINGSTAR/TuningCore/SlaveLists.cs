@@ -34,13 +34,13 @@ namespace RennoLix.KINGSTAR.TuningCore
             {
                 _orderedAxes.Add(axis);
             }
-            foreach (var io in slaves.GalvoDor)
+            foreach (var io in slaves.IoModules)
             {
                 _orderedGalvoDor.Add(io);
             }
 
             ((INotifyCollectionChanged)slaves.Axes).CollectionChanged += Axes_CollectionChanged;
-            ((INotifyCollectionChanged)slaves.GalvoDor).CollectionChanged += GalvoDor_CollectionChanged;
+            ((INotifyCollectionChanged)slaves.IoModules).CollectionChanged += GalvoDor_CollectionChanged;
 
             // update internal lists when module indices change
             Messenger.Default.Register<ModuleConfigIndexChanged>(this, arg =>

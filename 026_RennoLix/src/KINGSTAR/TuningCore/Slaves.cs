@@ -28,7 +28,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         public Slaves()
         {
             Axes = new ReadOnlyObservableCollection<AxisCamp>(_axes);
-            GalvoDor = new ReadOnlyObservableCollection<IoCamp>(_galvodor);
+            IoModules = new ReadOnlyObservableCollection<IoCamp>(_galvodor);
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         // Note that this list's internal order might differ from the physical order, where it's safe to add, remove axes in this list
         public ReadOnlyObservableCollection<AxisCamp> Axes { get; }
 
-        public ReadOnlyObservableCollection<IoCamp> GalvoDor { get; }
+        public ReadOnlyObservableCollection<IoCamp> IoModules { get; }
 
         public ReadOnlyObservableCollection<AxisVM> AxisSlaves { get; }
         public ReadOnlyObservableCollection<IoVM> IoSlaves { get; }
@@ -58,7 +58,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         public IoCamp GetIO(int index)
         {
-            return GalvoDor.SingleOrDefault(a => a.Index == index);
+            return IoModules.SingleOrDefault(a => a.Index == index);
         }
 
         public IModuleCamp SelectedSlave
@@ -199,7 +199,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         public IEnumerable<IIoModel> GetIoModels()
         {
-            return GalvoDor.Select(a => a.IO);
+            return IoModules.Select(a => a.IO);
         }
 
         public IEnumerable<IAxisModel> GetOnlineAxes()
@@ -219,7 +219,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         public IEnumerable<IIoConfig> GetIoConfigs()
         {
-            return GalvoDor.Select(a => a.IoConfig);
+            return IoModules.Select(a => a.IoConfig);
         }
 
         public IEnumerable<IModuleConfig> GetModuleConfigs()

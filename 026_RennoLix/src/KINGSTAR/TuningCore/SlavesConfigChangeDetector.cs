@@ -59,7 +59,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             };
 
             // The I/O collection follows the same rules as the axis collection above.
-            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.GalvoDor).CollectionChanged += (s, e) =>
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.IoModules).CollectionChanged += (s, e) =>
             {
                 if (e.Action == NotifyCollectionChangedAction.Add)
                 {

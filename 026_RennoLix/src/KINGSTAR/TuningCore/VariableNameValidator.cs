@@ -79,7 +79,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         private IEnumerable<string> getSlavesNames()
         {
             var axesNames = _modules.Axes.Select(a => a.AxisVM.CustomName.ToUpper());
-            var galvodorNames = _modules.GalvoDor.Select(a => a.IoVM.CustomName.ToUpper());
+            var galvodorNames = _modules.IoModules.Select(a => a.IoVM.CustomName.ToUpper());
 
             return axesNames.Union(galvodorNames);
         }
