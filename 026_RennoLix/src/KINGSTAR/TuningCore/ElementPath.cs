@@ -24,8 +24,8 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         public static string GetAxisPath (int treeIndex) { return String.Format("{0}/{1}[{2}]", Axes, ElementDef.node_Axis, treeIndex); }
 
-        public static string GalvoDor { get { return Node_ConnectionSettings + "/" + ElementDef.node_GalvoDor + "[1]"; } }
-        public static string GetIoPath(int treeIndex) { return String.Format("{0}/{1}[{2}]", GalvoDor, ElementDef.node_IO, treeIndex); }
+        public static string IoModules { get { return Node_ConnectionSettings + "/" + ElementDef.node_GalvoDor + "[1]"; } }
+        public static string GetIoPath(int treeIndex) { return String.Format("{0}/{1}[{2}]", IoModules, ElementDef.node_IO, treeIndex); }
 
         public static string CamTables { get { return Node_ConnectionSettings + "/" + ElementDef.node_CamTables + "[1]"; } }
 

@@ -73,7 +73,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 ioCamp.IoConfig.OutputLength.SetConfigAndInput(info.OutputLength);
                 ioCamp.IoConfig.AliasAddress.SetConfigAndInput(info.AliasAddress);
                 ioCamp.IoConfig.CustomName.SetConfigAndInput(info.CustomName);
-                _alframework.HMIAddElement(ElementDef.tree1, ElementDef.node_IO, ElementPath.GalvoDor, info.CustomName, "", 0);
+                _alframework.HMIAddElement(ElementDef.tree1, ElementDef.node_IO, ElementPath.IoModules, info.CustomName, "", 0);
             }
 
             // Runs after parsing so these two values replace whatever a project older than 3.7 had

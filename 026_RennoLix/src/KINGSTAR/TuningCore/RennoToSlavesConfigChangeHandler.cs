@@ -140,7 +140,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             IoCamp ioCamp = e.NewIo;
             _alframework.HMIAddElement(ElementDef.tree1, ElementDef.node_IO,
-                ElementPath.GalvoDor, ioCamp.IoVM.CustomName, "", 0L);
+                ElementPath.IoModules, ioCamp.IoVM.CustomName, "", 0L);
             IoHelper.AddIoGlobalVar(ioCamp.IoConfig, _alframework);
             _alframework.RefreshGlobalVariables();
             // The IoHelper caption method takes the framework itself, while the axis version takes
