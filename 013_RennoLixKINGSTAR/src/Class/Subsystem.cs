@@ -54,7 +54,7 @@ namespace RennoLix.KINGSTAR.Class
 				suffix = "_" + instance.ToString();
 			}
 			// Holds one 8-byte slot per cycle per channel, plus one extra slot.
-			this.LogMemory = new RTSharedMemory((int)(LogCommand.MaxCycles * LogCommand.MaxChannels + 1) * 8, "KSLogSpace" + suffix);
+			this.LogMemory = new RTSharedMemory((LogCommand.MaxCycles * LogCommand.MaxChannels + 1) * 8, "KSLogSpace" + suffix);
 			// 10348 = an 8-byte header plus five records of 2068 bytes. This size must match the
 			// offsets used in CheckMailbox.
 			this.MailboxMemory = new RTSharedMemory(10348, "KsMbMemory" + suffix);
@@ -99,45 +99,45 @@ namespace RennoLix.KINGSTAR.Class
 					{
 						this.MailboxReadIndex = 0;
 					}
-					this.MailboxMemory.Seek((long)(8 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+					this.MailboxMemory.Seek(8 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 					this.MailboxMemory.Read(buffer, 0, 4);
 					int slaveIndex = BitConverter.ToInt32(buffer, 0);
-					this.MailboxMemory.Seek((long)(12 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+					this.MailboxMemory.Seek(12 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 					this.MailboxMemory.Read(buffer, 0, 4);
 					int messageType = BitConverter.ToInt32(buffer, 0);
 					// Types other than 0 to 3 are consumed without a callback.
 					if (messageType == 0)
 					{
-						this.MailboxMemory.Seek((long)(16 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+						this.MailboxMemory.Seek(16 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
 						// Type 0 payload: 16-bit error code at +8, error register byte at +10, and
 						// five data bytes from +11.
 						ushort errorCode = BitConverter.ToUInt16(buffer, 0);
 						byte msgErrorReg = buffer[2];
 						byte[] errorData = new byte[5];
-						this.MailboxMemory.Seek((long)(19 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+						this.MailboxMemory.Seek(19 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(errorData, 0, 5);
 						this.MbCallback(slaveIndex, new CoeEmergencyMessage(errorCode, msgErrorReg, errorData));
 					}
 					if (messageType == 1)
 					{
-						this.MailboxMemory.Seek((long)(16 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+						this.MailboxMemory.Seek(16 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
 						byte @operator = buffer[0];
 						ushort reserved = BitConverter.ToUInt16(buffer, 2);
-						this.MailboxMemory.Seek((long)(20 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+						this.MailboxMemory.Seek(20 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
 						ushort index = BitConverter.ToUInt16(buffer, 0);
 						this.MbCallback(slaveIndex, new SoeNotificationMessage(@operator, reserved, index));
 					}
 					if (messageType == 2)
 					{
-						this.MailboxMemory.Seek((long)(16 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+						this.MailboxMemory.Seek(16 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
 						byte state = buffer[0];
 						byte move = buffer[1];
 						ushort reserved = BitConverter.ToUInt16(buffer, 2);
-						this.MailboxMemory.Seek((long)(20 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+						this.MailboxMemory.Seek(20 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
 						int infoLength = BitConverter.ToInt32(buffer, 0);
 						// Data starts at record offset +16, so 2068 - 16 = 2052 bytes reach
@@ -148,19 +148,19 @@ namespace RennoLix.KINGSTAR.Class
 							continue;
 						}
 						byte[] infoData = new byte[infoLength];
-						this.MailboxMemory.Seek((long)(24 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+						this.MailboxMemory.Seek(24 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(infoData, 0, infoLength);
 						this.MbCallback(slaveIndex, new SoeSlaveInfoMessage(state, move, reserved, infoData));
 					}
 					if (messageType == 3)
 					{
-						this.MailboxMemory.Seek((long)(16 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+						this.MailboxMemory.Seek(16 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
 						uint vendorId = BitConverter.ToUInt32(buffer, 0);
-						this.MailboxMemory.Seek((long)(16 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+						this.MailboxMemory.Seek(16 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
 						ushort vendorType = BitConverter.ToUInt16(buffer, 0);
-						this.MailboxMemory.Seek((long)(20 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+						this.MailboxMemory.Seek(20 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
 						int voeLength = BitConverter.ToInt32(buffer, 0);
 						if (voeLength < 0 || voeLength > 2068 - 16)
@@ -168,7 +168,7 @@ namespace RennoLix.KINGSTAR.Class
 							continue;
 						}
 						byte[] voeData = new byte[voeLength];
-						this.MailboxMemory.Seek((long)(24 + 2068 * this.MailboxReadIndex), SeekOrigin.Begin);
+						this.MailboxMemory.Seek(24 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(voeData, 0, voeLength);
 						this.MbCallback(slaveIndex, new VoeMessage(vendorId, vendorType, voeData));
 					}
@@ -251,7 +251,7 @@ namespace RennoLix.KINGSTAR.Class
 			}
 			// The cycle count is Duration / Cycle truncated: Duration 0.5 with Cycle 0.001 gives
 			// 500. The last argument is Cycle × 10,000,000, so Cycle 0.001 gives 10000.
-			return new LogCommand(new KsCommand(this, ksCommandStatus), this.LogMemory, Channels, ksCommandStatus.Value, (int)(Duration / (double)this.Cycle), (int)((double)this.Cycle * 10000000.0));
+			return new LogCommand(new KsCommand(this, ksCommandStatus), this.LogMemory, Channels, ksCommandStatus.Value, (int)(Duration / this.Cycle), (int)(this.Cycle * 10000000.0));
 		}
 	}
 }
