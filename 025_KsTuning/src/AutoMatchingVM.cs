@@ -8,7 +8,7 @@ namespace KsTuning
 {
     /// <summary>
     /// Holds one selected AutoMatchingAlgorithm behind four boolean options. _forAxes switches the
-    /// wording between axes and GalvoDor. Subclasses supply the OK and Cancel behaviour.
+    /// wording between axes and IoModules. Subclasses supply the OK and Cancel behaviour.
     /// </summary>
     public abstract class AutoMatchingVM : ValidatableViewModel
     {

@@ -30,8 +30,8 @@ namespace KsTuning
                     c.Consumer.ImplementationType == typeof(IoDownloadUploadVM));
             _ioc.RegisterConditional<IDiffState, AxesUI>(
                     c => c.Consumer.ImplementationType == typeof(AxesDownloadUploadVM));
-            _ioc.RegisterConditional<IDiffState, GalvoDorUI>(
-                    c => c.Consumer.ImplementationType == typeof(GalvoDorDownloadUploadVM));
+            _ioc.RegisterConditional<IDiffState, IoModulesUI>(
+                    c => c.Consumer.ImplementationType == typeof(IoModulesDownloadUploadVM));
             _ioc.RegisterConditional<IDiffState, SubsystemUI>(
                     c => c.Consumer.ImplementationType == typeof(SubsystemDownloadUploadVM));
         }

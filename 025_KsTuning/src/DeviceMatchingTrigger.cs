@@ -15,7 +15,7 @@ namespace KsTuning
         }
 
         /// <summary>
-        /// Returns Skipped without opening the dialog when the axes and GalvoDor pass
+        /// Returns Skipped without opening the dialog when the axes and IoModules pass
         /// CheckIfDevicesMatch against the project. Returns UserCanceled if the dialog gives no
         /// result. Otherwise returns Finished with the chosen modules and whether they differ from
         /// the project.
@@ -40,7 +40,7 @@ namespace KsTuning
         }
 
         /// <summary>
-        /// True when either the axes or the GalvoDor of the dialog result fail CheckIfDevicesMatch
+        /// True when either the axes or the IoModules of the dialog result fail CheckIfDevicesMatch
         /// against the project's.
         /// </summary>
         private static bool isProjectModulesMatchToDifferentOrNone(ModulesData projectModules, ModulesData matchResult)
@@ -61,7 +61,7 @@ namespace KsTuning
             var ioSlavesInProject = projectModules.IoModules.Select(ioData => new DevSlave(ioData, devicePairVM, variableNameValidator)).ToList();
 
             var axisSlavesFound = modules.GetOnlineAxes().Select(axisModel => new DevSlave(axisModel, devicePairVM, variableNameValidator)).ToList();
-            var ioSlavesFound = modules.GetOnlineGalvoDor().Select(ioModel => new DevSlave(ioModel, devicePairVM, variableNameValidator)).ToList();
+            var ioSlavesFound = modules.GetOnlineIoModules().Select(ioModel => new DevSlave(ioModel, devicePairVM, variableNameValidator)).ToList();
 
             // Index pairing is only the starting layout shown in the dialog.
             var axisPairs = PairMatcher<DevPair, DevSlave>.MatchByIndex(axisSlavesFound, axisSlavesInProject);

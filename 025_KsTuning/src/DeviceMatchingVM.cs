@@ -17,7 +17,7 @@ namespace KsTuning
         #region Data
 
         /// <summary>
-        /// Matching axes and/or GalvoDor
+        /// Matching axes and/or IoModules
         /// </summary>
         private ModulesData _modulesData;
 
@@ -37,7 +37,7 @@ namespace KsTuning
             AxisPairs = axisPairs;
             IoPairs = ioPairs;
             UserMatchingAxesVM = new UserMatchingVM(forAxes: true, deviceMatchingVM: this);
-            UserMatchingGalvoDorVM = new UserMatchingVM(forAxes: false, deviceMatchingVM: this);
+            UserMatchingIoModulesVM = new UserMatchingVM(forAxes: false, deviceMatchingVM: this);
             StartMatchingVM = new StartMatchingVM(deviceMatchingVM: this);
             CurrentPage = DeviceMatchingWizardPage.Start;
         }
@@ -51,7 +51,7 @@ namespace KsTuning
             get { return _modulesData.Axes.Count > 0; }
         }
 
-        public bool IsGalvoDorMatchingNeeded
+        public bool IsIoModulesMatchingNeeded
         {
             get { return _modulesData.IoModules.Count > 0; }
         }
@@ -116,7 +116,7 @@ namespace KsTuning
                 // when the page changes.
                 RaisePropertyChanged("IsStartDeviceMatchingVisible");
                 RaisePropertyChanged("IsUserMatchingAxesVisible");
-                RaisePropertyChanged("IsUserMatchingGalvoDorVisible");
+                RaisePropertyChanged("IsUserMatchingIoModulesVisible");
 
                 RaisePropertyChanged("CurrentPage");
             }
@@ -138,11 +138,11 @@ namespace KsTuning
             }
         }
 
-        public bool IsUserMatchingGalvoDorVisible
+        public bool IsUserMatchingIoModulesVisible
         {
             get
             {
-                return CurrentPage == DeviceMatchingWizardPage.GalvoDorMatching;
+                return CurrentPage == DeviceMatchingWizardPage.IoModulesMatching;
             }
         }
 
@@ -164,21 +164,21 @@ namespace KsTuning
             }
         }
 
-        private UserMatchingVM _userMatchingGalvoDorViewModel;
-        public UserMatchingVM UserMatchingGalvoDorVM
+        private UserMatchingVM _userMatchingIoModulesViewModel;
+        public UserMatchingVM UserMatchingIoModulesVM
         {
             get
             {
-                return _userMatchingGalvoDorViewModel;
+                return _userMatchingIoModulesViewModel;
             }
             set
             {
-                if (object.Equals(_userMatchingGalvoDorViewModel, value) == true)
+                if (object.Equals(_userMatchingIoModulesViewModel, value) == true)
                 {
                     return;
                 }
-                _userMatchingGalvoDorViewModel = value;
-                RaisePropertyChanged("UserMatchingGalvoDorVM");
+                _userMatchingIoModulesViewModel = value;
+                RaisePropertyChanged("UserMatchingIoModulesVM");
             }
         }
 
@@ -362,13 +362,13 @@ namespace KsTuning
             var savedAxes = AxisPairs.Where(a => a.Index <= axesEndIndexCache).Where(a => a.Saved != null)
                                           .Select(a => getModuleDataCopy<AxisData>(a.Saved, a.Found, _modulesData.Axes)).ToList();
 
-            int galvodorEndIndexCache = IoPairsEndIndex;
+            int ioModulesEndIndexCache = IoPairsEndIndex;
 
             // The same rules as for the axes apply here, using IoPairs and IoPairsEndIndex.
-            var savedGalvodor = IoPairs.Where(a => a.Index <= galvodorEndIndexCache).Where(a => a.Saved != null)
+            var savedIoModules = IoPairs.Where(a => a.Index <= ioModulesEndIndexCache).Where(a => a.Saved != null)
                                           .Select(a => getModuleDataCopy<IoModuleData>(a.Saved, a.Found, _modulesData.IoModules)).ToList();
 
-            MatchingResult = new ModulesData(savedAxes, savedGalvodor);
+            MatchingResult = new ModulesData(savedAxes, savedIoModules);
 
             Messenger.Default.Send(new CloseDeviceMatchingWizardMessage(isCanceling: false));
         }

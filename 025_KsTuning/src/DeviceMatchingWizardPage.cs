@@ -9,6 +9,6 @@ namespace KsTuning
   {
     Start,
     AxesMatching,
-    GalvoDorMatching
+    IoModulesMatching
   }
 }

@@ -16,7 +16,7 @@ namespace KsTuning
             _hardwareInfoUpdater = hardwareInfoUpdater;
         }
 
-        public void OnAxesGalvoDorCreatedByOtherOrOpcua()
+        public void OnAxesIoModulesCreatedByOtherOrOpcua()
         {
             _modulesResetter.ResetByOnlineModules();
             _hardwareInfoUpdater.UpdateHardwareInfo();

@@ -17,7 +17,7 @@ namespace KsTuning
             _configReverter = configReverter;
         }
 
-        public async void OnAxesGalvoDorRemovedByOtherOrOpcua()
+        public async void OnAxesIoModulesRemovedByOtherOrOpcua()
         {
             await _configReverter.RevertModulesAndDirtyChanges(_configBackupper.CreateBackup());
         }

@@ -36,7 +36,7 @@ namespace KsTuning
                 // Simulation is true only for names starting with "Simulated". No sample name
                 // does, so sample entries get false. Scan always sets SlaveId, so InternalSlave is
                 // never null for its results.
-                subsystem.GalvoDorInteral.Add(new TestIo
+                subsystem.IoModulesInteral.Add(new TestIo
                 {
                     Index = io.Index,
                     Name = io.Name,

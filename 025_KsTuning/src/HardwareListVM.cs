@@ -33,12 +33,12 @@ namespace KsTuning
             ICamLists camLists,
             ICamObjectAdder camObjectAdder,
             AxesUI axesUI,
-            GalvoDorUI galvodorUI,
+            IoModulesUI ioModulesUI,
             DevicesUI devicesUI,
             SubsystemUI subsystemUI,
             ISubsystemModel subsystemInfo,
             IAxesDownloadUploadVM axesDownloadUpload,
-            IIOsDownloadUploadVM galvodorDownloadUploadVM,
+            IIOsDownloadUploadVM ioModulesDownloadUploadVM,
             ILicenseStore licenseStore,
             IKMessageBoxService messageBoxService,
             IModuleUsageChecker moduleUsageChecker,
@@ -57,12 +57,12 @@ namespace KsTuning
             CamLists = camLists;
             CamTablesRootElementText = LAN.CAM_TABLES;
             AxesUI = axesUI;
-            GalvoDorUI = galvodorUI;
+            IoModulesUI = ioModulesUI;
             DevicesUI = devicesUI;
             SubsystemUI = subsystemUI;
             SubsystemInfo = subsystemInfo;
             AxesDownloadUploadVM = axesDownloadUpload;
-            GalvoDorDownloadUploadVM = galvodorDownloadUploadVM;
+            IoModulesDownloadUploadVM = ioModulesDownloadUploadVM;
             LicenseStore = licenseStore;
             _messageBoxService = messageBoxService;
             _moduleUsageChecker = moduleUsageChecker;
@@ -88,7 +88,7 @@ namespace KsTuning
         public FunctionSelection FunctionSelection { get; }
         public ICamObjectRepository CamObjectRepository { get; }
         public AxesUI AxesUI { get; }
-        public GalvoDorUI GalvoDorUI { get; }
+        public IoModulesUI IoModulesUI { get; }
         public DevicesUI DevicesUI { get; }
         public SubsystemUI SubsystemUI { get; }
         public IModules Modules { get; }
@@ -96,7 +96,7 @@ namespace KsTuning
         public ICamLists CamLists { get; }
         public ISubsystemModel SubsystemInfo { get; }
         public IAxesDownloadUploadVM AxesDownloadUploadVM { get; }
-        public IIOsDownloadUploadVM GalvoDorDownloadUploadVM { get; }
+        public IIOsDownloadUploadVM IoModulesDownloadUploadVM { get; }
         public ILicenseStore LicenseStore { get; }
         public IDevicesDisplay DevicesDisplay { get; }
         public IConfigToolSettings ConfigToolSettings { get; }

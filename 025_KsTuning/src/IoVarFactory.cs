@@ -3,7 +3,7 @@ using RennoLix.KINGSTAR.TuningCore;
 namespace KsTuning
 {
     /// <summary>
-    /// Shared by all galvodor to avoid creating too many IIoVarFactory's (each of them has a ioCandiatesFinder that need to traverse all variables in Io manager to locate out which variables could be related to this IO variable's mapping)
+    /// Shared by all ioModules to avoid creating too many IIoVarFactory's (each of them has a ioCandiatesFinder that need to traverse all variables in Io manager to locate out which variables could be related to this IO variable's mapping)
     /// </summary>
     public class IoVarFactory : IIoVarFactory
     {

@@ -19,7 +19,7 @@ namespace KsTuning
             _actualCurrent, _secondEncoder, _followingError, _profilePosition, _maxTorque, _maxCurrent,
             _redundancy, _hotConnect, _torqueOffset, _dc;
         private int _dcReference;
-        private IList<IoConfiguration> _configuredGalvodor = new List<IoConfiguration>();
+        private IList<IoConfiguration> _configuredIoModules = new List<IoConfiguration>();
         private IList<AxisConfiguration> _configuredAxes = new List<AxisConfiguration>();
         private IList<ModuleConfiguration> _configuredModules = new List<ModuleConfiguration>();
 
@@ -56,7 +56,7 @@ namespace KsTuning
         public bool Dc { get => _dc; set => Set(ref _dc, value); }
         public int DcReference { get => _dcReference; set => Set(ref _dcReference, value); }
 
-        public IList<IoConfiguration> ConfiguredIoModules { get => _configuredGalvodor; set => Set(ref _configuredGalvodor, value); }
+        public IList<IoConfiguration> ConfiguredIoModules { get => _configuredIoModules; set => Set(ref _configuredIoModules, value); }
         public IList<AxisConfiguration> ConfiguredAxes { get => _configuredAxes; set => Set(ref _configuredAxes, value); }
         public IList<ModuleConfiguration> ConfiguredModules { get => _configuredModules; set => Set(ref _configuredModules, value); }
 

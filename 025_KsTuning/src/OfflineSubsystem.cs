@@ -62,18 +62,18 @@ namespace KsTuning
         /// </summary>
         public ReadOnlyCollection<IIoModule> IoModules
         {
-            get { return __galvodor; }
+            get { return __ioModules; }
             private set
             {
-                if (Equals(__galvodor, value)) return;
-                __galvodor = value;
+                if (Equals(__ioModules, value)) return;
+                __ioModules = value;
                 RaisePropertyChanged(() => IoModules);
             }
         }
         /// <summary>
         /// Starts empty rather than null, for the same reason as the axis collection.
         /// </summary>
-        private ReadOnlyCollection<IIoModule> __galvodor = new ReadOnlyCollection<IIoModule>(new List<IIoModule>());
+        private ReadOnlyCollection<IIoModule> __ioModules = new ReadOnlyCollection<IIoModule>(new List<IIoModule>());
 
         /// <summary>
         /// Enables DC-Sync Lost Cycle Detection function.

@@ -19,7 +19,7 @@ namespace KsTuning
 
         public string GetError(SwitchConfig switchConfig)
         {
-            var module = _modules.AxesAndGalvoDor.Select(m => m.ModuleConfig).FirstOrDefault(switchConfig.Match);
+            var module = _modules.AxesAndIoModules.Select(m => m.ModuleConfig).FirstOrDefault(switchConfig.Match);
             if (module == null)
                 return string.Empty;
 

@@ -66,7 +66,7 @@ namespace KsTuning
             _ioc.Register<MainContentVM>();
             _ioc.Register<ConnectionSettingsVM>();
             _ioc.Register<HardwareListVM>();
-            _ioc.Register<IIOsDownloadUploadVM, GalvoDorDownloadUploadVM>();
+            _ioc.Register<IIOsDownloadUploadVM, IoModulesDownloadUploadVM>();
             _ioc.Register<SidebarVM>();
             _ioc.Register<DevicePanelVM>();
 
@@ -146,7 +146,7 @@ namespace KsTuning
         private static void RegisterUiNodes()
         {
             _ioc.Register<AxesUI>();
-            _ioc.Register<GalvoDorUI>();
+            _ioc.Register<IoModulesUI>();
             _ioc.Register<DevicesUI>();
             _ioc.Register<ProjectUI>();
             _ioc.Register<IUiNode, TestUiNode>(); //注入で使われるだけで直接は使われない。

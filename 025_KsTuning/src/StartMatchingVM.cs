@@ -78,7 +78,7 @@ namespace KsTuning {
                 if (matchPair.OriginalFound != null) ++numAxisMatched;
             }
 
-            int numGalvodorMatched = 0; //counter for I/Os matched
+            int numIoModulesMatched = 0; //counter for I/Os matched
             for (int i = 0; i <= DeviceMatchingVM.IoPairsEndIndex; ++i) {
                 DevPair matchPair = DeviceMatchingVM.IoPairs[i];
                 ScanResultIoPairs.Add(new DevPair() {
@@ -86,12 +86,12 @@ namespace KsTuning {
                     Saved = (matchPair.Saved == null) ? null : new DevSlave(matchPair.Saved),
                     Index = i
                 });
-                // Same rule as for axes, e.g. 5 I/O pairs with 3 found devices give numGalvodorMatched
+                // Same rule as for axes, e.g. 5 I/O pairs with 3 found devices give numIoModulesMatched
                 // = 3.
-                if (matchPair.OriginalFound != null) ++numGalvodorMatched;
+                if (matchPair.OriginalFound != null) ++numIoModulesMatched;
             }
 
-            ScanResultSummary = MatchSummarizer.GenerateScanResultSummary<DevSlave>(numAxisMatched, numGalvodorMatched, ScanResultAxisPairs, ScanResultIoPairs);
+            ScanResultSummary = MatchSummarizer.GenerateScanResultSummary<DevSlave>(numAxisMatched, numIoModulesMatched, ScanResultAxisPairs, ScanResultIoPairs);
             // Subscribed only after the snapshot lists are filled, so a visibility change can
             // never reach a half-built list. Nothing here unsubscribes, so the matching view model
             // holds this step alive for as long as it lives.
@@ -135,7 +135,7 @@ namespace KsTuning {
                         // Axis matching comes first when it is needed. Otherwise the wizard goes
                         // straight to I/O matching.
                         DeviceMatchingVM.CurrentPage = (DeviceMatchingVM.IsAxesMatchingNeeded)
-                            ? DeviceMatchingWizardPage.AxesMatching : DeviceMatchingWizardPage.GalvoDorMatching;
+                            ? DeviceMatchingWizardPage.AxesMatching : DeviceMatchingWizardPage.IoModulesMatching;
                     }));
             }
         }

@@ -132,7 +132,7 @@ namespace KsTuning
                 // attached to the new project.
                 if (_subsystem.IsEcatConnectionExists)
                 {
-                    _externalConnect.OnAxesGalvoDorCreatedByOtherOrOpcua();
+                    _externalConnect.OnAxesIoModulesCreatedByOtherOrOpcua();
                 }
 
                 Locator.ToastMessageShower.ShowToastMessage(string.Format(LAN.TUNING_CREATED_SUCCESS, LAN.TUNING_CONFIGURATION_DEFAULT_PROJECT_NAME), MessageDuration.Medium);

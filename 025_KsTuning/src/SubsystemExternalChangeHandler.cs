@@ -37,9 +37,9 @@ namespace KsTuning
 
                 // The device lists are bound to the views, so they change on the UI thread.
                 if (started && !_subsystem.IsStartingByCurrentApp)
-                    _uiActionInvoker.InvokeAsync(_externalConnect.OnAxesGalvoDorCreatedByOtherOrOpcua);
+                    _uiActionInvoker.InvokeAsync(_externalConnect.OnAxesIoModulesCreatedByOtherOrOpcua);
                 else if (!started && !_subsystem.IsStoppingByCurrentApp && !_subsystem.IsDisposingByCurrentApp)
-                    _uiActionInvoker.InvokeAsync(_externalDisconnect.OnAxesGalvoDorRemovedByOtherOrOpcua);
+                    _uiActionInvoker.InvokeAsync(_externalDisconnect.OnAxesIoModulesRemovedByOtherOrOpcua);
             }, nameof(ISubsystemModel.Started));
         }
     }

@@ -27,30 +27,30 @@ namespace KsTuning
             // The read-only wrappers are views over the internal collections, so items added later
             // by the scanner show through Axes, IoModules and Groups without rewrapping.
             Axes = new ReadOnlyCollection<IAxis>(AxesInternal);
-            IoModules = new ReadOnlyCollection<IIoModule>(GalvoDorInteral);
+            IoModules = new ReadOnlyCollection<IIoModule>(IoModulesInteral);
             Groups = new ReadOnlyCollection<IGroup>(GroupsInternal);
             // The wrapper instance never changes when items are added or removed, so the Equals
             // guard in the Axes setter would never raise a notification; this handler raises it on
             // every add, remove or Clear instead.
             AxesInternal.CollectionChanged += (s, e) => RaisePropertyChanged(nameof(Axes));
-            GalvoDorInteral.CollectionChanged += (s, e) => RaisePropertyChanged(nameof(IoModules));
+            IoModulesInteral.CollectionChanged += (s, e) => RaisePropertyChanged(nameof(IoModules));
             GroupsInternal.CollectionChanged += (s, e) => RaisePropertyChanged(nameof(Groups));
 
         }
 
-        private ObservableCollection<IIoModule> galvodor = new ObservableCollection<IIoModule>();
+        private ObservableCollection<IIoModule> ioModules = new ObservableCollection<IIoModule>();
 
-        public ObservableCollection<IIoModule> GalvoDorInteral
+        public ObservableCollection<IIoModule> IoModulesInteral
         {
-            get { return galvodor; }
+            get { return ioModules; }
             // Axes, IoModules and Groups wrap the collection that was present at construction, and the
             // CollectionChanged handlers are attached to that instance only.
             internal set
             {
                 // The same instance is ignored, so a notification is raised only when a different
                 // collection is assigned.
-                if (Equals(galvodor, value)) return;
-                galvodor = value;
+                if (Equals(ioModules, value)) return;
+                ioModules = value;
                 RaisePropertyChanged();
             }
         }
@@ -101,11 +101,11 @@ namespace KsTuning
 
         public ReadOnlyCollection<IIoModule> IoModules
         {
-            get { return galvodorBack; }
+            get { return ioModulesBack; }
             set
             {
-                if (Equals(galvodorBack, value)) return;
-                galvodorBack = value;
+                if (Equals(ioModulesBack, value)) return;
+                ioModulesBack = value;
                 RaisePropertyChanged();
             }
         }
@@ -132,15 +132,15 @@ namespace KsTuning
             }
         }
 
-         IList<IoConfiguration> configuredGalvodor = new List<IoConfiguration>();
+         IList<IoConfiguration> configuredIoModules = new List<IoConfiguration>();
 
         public IList<IoConfiguration> ConfiguredIoModules
         {
-            get { return configuredGalvodor; }
+            get { return configuredIoModules; }
             set
             {
-                if (Equals(configuredGalvodor, value)) return;
-                configuredGalvodor = value;
+                if (Equals(configuredIoModules, value)) return;
+                configuredIoModules = value;
                 RaisePropertyChanged();
             }
         }
@@ -188,7 +188,7 @@ namespace KsTuning
 
         double cycleBack;
         ReadOnlyCollection<IAxis> axesBack;
-        ReadOnlyCollection<IIoModule> galvodorBack;
+        ReadOnlyCollection<IIoModule> ioModulesBack;
         ReadOnlyCollection<IGroup> groupsBack;
         ReadOnlyCollection<ITrigger> triggersBack;
 
@@ -997,7 +997,7 @@ namespace KsTuning
                 axis.InternalSlave.State = default(EthercatState);
             }
 
-            foreach (TestIo io in GalvoDorInteral.Cast<TestIo>())
+            foreach (TestIo io in IoModulesInteral.Cast<TestIo>())
             {
                 io.InternalSlave.State = default(EthercatState);
             }
@@ -1005,7 +1005,7 @@ namespace KsTuning
             // Each Clear raises CollectionChanged, which in turn raises PropertyChanged for Axes
             // and IoModules through the handlers attached in the constructor.
             AxesInternal.Clear();
-            GalvoDorInteral.Clear();
+            IoModulesInteral.Clear();
 
             // Started and State are reset synchronously, before the command completes, so
             // observers see the stopped state straight away, while awaiting the command still

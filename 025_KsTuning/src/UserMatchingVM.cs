@@ -442,7 +442,7 @@ namespace KsTuning
             {
                 // Next only leads from the axes page to the I/O page, and only when I/O matching
                 // is needed; otherwise Finish is shown.
-                return ForAxes && DeviceMatchingVM.IsGalvoDorMatchingNeeded;
+                return ForAxes && DeviceMatchingVM.IsIoModulesMatchingNeeded;
             }
         }
 
@@ -452,7 +452,7 @@ namespace KsTuning
             {
                 // Always the inverse of IsNextButtonVisible, so exactly one of Next and Finish is
                 // visible.
-                return !ForAxes || !DeviceMatchingVM.IsGalvoDorMatchingNeeded;
+                return !ForAxes || !DeviceMatchingVM.IsIoModulesMatchingNeeded;
             }
         }
 
@@ -479,7 +479,7 @@ namespace KsTuning
                 return _nextStepCommand ?? (_nextStepCommand = new RelayCommand(
                     () =>
                     {
-                        DeviceMatchingVM.CurrentPage = DeviceMatchingWizardPage.GalvoDorMatching;
+                        DeviceMatchingVM.CurrentPage = DeviceMatchingWizardPage.IoModulesMatching;
                     }));
             }
         }

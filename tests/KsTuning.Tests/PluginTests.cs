@@ -99,7 +99,7 @@ namespace KsTuning.Tests
             var scanBus = RennoToLocator.ScanBusVM;
             var nameValidator = Program.Get<IVariableNameValidator>();
             scanBus.ConnectedAxes = new List<BusSlave>();
-            scanBus.FoundGalvoDor = new[]
+            scanBus.FoundIoModules = new[]
             {
                 new ConnectedIO { Index = 0, Name = "EL1008", VendorId = 0x2, ProductCode = 0x3ec3052, RevisionNumber = 0x110000, SerialNumber = 31, InputLength = 8 },
                 new ConnectedIO { Index = 1, Name = "EL2008", VendorId = 0x2, ProductCode = 0x7d83052, RevisionNumber = 0x110000, SerialNumber = 32, OutputLength = 8 },
@@ -139,7 +139,7 @@ namespace KsTuning.Tests
 
             Assert.True(scanBus.IsVendorProductVisible);
             Assert.Empty(scanBus.ConnectedAxes);
-            Assert.Empty(scanBus.FoundGalvoDor);
+            Assert.Empty(scanBus.FoundIoModules);
         }
     }
 }

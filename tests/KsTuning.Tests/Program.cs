@@ -160,7 +160,7 @@ namespace KsTuning.Tests
             _ioc.Register<IProjectScriptAccessor>(() => _ioc.GetInstance<AlFramework>());
 
             _ioc.Register<AxesUI>();
-            _ioc.Register<GalvoDorUI>();
+            _ioc.Register<IoModulesUI>();
             _ioc.Register<DevicesUI>();
             _ioc.Register<ProjectUI>();
             _ioc.Register<IUiNode, TestUiNode>();
@@ -182,7 +182,7 @@ namespace KsTuning.Tests
             _ioc.Register<MainContentVM>();
             _ioc.Register<ConnectionSettingsVM>();
             _ioc.Register<HardwareListVM>();
-            _ioc.Register<IIOsDownloadUploadVM, GalvoDorDownloadUploadVM>();
+            _ioc.Register<IIOsDownloadUploadVM, IoModulesDownloadUploadVM>();
             _ioc.Register<SidebarVM>();
             _ioc.Register<DevicePanelVM>();
             _ioc.Register<CamObjectRepository>();

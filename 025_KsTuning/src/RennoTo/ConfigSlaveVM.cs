@@ -40,11 +40,11 @@ namespace KsTuning.RennoTo
         public void PrepareAddAllDevices()
         {
             _scanBusVM.ConnectedAxes.ForEach(a => a.IsSelected = true);
-            _scanBusVM.FoundGalvoDor.ForEach(a => a.IsSelected = true);
+            _scanBusVM.FoundIoModules.ForEach(a => a.IsSelected = true);
             _scanBusVM.AxisPairs_ClearFoundAndSaved();
             _scanBusVM.AxisPairs = PairMatcher<BusAxisPair, BusSlave>.MatchByIndex(_scanBusVM.ConnectedAxes, _scanBusVM.GetSavedAxesCopy());
             _scanBusVM.IoPairs_ClearFoundAndSaved();
-            _scanBusVM.IoPairs = PairMatcher<BusIoPair, BusSlave>.MatchByIndex(_scanBusVM.FoundGalvoDor, _scanBusVM.GetSavedGalvodorCopy());
+            _scanBusVM.IoPairs = PairMatcher<BusIoPair, BusSlave>.MatchByIndex(_scanBusVM.FoundIoModules, _scanBusVM.GetSavedIoModulesCopy());
         }
 
         /// <summary>

@@ -8,6 +8,6 @@ namespace KsTuning.RennoTo
     /// Counts of locked axes and I/Os.
     /// </summary>
     public int LockedAxesCount;
-    public int LockedGalvoDorCount;
+    public int LockedIoModulesCount;
   }
 }

@@ -312,7 +312,7 @@ namespace KsTuning.RennoTo
             return enuLogLevels.LEV_OK;
         }
 
-        private void warnLockedDevices(bool warnLockedAxes, bool warnLockedGalvoDor, string prefixSentence = null)
+        private void warnLockedDevices(bool warnLockedAxes, bool warnLockedIoModules, string prefixSentence = null)
         {
             string message = "";
             if (warnLockedAxes)
@@ -331,7 +331,7 @@ namespace KsTuning.RennoTo
                 }
             }
 
-            if (warnLockedGalvoDor)
+            if (warnLockedIoModules)
             {
                 // Puts the I/O line on its own line, but only when an axis line was already
                 // written.
@@ -339,11 +339,11 @@ namespace KsTuning.RennoTo
                 {
                     message += Environment.NewLine;
                 }
-                if (RuntimeInfo.LockedGalvoDorCount > 1)
+                if (RuntimeInfo.LockedIoModulesCount > 1)
                 {
-                    message += string.Format(LAN.IO_INDEX_RANGE_LOCKED, RuntimeInfo.LockedGalvoDorCount - 1);
+                    message += string.Format(LAN.IO_INDEX_RANGE_LOCKED, RuntimeInfo.LockedIoModulesCount - 1);
                 }
-                else if (RuntimeInfo.LockedGalvoDorCount == 1)
+                else if (RuntimeInfo.LockedIoModulesCount == 1)
                 {
                     message += string.Format(LAN.IO_INDEX_0_LOCKED);
                 }
@@ -364,7 +364,7 @@ namespace KsTuning.RennoTo
             var axisChecker1 = _modules.Axes.Any(a => a.Index <= RuntimeInfo.LockedAxesCount - 1);
 
             // Dispaly warning if any io device index out of available range 
-            var ioChecker1 = _modules.IoModules.Any(a => a.Index <= RuntimeInfo.LockedGalvoDorCount - 1);
+            var ioChecker1 = _modules.IoModules.Any(a => a.Index <= RuntimeInfo.LockedIoModulesCount - 1);
 
             var r = axisChecker1 || ioChecker1;
 

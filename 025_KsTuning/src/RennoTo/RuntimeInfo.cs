@@ -40,7 +40,7 @@ namespace KsTuning.RennoTo
 
                 // A non-numeric attribute makes int.Parse throw, and nothing here catches it.
                 retVal.LockedAxesCount = (axesAttr == null) ? 0 : int.Parse(axesAttr.Value);
-                retVal.LockedGalvoDorCount = (modulesAttr == null) ? 0 : int.Parse(modulesAttr.Value);
+                retVal.LockedIoModulesCount = (modulesAttr == null) ? 0 : int.Parse(modulesAttr.Value);
             }
 
             return retVal;
@@ -57,7 +57,7 @@ namespace KsTuning.RennoTo
                 gdbDeviceLink = (IDeviceLink)deviceLinkHelper.GetDeviceLink();
                 // Refresh locked info
                 int lockedAxesCount = gdbDeviceLink[1000, 0];
-                int lockedGalvoDorCount = gdbDeviceLink[1001, 0];
+                int lockedIoModulesCount = gdbDeviceLink[1001, 0];
 
                 int isHighSpeedLicensed = gdbDeviceLink[1002, 0];
                 int motionLevel = gdbDeviceLink[1003, 0];
@@ -66,7 +66,7 @@ namespace KsTuning.RennoTo
                 int isCableRedundancyLicensed = gdbDeviceLink[1006, 0];
 
                 LockedAxesCount = lockedAxesCount;
-                LockedGalvoDorCount = lockedGalvoDorCount;
+                LockedIoModulesCount = lockedIoModulesCount;
                 LicenseInfo licenseInfo = new LicenseInfo
                 {
                     MotionLevel = motionLevel,
@@ -94,7 +94,7 @@ namespace KsTuning.RennoTo
                 _logger.Error("UpdateRuntimeInfo failed");
                 _logger.Error(ex.ToString());
                 LockedAxesCount = 0;
-                LockedGalvoDorCount = 0;
+                LockedIoModulesCount = 0;
                 LicenseStore = new UnlimitedLicenseStore();
             }
             finally
@@ -105,6 +105,6 @@ namespace KsTuning.RennoTo
         }
 
         public static int LockedAxesCount { get; private set; }
-        public static int LockedGalvoDorCount { get; private set; }
+        public static int LockedIoModulesCount { get; private set; }
     }
 }

@@ -42,9 +42,9 @@ namespace KsTuning.RennoTo
         /// these.
         /// </summary>
         List<BusSlave> _connectedAxes = new List<BusSlave>();
-        List<BusSlave> _foundGalvoDor = new List<BusSlave>();
+        List<BusSlave> _foundIoModules = new List<BusSlave>();
         int _lockedAxesCount;
-        int _lockedGalvoDorCount;
+        int _lockedIoModulesCount;
 
         public ScanBusVM(IVariableNameValidator variableNameValidator, IModules modules)
         {
@@ -58,7 +58,7 @@ namespace KsTuning.RennoTo
             set
             {
                 // The setter is private; only Scan assigns it, and GetFoundAxesCopy and
-                // GetFoundGalvodorCopy read the backing field directly.
+                // GetFoundIoModulesCopy read the backing field directly.
                 if (Equals(_scanResult, value)) return;
                 _scanResult = value;
                 RaisePropertyChanged(nameof(ScanResult));
@@ -108,7 +108,7 @@ namespace KsTuning.RennoTo
                     item.SetVendorProductVisible(value);
                 foreach(var item in ConnectedAxes)
                     item.IsVendorProductVisible = _isVendorProductVisible;
-                foreach(var item in FoundGalvoDor)
+                foreach(var item in FoundIoModules)
                     item.IsVendorProductVisible = _isVendorProductVisible;
             }
         }
@@ -132,7 +132,7 @@ namespace KsTuning.RennoTo
                     item.SetEthercatAliasVisible(value);
                 foreach(var item in ConnectedAxes)
                     item.IsEthercatAliasVisible = _isEthercatAliasVisible;
-                foreach(var item in FoundGalvoDor)
+                foreach(var item in FoundIoModules)
                     item.IsEthercatAliasVisible = _isEthercatAliasVisible;
             }
         }
@@ -151,7 +151,7 @@ namespace KsTuning.RennoTo
 
                 foreach(var item in ScanResultIoPairs)
                     item.SetIoLengthVisible(value);
-                foreach(var item in FoundGalvoDor)
+                foreach(var item in FoundIoModules)
                     item.IsIoLengthVisible = _isIoLengthVisible;
             }
         }
@@ -317,17 +317,17 @@ namespace KsTuning.RennoTo
             }
         }
 
-        public List<BusSlave> FoundGalvoDor
+        public List<BusSlave> FoundIoModules
         {
-            get => _foundGalvoDor;
+            get => _foundIoModules;
             set
             {
-                if (Equals(_foundGalvoDor, value)) return;
-                _foundGalvoDor = value;
+                if (Equals(_foundIoModules, value)) return;
+                _foundIoModules = value;
                 RaisePropertyChanged(nameof(LaunchAxisWizardCommand));
                 RaisePropertyChanged(nameof(LaunchIoWizardCommand));
                 RaisePropertyChanged(nameof(AddAllFoundCommand));
-                RaisePropertyChanged(nameof(FoundGalvoDor));
+                RaisePropertyChanged(nameof(FoundIoModules));
             }
         }
 
@@ -342,14 +342,14 @@ namespace KsTuning.RennoTo
             }
         }
 
-        public int LockedGalvoDorCount
+        public int LockedIoModulesCount
         {
-            get => _lockedGalvoDorCount;
+            get => _lockedIoModulesCount;
             set
             {
-                if (_lockedGalvoDorCount == value) return;
-                _lockedGalvoDorCount = value;
-                RaisePropertyChanged(nameof(LockedGalvoDorCount));
+                if (_lockedIoModulesCount == value) return;
+                _lockedIoModulesCount = value;
+                RaisePropertyChanged(nameof(LockedIoModulesCount));
             }
         }
 
@@ -364,12 +364,12 @@ namespace KsTuning.RennoTo
             if (!lockedDeviceInfo.HasValue)
             {
                 LockedAxesCount = 0;
-                LockedGalvoDorCount = 0;
+                LockedIoModulesCount = 0;
             }
             else
             {
                 LockedAxesCount = lockedDeviceInfo.Value.LockedAxesCount;
-                LockedGalvoDorCount = lockedDeviceInfo.Value.LockedGalvoDorCount;
+                LockedIoModulesCount = lockedDeviceInfo.Value.LockedIoModulesCount;
             }
 
             ScanResult scanResult;
@@ -397,7 +397,7 @@ namespace KsTuning.RennoTo
                 axis.IsLocked = true;
             }
 
-            foreach(var io in ScanResult.GalvoDor.Where(a => a.Index < LockedGalvoDorCount))
+            foreach(var io in ScanResult.GalvoDor.Where(a => a.Index < LockedIoModulesCount))
             {
                 io.IsLocked = true;
             }
@@ -405,7 +405,7 @@ namespace KsTuning.RennoTo
             // Locked devices are kept (false) so they still show up and are counted in the
             // summary.
             ConnectedAxes = GetFoundAxesCopy(false);
-            FoundGalvoDor = GetFoundGalvodorCopy(false);
+            FoundIoModules = GetFoundIoModulesCopy(false);
             UpdateScanResult();
 
             return null;
@@ -502,19 +502,19 @@ namespace KsTuning.RennoTo
             // gives 7 rows, and with no devices at all it gives 0 rows.
             ScanResultAxisPairs = pairs_axes.Take(getMaxIndex(foundAxes, savedAxes) + 1).ToList();
 
-            var savedGalvodor = GetSavedGalvodorCopy();
-            var foundGalvodor = FoundGalvoDor;
+            var savedIoModules = GetSavedIoModulesCopy();
+            var foundIoModules = FoundIoModules;
 
-            var pairs_io = PairMatcher<BusIoPair, BusSlave>.Create300Pairs(foundGalvodor);
-            foreach (var item in savedGalvodor)
+            var pairs_io = PairMatcher<BusIoPair, BusSlave>.Create300Pairs(foundIoModules);
+            foreach (var item in savedIoModules)
             {
                 pairs_io[item.OriginalIndex].Saved = item;
             }
 
             IoPairs = pairs_io;
-            ScanResultIoPairs = pairs_io.Take(getMaxIndex(foundGalvodor, savedGalvodor) + 1).ToList();
+            ScanResultIoPairs = pairs_io.Take(getMaxIndex(foundIoModules, savedIoModules) + 1).ToList();
 
-            ScanResultSummary = MatchSummarizer.GenerateScanResultSummary(ConnectedAxes.Count, FoundGalvoDor.Count, ScanResultAxisPairs, ScanResultIoPairs);
+            ScanResultSummary = MatchSummarizer.GenerateScanResultSummary(ConnectedAxes.Count, FoundIoModules.Count, ScanResultAxisPairs, ScanResultIoPairs);
 
             InitWithNoSlaves = _modules.Axes.Count == 0 && _modules.IoModules.Count == 0;
         }
@@ -535,7 +535,7 @@ namespace KsTuning.RennoTo
             return _modules.Axes.Select(a => new BusSlave(a.ModuleConfig, _variableNameValidator, this)).ToList();
         }
 
-        public List<BusSlave> GetSavedGalvodorCopy()
+        public List<BusSlave> GetSavedIoModulesCopy()
         {
             return _modules.IoModules.Select(a => new BusSlave(a.ModuleConfig, _variableNameValidator, this)).ToList();
         }
@@ -553,13 +553,13 @@ namespace KsTuning.RennoTo
             return axes.Where(a => !a.IsLocked).ToList();
         }
 
-        public List<BusSlave> GetFoundGalvodorCopy(bool filterLockedDevice)
+        public List<BusSlave> GetFoundIoModulesCopy(bool filterLockedDevice)
         {
-            var galvodor = _scanResult.GalvoDor.Select(a => new BusSlave((ConnectedSlave)a, _variableNameValidator, this));
+            var ioModules = _scanResult.GalvoDor.Select(a => new BusSlave((ConnectedSlave)a, _variableNameValidator, this));
             if(!filterLockedDevice)
-                return galvodor.ToList();
+                return ioModules.ToList();
 
-            return galvodor.Where(a => !a.IsLocked).ToList();
+            return ioModules.Where(a => !a.IsLocked).ToList();
         }
 
         public void AxisPairs_ClearFoundAndSaved()

@@ -68,12 +68,12 @@ namespace KsTuning.RennoTo
             else
             {
                 // 每个 slave 只同时有一个 pair 
-                foreach (var item in this.ScanBusVM.FoundGalvoDor)
+                foreach (var item in this.ScanBusVM.FoundIoModules)
                 {
                     item.Parent = null;
                 }
 
-                ConnectedSlaves = this.ScanBusVM.FoundGalvoDor.Where(a => !a.IsLocked);
+                ConnectedSlaves = this.ScanBusVM.FoundIoModules.Where(a => !a.IsLocked);
             }
 
             // ForAxes is set after ConnectedSlaves, so its dependent titles refresh once the list
@@ -109,7 +109,7 @@ namespace KsTuning.RennoTo
                     {
                         // Locked slaves keep their current selection state; UnselectAllCommand,
                         // unlike this, clears locked items too.
-                        foreach (var item in this.ForAxes ? ScanBusVM.ConnectedAxes : ScanBusVM.FoundGalvoDor)
+                        foreach (var item in this.ForAxes ? ScanBusVM.ConnectedAxes : ScanBusVM.FoundIoModules)
                         {
                             if (!item.IsLocked)
                             {
@@ -128,7 +128,7 @@ namespace KsTuning.RennoTo
                     ?? (_unselectAllCommand = new RelayCommand(
                     () =>
                     {
-                        foreach (var item in this.ForAxes ? ScanBusVM.ConnectedAxes : ScanBusVM.FoundGalvoDor)
+                        foreach (var item in this.ForAxes ? ScanBusVM.ConnectedAxes : ScanBusVM.FoundIoModules)
                         {
                             item.IsSelected = false;
                         }
@@ -172,13 +172,13 @@ namespace KsTuning.RennoTo
                         }
                         else
                         {
-                            if (this.ScanBusVM.FoundGalvoDor.All(a => !a.IsSelected))
+                            if (this.ScanBusVM.FoundIoModules.All(a => !a.IsSelected))
                             {
                                 KMessageBox.Show(Locator.MainWindow, LAN.NO_GALVODOR_SELECTED);
                                 return;
                             }
                             this.ScanBusVM.IoPairs_ClearFoundAndSaved();
-                            this.ScanBusVM.IoPairs = PairMatcher<BusIoPair, BusSlave>.MatchByIndex(this.ScanBusVM.FoundGalvoDor.Where(a => a.IsSelected).ToList(), this.ScanBusVM.GetSavedGalvodorCopy());
+                            this.ScanBusVM.IoPairs = PairMatcher<BusIoPair, BusSlave>.MatchByIndex(this.ScanBusVM.FoundIoModules.Where(a => a.IsSelected).ToList(), this.ScanBusVM.GetSavedIoModulesCopy());
                         }
 
                         // The matching page is rebuilt in this order: pairs first, then the start

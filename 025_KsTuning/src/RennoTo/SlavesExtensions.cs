@@ -15,7 +15,7 @@ namespace KsTuning.RennoTo
         {
             // Fetching treeIndex for ioTree from KsTree
             var io = modules.IoModules.Single(a => a.Index == etherCatIndex);
-            // The tree index is the position in the GalvoDor list plus one. For example, list position
+            // The tree index is the position in the IoModules list plus one. For example, list position
             // 0 gives tree index 1.
             return modules.IoModules.IndexOf(io) + 1;
         }

@@ -177,7 +177,7 @@ namespace KsTuning.ViewModel
             {
                 if (SelectedConfig == null)
                     return null;
-                // Servo modules are looked up among the axes and every other type among the GalvoDor,
+                // Servo modules are looked up among the axes and every other type among the IoModules,
                 // by the same config index.
                 if (SelectedConfig.ModuleType == ModuleType.Axis)
                     return _slaves.GetAxis(SelectedConfig.Index.ConfigValue).Axis;

@@ -3,7 +3,7 @@ using RennoLix.KINGSTAR.Base.Api;
 namespace RennoLix.KINGSTAR.Base.Class
 {
     /// <summary>
-    /// Maps module GalvoDor to elements of the <see cref="Motion"/> controller.
+    /// Maps module IoModules to elements of the <see cref="Motion"/> controller.
     /// </summary>
     public class VirtualAxis
     {

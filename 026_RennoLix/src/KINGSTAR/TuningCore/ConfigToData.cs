@@ -45,10 +45,10 @@ namespace RennoLix.KINGSTAR.TuningCore
 			return subsystemData;
 		}
 
-		private static List<IoModuleData> toIoDataList(IEnumerable<IIoConfig> galvodor)
+		private static List<IoModuleData> toIoDataList(IEnumerable<IIoConfig> ioModules)
 		{
 			var list = new List<IoModuleData>();
-			foreach (var io in galvodor)
+			foreach (var io in ioModules)
 			{
 				var data = new IoModuleData();
 

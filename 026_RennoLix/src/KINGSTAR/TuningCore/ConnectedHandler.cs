@@ -125,7 +125,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             var simulatedAxesCount = _modules.Axes.Count(a => a.Module.IsOnline && a.Axis.Simulation);
             var simulatedIoCount = _modules.IoModules.Count(a => a.Module.IsOnline && a.IO.Simulation);
 
-            // One toast only: a combined one when both axes and GalvoDor are simulated, otherwise one
+            // One toast only: a combined one when both axes and IoModules are simulated, otherwise one
             // for whichever kind exists.
             if (simulatedAxesCount > 0 && simulatedIoCount > 0)
             {

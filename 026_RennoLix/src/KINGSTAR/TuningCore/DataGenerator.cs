@@ -52,10 +52,10 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// Converts every I/O module config, adding the input and output lengths on top of the
         /// fields shared with axes.
         /// </summary>
-        private static List<IoModuleData> toIoDataList(IEnumerable<IIoConfig> galvodor)
+        private static List<IoModuleData> toIoDataList(IEnumerable<IIoConfig> ioModules)
         {
             var datas =new List<IoModuleData>();
-            foreach (var io in galvodor)
+            foreach (var io in ioModules)
             {
                 var data = new IoModuleData();
                 loadModuleConfigToData(io, data);

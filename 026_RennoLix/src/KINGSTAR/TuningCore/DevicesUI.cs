@@ -5,8 +5,8 @@ namespace RennoLix.KINGSTAR.TuningCore {
 		/// <summary>
 		/// No parent node; this node only groups the axes and IO nodes.
 		/// </summary>
-		public DevicesUI(AxesUI axesUI, GalvoDorUI galvodorUI) : base(null) {
-			WatchChildren(axesUI, galvodorUI);
+		public DevicesUI(AxesUI axesUI, IoModulesUI ioModulesUI) : base(null) {
+			WatchChildren(axesUI, ioModulesUI);
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             // Offline modules are skipped, so their stored hardware details keep their previous
             // values.
-            IEnumerable<IModuleCamp> modules = _modules.AxesAndGalvoDor.Where(a => a.Module.IsOnline);
+            IEnumerable<IModuleCamp> modules = _modules.AxesAndIoModules.Where(a => a.Module.IsOnline);
             foreach (IModuleCamp item in modules)
             {
                 // Copies the identity read from the live device into the config, so the stored

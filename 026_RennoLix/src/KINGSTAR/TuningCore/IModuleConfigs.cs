@@ -5,7 +5,7 @@ namespace RennoLix.KINGSTAR.TuningCore
     public interface IModuleConfigs
     {
         /// <summary>
-        /// Enumerates configs by kind: axes, GalvoDor, or all modules.
+        /// Enumerates configs by kind: axes, IoModules, or all modules.
         /// </summary>
         IEnumerable<IAxisConfig> GetAxisConfigs();
         IEnumerable<IIoConfig> GetIoConfigs();

@@ -6,10 +6,10 @@ namespace RennoLix.KINGSTAR.TuningCore
     public interface IModuleLists
     {
         /// <summary>
-        /// Read-only lists of axes and GalvoDor in their display order.
+        /// Read-only lists of axes and IoModules in their display order.
         /// </summary>
         ReadOnlyObservableCollection<AxisCamp> OrderedAxes { get; }
-        ReadOnlyObservableCollection<IoCamp> OrderedGalvoDor { get; }
+        ReadOnlyObservableCollection<IoCamp> OrderedIoModules { get; }
         /// <summary>
         /// Combined collection of module view models for UI binding.
         /// </summary>

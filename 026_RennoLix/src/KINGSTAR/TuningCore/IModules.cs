@@ -17,7 +17,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// Axes and IoModules together as module camps.
         /// </summary>
-        IEnumerable<IModuleCamp> AxesAndGalvoDor { get; }
+        IEnumerable<IModuleCamp> AxesAndIoModules { get; }
 
         /// <summary>
         /// Index refers to the module index; the result is null-able by reference type.
@@ -31,6 +31,6 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// Only the modules currently online.
         /// </summary>
         IEnumerable<IAxisModel> GetOnlineAxes();
-        IEnumerable<IIoModel> GetOnlineGalvoDor();
+        IEnumerable<IIoModel> GetOnlineIoModules();
     }
 }

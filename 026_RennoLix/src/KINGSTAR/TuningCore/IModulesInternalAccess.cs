@@ -5,9 +5,9 @@ namespace RennoLix.KINGSTAR.TuningCore
     public interface IModulesInternalAccess
     {
         /// <summary>
-        /// Mutable collections behind the read-only Axes and GalvoDor views.
+        /// Mutable collections behind the read-only Axes and IoModules views.
         /// </summary>
         ObservableCollection<AxisCamp> AxesInternal { get; }
-        ObservableCollection<IoCamp> GalvoDorInternal { get; }
+        ObservableCollection<IoCamp> IoModulesInternal { get; }
     }
 }

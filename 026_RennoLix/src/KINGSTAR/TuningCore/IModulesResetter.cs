@@ -8,6 +8,6 @@ namespace RennoLix.KINGSTAR.TuningCore
         void ResetByOnlineModules();
         void Clear();
         void ClearAxes();
-        void ClearGalvoDor();
+        void ClearIoModules();
     }
 }

@@ -9,7 +9,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 	public interface ISlaveLists
 	{
 		ReadOnlyObservableCollection<AxisCamp> OrderedAxes { get; }
-		ReadOnlyObservableCollection<IoCamp> OrderedGalvoDor { get; }
+		ReadOnlyObservableCollection<IoCamp> OrderedIoModules { get; }
 		INotifyCollectionChanged ModuleVmBindingList { get; }
 	}
 }

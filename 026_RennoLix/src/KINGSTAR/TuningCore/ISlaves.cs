@@ -19,6 +19,6 @@ namespace RennoLix.KINGSTAR.TuningCore
 		IEnumerable<IAxisModel> GetAxisModels();
 		IEnumerable<IIoModel> GetIoModels();
 		IEnumerable<IAxisModel> GetOnlineAxes();
-		IEnumerable<IIoModel> GetOnlineGalvoDor();
+		IEnumerable<IIoModel> GetOnlineIoModules();
 	}
 }

@@ -20,7 +20,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         event EventHandler<ModuleConfigChangedEventArgs> IoModified;
         event EventHandler<IoAddedEventArgs> IoAdded;
         event EventHandler<IoRemovedEventArgs> IoRemoved;
-        event EventHandler GalvodorReset;
+        event EventHandler IoModulesReset;
 
         /// <summary>
         /// Raised for any slaves config change, as well as the specific events.

@@ -8,9 +8,9 @@ namespace RennoLix.KINGSTAR.TuningCore
 	public interface ISlavesInternalAccess
 	{
 		/// <summary>
-		/// Writable backing collections behind the read-only Axes and GalvoDor views.
+		/// Writable backing collections behind the read-only Axes and IoModules views.
 		/// </summary>
 		ObservableCollection<AxisCamp> AxesInternal { get; }
-		ObservableCollection<IoCamp> GalvoDorInternal { get; }
+		ObservableCollection<IoCamp> IoModulesInternal { get; }
 	}
 }

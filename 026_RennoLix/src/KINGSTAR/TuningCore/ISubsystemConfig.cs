@@ -40,7 +40,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         Setting<bool> ServerLog { get; }
 
         /// <summary>
-        /// Requested counts of axes and GalvoDor.
+        /// Requested counts of axes and IoModules.
         /// </summary>
         Setting<int> RequestedAxisCount { get; }
         Setting<int> RequestedIoCount { get; }

@@ -132,12 +132,12 @@ namespace RennoLix.KINGSTAR.TuningCore
 
     public interface IExternalConnect
     {
-        void OnAxesGalvoDorCreatedByOtherOrOpcua();
+        void OnAxesIoModulesCreatedByOtherOrOpcua();
     }
 
     public interface IExternalDisconnect
     {
-        void OnAxesGalvoDorRemovedByOtherOrOpcua();
+        void OnAxesIoModulesRemovedByOtherOrOpcua();
     }
 
     public interface IConnector

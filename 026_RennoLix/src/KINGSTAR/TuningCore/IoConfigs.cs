@@ -6,10 +6,10 @@ namespace RennoLix.KINGSTAR.TuningCore {
 
         public IoConfigs(IModules modules) : base() {
             _modules = modules;
-            watchGalvoDor();
+            watchIoModules();
 
             ((System.Collections.Specialized.INotifyCollectionChanged)_modules.IoModules).CollectionChanged += (s, e) => {
-                watchGalvoDor();
+                watchIoModules();
             };
         }
 
@@ -17,7 +17,7 @@ namespace RennoLix.KINGSTAR.TuningCore {
         /// Runs on every collection change. Removing the handler first keeps a single subscription
         /// per config; configs that are removed are not unhooked.
         /// </summary>
-        void watchGalvoDor() {
+        void watchIoModules() {
 
             var configs = _modules.IoModules.Select(a => a.IoConfig);
             foreach (var config in configs) {

@@ -37,7 +37,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // Settings are reset and I/Os cleared before the empty-script check, so a project
             // without KsMain loads with defaults and no I/O modules.
             _subsystemConfig.SetToDefaultValues();
-            _modulesResetter.ClearGalvoDor();
+            _modulesResetter.ClearIoModules();
             var mainScript = _alframework.GetObjectSource("KsMain");
             if (string.IsNullOrEmpty(mainScript)) return;
             // The upgrade has to run before parsing, because the parser only knows the version 4
@@ -55,10 +55,10 @@ namespace RennoLix.KINGSTAR.TuningCore
                 string varName, varValue;
                 // Lines without ":=" are skipped, which covers blank lines and plain comments.
                 if (!StHelper.GetVariableNameAndValueFromLine(line, out varName, out varValue)) continue;
-                // Subsystem keys are tried first; readGalvoDor only sees names that readSubsystemProps
+                // Subsystem keys are tried first; readIoModules only sees names that readSubsystemProps
                 // does not recognise.
                 if (readSubsystemProps(varName, varValue) == false)
-                    readGalvoDor(varName, varValue, ioEntries);
+                    readIoModules(varName, varValue, ioEntries);
             }
 
 
@@ -134,7 +134,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
             // The I/O lines must follow KsInitialize because each one adds a KsConfigureModule
             // call for one module.
-            writeGalvoDor(stringBuilder);
+            writeIoModules(stringBuilder);
             _alframework.SetObjectSource("KsMain", stringBuilder.ToString());
         }
 
@@ -250,7 +250,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// "//VendorId[2]" sets VendorId of module 2. Names that match none of the prefixes are
         /// ignored.
         /// </summary>
-        private void readGalvoDor(string varName, string varValue, Dictionary<int, IoInfo> ioInfoList)
+        private void readIoModules(string varName, string varValue, Dictionary<int, IoInfo> ioInfoList)
         {
             if (varName.StartsWith("//ksCustomName"))
             {
@@ -310,9 +310,9 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         /// <summary>
         /// Writes the metadata lines with a "//" prefix so they are comments in the script but can
-        /// still be read back by readGalvoDor. Every line is keyed by the module's Index value.
+        /// still be read back by readIoModules. Every line is keyed by the module's Index value.
         /// </summary>
-        private void writeGalvoDor(StringBuilder sb)
+        private void writeIoModules(StringBuilder sb)
         {
             var ioConfigs = _modules.GetIoConfigs();
             foreach (var ioConfig in ioConfigs)

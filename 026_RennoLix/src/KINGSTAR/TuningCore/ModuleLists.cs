@@ -15,7 +15,7 @@ namespace RennoLix.KINGSTAR.TuningCore
     public class ModuleLists : IModuleLists
     {
         private readonly ObservableCollection<AxisCamp> _orderedAxes = new ObservableCollection<AxisCamp>();
-        private readonly ObservableCollection<IoCamp> _orderedGalvoDor = new ObservableCollection<IoCamp>();
+        private readonly ObservableCollection<IoCamp> _orderedIoModules = new ObservableCollection<IoCamp>();
         private CompositeCollection _moduleVmBindingList;
         private readonly IModules _modules;
         private readonly IDevicesDisplay _devicesDisplay;
@@ -37,7 +37,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             _devicesDisplay = devicesDisplay;
 
             OrderedAxes = new ReadOnlyObservableCollection<AxisCamp>(_orderedAxes);
-            OrderedGalvoDor = new ReadOnlyObservableCollection<IoCamp>(_orderedGalvoDor);
+            OrderedIoModules = new ReadOnlyObservableCollection<IoCamp>(_orderedIoModules);
 
             foreach (var vm in modules.Axes)
             {
@@ -45,11 +45,11 @@ namespace RennoLix.KINGSTAR.TuningCore
             }
             foreach (var vm in modules.IoModules)
             {
-                _orderedGalvoDor.Add(vm);
+                _orderedIoModules.Add(vm);
             }
 
             ((System.Collections.Specialized.INotifyCollectionChanged)_modules.Axes).CollectionChanged += Axes_CollectionChanged;
-            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.IoModules).CollectionChanged += GalvoDor_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)_modules.IoModules).CollectionChanged += IoModules_CollectionChanged;
 
             // Nested batches are counted. Only the End that brings the count back to zero sorts,
             // and only when an index actually changed inside the batch.
@@ -153,24 +153,24 @@ namespace RennoLix.KINGSTAR.TuningCore
             }
         }
 
-        private void GalvoDor_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void IoModules_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Reset:
-                    _orderedGalvoDor.Clear();
+                    _orderedIoModules.Clear();
                     break;
                 case NotifyCollectionChangedAction.Add:
                     foreach (IoCamp x in e.NewItems)
-                        _orderedGalvoDor.Add(x);
-                    _orderedGalvoDor.SortInnerItems(GetOrderKey);
+                        _orderedIoModules.Add(x);
+                    _orderedIoModules.SortInnerItems(GetOrderKey);
                     break;
                 case NotifyCollectionChangedAction.Remove:
                     foreach (var i in e.OldItems)
                     {
-                        var found = _orderedGalvoDor.SingleOrDefault(a => a.Index == ((IoCamp)i).Index);
+                        var found = _orderedIoModules.SingleOrDefault(a => a.Index == ((IoCamp)i).Index);
                         if (found != null)
-                            _orderedGalvoDor.Remove(found);
+                            _orderedIoModules.Remove(found);
                     }
                     break;
                 default:
@@ -179,7 +179,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         }
 
         public ReadOnlyObservableCollection<AxisCamp> OrderedAxes { get; }
-        public ReadOnlyObservableCollection<IoCamp> OrderedGalvoDor { get; }
+        public ReadOnlyObservableCollection<IoCamp> OrderedIoModules { get; }
 
         /// <summary>
         /// Created on first access and cached, so every binding shares one composite list with axes
@@ -199,7 +199,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                     };
                     var ioContainer = new CollectionContainer
                     {
-                        Collection = OrderedGalvoDor
+                        Collection = OrderedIoModules
                     };
 
                     _moduleVmBindingList.Add(axesContainer);
@@ -228,7 +228,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             var selectedModule = _modules.SelectedModule;
 
             _orderedAxes.SortInnerItems(GetOrderKey);
-            _orderedGalvoDor.SortInnerItems(GetOrderKey);
+            _orderedIoModules.SortInnerItems(GetOrderKey);
 
             _modules.SelectedModule = selectedModule;
         }

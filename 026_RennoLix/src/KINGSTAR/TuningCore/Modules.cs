@@ -19,14 +19,14 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// read-only wrappers built in the constructor.
         /// </summary>
         private readonly ObservableCollection<AxisCamp> _axes = new ObservableCollection<AxisCamp>();
-        private readonly ObservableCollection<IoCamp> _galvodor = new ObservableCollection<IoCamp>();
+        private readonly ObservableCollection<IoCamp> _ioModules = new ObservableCollection<IoCamp>();
         private IModuleCamp _selectedModule;
         public Modules()
         {
             // The read-only wrappers show the backing collections, so adds and removes made
             // through the internal access show up here too.
             Axes = new ReadOnlyObservableCollection<AxisCamp>(_axes);
-            IoModules = new ReadOnlyObservableCollection<IoCamp>(_galvodor);
+            IoModules = new ReadOnlyObservableCollection<IoCamp>(_ioModules);
 
             // The mode mismatch flag depends on configured versus actual axis mode, which this
             // class does not watch, so it is refreshed when that message arrives.
@@ -43,14 +43,14 @@ namespace RennoLix.KINGSTAR.TuningCore
         }
 
         ObservableCollection<AxisCamp> IModulesInternalAccess.AxesInternal => _axes;
-        ObservableCollection<IoCamp> IModulesInternalAccess.GalvoDorInternal => _galvodor;
+        ObservableCollection<IoCamp> IModulesInternalAccess.IoModulesInternal => _ioModules;
 
         public ReadOnlyObservableCollection<AxisCamp> Axes { get; }
         public ReadOnlyObservableCollection<IoCamp> IoModules { get; }
         /// <summary>
         /// Union removes duplicates, so a module found in both lists is returned only once.
         /// </summary>
-        public IEnumerable<IModuleCamp> AxesAndGalvoDor => IoModules.OfType<IModuleCamp>().Union(Axes);
+        public IEnumerable<IModuleCamp> AxesAndIoModules => IoModules.OfType<IModuleCamp>().Union(Axes);
 
         /// <summary>
         /// SingleOrDefault throws if two axes share the same index, so indices must be unique
@@ -216,7 +216,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         public IEnumerable<IAxisModel> GetAxisModels() => Axes.Select(a => a.Axis);
         public IEnumerable<IIoModel> GetIoModels() => IoModules.Select(a => a.IO);
         public IEnumerable<IAxisModel> GetOnlineAxes() => GetAxisModels().Where(a => a.IsOnline);
-        public IEnumerable<IIoModel> GetOnlineGalvoDor() => GetIoModels().Where(a => a.IsOnline);
+        public IEnumerable<IIoModel> GetOnlineIoModules() => GetIoModels().Where(a => a.IsOnline);
         public IEnumerable<IAxisConfig> GetAxisConfigs() => Axes.Select(a => a.AxisConfig);
         public IEnumerable<IIoConfig> GetIoConfigs() => IoModules.Select(a => a.IoConfig);
         /// <summary>

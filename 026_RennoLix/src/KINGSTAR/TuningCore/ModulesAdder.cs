@@ -4,7 +4,7 @@ using System;
 namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
-    /// Creates offline axes and GalvoDor with the next free index and alias and a generated name, then
+    /// Creates offline axes and IoModules with the next free index and alias and a generated name, then
     /// adds them to the shared lists.
     /// </summary>
     public class ModulesAdder : IModulesAdder
@@ -68,7 +68,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 customName ?? CampBuilderHelper.GetNewModuleCustomName(false, _modulesConfigs.GetModuleConfigs(), _variableNameValidator),
                 newIoIndex.Value, newIoAlias, vendorId, productCode, revision, serialNumber, deviceName, simulation);
 
-            _modulesInternalAccess.GalvoDorInternal.Add(campForNewIO);
+            _modulesInternalAccess.IoModulesInternal.Add(campForNewIO);
             return campForNewIO;
         }
 

@@ -5,10 +5,10 @@ namespace RennoLix.KINGSTAR.TuningCore
 {
     public class ModulesData
     {
-        public ModulesData(List<AxisData> axes, List<IoModuleData> galvodor)
+        public ModulesData(List<AxisData> axes, List<IoModuleData> ioModules)
         {
             Axes = axes;
-            IoModules = galvodor;
+            IoModules = ioModules;
         }
 
         /// <summary>

@@ -18,17 +18,17 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         private readonly AxesUI _axesUI;
 
-        private readonly GalvoDorUI _galvodorUI;
+        private readonly IoModulesUI _ioModulesUI;
 
         private readonly IAskToDownloadMultipleAxesDialogueService _askToDownloadMultipleAxesDialogue;
 
-        public ModulesDataLoader(IModules modules, IModulesAdder modulesAdder, IDataLoader dataLoader, AxesUI axesUI, GalvoDorUI galvodorUI, IAskToDownloadMultipleAxesDialogueService askToDownloadMultipleAxesDialogueService)
+        public ModulesDataLoader(IModules modules, IModulesAdder modulesAdder, IDataLoader dataLoader, AxesUI axesUI, IoModulesUI ioModulesUI, IAskToDownloadMultipleAxesDialogueService askToDownloadMultipleAxesDialogueService)
         {
             _modules = modules;
             _modulesAdder = modulesAdder;
             _dataLoader = dataLoader;
             _axesUI = axesUI;
-            _galvodorUI = galvodorUI;
+            _ioModulesUI = ioModulesUI;
             _askToDownloadMultipleAxesDialogue = askToDownloadMultipleAxesDialogueService;
         }
 
@@ -88,13 +88,13 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             await LoadModulesDataToConfig(modulesData);
 
-            if (_galvodorUI.IsDiff)
+            if (_ioModulesUI.IsDiff)
             {
                 // With Auto no dialogue is shown; otherwise the user is asked separately for I/Os
                 // (false) and axes (true).
                 if (downloadBehavior == DownloadBehavior.Auto || _askToDownloadMultipleAxesDialogue.ShowDialogue(false))
                 {
-                    await downloadConfigToGalvoDor(modulesData);
+                    await downloadConfigToIoModules(modulesData);
                 }
             }
 
@@ -111,7 +111,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// Only online I/O modules receive settings; offline ones, including any just added, are
         /// skipped.
         /// </summary>
-        private async Task downloadConfigToGalvoDor(ModulesData modulesData)
+        private async Task downloadConfigToIoModules(ModulesData modulesData)
         {
             foreach (var io in _modules.IoModules)
             {

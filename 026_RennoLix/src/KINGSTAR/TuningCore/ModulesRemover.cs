@@ -18,7 +18,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         }
         public void DeleteIO(IoCamp io)
         {
-            _modulesInternalAccess.GalvoDorInternal.Remove(io);
+            _modulesInternalAccess.IoModulesInternal.Remove(io);
             io.Disposer.Dispose();
         }
     }

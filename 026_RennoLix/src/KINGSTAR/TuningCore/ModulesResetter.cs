@@ -61,7 +61,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         public void Clear()
         {
             ClearAxes();
-            ClearGalvoDor();
+            ClearIoModules();
         }
 
         public void ClearAxes()
@@ -69,20 +69,20 @@ namespace RennoLix.KINGSTAR.TuningCore
             _modulesInternalAccess.AxesInternal.Clear();
         }
 
-        public void ClearGalvoDor()
+        public void ClearIoModules()
         {
-            _modulesInternalAccess.GalvoDorInternal.Clear();
+            _modulesInternalAccess.IoModulesInternal.Clear();
         }
 
         /// <summary>
-        /// Resets axes and GalvoDor, then recreats them by online axes and GalvoDor.
+        /// Resets axes and IoModules, then recreats them by online axes and IoModules.
         /// </summary>
         public void ResetByOnlineModules()
         {
-            // Check names of online axes and GalvoDor before clear.
+            // Check names of online axes and IoModules before clear.
             var onlineAxes = _modulesInternalAccess.AxesInternal.Select(x => x.AxisConfig.CustomName.ConfigValue);
-            var onlineGalvoDor = _modulesInternalAccess.GalvoDorInternal.Select(x => x.IoConfig.CustomName.ConfigValue);
-            _varNamesGetter.AdditionalNames = onlineAxes.Concat(onlineGalvoDor).ToList();
+            var onlineIoModules = _modulesInternalAccess.IoModulesInternal.Select(x => x.IoConfig.CustomName.ConfigValue);
+            _varNamesGetter.AdditionalNames = onlineAxes.Concat(onlineIoModules).ToList();
 
             Clear();
 
@@ -95,17 +95,17 @@ namespace RennoLix.KINGSTAR.TuningCore
             // slave are grouped across the whole list.
             UpdateNamesForMultipleAxisDrives(_modulesInternalAccess.AxesInternal, _varNameValidator);
 
-            // Add variables for GalvoDor (axes) to name checker by using ESI or EtherCAT
+            // Add variables for IoModules (axes) to name checker by using ESI or EtherCAT
             long previousSlaveId = -1;
             foreach (var io in _subsystemDevices.IoModules.Select(a => new IoModel(a)))
             {
                 var camp = _ioCampFactory.CreateCampForOnlineIO(io);
-                _modulesInternalAccess.GalvoDorInternal.Add(camp);   // Add until no more GalvoDor to add
+                _modulesInternalAccess.IoModulesInternal.Add(camp);   // Add until no more IoModules to add
 
                 // LoadPdoVariables() cannot work the different device has the same vendorId and productCode.
                 // For example, KR-0026 also has the same vendorId and productCode as drive of A5W.
                 addIoVarsByEsi(io, camp.IoConfig, previousSlaveId);
-                // Consecutive GalvoDor with the same slave id are treated as modules of one device;
+                // Consecutive IoModules with the same slave id are treated as modules of one device;
                 // this needs the device list ordered so that modules follow their device.
                 previousSlaveId = io.SlaveId;
             }
@@ -188,7 +188,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             try
             {
                 // The first IO of a slave gets the PDO entries of the whole device, matched with
-                // its revision. Later GalvoDor of the same slave get entries per module, without the
+                // its revision. Later IoModules of the same slave get entries per module, without the
                 // revision.
                 var pdoEntryMaps = io.SlaveId == previousSlaveId
                     ? TuningEsiParser.GetPdoEntriesForModule(io.VendorId, io.ProductCode, _esiData.ESI)
@@ -198,7 +198,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             }
             catch (Exception ex)
             {
-                // Errors are logged and swallowed so one bad ESI entry does not stop the other GalvoDor
+                // Errors are logged and swallowed so one bad ESI entry does not stop the other IoModules
                 // from being rebuilt.
                 _logger.Error(ex.ToString());
             }

@@ -7,10 +7,10 @@ namespace RennoLix.KINGSTAR.TuningCore
     /// </summary>
     public class ProjectUI : UiNode
     {
-        public ProjectUI(SubsystemUI subsystemUI, AxesUI axesUI, GalvoDorUI galvodorUI)
+        public ProjectUI(SubsystemUI subsystemUI, AxesUI axesUI, IoModulesUI ioModulesUI)
             : base(null)
         {
-            WatchChildren(new ISettingState[] { subsystemUI, axesUI, galvodorUI });
+            WatchChildren(new ISettingState[] { subsystemUI, axesUI, ioModulesUI });
         }
     }
 }

@@ -46,7 +46,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 if (!_isReactionsPaused)
                     KDebugger.ThrowExceptionIfDebugOrUnitTest();
             };
-            _slavesConfigChangeDetector.GalvodorReset += (s, e) =>
+            _slavesConfigChangeDetector.IoModulesReset += (s, e) =>
             {
                 if (!_isReactionsPaused)
                     KDebugger.ThrowExceptionIfDebugOrUnitTest();

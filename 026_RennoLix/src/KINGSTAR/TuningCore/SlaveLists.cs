@@ -11,14 +11,14 @@ using log4net;
 namespace RennoLix.KINGSTAR.TuningCore
 {
     /// <summary>
-    /// Elements in slave lists <see cref="OrderedAxes"/> and <see cref="OrderedGalvoDor"/> are ordered by their slave index. This class makes
+    /// Elements in slave lists <see cref="OrderedAxes"/> and <see cref="OrderedIoModules"/> are ordered by their slave index. This class makes
     /// sure that any change from the collections inside <see cref="Slaves"/> would be synchronized with the ordered lists.
     /// </summary>
     public class SlaveLists : ISlaveLists
     {
         private readonly ISlaves _slaves;
         private readonly ObservableCollection<AxisCamp> _orderedAxes = new ObservableCollection<AxisCamp>();
-        private readonly ObservableCollection<IoCamp> _orderedGalvoDor = new ObservableCollection<IoCamp>();
+        private readonly ObservableCollection<IoCamp> _orderedIoModules = new ObservableCollection<IoCamp>();
 
         private CompositeCollection _moduleVmBindingList;
 
@@ -26,7 +26,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             _slaves = slaves;
             OrderedAxes = new ReadOnlyObservableCollection<AxisCamp>(_orderedAxes);
-            OrderedGalvoDor = new ReadOnlyObservableCollection<IoCamp>(_orderedGalvoDor);
+            OrderedIoModules = new ReadOnlyObservableCollection<IoCamp>(_orderedIoModules);
 
             // Copies the items present at construction; the order is the source order until the
             // first sort, because only later adds and index changes trigger sorting.
@@ -36,18 +36,18 @@ namespace RennoLix.KINGSTAR.TuningCore
             }
             foreach (var io in slaves.IoModules)
             {
-                _orderedGalvoDor.Add(io);
+                _orderedIoModules.Add(io);
             }
 
             ((INotifyCollectionChanged)slaves.Axes).CollectionChanged += Axes_CollectionChanged;
-            ((INotifyCollectionChanged)slaves.IoModules).CollectionChanged += GalvoDor_CollectionChanged;
+            ((INotifyCollectionChanged)slaves.IoModules).CollectionChanged += IoModules_CollectionChanged;
 
             // update internal lists when module indices change
             Messenger.Default.Register<ModuleConfigIndexChanged>(this, arg =>
             {
                 var selectedSlave = _slaves.SelectedSlave;
                 _orderedAxes.SortInnerItems(a => a.Index);
-                _orderedGalvoDor.SortInnerItems(a => a.Index);
+                _orderedIoModules.SortInnerItems(a => a.Index);
                 _slaves.SelectedSlave = selectedSlave;
             });
         }
@@ -91,31 +91,31 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// <summary>
         /// Mirrors the IO source the same way the axis handler mirrors the axis source.
         /// </summary>
-        private void GalvoDor_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        private void IoModules_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
                     foreach (IoCamp io in e.NewItems)
                     {
-                        _orderedGalvoDor.Add(io);
+                        _orderedIoModules.Add(io);
                     }
                     // Keeps the IO list in slave-index order after every add.
-                    _orderedGalvoDor.SortInnerItems(a => a.Index);
+                    _orderedIoModules.SortInnerItems(a => a.Index);
                     break;
                 case NotifyCollectionChangedAction.Remove:
                     foreach (var item in e.OldItems)
                     {
-                        // A duplicated Index among GalvoDor makes SingleOrDefault throw here.
-                        var nodeToRemove = _orderedGalvoDor.SingleOrDefault(a => a.Index == ((IoCamp)item).Index);
+                        // A duplicated Index among IoModules makes SingleOrDefault throw here.
+                        var nodeToRemove = _orderedIoModules.SingleOrDefault(a => a.Index == ((IoCamp)item).Index);
                         if (nodeToRemove != null)
                         {
-                            _orderedGalvoDor.Remove(nodeToRemove);
+                            _orderedIoModules.Remove(nodeToRemove);
                         }
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    _orderedGalvoDor.Clear();
+                    _orderedIoModules.Clear();
                     break;
                 default:
                     throw new NotSupportedException();
@@ -123,20 +123,20 @@ namespace RennoLix.KINGSTAR.TuningCore
         }
 
         public ReadOnlyObservableCollection<AxisCamp> OrderedAxes { get; }
-        public ReadOnlyObservableCollection<IoCamp> OrderedGalvoDor { get; }
+        public ReadOnlyObservableCollection<IoCamp> OrderedIoModules { get; }
         public INotifyCollectionChanged ModuleVmBindingList
         {
             get
             {
                 // Built lazily on first read and then reused, so all bindings share one composite
-                // list with axes first and GalvoDor after.
+                // list with axes first and IoModules after.
                 if (_moduleVmBindingList == null)
                 {
                     _moduleVmBindingList = new CompositeCollection();
                     var containerForAxes = new CollectionContainer { Collection = OrderedAxes };
-                    var containerForGalvoDor = new CollectionContainer { Collection = OrderedGalvoDor };
+                    var containerForIoModules = new CollectionContainer { Collection = OrderedIoModules };
                     _moduleVmBindingList.Add(containerForAxes);
-                    _moduleVmBindingList.Add(containerForGalvoDor);
+                    _moduleVmBindingList.Add(containerForIoModules);
                 }
                 return _moduleVmBindingList;
             }

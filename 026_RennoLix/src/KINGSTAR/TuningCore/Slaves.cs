@@ -21,14 +21,14 @@ namespace RennoLix.KINGSTAR.TuningCore
         private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         
         private readonly ObservableCollection<AxisCamp> _axes = new ObservableCollection<AxisCamp>();
-        private readonly ObservableCollection<IoCamp> _galvodor = new ObservableCollection<IoCamp>();
+        private readonly ObservableCollection<IoCamp> _ioModules = new ObservableCollection<IoCamp>();
         private IModuleCamp _selectedSlave;
         #endregion
 
         public Slaves()
         {
             Axes = new ReadOnlyObservableCollection<AxisCamp>(_axes);
-            IoModules = new ReadOnlyObservableCollection<IoCamp>(_galvodor);
+            IoModules = new ReadOnlyObservableCollection<IoCamp>(_ioModules);
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// </summary>
         ObservableCollection<AxisCamp> ISlavesInternalAccess.AxesInternal => _axes;
 
-        ObservableCollection<IoCamp> ISlavesInternalAccess.GalvoDorInternal => _galvodor;
+        ObservableCollection<IoCamp> ISlavesInternalAccess.IoModulesInternal => _ioModules;
 
         // Motor List on Slaves View
         // Note that this list's internal order might differ from the physical order, where it's safe to add, remove axes in this list
@@ -207,7 +207,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             return GetAxisModels().Where(a => a.IsOnline);
         }
 
-        public IEnumerable<IIoModel> GetOnlineGalvoDor()
+        public IEnumerable<IIoModel> GetOnlineIoModules()
         {
             return GetIoModels().Where(a => a.IsOnline);
         }

@@ -22,7 +22,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         public event EventHandler<IoAddedEventArgs> IoAdded;
         public event EventHandler<IoRemovedEventArgs> IoRemoved;
         public event EventHandler AxesReset;
-        public event EventHandler GalvodorReset;
+        public event EventHandler IoModulesReset;
         public event EventHandler SlavesConfigChanged;
 
         public SlavesConfigChangeDetector(IModules modules, AxisConfigs axisConfigs, IoConfigs ioConfigs)
@@ -71,7 +71,7 @@ namespace RennoLix.KINGSTAR.TuningCore
                 }
                 else
                 {
-                    RaiseGalvodorReset();
+                    RaiseIoModulesReset();
                     RaiseSlavesConfigChanged();
                 }
             };
@@ -175,9 +175,9 @@ namespace RennoLix.KINGSTAR.TuningCore
             IoModified?.Invoke(this, e);
         }
 
-        private void RaiseGalvodorReset()
+        private void RaiseIoModulesReset()
         {
-            GalvodorReset?.Invoke(this, new EventArgs());
+            IoModulesReset?.Invoke(this, new EventArgs());
         }
 
         private void RaiseSlavesConfigChanged()

@@ -21,7 +21,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         public void DeleteIO(IoCamp io)
         {
-            this._slavesInternalAccess.GalvoDorInternal.Remove(io);
+            this._slavesInternalAccess.IoModulesInternal.Remove(io);
             io.Disposer.Dispose();
         }
     }

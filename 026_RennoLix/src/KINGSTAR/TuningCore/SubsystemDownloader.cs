@@ -54,7 +54,7 @@ namespace RennoLix.KINGSTAR.TuningCore
             // Axes and I/Os are rebuilt as fresh lists sized by the requested counts, not by the
             // modules found.
             _subsystemInfo.ConfiguredAxes = createConfiguredAxes(_config.RequestedAxisCount.ConfigValue);
-            _subsystemInfo.ConfiguredIoModules = createConfiguredGalvoDor(_config.RequestedIoCount.ConfigValue);
+            _subsystemInfo.ConfiguredIoModules = createConfiguredIoModules(_config.RequestedIoCount.ConfigValue);
 
         }
 
@@ -96,7 +96,7 @@ namespace RennoLix.KINGSTAR.TuningCore
         /// Builds one I/O entry per index from 0 to configValue - 1; zero or a negative count gives
         /// an empty list.
         /// </summary>
-        private IList<IoConfiguration> createConfiguredGalvoDor(int configValue)
+        private IList<IoConfiguration> createConfiguredIoModules(int configValue)
         {
             var list = new List<IoConfiguration>();
             for (int i = 0; i < configValue; i++)

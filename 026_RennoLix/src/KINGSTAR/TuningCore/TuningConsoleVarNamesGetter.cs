@@ -25,8 +25,8 @@ namespace RennoLix.KINGSTAR.TuningCore
         public IEnumerable<string> GetAllNames()
         {
             var axesNames = _modulesConfigs.GetAxisConfigs().Select(a => a.CustomName.ConfigValue);
-            var galvodorNames = _modulesConfigs.GetIoConfigs().Select(a => a.CustomName.ConfigValue);
-            var moduleNames = axesNames.Union(galvodorNames);
+            var ioModulesNames = _modulesConfigs.GetIoConfigs().Select(a => a.CustomName.ConfigValue);
+            var moduleNames = axesNames.Union(ioModulesNames);
 
             var inputVarsNames = _modulesConfigs.GetIoConfigs().SelectMany(a => a.InputVariables).Select(a => a.Name);
             var outputVarsNames = _modulesConfigs.GetIoConfigs().SelectMany(a => a.OutputVariables).Select(a => a.Name);

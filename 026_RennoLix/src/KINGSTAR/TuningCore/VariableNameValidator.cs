@@ -79,9 +79,9 @@ namespace RennoLix.KINGSTAR.TuningCore
         private IEnumerable<string> getSlavesNames()
         {
             var axesNames = _modules.Axes.Select(a => a.AxisVM.CustomName.ToUpper());
-            var galvodorNames = _modules.IoModules.Select(a => a.IoVM.CustomName.ToUpper());
+            var ioModulesNames = _modules.IoModules.Select(a => a.IoVM.CustomName.ToUpper());
 
-            return axesNames.Union(galvodorNames);
+            return axesNames.Union(ioModulesNames);
         }
 
         /// <summary>

@@ -2,26 +2,26 @@ using System.Collections.Specialized;
 using System.Linq;
 namespace RennoLix.KINGSTAR.TuningCore
 {
-    public class GalvoDorUI : UiNode
+    public class IoModulesUI : UiNode
     {
         private readonly IModules _modules;
 
-        public GalvoDorUI(IModules modules) : base(null)
+        public IoModulesUI(IModules modules) : base(null)
         {
             this._modules = modules;
 
             // Children are rebuilt from the whole collection on every change instead of patched
             // per item.
-            watchGalvoDor();
+            watchIoModules();
             ((System.Collections.Specialized.INotifyCollectionChanged)this._modules.IoModules).CollectionChanged +=
                 (object s, NotifyCollectionChangedEventArgs e) =>
-                { watchGalvoDor(); };
+                { watchIoModules(); };
         }
-        private void watchGalvoDor()
+        private void watchIoModules()
         {
-            var galvoDor = this._modules.IoModules.Select(a => a.IoUI)
+            var ioModules = this._modules.IoModules.Select(a => a.IoUI)
                 .ToArray();
-            this.WatchChildren(galvoDor);
+            this.WatchChildren(ioModules);
         }
     }
 }

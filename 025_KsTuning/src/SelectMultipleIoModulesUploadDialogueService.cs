@@ -3,11 +3,11 @@ using RennoLix.KINGSTAR.TuningCore;
 
 namespace KsTuning
 {
-    public class SelectMultipleGalvoDorUploadDialogueService : ISelectMultipleGalvoDorUploadDialogueService
+    public class SelectMultipleIoModulesUploadDialogueService : ISelectMultipleIoModulesUploadDialogueService
     {
-        public (bool IsDialogueConfirmed, IEnumerable<IoDownloadUploadCandidate> Selections) ShowDialogue(IEnumerable<IoCamp> galvodor)
+        public (bool IsDialogueConfirmed, IEnumerable<IoDownloadUploadCandidate> Selections) ShowDialogue(IEnumerable<IoCamp> ioModules)
         {
-            SelectMultipleGalvoDorUploadDialogue dlg = new SelectMultipleGalvoDorUploadDialogue(galvodor);
+            SelectMultipleIoModulesUploadDialogue dlg = new SelectMultipleIoModulesUploadDialogue(ioModules);
             Locator.MainWindow.OwnWindow(dlg);
             // ShowDialog completes before Candidates is read, so the returned list matches the
             // final choices.

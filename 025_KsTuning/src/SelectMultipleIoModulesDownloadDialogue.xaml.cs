@@ -7,24 +7,24 @@ using RennoLix.KINGSTAR.TuningCore;
 namespace KsTuning
 {
     /// <summary>
-    /// Interaction logic for SelectMultipleGalvoDorDownloadDialogue.xaml
+    /// Interaction logic for SelectMultipleIoModulesDownloadDialogue.xaml
     /// </summary>
-    public partial class SelectMultipleGalvoDorDownloadDialogue : Window
+    public partial class SelectMultipleIoModulesDownloadDialogue : Window
     {
         /// <summary>
-        /// Only GalvoDor whose IoUI.IsDiff is true become candidates. If none differ the grid is empty,
+        /// Only IoModules whose IoUI.IsDiff is true become candidates. If none differ the grid is empty,
         /// and OK still returns true.
         /// </summary>
-        public SelectMultipleGalvoDorDownloadDialogue(IEnumerable<IoCamp> galvodor)
+        public SelectMultipleIoModulesDownloadDialogue(IEnumerable<IoCamp> ioModules)
         {
             InitializeComponent();
             // ToList copies the filtered items, so later changes to the source do not change the
             // candidates.
             Candidates = new ObservableCollection<IoDownloadUploadCandidate>(
-                galvodor
+                ioModules
                 .Where(a => a.IoUI.IsDiff == true)
                 .Select(a => new IoDownloadUploadCandidate(a)).ToList());
-            this.listGalvoDor.ItemsSource = this.Candidates;
+            this.listIoModules.ItemsSource = this.Candidates;
         }
 
         public ObservableCollection<IoDownloadUploadCandidate> Candidates { get; }

@@ -6,18 +6,18 @@ using System.Windows;
 
 namespace KsTuning
 {
-	public partial class SelectMultipleGalvoDorUploadDialogue : Window
+	public partial class SelectMultipleIoModulesUploadDialogue : Window
 	{
 		/// <summary>
-		/// Only GalvoDor whose IoUI.IsDiff is set become candidates. When none differ, the grid is
+		/// Only IoModules whose IoUI.IsDiff is set become candidates. When none differ, the grid is
 		/// empty, and OK still sets DialogResult to true.
 		/// </summary>
-		public SelectMultipleGalvoDorUploadDialogue(IEnumerable<IoCamp> galvodor)
+		public SelectMultipleIoModulesUploadDialogue(IEnumerable<IoCamp> ioModules)
 		{
 			InitializeComponent();
 			Candidates = new ObservableCollection<IoDownloadUploadCandidate>(
-				galvodor.Where(a => a.IoUI.IsDiff).Select(a => new IoDownloadUploadCandidate(a)).ToList());
-			listGalvoDor.ItemsSource = Candidates;
+				ioModules.Where(a => a.IoUI.IsDiff).Select(a => new IoDownloadUploadCandidate(a)).ToList());
+			listIoModules.ItemsSource = Candidates;
 		}
 
 		/// <summary>

@@ -7,21 +7,21 @@ namespace RennoLix.KINGSTAR.TuningCore
     /// <summary>
     /// 多个IO的下载上传
     /// </summary>
-    public class GalvoDorDownloadUploadVM : PropertyChangedBase, IIOsDownloadUploadVM
+    public class IoModulesDownloadUploadVM : PropertyChangedBase, IIOsDownloadUploadVM
     {
 
-        private readonly ISelectMultipleGalvoDorUploadDialogueService _uploadDialogueService;
-        private readonly ISelectMultipleGalvoDorDownloadDialogueService _downloadDialogueService;
+        private readonly ISelectMultipleIoModulesUploadDialogueService _uploadDialogueService;
+        private readonly ISelectMultipleIoModulesDownloadDialogueService _downloadDialogueService;
 
-        public GalvoDorDownloadUploadVM(IDiffState galvodorModState,IModules modules, ISelectMultipleGalvoDorUploadDialogueService multipleGalvoDorUploadDialogueService,ISelectMultipleGalvoDorDownloadDialogueService downloadDialogueService)
+        public IoModulesDownloadUploadVM(IDiffState ioModulesModState,IModules modules, ISelectMultipleIoModulesUploadDialogueService multipleIoModulesUploadDialogueService,ISelectMultipleIoModulesDownloadDialogueService downloadDialogueService)
         {
-            this._galvodorModState = galvodorModState;
+            this._ioModulesModState = ioModulesModState;
             this._modules = modules;
-            this._uploadDialogueService = multipleGalvoDorUploadDialogueService;
+            this._uploadDialogueService = multipleIoModulesUploadDialogueService;
             this._downloadDialogueService = downloadDialogueService;
             // Mirrors IsDiff from the shared IO modification state, so the view shows whether any
             // IO has pending changes.
-            this.SyncFromSource(nameof(IsDiff), this._galvodorModState, nameof(IDiffState.IsDiff));
+            this.SyncFromSource(nameof(IsDiff), this._ioModulesModState, nameof(IDiffState.IsDiff));
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         #region Command
         private RelayCommand _downloadCommand;
-        private readonly IDiffState _galvodorModState;
+        private readonly IDiffState _ioModulesModState;
         private readonly IModules _modules;
 
         /// <summary>
@@ -63,11 +63,11 @@ namespace RennoLix.KINGSTAR.TuningCore
                         if (!ok)
                             return;
                         var selectedValues = collection.Where(a => a.IsSelected);
-                        var galvoDor = selectedValues
+                        var ioModules = selectedValues
                             .Select(a => a.IO.IoDownloader);
                         // Downloads run one after another in selection order; each shows its own
                         // errors through PopupErrors.
-                        foreach (var item in galvoDor)
+                        foreach (var item in ioModules)
                         {
                             // The return value is not awaited, so the command returns before the
                             // downloads finish.
@@ -94,9 +94,9 @@ namespace RennoLix.KINGSTAR.TuningCore
                         if (!ok)
                             return;
                         var selectedValues = collection.Where(a => a.IsSelected);
-                        var galvoDor = selectedValues
+                        var ioModules = selectedValues
                             .Select(a => a.IO.IoConfig);
-                        foreach (var item in galvoDor)
+                        foreach (var item in ioModules)
                         {
                             // Upload reads values from each selected IO into both the config input
                             // and the actual value.

@@ -13,30 +13,30 @@ namespace RennoLix.KINGSTAR.TuningCore
         RelayCommand UploadCommand { get; }
     }
 
-    public class GalvoDorUploadVM : PropertyChangedBase, IIOsUploadVM
+    public class IoModulesUploadVM : PropertyChangedBase, IIOsUploadVM
     {
         #region 필드
 
-        private readonly IDiffState _galvodorModState;
+        private readonly IDiffState _ioModulesModState;
         private readonly IModules _modules;
-        private readonly ISelectMultipleGalvoDorUploadDialogueService _multipleGalvoDorUploadDialogueService;
+        private readonly ISelectMultipleIoModulesUploadDialogueService _multipleIoModulesUploadDialogueService;
 
-        private bool _isDiffGalvoDor = false;
+        private bool _isDiffIoModules = false;
         private RelayCommand _uploadCommand;
 
         #endregion
 
         #region 생성자
 
-        public GalvoDorUploadVM(IDiffState galvodorModState, IModules modules, ISelectMultipleGalvoDorUploadDialogueService multipleGalvoDorUploadDialogueService)
+        public IoModulesUploadVM(IDiffState ioModulesModState, IModules modules, ISelectMultipleIoModulesUploadDialogueService multipleIoModulesUploadDialogueService)
         {
-            _galvodorModState = galvodorModState;
+            _ioModulesModState = ioModulesModState;
             _modules = modules;
-            _multipleGalvoDorUploadDialogueService = multipleGalvoDorUploadDialogueService;
+            _multipleIoModulesUploadDialogueService = multipleIoModulesUploadDialogueService;
 
             // Mirrors the source's IsDiff into this property, so the view follows changes without
             // polling.
-            this.SyncFromSource(nameof(IsDiff), _galvodorModState, nameof(_galvodorModState.IsDiff));
+            this.SyncFromSource(nameof(IsDiff), _ioModulesModState, nameof(_ioModulesModState.IsDiff));
         }
 
         #endregion
@@ -45,13 +45,13 @@ namespace RennoLix.KINGSTAR.TuningCore
 
         public bool IsDiff
         {
-            get => _isDiffGalvoDor;
+            get => _isDiffIoModules;
             // Private because IsDiff is only driven by the synced diff state, never by the view.
             private set
             {
-                if (_isDiffGalvoDor == value)
+                if (_isDiffIoModules == value)
                     return;
-                _isDiffGalvoDor = value;
+                _isDiffIoModules = value;
                 RaisePropertyChanged(nameof(IsDiff));
             }
         }
@@ -59,14 +59,14 @@ namespace RennoLix.KINGSTAR.TuningCore
         public RelayCommand UploadCommand => _uploadCommand ?? (_uploadCommand = new RelayCommand(() =>
         {
             // The dialogue returns both its outcome and the candidate list the user edited.
-            var (result, galvodorUploadCandidates) = _multipleGalvoDorUploadDialogueService.ShowDialogue(_modules.IoModules);
+            var (result, ioModulesUploadCandidates) = _multipleIoModulesUploadDialogueService.ShowDialogue(_modules.IoModules);
 
             // On cancel nothing is read back, even if candidates were ticked.
             if (result)
             {
                 // Only ticked modules are updated; each reads its settings back from its own
                 // module.
-                foreach (var ioConfig in galvodorUploadCandidates.Where(io => io.IsSelected).Select(io => io.IO.IoConfig))
+                foreach (var ioConfig in ioModulesUploadCandidates.Where(io => io.IsSelected).Select(io => io.IO.IoConfig))
                     ioConfig.UpdateSettingValuesByIO(UpdateTarget.ConfigInputAndActual);
             }
         }));
