@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 
 namespace RennoLix.RTX64.RTAPI
@@ -10,6 +11,6 @@ namespace RennoLix.RTX64.RTAPI
         /// call.
         /// </summary>
         [DllImport(KERNEL32_DLL_NAME, CallingConvention = CallingConvention.Winapi, SetLastError = true)]
-        internal static extern uint GetCurrentThread();
+        internal static extern IntPtr GetCurrentThread();
     }
 }
