@@ -136,6 +136,18 @@ namespace RennoLix.KINGSTAR.ESIBase.Tests
         }
 
         [Fact]
+        public void StateMachineTimeoutsAreReadFromTheEsiFile()
+        {
+            File.WriteAllText(_esiPath, EsiSample.Xml().Replace("<Fmmu>Outputs</Fmmu>\n        <Fmmu>Inputs</Fmmu>\n        <Sm StartAddress=\"#x1000\" ControlByte=\"#x26\"",
+                "<Info><StateMachine><Timeout><PreopTimeout>3000</PreopTimeout><SafeopOpTimeout>9000</SafeopOpTimeout><BackToInitTimeout>5000</BackToInitTimeout><BackToSafeopTimeout>200</BackToSafeopTimeout></Timeout></StateMachine></Info>\n" +
+                "        <Fmmu>Outputs</Fmmu>\n        <Fmmu>Inputs</Fmmu>\n        <Sm StartAddress=\"#x1000\" ControlByte=\"#x26\""));
+
+            var timeout = EsiSample.Load(_esiPath).Devices.First().Info.StateMachine.Timeout;
+
+            Assert.Equal(new[] { 3000, 9000, 5000, 200 }, new[] { timeout.PreopTimeout, timeout.SafeopOpTimout, timeout.BackToInitTimeout, timeout.BackToSafeopTimeout });
+        }
+
+        [Fact]
         public void MalformedOrForeignXmlIsReportedByTheParser()
         {
             File.WriteAllText(_esiPath, EsiSample.Xml().Replace("</Descriptions>", ""));
