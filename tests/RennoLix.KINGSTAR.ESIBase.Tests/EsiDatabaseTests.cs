@@ -148,6 +148,15 @@ namespace RennoLix.KINGSTAR.ESIBase.Tests
         }
 
         [Fact]
+        public void UnmappedEntriesGetTheNotSupportedEntryOfTheirDirection()
+        {
+            var io = EsiSample.Load(_esiPath).Devices.Single(d => d.Name == "Test IO 8");
+
+            Assert.Equal(KSSupportedEntry.O_NotSupported, io.KS.ProcessData.RxPdo.Single().AppliedEntries.Single().Entry);
+            Assert.Equal(KSSupportedEntry.I_NotSupported, io.KS.ProcessData.TxPdo.Single().AppliedEntries.Single().Entry);
+        }
+
+        [Fact]
         public void MalformedOrForeignXmlIsReportedByTheParser()
         {
             File.WriteAllText(_esiPath, EsiSample.Xml().Replace("</Descriptions>", ""));
