@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -118,6 +119,29 @@ namespace ChartControls.Tests
             }
             finally
             {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public async Task AnExportedTableReadsBackUnderADecimalCommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            var file = Path.GetTempFileName();
+            try
+            {
+                var source = new Table(true, true, 0, 0, 12.5, 3.25, 40, -7);
+                await new CsvExporter(source.Mode, source.Repository, source.Repository).Export(file);
+                var target = new Table(true, true);
+                await new CsvExporter(target.Mode, target.Repository, target.Repository).Import(file);
+
+                Assert.Equal(new[] { 0, 12.5, 40 }, target.X);
+                Assert.Equal(new[] { 0, 3.25, -7 }, target.Repository.TablePoints.Select(e => e.SlaveValue));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
                 File.Delete(file);
             }
         }

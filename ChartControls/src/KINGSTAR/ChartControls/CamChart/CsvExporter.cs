@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using log4net;
@@ -26,8 +27,8 @@ namespace RennoLix.KINGSTAR.ChartControls.CamChart
         }
 
         /// <summary>
-        /// Writes one "master,slave" line per table point, in table order, using the current
-        /// culture's number format. Failure to create the file is reported as FileAccessException.
+        /// Writes one "master,slave" line per table point, in table order, with a decimal point
+        /// whatever the current culture. Failure to create the file is reported as FileAccessException.
         /// Later write errors propagate as they are.
         /// </summary>
         public async Task Export(string filePath)
@@ -66,9 +67,9 @@ namespace RennoLix.KINGSTAR.ChartControls.CamChart
 
         private async Task writeDataRow(int index, StreamWriter writer)
         {
-            writer.Write($"{_chartPoints.TablePoints[index].MasterValue},");
+            writer.Write(FormattableString.Invariant($"{_chartPoints.TablePoints[index].MasterValue},"));
 
-            writer.Write($"{_chartPoints.TablePoints[index].SlaveValue}");
+            writer.Write(FormattableString.Invariant($"{_chartPoints.TablePoints[index].SlaveValue}"));
 
             writer.Write("\r\n");
 
@@ -165,15 +166,14 @@ namespace RennoLix.KINGSTAR.ChartControls.CamChart
 
         /// <summary>
         /// Only the first two comma-separated fields are read, and any extra columns are ignored.
-        /// Parsing uses the current culture, so the decimal separator must match the one Export
-        /// wrote with.
+        /// Parsing takes a decimal point whatever the current culture, as Export writes it.
         /// </summary>
         private static void getXY(string firstLine, out double x, out double y)
         {
             var split = firstLine.Split(',');
 
-            x = double.Parse(split[0]);
-            y = double.Parse(split[1]);
+            x = double.Parse(split[0], CultureInfo.InvariantCulture);
+            y = double.Parse(split[1], CultureInfo.InvariantCulture);
         }
 
         private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
