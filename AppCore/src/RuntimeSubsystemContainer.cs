@@ -56,8 +56,6 @@ public class RuntimeSubsystemContainer : PropertyChangedBase, IRuntimeSubsystemC
       return;
     }
 
-    _runtimeInstance = runtimeInstance;
-
     // No exception handler is needed since the subsequent connection flow will handle this disconnect throwing exception.
     if (SubsystemOpcUaClient?.Connected == true)
     {
@@ -65,5 +63,7 @@ public class RuntimeSubsystemContainer : PropertyChangedBase, IRuntimeSubsystemC
     }
 
     (Subsystem, SubsystemOpcUaClient) = _subsystemFactory.CreateSubsystem(runtimeInstance);
+    // Stored only once the switch succeeded, so a retry after a throw creates the subsystem anew.
+    _runtimeInstance = runtimeInstance;
   }
 }
