@@ -415,6 +415,11 @@ namespace RennoLix.KINGSTAR.Local.Api
             {
                 lock (this.CmdMemory)
                 {
+                    if (!this.CmdMutex.WaitOne(1000))
+                    {
+                        return;
+                    }
+
                     try
                     {
                         byte[] bs = BitConverter.GetBytes((int)KsFunctions.fctGetDirectories);

@@ -292,6 +292,28 @@ namespace RennoLix.KINGSTAR.Local.Tests
         private string RuntimeHost() => File.ReadAllLines(_machine.PathOf("processes.txt")).Single().Split('|')[6];
 
         [Fact]
+        public void CleanupClosesTheLevelOfAFolderAnotherClientRemoved()
+        {
+            CreateAndStart();
+            UserVariable folder = _api.AddVariable("Folder", KsLogDataType.logDirectory).Value;
+            Assert.Equal(KsError.errNoError, _api.AddVariable("Speed", KsLogDataType.logDouble, folder).ErrorId);
+            var other = new Api();
+            try
+            {
+                Assert.Equal(KsError.errNoError, other.Create(0, 1));
+                Assert.Equal(KsError.errNoError, other.RemoveVariable(other.GetVariable("Folder").Value));
+            }
+            finally
+            {
+                other.Dispose();
+            }
+
+            _api.CleanupVariable();
+
+            Assert.Equal(new ulong[] { 0 }, _api.VarMemories.Select(e => e.Key));
+        }
+
+        [Fact]
         public void WrongParametersAreRefused()
         {
             CreateAndStart();
