@@ -99,14 +99,10 @@ namespace RennoLix.KINGSTAR.Local.Api
 			=> GetCommandStatusInternal(Status, e => Status.Failed(e) as KsCommandStatus<ushort[]>,
 				e =>
 				{
-					// Sized from InSyncLatch rather than ValueLength, so the array length is the
-					// latch size in 16-bit words; entries past ValueLength / 2 stay zero.
-					ushort[] i = new ushort[Status.InSyncLatch / 2];
-					// Both bounds are needed: ValueLength limits reads to the bytes actually
-					// returned, InSyncLatch limits writes to the allocated array. For example,
-					// ValueLength 6 and InSyncLatch 10 give five entries, with the first three
-					// filled.
-					for (int i3 = 0; i3 < Status.ValueLength / 2 && i3 < Status.InSyncLatch / 2; i3++)
+					// Sized from ValueLength, so every 16-bit word of the returned bytes is kept.
+					// For example, ValueLength 6 gives three entries; an odd last byte is dropped.
+					ushort[] i = new ushort[Status.ValueLength / 2];
+					for (int i3 = 0; i3 < Status.ValueLength / 2; i3++)
 					{
 						// Each element takes two bytes, so element i3 starts at byte offset 2 *
 						// i3.
