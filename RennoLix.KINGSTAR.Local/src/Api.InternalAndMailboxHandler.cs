@@ -336,16 +336,16 @@ namespace RennoLix.KINGSTAR.Local.Api
 						Memory.Seek(16 + 2068 * ReadIndex, SeekOrigin.Begin);
 						Memory.Read(buffer, 0, 4);
 						uint error_code2 = BitConverter.ToUInt32(buffer, 0);
-						// The same 4 bytes at offset 16 are read again, and their low 2 bytes
-						// become the error register.
-						Memory.Seek(16 + 2068 * ReadIndex, SeekOrigin.Begin);
+						// The vendor type follows the vendor id at offset 20, so the data length
+						// is at 24 and the data starts at 28.
+						Memory.Seek(20 + 2068 * ReadIndex, SeekOrigin.Begin);
 						Memory.Read(buffer, 0, 4);
 						ushort error_register = BitConverter.ToUInt16(buffer, 0);
-						Memory.Seek(20 + 2068 * ReadIndex, SeekOrigin.Begin);
+						Memory.Seek(24 + 2068 * ReadIndex, SeekOrigin.Begin);
 						Memory.Read(buffer, 0, 4);
 						int errorDataLength = BitConverter.ToInt32(buffer, 0);
 						byte[] error_data = new byte[errorDataLength];
-						Memory.Seek(24 + 2068 * ReadIndex, SeekOrigin.Begin);
+						Memory.Seek(28 + 2068 * ReadIndex, SeekOrigin.Begin);
 						Memory.Read(error_data, 0, errorDataLength);
 						Callback(slaveId, new VoeMessage(error_code2, error_register, error_data));
 					}

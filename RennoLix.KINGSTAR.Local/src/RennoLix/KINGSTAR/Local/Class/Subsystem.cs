@@ -179,15 +179,16 @@ namespace RennoLix.KINGSTAR.Local.Class
                         MailboxMemory.Seek(16 + 2068 * MailboxReadIndex, SeekOrigin.Begin);
                         MailboxMemory.Read(buffer, 0, 4);
                         uint vendorid = BitConverter.ToUInt32(buffer, 0);
-                        MailboxMemory.Seek(16 + 2068 * MailboxReadIndex, SeekOrigin.Begin);
+                        //Vendor type at 20, so the data length follows at 24 and the data at 28.
+                        MailboxMemory.Seek(20 + 2068 * MailboxReadIndex, SeekOrigin.Begin);
                         MailboxMemory.Read(buffer, 0, 4);
                         ushort vendortype = BitConverter.ToUInt16(buffer, 0);
-                        MailboxMemory.Seek(20 + 2068 * MailboxReadIndex, SeekOrigin.Begin);
+                        MailboxMemory.Seek(24 + 2068 * MailboxReadIndex, SeekOrigin.Begin);
                         MailboxMemory.Read(buffer, 0, 4);
 
                         int datalength = BitConverter.ToInt32(buffer, 0);
                         byte[] data = new byte[datalength];
-                        MailboxMemory.Seek(24 + 2068 * MailboxReadIndex, SeekOrigin.Begin);
+                        MailboxMemory.Seek(28 + 2068 * MailboxReadIndex, SeekOrigin.Begin);
                         MailboxMemory.Read(data, 0, datalength);
 
                         MbCallback(axis, new VoeMessage(vendorid, vendortype, data));
