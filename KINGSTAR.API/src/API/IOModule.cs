@@ -64,6 +64,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(b, 0, b.Length);
                         KSMSharedMem.Seek((long)APIOffset, SeekOrigin.Begin);
                         
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // A timeout returns Failed without knowing whether the controller applied
                         // the count.
@@ -131,6 +132,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(b, 0, b.Length);
 
                         KSMSharedMem.Seek((long)APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         
                         if ( hAPIAckEvt.WaitOne(10000) == false)

@@ -141,6 +141,7 @@ namespace RennoLix.KINGSTAR.API
 
                         // The command event is signalled only after every field is in place,
                         // because the other side reads the region once it sees the event.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // This waits up to 10 s for the acknowledgement. On timeout the mutex is
                         // released, and every output except Error and ErrorID is left unread from
@@ -331,6 +332,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // The event is signalled only after the full command has been written.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // If the acknowledgement does not arrive within 10 s, only Error and
                         // ErrorID are reported and the mutex is released.
@@ -472,6 +474,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Signalled only after all inputs are written.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // On an acknowledgement timeout, Value and the status fields are not
                         // updated.
@@ -609,6 +612,7 @@ namespace RennoLix.KINGSTAR.API
                         // set only after all inputs are written.
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // On a 10 s acknowledgement timeout, Value and the status flags keep the
                         // caller's values.

@@ -105,6 +105,7 @@ namespace RennoLix.KINGSTAR.API
 
 						// The command event must be set only after every argument is written,
 						// because the controller may read the area as soon as it is signalled.
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 						// After 10 seconds without an acknowledgement the call returns ErrorID 10.
 						// The mutex is released here because this return bypasses the release at
@@ -242,6 +243,7 @@ namespace RennoLix.KINGSTAR.API
 						sharedMem.Write(byInt, 0, byInt.Length);
 						sharedMem.Seek(baseOffset, SeekOrigin.Begin);
 
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 						if (!((RTWaitHandle)hAPIAckEvt).WaitOne(10000))	///No acknowledgement from the realtime subsystem
 						{
@@ -363,6 +365,7 @@ namespace RennoLix.KINGSTAR.API
 						sharedMem.Write(byDouble, 0, byDouble.Length);
 						sharedMem.Seek(baseOffset, SeekOrigin.Begin);
 
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 						if (!((RTWaitHandle)hAPIAckEvt).WaitOne(10000))	///No acknowledgement from the realtime subsystem
 						{
@@ -488,6 +491,7 @@ namespace RennoLix.KINGSTAR.API
 						sharedMem.Write(byDouble, 0, byDouble.Length);
 						sharedMem.Seek(baseOffset, SeekOrigin.Begin);
 
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 						if (!((RTWaitHandle)hAPIAckEvt).WaitOne(10000))	///No acknowledgement from the realtime subsystem
 						{

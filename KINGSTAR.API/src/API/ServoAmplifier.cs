@@ -106,6 +106,7 @@ namespace RennoLix.KINGSTAR.API
                         // 
                         // Trigger the command event.
                         //
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //
@@ -231,6 +232,7 @@ namespace RennoLix.KINGSTAR.API
                         // 
                         // Trigger the command event.
                         //
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //
@@ -338,6 +340,7 @@ namespace RennoLix.KINGSTAR.API
                         // 
                         // Trigger the command event.
                         //
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //
@@ -453,6 +456,7 @@ namespace RennoLix.KINGSTAR.API
                         // 
                         // Trigger the command event.
                         //
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //
@@ -553,6 +557,7 @@ namespace RennoLix.KINGSTAR.API
                         // 
                         // Trigger the command event.
                         //
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //
@@ -652,6 +657,7 @@ namespace RennoLix.KINGSTAR.API
                         // 
                         // Trigger the command event.
                         //
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //
@@ -751,6 +757,7 @@ namespace RennoLix.KINGSTAR.API
                         // 
                         // Trigger the command event.
                         //
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //
@@ -856,6 +863,7 @@ namespace RennoLix.KINGSTAR.API
                         // 
                         // Trigger the command event.
                         //
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //
@@ -968,6 +976,7 @@ namespace RennoLix.KINGSTAR.API
                         // 
                         // Trigger the command event.
                         //
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //
@@ -1065,6 +1074,7 @@ namespace RennoLix.KINGSTAR.API
                         // 
                         // Trigger the command event.
                         //
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //

@@ -81,6 +81,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
                         // The event is signalled only after every field has been written. The
                         // engine may read the block as soon as hAPICmdEvt is set.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // wait for KINGSTAR receives and processes the API command.
@@ -163,6 +164,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(Value, 0, Length);
 
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // wait for KINGSTAR receives and processes the API command.
@@ -243,6 +245,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(WriteValue, 0, WriteLength);
 
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // wait for KINGSTAR receives and processes the API command.
@@ -326,6 +329,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(Temp1, 0, Temp1.Length);
 
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // wait for KINGSTAR receives and processes the API command.
@@ -420,6 +424,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(Temp1, 0, Temp1.Length);
 
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // wait for KINGSTAR receives and processes the API command.
@@ -518,6 +523,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(Temp1, 0, Temp1.Length);
 
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // wait for KINGSTAR receives and processes the API command.

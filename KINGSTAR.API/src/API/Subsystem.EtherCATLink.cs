@@ -10,8 +10,9 @@ namespace RennoLix.KINGSTAR.API
         /// <summary>
         /// Each member here runs one request/acknowledge exchange with the master in the same
         /// order: take MemoryLock for threads in this process, take the named hAPIMutex for other
-        /// processes, check the link, clear the block, write the command, set hAPICmdEvt, wait on
-        /// hAPIAckEvt, read the reply, release the mutex. Every exit after WaitOne succeeds
+        /// processes, check the link, clear the block, write the command, reset hAPIAckEvt (an
+        /// earlier command's late acknowledgement), set hAPICmdEvt, wait on hAPIAckEvt, read the
+        /// reply, release the mutex. Every exit after WaitOne succeeds
         /// releases the mutex itself, because there is no finally block.
         /// </summary>
         public partial class EtherCATLink : IEtherCATLink
@@ -83,6 +84,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(Convert.ToInt64(Subsystem.APIOffset), SeekOrigin.Begin);
 
                         // Signal the master to handle the command and wait it is done.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         // The master gets 10000 ms to set the acknowledge event. On timeout the
                         // reply fields are left unread and Failed is returned, so a slow master
@@ -189,6 +191,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(Convert.ToInt64(Subsystem.APIOffset), SeekOrigin.Begin);
 
                         // Signal the master to handle the command and wait it is done.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         if (!Subsystem.hAPIAckEvt.WaitOne(10000))
                         {
@@ -260,6 +263,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(Convert.ToInt64(Subsystem.APIOffset), SeekOrigin.Begin);
 
                         // Signal the master to handle the command and wait it is done.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         if (!Subsystem.hAPIAckEvt.WaitOne(10000))
                         {
@@ -334,6 +338,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(Convert.ToInt64(Subsystem.APIOffset), SeekOrigin.Begin);
 
                         // Signal the master to handle the command and wait it is done.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         if (!Subsystem.hAPIAckEvt.WaitOne(10000))
                         {
@@ -408,6 +413,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(Convert.ToInt64(Subsystem.APIOffset), SeekOrigin.Begin);
 
                         // Signal the master to handle the command and wait it is done.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         if (!Subsystem.hAPIAckEvt.WaitOne(10000))
                         {
@@ -500,6 +506,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(Convert.ToInt64(Subsystem.APIOffset), SeekOrigin.Begin);
 
                         // Signal the master to handle the command and wait it is done.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         if (!Subsystem.hAPIAckEvt.WaitOne(10000))
                         {
@@ -596,6 +603,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(Convert.ToInt64(Subsystem.APIOffset), SeekOrigin.Begin);
 
                         // Signal the master to handle the command and wait it is done.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         if (!Subsystem.hAPIAckEvt.WaitOne(10000))
                         {
@@ -663,6 +671,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(Convert.ToInt64(Subsystem.APIOffset), SeekOrigin.Begin);
 
                         // Signal the master to handle the command and wait it is done.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         if (!Subsystem.hAPIAckEvt.WaitOne(10000))
                         {
@@ -759,6 +768,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(Convert.ToInt64(Subsystem.APIOffset), SeekOrigin.Begin);
 
                         // Signal the master to handle the command and wait it is done.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         if (!Subsystem.hAPIAckEvt.WaitOne(10000))
                         {
@@ -855,6 +865,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(Convert.ToInt64(Subsystem.APIOffset), SeekOrigin.Begin);
 
                         // Signal the master to handle the command and wait it is done.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         if (!Subsystem.hAPIAckEvt.WaitOne(10000))
                         {
@@ -922,6 +933,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(Convert.ToInt64(Subsystem.APIOffset), SeekOrigin.Begin);
 
                         // Signal the master to handle the command and wait it is done.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         if (!Subsystem.hAPIAckEvt.WaitOne(10000))
                         {

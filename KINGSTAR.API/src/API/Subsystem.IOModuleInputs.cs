@@ -69,6 +69,7 @@ namespace RennoLix.KINGSTAR.API
 						// Rewinds to the block start so the stream is left at a known position for
 						// the next caller.
 						KSMSharedMem.Seek (APIOffset, SeekOrigin.Begin);
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set ();
 
 						// Up to 10 s for the acknowledgement; on timeout the runtime is treated as
@@ -148,6 +149,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Write (id, 0, id.Length);
 
 						KSMSharedMem.Seek (APIOffset, SeekOrigin.Begin);
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set ();
 
 						if (!hAPIAckEvt.WaitOne (10000))
@@ -225,6 +227,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Write (id, 0, id.Length);
 
 						KSMSharedMem.Seek (APIOffset, SeekOrigin.Begin);
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set ();
 
 						if (!hAPIAckEvt.WaitOne (10000))
@@ -301,6 +304,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Write (id, 0, id.Length);
 
 						KSMSharedMem.Seek (APIOffset, SeekOrigin.Begin);
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set ();
 
 						if (!hAPIAckEvt.WaitOne (10000))
@@ -373,6 +377,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Write (id, 0, id.Length);
 
 						KSMSharedMem.Seek (APIOffset, SeekOrigin.Begin);
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set ();
 
 						if (!hAPIAckEvt.WaitOne (10000))
@@ -443,6 +448,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Write (id, 0, id.Length);
 
 						KSMSharedMem.Seek (APIOffset, SeekOrigin.Begin);
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set ();
 
 						if (!hAPIAckEvt.WaitOne (10000))

@@ -77,6 +77,7 @@ namespace RennoLix.KINGSTAR.API
 
                         // The command and its arguments must be fully written before this signal;
                         // the real-time side may read the block as soon as the event is set.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // On timeout the mutex is released, but the block may still be processed
@@ -152,6 +153,7 @@ namespace RennoLix.KINGSTAR.API
                         
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (false == hAPIAckEvt.WaitOne(10000))
@@ -216,6 +218,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (false == hAPIAckEvt.WaitOne(10000))
@@ -290,6 +293,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (false == hAPIAckEvt.WaitOne(10000))
@@ -365,6 +369,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (false == hAPIAckEvt.WaitOne(10000))
@@ -437,6 +442,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (false == hAPIAckEvt.WaitOne(10000))
@@ -504,6 +510,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (false == hAPIAckEvt.WaitOne(10000))
@@ -586,6 +593,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (false == hAPIAckEvt.WaitOne(10000))
@@ -656,6 +664,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (false == hAPIAckEvt.WaitOne(10000))

@@ -128,6 +128,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // Setting the command event hands the block to the engine. All parameters
                         // must be written before this point.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // The engine gets ten seconds to set the acknowledge event. On timeout the
@@ -191,6 +192,7 @@ namespace RennoLix.KINGSTAR.API
                         Writebuf = BitConverter.GetBytes(Index);
                         KSMSharedMem.Write(Writebuf, 0, Writebuf.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!(hAPIAckEvt.WaitOne(10000)))
@@ -301,6 +303,7 @@ namespace RennoLix.KINGSTAR.API
                         Writebuf = BitConverter.GetBytes(Alias);
                         KSMSharedMem.Write(Writebuf, 0, Writebuf.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!(hAPIAckEvt.WaitOne(10000)))
@@ -359,6 +362,7 @@ namespace RennoLix.KINGSTAR.API
                         Writebuf = BitConverter.GetBytes(Index);
                         KSMSharedMem.Write(Writebuf, 0, Writebuf.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!(hAPIAckEvt.WaitOne(10000)))
@@ -436,6 +440,7 @@ namespace RennoLix.KINGSTAR.API
                         Writebuf = BitConverter.GetBytes(Hex);
                         KSMSharedMem.Write(Writebuf, 0, Writebuf.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!(hAPIAckEvt.WaitOne(10000)))
@@ -498,6 +503,7 @@ namespace RennoLix.KINGSTAR.API
                         Writebuf = BitConverter.GetBytes(Value);
                         KSMSharedMem.Write(Writebuf, 0, Writebuf.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!(hAPIAckEvt.WaitOne(10000)))
@@ -563,6 +569,7 @@ namespace RennoLix.KINGSTAR.API
                         Writebuf = BitConverter.GetBytes(Value);
                         KSMSharedMem.Write(Writebuf, 0, Writebuf.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!(hAPIAckEvt.WaitOne(10000)))

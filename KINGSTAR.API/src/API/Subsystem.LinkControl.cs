@@ -63,6 +63,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // The block must be completely written before the command event is set,
                         // because the engine may read it as soon as the event fires.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // If this wait times out, the engine may still act on the command later.
                         // The mutex is released anyway, so the next caller may overwrite the
@@ -122,6 +123,7 @@ namespace RennoLix.KINGSTAR.API
                         data = BitConverter.GetBytes(Value);
                         KSMSharedMem.Write(data, 0, data.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -173,6 +175,7 @@ namespace RennoLix.KINGSTAR.API
                         data = BitConverter.GetBytes(Value);
                         KSMSharedMem.Write(data, 0, data.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -217,6 +220,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(data, 0, data.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -278,6 +282,7 @@ namespace RennoLix.KINGSTAR.API
                         data = Encoding.ASCII.GetBytes(Configuration);
                         KSMSharedMem.Write(data, 0, data.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // Starting from a configuration is given 60 s instead of the usual 10 s
                         // before the call reports mcTimeout.
@@ -327,6 +332,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(data, 0, data.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -384,6 +390,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(data, 0, data.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -432,6 +439,7 @@ namespace RennoLix.KINGSTAR.API
                         data = BitConverter.GetBytes(SlaveId);
                         KSMSharedMem.Write(data, 0, data.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -476,6 +484,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         KSMSharedMem.Write(data, 0, data.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -522,6 +531,7 @@ namespace RennoLix.KINGSTAR.API
                     KSMSharedMem.Seek(1, SeekOrigin.Begin);
                     KSMSharedMem.Write(ret, 0, 1);
                     KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                    hAPIAckEvt.Reset();
                     hAPICmdEvt.Set();
                     if (!hAPIAckEvt.WaitOne(10000))
                     {

@@ -76,6 +76,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 						// trigger the command
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						// wait for the answer
@@ -149,6 +150,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 						// trigger the command
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						// wait for the answer
@@ -213,6 +215,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 						// trigger the command
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						// wait for the answer
@@ -285,6 +288,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 						// trigger the command
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						// wait for the answer
@@ -354,6 +358,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 						// trigger the command
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						// wait for the answer
@@ -424,6 +429,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 						// trigger the command
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						// wait for the answer
@@ -494,6 +500,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 						// trigger the command
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						// wait for the answer
@@ -564,6 +571,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 						// trigger the command
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						// wait for the answer
@@ -633,6 +641,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 						// trigger the command
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						// wait for the answer
@@ -703,6 +712,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 						// trigger the command
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						// wait for the answer
@@ -772,6 +782,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 						// trigger the command
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						// wait for the answer

@@ -277,6 +277,7 @@ namespace RennoLix.KINGSTAR.API
 
                         // Every parameter must be written before this Set, because the controller
                         // may read the block as soon as it is signalled.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // After a timeout the controller may still act on the command later; the
@@ -348,6 +349,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek((long)APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false)

@@ -168,6 +168,7 @@ namespace RennoLix.KINGSTAR.API
 
                         // The controller reads the block only after this event. All fields must be
                         // fully written before Set, or it may see a half-built request.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         // Waits up to 10 seconds for the controller. On timeout, the reply fields
                         // are not read because they may still hold request data.
@@ -381,6 +382,7 @@ namespace RennoLix.KINGSTAR.API
                         // Ready to call the extension
                         Subsystem.KSMSharedMem.Seek((long)Subsystem.APIOffset, System.IO.SeekOrigin.Begin);
 
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         // Same 10 second acknowledgement timeout, reported as ErrorID 10.
                         if (!Subsystem.hAPIAckEvt.WaitOne((int)10000))
@@ -505,6 +507,7 @@ namespace RennoLix.KINGSTAR.API
                         // Ready to call the extension
                         Subsystem.KSMSharedMem.Seek((long)Subsystem.APIOffset, System.IO.SeekOrigin.Begin);
 
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
                         if (!Subsystem.hAPIAckEvt.WaitOne((int)10000))
                         {

@@ -106,6 +106,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Send the command
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // The ack wait is ten times longer than the mutex wait. ErrorID 10 reports
@@ -229,6 +230,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Send the command
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -333,6 +335,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Send the command
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -433,6 +436,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Send the command
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -543,6 +547,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Send the command
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!hAPIAckEvt.WaitOne(10000))

@@ -84,6 +84,7 @@ namespace RennoLix.KINGSTAR.API
                             KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                             // Signal RTX64 process to read command and generate acknowledgment
+                            hAPIAckEvt.Reset();
                             hAPICmdEvt.Set();
 
 							// Wait 10 seconds for acknowledgment event
@@ -199,6 +200,7 @@ namespace RennoLix.KINGSTAR.API
                             KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                             // Signal RTX64 process to read command and generate acknowledgment
+                            hAPIAckEvt.Reset();
                             hAPICmdEvt.Set();
 
 							// Wait 10 seconds for acknowledgment event
@@ -319,6 +321,7 @@ namespace RennoLix.KINGSTAR.API
                             KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                             // Signal RTX64 process to read command and generate acknowledgment
+                            hAPIAckEvt.Reset();
                             hAPICmdEvt.Set();
 
 							// Wait 10 seconds for acknowledgment event
@@ -412,6 +415,7 @@ namespace RennoLix.KINGSTAR.API
                             KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                             // Signal RTX64 process to read command and generate acknowledgment
+                            hAPIAckEvt.Reset();
                             hAPICmdEvt.Set();
 
 							// Wait 10 seconds for acknowledgment event
@@ -550,6 +554,7 @@ namespace RennoLix.KINGSTAR.API
                             KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                             // Signal RTX64 process to read command and generate acknowledgment
+                            hAPIAckEvt.Reset();
                             hAPICmdEvt.Set();
 
 							// Wait 10 seconds for acknowledgment event

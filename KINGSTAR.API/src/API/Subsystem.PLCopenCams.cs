@@ -125,6 +125,7 @@ namespace RennoLix.KINGSTAR.API
                         // The real-time side is signalled only after every field is in place, so
                         // the order of writes before this call does not matter but all of them
                         // must come before it.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Up to ten seconds are allowed for the acknowledgement. On timeout the
@@ -248,6 +249,7 @@ namespace RennoLix.KINGSTAR.API
                         //================================================================================
 
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // On ack timeout only Error and ErrorID change; Done stays false from the
@@ -349,6 +351,7 @@ namespace RennoLix.KINGSTAR.API
                         //================================================================================
 
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -483,6 +486,7 @@ namespace RennoLix.KINGSTAR.API
                         //================================================================================
 
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // On ack timeout the reply fields are not read, and RowIndex,

@@ -143,6 +143,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // The command event is set only after every field has been written,
                         // because the controller starts reading the area once it is signalled.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // The wait for the controller's acknowledgement is capped at 10 s. On
                         // timeout, the outputs keep their cleared or earlier values apart from
@@ -293,6 +294,7 @@ namespace RennoLix.KINGSTAR.API
                             KSMSharedMem.Write(DAData, 0, DAData.Length);
                         }
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -442,6 +444,7 @@ namespace RennoLix.KINGSTAR.API
                             KSMSharedMem.Write(DAData, 0, DAData.Length);
                         }
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {

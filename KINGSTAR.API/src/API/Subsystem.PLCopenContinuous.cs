@@ -104,6 +104,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                         // Setting the command event hands the block to the subsystem. Every field
                         // must already be in place, because writes made after this point may not
                         // be seen.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait until ack with a timeout
@@ -243,6 +244,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // Every field must be written before this signal, because the subsystem
                         // reads the block once the command event is set.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait until ack with a timeout
@@ -351,6 +353,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // The command event is set only after every field of the
                         // PLCopen_SetPos_APISMem layout has been written.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait until ack with a timeout
@@ -450,6 +453,7 @@ namespace RennoLix.KINGSTAR.API // (KINGSTAR API Release 3.8)
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // The command event is set only after the enable flag and all three
                         // factors have been written.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait until ack with a timeout

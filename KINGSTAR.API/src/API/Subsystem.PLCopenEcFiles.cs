@@ -102,6 +102,7 @@ namespace RennoLix.KINGSTAR.API {
 						// Set command bit
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 						// Notify KSM
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 						// Wait for acknowledge
 						if (!hAPIAckEvt.WaitOne(10000)) {
@@ -240,6 +241,7 @@ namespace RennoLix.KINGSTAR.API {
 						// Set command bit
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 						// Notify KSM
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 						// Wait for acknowledge
 						if (!hAPIAckEvt.WaitOne(10000)) {
@@ -366,6 +368,7 @@ namespace RennoLix.KINGSTAR.API {
 						// Set command bit
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 						// Notify KSM
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 						// Wait for acknowledge
 						if (!hAPIAckEvt.WaitOne(10000)) {
@@ -517,6 +520,7 @@ namespace RennoLix.KINGSTAR.API {
 						// Set command bit
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 						// Notify KSM
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 						// Wait for acknowledge
 						if (!hAPIAckEvt.WaitOne(10000)) {

@@ -119,6 +119,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek((int)APIOffset, SeekOrigin.Begin);
 
                         //Signal the command event
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait for the ack event
@@ -289,6 +290,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek((int)APIOffset, SeekOrigin.Begin);
 
                         //Signal the command event
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait for the ack event
@@ -463,6 +465,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek((int)APIOffset, SeekOrigin.Begin);
 
                         //Signal the command event
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait for the ack event
@@ -616,6 +619,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek((int)APIOffset, SeekOrigin.Begin);
 
                         //Signal the command event
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait for the ack event
@@ -768,6 +772,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek((int)APIOffset, SeekOrigin.Begin);
 
                         //Signal the command event
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait for the ack event

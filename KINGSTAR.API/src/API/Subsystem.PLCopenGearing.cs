@@ -127,6 +127,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // signal API command event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // wait for ACK from KSM
@@ -246,6 +247,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // signal API command event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // wait for ACK from KSM
@@ -414,6 +416,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // signal API command event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // wait for ACK from KSM
@@ -587,6 +590,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // signal API cmd event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // wait for ACK from KSM

@@ -95,6 +95,7 @@ namespace RennoLix.KINGSTAR.API
                         // once the controller takes over.
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // Signal Kingstar APIs function call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // Wait for Kingstar APIs to return and timeout after 10s
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -212,6 +213,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(bData, 0, bData.Length);         // Length
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // Signal Kingstar APIs function call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // Wait for Kingstar APIs to return and timeout after 10s
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -327,6 +329,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(bData, 0, bData.Length);         // Length
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // Signal Kingstar APIs function call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // Wait for Kingstar APIs to return and timeout after 10s
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -452,6 +455,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(bData8, 0, bData8.Length);       // Jerk
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // Signal Kingstar APIs function call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // Wait for Kingstar APIs to return and timeout after 10s
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -565,6 +569,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(bData, 0, bData.Length);         // BufferMode
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // Signal Kingstar APIs function call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // Wait for Kingstar APIs to return and timeout after 10s
                         if (!hAPIAckEvt.WaitOne(10000))

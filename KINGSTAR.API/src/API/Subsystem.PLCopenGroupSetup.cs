@@ -79,6 +79,7 @@ namespace RennoLix.KINGSTAR.API
 
                         // The command is signalled only after every argument is in place. Setting
                         // the event earlier could let the controller read a half-written block.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // The controller gets up to 10000 ms to acknowledge. A timeout reports
@@ -205,6 +206,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -309,6 +311,7 @@ namespace RennoLix.KINGSTAR.API
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						if (!hAPIAckEvt.WaitOne(10000))
@@ -408,6 +411,7 @@ namespace RennoLix.KINGSTAR.API
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						if (!hAPIAckEvt.WaitOne(10000))
@@ -564,6 +568,7 @@ namespace RennoLix.KINGSTAR.API
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						if (!hAPIAckEvt.WaitOne(10000))
@@ -701,6 +706,7 @@ namespace RennoLix.KINGSTAR.API
 
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 
 						if (!hAPIAckEvt.WaitOne(10000))

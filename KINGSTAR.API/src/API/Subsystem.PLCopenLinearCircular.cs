@@ -115,6 +115,7 @@ namespace RennoLix.KINGSTAR.API
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 						// The command is signalled only after every field is written, so the
 						// engine never sees a partly filled block.
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 						// Waits up to 10000 ms for the engine's acknowledgement. On timeout the
 						// mutex is released and DOWNLOAD_TIMEOUT is reported. The shared block
@@ -249,6 +250,7 @@ namespace RennoLix.KINGSTAR.API
 						}
 						KSMSharedMem.Write(doubleValue, 0, doubleValue.Length);
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 						if (!hAPIAckEvt.WaitOne(10000))
 						{
@@ -392,6 +394,7 @@ namespace RennoLix.KINGSTAR.API
 						}
 						KSMSharedMem.Write(doubleValue, 0, doubleValue.Length);
 						KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+						hAPIAckEvt.Reset();
 						hAPICmdEvt.Set();
 						// The 10000 ms acknowledgement timeout and its cleanup match the linear
 						// moves.

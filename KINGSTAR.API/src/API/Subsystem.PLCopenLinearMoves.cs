@@ -65,6 +65,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 		                // The request must be fully written before the command event is set. The
 		                // engine may start reading the block as soon as the event fires.
+		                hAPIAckEvt.Reset();
 		                hAPICmdEvt.Set();					
 		                // The engine has up to 10 seconds to acknowledge. On timeout the method
 		                // reports error 10, releases the mutex and returns without reading any
@@ -159,6 +160,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(Val32, 0, Val32.Length);
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+		                hAPIAckEvt.Reset();
 		                hAPICmdEvt.Set();					
 		                if(!hAPIAckEvt.WaitOne(10000)){
                             Error = true;
@@ -224,6 +226,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Write(Val32, 0, Val32.Length);
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+		                hAPIAckEvt.Reset();
 		                hAPICmdEvt.Set();					
 		                if(!hAPIAckEvt.WaitOne(10000)){
                             Error = true;
@@ -378,6 +381,7 @@ namespace RennoLix.KINGSTAR.API
                         }
                         KSMSharedMem.Write(Val64, 0, Val64.Length);
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+		                hAPIAckEvt.Reset();
 		                hAPICmdEvt.Set();					
 		                if(!hAPIAckEvt.WaitOne(10000)){
                             Error = true;

@@ -123,6 +123,7 @@ namespace RennoLix.KINGSTAR.API
             KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
             // signal event
+            hAPIAckEvt.Reset();
             hAPICmdEvt.Set();
 
             // wait event : 10s - kernel timeout:1s - required time to stop an axis using PLCopen api by running shared memory command
@@ -277,6 +278,7 @@ namespace RennoLix.KINGSTAR.API
             KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
             // signal event
+            hAPIAckEvt.Reset();
             hAPICmdEvt.Set();
 
             // wait event : 10s - kernel timeout:1s - required time to halt an axis using PLCopen api by running shared memory command
@@ -458,6 +460,7 @@ namespace RennoLix.KINGSTAR.API
             KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
             // signal event
+            hAPIAckEvt.Reset();
             hAPICmdEvt.Set();
 
             // wait event : 10s - kernel timeout:1s - required time to move an axis to absolute position using PLCopen api by running shared memory command
@@ -632,6 +635,7 @@ namespace RennoLix.KINGSTAR.API
 
 
             // signal event
+            hAPIAckEvt.Reset();
             hAPICmdEvt.Set();
 
             // wait event : 10s - kernel timeout:1s - required time to move an axis to relative position using PLCopen api by running shared memory command

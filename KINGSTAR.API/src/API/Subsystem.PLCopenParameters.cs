@@ -80,6 +80,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek((long)APIOffset, SeekOrigin.Begin);
                         // The controller is signalled only after all request fields are written.
                         // Setting the event earlier could let it read a partly written request.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // Waits up to 10000 ms for the acknowledgement. On timeout the mutex is
                         // released and the outputs other than Error and ErrorID keep their earlier
@@ -170,6 +171,7 @@ namespace RennoLix.KINGSTAR.API
                         iRTX = BitConverter.GetBytes((int)ParameterNumber);
                         KSMSharedMem.Write(iRTX, 0, iRTX.Length);
                         KSMSharedMem.Seek((long)APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -262,6 +264,7 @@ namespace RennoLix.KINGSTAR.API
                         iRTX = BitConverter.GetBytes((int)ExecutionMode);
                         KSMSharedMem.Write(iRTX, 0, iRTX.Length);
                         KSMSharedMem.Seek((long)APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -350,6 +353,7 @@ namespace RennoLix.KINGSTAR.API
                         iRTX = BitConverter.GetBytes((int)ExecutionMode);
                         KSMSharedMem.Write(iRTX, 0, iRTX.Length);
                         KSMSharedMem.Seek((long)APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -427,6 +431,7 @@ namespace RennoLix.KINGSTAR.API
                         iRTX = BitConverter.GetBytes(InputNumber);
                         KSMSharedMem.Write(iRTX, 0, iRTX.Length);
                         KSMSharedMem.Seek((long)APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {
@@ -503,6 +508,7 @@ namespace RennoLix.KINGSTAR.API
                         iRTX = BitConverter.GetBytes(OutputNumber);
                         KSMSharedMem.Write(iRTX, 0, iRTX.Length);
                         KSMSharedMem.Seek((long)APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000))
                         {

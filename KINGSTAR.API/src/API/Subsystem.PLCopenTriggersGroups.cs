@@ -77,6 +77,7 @@ namespace RennoLix.KINGSTAR
 								Subsystem.KSMSharedMem.Seek( Subsystem.APIOffset, System.IO.SeekOrigin.Begin );
 
 								/* Send the API command */
+								Subsystem.hAPIAckEvt.Reset();
 								Subsystem.hAPICmdEvt.Set( );
 
 								/* Wait for MC Link to acknowledge the command */
@@ -286,6 +287,7 @@ namespace RennoLix.KINGSTAR
 								Subsystem.KSMSharedMem.Seek( Subsystem.APIOffset, System.IO.SeekOrigin.Begin );
 
 								/* Send the API command */
+								Subsystem.hAPIAckEvt.Reset();
 								Subsystem.hAPICmdEvt.Set();
 
 								/* Wait for MC Link to acknowledge the command */
@@ -390,6 +392,7 @@ namespace RennoLix.KINGSTAR
 								Subsystem.KSMSharedMem.Seek( Subsystem.APIOffset, System.IO.SeekOrigin.Begin );
 
 								/* Send the API command */
+								Subsystem.hAPIAckEvt.Reset();
 								Subsystem.hAPICmdEvt.Set( );
 
 								/* Wait for MC Link to acknowledge the command */
@@ -503,6 +506,7 @@ namespace RennoLix.KINGSTAR
 								Subsystem.KSMSharedMem.Seek( Subsystem.APIOffset, System.IO.SeekOrigin.Begin );
 
 								/* Send the API command */
+								Subsystem.hAPIAckEvt.Reset();
 								Subsystem.hAPICmdEvt.Set( );
 
 								/* Wait for MC Link to acknowledge the command */
@@ -601,6 +605,7 @@ namespace RennoLix.KINGSTAR
 								Subsystem.KSMSharedMem.Seek( Subsystem.APIOffset, System.IO.SeekOrigin.Begin );
 
 								/* Send the API command */
+								Subsystem.hAPIAckEvt.Reset();
 								Subsystem.hAPICmdEvt.Set( );
 
 								/* Wait for MC Link to acknowledge the command */

@@ -79,6 +79,7 @@ namespace RennoLix.KINGSTAR.API
                         // Setting the command event hands the block to the subsystem. All request
                         // fields must be written before this line, because it may read them at
                         // once.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Waits up to ten seconds for the acknowledge event. On a timeout the
@@ -167,6 +168,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false) { hAPIMutex.ReleaseMutex(); return ReturnCode.Failed; }
@@ -257,6 +259,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false) { hAPIMutex.ReleaseMutex(); return ReturnCode.Failed; }
@@ -362,6 +365,7 @@ namespace RennoLix.KINGSTAR.API
                         iDataIn = System.Text.Encoding.ASCII.GetBytes(dnsName);
                         KSMSharedMem.Write(iDataIn, 0, iDataIn.Length);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false) { hAPIMutex.ReleaseMutex(); return ReturnCode.Failed; }
@@ -444,6 +448,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false) { hAPIMutex.ReleaseMutex(); return ReturnCode.Failed; }
@@ -534,6 +539,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false) { hAPIMutex.ReleaseMutex(); return ReturnCode.Failed; }
@@ -616,6 +622,7 @@ namespace RennoLix.KINGSTAR.API
 
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false) { hAPIMutex.ReleaseMutex(); return ReturnCode.Failed; }

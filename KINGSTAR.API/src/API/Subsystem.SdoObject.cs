@@ -71,6 +71,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Trigger Event to process API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait processing to complete
@@ -167,6 +168,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Trigger Event to process API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait processing to complete

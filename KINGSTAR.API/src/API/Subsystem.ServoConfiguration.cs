@@ -64,6 +64,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // The command event is set only after every parameter is in place. Setting
                         // it earlier would let the engine read a half-written block.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // The engine has 10000 ms to acknowledge. On timeout the result is Failed,
                         // and the block may still be changed by the engine later.
@@ -133,6 +134,7 @@ namespace RennoLix.KINGSTAR.API
                         // The position is reset before the command event is set, so the stream
                         // sits at the block start, as in the other commands.
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // Set the API command event and wait for the acknowledge event
                         if (!hAPIAckEvt.WaitOne(10000)) //waiting api return command completed event
@@ -294,6 +296,7 @@ namespace RennoLix.KINGSTAR.API
 
                         // Set the API command event and wait for the acknowledge event
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000)) //waiting api return command completed event
                         {
@@ -495,6 +498,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Set the API command event and wait for the acknowledge event
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // Each write above must finish before the event set just before this
                         // point, or the engine may see a partial mapping.

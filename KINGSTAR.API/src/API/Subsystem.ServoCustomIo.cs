@@ -58,6 +58,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Trigger Event to process API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait processing to complete
@@ -138,6 +139,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Trigger Event to process API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait processing to complete
@@ -219,6 +221,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Trigger Event to process API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait processing to complete
@@ -293,6 +296,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Trigger Event to process API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait processing to complete

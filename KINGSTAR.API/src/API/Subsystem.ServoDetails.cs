@@ -102,6 +102,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
                         // Setting hAPICmdEvt hands the block to the real-time process; no field
                         // may be written after this until the ack arrives.
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
 
                         // If no ack comes within Timeout10s, Failed is returned and no result
@@ -281,6 +282,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
 
                         // On timeout the alias may or may not have been applied; the caller only
@@ -368,6 +370,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
                         // Rewinds to the block start before signalling, as in every other request.
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();                        
 
                         // On timeout Alias is left as the caller passed it in.
@@ -460,6 +463,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
 
                         // On timeout Status is left unchanged.
@@ -577,6 +581,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
 
                         if (Subsystem.hAPIAckEvt.WaitOne(Timeout10s) != true)
@@ -664,6 +669,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
 
                         if (Subsystem.hAPIAckEvt.WaitOne(Timeout10s) != true)
@@ -784,6 +790,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
 
                         // On timeout the mode change may or may not have been applied; the caller
@@ -866,6 +873,7 @@ namespace RennoLix.KINGSTAR.API
                         Subsystem.KSMSharedMem.Write(Buffer, 0, Buffer.Length);
 
                         Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                        Subsystem.hAPIAckEvt.Reset();
                         Subsystem.hAPICmdEvt.Set();
 
                         if (Subsystem.hAPIAckEvt.WaitOne(Timeout10s) != true)

@@ -64,6 +64,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Trigger Event to process API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait processing to complete
@@ -154,6 +155,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Trigger Event to process API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait processing to complete
@@ -225,6 +227,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         //Trigger Event to process API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         //Wait processing to complete

@@ -75,6 +75,7 @@ namespace RennoLix.KINGSTAR.API
 
                 // The command event must be set only after all fields are written, because the
                 // runtime may read the block as soon as it is signalled.
+                Subsystem.hAPIAckEvt.Reset();
                 Subsystem.hAPICmdEvt.Set();
                 // Waits up to 10000 ms for the runtime to answer. On a timeout the result fields
                 // are not read, since they may be incomplete.
@@ -166,6 +167,7 @@ namespace RennoLix.KINGSTAR.API
 
                 Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
 
+                Subsystem.hAPIAckEvt.Reset();
                 Subsystem.hAPICmdEvt.Set();
                 if (false == Subsystem.hAPIAckEvt.WaitOne(10000))
                 {
@@ -248,6 +250,7 @@ namespace RennoLix.KINGSTAR.API
                 }
                 Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
 
+                Subsystem.hAPIAckEvt.Reset();
                 Subsystem.hAPICmdEvt.Set();
                 if (false == Subsystem.hAPIAckEvt.WaitOne(10000))
                 {
@@ -306,6 +309,7 @@ namespace RennoLix.KINGSTAR.API
                 Subsystem.KSMSharedMem.Write(nCmdType, 0, nCmdType.Length);
 
                 Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                Subsystem.hAPIAckEvt.Reset();
                 Subsystem.hAPICmdEvt.Set();
                 if (false == Subsystem.hAPIAckEvt.WaitOne(10000))
                 {
@@ -361,6 +365,7 @@ namespace RennoLix.KINGSTAR.API
                 Subsystem.KSMSharedMem.Write(nCmdType, 0, nCmdType.Length);
 
                 Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                Subsystem.hAPIAckEvt.Reset();
                 Subsystem.hAPICmdEvt.Set();
                 if (false == Subsystem.hAPIAckEvt.WaitOne(10000))
                 {
@@ -420,6 +425,7 @@ namespace RennoLix.KINGSTAR.API
                 Subsystem.KSMSharedMem.Write(nCmdType, 0, nCmdType.Length);
 
                 Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                Subsystem.hAPIAckEvt.Reset();
                 Subsystem.hAPICmdEvt.Set();
                 if (false == Subsystem.hAPIAckEvt.WaitOne(10000))
                 {
@@ -485,6 +491,7 @@ namespace RennoLix.KINGSTAR.API
                 Subsystem.KSMSharedMem.Write(nCmdType, 0, nCmdType.Length);
 
                 Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                Subsystem.hAPIAckEvt.Reset();
                 Subsystem.hAPICmdEvt.Set();
                 if (false == Subsystem.hAPIAckEvt.WaitOne(10000))
                 {
@@ -548,6 +555,7 @@ namespace RennoLix.KINGSTAR.API
                 Subsystem.KSMSharedMem.Write(nCmdType, 0, nCmdType.Length);
 
                 Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                Subsystem.hAPIAckEvt.Reset();
                 Subsystem.hAPICmdEvt.Set();
                 if (false == Subsystem.hAPIAckEvt.WaitOne(10000))
                 {
@@ -612,6 +620,7 @@ namespace RennoLix.KINGSTAR.API
                 Subsystem.KSMSharedMem.Write(nCmdType, 0, nCmdType.Length);
 
                 Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                Subsystem.hAPIAckEvt.Reset();
                 Subsystem.hAPICmdEvt.Set();
                 if (false == Subsystem.hAPIAckEvt.WaitOne(10000))
                 {
@@ -675,6 +684,7 @@ namespace RennoLix.KINGSTAR.API
                 Subsystem.KSMSharedMem.Write(nCmdType, 0, nCmdType.Length);
 
                 Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
+                Subsystem.hAPIAckEvt.Reset();
                 Subsystem.hAPICmdEvt.Set();
                 if (false == Subsystem.hAPIAckEvt.WaitOne(10000))
                 {

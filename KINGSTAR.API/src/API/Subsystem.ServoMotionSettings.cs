@@ -69,6 +69,7 @@ namespace RennoLix.KINGSTAR.API {
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // The command event is raised only after every parameter is in place. The
                         // real-time side may read the block as soon as the event is set.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // Ten seconds is allowed for the acknowledgement. On a timeout the block
                         // is left as it is and Failed is returned, whatever the real-time side may
@@ -165,6 +166,7 @@ namespace RennoLix.KINGSTAR.API {
 
                         // Send the event CMD.
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000)) {
                             hAPIMutex.ReleaseMutex();
@@ -241,6 +243,7 @@ namespace RennoLix.KINGSTAR.API {
 
                         // Send the event CMD.
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000)) {
                             hAPIMutex.ReleaseMutex();
@@ -324,6 +327,7 @@ namespace RennoLix.KINGSTAR.API {
 
                         // Send the event CMD.
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000)) {
                             hAPIMutex.ReleaseMutex();
@@ -410,6 +414,7 @@ namespace RennoLix.KINGSTAR.API {
 
                         // Send the event CMD.
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000)) {
                             hAPIMutex.ReleaseMutex();
@@ -496,6 +501,7 @@ namespace RennoLix.KINGSTAR.API {
 
                         // Send the event CMD.
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000)) {
                             hAPIMutex.ReleaseMutex();
@@ -559,6 +565,7 @@ namespace RennoLix.KINGSTAR.API {
 
                         // Send the event CMD.
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000)) {
                             hAPIMutex.ReleaseMutex();
@@ -621,6 +628,7 @@ namespace RennoLix.KINGSTAR.API {
                         // Send the event CMD.
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // The event is set only after the pitch value has been fully written.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (!hAPIAckEvt.WaitOne(10000)) {
                             hAPIMutex.ReleaseMutex();

@@ -73,6 +73,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Signal KSM to execute API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait for acknowledgment
@@ -247,6 +248,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Signal KSM to execute API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait for acknowledgment
@@ -320,6 +322,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Signal KSM to execute API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait for acknowledgment
@@ -409,6 +412,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Signal KSM to execute API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait for acknowledgment
@@ -483,6 +487,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Signal KSM to execute API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait for acknowledgment
@@ -554,6 +559,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Signal KSM to execute API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait for acknowledgment
@@ -625,6 +631,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Signal KSM to execute API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait for acknowledgment
@@ -696,6 +703,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Signal KSM to execute API
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Wait for acknowledgment

@@ -137,6 +137,7 @@ namespace RennoLix.KINGSTAR.API
 
 						// The command event is raised only after every field is in place, so the
 						// real-time side never sees a half-written record.
+						Subsystem.hAPIAckEvt.Reset();
 						Subsystem.hAPICmdEvt.Set();
 
 						// The acknowledgement wait is bounded at 10000 ms. On timeout the call
@@ -209,6 +210,7 @@ namespace RennoLix.KINGSTAR.API
 
 						Subsystem.KSMSharedMem.Seek(Subsystem.APIOffset, SeekOrigin.Begin);
 
+						Subsystem.hAPIAckEvt.Reset();
 						Subsystem.hAPICmdEvt.Set();
 
 						if (!Subsystem.hAPIAckEvt.WaitOne(10000))
@@ -426,6 +428,7 @@ namespace RennoLix.KINGSTAR.API
 
 						// The command event is set only once the full record, through offset 131,
 						// is written.
+						Subsystem.hAPIAckEvt.Reset();
 						Subsystem.hAPICmdEvt.Set();
 
 						// On timeout the call returns Failed without reading offset 4, as in

@@ -12,8 +12,8 @@ namespace RennoLix.KINGSTAR.API
             /// <summary>
             /// Every command below follows the same handshake: take the in-process lock, then the
             /// named mutex shared with other users of the block, zero the block, write the command
-            /// at offset 0 and arguments from offset 8, signal hAPICmdEvt, wait for hAPIAckEvt, and
-            /// read the 4-byte result from offset 4.
+            /// at offset 0 and arguments from offset 8, reset hAPIAckEvt, signal hAPICmdEvt, wait for
+            /// hAPIAckEvt, and read the 4-byte result from offset 4.
             /// </summary>
             public ReturnCode WriteDO(int Index, uint Value)
             {
@@ -59,10 +59,12 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
                         // Setting the command event hands the block to the real-time side; every
                         // argument must already be written at this point.
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // Waits up to ten seconds for the acknowledgement. On timeout the command
                         // may still run later, and its reply can be left in the block when the
-                        // next command starts; that next command's zeroing clears it.
+                        // next command starts; that next command's zeroing clears it, and its
+                        // reset of hAPIAckEvt drops the late acknowledgement.
                         if(!hAPIAckEvt.WaitOne(10000))
                         {
                             hAPIMutex.ReleaseMutex();
@@ -124,6 +126,7 @@ namespace RennoLix.KINGSTAR.API
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if(!hAPIAckEvt.WaitOne(10000))
                         {
@@ -179,6 +182,7 @@ namespace RennoLix.KINGSTAR.API
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if(!hAPIAckEvt.WaitOne(10000))
                         {
@@ -239,6 +243,7 @@ namespace RennoLix.KINGSTAR.API
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if(!hAPIAckEvt.WaitOne(10000))
                         {
@@ -300,6 +305,7 @@ namespace RennoLix.KINGSTAR.API
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if(!hAPIAckEvt.WaitOne(10000))
                         {
@@ -373,6 +379,7 @@ namespace RennoLix.KINGSTAR.API
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if(!hAPIAckEvt.WaitOne(10000))
                         {
@@ -430,6 +437,7 @@ namespace RennoLix.KINGSTAR.API
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if(!hAPIAckEvt.WaitOne(10000))
                         {
@@ -486,6 +494,7 @@ namespace RennoLix.KINGSTAR.API
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if(!hAPIAckEvt.WaitOne(10000))
                         {
@@ -570,6 +579,7 @@ namespace RennoLix.KINGSTAR.API
                         }
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if(!hAPIAckEvt.WaitOne(10000))
                         {
@@ -635,6 +645,7 @@ namespace RennoLix.KINGSTAR.API
 
                         //恢复offet偏移至起始地址
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if(!hAPIAckEvt.WaitOne(10000))
                         {

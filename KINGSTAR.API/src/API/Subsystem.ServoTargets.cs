@@ -74,6 +74,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // Call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         // The command event is only set after every field is written, so the
                         // runtime never sees a half-filled block. The runtime gets up to ten
@@ -148,6 +149,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // Call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (false == hAPIAckEvt.WaitOne(10000))
                         {
@@ -212,6 +214,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // Call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (false == hAPIAckEvt.WaitOne(10000))
                         {
@@ -275,6 +278,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // Call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (false == hAPIAckEvt.WaitOne(10000))
                         {
@@ -336,6 +340,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // Call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (false == hAPIAckEvt.WaitOne(10000))
                         {
@@ -401,6 +406,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // Call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (false == hAPIAckEvt.WaitOne(10000))
                         {
@@ -465,6 +471,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // Call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (false == hAPIAckEvt.WaitOne(10000))
                         {
@@ -528,6 +535,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // Call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (false == hAPIAckEvt.WaitOne(10000))
                         {
@@ -597,6 +605,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // Call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (false == hAPIAckEvt.WaitOne(10000))
                         {
@@ -656,6 +665,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, System.IO.SeekOrigin.Begin);
 
                         // Call
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
                         if (false == hAPIAckEvt.WaitOne(10000))
                         {

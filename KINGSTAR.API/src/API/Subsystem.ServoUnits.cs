@@ -81,6 +81,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Send event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         // Waits up to 10 seconds for the acknowledge event. A timeout returns
@@ -189,6 +190,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Send event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false)
@@ -283,6 +285,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Send event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false)
@@ -371,6 +374,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Send event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false)
@@ -455,6 +459,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Send event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false)
@@ -540,6 +545,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Send event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false)
@@ -624,6 +630,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Send event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false)
@@ -730,6 +737,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
                         // Send event to KSM
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (hAPIAckEvt.WaitOne(10000) == false)

@@ -403,6 +403,7 @@ namespace RennoLix.KINGSTAR.API
                     KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 
+                    hAPIAckEvt.Reset();
                     hAPICmdEvt.Set();
 
                     if (!hAPIAckEvt.WaitOne(10000))
@@ -464,6 +465,7 @@ namespace RennoLix.KINGSTAR.API
                     KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 
+                    hAPIAckEvt.Reset();
                     hAPICmdEvt.Set();
 
                     if (!hAPIAckEvt.WaitOne(10000))
@@ -573,6 +575,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -626,6 +629,7 @@ namespace RennoLix.KINGSTAR.API
                         KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 
+                        hAPIAckEvt.Reset();
                         hAPICmdEvt.Set();
 
                         if (!hAPIAckEvt.WaitOne(10000))
@@ -757,6 +761,7 @@ namespace RennoLix.KINGSTAR.API
             KSMSharedMem.Seek(APIOffset, SeekOrigin.Begin);
 
 
+            hAPIAckEvt.Reset();
             hAPICmdEvt.Set();
 
             if (!hAPIAckEvt.WaitOne(10000))
