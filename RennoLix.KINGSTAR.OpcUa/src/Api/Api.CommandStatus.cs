@@ -285,6 +285,8 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
                 KsCommandStatus responseStatus = LockExecute<KsCommandStatus>("AbortCommand", GetNodeId, () => new object[] { Status.Handle, Status.ValueLength, Status.InSyncLatch, Status.Done, Status.InSync, Status.InVelocity, Status.Busy, Status.Active, Status.CommandAborted,
                             Status.Error, Status.ErrorId }, (outputArguments) =>
                             {
+                                if (outputArguments.Count >= 12)
+                                    rawdata = (byte[])outputArguments[11];
                                 return ParseCommandStatus(outputArguments);
                             }, (ksErr) => createStatus(ksErr));
 
