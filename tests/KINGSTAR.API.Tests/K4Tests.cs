@@ -2,8 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
+using RennoLix.RTX64.RTAPI.Threading;
 using RennoLix.Tests;
 using Xunit;
 
@@ -95,6 +97,19 @@ namespace RennoLix.KINGSTAR.API.Tests
 
             Assert.Equal(KsError.errTimeout, _api.GetCommandStatus(polled).ErrorId);
             Assert.Equal(KsError.errTimeout, _api.AbortCommand(aborted).ErrorId);
+        }
+
+        [Fact]
+        public void ACommandAfterALateAcknowledgementWaitsForItsOwnAnswer()
+        {
+            CreateAndStart();
+            Assert.True(_motion.PowerAxis(0, true, true, true).Done);
+            Assert.True(_api.WaitForCommand(5, false, _motion.MoveAxisAbsolute(0, 100, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting)).Done);
+
+            // The acknowledgement of an earlier command, which came after that command had timed out.
+            new RTEventWaitHandle(false, EventResetMode.AutoReset, "KsCmdAckEvt").Set();
+
+            Assert.Equal(100, _motion.GetAxisPosition(0, McSource.mcActualValue).Value);
         }
 
         [Fact]

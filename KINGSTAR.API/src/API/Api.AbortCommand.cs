@@ -137,6 +137,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // The request event is set only after every field is written, because the
                     // subsystem reads the block as soon as it is signalled.
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     //Time out to wait for (in the IRQ)
@@ -288,6 +289,7 @@ namespace RennoLix.KINGSTAR.API
             CmdMemory.Write(buf, 0, buf.Length);
 
             CmdMemory.Seek(0, SeekOrigin.Begin);
+            CmdAckEvt.Reset();
             CmdReqEvt.Set();
 
             //Time out to wait for (in the IRQ)
@@ -589,6 +591,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(buf, 0, buf.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     //Time out to wait for (in the IRQ)
@@ -691,6 +694,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(Value, 0, Value.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     //Time out to wait for (in the IRQ)

@@ -69,6 +69,7 @@ namespace RennoLix.KINGSTAR.API
                     // request has been written.
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Invoke command
+                    CmdAckEvt!.Reset();
                     CmdReqEvt!.Set();
                     // Setting the request event hands the block to the subsystem. The
                     // acknowledgement is then awaited for up to 10000 ms. On timeout the mutex is
@@ -158,6 +159,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(Value, 0, Value.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Invoke command
+                    CmdAckEvt!.Reset();
                     CmdReqEvt!.Set();
                     if (!CmdAckEvt!.WaitOne(10000))
                     {
@@ -226,6 +228,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(Value, 0, Value.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Invoke command
+                    CmdAckEvt!.Reset();
                     CmdReqEvt!.Set();
                     if (!CmdAckEvt!.WaitOne(10000))
                     {
@@ -300,6 +303,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(WriteValue, 0, WriteValue.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Invoke command
+                    CmdAckEvt!.Reset();
                     CmdReqEvt!.Set();
                     if (!CmdAckEvt!.WaitOne(10000))
                     {
@@ -381,6 +385,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(Int32, 0, Int32.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Invoke command
+                    CmdAckEvt!.Reset();
                     CmdReqEvt!.Set();
                     if (!CmdAckEvt!.WaitOne(10000))
                     {
@@ -461,6 +466,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(Value, 0, Value.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Invoke command
+                    CmdAckEvt!.Reset();
                     CmdReqEvt!.Set();
                     if (!CmdAckEvt!.WaitOne(10000))
                     {
@@ -515,6 +521,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(Int32, 0, Int32.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Invoke command
+                    CmdAckEvt!.Reset();
                     CmdReqEvt!.Set();
                     if (!CmdAckEvt!.WaitOne(10000))
                     {
@@ -594,6 +601,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(Int32!, 0, 2);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Invoke command
+                    CmdAckEvt!.Reset();
                     CmdReqEvt!.Set();
                     if (!CmdAckEvt!.WaitOne(10000))
                     {
@@ -664,6 +672,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(Int32!, 0, 2);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Invoke command
+                    CmdAckEvt!.Reset();
                     CmdReqEvt!.Set();
                     if (!CmdAckEvt!.WaitOne(10000))
                     {

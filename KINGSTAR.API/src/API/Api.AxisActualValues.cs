@@ -47,6 +47,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Signals the request only after every argument is written, because the
                     // subsystem may start reading as soon as the event is set.
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     // Allows the subsystem up to ten seconds to acknowledge. On timeout the mutex
@@ -203,6 +204,7 @@ namespace RennoLix.KINGSTAR.API
                     Command = BitConverter.GetBytes(Index);
                     CmdMemory.Write(Command, 0, Command.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -262,6 +264,7 @@ namespace RennoLix.KINGSTAR.API
                     Command = BitConverter.GetBytes(Alias);
                     CmdMemory.Write(Command, 0, Command.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -309,6 +312,7 @@ namespace RennoLix.KINGSTAR.API
                     Command = BitConverter.GetBytes(Index);
                     CmdMemory.Write(Command, 0, Command.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -360,6 +364,7 @@ namespace RennoLix.KINGSTAR.API
                     Command = BitConverter.GetBytes(Index);
                     CmdMemory.Write(Command, 0, Command.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -409,6 +414,7 @@ namespace RennoLix.KINGSTAR.API
                     Command = BitConverter.GetBytes(Index);
                     CmdMemory.Write(Command, 0, Command.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -458,6 +464,7 @@ namespace RennoLix.KINGSTAR.API
                     Command = BitConverter.GetBytes(Index);
                     CmdMemory.Write(Command, 0, Command.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -510,6 +517,7 @@ namespace RennoLix.KINGSTAR.API
                     Command = BitConverter.GetBytes(Index);
                     CmdMemory.Write(Command, 0, Command.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -559,6 +567,7 @@ namespace RennoLix.KINGSTAR.API
                     Command = BitConverter.GetBytes(Index);
                     CmdMemory.Write(Command, 0, Command.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -610,6 +619,7 @@ namespace RennoLix.KINGSTAR.API
                     // The stream position is returned to 0 before signalling. Every command leaves
                     // the position there, so the next caller starts from a known place.
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))

@@ -48,6 +48,7 @@ namespace RennoLix.KINGSTAR.API
                     // The request event is set only after every field is written and the stream is
                     // back at offset 0. The other side may start reading as soon as the event
                     // fires.
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     // If no acknowledge arrives within 10 seconds, the mutex is released and
                     // errTimeout is returned without reading offsets 4 or 16. The request may
@@ -103,6 +104,7 @@ namespace RennoLix.KINGSTAR.API
                     tempBuf = BitConverter.GetBytes(ByteOffset); CmdMemory.Write(tempBuf, 0, tempBuf.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -149,6 +151,7 @@ namespace RennoLix.KINGSTAR.API
                     tempBuf = BitConverter.GetBytes(ByteOffset); CmdMemory.Write(tempBuf, 0, tempBuf.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -195,6 +198,7 @@ namespace RennoLix.KINGSTAR.API
                     tempBuf = BitConverter.GetBytes(ByteOffset); CmdMemory.Write(tempBuf, 0, tempBuf.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -249,6 +253,7 @@ namespace RennoLix.KINGSTAR.API
                     tempBuf = BitConverter.GetBytes(val); CmdMemory.Write(tempBuf, 0, tempBuf.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -302,6 +307,7 @@ namespace RennoLix.KINGSTAR.API
                     tempBuf = BitConverter.GetBytes((short)Value); CmdMemory.Write(tempBuf, 0, tempBuf.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -355,6 +361,7 @@ namespace RennoLix.KINGSTAR.API
                     tempBuf = BitConverter.GetBytes(Value); CmdMemory.Write(tempBuf, 0, tempBuf.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -408,6 +415,7 @@ namespace RennoLix.KINGSTAR.API
                     tempBuf = BitConverter.GetBytes(Value); CmdMemory.Write(tempBuf, 0, tempBuf.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -454,6 +462,7 @@ namespace RennoLix.KINGSTAR.API
                     tempBuf = BitConverter.GetBytes(BitOffset); CmdMemory.Write(tempBuf, 0, tempBuf.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -502,6 +511,7 @@ namespace RennoLix.KINGSTAR.API
                     tempBuf = BitConverter.GetBytes(ByteOffset); CmdMemory.Write(tempBuf, 0, tempBuf.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -549,6 +559,7 @@ namespace RennoLix.KINGSTAR.API
                     tempBuf = BitConverter.GetBytes(ByteOffset); CmdMemory.Write(tempBuf, 0, tempBuf.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {

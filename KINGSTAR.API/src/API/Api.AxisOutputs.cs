@@ -79,6 +79,7 @@ namespace RennoLix.KINGSTAR.API
 
                     // Set only after every field is in place, so the subsystem never picks up a
                     // half-written request.
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     // Waits up to ten seconds for the reply. On timeout the mutex is released and
@@ -157,6 +158,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -224,6 +226,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -298,6 +301,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -366,6 +370,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -433,6 +438,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -499,6 +505,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -564,6 +571,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -630,6 +638,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -718,6 +727,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -790,6 +800,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -863,6 +874,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -936,6 +948,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(returnValue1, 0, returnValue1.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))

@@ -63,6 +63,7 @@ namespace RennoLix.KINGSTAR.API
 
                     // The request event is raised only after every field is written, so the
                     // subsystem never sees a half-built request.
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     // The reply may take up to 10 seconds. On timeout the mutex is released and
@@ -128,6 +129,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, tmpVal.Length);
                     CmdMemory.Seek((Int64)0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -186,6 +188,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, tmpVal.Length);
                     CmdMemory.Seek((Int64)0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -248,6 +251,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, tmpVal.Length);
                     CmdMemory.Seek((Int64)0x0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000)) {
@@ -302,6 +306,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, tmpVal.Length);
                     CmdMemory.Seek((Int64)0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -358,6 +363,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, tmpVal.Length);
                     CmdMemory.Seek((Int64)0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -421,6 +427,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, 2);
                     CmdMemory.Seek((Int64)0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -480,6 +487,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, 4);
                     CmdMemory.Seek((Int64)0x0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -537,6 +545,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, 4);
                     CmdMemory.Seek((Int64)0x0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -594,6 +603,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, 2);
                     CmdMemory.Seek((Int64)0x0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -652,6 +662,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, 2);
                     CmdMemory.Seek((Int64)0x0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -710,6 +721,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, 2);
                     CmdMemory.Seek((Int64)0x0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -767,6 +779,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Write(tmpVal, 0, 2);
                     CmdMemory.Seek((Int64)0x0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))

@@ -60,6 +60,7 @@ namespace RennoLix.KINGSTAR.API
           // consistent whichever side touches the block next.
           CmdMemory.Seek(0, SeekOrigin.Begin);
 
+          CmdAckEvt.Reset();
           CmdReqEvt.Set();
           
           // If no acknowledgement arrives within 10 s, the mutex is released and nothing in the
@@ -553,6 +554,7 @@ namespace RennoLix.KINGSTAR.API
 
           CmdMemory.Seek(0, SeekOrigin.Begin);
 
+          CmdAckEvt.Reset();
           CmdReqEvt.Set();
 
           if (!CmdAckEvt.WaitOne(10000))
@@ -626,6 +628,7 @@ namespace RennoLix.KINGSTAR.API
 
           CmdMemory.Seek(0, SeekOrigin.Begin);
 
+          CmdAckEvt.Reset();
           CmdReqEvt.Set();
 
           if (!CmdAckEvt.WaitOne(10000))

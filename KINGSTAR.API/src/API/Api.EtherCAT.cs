@@ -97,6 +97,7 @@ namespace RennoLix.KINGSTAR.API
                     // position for the next use.
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     // The mutex has to be released on every early exit, otherwise every later
@@ -560,6 +561,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     //send command
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     //wait for response

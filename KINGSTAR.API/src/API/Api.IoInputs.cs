@@ -63,6 +63,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 					// The request event is set only after every field is written, so the other
 					// side never sees a half-built command.
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					// The wait for the acknowledge is capped at 10000 ms. After a timeout the
@@ -146,6 +147,7 @@ namespace RennoLix.KINGSTAR.API
 					bytes = BitConverter.GetBytes(Val);
 					CmdMemory.Write(bytes, 0, bytes.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					if (!CmdAckEvt.WaitOne(10000))
@@ -212,6 +214,7 @@ namespace RennoLix.KINGSTAR.API
 					bytes = BitConverter.GetBytes((short)Value);
 					CmdMemory.Write(bytes, 0, bytes.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					if (!CmdAckEvt.WaitOne(10000))
@@ -280,6 +283,7 @@ namespace RennoLix.KINGSTAR.API
 					bytes = BitConverter.GetBytes(Value);
 					CmdMemory.Write(bytes, 0, bytes.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					if (!CmdAckEvt.WaitOne(10000))
@@ -347,6 +351,7 @@ namespace RennoLix.KINGSTAR.API
 					bytes = BitConverter.GetBytes(Value);
 					CmdMemory.Write(bytes, 0, bytes.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					if (!CmdAckEvt.WaitOne(10000))
@@ -408,6 +413,7 @@ namespace RennoLix.KINGSTAR.API
 					bytes = BitConverter.GetBytes((int)BitOffset);
 					CmdMemory.Write(bytes, 0, bytes.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					if (!CmdAckEvt.WaitOne(10000))
@@ -480,6 +486,7 @@ namespace RennoLix.KINGSTAR.API
 					bytes = BitConverter.GetBytes((int)ByteOffset);
 					CmdMemory.Write(bytes, 0, bytes.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					if (!CmdAckEvt.WaitOne(10000))
@@ -545,6 +552,7 @@ namespace RennoLix.KINGSTAR.API
 					bytes = BitConverter.GetBytes((int)ByteOffset);
 					CmdMemory.Write(bytes, 0, bytes.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					if (!CmdAckEvt.WaitOne(10000))
@@ -610,6 +618,7 @@ namespace RennoLix.KINGSTAR.API
 					bytes = BitConverter.GetBytes((int)ByteOffset);
 					CmdMemory.Write(bytes, 0, bytes.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					if (!CmdAckEvt.WaitOne(10000))

@@ -64,6 +64,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Request transaction and wait for response
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					// The server signals CmdAckEvt once the reply is in shared memory. Nothing may
 					// be read from the buffer before this; after 10000 ms the call gives up with
@@ -234,6 +235,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Request transaction and wait for response
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (!CmdAckEvt.WaitOne(10000))
 					{
@@ -318,6 +320,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Request transaction and wait for response
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (!CmdAckEvt.WaitOne(10000))
 					{
@@ -407,6 +410,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Request transaction and wait for response
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (!CmdAckEvt.WaitOne(10000))
 					{
@@ -487,6 +491,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Request transaction and wait for response
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (!CmdAckEvt.WaitOne(10000))
 					{
@@ -567,6 +572,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Request transaction and wait for response
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (!CmdAckEvt.WaitOne(10000))
 					{
@@ -646,6 +652,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Request transaction and wait for response
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (!CmdAckEvt.WaitOne(10000))
 					{
@@ -719,6 +726,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Request transaction and wait for response
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (!CmdAckEvt.WaitOne(10000))
 					{
@@ -800,6 +808,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Request transaction and wait for response
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (!CmdAckEvt.WaitOne(10000))
 					{
@@ -882,6 +891,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Request transaction and wait for response
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (!CmdAckEvt.WaitOne(10000))
 					{

@@ -92,6 +92,7 @@ namespace RennoLix.KINGSTAR.API
 					// Setting CmdReqEvt hands the block to the controller. The block must be fully
 					// written before this call, or the controller could act on a half-built
 					// request.
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					// The controller gets 10 seconds to acknowledge. On timeout the mutex is still
 					// released so later calls are not locked out, and the block contents are left
@@ -184,6 +185,7 @@ namespace RennoLix.KINGSTAR.API
 					bCommand = System.Text.Encoding.ASCII.GetBytes(File);
 					CmdMemory.Write(bCommand, 0, bCommand.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (CmdAckEvt.WaitOne(10000) == false)
 					{
@@ -263,6 +265,7 @@ namespace RennoLix.KINGSTAR.API
 					bCommand = System.Text.Encoding.ASCII.GetBytes(File);
 					CmdMemory.Write(bCommand, 0, bCommand.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (CmdAckEvt.WaitOne(10000) == false)
 					{
@@ -329,6 +332,7 @@ namespace RennoLix.KINGSTAR.API
 					bCommand = BitConverter.GetBytes((Int32)Length);
 					CmdMemory.Write(bCommand, 0, bCommand.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (CmdAckEvt.WaitOne(10000) == false)
 					{
@@ -410,6 +414,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(84, SeekOrigin.Begin);
 					CmdMemory.Write(Value, 0, Value.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (CmdAckEvt.WaitOne(10000) == false)
 					{
@@ -477,6 +482,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(80, SeekOrigin.Begin);
 					CmdMemory.Write(Data, 0, Data.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (CmdAckEvt.WaitOne(10000) == false)
 					{
@@ -553,6 +559,7 @@ namespace RennoLix.KINGSTAR.API
 					bCommand = BitConverter.GetBytes(Length);
 					CmdMemory.Write(bCommand, 0, bCommand.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (CmdAckEvt.WaitOne(10000) == false)
 					{
@@ -639,6 +646,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(84, SeekOrigin.Begin);
 					CmdMemory.Write(Value, 0, Value.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (CmdAckEvt.WaitOne(10000) == false)
 					{
@@ -711,6 +719,7 @@ namespace RennoLix.KINGSTAR.API
 					bCommand = BitConverter.GetBytes(Length);
 					CmdMemory.Write(bCommand, 0, bCommand.Length);
 					CmdMemory.Seek(0, SeekOrigin.Begin);
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 					if (CmdAckEvt.WaitOne(10000) == false)
 					{

@@ -76,6 +76,7 @@ namespace RennoLix.KINGSTAR.API
 
                     // Setting the request event hands the filled area to the real-time side; the
                     // ack event means it has finished and the reply fields are valid.
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     // On timeout the mutex is released while the real-time side may still be
                     // processing, so the next command may be written over this one.
@@ -381,6 +382,7 @@ namespace RennoLix.KINGSTAR.API
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -439,6 +441,7 @@ namespace RennoLix.KINGSTAR.API
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -488,6 +491,7 @@ namespace RennoLix.KINGSTAR.API
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -562,6 +566,7 @@ namespace RennoLix.KINGSTAR.API
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -643,6 +648,7 @@ namespace RennoLix.KINGSTAR.API
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -723,6 +729,7 @@ namespace RennoLix.KINGSTAR.API
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {

@@ -106,6 +106,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// set the request to the RTSS process
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					// wait up to 10 sec. the second is enough (event signeled)
@@ -417,6 +418,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// set the request to the RTSS process
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					// wait up to 10 sec. the second is enough (event signeled)
@@ -483,6 +485,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// set the request to the RTSS process
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					// wait up to 10 sec. the second is enough (event signeled)
@@ -569,6 +572,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// set the request to the RTSS process
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					// wait up to 10 sec. the second is enough (event signeled)
@@ -634,6 +638,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// set the request to the RTSS process
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					// wait up to 10 sec. the second is enough (event signeled)
@@ -699,6 +704,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// set the request to the RTSS process
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					// wait up to 10 sec. the second is enough (event signeled)
@@ -775,6 +781,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// set the request to the RTSS process
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					// wait up to 10 sec. the second is enough (event signeled)
@@ -852,6 +859,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// set the request to the RTSS process
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					// wait up to 10 sec. the second is enough (event signeled)
@@ -926,6 +934,7 @@ namespace RennoLix.KINGSTAR.API
 					CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// set the request to the RTSS process
+					CmdAckEvt.Reset();
 					CmdReqEvt.Set();
 
 					// wait up to 10 sec. the second is enough (event signeled)

@@ -64,6 +64,7 @@ namespace RennoLix.KINGSTAR.API
                     // only after it is fully written.
                     CmdMemory.Write(data, 0, data.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     // Replies are read only after the ack, because before that the region still

@@ -86,6 +86,7 @@ namespace RennoLix.KINGSTAR.API {
                     // The offset is rewound before signalling so the stream position is at a known
                     // place when the reply is read.
                     CmdMemory.Seek(0, SeekOrigin.Begin); //reset memory offset
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set(); //signal start of new req
 
                     /***********************/

@@ -50,6 +50,7 @@ namespace RennoLix.KINGSTAR.API
                     // The position is reset to 0 before signalling, so the next user of the stream
                     // does not start at a stale offset.
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
                     // The subsystem has up to 10 s to acknowledge. On timeout the mutex is
                     // released, and the reply area must not be read.
@@ -505,6 +506,7 @@ namespace RennoLix.KINGSTAR.API
             CmdMemory.Write(ErrorId, 0, ErrorId.Length);
 
             CmdMemory.Seek(0, SeekOrigin.Begin);
+            CmdAckEvt.Reset();
             CmdReqEvt.Set();
             if (!CmdAckEvt.WaitOne(10000))
             {

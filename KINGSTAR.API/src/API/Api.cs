@@ -658,6 +658,7 @@ namespace RennoLix.KINGSTAR.API
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
                     // Call the K1 function
+                    CmdAckEvt.Reset();
                     CmdReqEvt.Set();
 
                     // Wait the answer for the call

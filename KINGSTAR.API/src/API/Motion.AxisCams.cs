@@ -82,6 +82,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     
                     // Signal KISMAIN.exe to do its work
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     //Wait for KSMAIN.exe to finnish
@@ -178,6 +179,7 @@ namespace RennoLix.KINGSTAR.API
                     
                     
                     // Signal KISMAIN.exe to do its work
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     //Wait for KSMAIN.exe to finnish
@@ -249,6 +251,7 @@ namespace RennoLix.KINGSTAR.API
 
 
                     // Signal KISMAIN.exe to do its work
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     //Wait for KSMAIN.exe to finnish
@@ -465,6 +468,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     
                     // Signal KISMAIN.exe to do its work
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     //Wait for KSMAIN.exe to finnish
@@ -570,6 +574,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Signal KISMAIN.exe to do its work
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     //Wait for KSMAIN.exe to finnish
@@ -640,6 +645,7 @@ namespace RennoLix.KINGSTAR.API
 
 
                     // Signal KISMAIN.exe to do its work
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     //Wait for KSMAIN.exe to finnish

@@ -62,6 +62,7 @@ namespace RennoLix.KINGSTAR.API
 
                     // The parameters must be fully written before the request is signalled,
                     // because the subsystem may start reading as soon as the event is set.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set(); // 请求子系统操作
 
                     // Waits up to 10 s for the acknowledgement. On timeout the mutex is released
@@ -148,6 +149,7 @@ namespace RennoLix.KINGSTAR.API
                     arry = BitConverter.GetBytes(Torque);
                     _api.CmdMemory.Write(arry, 0, arry.Length); // 发送参数2：Torque
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set(); // 请求子系统操作
 
                     // The 10 s timeout is far longer than the 1 s wait for the mutex, so one slow
@@ -214,6 +216,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(arry, 0, arry.Length); // 发送参数2：Source
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set(); // 请求子系统操作
 
                     if (!_api.CmdAckEvt.WaitOne(10000)) // 超时
@@ -279,6 +282,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(arry, 0, arry.Length); // 发送参数2：InputNumber
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set(); // 请求子系统操作
 
                     if (!_api.CmdAckEvt.WaitOne(10000)) // 超时
@@ -344,6 +348,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(arry, 0, arry.Length); // 发送参数2：OutputNumber
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set(); // 请求子系统操作
 
                     if (!_api.CmdAckEvt.WaitOne(10000)) // 超时
@@ -425,6 +430,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(arry, 0, arry.Length); // 发送参数4：ExecutionMode
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set(); // 请求子系统操作
 
                     if (!_api.CmdAckEvt.WaitOne(10000)) // 超时
@@ -482,6 +488,7 @@ namespace RennoLix.KINGSTAR.API
                     // The stream is rewound to 0 before signalling, which leaves the stream in the
                     // same state every command expects.
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set(); // 请求子系统操作
 
                     if (!_api.CmdAckEvt.WaitOne(10000)) // 超时

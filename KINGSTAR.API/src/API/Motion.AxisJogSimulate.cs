@@ -83,6 +83,7 @@ namespace RennoLix.KINGSTAR.API
                     // The position is rewound to 0 before signaling, so the stream is left at the
                     // start whatever the controller or the next caller does.
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // The controller replies by setting CmdAckEvt. After ten seconds without it,
@@ -164,6 +165,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(content, 0, content.Length);
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -235,6 +237,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(content, 0, content.Length);
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -308,6 +311,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(content, 0, content.Length);
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -365,6 +369,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(content, 0, content.Length);
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -425,6 +430,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(content, 0, content.Length);
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -498,6 +504,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(content, 0, content.Length);
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -592,6 +599,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(content, 0, content.Length);
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))

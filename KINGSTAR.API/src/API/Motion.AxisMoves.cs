@@ -147,6 +147,7 @@ namespace RennoLix.KINGSTAR.API
                     // Every field must be written before the request event is set, because the
                     // subsystem may start reading as soon as it is signalled. Seeking back to 0
                     // leaves the stream at the start of the area.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for acknowledgment
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
@@ -350,6 +351,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(_Buf, 0, _Buf.Length);
                     // New command is ready
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for acknowledgment
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
@@ -412,6 +414,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(_Buf, 0, _Buf.Length);
                     // New command is ready
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for acknowledgment
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
@@ -473,6 +476,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(_Buf, 0, _Buf.Length);
                     // New command is ready
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for acknowledgment
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
@@ -551,6 +555,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(_Buf, 0, _Buf.Length);
                     // New command is ready
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for acknowledgment
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
@@ -625,6 +630,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(_Buf, 0, _Buf.Length);
                     // New command is ready
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for acknowledgment
                     if (_api.CmdAckEvt.WaitOne(10000) == false)

@@ -145,6 +145,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     /* Issue command request */
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Setting the request event hands the block to the subsystem, and the
                     // acknowledge event tells us the reply is in place. The wait is capped at 10
@@ -254,6 +255,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     /* Issue command request */
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -325,6 +327,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     /* Issue command request */
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -419,6 +422,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     /* Issue command request */
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -489,6 +493,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     /* Issue command request */
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -573,6 +578,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     /* Issue command request */
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -648,6 +654,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     /* Issue command request */
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -732,6 +739,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     /* Issue command request */
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -808,6 +816,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     /* Issue command request */
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -891,6 +900,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     /* Issue command request */
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {

@@ -72,6 +72,7 @@ namespace RennoLix.KINGSTAR.API
                     
                     // The request event is set only after every field is written, so the
                     // controller never reads a partly built command.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // This waits up to 10 seconds for the controller's acknowledge. On timeout the
                     // mutex is released and errTimeout is returned, but the controller may still
@@ -168,6 +169,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // CmdAckEvt is cast to RTWaitHandle here, so the wait goes through the RTX64
                     // handle type.
@@ -258,6 +260,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
@@ -346,6 +349,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
@@ -440,6 +444,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
@@ -511,6 +516,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
@@ -631,6 +637,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {

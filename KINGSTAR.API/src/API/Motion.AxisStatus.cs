@@ -67,6 +67,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Signaling the request event hands the filled memory to the subsystem; all
                     // inputs must be written before this call.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait command ack for 10s
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -264,6 +265,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(outDataBuf, 0, outDataBuf.Length);
                     // Push command
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait command ack for 10s
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -327,6 +329,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(outDataBuf, 0, outDataBuf.Length);
                     // Push command
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait command ack for 10s
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -418,6 +421,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(outDataBuf, 0, outDataBuf.Length);
                     // Push command
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait command ack for 10s
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -476,6 +480,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(outDataBuf, 0, outDataBuf.Length);
                     // Push command
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait command ack for 10s
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -548,6 +553,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(outDataBuf, 0, outDataBuf.Length);
                     // Push command
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait command ack for 10s
                     if (!_api.CmdAckEvt.WaitOne(10000))

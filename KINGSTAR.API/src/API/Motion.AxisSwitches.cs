@@ -120,6 +120,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin); // Seek to start
 
                     // Send command
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for response
@@ -274,6 +275,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin); // Seek to start
 
                     // Send command
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for response
@@ -393,6 +395,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin); // Seek to start
 
                     // Send command
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for response
@@ -448,6 +451,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin); // Seek to start
 
                     // Send command
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for response

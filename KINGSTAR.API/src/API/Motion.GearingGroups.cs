@@ -80,6 +80,7 @@ namespace RennoLix.KINGSTAR.API
 
                     // Signalling the request only after every field is written means the
                     // controller never sees a half-written command.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // The controller has 10 seconds to acknowledge. If it does not, the mutex is
                     // released and nothing is read, because the reply area may not be valid yet.
@@ -207,6 +208,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(bin, 0, bin.Length);
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -320,6 +322,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(bin, 0, bin.Length);
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -381,6 +384,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(bin, 0, bin.Length);
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -442,6 +446,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(bin, 0, bin.Length);
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -498,6 +503,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(bin, 0, bin.Length);
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -563,6 +569,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(bin, 0, bin.Length);
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -647,6 +654,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(bin, 0, bin.Length);
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {

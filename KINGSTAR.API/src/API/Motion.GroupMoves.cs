@@ -86,6 +86,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Set the command request event.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for command to complete
@@ -185,6 +186,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Set the command request event.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for command to complete
@@ -310,6 +312,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Set the command request event.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for command to complete
@@ -444,6 +447,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Set the command request event.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for command to complete
@@ -596,6 +600,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Set the command request event.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for command to complete
@@ -751,6 +756,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Set the command request event.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for command to complete.
@@ -905,6 +911,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Set the command request event.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for command to complete.

@@ -53,6 +53,7 @@ namespace RennoLix.KINGSTAR.API
 
                     // The request is signalled only after every argument is in place. The other
                     // side may read the block as soon as this event is set.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // The wait for the reply is capped at ten seconds. Every exit from here on
@@ -147,6 +148,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -216,6 +218,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -268,6 +271,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(value, 0, value.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -337,6 +341,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -595,6 +600,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(value, 0, value.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -652,6 +658,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(value, 0, value.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))

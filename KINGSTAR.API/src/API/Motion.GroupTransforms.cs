@@ -88,6 +88,7 @@ namespace RennoLix.KINGSTAR.API
                     // The stream is rewound before the request is signalled, so the position is at
                     // the start when the other side runs. Setting the event hands the filled
                     // memory to the controller.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // If no acknowledgement arrives within 10 s, the mutex is released here and
@@ -225,6 +226,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The stream is rewound, then the controller is signalled that the request is
                     // ready.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // If the request times out, the mutex is released and no reply is read.
@@ -364,6 +366,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The stream is rewound and the controller is signalled to process the
                     // request.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // If the request times out, the mutex is released before returning.
@@ -441,6 +444,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The stream is rewound and the controller is signalled to process the
                     // request.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // If the request times out, the mutex is released and no reply is read.
@@ -589,6 +593,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The stream is rewound and the controller is signalled to process the
                     // request.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // If the request times out, the mutex is released before returning.
@@ -659,6 +664,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The stream is rewound and the controller is signalled to process the
                     // request.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // If the request times out, the mutex is released and no reply is read.
@@ -777,6 +783,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The stream is rewound and the controller is signalled to process the
                     // request.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // If the request times out, the mutex is released before returning.
@@ -852,6 +859,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The stream is rewound and the controller is signalled to process the
                     // request.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // If the request times out, the mutex is released and no reply is read.
@@ -936,6 +944,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The stream is rewound and the controller is signalled to process the
                     // request.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // If the request times out, the mutex is released and no status is read.

@@ -161,6 +161,7 @@ namespace RennoLix.KINGSTAR.API
 					// The stream is rewound before signalling, so the position is at the start
 					// while the service handles the request.
 					_api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+					_api.CmdAckEvt.Reset();
 					_api.CmdReqEvt.Set();
 
 					// The service gets ten seconds to acknowledge. On timeout the mutex is
@@ -320,6 +321,7 @@ namespace RennoLix.KINGSTAR.API
 					}
 
 					_api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+					_api.CmdAckEvt.Reset();
 					_api.CmdReqEvt.Set();
 
 					// Ten-second acknowledgement timeout; the reply is not read on this path.
@@ -477,6 +479,7 @@ namespace RennoLix.KINGSTAR.API
 					}
 
 					_api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+					_api.CmdAckEvt.Reset();
 					_api.CmdReqEvt.Set();
 
 					// Ten-second acknowledgement timeout; the reply is not read on this path.

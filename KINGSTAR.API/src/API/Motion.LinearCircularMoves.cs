@@ -136,6 +136,7 @@ namespace RennoLix.KINGSTAR.API
                             _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                             // The controller is signalled only after every field is written.
                             // Setting the request earlier could let it read a half-filled block.
+                            _api.CmdAckEvt.Reset();
                             _api.CmdReqEvt.Set();
                             // The controller gets up to 10000 ms to acknowledge. On timeout the
                             // mutex is released and errTimeout is returned without reading a
@@ -271,6 +272,7 @@ namespace RennoLix.KINGSTAR.API
 
                             _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                             // The request is raised only after the block is complete.
+                            _api.CmdAckEvt.Reset();
                             _api.CmdReqEvt.Set();
                             // A 10000 ms acknowledge timeout returns errTimeout after releasing
                             // the mutex.
@@ -426,6 +428,7 @@ namespace RennoLix.KINGSTAR.API
 
                             _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                             // The request is raised only after all fields are in place.
+                            _api.CmdAckEvt.Reset();
                             _api.CmdReqEvt.Set();
                             // A 10000 ms acknowledge timeout returns errTimeout and releases the
                             // mutex.
@@ -572,6 +575,7 @@ namespace RennoLix.KINGSTAR.API
 
                             _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                             // The request is signalled only once the block is complete.
+                            _api.CmdAckEvt.Reset();
                             _api.CmdReqEvt.Set();
                             // The acknowledge wait is 10000 ms. On timeout the mutex is released
                             // and errTimeout is returned.
@@ -717,6 +721,7 @@ namespace RennoLix.KINGSTAR.API
 
                             _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                             // The request is raised only after every field is written.
+                            _api.CmdAckEvt.Reset();
                             _api.CmdReqEvt.Set();
                             // The acknowledge timeout is 10000 ms. On expiry the mutex is released
                             // and errTimeout is returned.

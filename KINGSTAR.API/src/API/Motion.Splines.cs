@@ -271,6 +271,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     // Signalling the request hands the frame to the controller; the frame must not
                     // be touched again until the acknowledgement arrives.
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for KINGSTAR ACK to cease handling of SRAM
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -347,6 +348,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Write(_data, 0, _data.Length);
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for KINGSTAR ACK to cease handling of SRAM
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -409,6 +411,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for KINGSTAR ACK to cease handling of SRAM
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -562,6 +565,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for KINGSTAR ACK to cease handling of SRAM
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -656,6 +660,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for KINGSTAR ACK to cease handling of SRAM
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -717,6 +722,7 @@ namespace RennoLix.KINGSTAR.API
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
                     // Wait for KINGSTAR ACK to cease handling of SRAM
                     if (!_api.CmdAckEvt.WaitOne(10000))

@@ -11,8 +11,9 @@ namespace RennoLix.KINGSTAR.API
     /// <summary>
     /// Client-side wrapper for the axis-configuration commands. Every method follows one protocol:
     /// take the in-process lock, take the cross-process CmdMutex, clear the shared block, write the
-    /// command word at offset 0 and arguments from offset 8, signal CmdReqEvt, wait on CmdAckEvt,
-    /// then read the status at offset 4 and any results after the arguments.
+    /// command word at offset 0 and arguments from offset 8, reset CmdAckEvt (an earlier command's
+    /// late acknowledgement), signal CmdReqEvt, wait on CmdAckEvt, then read the status at offset 4
+    /// and any results after the arguments.
     /// </summary>
     public partial class Motion : IMotion
     {
@@ -97,6 +98,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Signal event to CTE that we are ready
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for CTE to signal back that command has executed 
@@ -249,6 +251,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Signal event to CTE that we are ready
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for CTE to signal back that command has executed 
@@ -454,6 +457,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Signal event to CTE that we are ready
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for CTE to signal back that command has executed 
@@ -532,6 +536,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Signal event to CTE that we are ready
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for CTE to signal back that command has executed 
@@ -619,6 +624,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Signal event to CTE that we are ready
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for CTE to signal back that command has executed 
@@ -708,6 +714,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Signal event to CTE that we are ready
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for CTE to signal back that command has executed 
@@ -784,6 +791,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Signal event to CTE that we are ready
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for CTE to signal back that command has executed 
@@ -861,6 +869,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Signal event to CTE that we are ready
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for CTE to signal back that command has executed 
@@ -937,6 +946,7 @@ namespace RennoLix.KINGSTAR.API
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Signal event to CTE that we are ready
+                    _api.CmdAckEvt.Reset();
                     _api.CmdReqEvt.Set();
 
                     // Wait for CTE to signal back that command has executed 
