@@ -1,8 +1,10 @@
 using System;
+using System.IO;
 using System.Threading.Tasks;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Class;
 using RennoLix.KINGSTAR.Class;
+using RennoLix.RTX64.RTAPI.IO;
 using RennoLix.Tests;
 using Xunit;
 
@@ -90,6 +92,31 @@ namespace KINGSTAR.API.Tests
 
             Assert.Equal(-1, log.Channels[0].GetIntValue(0));
             Assert.Equal(-1.0, log.Channels[0].GetDoubleValue(0));
+        }
+
+        [Fact]
+        public async Task AVendorMessageInTheMailboxReachesItsSlaveWithItsVendorTypeAndData()
+        {
+            var subsystem = new Subsystem(0, 0, 10);
+            await StartedAxis(subsystem);
+            ISlave slave = subsystem.Slaves[0];
+            VoeMessage received = null;
+            slave.MailboxMessage += (sender, message) => received = message as VoeMessage;
+
+            // Slot 1 of the ring: slave, type 3 (VoE), vendor id, vendor type, data length, data.
+            using (RTSharedMemory mailbox = RTSharedMemory.OpenExisting("KsMbMemory"))
+            {
+                mailbox.Seek(8 + 2068, SeekOrigin.Begin);
+                foreach (byte[] field in new[] { BitConverter.GetBytes(slave.Index), BitConverter.GetBytes(3), BitConverter.GetBytes(0x539u),
+                                                 BitConverter.GetBytes(0x0102u), BitConverter.GetBytes(3), new byte[] { 7, 8, 9 } })
+                    mailbox.Write(field, 0, field.Length);
+                mailbox.Seek(0, SeekOrigin.Begin);
+                mailbox.Write(BitConverter.GetBytes(1), 0, 4);
+            }
+            RuntimeMachine.WaitUntil(() => received != null);
+
+            Assert.Equal(new object[] { 0x539u, (ushort)0x0102 }, new object[] { received.VendorId, received.VendorType });
+            Assert.Equal(new byte[] { 7, 8, 9 }, received.Data);
         }
     }
 }

@@ -103,7 +103,7 @@ namespace RennoLix.KINGSTAR.API
                 // The write pointer at byte 0 is the index of the last slot written.
                 Int32 writePointer = BitConverter.ToInt32(bytes, 0);
                 // Each slot is 2068 bytes: time stamp, type, two 4-byte fields, then data of up to
-                // 2052 bytes.
+                // 2052 bytes (a VoE message has three fields, then up to 2048 bytes).
                 Int32 msgMemSize = 2068;
                 Int32 headerSize = 8;
                 Int32 maxMessageAmount = 5;
@@ -211,28 +211,27 @@ namespace RennoLix.KINGSTAR.API
                         // read handle
                         Memory.Seek(msgMemSize * ReadIndex + headerSize + 8, SeekOrigin.Begin);
                         Memory.Read(bytes, 0, 4);
-                        // The handle and the vendor id are both read from the word at +8; the
-                        // vendor id is its low 16 bits.
+                        // The handle is the vendor id at +8; the vendor type follows at +12.
                         UInt32 handle = BitConverter.ToUInt32(bytes, 0);
 
                         // read vendor id
-                        Memory.Seek(msgMemSize * ReadIndex + headerSize + 8, SeekOrigin.Begin);
+                        Memory.Seek(msgMemSize * ReadIndex + headerSize + 12, SeekOrigin.Begin);
                         Memory.Read(bytes, 0, 4);
                         UInt16 vendorId = BitConverter.ToUInt16(bytes, 0);
 
                         // read data size
-                        Memory.Seek(msgMemSize * ReadIndex + headerSize + 12, SeekOrigin.Begin);
+                        Memory.Seek(msgMemSize * ReadIndex + headerSize + 16, SeekOrigin.Begin);
                         Memory.Read(bytes, 0, 4);
                         Int32 length = BitConverter.ToInt32(bytes, 0);
-                        // The length is bounded by 2052 so the data read stays within this slot.
-                        if ((length < 0) || (length > maxDataSize))
+                        // The length is bounded by 2048 so the data read stays within this slot.
+                        if ((length < 0) || (length > maxDataSize - 4))
                         {
                             continue;
                         }
 
                         // read data
                         Byte[] data = new Byte[length];
-                        Memory.Seek(msgMemSize * ReadIndex + headerSize + 16, SeekOrigin.Begin);
+                        Memory.Seek(msgMemSize * ReadIndex + headerSize + 20, SeekOrigin.Begin);
                         Memory.Read(data, 0, length);
 
                         // call callback

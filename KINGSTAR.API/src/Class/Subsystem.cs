@@ -157,18 +157,20 @@ namespace RennoLix.KINGSTAR.Class
 						this.MailboxMemory.Seek(16 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
 						uint vendorId = BitConverter.ToUInt32(buffer, 0);
-						this.MailboxMemory.Seek(16 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
-						this.MailboxMemory.Read(buffer, 0, 4);
-						ushort vendorType = BitConverter.ToUInt16(buffer, 0);
+						// The vendor type follows the vendor id at +12, so the data length is at
+						// +16 and the data starts at +20.
 						this.MailboxMemory.Seek(20 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(buffer, 0, 4);
+						ushort vendorType = BitConverter.ToUInt16(buffer, 0);
+						this.MailboxMemory.Seek(24 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
+						this.MailboxMemory.Read(buffer, 0, 4);
 						int voeLength = BitConverter.ToInt32(buffer, 0);
-						if (voeLength < 0 || voeLength > 2068 - 16)
+						if (voeLength < 0 || voeLength > 2068 - 20)
 						{
 							continue;
 						}
 						byte[] voeData = new byte[voeLength];
-						this.MailboxMemory.Seek(24 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
+						this.MailboxMemory.Seek(28 + 2068 * this.MailboxReadIndex, SeekOrigin.Begin);
 						this.MailboxMemory.Read(voeData, 0, voeLength);
 						this.MbCallback(slaveIndex, new VoeMessage(vendorId, vendorType, voeData));
 					}
