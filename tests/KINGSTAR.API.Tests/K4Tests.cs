@@ -113,6 +113,23 @@ namespace RennoLix.KINGSTAR.API.Tests
         }
 
         [Fact]
+        public void AStatusPolledAsWordsHoldsEveryWordOfTheValue()
+        {
+            _machine.Bus("io EL1008 vendor=0x2 in=1", "axis Drive1 vendor=0x539 product=0x2200001 resolution=131072");
+            CreateAndStart();
+            Assert.True(_motion.PowerAxis(0, true, true, true).Done);
+            _api.WaitForCommand(5, false, _motion.MoveAxisAbsolute(0, 12.5, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting));
+            KsCommandStatus<double> probe = _motion.SetAxisTouchProbe(0, new McProbeTrigger { Index = 0, Offset = 2 }, false, 0, 0);
+            _api.ForceInputBit(0, 2, true);
+            probe = _api.WaitForCommand(5, false, probe);
+
+            KsCommandStatus<ushort[]> words = _api.GetCommandStatus(new KsCommandStatus<ushort[]>(probe.Handle, 0, 0, false, false, false, true, false, false, false, KsError.errNoError, null));
+
+            byte[] value = BitConverter.GetBytes(probe.Value);
+            Assert.Equal(Enumerable.Range(0, 4).Select(i => BitConverter.ToUInt16(value, 2 * i)), words.Value);
+        }
+
+        [Fact]
         public void MemoryBitBelowTheOffsetIsWrittenAndRead()
         {
             Assert.Equal(KsError.errNoError, _api.Create(0, 1));

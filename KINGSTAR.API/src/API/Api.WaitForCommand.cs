@@ -715,12 +715,11 @@ namespace RennoLix.KINGSTAR.API
         {
             return GetCommandStatusInternal(Status, e => Status.Failed(e) as KsCommandStatus<UInt16[]>, e =>
             {
-                // The array is sized from InSyncLatch, but only as many elements are filled as
-                // both lengths allow. For example, InSyncLatch 10 and ValueLength 6 give 5
-                // elements: the first 3 are decoded and the last 2 stay 0. Odd byte counts drop
-                // the last byte.
-                UInt16[] value = new UInt16[Status.InSyncLatch / 2];
-                for (int n = 0; (n < Status.ValueLength / 2) && (n < (Status.InSyncLatch / 2)); n++)
+                // The array is sized from ValueLength, so every 16-bit word of the returned bytes
+                // is kept. For example, ValueLength 6 gives 3 elements. Odd byte counts drop the
+                // last byte.
+                UInt16[] value = new UInt16[Status.ValueLength / 2];
+                for (int n = 0; n < Status.ValueLength / 2; n++)
                     value[n] = BitConverter.ToUInt16(e, 2 * n);
                 return value;
             });
