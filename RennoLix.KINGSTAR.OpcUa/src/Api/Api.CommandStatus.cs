@@ -138,11 +138,10 @@ namespace RennoLix.KINGSTAR.OpcUa.Api
         {
             return GetCommandStatusInternal(Status, (e) => Status.Failed(e) as KsCommandStatus<ushort[]>, e => 
             {
-                // The array is sized by InSyncLatch/2, but only min(ValueLength/2, InSyncLatch/2)
-                // entries are filled. For example, ValueLength 6 and InSyncLatch 10 give 5
-                // elements, of which the first 3 are read and the last 2 stay 0.
-                ushort[] values = new ushort[Status.InSyncLatch / 2];
-                for (int i = 0; i < ((Status.ValueLength / 2) > (Status.InSyncLatch / 2) ? (Status.InSyncLatch / 2 ): (Status.ValueLength / 2)); i++)
+                // The array is sized by ValueLength/2, so every 16-bit word of the returned bytes
+                // is kept. For example, ValueLength 6 gives 3 elements.
+                ushort[] values = new ushort[Status.ValueLength / 2];
+                for (int i = 0; i < (Status.ValueLength / 2); i++)
                 {
                     values[i] = BitConverter.ToUInt16(e, 2 * i);
                 }
