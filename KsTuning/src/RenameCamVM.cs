@@ -72,9 +72,8 @@ namespace KsTuning
             }
             else
             {
-                // Cancel, or any other result, throws NotSupportedException, and neither rename
-                // call is made.
-                throw new NotSupportedException();
+                // Cancel, or any other result, cancels the rename: neither rename call is made.
+                return;
             }
         }
     }
