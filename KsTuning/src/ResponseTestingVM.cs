@@ -279,32 +279,40 @@ namespace KsTuning
                 // end the next test at once.
                 _cancelTest = new CancellationTokenSource();
 
-                // On a failed or refused mode switch the run flag must be cleared here, since
-                // nothing after this point has started yet.
-                if (!await DownloadSettingsAndConfigureMode(ControlMode))
+                try
                 {
-                    IsRunningTest = false;
-                    return;
-                }
+                    // On a failed or refused mode switch the run flag must be cleared here, since
+                    // nothing after this point has started yet.
+                    if (!await DownloadSettingsAndConfigureMode(ControlMode))
+                    {
+                        IsRunningTest = false;
+                        return;
+                    }
 
-                // Recording is armed before the command is sent, so the trigger can catch the
-                // first change of the command signal; the short delay gives the scope time to arm.
-                StartLogWithTrigger();
-                await Task.Delay(20, _cancelTest.Token);
-                await ExecuteWithExceptionHandling(RunTestCommand(_cancelTest.Token));
-                // Halt, stop recording and power-off run after every outcome of the test, because
-                // ExecuteWithExceptionHandling swallows cancellation and errors instead of
-                // rethrowing.
-                await HaltAxis();
-                await ScopeVM.StopLog();
-                // If the axis still reports running after the halt, power is cut so it cannot keep
-                // moving after the test ends.
-                if (Axis.IsRunning)
-                {
-                    _logger.Info("PowerOff to stop unstable axis");
-                    await Axis.PowerOffandInvoke(() => { }, true, true, _mainWindow);
+                    // Recording is armed before the command is sent, so the trigger can catch the
+                    // first change of the command signal; the short delay gives the scope time to arm.
+                    StartLogWithTrigger();
+                    await Task.Delay(20, _cancelTest.Token);
+                    await ExecuteWithExceptionHandling(RunTestCommand(_cancelTest.Token));
                 }
-                IsRunningTest = false;
+                finally
+                {
+                    // Halt, stop recording and power-off run after every outcome but a refused
+                    // switch, also when the download, the power-on or the short delay throws.
+                    if (IsRunningTest)
+                    {
+                        await HaltAxis();
+                        await ScopeVM.StopLog();
+                        // If the axis still reports running after the halt, power is cut so it cannot keep
+                        // moving after the test ends.
+                        if (Axis.IsRunning)
+                        {
+                            _logger.Info("PowerOff to stop unstable axis");
+                            await Axis.PowerOffandInvoke(() => { }, true, true, _mainWindow);
+                        }
+                        IsRunningTest = false;
+                    }
+                }
             }
         }
 
