@@ -1272,25 +1272,31 @@ namespace KsTuning
         private async Task<bool> ConfigureModeAndDownload(McControlMode mode)
         {
             // While this flag is set, StopActions does nothing. Powering on here changes PowerOn
-            // and State, which would otherwise cancel the token this run just created.
+            // and State, which would otherwise cancel the token this run just created. It is
+            // cleared however this method ends, also when the download or the power-on throws.
             _isConfiguring = true;
-            if (!await _controlModeSwitcher.AskToSwitchControlModeIfNecessary(Axis, mode))
+            try
+            {
+                if (!await _controlModeSwitcher.AskToSwitchControlModeIfNecessary(Axis, mode))
+                {
+                    return false;
+                }
+
+                // Settings are downloaded only when they differ from the axis and the download is
+                // approved. The ref flag keeps the auto-download choice across calls.
+                if (_axisDownloader.IsDiff && AxisDownloader.AskForDownload(ref _isAutoDownloadEnabled, _askForDownloadForActionService))
+                {
+                    await _axisDownloader.DownloadSettings(DialogueOption.PopupErrors);
+                }
+
+                // When Wait for moment needed before actions on certain illegal statues, return. The commands will be missed and user would have to hit command again
+                await Axis.PowerAsyncWithHitTestDisabled(true, true, true, _mainWindow);
+                return true;
+            }
+            finally
             {
                 _isConfiguring = false;
-                return false;
             }
-
-            // Settings are downloaded only when they differ from the axis and the download is
-            // approved. The ref flag keeps the auto-download choice across calls.
-            if (_axisDownloader.IsDiff && AxisDownloader.AskForDownload(ref _isAutoDownloadEnabled, _askForDownloadForActionService))
-            {
-                await _axisDownloader.DownloadSettings(DialogueOption.PopupErrors);
-            }
-
-            // When Wait for moment needed before actions on certain illegal statues, return. The commands will be missed and user would have to hit command again
-            await Axis.PowerAsyncWithHitTestDisabled(true, true, true, _mainWindow);
-            _isConfiguring = false;
-            return true;
         }
         #endregion
 

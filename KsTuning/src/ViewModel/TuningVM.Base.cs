@@ -1196,25 +1196,30 @@ namespace KsTuning.ViewModel
         private async Task<bool> ConfigureModeAndDownload(ControlMode mode)
         {
             // This flag stays set across the awaited prompts so StopActions ignores the power
-            // changes made here.
+            // changes made here; it is cleared however this method ends.
             _isConfiguring = true;
-
-            if (!await ControlModeSwitcher.AskToSwitchControlModeIfNecessary(Axis, mode))
-                return false;
-
-            // Settings are downloaded only when they differ from the axis and the user agrees. The
-            // choice passes by ref so the auto-download answer can be kept for later runs.
-            if (_axisDownloader.IsDiff && AxisDownloader.AskForDownload(ref _isAutoDownloadEnabled))
+            try
             {
-                await _axisDownloader.DownlaodSettings(DownloadOption.PopupErrors);
+                if (!await ControlModeSwitcher.AskToSwitchControlModeIfNecessary(Axis, mode))
+                    return false;
+
+                // Settings are downloaded only when they differ from the axis and the user agrees. The
+                // choice passes by ref so the auto-download answer can be kept for later runs.
+                if (_axisDownloader.IsDiff && AxisDownloader.AskForDownload(ref _isAutoDownloadEnabled))
+                {
+                    await _axisDownloader.DownlaodSettings(DownloadOption.PopupErrors);
+                }
+
+                // The axis is powered on only after the mode switch and the download, so the test runs
+                // with the downloaded gains.
+                await Axis.PowerAsyncWithHitTestDisabled(true, true, true);
+
+                return true;
             }
-
-            // The axis is powered on only after the mode switch and the download, so the test runs
-            // with the downloaded gains.
-            await Axis.PowerAsyncWithHitTestDisabled(true, true, true);
-
-            _isConfiguring = false;
-            return true;
+            finally
+            {
+                _isConfiguring = false;
+            }
         }
 
         public bool IsExecutePreviousAction
