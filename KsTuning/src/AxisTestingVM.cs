@@ -379,7 +379,7 @@ namespace KsTuning
         {
             get
             {
-                return AxisState == AxisState.axisDisabled || AxisState == AxisState.axisDiscreteMotion || AxisState == AxisState.axisMotionError
+                return AxisState == AxisState.axisDisabled || AxisState == AxisState.axisMotionError
                     || AxisState == AxisState.axisStandStill || AxisState == AxisState.axisLocked;
             }
         }
