@@ -1,15 +1,18 @@
 namespace RennoLix.KINGSTAR.TuningCore {
     public class AxisConfigValidatorFactory {
 		/// <summary>
-		/// Only the first config passed is used; later calls return the same cached validator.
+		/// The validator is made on the first call and reused while the same config is passed;
+		/// a different config gets a new validator.
 		/// </summary>
 		public IAxisConfigValidator Create(IAxisConfig axisConfig) {
-			if (_validator == null) {
+			if (_validator == null || _axisConfig != axisConfig) {
 				_validator = new AxisConfigValidator(axisConfig);
+				_axisConfig = axisConfig;
 			}
 			return _validator;
 		}
 
 		private IAxisConfigValidator _validator;
+		private IAxisConfig _axisConfig;
 	}
 }
