@@ -569,6 +569,8 @@ namespace KsTuning
                     }
                     catch (Exception ex)
                     {
+                        // A run that throws has ended, so its button starts a run again.
+                        IsStepping = false;
                         KMessageBox.Show(Locator.MainWindow, LAN.ACTION_FAILED);
                         _logger.Error(ex.ToString());
                     }
@@ -919,6 +921,8 @@ namespace KsTuning
                     }
                     catch (Exception ex)
                     {
+                        // A run that throws has ended, so its button starts a run again.
+                        IsRunningCurve = false;
                         // Show error to user to let them know that something is wrong
                         KMessageBox.Show(Locator.MainWindow, LAN.ACTION_FAILED);
                         _logger.Error(ex.ToString());
@@ -1137,6 +1141,8 @@ namespace KsTuning
                     }
                     catch (Exception ex)
                     {
+                        // A run that throws has ended, so its button starts a run again.
+                        IsRunningConstantSpeed = false;
                         // Show error to user to let them know that something is wrong
                         KMessageBox.Show(Locator.MainWindow, LAN.ACTION_FAILED);
                         _logger.Error(ex.ToString());
