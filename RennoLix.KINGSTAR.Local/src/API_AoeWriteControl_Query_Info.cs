@@ -85,6 +85,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Once the request is set, the service owns the area until it sets the
                     // acknowledge event.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();          //Give order to RT Device Service
                     // On a ten-second timeout the mutex is released even though the service may
                     // still be working on the area.
@@ -180,6 +181,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(WriteValue, 0, WriteValue.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();          //Give order to RTDeviceService
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {

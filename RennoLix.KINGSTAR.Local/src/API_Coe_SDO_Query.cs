@@ -73,6 +73,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // clear.
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();          //Give order to Device Service
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -171,6 +172,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Value, 0, Value.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();          //Give order to Device Service
                     // After a timeout the result is unknown; the object may or may not have been
                     // written.
@@ -235,6 +237,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();          //Give order to Device Service
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -325,6 +328,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(bcmd, 0, bcmd.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();          //Give order to Device Service
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -404,6 +408,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(bcmd, 0, bcmd.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();          //Give order to Device Service
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {

@@ -69,6 +69,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // The request event is set only after every field is written; setting it
                     // earlier could let the other side read a half-built command.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     //Wait for J2I
@@ -148,6 +149,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = BitConverter.GetBytes(BoolVal);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     //Wait for J2I
@@ -215,6 +217,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = BitConverter.GetBytes(Value);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     //Wait for J2I
@@ -280,6 +283,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = BitConverter.GetBytes(Value);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     //Wait for J2I
@@ -343,6 +347,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = BitConverter.GetBytes(Value);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     //Wait for J2I
@@ -406,6 +411,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = BitConverter.GetBytes(BitOffset);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     //Wait for J2I
@@ -468,6 +474,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = BitConverter.GetBytes(ByteOffset);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     //Wait for J2I
@@ -532,6 +539,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = BitConverter.GetBytes(ByteOffset);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     //Wait for J2I
@@ -594,6 +602,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = BitConverter.GetBytes(ByteOffset);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     //Wait for J2I

@@ -55,6 +55,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // Setting the request event hands the block to the runtime. It must not be
                     // touched again until the acknowledgement event fires.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     // The runtime gets up to ten seconds to answer. On timeout the mutex is
                     // released and the block's contents are left as they are.
@@ -114,6 +115,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(CmdCode, 0, CmdCode.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -164,6 +166,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(CmdCode, 0, CmdCode.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -213,6 +216,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(CmdCode, 0, CmdCode.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -283,6 +287,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(CmdCode, 0, CmdCode.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -341,6 +346,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(CmdCode, 0, CmdCode.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -402,6 +408,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(CmdCode, 0, CmdCode.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -458,6 +465,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(CmdCode, 0, CmdCode.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -510,6 +518,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(CmdCode, 0, CmdCode.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -568,6 +577,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(CmdCode, 0, CmdCode.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -622,6 +632,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(CmdCode, 0, CmdCode.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (CmdAckEvt.WaitOne(10000) == false)
                     {

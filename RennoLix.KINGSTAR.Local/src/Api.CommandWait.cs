@@ -417,6 +417,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
             // The request event hands the block to the subsystem. The reply is read only after the
             // acknowledge event, with a wait of up to 10 s.
+            CmdAckEvt.WaitOne(0);
             CmdReqEvt.Set();
             if (!CmdAckEvt.WaitOne(10000))
             {

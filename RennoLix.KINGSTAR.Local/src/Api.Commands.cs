@@ -68,6 +68,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // controller never sees a half-filled block. The stream position is reset to 0
                     // for the next user.
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The controller gets up to ten seconds to acknowledge. On timeout the mutex
@@ -146,6 +147,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The acknowledge wait is ten seconds. On timeout the mutex is released and no
@@ -220,6 +222,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The acknowledge wait is ten seconds. On timeout the mutex is released and no
@@ -291,6 +294,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The acknowledge wait is ten seconds.
@@ -362,6 +366,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The acknowledge wait is ten seconds.
@@ -431,6 +436,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The acknowledge wait is ten seconds.
@@ -500,6 +506,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The acknowledge wait is ten seconds.
@@ -569,6 +576,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The acknowledge wait is ten seconds.
@@ -641,6 +649,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The acknowledge wait is ten seconds.
@@ -707,6 +716,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The acknowledge wait is ten seconds. On timeout no reply is read.
@@ -787,6 +797,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The acknowledge wait is ten seconds.
@@ -855,6 +866,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The acknowledge wait is ten seconds.

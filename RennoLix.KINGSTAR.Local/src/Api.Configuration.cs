@@ -51,6 +51,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Signals the real-time side, which answers through CmdAckEvt after filling
                     // the block.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The mutex is held across the wait; every exit path must release it,
@@ -452,6 +453,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))

@@ -61,6 +61,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Request data must be fully written before this Set, because the other side
                     // may read the block as soon as the event fires.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     // Ten seconds are allowed for the acknowledge. This is separate from the
                     // one-second mutex wait, so one call can block for about eleven seconds in
@@ -135,6 +136,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     bool WaitResult = CmdAckEvt.WaitOne(10000);
 
@@ -197,6 +199,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     bool WaitResult = CmdAckEvt.WaitOne(10000);
 
@@ -256,6 +259,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(MemCmdValue, 0, MemCmdValue.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     bool WaitResult = CmdAckEvt.WaitOne(10000);
 
@@ -444,6 +448,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     bool WaitResult = CmdAckEvt.WaitOne(10000);
 
@@ -507,6 +512,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     bool WaitResult = CmdAckEvt.WaitOne(10000);
 
@@ -561,6 +567,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     bool WaitResult = CmdAckEvt.WaitOne(10000);
 
@@ -618,6 +625,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     bool WaitResult = CmdAckEvt.WaitOne(10000);
 

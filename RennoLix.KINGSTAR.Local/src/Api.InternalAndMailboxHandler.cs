@@ -146,6 +146,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					CmdMemory.Seek(0L, SeekOrigin.Begin);
 					CmdMemory.Write(bytes, 0, bytes.Length);
 					CmdMemory.Seek(0L, SeekOrigin.Begin);
+					CmdAckEvt.WaitOne(0);
 					CmdReqEvt.Set();
 					// Allows up to 10 seconds for the server to acknowledge before reporting it as
 					// not answering.

@@ -71,6 +71,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Request and acknowledge form a handshake. Every field must be written before
                     // the request event is set, because the subsystem may start reading as soon as
                     // it is signalled.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     // The subsystem gets up to 10 s to answer. On a timeout the result slot is not
                     // read, and the mutex is released so that later calls are not blocked.
@@ -146,6 +147,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Interface, 0, Interface.Length);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -220,6 +222,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Interface, 0, Interface.Length);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -291,6 +294,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Interface, 0, Interface.Length);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -361,6 +365,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Interface, 0, Interface.Length);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -441,6 +446,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Interface, 0, Interface.Length);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -511,6 +517,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Interface, 0, Interface.Length);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -584,6 +591,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Interface, 0, Interface.Length);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -654,6 +662,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Interface, 0, Interface.Length);
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -728,6 +737,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // operation stopped.
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {

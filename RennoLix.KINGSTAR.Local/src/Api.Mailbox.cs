@@ -73,6 +73,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The stream is left at the start before signalling, so the reply is read with
                     // the same absolute offsets.
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     // The subsystem gets 10 s to acknowledge. After a timeout the mutex is
                     // released without reading anything back, so the next command clears and
@@ -147,6 +148,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = Encoding.ASCII.GetBytes(File);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
@@ -212,6 +214,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = Encoding.ASCII.GetBytes(File);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
@@ -269,6 +272,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = BitConverter.GetBytes(Length);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
@@ -339,6 +343,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Seek(84, SeekOrigin.Begin);
                     CmdMemory.Write(Value, 0, Value.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
@@ -390,6 +395,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                   CmdMemory.Seek(80, SeekOrigin.Begin);
                   CmdMemory.Write(Data, 0, Data.Length);
                   CmdMemory.Seek(0, SeekOrigin.Begin);
+                  CmdAckEvt.WaitOne(0);
                   CmdReqEvt.Set();
                 if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();
@@ -452,6 +458,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     Buffer = BitConverter.GetBytes(Length);
                     CmdMemory.Write(Buffer, 0, Buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     { CmdMutex.ReleaseMutex();

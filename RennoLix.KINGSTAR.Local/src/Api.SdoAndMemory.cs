@@ -81,6 +81,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The stream is rewound before signalling so the next access starts from a
                     // known position. `CmdReqEvt` hands the filled block to the subsystem, and
                     // `CmdAckEvt` means it has finished with it.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -165,6 +166,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(buffer, 0, buffer.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     // The subsystem gets 10 s to acknowledge. On timeout the mutex is released
                     // before returning, so later commands are not blocked for good.
@@ -256,6 +258,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Seek(84, SeekOrigin.Begin);
                     CmdMemory.Write(Value, 0, Value.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -620,6 +623,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(buffer, 0, Math.Min(buffer.Length, 128));
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -677,6 +681,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(buffer, 0, Math.Min(buffer.Length, 64));
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -728,6 +733,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(buffer, 0, buffer.Length);
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {

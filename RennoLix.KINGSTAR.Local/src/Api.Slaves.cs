@@ -329,6 +329,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // The request event must be set only after every parameter is in place,
                     // because the master may read the block as soon as it is signalled.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // Waits up to 10000 ms for the master's acknowledgement. On timeout the mutex
@@ -550,6 +551,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -607,6 +609,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -673,6 +676,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -727,6 +731,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -779,6 +784,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(data, 0, data.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))

@@ -57,6 +57,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The request is signalled only after every field is written. If it were
                     // signalled earlier, the real-time side could read a half-built block.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The real-time side gets up to ten seconds to acknowledge. On timeout the
@@ -119,6 +120,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Cmd, 0, Cmd.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -179,6 +181,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Cmd, 0, Cmd.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -235,6 +238,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Cmd, 0, Cmd.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -349,6 +353,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Cmd, 0, Cmd.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -410,6 +415,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Cmd, 0, Cmd.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -484,6 +490,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Cmd, 0, Cmd.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -547,6 +554,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Cmd, 0, Cmd.Length);
                     
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -612,6 +620,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(Cmd, 0, Cmd.Length);
 
                     CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))

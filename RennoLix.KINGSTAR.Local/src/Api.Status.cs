@@ -82,6 +82,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // The subsystem handles the request only after this event, so the function
                     // code must already be written.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     // If no acknowledge comes within 10 s, the mutex is released and nothing from
                     // the block is read.

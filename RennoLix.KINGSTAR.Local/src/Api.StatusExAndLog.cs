@@ -69,6 +69,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Generate the event with the API info
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // Wait for an ACK
@@ -601,6 +602,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Generate the event with the API info
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // Wait for an ACK

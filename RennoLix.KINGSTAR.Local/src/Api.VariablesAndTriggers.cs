@@ -281,6 +281,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         // position 0 finds it there.
                         this.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                        this.CmdAckEvt.WaitOne(0);
                         this.CmdReqEvt.Set();
 
                         // The real-time side must write its reply before setting the ack event.
@@ -320,6 +321,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                             this.CmdMemory.Seek(0, SeekOrigin.Begin);
                             this.CmdMemory.Write(bs, 0, bs.Length);
 
+                            this.CmdAckEvt.WaitOne(0);
                             this.CmdReqEvt.Set();
 
                             if (!this.CmdAckEvt.WaitOne(10000))
@@ -431,6 +433,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         this.CmdMemory.Seek(0, SeekOrigin.Begin);
                         this.CmdMemory.Write(bs, 0, bs.Length);
 
+                        this.CmdAckEvt.WaitOne(0);
                         this.CmdReqEvt.Set();
 
                         if (!this.CmdAckEvt.WaitOne(10000))

@@ -347,6 +347,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // The request event is set only after every field is written. Setting it
                     // earlier could let the subsystem read a half-written request.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     // The wait for the acknowledge is 10 seconds. On timeout, nothing is read back
                     // from shared memory.
@@ -469,6 +470,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // The request is signalled only after the value bytes are in place.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     if (!CmdAckEvt.WaitOne(10000))
@@ -558,6 +560,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(buffer, 0, buffer.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
 
                     // The wait for the acknowledge is 10 seconds. On timeout, nothing is read back
@@ -672,6 +675,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     CmdMemory.Seek(0, SeekOrigin.Begin);
                     // The request is signalled only after all fields and value bytes are written.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {

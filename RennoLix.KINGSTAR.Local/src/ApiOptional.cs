@@ -62,6 +62,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // The request event is raised only after the buffer is fully written, because
                     // the handler may read it as soon as the event is set.
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     // The acknowledge wait is bounded to ten seconds. On timeout the mutex is
                     // released, but the handler may still be working on the request, so a late
@@ -135,6 +136,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(AxisIndex, 0, AxisIndex.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -198,6 +200,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(AxisIndex, 0, AxisIndex.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -260,6 +263,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(AxisIndex, 0, AxisIndex.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -320,6 +324,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(AxisIndex, 0, AxisIndex.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -380,6 +385,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(AxisIndex, 0, AxisIndex.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -441,6 +447,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(AxisIndex, 0, AxisIndex.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -504,6 +511,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(AxisIndex, 0, AxisIndex.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -573,6 +581,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(AxisIndex, 0, AxisIndex.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -634,6 +643,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(AxisIndex, 0, AxisIndex.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {
@@ -694,6 +704,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     CmdMemory.Write(AxisIndex, 0, AxisIndex.Length);
                     CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     if (!CmdAckEvt.WaitOne(10000))
                     {

@@ -70,6 +70,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 			val = BitConverter.GetBytes((int)Status.ErrorId);
 			CmdMemory.Write(val, 0, val.Length);
 			CmdMemory.Seek(0L, SeekOrigin.Begin);
+			CmdAckEvt.WaitOne(0);
 			CmdReqEvt.Set();
 			// On timeout the mutex stays held; the caller releases it.
 			if (!CmdAckEvt.WaitOne(10000))

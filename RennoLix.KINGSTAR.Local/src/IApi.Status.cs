@@ -228,6 +228,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The position is rewound before signalling, so the stream is not left
                     // mid-record for the next user.
                     CmdMemory.Seek(0L, SeekOrigin.Begin);
+                    CmdAckEvt.WaitOne(0);
                     CmdReqEvt.Set();
                     // The mutex stays held while the real-time side handles the request; it is
                     // released only after the acknowledgement or the timeout.

@@ -147,6 +147,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Request command.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for server response.
@@ -386,6 +387,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Request command.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for server response.
@@ -455,6 +457,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Request command.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for server response.
@@ -524,6 +527,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Request command.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for server response.
@@ -608,6 +612,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Request command.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for server response.

@@ -57,6 +57,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Set the request event only after every argument is in place. The controller
                     // may read the block as soon as it is signalled.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     // The controller gets up to 10000 ms to acknowledge. On timeout no status is
                     // read from the block, because it may not hold a reply yet.
@@ -136,6 +137,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
@@ -248,6 +250,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
@@ -408,6 +411,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
@@ -527,6 +531,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
@@ -575,6 +580,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(buf, 0, buf.Length);
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {

@@ -78,6 +78,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // The controller is signalled only after every field is in place. Setting this
                     // earlier would let it read a half-written block.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     // The controller gets ten seconds to acknowledge. On timeout the mutex is
                     // released and the status area is not read, because it may still hold old or
@@ -163,6 +164,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // As in the other commands, the request is raised only after the whole block
                     // is written and the position is back at 0.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     // On timeout the mutex is released and no status is read.
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
@@ -236,6 +238,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
                     // The request is raised only once all fields are written.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -305,6 +308,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
                     // The request is raised only once all fields are written.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -380,6 +384,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
                     // The request is raised only once all fields are written.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -437,6 +442,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
                     // The request is raised only once all fields are written.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {
@@ -496,6 +502,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
                     // The request is raised only once all fields are written.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (_api.CmdAckEvt.WaitOne(10000) == false)
                     {

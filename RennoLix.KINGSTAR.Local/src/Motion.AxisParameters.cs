@@ -128,6 +128,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Raise Request Event to API
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 
 					// Wait for Ack Event from API
@@ -271,6 +272,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Raise Request Event to API
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 
 					// Wait for Ack Event from API
@@ -364,6 +366,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Raise Request Event to API
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for Ack Event from API
@@ -436,6 +439,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					// Raise Request Event to API
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 
 					// Wait for Ack Event from API
@@ -529,6 +533,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Raise Request Event to API
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for Ack Event from API
@@ -601,6 +606,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Raise Request Event to API
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for Ack Event from API
@@ -683,6 +689,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // Raise Request Event to API
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for Ack Event from API

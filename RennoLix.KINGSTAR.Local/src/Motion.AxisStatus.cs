@@ -59,6 +59,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
                     // Signal.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for response.
@@ -155,6 +156,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
                     // Signal.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for response.
@@ -386,6 +388,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
                     // Signal.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for response.
@@ -466,6 +469,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
                     // Signal.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for response.
@@ -579,6 +583,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
                     // Signal.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for response.

@@ -46,6 +46,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // Signalling the request hands the block to the controller. The ack wait below
                     // is the only thing ordering the reads that follow after its reply, so the
                     // result must not be read before the wait succeeds.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     // On an ack timeout the controller may still be working on the request, so
                     // whatever the block holds is not returned. The mutex is released so later
@@ -108,6 +109,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     buffer = BitConverter.GetBytes(Velocity);
                     _api.CmdMemory.Write(buffer, 0, buffer.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -150,6 +152,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     buffer = BitConverter.GetBytes((int)Source);
                     _api.CmdMemory.Write(buffer, 0, buffer.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -200,6 +203,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     buffer = BitConverter.GetBytes(Torque);
                     _api.CmdMemory.Write(buffer, 0, buffer.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -241,6 +245,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     buffer = BitConverter.GetBytes(Index);
                     _api.CmdMemory.Write(buffer, 0, buffer.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -292,6 +297,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     buffer = BitConverter.GetBytes(Torque);
                     _api.CmdMemory.Write(buffer, 0, buffer.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -336,6 +342,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     buffer = BitConverter.GetBytes((int) Source);
                     _api.CmdMemory.Write(buffer, 0, buffer.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -385,6 +392,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     buffer = BitConverter.GetBytes(InputNumber);
                     _api.CmdMemory.Write(buffer, 0, buffer.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -436,6 +444,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     buffer = BitConverter.GetBytes(OutputNumber);
                     _api.CmdMemory.Write(buffer, 0, buffer.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -500,6 +509,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     buffer = BitConverter.GetBytes((int) ExecutionMode);
                     _api.CmdMemory.Write(buffer, 0, buffer.Length);
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {

@@ -52,6 +52,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The position is reset to 0 before signalling, because each step begins with
                     // an absolute Seek anyway.
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
+                    this._api.CmdAckEvt.WaitOne(0);
                     this._api.CmdReqEvt.Set();
                     // The controller gets 10 s to acknowledge. On timeout the mutex is released,
                     // and nothing from the possibly half-written reply is read.
@@ -254,6 +255,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         }
                     }
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
+                    this._api.CmdAckEvt.WaitOne(0);
                     this._api.CmdReqEvt.Set();
                     if (!this._api.CmdAckEvt.WaitOne(10000))
                     {
@@ -344,6 +346,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     value = BitConverter.GetBytes((int)BufferMode);
                     this._api.CmdMemory.Write(value, 0, value.Length);
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
+                    this._api.CmdAckEvt.WaitOne(0);
                     this._api.CmdReqEvt.Set();
                     if (!this._api.CmdAckEvt.WaitOne(10000))
                     {
@@ -390,6 +393,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     value = BitConverter.GetBytes(Index);
                     this._api.CmdMemory.Write(value, 0, value.Length);
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
+                    this._api.CmdAckEvt.WaitOne(0);
                     this._api.CmdReqEvt.Set();
                     if (!this._api.CmdAckEvt.WaitOne(10000))
                     {
@@ -482,6 +486,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     value = BitConverter.GetBytes(SlaveScaling);
                     this._api.CmdMemory.Write(value, 0, value.Length);
                     this._api.CmdMemory.Seek(0L, SeekOrigin.Begin);
+                    this._api.CmdAckEvt.WaitOne(0);
                     this._api.CmdReqEvt.Set();
                     if (!this._api.CmdAckEvt.WaitOne(10000))
                     {

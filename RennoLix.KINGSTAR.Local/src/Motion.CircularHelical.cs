@@ -135,6 +135,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The stream position is reset before signalling, so whatever reads the memory
                     // next starts at offset 0.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for reply.
@@ -284,6 +285,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The signal is raised only after every field is written. Setting it earlier
                     // could let the controller read a half-written record.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for reply.
@@ -427,6 +429,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Trigger the subsystem to process the command.
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for reply.
@@ -572,6 +575,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Trigger the subsystem to process the command.
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for reply.

@@ -77,6 +77,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 
 					// The request event is set only after every field is written, so the other
 					// side never sees a partly built command.
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 					// The reply is awaited for up to 10 s. On timeout the mutex is released and
 					// the memory is not read, because the reply may not be complete.
@@ -164,6 +165,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
@@ -212,6 +214,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
@@ -260,6 +263,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
@@ -302,6 +306,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
@@ -349,6 +354,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();
@@ -412,6 +418,7 @@ namespace RennoLix.KINGSTAR.Local.Api {
 					_api.CmdMemory.Write(bytes, 0, bytes.Length);
 					_api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
 
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 					if (!_api.CmdAckEvt.WaitOne(10000)) {
 						_api.CmdMutex.ReleaseMutex();

@@ -95,6 +95,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
                     // The request event is set only after the full frame is written. The
                     // controller reads the frame once it sees this event.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     // The controller gets 10 s to acknowledge. On a timeout the mutex is released,
                     // and the call returns a timeout status without reading the reply area.
@@ -193,6 +194,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     }
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
@@ -302,6 +304,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     }
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
@@ -412,6 +415,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     }
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {
@@ -516,6 +520,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                         _api.CmdMemory.Write(bytes, 0, bytes.Length);
                     }
                     _api.CmdMemory.Seek(0L, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!((RTWaitHandle)_api.CmdAckEvt).WaitOne(10000))
                     {

@@ -101,6 +101,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					/* Set Command Request Event */
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 
 					/* Wait Command Acknowledege Event */
@@ -184,6 +185,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					/* Set Command Request Event */
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 
 					/* Wait Command Acknowledege Event */
@@ -261,6 +263,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					/* Set Command Request Event */
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 
 					/* Wait Command Acknowledege Event */
@@ -334,6 +337,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					/* Set Command Request Event */
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 
 					/* Wait Command Acknowledege Event */
@@ -468,6 +472,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					/* Set Command Request Event */
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 
 					/* Wait Command Acknowledege Event */
@@ -569,6 +574,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					/* Set Command Request Event */
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 
 					/* Wait Command Acknowledege Event */
@@ -638,6 +644,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 					_api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
 					/* Set Command Request Event */
+					_api.CmdAckEvt.WaitOne(0);
 					_api.CmdReqEvt.Set();
 
 					/* Wait Command Acknowledege Event */

@@ -80,6 +80,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
 
                     // signal the KINGSTAR subsystem that there is a task to execute
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // The subsystem gets 10 seconds to acknowledge. On timeout the call returns
@@ -344,6 +345,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // signal the KINGSTAR subsystem that there is a task to execute
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -409,6 +411,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // signal the KINGSTAR subsystem that there is a task to execute
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -483,6 +486,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // signal the KINGSTAR subsystem that there is a task to execute
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))
@@ -555,6 +559,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // signal the KINGSTAR subsystem that there is a task to execute
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     if (!_api.CmdAckEvt.WaitOne(10000))

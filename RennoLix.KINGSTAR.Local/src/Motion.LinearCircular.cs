@@ -113,6 +113,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The request event is signalled only after every field is in place, because
                     // the kernel may start reading as soon as it is set.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait ACK but 10 seconds time out
@@ -234,6 +235,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     }
 
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait ACK but 10 seconds time out
@@ -369,6 +371,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The request is signalled only after all fields are written.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait ACK but 10 seconds time out
@@ -503,6 +506,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     }
 
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait ACK but 10 seconds time out

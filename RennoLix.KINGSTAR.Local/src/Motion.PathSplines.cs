@@ -223,6 +223,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
                     // The block is fully written before the request is signalled, so the
                     // controller never reads a half-built command.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for the command to be processed
@@ -296,6 +297,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Send the API command
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for the command to be processed
@@ -357,6 +359,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Send the API command
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for the command to be processed
@@ -499,6 +502,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Send the API command
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for the command to be processed
@@ -591,6 +595,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Send the API command
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for the command to be processed
@@ -656,6 +661,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Send the API command
                     _api.CmdMemory.Seek(0, System.IO.SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for the command to be processed

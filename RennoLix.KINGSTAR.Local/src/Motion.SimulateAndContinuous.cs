@@ -78,6 +78,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     // The position is rewound before signalling so the stream is left at 0 for the
                     // next user.
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     // The acknowledgment gets up to ten seconds; on timeout the mutex is released
                     // and no result fields are read, since the block may not hold a reply yet.
@@ -179,6 +180,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(bArg, 0, bArg.Length);
                     
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -286,6 +288,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(bArg, 0, bArg.Length);
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -369,6 +372,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(bArg, 0, bArg.Length);
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {
@@ -462,6 +466,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Write(bArg, 0, bArg.Length);
 
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
                     if (!_api.CmdAckEvt.WaitOne(10000))
                     {

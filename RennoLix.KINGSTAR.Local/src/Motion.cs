@@ -76,6 +76,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
 
         //  Issue Request Event to RennoLix.KINGSTAR
+                _api.CmdAckEvt.WaitOne(0);
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
                 if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return new KsReturn<McControlMode[]>(KsError.errTimeout); }
@@ -175,6 +176,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
 
         //  Issue Request Event to RennoLix.KINGSTAR
+                _api.CmdAckEvt.WaitOne(0);
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
                 if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return new KsCommandStatus(KsError.errTimeout); }
@@ -338,6 +340,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
 
         //  Issue Request Event to RennoLix.KINGSTAR
+                _api.CmdAckEvt.WaitOne(0);
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
                 if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.errTimeout; }
@@ -407,6 +410,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
 
         //  Issue Request Event to RennoLix.KINGSTAR
+                _api.CmdAckEvt.WaitOne(0);
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
                 if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return new KsCommandStatus(KsError.errTimeout); }
@@ -480,6 +484,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
 
         //  Issue Request Event to RennoLix.KINGSTAR
+                _api.CmdAckEvt.WaitOne(0);
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
                 if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.errTimeout; }
@@ -556,6 +561,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
 
         //  Issue Request Event to RennoLix.KINGSTAR
+                _api.CmdAckEvt.WaitOne(0);
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
                 if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.errTimeout; }
@@ -621,6 +627,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                 _api.CmdMemory.Seek((Int64)ApiMemoryOffset.FunctionCode, SeekOrigin.Begin);
 
         //  Issue Request Event to RennoLix.KINGSTAR
+                _api.CmdAckEvt.WaitOne(0);
                 _api.CmdReqEvt.Set();
         //  Wait for Acknowledge event from RennoLix.KINGSTAR
                 if (!_api.CmdAckEvt.WaitOne(10000)) { _api.CmdMutex.ReleaseMutex(); return KsError.errTimeout; }

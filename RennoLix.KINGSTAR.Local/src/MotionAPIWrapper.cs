@@ -92,6 +92,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
                     // The stream position is reset before signalling, so the next user starts from
                     // a known offset.
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for command complete or timeout
@@ -225,6 +226,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Request command
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for command complete or timeout
@@ -355,6 +357,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Request command
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for command complete or timeout
@@ -429,6 +432,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Request command
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for command complete or timeout
@@ -564,6 +568,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Request command
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for command complete or timeout
@@ -629,6 +634,7 @@ namespace RennoLix.KINGSTAR.Local.Api
 
                     // Request command
                     _api.CmdMemory.Seek(0, SeekOrigin.Begin);
+                    _api.CmdAckEvt.WaitOne(0);
                     _api.CmdReqEvt.Set();
 
                     // Wait for command complete or timeout

@@ -11,6 +11,7 @@ namespace RennoLix.KINGSTAR.Local.Tests
     using RennoLix.KINGSTAR.Base.Api;
     using RennoLix.KINGSTAR.Local.Api;
     using RennoLix.RTX64.RTAPI.Diagnostics;
+    using RennoLix.RTX64.RTAPI.Threading;
     using RennoLix.Tests;
 
     /// <summary>
@@ -287,6 +288,19 @@ namespace RennoLix.KINGSTAR.Local.Tests
             Thread.Sleep(100);
 
             Assert.Equal(KsError.errFeatureUnavailable, _motion.SetAxisDirection(0, McPolarity.mcNegative));
+        }
+
+        [Fact]
+        public void ACommandAfterALateAcknowledgementWaitsForItsOwnAnswer()
+        {
+            CreateAndStart();
+            Assert.True(_motion.PowerAxis(0, true, true, true).Done);
+            Assert.True(_api.WaitForCommand(5, false, _motion.MoveAxisAbsolute(0, 100, 1000, 10000, 10000, 0, McDirection.mcPositiveDirection, McBufferMode.mcAborting)).Done);
+
+            // The acknowledgement of an earlier command, which came after that command had timed out.
+            new RTEventWaitHandle(false, EventResetMode.AutoReset, "KsCmdAckEvt" + Api.InstanceSuffix(0)).Set();
+
+            Assert.Equal(100, _motion.GetAxisPosition(0, McSource.mcActualValue).Value);
         }
 
         private string RuntimeHost() => File.ReadAllLines(_machine.PathOf("processes.txt")).Single().Split('|')[6];
