@@ -189,7 +189,7 @@ namespace KsTuning.RennoTo
                         _matchingVM.UpdateStartEndIndex();
                         _matchingVM.UpdateSlavePairsInUse();
 
-                        _wizardVM.CurrentPage = ScanBusWizardPage.ConfigSlave;
+                        _wizardVM.CurrentPage = ScanBusWizardPage.Matching;
                     }));
             }
         }
