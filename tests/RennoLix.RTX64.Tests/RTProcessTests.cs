@@ -62,5 +62,17 @@ namespace RennoLix.RTX64.Tests
                 Assert.True(process.HasExited);
             }
         }
+
+        [Fact]
+        public void AWaitThatTimesOutLeavesTheRunningProcessToKill()
+        {
+            using (RTProcess process = RTProcess.Start(Image("Demo.rtss")))
+            {
+                Assert.False(process.WaitForExit(100));
+
+                process.Kill();
+                Assert.True(process.WaitForExit(10000));
+            }
+        }
     }
 }

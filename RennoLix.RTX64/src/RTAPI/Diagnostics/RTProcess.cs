@@ -1013,7 +1013,7 @@ namespace RennoLix.RTX64.RTAPI.Diagnostics
                 bool isBeingDebugged; 
                 bool loadStatus = false;
                 // Id throws InvalidOperationException when there is no open handle. This happens
-                // for RTK entries, after any WaitForExit, and after Close.
+                // for RTK entries, after a WaitForExit that saw the process exit, and after Close.
                 bool success = RTFWNativeMethods.TrampRtIsDebuggerPresent((uint)Id, out isBeingDebugged, out loadStatus);
 
                 if (!loadStatus)
@@ -1105,11 +1105,11 @@ namespace RennoLix.RTX64.RTAPI.Diagnostics
             }
             finally
             {
-                // Always close the handles on the way out, except on the waiter thread, which
-                // closes them itself after it reads the exit code.
-                if (Thread.CurrentThread == this._exitCodeThreadHandle)
+                // Close the handles on the way out once the process has exited, except on the
+                // waiter thread, which closes them itself after it reads the exit code.
+                if (Thread.CurrentThread == this._exitCodeThreadHandle || !this.HasExited)
                 {
-                    // WaitProc closes the handles.
+                    // WaitProc closes the handles; a process still running keeps them.
                 }
                 else if (Subsystem.GetStateOfService() != SubsystemState.STARTED)
                 {
