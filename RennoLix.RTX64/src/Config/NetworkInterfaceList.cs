@@ -84,8 +84,7 @@ namespace RennoLix.RTX64.Config
         /// </summary>
         public bool DeleteNetworkInterface(NetworkInterface rtxNetworkInterface)
         {
-            // Nothing ever changes status, so this overload always returns false whether or not
-            // the native delete succeeds.
+            // The result is the native delete's.
             bool status = false;
             if (rtxNetworkInterface == null)
             {
@@ -94,7 +93,7 @@ namespace RennoLix.RTX64.Config
             // The native registry delete and the removal from NetworkInterfaces run under the lock.
             lock (NetworkInterfaceListLock)
             {
-                RTFWNativeMethods.RtfwDeleteNetworkInterfaceW(rtxNetworkInterface.FriendlyName, 0);
+                status = RTFWNativeMethods.RtfwDeleteNetworkInterfaceW(rtxNetworkInterface.FriendlyName, 0);
                 this.NetworkInterfaces.Remove(rtxNetworkInterface);
             }
             // The interface is disposed once it is no longer held in NetworkInterfaces.
