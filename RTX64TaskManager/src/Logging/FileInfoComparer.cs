@@ -61,21 +61,18 @@ namespace Logging
             int result;
             switch (_compareBy)
             {
-                // For the time keys, Descending compares file1 to file2, which puts earlier times
-                // first, and Ascending reverses that. FileSize and Name use the opposite
-                // convention.
                 case CompareBy.LastWriteTime:
-                    result = _sortOrder == SortOrder.Descending
+                    result = _sortOrder == SortOrder.Ascending
                         ? DateTime.Compare(file1.LastWriteTime, file2.LastWriteTime)
                         : DateTime.Compare(file2.LastWriteTime, file1.LastWriteTime);
                     break;
                 case CompareBy.CreationTime:
-                    result = _sortOrder == SortOrder.Descending
+                    result = _sortOrder == SortOrder.Ascending
                         ? DateTime.Compare(file1.CreationTime, file2.CreationTime)
                         : DateTime.Compare(file2.CreationTime, file1.CreationTime);
                     break;
                 case CompareBy.LastAccessTime:
-                    result = _sortOrder == SortOrder.Descending
+                    result = _sortOrder == SortOrder.Ascending
                         ? DateTime.Compare(file1.LastAccessTime, file2.LastAccessTime)
                         : DateTime.Compare(file2.LastAccessTime, file1.LastAccessTime);
                     break;

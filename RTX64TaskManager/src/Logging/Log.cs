@@ -668,7 +668,7 @@ namespace Logging
                             // move.
                             if ((MaxLogFiles > 0) && (logFiles.Count >= MaxLogFiles))
                             {
-                                FileInfoComparer fileComparator = new FileInfoComparer(FileInfoComparer.CompareBy.LastWriteTime, FileInfoComparer.SortOrder.Descending);
+                                FileInfoComparer fileComparator = new FileInfoComparer(FileInfoComparer.CompareBy.LastWriteTime, FileInfoComparer.SortOrder.Ascending);
                                 logFiles.Sort(fileComparator);
                                 for (int i = 0; i <= logFiles.Count - MaxLogFiles; i++)
                                 {
