@@ -396,14 +396,14 @@ namespace Rtx64ControlPanel
             e.Handled = true;
             RestartComputer reboot = new RestartComputer { Owner = BoundWindow };
             bool? result = reboot.ShowDialog();
-            // Unlike the other commands, these early returns leave the running flag set, so
-            // CanExecute stays false afterwards.
             if (result == null || result == false)
             {
+                Extensions.SetIsRunning(e.Command, false, e.Parameter);
                 return;
             }
             if (string.IsNullOrEmpty(CurrentPage?.Name))
             {
+                Extensions.SetIsRunning(e.Command, false, e.Parameter);
                 return;
             }
 
