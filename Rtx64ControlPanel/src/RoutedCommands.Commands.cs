@@ -516,14 +516,15 @@ namespace Rtx64ControlPanel
           };
 
           // When the subsystem is not in Run, it is started first. This command's running flag is
-          // cleared around StartSubsystemCmd. Progress then comes from the service worker instead
-          // of the fixed 50 percent.
+          // cleared around StartSubsystemCmd and set again after it. Progress then comes from the
+          // service worker instead of the fixed 50 percent.
           bool waitforsubsystem = false;
           if (RoutedCommands.ControlSubsystem.StateEx != SubsystemState.STARTED)
           {
               waitforsubsystem = true;
               Extensions.SetIsRunning(e.Command, false, null);
               RoutedCommands.StartSubsystemCmd.Execute(e.Parameter, sender as UIElement);
+              Extensions.SetIsRunning(e.Command, true, e.Parameter);
               subsystemProgressWorker.RunWorkerAsync(e.Parameter);
           }
 

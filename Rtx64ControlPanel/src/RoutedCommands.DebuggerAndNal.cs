@@ -622,9 +622,10 @@ namespace Rtx64ControlPanel
                 waitforsubsystem = true;
                 // The running flag is cleared before StartSubsystemCmd.Execute is called. That
                 // call likely goes through the same IsRunning/CanExecute gate, and a flag left set
-                // here would block it.
+                // here would block it. It is set again once the call returns.
                 e.Command.SetIsRunning(false, null, "RestartNalCmdBinding");
                 StartSubsystemCmd.Execute(e.Parameter, sender as UIElement);
+                e.Command.SetIsRunning(true, e.Parameter, "RestartNalCmdBinding");
                 subsystemProgressWorker.RunWorkerAsync(e.Parameter);
             }
 
