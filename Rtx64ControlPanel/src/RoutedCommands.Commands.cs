@@ -540,13 +540,13 @@ namespace Rtx64ControlPanel
                 // Ensure subsystem is running
                 if (waitforsubsystem)
                 {
-                   // This wait has no timeout. It returns only once StateEx reaches Run, so a
-                   // subsystem that fails to start keeps this worker here.
+                   // This wait has no timeout. It returns once StateEx reaches Run or the
+                   // subsystem start has failed.
                    do
                    {
                       System.Threading.Thread.Sleep(200);
                    }
-                   while (RoutedCommands.ControlSubsystem.StateEx != SubsystemState.STARTED);
+                   while (RoutedCommands.ControlSubsystem.StateEx != SubsystemState.STARTED && RoutedCommands.ERRORStartingSubSystem == false);
 
                    if (subsystemProgressWorker.IsBusy)
                    {
