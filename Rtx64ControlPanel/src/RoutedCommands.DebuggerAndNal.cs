@@ -638,14 +638,14 @@ namespace Rtx64ControlPanel
                 CurrentPage.Dispatcher.Invoke(() => CurrentPage.IsEnabled = false);
                 try
                 {
-                    //wait until the subsystem has started
+                    //wait until the subsystem has started or its start has failed
                     if (waitforsubsystem)
                     {
                         do
                         {
                             System.Threading.Thread.Sleep(200);
                         }
-                        while (ControlSubsystem.StateEx != SubsystemState.STARTED);
+                        while (ControlSubsystem.StateEx != SubsystemState.STARTED && !ERRORStartingSubSystem);
                         if (subsystemProgressWorker.IsBusy)
                             subsystemProgressWorker.CancelAsync();
                     }
