@@ -9,6 +9,7 @@ using log4net.Core;
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -79,16 +80,26 @@ namespace RennoLix.KINGSTAR.ControlPanel
             try
             {
                 // The blocking Create runs on its own thread. Joining it inside Task.Run keeps the
-                // awaiting caller free.
+                // awaiting caller free. An exception on that thread would end the process, so it is
+                // kept and thrown again after the join, into the catch below.
+                ExceptionDispatchInfo threadError = null;
                 Thread t = new Thread(() =>
                 {
-                    KsError ksError = _ksApi.Create();
-                    // Success yields null. Any other code becomes translated text that includes
-                    // the original value.
-                    error = ksError == KsError.errNoError ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
+                    try
+                    {
+                        KsError ksError = _ksApi.Create();
+                        // Success yields null. Any other code becomes translated text that includes
+                        // the original value.
+                        error = ksError == KsError.errNoError ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
+                    }
+                    catch (Exception ex)
+                    {
+                        threadError = ExceptionDispatchInfo.Capture(ex);
+                    }
                 });
                 t.Start();
                 await Task.Run(() => t.Join());
+                threadError?.Throw();
             }
             catch (Exception ex)
             {
@@ -113,13 +124,22 @@ namespace RennoLix.KINGSTAR.ControlPanel
 
             try
             {
+                ExceptionDispatchInfo threadError = null;
                 Thread t = new Thread(() =>
                 {
-                    KsError ksError = _ksApi.Destroy();
-                    error = ksError == KsError.errNoError ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
+                    try
+                    {
+                        KsError ksError = _ksApi.Destroy();
+                        error = ksError == KsError.errNoError ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
+                    }
+                    catch (Exception ex)
+                    {
+                        threadError = ExceptionDispatchInfo.Capture(ex);
+                    }
                 });
                 t.Start();
                 await Task.Run(() => t.Join());
+                threadError?.Throw();
 
                 // ensure ecat master has quit
                 for (int i = 0; i < 10; i++)
@@ -158,13 +178,22 @@ namespace RennoLix.KINGSTAR.ControlPanel
             string error = null;
             try
             {
+                ExceptionDispatchInfo threadError = null;
                 Thread t = new Thread(() =>
                 {
-                    KsError ksError = _ksApi.Disconnect();
-                    error = ksError == KsError.errNoError ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
+                    try
+                    {
+                        KsError ksError = _ksApi.Disconnect();
+                        error = ksError == KsError.errNoError ? null : TranslationHelper.ToTranslationWithOriginalValue(ksError);
+                    }
+                    catch (Exception ex)
+                    {
+                        threadError = ExceptionDispatchInfo.Capture(ex);
+                    }
                 });
                 t.Start();
                 await Task.Run(() => t.Join());
+                threadError?.Throw();
             }
             catch (Exception ex)
             {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using KsLanguage;
+using Microsoft.Win32;
 using RennoLix.KINGSTAR.AppCore;
 using RennoLix.RTX64.Control;
 using RennoLix.RTX64.RTAPI.Diagnostics;
@@ -126,6 +127,28 @@ namespace RennoLix.KINGSTAR.ControlPanel.Tests
 
             Assert.Null(booted.Rtx64WarningMessage);
             Assert.True(booted.IsRtx64EnvironmentOKAndNotSwitching);
+        }
+
+        [Fact]
+        public async Task AKingstarStartWithoutTheKingstarRegistryKeyReportsAnErrorAndIsNoLongerStarting()
+        {
+            var kingstar = _machine.Get<IKingstarSystem>();
+            object port = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\RennoLix\KINGSTAR\Configuration").GetValue("ManagementServicePort");
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\RennoLix\KingStar");
+            try
+            {
+                Assert.NotNull(await kingstar.Start());
+
+                Assert.Equal(KingstarState.Stopped, kingstar.State);
+            }
+            finally
+            {
+                // Registry key names ignore case, so the configuration key went with the KingStar key.
+                using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\RennoLix\KingStar\Runtime0"))
+                    key.SetValue("CoreAffinity", 1);
+                using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\RennoLix\KINGSTAR\Configuration"))
+                    key.SetValue("ManagementServicePort", port);
+            }
         }
 
         [Fact]
