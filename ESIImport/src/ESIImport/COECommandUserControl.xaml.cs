@@ -189,8 +189,9 @@ namespace ESIImport
 
             _initCommand.AccessMode = AccessModeValue.Val;
 
-            // With an empty Data string, the command's existing bytes are left as they were.
-            if (Data.Length > 0)
+            // With an empty Data string, or one holding anything but hex digits after its leading
+            // '#', ' ' and 'x', the command's existing bytes are left as they were.
+            if (Data.Length > 0 && System.Text.RegularExpressions.Regex.IsMatch(Data, @"^[# x]*[0-9A-Fa-f]*\z"))
             {
                 if (_initCommand.Data.Data == null)
                     _initCommand.Data.Data = new System.Collections.ObjectModel.ObservableCollection<byte>();
@@ -200,8 +201,7 @@ namespace ESIImport
                 string parse = Data.TrimStart(new char[3] { '#', ' ', 'x' });
                 _initCommand.Data.Data.Clear();
                 // Reads two hex digits per byte: "0A1B" gives 0x0A, 0x1B. With an odd count, the
-                // last one-digit chunk falls to the second parse, so "0A1" gives 0x0A, 0x01. A
-                // chunk neither parse accepts is stored as 0.
+                // last one-digit chunk falls to the second parse, so "0A1" gives 0x0A, 0x01.
                 for (int p = 0; p < parse.Length; p += 2)
                 {
                     byte num = 0;
