@@ -11,7 +11,8 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
 {
     /// <summary>
     /// .kst project files as the tuning console saves them (SubsystemDataSaver) and opens them
-    /// (SubsystemDataLoader, which FileReader and ProjectLoader.OpenKstFileCore read through).
+    /// (SubsystemDataLoader, which FileReader and ProjectLoader.OpenKstFileCore read through), and
+    /// the opened project's unsaved state (ProjectInitializer).
     /// </summary>
     public class ProjectFileTests : IDisposable
     {
@@ -75,6 +76,41 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
             var reopened = SubsystemDataLoader.Load(path);
 
             Assert.Equal("Table0", reopened.CamTables.Single().Name);
+        }
+
+        [Fact]
+        public void TheFirstProjectOpenedWithChangesAgainstItsFileStaysUnsaved()
+        {
+            var path = Path.Combine(_dir, "machine.kst");
+            Project(1).Save(path);
+            var subsystem = new OfflineSubsystemModel();
+            var settings = new ConfigToolSettings();
+            var modules = new Modules();
+            var cams = new CamObjectRepository();
+            var slavesDetector = new SlavesConfigChangeDetector(modules, new AxisConfigs(modules), new IoConfigs(modules));
+            var subsystemConfig = new SubsystemConfig(new SubsystemConfigValidator(), subsystem, subsystem, settings);
+            var dirtyMarker = new ProjectDirtyMarker(new TuningConsoleProjectChangeDetector(new CamProfileChangeDetector(cams),
+                new CamTablePointsChangeDetector(cams), slavesDetector, new SubsystemConfigChangeDetector(subsystemConfig), new DevicesDisplay(settings)));
+            var initializer = new ProjectInitializer(new FunctionSelection(subsystem, modules), new ProjectState(subsystem, new ProjectSettings()),
+                dirtyMarker, modules, new SwitchChangeHandler(slavesDetector, modules));
+
+            // ProjectLoader.OpenKstFileCore passes true when the loaded project no longer saves as
+            // its file, as with a file of an older version.
+            initializer.InitProject(path, true);
+
+            Assert.True(dirtyMarker.IsDirty);
+        }
+
+        private class ConfigToolSettings : IConfigToolSettings
+        {
+            public bool IsAliasSupportEnabledProcessCache { get; set; }
+            public bool IsSaveAndRestorePositionOffsetEnabledProcessCache { get; set; }
+        }
+
+        private class ProjectSettings : IProjectSettings
+        {
+            public bool IsDebugMode => false;
+            public IEnumerable<string> RecentFilesData => new string[0];
         }
     }
 }

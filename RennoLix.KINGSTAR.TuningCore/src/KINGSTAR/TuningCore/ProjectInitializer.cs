@@ -31,10 +31,10 @@ namespace RennoLix.KINGSTAR.TuningCore
             _functionSelection.IsConnectionSettingsSelected = true;
             _modules.SelectedModule = null;
             _switchChangeHandler.StartListening();
-            // The dirty flag is set before detection starts; StartDetectingProjectChange resets it
-            // to clean only on its first call.
-            _projectDirtyMarker.SetDrityState(dirtyState);
+            // Detection starts before the dirty flag is set, since StartDetectingProjectChange
+            // resets it to clean on its first call.
             _projectDirtyMarker.StartDetectingProjectChange();
+            _projectDirtyMarker.SetDrityState(dirtyState);
         }
     }
 }
