@@ -11,7 +11,8 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
     /// <summary>
     /// The address a new Modbus slave variable gets, as ModbusSlaveVariableRepository.Add picks it
     /// (NewModbusVarAddressGetter over ModbusUsedAddressGetter), and the plug-in save's sync of the
-    /// Modbus slave variables with LogicLab's globals (ModbusSlaveSyncHelper).
+    /// Modbus slave variables with LogicLab's globals (ModbusSlaveSyncHelper), and the address the
+    /// dialogue after a block change gives back (AddressEditingForBlockChangedVM).
     /// </summary>
     public class ModbusTests : IDisposable
     {
@@ -49,6 +50,19 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
 
             var global = Assert.Single(_logicLab.GlobalVariables);
             Assert.Equal(("Speed", "Auto", "Globals"), (global.Name, global.DataBlock, global.Group));
+        }
+
+        [Fact]
+        public void TheAddressDialogueForAnOccupiedAddressGivesOnlyAFreeAddressTyped()
+        {
+            var used = new SlaveVar { Block = ModbusBlock.B3, ModbusAddress = 1, Type = IEC_Type.INT };
+            var spaceValidator = new ModbusSpaceValidator(new ModbusBitSpaceChecker(new ModbusUsedAddressGetter(new Repository(used))));
+
+            var dialogue = new AddressEditingForBlockChangedVM(ModbusBlock.B3, 1, 16, spaceValidator);
+
+            Assert.Null(dialogue.Address);
+            dialogue.AddressInput = "2";
+            Assert.Equal(2, dialogue.Address);
         }
 
         private class SlaveVar : IModbusSlaveVar

@@ -19,8 +19,6 @@ namespace RennoLix.KINGSTAR.TuningCore
         {
             _block = block;
 
-            AddressInput = currentAddress.ToString();
-
             _spaceValidator = spaceValidator ?? throw new ArgumentNullException();
 
 
@@ -41,6 +39,9 @@ namespace RennoLix.KINGSTAR.TuningCore
                    return result;
                });
 
+            // Set once the rule is in place, so an occupied starting address does not become the
+            // Address.
+            AddressInput = currentAddress.ToString();
 
             // Runs validation at once, so an occupied starting address shows its error before any
             // edit.
