@@ -24,17 +24,15 @@ namespace RennoLix.KINGSTAR.TuningCore {
 
 
         /// <summary>
-        /// Replaces the watched module. The handler is only attached while the module is online, so
-        /// an offline module never pushes actual values.
+        /// Replaces the watched module. Its changes are taken only while it is online, so an offline
+        /// module never pushes actual values, and one that comes online later does.
         /// </summary>
         void watch(IIoModel io) {
             if (_io != null) {
                 _io.PropertyChanged -= IO_PropertyChanged;
             }
             _io = io;
-            if (_io.IsOnline) {
-                _io.PropertyChanged += IO_PropertyChanged;
-            }
+            _io.PropertyChanged += IO_PropertyChanged;
         }
 
 
@@ -62,7 +60,9 @@ namespace RennoLix.KINGSTAR.TuningCore {
         /// untouched.
         /// </summary>
         void IO_PropertyChanged(object sender, PropertyChangedEventArgs e) {
-            UpdateSettingValuesByIO(UpdateTarget.ActualValue);
+            if (_io.IsOnline) {
+                UpdateSettingValuesByIO(UpdateTarget.ActualValue);
+            }
         }
     }
 }
