@@ -21,9 +21,10 @@ namespace KsTuning.Tests
     /// application, and a refused download shows a KMessageBox), so the test takes its steps, in its order, on the
     /// objects it resolves from RennoToLocator and Locator. Under Mono the program's camp factories do not load (an axis's
     /// or I/O module's view model declares WPF types): the modules hold no axis, and an I/O module is made as the
-    /// program's IoCampFactory makes it, without its view model. OnLoadNode's ResetProjectData, CustomBuild's Modbus sync
-    /// and the wizard's creation of an I/O module's variables need the Modbus dialogue services or the I/O variables'
-    /// factory, which refuse the missing message box service: those steps are followed through the code.
+    /// program's IoCampFactory makes it, without its view model. OnLoadNode's ResetProjectData and CustomBuild's Modbus
+    /// sync need the Modbus dialogue services, which refuse the missing message box service: those steps are followed
+    /// through the code. The I/O variables' factory refuses it too, so the wizard's creation of an I/O module's
+    /// variables is taken with one that makes the program's IoVar as it does.
     /// LogicLab's target holds no licence: every register of its device link reads 0.
     /// </summary>
     [Collection("machine")]
@@ -124,6 +125,49 @@ namespace KsTuning.Tests
             Assert.Equal(new[] { "Inputs", "Valves" }, modules.IoModules.Select(m => m.ModuleConfig.CustomNameConfigVal));
             Assert.Equal(new[] { 0, 1 }, modules.IoModules.Select(m => m.Index));
             Assert.Equal(31u, existing.IoConfig.SerialNumber.ConfigValue);
+        }
+
+        /// <summary>
+        /// An I/O module's variables as the add-slave wizard and the add-I/O dialogue create them (IoVariableCreator), on
+        /// a project that already holds a global named as the module's second output: the first try fails there, and the
+        /// creator starts again with a postfix, so the module lists only the variables of the second try.
+        /// </summary>
+        [Fact]
+        public void AModulesVariablesOfAFailedTryLeaveItsList()
+        {
+            var device = Directory.CreateDirectory(_machine.PathOf("plugin/device")).FullName;
+            var alFramework = RennoToLocator.AlFramework;
+            alFramework.Initialize(new global::LogicLab.Automation(_machine.PathOf("plugin/variables.ppjs"), device));
+            alFramework.AddGlobalVariable("Valves_output_1", IEC_Type.BOOL, "", "", new PlcArrayInfo(), "", PlcVarAttribute.None, "");
+            var manager = Locator.SlavesAdder.AddOfflineIO(0x2, 0x7d83052, 0x110000, 32, "EL2008", false, "Valves").IoVarManager;
+
+            // Under the unit-test switch AlFramework finds no global variable, and the module's list takes each one by it.
+            KDebugger.IsUnitTesting = false;
+            try
+            {
+                IoVariableCreator.CreateIoVariables(alFramework, null, IEC_Type.BOOL, 0, 8, "Valves", 0, manager, IoType.Output,
+                    new IoVars());
+            }
+            finally
+            {
+                KDebugger.IsUnitTesting = true;
+            }
+
+            Assert.Equal(Enumerable.Range(0, 8).Select(i => "Valves_output_0_" + i), manager.DoVariables.Select(v => v.VarName));
+        }
+
+        /// <summary>
+        /// The program's IoVarFactory, but for the message box service it resolves, which Mono cannot answer.
+        /// </summary>
+        private sealed class IoVars : IIoVarFactory
+        {
+            public IoVar CreateIoVar(IPlcVar plcVar, string bitRange) =>
+                new IoVar(plcVar, bitRange, Program.Get<IVariableNameValidator>(), null, null, RennoToLocator.AlFramework);
+
+            public IoVar CreateIoVar(IPlcVar plcVar, uint ioLength) => throw new NotSupportedException();
+
+            public IoVar CreateIoVar(string name, string type, int? arrayLenght, string bitRange, string desc, string address, string group) =>
+                throw new NotSupportedException();
         }
 
         /// <summary>

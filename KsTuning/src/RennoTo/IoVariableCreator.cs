@@ -48,9 +48,11 @@ namespace KsTuning.RennoTo
                 }
                 catch (Exception)
                 {
+                    var ioVars = ioType == IoType.Input ? ioVarManager.DiVariables : ioVarManager.DoVariables;
                     foreach (var item in variablesCreated)
                     {
                         globalVariableManager.DeleteGlobalObject(item.Name);
+                        ioVars.Remove(ioVars.FirstOrDefault(a => a.VarName == item.Name));
                     }
 
                     if (retry >= 99)
