@@ -100,7 +100,7 @@ namespace KsTuning
 
         private void UpdateMotionParameters()
         {
-            _additionalVelocityInput = _axisConfig.MotionProfileMaximumVelocity.ConfigValue.ToPureDigits();
+            AdditionalVelocityInput = _axisConfig.MotionProfileMaximumVelocity.ConfigValue.ToPureDigits();
             RaisePropertyChanged(nameof(RecommendedValueTooltip));
         }
 

@@ -1,10 +1,13 @@
+using System.Collections.Generic;
+using GalaSoft.MvvmLight.Messaging;
+using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.TuningCore;
 using Xunit;
 
 namespace KsTuning.Tests
 {
     /// <summary>
-    /// An axis's configuration pages, on offline drives (OfflineAxis) that no bus holds.
+    /// An axis's configuration and tuning pages, on offline drives (OfflineAxis) that no bus holds.
     /// </summary>
     [Collection("machine")]
     public class AxisPageTests
@@ -37,6 +40,32 @@ namespace KsTuning.Tests
 
             Assert.Null(second.Resolution.TextInputError);
             Assert.Equal(4096u, second.Resolution.ConfigValue);
+        }
+
+        /// <summary>
+        /// The tuning page's position test (PosResponseTestingVM) when the motion parameters are asked for again, as a
+        /// project load or a connect asks: its velocity input takes the configured maximum velocity, and the page is told.
+        /// </summary>
+        [Fact]
+        public void ThePositionTestShowsTheMaximumVelocityItTakesOnAnUpdate()
+        {
+            var axis = OfflineDrive("Drive1", 0);
+            var config = Config(axis, new AxisConfigValidatorFactory());
+            var modes = new AxisUiControlModeManager(axis, config, null, Program.Get<ISubsystemModel>(), null,
+                new UnlimitedLicenseStore());
+            var test = new PosTuningVM(new AxisUI(config).TuningUI, new AxisTuningVmDependencies(modes, null, null, null,
+                new ResponseTestingVMDependencies(null, axis, config, null, null, null, null, null))).ResponseTestingVM;
+            var shown = new List<string>();
+            test.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(test.AdditionalVelocityInput))
+                    shown.Add(test.AdditionalVelocityInput);
+            };
+            config.MotionProfileMaximumVelocity.SetConfigAndInput(250);
+
+            Messenger.Default.Send(new RequestForUpdatingMotionParameters());
+
+            Assert.Equal(new[] { "250" }, shown);
         }
     }
 }

@@ -12,8 +12,8 @@ namespace KsTuning.Tests
 {
     /// <summary>
     /// The tuning and feedback pages' runs on the drive Drive2, through its axis model (AxisModel) as the pages use it.
-    /// The pages (ResponseTestingVM, FeedbackVM, AutoTuningVM) and the ControlModeSwitcher's prompts and progress window
-    /// declare WPF types, so Mono does not load them: Ready takes the switcher's steps.
+    /// The pages' runs (ResponseTestingVM's, FeedbackVM's, AutoTuningVM's) and the ControlModeSwitcher's prompts and
+    /// progress window name WPF types, so Mono does not load them: Ready takes the switcher's steps.
     /// </summary>
     [Collection("machine")]
     public class ResponseTests : IClassFixture<ConnectedConsole>
