@@ -339,14 +339,15 @@ namespace KsTuning
             else
             {
                 // A position test records for up to 30 s, the same limit the move waits for and
-                // the amplitude rule allows, and triggers when the position command rises just
-                // past the current target.
+                // the amplitude rule allows, and triggers when the position command moves just
+                // past the current target in the direction of the amplitude's sign.
+                var dir = AmplitudeInputVal.Value < 0 ? KsLogTriggerType.logBelowLimit : KsLogTriggerType.logAboveLimit;
                 ScopeVM.LogAxis(Axis.Index, LogVariables, VisibleVariables,
                     30000,
-                    KsLogTriggerType.logAboveLimit,
+                    dir,
                     StatisticsValues.MaxFollowingError,
                     KsLogVariable.logInterpolationPosition,
-                    Axis.Live.TargetPosition + 0.0001);
+                    Axis.Live.TargetPosition + (dir == KsLogTriggerType.logAboveLimit ? 0.0001 : -0.0001));
             }
         }
 
