@@ -453,7 +453,7 @@ namespace KsTuning
 
         /// <summary>
         /// Every motion command runs through this first. It returns false when the user declines
-        /// the mode change or the switch fails, and each caller must then leave CurrentAction
+        /// the mode change or the switch fails, and each move's caller must then leave CurrentAction
         /// untouched and uncheck its own button. Powering happens only after the mode is settled.
         /// </summary>
         public async Task<bool> SwitchMode()
@@ -844,15 +844,12 @@ namespace KsTuning
         }
 
         /// <summary>
-        /// Stop also goes through SwitchMode, so a declined mode change leaves the axis moving and
-        /// the loop flag set.
+        /// Stop also goes through SwitchMode, but halts whatever it returns, so a declined or failed
+        /// mode change still stops the axis and ends the loop.
         /// </summary>
         internal async Task StopAction()
         {
-            if (!await SwitchMode())
-            {
-                return;
-            }
+            await SwitchMode();
 
             // Halt blocks new jog requests while the axis decelerates; see the check at the top of
             // Jog.

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Base.Class;
@@ -11,7 +12,7 @@ using Xunit;
 namespace KsTuning.Tests
 {
     /// <summary>
-    /// The tuning and feedback pages' runs on the drive Drive2, through its axis model (AxisModel) as the pages use it.
+    /// The tuning, feedback and test pages' runs on the drive Drive2, through its axis model (AxisModel) as the pages use it.
     /// The pages' runs (ResponseTestingVM's, FeedbackVM's, AutoTuningVM's) and the ControlModeSwitcher's prompts and
     /// progress window name WPF types, so Mono does not load them: Ready takes the switcher's steps.
     /// </summary>
@@ -87,6 +88,40 @@ namespace KsTuning.Tests
             RuntimeMachine.WaitUntil(() => axis.Live.ActualTorque == 2 && axis.IsRunningOrDirectTorque);
             axis.Live.TargetTorque = 0;
             RuntimeMachine.WaitUntil(() => axis.Live.ActualVelocity == 0 && !axis.IsRunningOrDirectTorque);
+        }
+
+        /// <summary>
+        /// The test page's Stop (AxisTestingVM.StopActionCommand) while the axis jogs and the page's selected control mode
+        /// is not the drive's, and the user declines the switch: the axis is halted all the same.
+        /// </summary>
+        [Fact]
+        public async Task TheTestPagesStopHaltsTheAxisWhenTheModeSwitchIsDeclined()
+        {
+            var axis = await Drive2();
+            await Ready(axis, McControlMode.modeMasterIntPos);
+            var config = new AxisConfig("Drive2", axis, new AxisConfigValidatorFactory(), new ModuleConfigValidatorFactory(Program.Get<IModules>()),
+                Program.Get<IConfigToolSettings>());
+            var modes = new AxisUiControlModeManager(axis, config, null, Program.Get<ISubsystemModel>(), null, new UnlimitedLicenseStore());
+            var page = new KsTuning.AxisTestingVM(null, config, axis, new HomingVM(null, config), modes, null, null, new DecliningSwitcher(), null);
+            axis.Jog(4, 1000, 1000, 0, McDirection.mcPositiveDirection);
+            RuntimeMachine.WaitUntil(() => axis.IsRunning);
+            modes.SetSelectedSimpleControlMode(SimpleControlMode.Velocity);
+
+            page.StopActionCommand.Execute(null);
+
+            RuntimeMachine.WaitUntil(() => !axis.IsRunning && axis.Live.ActualVelocity == 0);
+        }
+
+        /// <summary>ControlModeSwitcher with the user declining each switch it asks for.</summary>
+        private sealed class DecliningSwitcher : IControlModeSwitcher
+        {
+            public Task<bool> AskToSwitchControlModeIfNecessary(McControlMode desiredModeForPos, McControlMode desiredModeForVel,
+                McControlMode desiredModeForTor, SimpleControlMode selectedSimpleControlMode, IAxisModel axis) =>
+                Task.FromResult(ControlModeSwitcher.IsInDesiredControlMode(desiredModeForPos, desiredModeForVel, desiredModeForTor,
+                    selectedSimpleControlMode, axis));
+
+            public Task<bool> AskToSwitchControlModeIfNecessary(IAxisModel axis, McControlMode targetMode) =>
+                Task.FromResult(axis.ControlMode == targetMode);
         }
 
         /// <summary>
