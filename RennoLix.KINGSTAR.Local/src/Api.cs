@@ -263,6 +263,7 @@ namespace RennoLix.KINGSTAR.Local.Api
                     this.CmdMemory.Seek(0, SeekOrigin.Begin);
                     if (!this.CmdReqEvt.Set())
                     {
+                        this.CmdMutex.ReleaseMutex();
                         return resultCreator(KsError.errLinkBusy);
                     }
 
