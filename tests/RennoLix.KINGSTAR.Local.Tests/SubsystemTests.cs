@@ -103,6 +103,20 @@ namespace RennoLix.KINGSTAR.Local.Tests
         }
 
         [Fact]
+        public async Task AHomeSwitchWithoutAModuleIsEnabled()
+        {
+            _subsystem = new Subsystem(0, 0, 10);
+            await _subsystem.Start().WaitAsync(RuntimeMachine.PatienceMilliseconds, false);
+            Switch home = _subsystem.Axes[0].HomeSwitch;
+            home.Module = null;
+
+            home.Enable = true;
+
+            Assert.True(home.Enable);
+            Assert.Null(home.Module);
+        }
+
+        [Fact]
         public async Task VelocityMoveRunsUntilTheAxisIsHalted()
         {
             _subsystem = new Subsystem(0, 0, 10);

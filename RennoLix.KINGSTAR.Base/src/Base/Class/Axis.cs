@@ -2196,8 +2196,9 @@ namespace RennoLix.KINGSTAR.Base.Class
                     break;
                 case "Enable":
                     // Enable sends the whole current home configuration through SetAxisHomeSwitch
-                    // rather than a single parameter, so Module must be set before Enable.
-                    var result = container.motion.SetAxisHomeSwitch(IndexAlias, HomeSwitch.Module.Type == ModuleType.Axis, HomeSwitch.Module.IndexAlias, HomeSwitch.Offset, HomeSwitch.Invert);
+                    // rather than a single parameter, so Module must be set before Enable. No
+                    // module is sent as the Module handler sends it: not an axis, index -1.
+                    var result = container.motion.SetAxisHomeSwitch(IndexAlias, HomeSwitch.Module != null && HomeSwitch.Module.Type == ModuleType.Axis, (HomeSwitch.Module != null) ? HomeSwitch.Module.IndexAlias : -1, HomeSwitch.Offset, HomeSwitch.Invert);
                     if (result != KsError.errNoError)
                         throw new KsException(MethodBase.GetCurrentMethod().Name, result);
                     break;
