@@ -456,8 +456,12 @@ namespace RennoLix.KINGSTAR.Local.Api
                 SetParam(offset, BitConverter.GetBytes(Length));
             }, () =>
             {
-                // The reply is read as a 56-byte status block that follows the parameters.
-                return new KsCommandStatus<byte[]>(GetParam(offset, 56));
+                // The reply is read as a 56-byte status block that follows the parameters; a read
+                // that is done has its Length bytes of register data after it, at 76.
+                var ret = new KsCommandStatus<byte[]>(GetParam(offset, 56));
+                if (ret.Done)
+                    ret.Value = GetParam(offset, Length);
+                return ret;
             }, ksErr =>
             {
                 return new KsCommandStatus<byte[]>(ksErr);

@@ -268,9 +268,12 @@ namespace RennoLix.KINGSTAR.API
 			},
 			() =>
 			{
-				// The reply is read as 56 bytes after the three parameters, whatever Length was
-				// requested.
-				return new KsCommandStatus<Byte[]>(GetParam(MemOffset, 56));
+				// The reply is read as 56 bytes after the three parameters; a read that is done
+				// has its Length bytes of register data after them, at 76.
+				var ret = new KsCommandStatus<Byte[]>(GetParam(MemOffset, 56));
+				if (ret.Done)
+					ret.Value = GetParam(MemOffset, Length);
+				return ret;
 			},
 			(KsError ksErr) =>
 			{
