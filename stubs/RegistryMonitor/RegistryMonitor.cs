@@ -1,5 +1,8 @@
 // Stands in for the RegistryMonitor library (a registry-change watcher that is not served here): the class the
-// real-time subsystem's control panel and the runtime settings watch their keys with.
+// real-time subsystem's control panel and the runtime settings watch their keys with. Under Mono a key is a folder
+// of the registry's store (HKLM in MONO_REGISTRY_PATH, else /etc/mono/registry; the other hives in ~/.mono/registry),
+// its values in values.xml; the watch reads those files, since a thread that opens and closes a key while another
+// thread of the process writes it can make that write be lost.
 using System;
 using System.IO;
 using System.Linq;
@@ -11,7 +14,7 @@ namespace RegistryMonitor
 {
     /// <summary>
     /// Watches a registry key with its values and subkeys and raises RegChanged when any of them
-    /// changes (the key is compared with its last snapshot twice a second); a failed read raises
+    /// changes (the key's folder is compared with its last snapshot twice a second); a failed read raises
     /// Error and the watch goes on.
     /// </summary>
     public class RegistryMonitor : IDisposable
@@ -92,36 +95,32 @@ namespace RegistryMonitor
             } while (!_stop.WaitOne(500));
         }
 
+        /// <summary>The key's folder in the registry's store, where Mono keeps each key name in lower case.</summary>
+        string Folder()
+        {
+            var store = _hive == RegistryHive.LocalMachine
+                ? Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") ?? "/etc/mono/registry"
+                : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".mono", "registry");
+            return Path.Combine(store, _hive.ToString(), _subKey.Replace('\\', '/').ToLowerInvariant());
+        }
+
+        /// <summary>The values and the subkeys, with theirs, of the key's folder; none when the key does not exist.</summary>
         string Snapshot()
         {
             var text = new StringBuilder();
-            using (var root = RegistryKey.OpenBaseKey(_hive, RegistryView.Registry64))
-            using (var key = root.OpenSubKey(_subKey))
+            var folder = Folder();
+            if (Directory.Exists(folder))
             {
-                Append(key, text);
-            }
-            return text.ToString();
-        }
-
-        static void Append(RegistryKey key, StringBuilder text)
-        {
-            if (key == null)
-            {
-                return;
-            }
-            foreach (var name in key.GetValueNames())
-            {
-                var value = key.GetValue(name);
-                text.Append(name).Append('=').Append(value is Array array ? string.Join(",", array.Cast<object>()) : value).Append('\n');
-            }
-            foreach (var name in key.GetSubKeyNames())
-            {
-                text.Append('[').Append(name).Append("]\n");
-                using (var sub = key.OpenSubKey(name))
+                foreach (var file in Directory.GetFiles(folder, "values.xml", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
                 {
-                    Append(sub, text);
+                    text.Append('[').Append(file.Substring(folder.Length)).Append("]\n").Append(File.ReadAllText(file));
+                }
+                foreach (var sub in Directory.GetDirectories(folder, "*", SearchOption.AllDirectories).OrderBy(d => d, StringComparer.Ordinal))
+                {
+                    text.Append('[').Append(sub.Substring(folder.Length)).Append("]\n");
                 }
             }
+            return text.ToString();
         }
     }
 }
