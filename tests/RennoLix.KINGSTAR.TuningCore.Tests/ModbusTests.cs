@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using KsLanguage;
 using Xunit;
 
 namespace RennoLix.KINGSTAR.TuningCore.Tests
@@ -22,6 +23,7 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
 
         public ModbusTests()
         {
+            LanManager.Initialize(LanManager.SupportedLanguages.en_us);
             Directory.CreateDirectory(_dir);
             _logicLab = new global::LogicLab.Automation(Path.Combine(_dir, "machine.ppjs"), Path.Combine(_dir, "device"));
             _alFramework.Initialize(_logicLab);

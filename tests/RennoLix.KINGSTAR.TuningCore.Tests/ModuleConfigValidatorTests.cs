@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using KsLanguage;
 using RennoLix.Tests;
 using Xunit;
 
@@ -18,6 +19,7 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
 
         public ModuleConfigValidatorTests()
         {
+            LanManager.Initialize(LanManager.SupportedLanguages.en_us);
             Directory.CreateDirectory(_dir);
             _alFramework.Initialize(new global::LogicLab.Automation(Path.Combine(_dir, "machine.ppjs"), Path.Combine(_dir, "device")));
 

@@ -21,6 +21,7 @@ namespace RennoLix.KINGSTAR.TuningCore.Tests
 
         public PlcNameCaseTests()
         {
+            LanManager.Initialize(LanManager.SupportedLanguages.en_us);
             Directory.CreateDirectory(_dir);
             _logicLab = new global::LogicLab.Automation(Path.Combine(_dir, "machine.ppjs"), Path.Combine(_dir, "device"));
             _alFramework.Initialize(_logicLab);
