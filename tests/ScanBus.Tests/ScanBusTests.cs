@@ -1,11 +1,10 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
-using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Serialization;
 using KsTuning;
+using RennoLix.KINGSTAR.AppCore;
 using RennoLix.KINGSTAR.Base;
 using RennoLix.KINGSTAR.Base.Api;
 using RennoLix.KINGSTAR.Local.Api;
@@ -15,9 +14,10 @@ using Xunit;
 namespace ScanBus.Tests
 {
     /// <summary>
-    /// ScanBus.exe run as a child process, as 025's ScanBusVM runs it, against the EtherCAT runtime's stand-in
-    /// (started through the real-time subsystem's stand-in, as in RennoLix.KINGSTAR.Local.Tests); its output is
-    /// parsed back as ScanBusVM parses it. Each test has a state folder and a bus of its own.
+    /// ScanBus.exe run as a child process, as 025's ScanBusVM runs it (ProcessHelper.RunProcessAsync), against the
+    /// EtherCAT runtime's stand-in (started through the real-time subsystem's stand-in, as in
+    /// RennoLix.KINGSTAR.Local.Tests); its output is parsed back as ScanBusVM parses it. Each test has a state
+    /// folder and a bus of its own.
     /// </summary>
     public class ScanBusTests : IDisposable
     {
@@ -36,32 +36,13 @@ namespace ScanBus.Tests
         }
 
         /// <summary>
-        /// Runs ScanBus.exe and parses what follows the marker. The runtime it starts keeps the inherited output
-        /// open, so the output is read up to the document's end rather than to the stream's.
+        /// Runs ScanBus.exe until it has ended, reading all its output, and parses what follows the marker.
         /// </summary>
         private static ScanResult Scan()
         {
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ScanBus.exe");
-            bool mono = Type.GetType("Mono.Runtime") != null;
-            var info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "") { UseShellExecute = false, RedirectStandardOutput = true };
-            var output = new StringBuilder();
-            var end = new ManualResetEventSlim();
-            using (Process process = Process.Start(info))
-            {
-                process.OutputDataReceived += (sender, e) =>
-                {
-                    lock (output)
-                        output.AppendLine(e.Data);
-                    if (e.Data == null || e.Data.StartsWith("</ScanResult>"))
-                        end.Set();
-                };
-                process.BeginOutputReadLine();
-                Assert.True(end.Wait(60000));
-            }
-            string text;
-            lock (output)
-                text = output.ToString();
-            string xml = text.Substring(text.IndexOf(BEGIN) + BEGIN.Length).Trim();
+            Task<string> run = ProcessHelper.RunProcessAsync(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ScanBus.exe"));
+            Assert.True(run.Wait(RuntimeMachine.Patience));
+            string xml = run.Result.Substring(run.Result.IndexOf(BEGIN) + BEGIN.Length).Trim();
             return (ScanResult)new XmlSerializer(typeof(ScanResult)).Deserialize(new StringReader(xml));
         }
 
