@@ -21,7 +21,7 @@ namespace ScanBus.Tests
     /// </summary>
     public class ScanBusTests : IDisposable
     {
-        private const string BEGIN = "-----SCANBUS_RESULT_BEGIN-----";
+        private const string BEGIN = "-----SCANBUS_RESULT_BEGIN-----", END = "</ScanResult>";
         private readonly RuntimeMachine _machine = new RuntimeMachine("scanbus-tests",
             "coupler EK1100 vendor=0x2",
             "io EL1008 vendor=0x2 in=1",
@@ -36,13 +36,16 @@ namespace ScanBus.Tests
         }
 
         /// <summary>
-        /// Runs ScanBus.exe until it has ended, reading all its output, and parses what follows the marker.
+        /// Runs ScanBus.exe until it has ended, reading all its output, and parses the document that follows the
+        /// marker, up to its end element: the API prints an exception that a command meets to the same output, as
+        /// the subsystem's tick thread may while the process ends.
         /// </summary>
         private static ScanResult Scan()
         {
             Task<string> run = ProcessHelper.RunProcessAsync(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ScanBus.exe"));
             Assert.True(run.Wait(RuntimeMachine.Patience));
-            string xml = run.Result.Substring(run.Result.IndexOf(BEGIN) + BEGIN.Length).Trim();
+            int start = run.Result.IndexOf(BEGIN) + BEGIN.Length, end = run.Result.IndexOf(END, start) + END.Length;
+            string xml = run.Result.Substring(start, end - start).Trim();
             return (ScanResult)new XmlSerializer(typeof(ScanResult)).Deserialize(new StringReader(xml));
         }
 
