@@ -102,11 +102,11 @@ namespace KsTuning.RennoTo
 			// The module's input length applies to DI variables and its output length to DO
 			// variables.
 			var ioVar = new IoVar(plcVar,
-			                      ioType == IoType.DI
+			                      ioType == IoType.Input
 			                      ? ioCamp.IoConfig.InputLength.ConfigValue
 			                      : ioCamp.IoConfig.OutputLength.ConfigValue);
 			
-			if (ioType == IoType.DI)
+			if (ioType == IoType.Input)
 			{
 				ioCamp.IoVarManager.DiVariables.Add(ioVar);
 			}

@@ -51,7 +51,7 @@ namespace KsTuning.RennoTo
         {
             int index;
 
-            if (type == IoType.DI)
+            if (type == IoType.Input)
             {
                 index = DiVariables.IndexOf(ioVar);
                 DiVariables.Remove(ioVar);
@@ -75,7 +75,7 @@ namespace KsTuning.RennoTo
 
         public void AssignIoVar(IoVar ioVar, IoType type)
         {
-            if (type == IoType.DI)
+            if (type == IoType.Input)
             {
                 DiVariables.Add(ioVar);
             }
